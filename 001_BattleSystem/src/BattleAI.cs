@@ -1,0 +1,219 @@
+using System;
+using HonorCore.Mathlib;
+
+namespace BattleSystem
+{
+    /// <summary>
+    /// Turns status checks into per-tick decisions: advance, attack, super skill or get close. Each
+    /// decision lists the statuses that must hold and those that must not.
+    /// </summary>
+    public class BattleAI : AI
+    {
+        public const string ABS_ENEMY_DETECTED = "ABS_EnemyDetected";
+        public const string ABS_IN_MAX_RANGE = "ABS_InMaxRange";
+        public const string ABS_ATTACK_OUT_CD = "ABS_AttackInCD";
+        public const string ABS_SUPER_SKILL_CHARGED = "ABS_SuperSkillCharged";
+        public const string ABS_ROLE_IN_CONTROLLED = "ABS_RoleInControlled";
+        public const string ABS_DESTINATION_ARRIVAL = "ABS_DestinationArrival";
+
+        public const string ABD_ADVANCE = "ABD_Advance";
+        public const string ABD_ATTACK = "ABD_Attack";
+        public const string ABD_SUPER_SKILL = "ABD_SuperSkill";
+        public const string ABD_GET_CLOSE = "ABD_GetClose";
+
+
+        public BattleRole Role
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return _role;
+            }
+        }
+
+        public Vector2d Destination { get; private set; }
+        public EnemyDetectedChecker edChecker
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return _edChecker;
+            }
+        }
+
+        protected override double RandomNumber
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                return _role.battle.Random.randomDouble();
+            }
+        }
+
+        private BattleRole _role;
+        private EnemyDetectedChecker _edChecker;
+
+        private AttackRangeChecker _fARChecker;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public BattleAI()
+        {
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public virtual void Init(BattleRole role)
+        {
+            _role = role;
+            role.AI = this;
+            _edChecker = new EnemyDetectedChecker(role);
+            _fARChecker = new AttackRangeChecker(role, AttackRangeChecker.eCheckMode.InRange);
+            SetStatusChecker(ABS_ENEMY_DETECTED, _edChecker);
+            SetStatusChecker(ABS_IN_MAX_RANGE, _fARChecker);
+            SetStatusChecker(ABS_ATTACK_OUT_CD, new SkillUsableChecker(role, SkillUsableChecker.eSkillType.Attack));
+            SetStatusChecker(ABS_ROLE_IN_CONTROLLED, new RoleControllStatusChecker(role));
+            // Only Normal roles get a rage check. Other role types have no ABS_SUPER_SKILL_CHARGED
+            // checker registered.
+            if (role.Data.battleRoleType == EBattleRoleType.Normal)
+            {
+                SetStatusChecker(ABS_SUPER_SKILL_CHARGED, new SkillUsableChecker(role, SkillUsableChecker.eSkillType.SuperSkill));
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void LoadAdvanceAI()
+        {
+            AICondition i = new AICondition();
+            i.Negative.Add(ABS_ENEMY_DETECTED);
+            i.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            AddDecisions(ABD_ADVANCE, i);
+            AddDecisionInfoEvents(ABD_ADVANCE, new DecisionDoneCallBack(OnAdvanceDecisionDone));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void LoadAttackAI()
+        {
+            AICondition i = new AICondition();
+            i.Positive.Add(ABS_IN_MAX_RANGE);
+            i.Positive.Add(ABS_ATTACK_OUT_CD);
+            i.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            AddDecisions(ABD_ATTACK, i);
+            AddDecisionInfoEvents(ABD_ATTACK, new DecisionDoneCallBack(OnAttackDecisionDone));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void LoadSuperSkillAI()
+        {
+            AICondition i = new AICondition();
+            i.Positive.Add(ABS_IN_MAX_RANGE);
+            i.Positive.Add(ABS_SUPER_SKILL_CHARGED);
+            i.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            AddDecisions(ABD_SUPER_SKILL, i);
+            AddDecisionInfoEvents(ABD_SUPER_SKILL, new DecisionDoneCallBack(OnSuperSkillDecisionDone));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void LoadGetCloseAI()
+        {
+            AICondition i = new AICondition();
+            i.Positive.Add(ABS_ENEMY_DETECTED);
+            i.Negative.Add(ABS_IN_MAX_RANGE);
+            i.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            AddDecisions(ABD_GET_CLOSE, i);
+            AddDecisionInfoEvents(ABD_GET_CLOSE, new DecisionDoneCallBack(OnGetCloseDecisionDone));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void SetDestination(Vector2d v)
+        {
+            Destination = v;
+        }
+
+        /// <summary>
+        /// Feeds the max attack range into the arrival band around the centre's y. A wider range
+        /// makes detection start sooner.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void SetSceneCenter(double MaxAttackrange, Vector2d center)
+        {
+            _edChecker.SetCenter(MaxAttackrange, center);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void SetAttackRange(double attackrange)
+        {
+            _fARChecker.SetAttackRange(attackrange);
+        }
+
+        /// <summary>
+        /// Returns the squared range as stored by the checker, not the value passed to
+        /// SetAttackRange.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public double GetAttackRange()
+        {
+            return _fARChecker.GetAttackRange();
+        }
+
+        /***********************增加的回调事件 //*********************************/
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void OnAdvanceDecisionDone()
+        {
+            // A role with zero move speed cannot move, so it falls back to its default behavior.
+            if (_role.Data[ERoleProperty.MoveSpeed] == 0.0)
+            {
+                _role.DoDefaultBehavior(false);
+                return;
+            }
+            MoveToBehavior i = (MoveToBehavior)_role.behaviors[EBehaviorType.MoveTo];
+            i.destination = Destination;
+            i.speed = Role.Data[ERoleProperty.MoveSpeed];
+            _role.DoBehavior(i, false);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public virtual void OnAttackDecisionDone()
+        {
+            Behavior i = _role.behaviors[EBehaviorType.Attack];
+            Role.DispatchEvent(EActionEvent.ReadyAttackOrSkill);
+            // The battle switches to Fight as soon as any attack is chosen, even if the behavior
+            // then fails to start.
+            Role.battle.State = EBattleState.Fight;
+            if (!Role.DoBehavior(i, false))
+            {
+                Role.DoDefaultBehavior(false);
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void OnSuperSkillDecisionDone()
+        {
+            Behavior i = Role.behaviors[EBehaviorType.SuperSkill];
+            // A super skill also signals BattleReady to the whole scene before the role acts.
+            Role.Scene.DispatchEvent(EBattleEvent.BattleReady);
+            Role.DispatchEvent(EActionEvent.ReadyAttackOrSkill);
+            if (!Role.DoBehavior(i, false))
+            {
+                Role.DoDefaultBehavior(false);
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void OnGetCloseDecisionDone()
+        {
+            MoveBehavior i = (MoveBehavior)_role.behaviors[EBehaviorType.Move];
+            if (_role.Data[ERoleProperty.MoveSpeed] == 0.0)
+            {
+                _role.DoDefaultBehavior(false);
+                return;
+            }
+            // A sleeping role stays on its default behavior instead of moving.
+            if (_role.IsSleep())
+            {
+                _role.DoDefaultBehavior(false);
+                return;
+            }
+            i.speed = Role.Data[ERoleProperty.MoveSpeed];
+            _role.DoBehavior(i, false);
+        }
+    }
+}

@@ -1,0 +1,100 @@
+using Battle;
+using HonorCore.Mathlib;
+using HonorCore.Ref;
+using System;
+using System.Collections.Generic;
+using ProtoMsg.Msg.Aux;
+using HonorCore.Log;
+using System.Runtime.CompilerServices;
+
+namespace BattleSystem
+{
+    public class BombSkill:BulletSkill
+    {
+        public bool IsTarGet;
+
+        public uint maxHitCount;
+
+        public ERoleRelationType relationType;
+
+        public uint targetPosLimit;
+
+        public ESortStyleType sortStyle;
+
+        public ESortOrderType sortOrder;
+
+        double _attackRangeSquared;
+
+        /// <summary>
+        /// Only the squared range is stored, so that distance checks need no square root; the
+        /// getter returns its root.
+        /// </summary>
+        public double AttackRange
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get { return Math.Sqrt(_attackRangeSquared); }
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            set { _attackRangeSquared = value * value; }
+        }
+
+        public readonly List<ReflectionData<Effect>> skillEffects = new List<ReflectionData<Effect>>();
+
+        public double positionBias;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void OnEvent(BattleRole caster, Dictionary<string, object> processData)
+        {
+            caster.GetInteractiveRolesAndStatusCheck(relationType, _cache, null, null);
+
+            // Range and position are measured from the caster's target when IsTarGet is set,
+            // otherwise from the caster itself.
+            BattleUtils.BattleTargetFilter(IsTarGet ? caster.Target : caster, _cache, _attackRangeSquared, targetPosLimit);
+            BattleUtils.BattleTargetSort(caster, _cache, relationType, sortStyle, sortOrder, ERoleProperty.None, maxHitCount, 0u);
+
+            if (_cache.Count != 0)
+            {
+                // A maxHitCount of 0 means no cap, so every filtered target is hit.
+                int hitCount = maxHitCount == 0 ? _cache.Count : Math.Min((int)maxHitCount, _cache.Count);
+                // The box grows around each hit target's position, and its centre is the point the
+                // bullets are aimed at and placed from.
+                AABB2d aabb2D = new AABB2d();
+                aabb2D.Reset();
+                for (int i = 0; i < hitCount; i++)
+                {
+                    BattleRole bRole = _cache[i];
+                    for (int j = 0, c = skillEffects.Count; j < c; j++)
+                    {
+                        var skill = Effect.CreateEffect<Effect>(skillEffects[j],behavior);
+                        skill.Init(caster, processData);
+                        bRole.AddEffects(skill);
+                    }
+                    aabb2D.AddPoint(_cache[i].position);
+                }
+
+                for (int i = 0; i < bullets.Count; i++)
+                {
+                    ReflectionData<Bullet> bullet = bullets[i];
+                    var temp = Bullet.CreateBullet<Bullet>(bullet,behavior);
+                    // Bullets that lock onto a target are skipped, because this skill aims at an
+                    // area, not a role.
+                    if (temp is ITargetLock)
+                    {
+                        continue;
+                    }
+                    temp.Init(caster, processData);
+                    temp.Direction = (aabb2D.Center - caster.position).Normalized;
+                    temp.moveDir = temp.Direction;
+                    // The bullet starts at the centre of the box and is pushed along its direction
+                    // by positionBias, e.g. a centre of (10,0) with a bias of 2 gives (12,0).
+                    temp.position = aabb2D.Center + temp.Direction * positionBias;
+                    caster.Scene.AddObject(temp);
+                }
+            }
+            // _cache is shared between calls, so it is emptied even when nothing was hit.
+            _cache.Clear();
+        }
+
+
+
+    }
+}

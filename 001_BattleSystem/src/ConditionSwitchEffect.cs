@@ -1,0 +1,163 @@
+using System.Collections.Generic;
+using HonorCore.Ref;
+
+namespace BattleSystem
+{
+    /// <summary>
+    /// Applies one of two effect sets depending on whether its conditions hold, and swaps between
+    /// them on trigger when the result changes.
+    /// </summary>
+    public class ConditionSwitchEffect : BattleEffect
+    {
+        public List<ReflectionData<Effect>> workingEffects;
+        public List<ReflectionData<Effect>> loseEffects;
+
+        public BattleComparerConfig[] conditions;
+
+        public bool isCombine = false;
+
+        public int count = 0;
+        public int activeCount = 0;
+
+        private int _countFlag = 0;
+        private int _activeCountFlag = 0;
+        private bool _isActive = false;
+
+        private List<Effect> workingEffect;
+        private List<Effect> loseEffect;
+
+        public override void SetData(params object[] args)
+        {
+            base.SetData(args);
+            var config = (ConditionSwitchEffectConfig)args[0];
+
+            foreach(var i in config.WorkingEffects)
+                workingEffects.Add(i.GetObject());
+            foreach(var i in config.LoseEffects)
+                loseEffects.Add(i.GetObject());
+
+            isCombine = config.IsCombine;
+            conditions = config.Conditions;
+
+            count = config.Count;
+            activeCount = config.ActiveCount;
+        }
+
+        public override void OnStart(BattleRole target)
+        {
+            base.OnStart(target);
+
+            // With no conditions, the working set is always the one applied.
+            if (conditions.Length == 0)
+                _isActive = true;
+            else if (isCombine)
+            {
+                _isActive = true;
+                for(int i = 0; i < conditions.Length; i++)
+                    _isActive &= conditions[i].GetComparerResult(self, 0d);
+            }
+            else
+            {
+                _isActive = false;
+                for (int i = 0; i < conditions.Length; i++)
+                    _isActive |= conditions[i].GetComparerResult(self, 0d);
+            }
+
+            if (_isActive)
+            {
+                for (int i = 0; i < workingEffects.Count; i++)
+                {
+                    var ef = Effect.CreateEffect<Effect>(workingEffects[i], behavior);
+                    ef.Init(Caster, ProcessData);
+                    target.AddEffects(new Effect[] {ef});
+                    workingEffect.Add(ef);
+                }
+                _activeCountFlag++;
+            }
+            else
+            {
+                for(int i = 0; i < loseEffects.Count; i++)
+                {
+                    var ef = Effect.CreateEffect<Effect>(loseEffects[i], behavior);
+                    ef.Init(Caster, ProcessData);
+                    target.AddEffects(new Effect[] {ef});
+                    loseEffect.Add(ef);
+                }
+            }
+            _countFlag++;
+        }
+
+        public override bool OnTrigger(BattleRole target)
+        {
+            // A limit of zero means unlimited. With count 3, the check passes while _countFlag is
+            // 0, 1 or 2; the OnStart evaluation already counts as one.
+            bool ca = count == 0 ? true : _countFlag < count;
+            bool ct = activeCount == 0 ? true : _activeCountFlag < activeCount;
+
+            // Once either limit is reached, the effect stops re-evaluating and skips the base
+            // trigger.
+            if (!(ca && ct))
+                return false;
+
+            bool c;
+            if (conditions.Length == 0)
+                c = true;
+            else if (isCombine)
+            {
+                c = true;
+                for (int i = 0; i < conditions.Length; i++)
+                    c &= conditions[i].GetComparerResult(self, 0d);
+            }
+            else
+            {
+                c = false;
+                for (int i = 0; i < conditions.Length; i++)
+                    c |= conditions[i].GetComparerResult(self, 0d);
+            }
+
+            // Effects are created or dispersed only when the result flips, so repeated triggers in
+            // the same state add no duplicates.
+            if (c != _isActive)
+            {
+                _isActive = c;
+                if (c)
+                {
+                    // Every lose effect created so far is marked for dispersal, including ones
+                    // already marked in earlier switches.
+                    for (int i = 0; i < loseEffect.Count; i++)
+                        loseEffect[i].isDisperse = true;
+
+                    for (int i = 0; i < workingEffects.Count; i++)
+                    {
+                        var ef = Effect.CreateEffect<Effect>(workingEffects[i], behavior);
+                        ef.Init(Caster, ProcessData);
+                        target.AddEffects(new Effect[] {ef});
+                        workingEffect.Add(ef);
+                    }
+                    // activeCount limits how many times the working set is applied, counting the
+                    // application in OnStart.
+                    _activeCountFlag++;
+                }
+                else
+                {
+                    for (int i = 0; i < workingEffect.Count; i++)
+                    {
+                        workingEffect[i].isDisperse = true;
+                    }
+                    for (int i = 0; i < loseEffects.Count; i++)
+                    {
+                        var ef = Effect.CreateEffect<Effect>(loseEffects[i], behavior);
+                        ef.Init(Caster, ProcessData);
+                        target.AddEffects(new Effect[] {ef});
+                        loseEffect.Add(ef);
+                    }
+                }
+            }
+
+            // Every evaluation that passes the limits is counted, whether or not the state
+            // flipped.
+            _countFlag++;
+            return base.OnTrigger(target);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Runtime.CompilerServices;
+
+namespace BattleSystem
+{
+    /// <summary>
+    /// Config that lengthens the effects of the listed effect types.
+    /// </summary>
+    [Serializable, NamedSubConfig("延长(类型)")]
+    public class ExtandTypeEffectConfig : BattleEffectConfig
+    {
+        public readonly EEffectType[] TargetTypes;
+        public readonly bool IsForSelf;
+        public readonly double OverTime;
+        public readonly long[] ids;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override Type GetEffectType()
+        {
+            return typeof(ExtandTypeEffect);
+        }
+    }
+}

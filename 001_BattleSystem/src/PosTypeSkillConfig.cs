@@ -1,0 +1,24 @@
+using HonorCore;
+using HonorCore.Config;
+
+namespace BattleSystem
+{
+/// <summary>
+///  类型定向技能
+/// </summary>
+public class PosTypeSkillConfig : EffectSkillConfig
+{
+    //兵种
+    public readonly SoldierType[] Soldiers;
+
+    public override BattleSkill GetObject()
+    {
+        var skill = new PosTypeSkill();
+        SetData(skill);
+        // Soldier types are merged into one bit mask; a null list gives 0, which the skill treats
+        // as allowing every type.
+        skill.Soldiers = Soldiers != null ? (uint) BattleUtils.CombineMask<SoldierType>(Soldiers) : 0;
+        return skill;
+    }
+}
+}

@@ -1,0 +1,15 @@
+namespace BattleSystem
+{
+    /// <summary>
+    /// Moves in a straight line at a constant per-tick speed and leaves hit handling to the base
+    /// bullet.
+    /// </summary>
+    public class PunctureBullet : Bullet
+    {
+        protected override bool OnDummyRoleUpdate()
+        {
+            position += moveDir * speed * 0.03333333333333333;
+            return base.OnDummyRoleUpdate();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.CompilerServices;
+
+namespace BattleSystem
+{
+    /// <summary>
+    /// Piercing bullet config with no settings of its own.
+    /// </summary>
+    [Serializable,NamedSubConfig("穿刺子弹","PunctureBullet")]
+    public class PunctureBulletConfig : BulletConfig
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override Type GetEffectType()
+        {
+            return typeof(PunctureBullet);
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using HonorCore.Mathlib;
+
+namespace BattleSystem
+{
+public class StrategySkillCmdAction : BattleCmdAction
+{
+    private int _index;
+    private double circle_x;
+    private double circle_y;
+    
+    protected override string BytesWrite()
+    {
+        // Fields are joined with '+' in the order index, x, y; BytesRead must split them the same
+        // way.
+        string sendString=_index.ToString()+"+"+circle_x.ToString()+"+"+circle_y.ToString();
+        return sendString;
+    }
+
+    protected override void BytesRead(string data)
+    {
+        var dataList = data.Split('+');
+        _index = int.Parse(dataList[0]);
+        // Parsing follows the current culture, as ToString does, so both ends need matching number
+        // formats.
+        circle_x = double.Parse(dataList[1]);
+        circle_y = double.Parse(dataList[2]);
+    }
+
+    public override bool OnAction(Battle battle)
+    {
+        var sbattle = (SLGBattle) battle;
+        // Manual stratagem commands are refused while auto-fight is on.
+        if (sbattle._autoFight == true)
+        {
+            return false;
+        }
+
+        return sbattle.CastStratagems(_index, circle_x, circle_y);
+    }
+}
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.CompilerServices;
+
+namespace BattleSystem
+{
+    /// <summary>
+    /// Taunt config with no settings of its own.
+    /// </summary>
+    [Serializable,NamedSubConfig("嘲讽")]
+    public class TauntEffectConfig : BattleEffectConfig
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        protected override Type GetEffectType()
+        {
+            return typeof(TauntEffect);
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace GameLib
+{
+    class AttrItem : MonoBehaviour
+    {
+        AorText mLeftText;
+        AorText mRightText;
+        Transform mTran;
+
+        void Awake()
+        {
+            mTran = transform;
+            mLeftText = UIUtils.GetChild<AorText>(mTran, "left");
+            // The right text is looked up as a child of the left text, not of the item itself.
+            mRightText = UIUtils.GetChild<AorText>(mLeftText.transform, "right");
+        }
+
+        public void Init(string text1, string text2)
+        {
+            mLeftText.text = text1;
+            mRightText.text = text2;
+        }
+    }
+}

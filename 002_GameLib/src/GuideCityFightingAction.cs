@@ -1,0 +1,37 @@
+namespace GameLib
+{
+    using HonorCore.Guide;
+    using JsonFx.Json;
+    using HonorFore.Template;
+	using UnityEngine;
+    using HonorFore.Language;
+    using HonorFore.DataType;
+
+	public class GuideCityFightingAction : GuideAction
+	{
+		public GuideCityFightingAction(GuideActionConfig config, int index = 0):base(config, index)
+		{
+
+		}
+
+		public override bool Execute()
+		{
+			if(!Condition())
+				return false;
+
+			SetMask();
+			// The wait stays set until the aside window calls OnCompelete.
+			SetWait(true);
+			HonorCore.Misc.CallBack call = new HonorCore.Misc.CallBack(OnCompelete);
+			ShowWindowManager.Instance.OpenUI(Def.eWindowType.GuideAsideWindow, ELoadType.eAviationLoad, 3, call);
+			return true;
+		}
+
+		private void OnCompelete()
+		{
+            IsCanNext = true;
+            SetIndex();
+            SetWait(false);
+		}
+	}
+}

@@ -1,0 +1,19 @@
+namespace GameLib
+{
+    using HonorCore.Guide;
+    using JsonFx.Json;
+    using HonorFore.Template;
+    using UnityEngine;
+    using HonorFore.Language;
+    using HonorFore.DataType;
+
+    /// <summary>
+    /// Overrides nothing, so this step runs entirely through GuideAction.
+    /// </summary>
+    public class GuideEquipAction : GuideAction
+    {
+        public GuideEquipAction(GuideActionConfig config, int index = 0) : base(config, index)
+        {
+        }
+    }
+}

@@ -1,0 +1,46 @@
+namespace GameLib
+{
+    using HonorCore.Guide;
+    using JsonFx.Json;
+    using HonorFore.Template;
+    using UnityEngine;
+    using HonorFore.Language;
+    using HonorFore.DataType;
+    using HonorFore.App;
+    public class GuideMonsterAction : GuideAction
+    {
+        public GuideMonsterAction(GuideActionConfig config, int index = 0) : base(config, index)
+        {
+        }
+        /// <summary>
+        /// Returns false only when the condition fails. Otherwise it returns true, even if nothing
+        /// was done.
+        /// </summary>
+        public override bool Execute()
+        {
+            if (!Condition())
+            {
+                return false;
+            }
+            // Without a map view the step returns true but skips the mask and wait and leaves
+            // IsCanNext unset.
+            if (MapViewController.Instance == null || MapViewController.Instance.mapView == null)
+            {
+                return true;
+            }
+            SetMask();
+            SetWait(true);
+            return true;
+        }
+        private void OnMapToCall()
+        {
+            AppMain.Instance.GlobalEvent.DispatchEvent(eName.MonsterGuide);
+        }
+        private void OnCompelete()
+        {
+            IsCanNext = true;
+            SetIndex();
+            SetWait(false);
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using HonorCore.DataManage;
+using HonorCore.Net;
+using HonorCore.Net.Erl;
+using HonorCore.Shell;
+using HonorCore.Time;
+namespace GameLib
+{
+	/// <summary>
+	/// Tile model for a guild building on the map; its sprite is fixed and its state timer lives in
+	/// the shared message queue.
+	/// </summary>
+	public class MapTileSocBuildingData : MapTileBuildingData
+	{
+		public override MapInfoType Type => MapInfoType.SociatyBuilding;
+
+		public override void HandleServceData(ErlArray arr)
+		{
+			base.HandleServceData(arr);
+			ErlArray arr2 = arr.Value[1] as ErlArray;
+			// Same fixed-order reads as in the town building, starting at index 1 of the inner
+			// array.
+			int num = 1;
+			spriteId = 190;
+			SocUid = arr2.Value[num++].GetValueString();
+			InfoSid = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
+			CurServerHP = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
+			ServerLv = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
+			ArmyBuildingSpeed = (float)StringUtils.Str2Int(arr2.Value[num++].GetValueString()) * 0.0001f;
+			ArmyStartBuildingTime = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
+			ErlArray erlArray = arr2.Value[num++] as ErlArray;
+			BuildingServceState = (MapBuildingState)StringUtils.Str2Int(erlArray.Value[0].GetValueString());
+			BuildingServceStateStartTime = StringUtils.Str2Int(erlArray.Value[1].GetValueString());
+			erlArray = (arr2.Value[num++] as ErlArray);
+			buildingServceState2 = (MapBuildingState)StringUtils.Str2Int(erlArray.Value[0].GetValueString());
+			buildingServceStateTime2 = StringUtils.Str2Int(erlArray.Value[1].GetValueString());
+			erlArray = (arr2.Value[num++] as ErlArray);
+			currEffectUseTimes = StringUtils.Str2Int(erlArray.Value[0].GetValueString());
+			lastEffectUseTime = StringUtils.Str2Int(erlArray.Value[1].GetValueString());
+			// Only the name is taken from this pair; SocUid was read earlier.
+			erlArray = (arr2.Value[num++] as ErlArray);
+			SocName = erlArray.Value[1].GetValueString();
+			defArmyNum = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
+			MSGQueueItemData mSGQueueItemData = new MSGQueueItemData();
+			mSGQueueItemData.QueueType = MSGQueueType.MapBuidingState;
+			mSGQueueItemData.SID = GetPosInt;
+			mSGQueueItemData.StartTime = BuildingServceStateStartTime;
+			// -1 means no timed state. Only Building, Upgrading and Destorying set a real
+			// duration.
+			mSGQueueItemData.NeedTime = -1;
+			mSGQueueItemData.TimeOverDo = delegate
+			{
+				// When destruction ends, the tile is rebuilt from position so the building leaves
+				// the map. For any other state, only this tile is redrawn.
+				if (BuildingServceState == MapBuildingState.Destorying)
+				{
+					MapTileData item = MapTileData.CreateData(u, v);
+					MapModel.Instance.UpdateTileDataMap(item);
+					List<MapTileData> list = new List<MapTileData>();
+					list.Add(item);
+					List<MapTileData> obj = list;
+					Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, obj);
+				}
+				else
+				{
+					List<MapTileData> list2 = new List<MapTileData>();
+					list2.Add(this);
+					List<MapTileData> obj2 = list2;
+					Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, obj2);
+				}
+			};
+			if (BuildingServceState == MapBuildingState.Building || BuildingServceState == MapBuildingState.Upgrading)
+			{
+				mSGQueueItemData.NeedTime = GetUpgradeCostTime(ServerLv);
+			}
+			else if (BuildingServceState == MapBuildingState.Destorying)
+			{
+				mSGQueueItemData.NeedTime = CurrentDestroyCd;
+			}
+			// Keeps a queue entry only while time is left and a duration is known. It updates an
+			// existing entry for this position or adds one. Otherwise it removes any stale entry.
+			if (mSGQueueItemData.LeftTime >= 0 && mSGQueueItemData.NeedTime != -1)
+			{
+				if (!MSGQuequeManager.Inst.UpdateMSGQueueData(MSGQueueType.MapBuidingState, mSGQueueItemData.SID, mSGQueueItemData))
+				{
+					MSGQuequeManager.Inst.AddToMSGQueue(mSGQueueItemData);
+				}
+			}
+			else
+			{
+				MSGQuequeManager.Inst.RemoveFromMSGQueue(mSGQueueItemData.SID, MSGQueueType.MapBuidingState);
+			}
+		}
+	}
+}

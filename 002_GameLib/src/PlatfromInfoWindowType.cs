@@ -1,0 +1,13 @@
+using pb = global::Google.ProtocolBuffers;
+
+namespace GameLib
+{
+	/// <summary>
+	/// Binding is 0, so an unset value picks the binding window.
+	/// </summary>
+	public enum PlatfromInfoWindowType
+	{
+		Binding = 0,
+		Switch = 1,
+	}
+}

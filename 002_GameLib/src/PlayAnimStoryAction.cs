@@ -1,0 +1,111 @@
+using UnityEngine;
+using DG.Tweening;
+using SysUtils;
+using HonorCore.Misc;
+
+namespace GameLib
+{
+	//播放动作
+	public class PlayAnimStoryAction : CreatGameObjBaseAction <PlayAnimStorySample>
+	{		
+
+        ModelView Ctrl;
+
+
+        public override void Excute()
+		{
+            base.Excute(); //必须调用
+            if (TargetObj != null && TargetObj.Count > 0)
+            {
+                // A Time of -1 means the step does not wait: the animation starts and the step
+                // completes at once.
+                if (Sample.Time == -1)
+                {
+                    for (int i = 0; i < TargetObj.Count; i++)
+                    {
+                        TargetObj[i].SetActive(true);
+                        Ctrl = TargetObj[i].GetComponent<ModelView>();
+                        if (Ctrl != null)
+                        {
+                            Ctrl.PlayAnim(Sample.AnimaClip, Sample.Wrap);
+                        }
+                    }
+                    actionCompleteCallBack();
+                }
+                else
+                {
+                    for (int i = 0; i < TargetObj.Count; i++)
+                    {
+                        TargetObj[i].SetActive(true);
+                        Ctrl = TargetObj[i].GetComponent<ModelView>();
+                        if (Ctrl != null)
+                        {
+                            Ctrl.PlayAnim(Sample.AnimaClip, Sample.Wrap);
+                        }
+                    }
+                    // Seconds already elapsed inside this step when jumping, measured from the end
+                    // of its Delay.
+                    float runtime = GotoLength - Sample.Delay;
+                    if (IsGoto)
+                    {
+                        // The jump lands past the animation's end, so the step completes
+                        // immediately.
+                        if (runtime >= Sample.Time)
+                        {
+                            actionCompleteCallBack();
+                        }
+                        else
+                        {
+                            
+                            // When the timeline is paused nothing is scheduled, so completion
+                            // waits for a later Excute.
+                            if(IsPlay)
+                                StoryPlayerCtrl.Instance.StartCoroutine(UIUtils.DelayRun(() => { actionCompleteCallBack(); }, runtime));
+                        }
+                        IsGoto = false;
+                    }
+                    else
+                    {
+                        StoryPlayerCtrl.Instance.StartCoroutine(UIUtils.DelayRun(() => { actionCompleteCallBack(); }, Sample.Time));
+                    }
+                }
+            }
+            else
+            {
+                actionCompleteCallBack();
+            }
+		}
+
+
+        /// <summary>
+        /// Timed animations are paused on exit; -1 animations keep playing after the step ends.
+        /// </summary>
+        public override void Exit()
+        {
+            if (TargetObj != null && TargetObj.Count > 0)
+            {
+                if (Sample.Time != -1 )
+                {
+                    for (int i = 0; i < TargetObj.Count; i++)
+                    {
+                        Ctrl = TargetObj[i].GetComponent<ModelView>();
+                        if (Ctrl != null)
+                        {
+                            Ctrl.OnPause();
+                        }
+                    }
+                }
+            }
+        }
+
+
+        public override float Length
+        {
+            get
+            {
+                return Sample.Delay + Sample.Time;
+            }
+        }
+
+	}
+}

@@ -1,0 +1,68 @@
+using HonorFore.GUI.AorUI.layout;
+using HonorCore.UI;
+using HonorFore.UI.UIGrid;
+using Game.Data;
+using UnityEngine.UI;
+using UnityEngine;
+using HonorCore.Mod;
+using HonorCore.Config;
+using HonorCore.Enent;
+using SDK.Lib;
+using HonorCore.Misc;
+using HonorCore.Net.Erl;
+using HonorFore.Net;
+using HonorCore.Time;
+using HonorFore.App;
+using HonorFore;
+using HonorCore.Security;
+using HonorFore.GUI.AorUnityAPI.UIView;
+using HonorFore.GUI.AorUI.AorUnityAPI;
+using HonorCore.Mod.RefProperty;
+using Game.Battle;
+
+namespace GameLib
+{
+    /// <summary>
+    /// Pop-up that shows the text passed in as the first start argument.
+    /// </summary>
+    public class PopIntroductionWindow : AorWindowBase
+    {
+        Text m_txtContent;
+
+        AorWindowBase m_kAorWindow;
+
+        protected override void OnStart()
+        {
+            base.OnStart();
+            AorButton closeBtn = UIUtils.GetChild<AorButton>(gameObject, "Window#/btn_close");
+            closeBtn.onClick.AddListener(CloseView);
+
+            m_txtContent = UIUtils.GetChild<Text>(gameObject, "Window#/Scroll/Lbl_Content");
+            m_kAorWindow = GetComponent<AorWindowBase>();
+            OnOpen();
+        }
+
+        void OnOpen()
+        {
+            // StartArgs must be an object array whose first element is a string; anything else
+            // throws here.
+            string param = (string)((object[])m_kAorWindow.StartArgs)[0];
+
+            m_txtContent.text = param;
+        }
+
+
+
+        void OnBtnCloseClick()
+        {
+            CloseView();
+        }
+
+        void CloseView()
+        {
+            ShowWindowManager.Instance.CloseUI(Def.eWindowType.PopIntroductionWindow);   
+        }
+
+
+    }
+}

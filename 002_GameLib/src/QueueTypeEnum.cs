@@ -1,0 +1,12 @@
+using pb = global::Google.ProtocolBuffers;
+
+namespace GameLib
+{
+	/// <summary>
+	/// Building is the only queue type and starts at 1; 0 is not named.
+	/// </summary>
+	public enum QueueTypeEnum
+	{
+		Building = 1,
+	}
+}

@@ -1,0 +1,13 @@
+using pb = global::Google.ProtocolBuffers;
+
+namespace GameLib
+{
+	/// <summary>
+	/// No zero member; 0 matches neither skin type.
+	/// </summary>
+	public enum ResSkinType
+	{
+		Chat = 1,
+		MapCity = 2,
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+using pb = global::Google.ProtocolBuffers;
+
+namespace GameLib
+{
+	/// <summary>
+	/// Single is 0, so it is the default load mode.
+	/// </summary>
+	public enum ScrollItemLoadType
+	{
+		Single = 0,
+		Line = 1,
+		All = 2,
+	}
+}

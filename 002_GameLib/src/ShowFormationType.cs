@@ -1,0 +1,13 @@
+using pb = global::Google.ProtocolBuffers;
+
+namespace GameLib
+{
+	/// <summary>
+	/// SlgFormation is 0 and is the default.
+	/// </summary>
+	public enum ShowFormationType
+	{
+		SlgFormation = 0,
+		LevelFormation = 1,
+	}
+}

@@ -1,0 +1,13 @@
+using pb = global::Google.ProtocolBuffers;
+
+namespace GameLib
+{
+	/// <summary>
+	/// Select is 0, so an unset state reads as selected.
+	/// </summary>
+	public enum TagState
+	{
+		Select = 0,
+		UnSelect = 1,
+	}
+}

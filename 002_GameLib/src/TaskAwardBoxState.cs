@@ -1,0 +1,14 @@
+using pb = global::Google.ProtocolBuffers;
+
+namespace GameLib
+{
+	/// <summary>
+	/// The states follow the box life cycle: 0 cannot claim, 1 can claim, 2 claimed.
+	/// </summary>
+	public enum TaskAwardBoxState
+	{
+		CanTGetAward = 0,
+		CanGetAward = 1,
+		HasGetAward = 2,
+	}
+}

@@ -1,0 +1,13 @@
+using pb = global::Google.ProtocolBuffers;
+
+namespace GameLib
+{
+	/// <summary>
+	/// Once is 0 and is the default.
+	/// </summary>
+	public enum TeamReportType
+	{
+		Once = 0,
+		Multiy = 1,
+	}
+}

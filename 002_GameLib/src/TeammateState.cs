@@ -1,0 +1,15 @@
+using pb = global::Google.ProtocolBuffers;
+
+namespace GameLib
+{
+	/// <summary>
+	/// Codes go from gathering (0) to arrived (3).
+	/// </summary>
+	public enum TeammateState
+	{
+		JiJieZhong = 0,
+		YiJiJie = 1,
+		XingJunZhong = 2,
+		ToPlace = 3,
+	}
+}

@@ -1,0 +1,13 @@
+using pb = global::Google.ProtocolBuffers;
+
+namespace GameLib
+{
+	/// <summary>
+	/// Normal is 0 and is the default.
+	/// </summary>
+	public enum TileMapZoomType
+	{
+		Normal = 0,
+		UIShow = 1,
+	}
+}

@@ -1,0 +1,14 @@
+using pb = global::Google.ProtocolBuffers;
+
+namespace GameLib
+{
+	/// <summary>
+	/// SpriteRender is 0 and is the default.
+	/// </summary>
+	public enum TileShowType
+	{
+		SpriteRender = 0,
+		QuadAtlasSprite = 1,
+		QuadTexture = 2,
+	}
+}
