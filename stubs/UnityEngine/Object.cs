@@ -1,0 +1,175 @@
+// Stand-in for Unity's Object (UnityEngine): the base of every engine object, with Unity's null
+// check on destroyed objects (operator overloads and implicit bool), Instantiate and Destroy.
+using System;
+
+namespace UnityEngine
+{
+    public partial class Object
+    {
+        private static int s_NextInstanceId;
+
+        [NonSerialized] private int m_InstanceId = ++s_NextInstanceId;
+        [NonSerialized] private string m_Name;
+        [NonSerialized] internal bool m_Destroyed;
+
+        /// <summary>The object's name; a component shares its GameObject's name.</summary>
+        public virtual string name
+        {
+            get { return m_Name ?? string.Empty; }
+            set { m_Name = value; }
+        }
+
+        public int GetInstanceID()
+        {
+            return m_InstanceId;
+        }
+
+        /// <summary>False once the object is destroyed, as Unity's native side would say.</summary>
+        internal bool IsAlive
+        {
+            get { return !m_Destroyed; }
+        }
+
+        public override bool Equals(object other)
+        {
+            Object obj = other as Object;
+            if (obj == null && other != null && !(other is Object))
+            {
+                return false;
+            }
+            return CompareBaseObjects(this, obj);
+        }
+
+        public override int GetHashCode()
+        {
+            return m_InstanceId;
+        }
+
+        public override string ToString()
+        {
+            return name + " (" + GetType().FullName + ")";
+        }
+
+        private static bool CompareBaseObjects(Object lhs, Object rhs)
+        {
+            bool lhsNull = (object)lhs == null;
+            bool rhsNull = (object)rhs == null;
+            if (lhsNull && rhsNull)
+            {
+                return true;
+            }
+            if (rhsNull)
+            {
+                return !lhs.IsAlive;
+            }
+            if (lhsNull)
+            {
+                return !rhs.IsAlive;
+            }
+            return ReferenceEquals(lhs, rhs);
+        }
+
+        public static bool operator ==(Object x, Object y)
+        {
+            return CompareBaseObjects(x, y);
+        }
+
+        public static bool operator !=(Object x, Object y)
+        {
+            return !CompareBaseObjects(x, y);
+        }
+
+        public static implicit operator bool(Object exists)
+        {
+            return !CompareBaseObjects(exists, null);
+        }
+
+        /// <summary>A copy of an asset that is not a GameObject or component (material, sprite...).</summary>
+        internal virtual Object CloneAsset()
+        {
+            Object copy = (Object)MemberwiseClone();
+            copy.m_InstanceId = ++s_NextInstanceId;
+            copy.m_Destroyed = false;
+            return copy;
+        }
+
+        public static Object Instantiate(Object original)
+        {
+            return SceneObjects.Clone(original, null, false, null);
+        }
+
+        public static Object Instantiate(Object original, Transform parent)
+        {
+            return SceneObjects.Clone(original, parent, false, null);
+        }
+
+        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+        {
+            return SceneObjects.Clone(original, parent, instantiateInWorldSpace, null);
+        }
+
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        {
+            return SceneObjects.Clone(original, null, false, new SceneObjects.Placement(position, rotation));
+        }
+
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
+        {
+            return SceneObjects.Clone(original, parent, false, new SceneObjects.Placement(position, rotation));
+        }
+
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)SceneObjects.Clone(original, null, false, null);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        {
+            return (T)SceneObjects.Clone(original, parent, false, null);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+        {
+            return (T)SceneObjects.Clone(original, parent, worldPositionStays, null);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            return (T)SceneObjects.Clone(original, null, false, new SceneObjects.Placement(position, rotation));
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            return (T)SceneObjects.Clone(original, parent, false, new SceneObjects.Placement(position, rotation));
+        }
+
+        /// <summary>Destroys the object at the end of the current frame (or after t seconds).</summary>
+        public static void Destroy(Object obj)
+        {
+            Destroy(obj, 0f);
+        }
+
+        public static void Destroy(Object obj, float t)
+        {
+            if (obj == null)
+            {
+                return;
+            }
+            SceneObjects.ScheduleDestroy(obj, t);
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            DestroyImmediate(obj, false);
+        }
+
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+        {
+            if (obj == null)
+            {
+                return;
+            }
+            SceneObjects.DestroyNow(obj);
+        }
+    }
+}
