@@ -267,6 +267,26 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The components of the type on the objects of the scene, in creation order.</summary>
+        internal static List<Component> FindComponents(Type type)
+        {
+            List<Component> found = new List<Component>();
+            foreach (GameObject go in s_Objects)
+            {
+                if (go.InScene)
+                {
+                    foreach (Component component in go.m_Components)
+                    {
+                        if (type.IsInstanceOfType(component))
+                        {
+                            found.Add(component);
+                        }
+                    }
+                }
+            }
+            return found;
+        }
+
         internal static GameObject[] FindWithTag(string tag)
         {
             return s_Objects.FindAll(go => go.CompareTag(tag) && go.activeInHierarchy && go.InScene).ToArray();
@@ -538,7 +558,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsInitOnly || field.IsNotSerialized || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)))
+                    if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)))
                     {
                         continue;
                     }

@@ -1,0 +1,12 @@
+// Stand-in for Unity's RaycastResult (UnityEngine.EventSystems): what a UI ray hit.
+namespace UnityEngine.EventSystems
+{
+    public partial struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+
+        public Vector3 worldPosition;
+
+        public Vector2 screenPosition;
+    }
+}
