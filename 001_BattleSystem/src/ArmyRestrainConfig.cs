@@ -1,6 +1,7 @@
 using System;
 using HonorCore.Config;
 using UnityEngine;
+using GameLib;
 
 namespace BattleSystem
 {

@@ -17,6 +17,13 @@ namespace BattleSystem
         private eCheckMode _mode;
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public AttackRangeChecker(BattleRole role, eCheckMode mode)
+        {
+            _role = role;
+            _mode = mode;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void SetAttackRange(double distance)
         {
             _distanceSquared = distance * distance;

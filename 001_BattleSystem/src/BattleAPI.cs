@@ -5,6 +5,7 @@ using HonorCore;
 using HonorCore.Config;
 using HonorCore.Enent;
 using HonorCore.Mathlib;
+using GameLib;
 
 namespace BattleSystem
 {

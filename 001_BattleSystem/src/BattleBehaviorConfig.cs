@@ -104,6 +104,38 @@ namespace BattleSystem
         /// </summary>
         private List<Config> _configRef;
 
+        public BattleBehaviorConfig()
+        {
+        }
+
+        /// <summary>
+        /// A private copy for effect-driven changes (isCopy is set): the lists that changes edit
+        /// (Times, BattleSkills, ConfigRef) are new lists; everything else is shared.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public BattleBehaviorConfig(BattleBehaviorConfig config)
+        {
+            id = config.id;
+            BehaviorAnim = config.BehaviorAnim;
+            EffectTimes = config.EffectTimes;
+            EffectPoints = config.EffectPoints;
+            BehaviorEffect = config.BehaviorEffect;
+            Duration = config.Duration;
+            firstCd = config.firstCd;
+            Cd = config.Cd;
+            AudioId = config.AudioId;
+            AudioDelayTime = config.AudioDelayTime;
+            Times = config.Times == null ? new List<double>() : new List<double>(config.Times);
+            BattleSkills = config.BattleSkills == null ? new List<BattleSkillConfig>() : new List<BattleSkillConfig>(config.BattleSkills);
+            SkillAudios = config.SkillAudios;
+            loongSkill = config.loongSkill;
+            SkillType = config.SkillType;
+            RageCost = config.RageCost;
+            ch = config.ch;
+            _configRef = config._configRef == null ? new List<Config>() : new List<Config>(config._configRef);
+            isCopy = true;
+        }
+
         /// <summary>
         /// Builds a fresh runtime behaviour from this config. Arrays and lists are handed over as
         /// references, so a behaviour that needs different values must come from a copied config,

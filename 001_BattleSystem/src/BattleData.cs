@@ -7,8 +7,8 @@ using HonorCore.Mvvm;
 namespace BattleSystem
 {
     /// <summary>
-    /// Fills a battle setup from one server battle message; the role and buff lists must be created
-    /// before Init, since it only appends to them.
+    /// Fills a battle setup from one server battle message; the constructor creates the role and
+    /// buff lists empty, and Init only appends to them.
     /// </summary>
     public class BattleData
     {
@@ -50,6 +50,16 @@ namespace BattleSystem
         // TEST
         public static bool battleTest = false;
         public double maxAttackRange;
+
+        public BattleData()
+        {
+            attackRoles = new List<FightRoleData>();
+            defenseRoles = new List<List<FightRoleData>>();
+            attackStrategySkills = new List<StrategySkillData>();
+            defenseStrategySkills = new List<StrategySkillData>();
+            attackBuffList = new List<long>();
+            defenseBuffList = new List<long>();
+        }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Init(ErlArray erlData)

@@ -4,6 +4,7 @@ using UnityEngine;
 using HonorCore.Mathlib;
 using HonorCore.Json;
 using HonorCore.Misc;
+using GameLib;
 
 namespace BattleSystem
 {
@@ -48,6 +49,20 @@ namespace BattleSystem
 
 		private HonorCore.Set.ArrayList<HonorCore.Set.ArrayList<Effect>> items;
 		private int modifyEffectNum;
+
+		public BattleRole()
+		{
+			CONFUSESTATUS = (uint)ERoleStatus.Confuse;
+			NORAGE = (uint)ERoleStatus.NoAddRage;
+			CONTROLLERSTATUS = (uint)(ERoleStatus.Stun | ERoleStatus.Freeze | ERoleStatus.Fear | ERoleStatus.Confuse | ERoleStatus.NoBehavior);
+			_replaceEffectConfigs = new Dictionary<long, BattleEffectConfig>();
+			InitCommBehaviors();
+		}
+
+		public BattleRole(BattleScene scene) : this()
+		{
+			Scene = scene;
+		}
 
 		public bool CheckDeath()
 		{

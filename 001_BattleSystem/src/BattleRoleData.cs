@@ -5,6 +5,7 @@ using System.Linq;
 using HonorCore.Charactor;
 using HonorCore.Config;
 using System.Runtime.CompilerServices;
+using GameLib;
 
 namespace BattleSystem
 {
@@ -30,6 +31,14 @@ namespace BattleSystem
         public int positionIndex; // 方阵中的位置下标
         public int phalanxIndex;
         public int collisionWeight = 1; // 碰撞权重, 影响移动时的排斥力
+
+        public BattleRoleData()
+        {
+            int count = Enum.GetValues(typeof(ERoleProperty)).Length;
+            nowPropertys = new double[count];
+            buffFactor = new double[count];
+            InitBuffFactor();
+        }
 
         /// <summary>
         /// Every multiplier starts at 1.0 so that an unbuffed stat equals its base value.
@@ -102,15 +111,15 @@ namespace BattleSystem
         }
 
         /// <summary>
-        /// A value of 0 means "use RageIncrement", so an explicit gain of exactly 0 cannot be
+        /// A value of 0 means "use RageReply", so an explicit gain of exactly 0 cannot be
         /// requested. The result is capped at MaxRage; for example, 80 + 30 with a max of 100 gives
         /// 100.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ReplyRage(double value = 0)
         {
-            nowPropertys[(int)ERoleProperty.CurRage] =
-                Math.Min(nowPropertys[(int)ERoleProperty.CurRage] + (value == 0.0 ? nowPropertys[(int)ERoleProperty.RageIncrement] : value),
+            nowPropertys[(int)ERoleProperty.Rage] =
+                Math.Min(nowPropertys[(int)ERoleProperty.Rage] + (value == 0.0 ? nowPropertys[(int)ERoleProperty.RageReply] : value),
                          nowPropertys[(int)ERoleProperty.MaxRage]);
         }
     }

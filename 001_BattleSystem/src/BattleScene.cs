@@ -29,6 +29,13 @@ namespace BattleSystem
 
         #endregion
 
+        public BattleScene()
+        {
+            _sceneObjects = new DictionaryExpand<UInt64, BattleRole>();
+            _addQueue = new Queue<BattleRole>();
+            _removeQueue = new Queue<UInt64>();
+        }
+
         #region 方法
 
         /// <summary>

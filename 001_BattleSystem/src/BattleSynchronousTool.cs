@@ -27,6 +27,17 @@ namespace BattleSystem
         /// </summary>
         public List<string> Logs { get { return this._logs; } }
 
+        /// <summary>
+        /// Follows the battle's start and end through its scene events.
+        /// </summary>
+        public BattleSynchronousTool(SLGBattle battle)
+        {
+            this._battle = battle;
+            this._logs = new List<string>();
+            battle.Scene.AddEvent(EBattleEvent.BattleStart, _OnBattleStart);
+            battle.Scene.AddEvent(EBattleEvent.BattleEnd, _OnBattleEnd);
+        }
+
 
         /// <summary>
         /// Appends one snapshot to Logs per call. Callers can call this each frame so that two runs

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using HonorCore.Net.Erl;
+using GameLib;
 
 namespace BattleSystem
 {
@@ -206,6 +207,16 @@ namespace BattleSystem
 
 	public class StrategySkillData
 	{
+		/// <summary>
+		/// id is the server's packed id: the behavior id followed by a two-digit level, so 120305
+		/// is behavior 1203 at level 5.
+		/// </summary>
+		public StrategySkillData(int id)
+		{
+			this.id = id;
+			this.behaviorId = BattleAPI.GetSkillBattleBehaviorId(id, out this.level);
+		}
+
 		public int behaviorId;
 
 		public int id;
@@ -215,6 +226,19 @@ namespace BattleSystem
 
 	public class LoongData
 	{
+		/// <summary>
+		/// erlData is the side's legion tuple {sid, level, star}; baseMp is the legion's magic pool
+		/// and mpReplySpeed its refill per second, scaled by 10000 like the other server speeds.
+		/// </summary>
+		public LoongData(ErlArray erlData, int baseMp, int mpReplySpeed)
+		{
+			this.Id = ErlExtension.GetInt(erlData.Value, 0);
+			this.level = erlData.Value.Length > 1 ? ErlExtension.GetInt(erlData.Value, 1) : 0;
+			this.star = erlData.Value.Length > 2 ? ErlExtension.GetInt(erlData.Value, 2) : 0;
+			this.baseMp = baseMp;
+			this.mpReplySpeed = mpReplySpeed / 10000.0;
+		}
+
 		public long Id;
 
 		public int level;
@@ -228,6 +252,17 @@ namespace BattleSystem
 
 	public class LoongMagicManager
 	{
+		/// <summary>
+		/// The pool starts empty and refills by the legion's speed once a second, up to its base
+		/// magic.
+		/// </summary>
+		public LoongMagicManager(LoongData data)
+		{
+			this.MaxMagic = data.baseMp;
+			this.replySpeed = data.mpReplySpeed;
+			this.replayTime = 1.0;
+		}
+
 		public void Update(double time)
 		{
 			// While disabled, time does not advance lastReplayTime, so the first update after
@@ -325,6 +360,21 @@ namespace BattleSystem
 
 	public class StratagemsInfo
 	{
+		/// <summary>
+		/// A strategy skill of a legion: its behavior built from the skill's config, with the
+		/// legion skill settings that config refers to. Skills of power LoongSkillMain or more are
+		/// the legion's main skill.
+		/// </summary>
+		public StratagemsInfo(BattleBehavior behavior, StrategySkillData data)
+		{
+			this.behaviorid = data.behaviorId;
+			this.level = data.level;
+			this.behavior = behavior;
+			this.Config = behavior.Config.loongSkill;
+			this.SkillPower = this.Config.SkillPower;
+			this.isMain = this.SkillPower >= BattleDefine.LoongSkillMain;
+		}
+
 		public int behaviorid;
 
 		public int level;

@@ -2,6 +2,7 @@
 ///Time: 2019-12-27-17:47:49  Generate by ToolAutoVerify.AutoClassPart
 ///</summary>
 using HonorCore.Config;
+using GameLib;
 
 namespace BattleSystem
 {

@@ -6,6 +6,7 @@ using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Mathlib;
 using HonorCore.Set;
+using GameLib;
 
 namespace BattleSystem
 {

@@ -30,6 +30,12 @@ namespace BattleSystem
 
         public List<double> AwakeTimes { get { return _awakeTimes; } }
 
+        protected Behavior()
+        {
+            _awakeTimes = new List<double>();
+            _awakeEvents = new Dictionary<double, List<IActionEvent>>();
+        }
+
         /// <summary>
         /// 添加行为事件
         /// </summary>

@@ -1,9 +1,7 @@
-using Battle;
 using HonorCore.Mathlib;
 using HonorCore.Ref;
 using System;
 using System.Collections.Generic;
-using ProtoMsg.Msg.Aux;
 using HonorCore.Log;
 using System.Runtime.CompilerServices;
 

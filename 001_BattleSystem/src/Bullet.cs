@@ -159,7 +159,7 @@ namespace BattleSystem
             }
             // Time advances by a fixed frame step rather than real time, so bullets behave the
             // same at any frame rate.
-            timePassed += BattleManager.BATTLE_FRAME_TIME;
+            timePassed += BattleDefine.FRAME_DELTA;
             if (timePassed > timeOut)
             {
                 // With this flag and a nonzero limit, a bullet that has reached its hit count

@@ -1,6 +1,5 @@
 using HonorCore.Ref;
 using System.Collections.Generic;
-using ProtoMsg.Msg.Aux;
 using System.Runtime.CompilerServices;
 
 namespace BattleSystem

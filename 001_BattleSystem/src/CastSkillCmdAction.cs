@@ -1,4 +1,3 @@
-using BattleSystem.SceneEvent;
 
 namespace BattleSystem
 {

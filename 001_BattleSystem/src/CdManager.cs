@@ -8,6 +8,11 @@ namespace BattleSystem
     {
         partial class CdInfo
         {
+            public CdInfo(double v)
+            {
+                Set(v);
+            }
+
             public double cd; //剩余冷却时间
             public double total; //总冷却时间
 

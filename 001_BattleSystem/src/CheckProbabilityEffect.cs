@@ -1,5 +1,4 @@
 using HonorCore.Ref;
-using SkillSystem;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using SkillSystem;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;

@@ -89,7 +89,7 @@ namespace BattleSystem {
             double damageBeforeCrit = 0;
             
             uint damageFlags = 0;
-            if (!BattleUtils.CorrectionDamage_Dodge(caster, target, DConfig.DodgeStatus, out damageFlags)) {
+            if (!BattleUtils.CorrectionDamage_Dodge(caster, target, DConfig.DodgeStatus, ref damageFlags)) {
                 // A dodged hit keeps damage 0 and adds no effects, but crit, shield and the damage
                 // steps below still run with 0.
                 damageBeforeCrit = damageFactor * BattleUtils.CalculateDamage(caster, target, DConfig.AttackType,
@@ -113,9 +113,8 @@ namespace BattleSystem {
                 }
             }
 
-            // The damageFlags from the dodge step are overwritten here by the crit call's out
-            // value.
-            var damageFinal = BattleUtils.CorrectionDamage_Crit(caster, target, damageBeforeCrit, DConfig.CritStatus, DConfig.CritRate, out damageFlags);
+            // The crit step adds its flag to those of the dodge step.
+            var damageFinal = BattleUtils.CorrectionDamage_Crit(caster, target, damageBeforeCrit, DConfig.CritStatus, DConfig.CritRate, ref damageFlags);
             damageFinal = BattleUtils.ApplyShield(target, damageFinal);
             // Steps run in order: crit, then shield, then troop modifier. The result is truncated
             // to int, not rounded.

@@ -2,7 +2,6 @@ using HonorCore.Log;
 using HonorCore.Ref;
 using System;
 using System.Collections.Generic;
-using ProtoMsg.Msg.Aux;
 using System.Runtime.CompilerServices;
 
 namespace BattleSystem

@@ -2,7 +2,6 @@ using HonorCore.Log;
 using HonorCore.Math;
 using HonorCore.Mathlib;
 using HonorCore.Ref;
-using SkillSystem;
 
 namespace BattleSystem
 {

@@ -1,6 +1,5 @@
 using HonorCore.Mathlib;
 using HonorCore.Ref;
-using SkillSystem;
 using System.Collections.Generic;
 
 namespace BattleSystem

@@ -1,7 +1,7 @@
 using HonorCore.Ref;
 using System.Collections.Generic;
-using ProtoMsg.Msg.Aux;
 using System.Runtime.CompilerServices;
+using GameLib;
 
 namespace BattleSystem
 {

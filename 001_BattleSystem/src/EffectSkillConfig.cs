@@ -1,11 +1,7 @@
-using CSProtocol;
-using LitJson;
-using ProtoMsg.Util.Log;
-using ProtoMsg.Msg.Aux;
 using System.Collections.Generic;
-using ProtoMsg.Util.Type;
 using HonorCore.Ref;
 using System.Runtime.CompilerServices;
+using GameLib;
 
 namespace BattleSystem
 {

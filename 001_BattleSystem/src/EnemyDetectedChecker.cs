@@ -15,6 +15,17 @@ namespace BattleSystem
         private Vector2d battleCenter;
         private int awakeTime;
 
+        /// <summary>
+        /// The arrival band reaches one line offset (BattleDefine.lineOffset) beyond the attack
+        /// range given to SetCenter.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public EnemyDetectedChecker(BattleRole role)
+        {
+            this.role = role;
+            this.posOffset = BattleDefine.lineOffset;
+        }
+
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool Check()

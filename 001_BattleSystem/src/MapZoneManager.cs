@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using HonorCore.Misc;
@@ -12,6 +13,29 @@ namespace BattleSystem
 		private float _unitHeight ;
 		private ArrayList<BattleRole> tempList ;
 
+
+		/// <summary>
+		/// A grid over a map of width by height, in cells of unitWidth by unitHeight. The map's
+		/// lower left corner is at (-100, -100) (see RoleObject.mZonePosition).
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public MapZoneManager(float width, float height, float unitWidth, float unitHeight)
+		{
+			_unitWidth = unitWidth;
+			_unitHeight = unitHeight;
+			int columns = (int)Math.Ceiling(width / unitWidth);
+			int rows = (int)Math.Ceiling(height / unitHeight);
+			_zones = new ArrayList<BattleRole>[columns][];
+			for (int i = 0; i < columns; i++)
+			{
+				_zones[i] = new ArrayList<BattleRole>[rows];
+				for (int j = 0; j < rows; j++)
+				{
+					_zones[i][j] = new ArrayList<BattleRole>();
+				}
+			}
+			tempList = new ArrayList<BattleRole>();
+		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public  ArrayList<BattleRole> SelectRound(BattleRole role,int round){

@@ -1,4 +1,3 @@
-using BattleSystem.Common;
 using HonorCore.Mathlib;
 using HonorCore.Utils;
 using System;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using HonorCore.Debugs;
 using HonorCore.Mathlib;
+using GameLib;
 
 namespace BattleSystem {
     /// <summary>
@@ -22,6 +23,17 @@ namespace BattleSystem {
         /// battle.isNoChief is not seen by this instance.
         /// </summary>
         private bool? isNoCheif;
+
+        /// <summary>
+        /// The aggro of the phalanx led by chief. It starts in first-pick mode, and phalanxes
+        /// further forward in the formation (lower position index) choose first.
+        /// </summary>
+        [MethodImpl (MethodImplOptions.NoInlining)]
+        public PhalanxAggro(BattleRole chief) {
+            this.chief = chief;
+            this.isFirst = true;
+            this.chooseOrder = chief.Data.positionIndex;
+        }
         
         [MethodImpl (MethodImplOptions.NoInlining)]
         public BattleRole GetPhalanx() {

@@ -1,5 +1,6 @@
 using HonorCore;
 using HonorCore.Config;
+using GameLib;
 
 namespace BattleSystem
 {

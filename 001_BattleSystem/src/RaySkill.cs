@@ -1,10 +1,8 @@
-using Battle;
 using HonorCore.Mathlib;
 using HonorCore.Ref;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ProtoMsg.Util.Type;
 using System.Runtime.CompilerServices;
 
 namespace BattleSystem

@@ -3,15 +3,13 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using GameLogic;
-using TALTETRA.Character;
 using HonorCore;
 using HonorCore.Mathlib;
 using HonorCore.Performance;
 using HonorCore.Set;
 using HonorCore.Util;
-using UI;
 using UnityEngine;
+using GameLib;
 
 #pragma warning disable 1591
 
@@ -108,6 +106,30 @@ namespace BattleSystem
         public EBattleType battleType;
         public int battleTypeInt;
         public BattleConfig Config;
+
+        /// <summary>
+        /// attackerCenter is the attackers' field center; defenserCenters holds one center per
+        /// defender wave, and each wave gets its own role lists.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public SLGBattle(BattleScene scene, Vector2d attackerCenter, Vector2d[] defenserCenters) : base(scene)
+        {
+            pointCenterFields.Add(attackerCenter);
+            pointCenterFields.AddRange(defenserCenters);
+            for (int i = 0; i < defenserCenters.Length; i++)
+            {
+                _defensers.Add(new List<BattleRole>());
+                _defensersBeChoose.Add(new List<BattleRole>());
+                _defenserChiefs.Add(new List<BattleRole>());
+                _defenserNears.Add(new List<BattleRole>());
+                _defenserFars.Add(new List<BattleRole>());
+                _defenserSoldierDir.Add(new Dictionary<SoldierType, List<BattleRole>>());
+                _defenserRaceDir.Add(new Dictionary<ERaceType, List<BattleRole>>());
+            }
+            enemysCount = new List<int>(defenserCenters.Length);
+            enemyTroopCount = new List<int>(defenserCenters.Length);
+            _trigger = new DelayFrameEventTrigger();
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AddAttacker(BattleRole role)

@@ -75,6 +75,21 @@ namespace BattleSystem
 
         #endregion
 
+        #region 构造
+
+        public SceneObject()
+        {
+            // A new object takes part in the scene's updates until it is disabled.
+            _enable = true;
+        }
+
+        public SceneObject(BattleScene scene) : this()
+        {
+            _scene = scene;
+        }
+
+        #endregion
+
         #region 公开方法
 
         /// <summary>

@@ -2,7 +2,6 @@ using BattleSystem;
 using HonorCore.Log;
 using HonorCore.Mathlib;
 using HonorCore.Ref;
-using ProtoMsg.Msg.Aux;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

@@ -17,6 +17,13 @@ namespace BattleSystem
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public SkillUsableChecker(BattleRole role, eSkillType type)
+        {
+            this.role = role;
+            this.type = type;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool Check()
         {
             eSkillType rType = type;

@@ -8,6 +8,7 @@ using HonorCore.Infrastructrue;
 using HonorCore.Data;
 using HonorCore.Attribute;
 using HonorCore.Mathlib;
+using GameLib;
 
 namespace BattleSystem {
 	/// <summary>
@@ -50,6 +51,41 @@ namespace BattleSystem {
 		}
 
 		public bool enable = false;
+
+		/// <summary>
+		/// Makes the legion's caster role for camp at point: it has no AI, never dies and keeps
+		/// the strategy cooldowns. The caster is enabled at once.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public StratagemsCaster(SLGBattle battle, int camp, Vector2d point, LoongData data) {
+			_battle = battle;
+			_infos = new List<StratagemsInfo>();
+			_infoMaxCd = new List<int>();
+			SortInfos = new List<StratagemsInfo>();
+			cache = new List<BattleRole>();
+			aabb = new AABB2d();
+
+			BattleRoleData attribute = new BattleRoleData();
+			attribute.sid = data.Id;
+			attribute.level = data.level;
+			attribute.starOrder = data.star;
+			attribute.battleRoleType = EBattleRoleType.Loong;
+			attribute.armsType = SoldierType.None;
+			attribute.raceType = ERaceType.None;
+			attribute.posType = ERolePosType.None;
+			attribute.SetBaseProperty(ERoleProperty.Hp, 1);
+			attribute.SetBaseProperty(ERoleProperty.MaxHp, 1);
+			attribute.SetBaseProperty(ERoleProperty.Level, data.level);
+			attribute.realMaxHp = 1;
+
+			_caster = new BattleRole(battle.Scene);
+			_caster.name = NAME_TYPE;
+			_caster.Camp = camp;
+			_caster.position = point;
+			_caster.CreatCdManager();
+			_caster.Init(_caster.behaviors[EBehaviorType.Idle], attribute);
+			enable = true;
+		}
 
 		// 添加大招
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -8,6 +8,15 @@ public class StrategySkillCmdAction : BattleCmdAction
     private int _index;
     private double circle_x;
     private double circle_y;
+
+    public StrategySkillCmdAction() { }
+
+    public StrategySkillCmdAction(int index, double x, double y)
+    {
+        _index = index;
+        circle_x = x;
+        circle_y = y;
+    }
     
     protected override string BytesWrite()
     {
