@@ -71,9 +71,9 @@ namespace BattleSystem
             SetStatusChecker(ABS_IN_MAX_RANGE, _fARChecker);
             SetStatusChecker(ABS_ATTACK_OUT_CD, new SkillUsableChecker(role, SkillUsableChecker.eSkillType.Attack));
             SetStatusChecker(ABS_ROLE_IN_CONTROLLED, new RoleControllStatusChecker(role));
-            // Only Normal roles get a rage check. Other role types have no ABS_SUPER_SKILL_CHARGED
+            // Only chiefs get a rage check. Other role types have no ABS_SUPER_SKILL_CHARGED
             // checker registered.
-            if (role.Data.battleRoleType == EBattleRoleType.Normal)
+            if (role.Data.battleRoleType == EBattleRoleType.Chief)
             {
                 SetStatusChecker(ABS_SUPER_SKILL_CHARGED, new SkillUsableChecker(role, SkillUsableChecker.eSkillType.SuperSkill));
             }

@@ -102,7 +102,7 @@ namespace BattleSystem
         /// <summary>
         /// 引用的基础 Config对象
         /// </summary>
-        private List<Config> _configRef;
+        private List<Config> _configRef = new List<Config>();
 
         public BattleBehaviorConfig()
         {

@@ -68,7 +68,7 @@ namespace BattleSystem
 
         protected abstract Type GetEffectType();
 
-        private List<Config> _configRef;
+        private List<Config> _configRef = new List<Config>();
         public List<Config> ConfigRef
         {
             get { return _configRef; }

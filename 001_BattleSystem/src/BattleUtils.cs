@@ -45,7 +45,7 @@ namespace BattleSystem
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static uint CombineMask<T>(T[] enums) where T : IConvertible
+        public static uint CombineMask<T>(params T[] enums) where T : IConvertible
         {
             uint ret = 0;
             for (int i = 0; i < enums.Length; i++)
@@ -469,7 +469,7 @@ namespace BattleSystem
                         targets.Add(target);
                     }
 
-                    if (target.Data.battleRoleType == EBattleRoleType.Person)
+                    if (target.Data.battleRoleType == EBattleRoleType.Chief)
                     {
                         for (var j = target.mTroops.Length - 1; j > -1; j--)
                         {
@@ -505,9 +505,9 @@ namespace BattleSystem
                         targets.QuickSort((obj1, obj2) =>
                         {
                             var ret = 0;
-                            // A pair that includes a non-Person is reported as equal, so only
+                            // A pair that includes a non-chief is reported as equal, so only
                             // chiefs are ordered by formation property.
-                            if (obj1.Data.battleRoleType != EBattleRoleType.Person || obj2.Data.battleRoleType != EBattleRoleType.Person)
+                            if (obj1.Data.battleRoleType != EBattleRoleType.Chief || obj2.Data.battleRoleType != EBattleRoleType.Chief)
                             {
                                 return ret;
                             }
@@ -950,11 +950,11 @@ namespace BattleSystem
                     }
                 }
 
-                // The kill events fire for Person chiefs and troops alike. TeamTroopDead requires
+                // The kill events fire for chiefs and troops alike. TeamTroopDead requires
                 // a chiefRole on every troop.
                 if (target.CheckWillDeath())
                 {
-                    if (target.Data.battleRoleType == EBattleRoleType.Person)
+                    if (target.Data.battleRoleType == EBattleRoleType.Chief)
                     {
                         caster.DispatchEvent(EActionEvent.KillChief, target, caster);
                     }

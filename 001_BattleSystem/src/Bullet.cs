@@ -54,7 +54,7 @@ namespace BattleSystem
         public double triggerInterval;
         protected List<List<IActionEvent>> bulletSkills;
 
-        protected HashSet<ulong> hitChecker;
+        protected HashSet<ulong> hitChecker = new HashSet<ulong>();
         protected double lastTriggerPassed;
 
         public double timeOut;
@@ -62,6 +62,18 @@ namespace BattleSystem
 
         public BattleBehavior behavior;
         
+        /// <summary>
+        /// One skill list per bullet event (Hit, Trigger, End).
+        /// </summary>
+        protected Bullet()
+        {
+            bulletSkills = new List<List<IActionEvent>>();
+            for (int i = 0; i < (int)EBulletEvent.Count; i++)
+            {
+                bulletSkills.Add(new List<IActionEvent>());
+            }
+        }
+
         public override void OnDummyRoleStart()
         {
             hitCount = 0;
@@ -243,7 +255,7 @@ namespace BattleSystem
         #region Data
 
         public BulletConfig Config { get; private set; }
-        private List<BattleRole> targetCache;
+        private List<BattleRole> targetCache = new List<BattleRole>();
         public void SetConfig(BulletConfig config)
         {
             Config = config;

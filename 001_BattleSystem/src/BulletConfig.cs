@@ -111,11 +111,7 @@ namespace BattleSystem
             get { return this._configRef; }
         }
 
-        /// <summary>
-        /// Unlike BattleSkillConfig, this list is never initialised in the shown code, so ConfigRef
-        /// may be null.
-        /// </summary>
-        private List<Config> _configRef;
+        private List<Config> _configRef = new List<Config>();
     }
 
 }

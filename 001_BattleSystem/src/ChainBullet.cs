@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 
 namespace BattleSystem
 {
-    using Data;
 
     /// <summary>
     /// Projectile that flies to a locked target, hits it, then hops to a random unhit role within
@@ -124,7 +123,7 @@ namespace BattleSystem
 
                     caster.GetInteractiveRolesAndStatusCheck(targetType, _sceneObjCache, null, null);
                     BattleUtils.BattleTargetFilter(this, _sceneObjCache, _jumpDistanceSquared, posLimitMask);
-                    BattleUtils.BattleTargetSort(this, _sceneObjCache, targetType, ESortStyleType.Random, ESortOrderType.HightToLow, ERoleProperty.None, 1, 0);
+                    BattleUtils.BattleTargetSort(this, _sceneObjCache, targetType, ESortStyleType.Random, ESortOrderType.Descending, ERoleProperty.None, 1, 0);
                     _sceneObjCache.RemoveAll((roleObj) => hitChecker.Contains(roleObj.UUID));
 
                     // If no candidate remains, the same target stays locked.

@@ -80,7 +80,7 @@ namespace BattleSystem
 				List<BattleRole> list = new List<BattleRole>();
 				list.Add(self);
 				// Troops receive the effects only when isAll is set and this role is a hero.
-				if (isAll && self.Data.battleRoleType == EBattleRoleType.Hero)
+				if (isAll && self.Data.battleRoleType == EBattleRoleType.Chief)
 				{
 					list.AddRange(self.mTroops);
 				}

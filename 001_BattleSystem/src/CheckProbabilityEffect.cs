@@ -11,8 +11,8 @@ namespace BattleSystem
     /// </summary>
     public class CheckProbabilityEffect : BattleEffect
     {
-        public List<ReflectionData<Effect>> workingEffects;
-        public List<ReflectionData<Effect>> loseEffects;
+        public List<ReflectionData<Effect>> workingEffects = new List<ReflectionData<Effect>>();
+        public List<ReflectionData<Effect>> loseEffects = new List<ReflectionData<Effect>>();
         public override void SetData(params object[] args)
         {
             base.SetData(args);

@@ -16,14 +16,14 @@ namespace BattleSystem
     {
 
         double Per1;
-        public List<ReflectionData<Effect>> workingEffects;
+        public List<ReflectionData<Effect>> workingEffects = new List<ReflectionData<Effect>>();
         double Per2;
-        public List<ReflectionData<Effect>> loseEffects;
+        public List<ReflectionData<Effect>> loseEffects = new List<ReflectionData<Effect>>();
         //Per3 施法者触发概率
         double Per3;
-        public List<ReflectionData<Effect>> casterworkingEffects;
+        public List<ReflectionData<Effect>> casterworkingEffects = new List<ReflectionData<Effect>>();
         double Per4;
-        public List<ReflectionData<Effect>> casterloseEffects;
+        public List<ReflectionData<Effect>> casterloseEffects = new List<ReflectionData<Effect>>();
         public uint workingStatusMark;
         public bool isCombine;
         //是否需要持续检测，或者是永久持有

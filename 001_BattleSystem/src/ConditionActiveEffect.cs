@@ -8,9 +8,9 @@ namespace BattleSystem
 	/// </summary>
 	public class ConditionActiveEffect : BattleEffect
 	{
-		public List<HonorCore.Ref.ReflectionData<Effect>> workingEffects;
+		public List<HonorCore.Ref.ReflectionData<Effect>> workingEffects = new List<HonorCore.Ref.ReflectionData<Effect>>();
 
-		public List<HonorCore.Ref.ReflectionData<Effect>> loseEffects;
+		public List<HonorCore.Ref.ReflectionData<Effect>> loseEffects = new List<HonorCore.Ref.ReflectionData<Effect>>();
 
 		public BattleComparerConfig[] conditions;
 

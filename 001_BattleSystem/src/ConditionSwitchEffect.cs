@@ -9,8 +9,8 @@ namespace BattleSystem
     /// </summary>
     public class ConditionSwitchEffect : BattleEffect
     {
-        public List<ReflectionData<Effect>> workingEffects;
-        public List<ReflectionData<Effect>> loseEffects;
+        public List<ReflectionData<Effect>> workingEffects = new List<ReflectionData<Effect>>();
+        public List<ReflectionData<Effect>> loseEffects = new List<ReflectionData<Effect>>();
 
         public BattleComparerConfig[] conditions;
 
@@ -23,8 +23,8 @@ namespace BattleSystem
         private int _activeCountFlag = 0;
         private bool _isActive = false;
 
-        private List<Effect> workingEffect;
-        private List<Effect> loseEffect;
+        private List<Effect> workingEffect = new List<Effect>();
+        private List<Effect> loseEffect = new List<Effect>();
 
         public override void SetData(params object[] args)
         {

@@ -19,7 +19,7 @@ namespace BattleSystem
         {
             base.SetData(args);
             var data = (CopyBehaviorEffectConfig)args[0];
-            skillType = data.CopySkillId.CombineMask<ESkillType>();
+            skillType = BattleUtils.CombineMask<ESkillType>(data.CopySkillId);
             cd = data.CopyCd;
         }
 

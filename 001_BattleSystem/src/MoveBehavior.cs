@@ -5,9 +5,6 @@ using System.Runtime.CompilerServices;
 
 namespace BattleSystem
 {
-    using Common.LocationZone;
-    using Marker;
-    using Common.MapZone;
 
     /// <summary>
     /// Chases role.Target in a straight line and, when blocked, sidesteps along a curving detour

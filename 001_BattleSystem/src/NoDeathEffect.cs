@@ -6,15 +6,15 @@ namespace BattleSystem
 {
     class NoDeathEffect : BattleEffect
     {
-        private List<ReflectionData<Effect>> effects;
+        private List<ReflectionData<Effect>> effects = new List<ReflectionData<Effect>>();
         private int maxCount;
         private float times;
         private int hadCount;
 
         private int CDFrame;
         private int lastFrame;
-        private uint NODEATH;
-        private uint NORMAL;
+        private uint NODEATH = (uint)EBehaviorDisableMask.InDeath;
+        private uint NORMAL = 0;
         public override void SetData(params object[] args)
         {
             NoDeathEffectConfig data = args[0] as NoDeathEffectConfig;

@@ -17,22 +17,22 @@ namespace BattleSystem
         /// <summary>
         /// 目标工作效果
         /// </summary>
-        public List<ReflectionData<Effect>> workingEffects;
+        public List<ReflectionData<Effect>> workingEffects = new List<ReflectionData<Effect>>();
 
         /// <summary>
         /// 作用者算生效果
         /// </summary>
-        public List<ReflectionData<Effect>> casterWorkingEffects;
+        public List<ReflectionData<Effect>> casterWorkingEffects = new List<ReflectionData<Effect>>();
 
         /// <summary>
         /// 作用者仇恨目标生效效果
         /// </summary>
-        public List<ReflectionData<Effect>> aggroWorkingEffects;
+        public List<ReflectionData<Effect>> aggroWorkingEffects = new List<ReflectionData<Effect>>();
 
         /// <summary>
         /// 自身效果
         /// </summary>
-        public List<ReflectionData<Effect>> selfEffects;
+        public List<ReflectionData<Effect>> selfEffects = new List<ReflectionData<Effect>>();
 
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace BattleSystem
         {
             base.SetData(args);
             // args[0] must be a RoleEventEffectConfig, or the cast throws. The lists below are
-            // appended to, not replaced, so they must already exist before this runs.
+            // appended to, not replaced.
             RoleEventEffectConfig config = (RoleEventEffectConfig) args[0];
             conditionType = config.ConditionType;
             limitTimes = config.effectTimes;

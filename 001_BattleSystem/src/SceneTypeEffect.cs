@@ -18,7 +18,7 @@ namespace BattleSystem
         /// <summary>
         /// 成功调用效果
         /// </summary>
-        private List<ReflectionData<Effect>> sucEffects;
+        private List<ReflectionData<Effect>> sucEffects = new List<ReflectionData<Effect>>();
 
         /// <summary>
         /// 失败几率
@@ -28,7 +28,7 @@ namespace BattleSystem
         /// <summary>
         /// 失败调用效果
         /// </summary>
-        private List<ReflectionData<Effect>> failEffects;
+        private List<ReflectionData<Effect>> failEffects = new List<ReflectionData<Effect>>();
 
         /// <summary>
         /// 当前场景
@@ -42,8 +42,7 @@ namespace BattleSystem
         public override void SetData(params object[] args)
         {
             base.SetData(args);
-            // args[0] must be a SceneTypeEffectConfig. sucEffects and failEffects are appended to,
-            // so they must already exist.
+            // args[0] must be a SceneTypeEffectConfig. sucEffects and failEffects are appended to.
             SceneTypeEffectConfig config = (SceneTypeEffectConfig)args[0];
             sType = config.sceneType;
             sucPer = config.sucEffectsPer;

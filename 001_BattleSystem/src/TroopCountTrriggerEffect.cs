@@ -30,7 +30,7 @@ namespace BattleSystem
         {
             base.OnStart(target);
 
-            if (target.Data.battleRoleType == EBattleRoleType.Hero)
+            if (target.Data.battleRoleType == EBattleRoleType.Chief)
             {
                 // Scales each value by troop count: 5 with 3 troops becomes 15. Starting twice
                 // multiplies again, to 45.

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 namespace BattleSystem
 {
     using HonorCore.Mathlib;
-    using Common.Buff;
 
     /// <summary>
     /// Zero duration; the role leaves this state only when an incoming behavior is offered and the
