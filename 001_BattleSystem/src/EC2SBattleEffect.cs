@@ -1,0 +1,13 @@
+using System;
+
+namespace BattleSystem
+{
+    /// <summary>
+    /// Status bits that the client reports to the server for an effect.
+    /// </summary>
+    [Flags]
+    public enum EC2SBattleEffect : uint
+    {
+        ShieldCalc = 1u << 30,  // 护盾: damage goes through the shield calculation
+    }
+}

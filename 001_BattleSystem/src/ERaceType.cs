@@ -1,0 +1,10 @@
+namespace BattleSystem
+{
+    /// <summary>
+    /// 种族类型
+    /// </summary>
+    public enum ERaceType
+    {
+        None,
+    }
+}

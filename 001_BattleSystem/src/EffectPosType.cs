@@ -1,0 +1,13 @@
+namespace BattleSystem
+{
+    /// <summary>
+    /// 特效挂点
+    /// </summary>
+    public enum EffectPosType
+    {
+        Body,
+        Head,
+        HandLeft,
+        HandRight,
+    }
+}
