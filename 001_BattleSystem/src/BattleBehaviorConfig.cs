@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using HonorCore;
 using HonorCore.Config;
-using HonorCore.Misc.OperatorUtils;
 using UnityEngine;
 
 namespace BattleSystem
@@ -378,11 +377,11 @@ namespace BattleSystem
                                 object changeValue = ConfigManager.ParseConfigField(newEffect, pValues[i],
                                     oldValue.GetType(), ep.VaryingExtension);
 
-                                object _operator = Enum.Parse(typeof(OperatorCode), oprators[i]);
+                                object _operator = Enum.Parse(typeof(HonorCore.Misc.OperatorUtils.OperatorCode), oprators[i]);
 
-                                if (_operator is OperatorCode)
+                                if (_operator is HonorCore.Misc.OperatorUtils.OperatorCode)
                                 {
-                                    object nValue = ConfigUtils.ConfigOperator(oldValue, changeValue, (OperatorCode) _operator);
+                                    object nValue = ConfigUtils.ConfigOperator(oldValue, changeValue, (HonorCore.Misc.OperatorUtils.OperatorCode) _operator);
 
                                     ConfigUtils.SetConfigValue(newEffect, pNames[i], nValue);
                                 }
@@ -506,11 +505,11 @@ namespace BattleSystem
                             object changeValue = ConfigManager.ParseConfigField(newSkill, pNames[i],
                                 oldValue.GetType(), sp.VaryingExtension);
 
-                            object _operator = Enum.Parse(typeof(OperatorCode), oprators[i]);
+                            object _operator = Enum.Parse(typeof(HonorCore.Misc.OperatorUtils.OperatorCode), oprators[i]);
 
-                            if (_operator is OperatorCode)
+                            if (_operator is HonorCore.Misc.OperatorUtils.OperatorCode)
                             {
-                                object nValue = ConfigUtils.ConfigOperator(oldValue, changeValue, (OperatorCode) _operator);
+                                object nValue = ConfigUtils.ConfigOperator(oldValue, changeValue, (HonorCore.Misc.OperatorUtils.OperatorCode) _operator);
 
                                 ConfigUtils.SetConfigValue(newSkill, pValues[i], nValue);
                             }

@@ -1,6 +1,5 @@
 using System;
 using HonorCore.Config;
-using HonorCore.Language;
 
 namespace BattleSystem
 {

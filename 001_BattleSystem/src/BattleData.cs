@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using HonorCore.Net.Erl;
 using HonorCore;
-using HonorCore.Mvvm;
 
 namespace BattleSystem
 {

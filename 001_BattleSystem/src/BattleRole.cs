@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using HonorCore.Mathlib;
-using HonorCore.Json;
 using HonorCore.Misc;
 using GameLib;
 

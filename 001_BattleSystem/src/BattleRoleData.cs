@@ -2,7 +2,6 @@ using HonorCore.Mathlib;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using HonorCore.Charactor;
 using HonorCore.Config;
 using System.Runtime.CompilerServices;
 using GameLib;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using HonorCore.CommonInput.Property;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Mathlib;
@@ -823,11 +822,11 @@ namespace BattleSystem
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void BattleTargetFilter(BattleRole role, List<BattleRole> targets, uint posLimitMask)
         {
-            // Removes targets whose position type has no bit in posLimitMask. A mask of 0 removes
-            // all of them.
+            // Removes targets whose position type has no bit in posLimitMask. A mask of 0 means
+            // no limit and keeps them all.
             targets.RemoveAll(obj =>
             {
-                if ((posLimitMask & (uint) obj.Data.posType) == 0)
+                if (posLimitMask != 0 && (posLimitMask & (uint) obj.Data.posType) == 0)
                 {
                     return true;
                 }
@@ -841,7 +840,7 @@ namespace BattleSystem
         {
             targets.RemoveAll(obj =>
             {
-                if ((posLimitMask & (uint) obj.Data.posType) == 0)
+                if (posLimitMask != 0 && (posLimitMask & (uint) obj.Data.posType) == 0)
                 {
                     return true;
                 }

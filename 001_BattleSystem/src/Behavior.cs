@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using HonorCore.Ref;
-using HonorCore.Debug;
 
 namespace BattleSystem
 {

@@ -2,7 +2,6 @@ using HonorCore.Mathlib;
 using HonorCore.Ref;
 using System;
 using System.Collections.Generic;
-using HonorCore.Log;
 using System.Runtime.CompilerServices;
 
 namespace BattleSystem

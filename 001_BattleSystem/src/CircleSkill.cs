@@ -1,6 +1,5 @@
 using HonorCore.Ref;
 using System.Collections.Generic;
-using HonorCore.Log;
 using System.Runtime.CompilerServices;
 
 namespace BattleSystem

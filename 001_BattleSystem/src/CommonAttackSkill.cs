@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using HonorCore.Event.Interface;
 
 namespace BattleSystem {
     internal class CommonAttackSkill : EffectSkill {

@@ -1,4 +1,3 @@
-using HonorCore.Log;
 using HonorCore.Ref;
 using System;
 using System.Collections.Generic;
@@ -55,7 +54,7 @@ namespace BattleSystem
 
                 if (isPhalanxBullet)
                 {
-                    BattleRole r = role.Data.battleRoleType == BattleRoleType.Friendly ? role : role.chiefRole;
+                    BattleRole r = role.Data.battleRoleType == EBattleRoleType.Chief ? role : role.chiefRole;
                     // A role with no chiefRole fires no bullet in formation mode.
                     if (r != null && !bulletOver.Contains(r))
                     {

@@ -1,5 +1,3 @@
-using HonorCore.Log;
-using HonorCore.Math;
 using HonorCore.Mathlib;
 using HonorCore.Ref;
 

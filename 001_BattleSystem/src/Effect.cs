@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using HonorCore.Ref;
-using HonorCore.Debug;
 
 namespace BattleSystem
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using HonorCore.Misc;
 using HonorCore.Set;
-using HonorCore.Pattern;
 using UnityEngine;
 using System.Collections;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using HonorCore.Debugs;
 using HonorCore.Mathlib;
 using GameLib;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using HonorCore.Ref;
-using HonorCore.Debug;
 using HonorCore.Set;
 
 namespace BattleSystem

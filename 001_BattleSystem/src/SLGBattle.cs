@@ -5,9 +5,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using HonorCore;
 using HonorCore.Mathlib;
-using HonorCore.Performance;
 using HonorCore.Set;
-using HonorCore.Util;
 using UnityEngine;
 using GameLib;
 

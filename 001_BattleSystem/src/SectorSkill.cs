@@ -1,5 +1,4 @@
 using BattleSystem;
-using HonorCore.Log;
 using HonorCore.Mathlib;
 using HonorCore.Ref;
 using System;

@@ -4,9 +4,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using UnityEngine;
-using HonorCore.Infrastructrue;
-using HonorCore.Data;
-using HonorCore.Attribute;
 using HonorCore.Mathlib;
 using GameLib;
 

@@ -48,11 +48,11 @@ namespace BattleSystem
                         for (int i = tempTargets.Length - 1; i > -1; i--)
                         {
                             var target = tempTargets[i];
-                            var targetPhalanx = target.Data.battleRoleType == BattleRoleType.Friendly ? target : target.chiefRole;
+                            var targetPhalanx = target.Data.battleRoleType == EBattleRoleType.Chief ? target : target.chiefRole;
                             if (targetPhalanx != null)
                             {
                                 _cache.Add(targetPhalanx);
-                                if (targetPhalanx.Data.battleRoleType == BattleRoleType.Friendly)
+                                if (targetPhalanx.Data.battleRoleType == EBattleRoleType.Chief)
                                 {//个体目标需要把阵的个体目标加入
                                     // A friendly formation brings along all of its troops, so
                                     // RunEvent hits the leader and every member.

@@ -1,4 +1,3 @@
-using HonorCore.Log;
 using UnityEngine;
 
 namespace BattleSystem
