@@ -1,0 +1,10 @@
+namespace GameLib
+{
+    /// <summary>
+    /// Where the artifact group window is opened from.
+    /// </summary>
+    public enum eGroupSelctType
+    {
+        FormationLevel = 1,     //关卡布阵
+    }
+}
