@@ -425,6 +425,14 @@ namespace GameLib
         }
 
         /// <summary>
+        /// Marks of a shop goods row (ShopConfig.showType); Special3 marks a buff.
+        /// </summary>
+        public enum ShopMallItemShowType
+        {
+            Special3 = 3,
+        }
+
+        /// <summary>
         /// Members have implicit values counted from 0 in declaration order. Inserting or removing
         /// one shifts the number of every later member, which breaks any stored or transmitted int.
         /// Add new windows at the end.
