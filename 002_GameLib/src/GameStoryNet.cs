@@ -1,4 +1,3 @@
-using HonorCore.Net.NetDef;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore.Net;
@@ -17,14 +16,14 @@ namespace GameLib
             ErlKVMessage kv = new ErlKVMessage("/game/drama/get_drama");
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
                 ErlKVMessage erlMessage = obj as ErlKVMessage;
                 // A non-array "msg" hands null to SetProgress.
                 StoryNodeManager.Instance.SetProgress(erlMessage.GetValue("msg") as ErlArray);
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
 
         //设置游戏剧情节点进度
@@ -36,7 +35,7 @@ namespace GameLib
             kv.AddValue("type",new ErlInt(type));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -45,7 +44,7 @@ namespace GameLib
                 {
                     callback();
                 }
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace GameLib
                 // On failure the reply text is checked; only the relogin tip triggers a reconnect,
                 // and other errors are ignored.
                 ErlKVMessage kv = obj as ErlKVMessage;
-                if(state!= NetDef.ReceiveFunState.OK)
+                if(state!= NetDef.ReceiveFunState.Succeed)
                 {
                     ErlType et = kv.GetValue("msg") as ErlType;
                     if(et.GetValueString().Equals(CommonModel.NET_ERROR_TIP_NEED_RELOGIN))
@@ -33,7 +33,7 @@ namespace GameLib
                         Main.Inst.ReConnectAndAccess();
                     }
                 }
-            }, NetDef.SendType.Delay);
+            }, NetDef.SendType.NoWaiting);
         }
 
         //设置触发引导步骤
@@ -44,7 +44,7 @@ namespace GameLib
             Access(msg, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage kv = obj as ErlKVMessage;
-                if(state!= NetDef.ReceiveFunState.OK)
+                if(state!= NetDef.ReceiveFunState.Succeed)
                 {
                     ErlType et = kv.GetValue("msg") as ErlType;
                     if(et.GetValueString().Equals(CommonModel.NET_ERROR_TIP_NEED_RELOGIN))
@@ -52,7 +52,7 @@ namespace GameLib
                         Main.Inst.ReConnectAndAccess();
                     }
                 }
-            }, NetDef.SendType.Delay);
+            }, NetDef.SendType.NoWaiting);
         }
 
         //获取步骤
@@ -61,7 +61,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/drama/get_newbie_guide");
             // Only one callback is kept, so overlapping calls make both replies invoke the latest
             // callback.
-            Access(msg, OnGetStepCallBack, NetDef.SendType.Delay);
+            Access(msg, OnGetStepCallBack, NetDef.SendType.NoWaiting);
             callBack0 = callBack;
         }
 
@@ -69,7 +69,7 @@ namespace GameLib
 
         void OnGetStepCallBack(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if(state!= NetDef.ReceiveFunState.OK)
+            if(state!= NetDef.ReceiveFunState.Succeed)
             {
                 return;
             }
@@ -98,7 +98,7 @@ namespace GameLib
         public void GetGuideAward(CallBack<List<AwardData>> callback)
         {
             ErlKVMessage msg = new ErlKVMessage("/game/drama/get_award");
-            Access(msg, OnGuideAward, NetDef.SendType.Delay);
+            Access(msg, OnGuideAward, NetDef.SendType.NoWaiting);
             callBack1 = callback;
         }
 
@@ -110,7 +110,7 @@ namespace GameLib
         /// </summary>
         void OnGuideAward(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if(state!= NetDef.ReceiveFunState.OK)
+            if(state!= NetDef.ReceiveFunState.Succeed)
             {
                 if(callBack1 != null)
                 {

@@ -28,7 +28,7 @@ namespace GameLib
             GameNetBase.getNet<FightNet>().Access(erlArg, (connect, obj, state) =>
             {
                 var arg = obj as ErlKVMessage;
-                if (state == NetDef.ReceiveFunState.SUCCESS) {
+                if (state == NetDef.ReceiveFunState.Succeed) {
                     var data = arg.GetValue("msg") as ErlArray;
                     // Previous battle data is cleared so the page builds a live battle from the
                     // fetched array rather than a report.

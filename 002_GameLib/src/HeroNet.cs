@@ -21,7 +21,7 @@ namespace GameLib
             msg.AddValue("equipment_uid", new ErlString(equipUid));
             Access(msg, (c, obj, state) =>
             {
-                if (state != HonorCore.Net.NetDef.ReceiveFunState.Normal)
+                if (state != HonorCore.Net.NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -30,7 +30,7 @@ namespace GameLib
                 {
                     callback();
                 }
-            },NetDef.SendType.ExcuteWithCB);
+            },NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace GameLib
             msg.AddValue("index", new ErlInt(index));
             Access(msg, (c, obj, state) =>
             {
-                if (state != HonorCore.Net.NetDef.ReceiveFunState.Normal)
+                if (state != HonorCore.Net.NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -53,7 +53,7 @@ namespace GameLib
                 {
                     callback();
                 }
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace GameLib
             msg.AddValue("uplevel", new ErlInt(level));
             Access(msg, (c, obj, state) =>
             {
-                if (state != HonorCore.Net.NetDef.ReceiveFunState.Normal)
+                if (state != HonorCore.Net.NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -87,7 +87,7 @@ namespace GameLib
                 {
                     callback((int)lvl);
                 }
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace GameLib
                     callback(value);
                 }
 
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace GameLib
                 {
                     callback(value);
                 }
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace GameLib
                 {
                     callback(value);
                 }
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace GameLib
                 {
                     callback(value);
                 }
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
 
 
@@ -218,7 +218,7 @@ namespace GameLib
                     callback(value);
                 }
 
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -245,7 +245,7 @@ namespace GameLib
                     callback(value);
                 }
 
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
 
     }

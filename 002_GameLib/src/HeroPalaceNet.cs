@@ -19,7 +19,7 @@ namespace GameLib
             message.AddValue("hall_type", new ErlInt(id));
             Access(message, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.SUCCEED)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -47,7 +47,7 @@ namespace GameLib
             message.AddValue("group_id", new ErlInt(groupID));
             Access(message, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.SUCCEED)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -73,7 +73,7 @@ namespace GameLib
             message.AddValue("pos", new ErlInt(posIndex));
             Access(message, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.SUCCEED)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -97,7 +97,7 @@ namespace GameLib
             message.AddValue("group_id", new ErlInt(id));
             Access(message, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.SUCCEED)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -131,7 +131,7 @@ namespace GameLib
             message.AddValue("group_name", new ErlString(name));
             Access(message, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.SUCCEED)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -157,7 +157,7 @@ namespace GameLib
             message.AddValue("card_info", new ErlString(uids));
             Access(message, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.SUCCEED)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -185,7 +185,7 @@ namespace GameLib
             message.AddValue("gid", new ErlInt(teamID));
             Access(message, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.SUCCEED)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -210,7 +210,7 @@ namespace GameLib
             message.AddValue("group_id", new ErlInt(groupID));
             Access(message, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.SUCCEED)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }

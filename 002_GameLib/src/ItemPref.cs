@@ -1291,7 +1291,7 @@ namespace GameLib
             }
             // The lowest quality uses the plain gray name under nameBG. Every other quality hides
             // nameBG and uses the colored text set.
-            if (quality == ItemQuality.QUALITY_LOW)
+            if (quality == ItemQuality.gray)
             {
                 if (nameBg != null)
                 {

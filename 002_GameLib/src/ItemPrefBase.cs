@@ -95,7 +95,7 @@ namespace GameLib
             {
                 // The placeholder shows only for gray quality with no icon path; any other quality
                 // with a blank path shows an empty frame.
-                nullicon.gameObject.SetActive(quality == (int)Quality.gray && string.IsNullOrEmpty(showIconPath));
+                nullicon.gameObject.SetActive(quality == (int)ItemQuality.gray && string.IsNullOrEmpty(showIconPath));
                 nullicon.transform.localPosition = new Vector3(-0.25f, 0.5f, 0);
             }
         }
@@ -176,17 +176,17 @@ namespace GameLib
             string pn = "ItemPref_";
             switch (quality)
             {
-                case (int)Quality.gray:
+                case (int)ItemQuality.gray:
                     return pn+"Gray";
-                case (int)Quality.green:
+                case (int)ItemQuality.green:
                     return pn+"Green";
-                case (int)Quality.blue:
+                case (int)ItemQuality.blue:
                     return pn+"Blue";
-                case (int)Quality.purple:
+                case (int)ItemQuality.purple:
                     return pn+"Purple";
-                case (int)Quality.orange:
+                case (int)ItemQuality.orange:
                     return pn+"Orange";
-                case (int)Quality.red:
+                case (int)ItemQuality.red:
                     return pn+"Red";
                 // Unknown prop qualities are logged and fall back to the gray frame rather than
                 // failing.

@@ -82,7 +82,7 @@ namespace GameLib
             this.m_Btn = this.m_icon.transform.GetComponent<AorButton>();
             // Unlocked tiles open the stage detail, and ClickFight still checks the player level.
             // Locked tiles get a tap that explains why they cannot be entered.
-            if (this.CurrentData.state != CurrentLevelState.LOCK)
+            if (this.CurrentData.state != LevelState.Closed)
             {
                 // This clears a global flag shared by every AorButton, not only this tile's
                 // button.
@@ -221,7 +221,7 @@ namespace GameLib
                 {
                     // Simple difficulty previews only prop-type prizes; every other difficulty
                     // previews only equipment.
-                    ItemBagType type = this.CurrentData.DifficultyType == LevelDifficultyType.simple ? ItemBagType.PROP_ITEM : ItemBagType.EQUIP_ITEM;
+                    ItemBagType type = this.CurrentData.DifficultyType == LevelDifficultyType.Normal ? ItemBagType.goods : ItemBagType.equipment;
                     for (int i = 0; i < _LevelAwardConfig.awards.Length; i++)
                     {
                         if (BagManager.Inst.IsSameTypeForSid(_LevelAwardConfig.awards[i][0].Str2Long(),type))

@@ -145,7 +145,7 @@ namespace GameLib
                 {
                     for (int j = 0; j < list.Count - 1; j++)
                     {
-                        if (list[j].state == LevelState.Passed && list[j + 1].state == LevelState.Lock)
+                        if (list[j].state == LevelState.Passed && list[j + 1].state == LevelState.Closed)
                         {
                             levelItemData = list[j];
                             flag = true;
@@ -320,7 +320,7 @@ namespace GameLib
                     for (int i = 0; i < list.Count; i++)
                     {
                         if (list[i].config.chapterIndex == 1L
-                            && list[i].state == LevelState.Lock)
+                            && list[i].state == LevelState.Closed)
                         {
 
                                 if (isNotice)

@@ -12,7 +12,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/duplicate_port/get_duplicate_info");
             Access(msg, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.Successful)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -33,7 +33,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/duplicate_port/get_star_award");
             Access(msg, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.Successful)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -56,7 +56,7 @@ namespace GameLib
 
             Access(msg, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.Successful)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -86,7 +86,7 @@ namespace GameLib
 
             Access(msg, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.Successful)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -110,7 +110,7 @@ namespace GameLib
 
             Access(msg, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.Successful)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }

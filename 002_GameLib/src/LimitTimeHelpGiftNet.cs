@@ -15,12 +15,12 @@ namespace GameLib
             kv.AddValue("item_id", new ErlString(id));
             Access(kv, (Connect connect, object kvmsg, NetDef.ReceiveFunState state) =>
             {
-                if (state != NetDef.ReceiveFunState.OK) { return; }
+                if (state != NetDef.ReceiveFunState.Succeed) { return; }
                 ErlKVMessage erlKVMessage = kvmsg as ErlKVMessage;
                 ErlArray erlarry = erlKVMessage.GetValue("msg") as ErlArray;
                 LimitTimeGiftHelpModel.Instance.GetPushGiftData(erlarry);
                 if (callBack != null) { callBack(); }
-            }, NetDef.SendType.ASync_Tip_Wait);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void RegistActivityBroadcast()

@@ -7,7 +7,6 @@ namespace GameLib
     using HonorCore.Net;
     using HonorCore.Net.Adapter;
     using HonorCore.Net.Erl;
-    using HonorCore.Net.NetDef;
     using HonorCore.Pool;
     using HonorCore.Res.AssetBundle;
     using HonorCore.Time;
@@ -50,7 +49,7 @@ namespace GameLib
             // On failure, only the listed "msg" codes reach the callback. Any other code, or a
             // missing "msg", leaves the callback unanswered.
             base.Access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.Success)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     ErlKVMessage response = obj as ErlKVMessage;
                     ErlString string2 = response.GetValue("msg") as ErlString;
@@ -79,7 +78,7 @@ namespace GameLib
                 {
                     callback(true);
                 }
-            }, NetDef.SendType.Waiting);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void DoLogin(bool isReConnect, HonorCore.Misc.CallBack<bool, string, string> callback)
@@ -112,11 +111,11 @@ namespace GameLib
             message.AddValue("login_type", new ErlInt(!isReConnect ? 0 : 1));
             if (isTuoGuan)
             {
-                base.Access(message, new ReceiveFun(this.OnTrustLoginCallBack), NetDef.SendType.CountTime);
+                base.Access(message, new ReceiveFun(this.OnTrustLoginCallBack), NetDef.SendType.NORMAL);
             }
             else
             {
-                base.Access(message, new ReceiveFun(this.OnLoginCallBack), NetDef.SendType.CountTime);
+                base.Access(message, new ReceiveFun(this.OnLoginCallBack), NetDef.SendType.NORMAL);
             }
             // The callback is stored after Access is called. This relies on the response arriving
             // later than this assignment.
@@ -126,7 +125,7 @@ namespace GameLib
         private void OnLoginCallBack(Connect c, object obj, NetDef.ReceiveFunState state)
         {
             ErlKVMessage message = obj as ErlKVMessage;
-            if (state != NetDef.ReceiveFunState.Success)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 SDKHandler.inst.SendBIStep(eBIStep.LoginGameServerFailed);
                 // The "pid_disable" code marks this client as banned in the player prefs. Other
@@ -190,7 +189,7 @@ namespace GameLib
         /// </summary>
         private void OnSelectCountryBack(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Success)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 if (this.mCallback != null)
                 {
@@ -251,7 +250,7 @@ namespace GameLib
         /// </summary>
         private void OnTrustLoginCallBack(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state == NetDef.ReceiveFunState.Success)
+            if (state == NetDef.ReceiveFunState.Succeed)
             {
                 ErlKVMessage message = obj as ErlKVMessage;
                 if ((message != null) && (message.GetValue("msg") is ErlArray))

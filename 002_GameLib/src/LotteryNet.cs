@@ -25,7 +25,7 @@ namespace GameLib
 
         private void OnReceviveLotteryBack(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Successful)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 if (m_CallBack != null)
                 {
@@ -70,7 +70,7 @@ namespace GameLib
         /// </summary>
         private void OnGetLotteryInfo(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Successful)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 return;
             }

@@ -152,7 +152,7 @@ namespace GameLib
             }
 
             // Any popup type other than Normal offers the "don't show again" toggle.
-            if (info.m_PopType != eTips_Type.Normal)
+            if (info.m_PopType != POP_TYPE.NONE)
             {
                 m_togShow.gameObject.SetActive(true);
                 m_togShowText.text = Lang.get("Common_NowShowAnymore");

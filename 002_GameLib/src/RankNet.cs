@@ -29,7 +29,7 @@ namespace GameLib
             _Mesage.AddValue("end_rank", new ErlInt(_EndIndex));
             Access(_Mesage, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if(_ReceiveState!= NetDef.ReceiveFunState.OK)
+                if(_ReceiveState!= NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -39,7 +39,7 @@ namespace GameLib
                 {
                     _CallBack(_List);
                 }
-            }, NetDef.SendType.Delay);
+            }, NetDef.SendType.NoWaiting);
         }
 
         //搜索公会
@@ -49,7 +49,7 @@ namespace GameLib
             _Mesage.AddValue("name", new ErlString(name));
             Access(_Mesage, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if(_ReceiveState!= NetDef.ReceiveFunState.OK)
+                if(_ReceiveState!= NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -59,7 +59,7 @@ namespace GameLib
                 {
                     callback(_List);
                 }
-            }, NetDef.SendType.Delay);
+            }, NetDef.SendType.NoWaiting);
         }
 
         public void GetDuplicateRank(int sid, CallBack<ErlArray> callback)
@@ -68,7 +68,7 @@ namespace GameLib
             msg.AddValue("sid", new ErlInt(sid));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if(_ReceiveState!= NetDef.ReceiveFunState.OK)
+                if(_ReceiveState!= NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -78,7 +78,7 @@ namespace GameLib
                 {
                     callback(_List);
                 }
-            }, NetDef.SendType.Delay);
+            }, NetDef.SendType.NoWaiting);
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace GameLib
             msg.AddValue("type", new ErlInt(type));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if(_ReceiveState!= NetDef.ReceiveFunState.OK)
+                if(_ReceiveState!= NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -129,7 +129,7 @@ namespace GameLib
                 App.AppMain.Instance.GetManager<StageManager>().currentStage.ShowLoading(()=> {
                     ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage);
                 }, loadType: ELoadType.LOAD_TYPE_SYNC, args: new object[] { 0, eSceneType.PVE });
-            }, NetDef.SendType.Delay);
+            }, NetDef.SendType.NoWaiting);
         }
     }
 }

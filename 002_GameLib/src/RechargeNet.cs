@@ -3,7 +3,6 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore.Tools;
-using HonorCore.Net.NetDef;
 
 namespace GameLib
 {
@@ -105,7 +104,7 @@ public class RechargeNet : GameNetBase {
         erlKV.AddValue("item_id", new ErlString(id));
         m_CallBack_2 = back;
         // UILock keeps the UI locked during the request, so the claim cannot be sent twice.
-        Access(erlKV, OnReceiveGetMonthCardAward, SendType.UILock);
+        Access(erlKV, OnReceiveGetMonthCardAward, NetDef.SendType.NORMAL);
     }
 
     private void OnReceiveGetMonthCardAward(Connect c, object obj, ReceiveFunState state)
@@ -130,7 +129,7 @@ public class RechargeNet : GameNetBase {
         // The sid is sent as an integer, unlike the string ids used by the other requests.
         erlKV.AddValue("sid", new ErlInt(id));
         m_CallBack_3 = back;
-        Access(erlKV, OnReceiveGetCashAward, SendType.UILock);
+        Access(erlKV, OnReceiveGetCashAward, NetDef.SendType.NORMAL);
     }
 
     private void OnReceiveGetCashAward(Connect c, object obj, ReceiveFunState state)

@@ -19,7 +19,7 @@ namespace GameLib
                     // Unlike ShareNet, the reply is not null-checked, so a non-ErlKVMessage result
                     // on success throws at GetValue.
                     ErlKVMessage _rec = obj as ErlKVMessage;
-                    if (state != NetDef.ReceiveFunState.Success)
+                    if (state != NetDef.ReceiveFunState.Succeed)
                         return;
 
                     ErlArray erlArray = _rec.GetValue("msg") as ErlArray;
@@ -38,7 +38,7 @@ namespace GameLib
                 (Connect c, object obj, NetDef.ReceiveFunState state) =>
                 {
                     ErlKVMessage _rec = obj as ErlKVMessage;
-                    if (state != NetDef.ReceiveFunState.Success)
+                    if (state != NetDef.ReceiveFunState.Succeed)
                         return;
                     // The reply body is ignored; success of the request alone triggers the
                     // callback.
@@ -57,7 +57,7 @@ namespace GameLib
             (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
                 ErlKVMessage _rec = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Success)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 if (callback != null)
                     callback();
