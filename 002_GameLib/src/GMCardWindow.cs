@@ -1,5 +1,4 @@
 using Game;
-using GameTools;
 using HonorCore.Config;
 using HonorFore.Asset.ExLoader;
 using HonorFore.GUI.AorUI.layout;

@@ -1,17 +1,9 @@
-using Git.WelvaBex.HonorFore.GUIEngineDeveloper.Data;
-using Git.WelvaBex.Pro.AkyllisTipHelper;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
-using HonorForeEngneer.GUI.UIController.App.Data;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using BattleSystem;
-using BattleSystem.Common;
-using BattleSystem.Logger;
-using BattleSystem.LockStep;
-using BattleSystem.Skill;
-using BattleSystem.Buff.Config;
 using GameLib;
 
 namespace GameLib

@@ -4,11 +4,9 @@ using HonorFore.GUI.AorUI.layout;
 using HonorCore.Enent;
 using HonorCore.Net;
 using HonorFore.Lang;
-using Proto;
 using HonorFore.Asset;
 using HonorCore.Time;
 using HonorCore.Misc;
-using ToClient;
 using HonorFore.App;
 
 namespace GameLib

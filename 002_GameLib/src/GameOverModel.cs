@@ -2,12 +2,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using HonorCore.Net;
 using HonorCore.Misc;
-using Def;
 using HonorCore.Net.Erl;
 using HonorFore.Event;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
-using BattleSystem.SLGBattle;
 using BattleSystem;
 
 namespace GameLib

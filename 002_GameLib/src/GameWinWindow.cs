@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using HonorCore.Net;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Net.Erl;
-using BattleSystem.SLGBattle;
 using System.Collections.Generic;
 using BattleSystem;
 using HonorFore.App;

@@ -1,14 +1,8 @@
-using Config;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorFore;
 using HonorFore.App;
-using LevelConfig.Data;
-using LevelData.Manager;
-using SDKApi;
-using SDKChannel.Data;
-using SDKChannel.Manager;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,11 +1,7 @@
-using Config;
-using GAEventSystem.Data;
 using HonorBcd.Client;
 using HonorCore.Config;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.ShowWindow;
-using LevelConfig.Data;
-using LevelStory.Data;
 using System;
 using UnityEngine;
 

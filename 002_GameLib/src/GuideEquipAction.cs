@@ -1,7 +1,6 @@
 namespace GameLib
 {
     using HonorCore.Guide;
-    using JsonFx.Json;
     using HonorFore.Template;
     using UnityEngine;
     using HonorFore.Language;

@@ -2,7 +2,6 @@ namespace GameLib
 {
     using HonorCore.Guide;
 	using HonorCore.Misc;
-    using JsonFx.Json;
     using HonorFore.Template;
 	using UnityEngine;
     using HonorFore.Language;

@@ -3,7 +3,6 @@ using HonorFore.GUI.AorUI;
 using UnityEngine.UI;
 using HonorFore.App;
 using HonorFore.Asset;
-using app;
 using HonorCore.Net;
 using HonorCore.Misc;
 using HonorCore;

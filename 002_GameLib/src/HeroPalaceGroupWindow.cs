@@ -6,7 +6,6 @@ using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
 using HonorFore.Utility;
 using HonorCore;
-using app;
 using HonorFore.Asset;
 using BattleSystem;
 

@@ -5,7 +5,6 @@ using HonorCore.Misc;
 using HonorCore.Enent;
 using HonorFore.App;
 using HonorFore.GUI.AorUI;
-using app;
 using HonorCore;
 using HonorFore.Asset;
 using System.Collections.Generic;

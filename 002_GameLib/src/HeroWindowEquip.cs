@@ -5,7 +5,6 @@ using HonorCore.Net.Erl;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GameLib.MsgCenter;
 using HonorCore;
 
 using UnityEngine;

@@ -1,10 +1,8 @@
-using Game.Bag;
 using HonorCore.UI;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore;
-using Game.Bag.BagModel;
 using DG.Tweening;
 using HonorCore.Config;
 using HonorCore.Misc;

@@ -1,6 +1,5 @@
 namespace GameLib
 {
-    using BehaviorAction;
     using DG.Tweening;
     using HonorCore;
     using HonorCore.Config;

@@ -2,17 +2,12 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
-using AorBaseUtility;
-using AorBaseUtility.Resource;
-using Module.Log;
 using HonorCore.Net;
 using HonorCore.Misc;
 using HonorCore.Pattern;
-using Module_Window;
 using GameLib;
 using HonorFore.Asset;
 using HonorFore.App;
-using Module.Pattern;
 
 namespace GameLib
 {

@@ -1,4 +1,3 @@
-using Framework;
 using HonorCore.Config;
 using HonorCore.Enent;
 using HonorCore.Net;
@@ -9,10 +8,8 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityStandardAssets.ImageEffects;
 using UnityEngine.UI.Extensions;
 using Object = UnityEngine.Object;
-using Hotfire.Editor;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.layout;
 

@@ -11,11 +11,9 @@ using UnityEngine.EventSystems;
 using HonorCore.Config;
 using HonorFore.App;
 using HonorFore.Asset;
-using Def;
 using UnityEngine.UI;
 using HonorCore;
 using HonorBcd.BattleMsg.MessageComponent;
-using BriefTextPic;
 using HonorBcd.Trigger;
 using DG.Tweening;
 

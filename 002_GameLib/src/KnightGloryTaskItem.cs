@@ -1,4 +1,3 @@
-using Framework.ClientData;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;

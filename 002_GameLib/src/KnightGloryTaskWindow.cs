@@ -1,5 +1,3 @@
-using Framework;
-using Framework.ClientData;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Time;

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using SGAorUI;
-using SGConfigPackX;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
-using SGBattleSystem;
 
 namespace GameLib
 {

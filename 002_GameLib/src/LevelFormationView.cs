@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using HonorFore;
-using Def;
 using UnityEngine.UI;
 using HonorCore.Config;
 using GameLib;

@@ -1,4 +1,3 @@
-using Def;
 using HonorCore.Config;
 using System;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using HonorCommon;
 using HonorCore;
 using HonorCore.Components.Unity;
 using UnityEngine.UI;
@@ -16,12 +15,10 @@ using HonorCore.Net.Erl;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.GUI.AorUI.events;
-using Spine.Unity;
 using GameLib;
 using HonorFore;
 using HonorFore.Asset;
 using UnityEngine.EventSystems;
-using GameLib.CommonLayout;
 namespace GameLib
 {
     public class LevelWindow : AorWindowBase

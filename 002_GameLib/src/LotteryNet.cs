@@ -1,5 +1,4 @@
 using HonorCore.Net;
-using Def;
 using UnityEngine;
 using GameLib;
 using HonorCore.Net.Erl;

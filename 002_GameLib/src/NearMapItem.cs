@@ -5,7 +5,6 @@ using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
-using SProtocol;
 using UnityEngine.Events;
 
 namespace GameLib

@@ -6,7 +6,6 @@ using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
-using SProtocol;
 using UnityEngine.Events;
 using HonorCore.Config;
 

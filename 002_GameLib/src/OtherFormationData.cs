@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using HonorCore;
 using HonorCore.Net.Erl;
 using HonorFore.Data;
-using GameLib.View;
 using HonorCore.Config;
-using Security.Cryptography;
-using GameStatistics;
 using HonorFore.App;
 
 

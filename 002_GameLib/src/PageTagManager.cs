@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using HonorFore.Loader;
 using DG.Tweening;
 using HonorFore.App;
-using SoldeZa.Game.Gameplay;
 using HonorCore;
 
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Def;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Net;

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using HonorBcd;
 using HonorBcd.List;
-using TableConfig;
 using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;

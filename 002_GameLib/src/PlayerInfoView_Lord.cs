@@ -1,4 +1,3 @@
-using Framework;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Enent;
@@ -10,7 +9,6 @@ using HonorFore.Resource;
 using HonorFore.App;
 using HonorCore.Time;
 using HonorBcd.ns;
-using pbc.ns;
 
 namespace GameLib
 {

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Message;
 using UnityEngine.UI;
-using Grab;
-using GameLib.Log;
 using HonorCore.Misc;
 using UnityEngine.EventSystems;
 using DG.Tweening;

@@ -1,6 +1,5 @@
 using HonorCore.Misc;
 using HonorCore.Net;
-using Def;
 
 namespace GameLib
 {

@@ -1,13 +1,11 @@
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.UI;
 using HonorFore.UI.UIGrid;
-using Game.Data;
 using UnityEngine.UI;
 using UnityEngine;
 using HonorCore.Mod;
 using HonorCore.Config;
 using HonorCore.Enent;
-using SDK.Lib;
 using HonorCore.Misc;
 using HonorCore.Net.Erl;
 using HonorFore.Net;
@@ -18,7 +16,6 @@ using HonorCore.Security;
 using HonorFore.GUI.AorUnityAPI.UIView;
 using HonorFore.GUI.AorUI.AorUnityAPI;
 using HonorCore.Mod.RefProperty;
-using Game.Battle;
 
 namespace GameLib
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GameLib.DataInterface;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;

@@ -1,5 +1,4 @@
 using System;
-using Assets.Script.RewardDateCalculator;
 using HonorCore.Config;
 using HonorCore.Config.Attribute;
 using HonorCore.Enent;

@@ -10,8 +10,6 @@ using HonorCore.Utiltiy;
 using HonorCore.DataStruct;
 using System;
 using Ext = HonorFore.Extends;
-using Common;
-using GameLib.GUI.Window.Activity;
 
 namespace GameLib
 {

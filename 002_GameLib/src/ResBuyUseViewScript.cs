@@ -4,10 +4,7 @@ using UnityEngine.UI;
 using UnityEngine;
 using HonorCore.Enent;
 using HonorCore.Misc;
-using SDK.Lib;
 using HonorCore.Config;
-using Game.Data;
-using Game.Battle;
 using HonorCore.Net.Erl;
 using HonorCore;
 

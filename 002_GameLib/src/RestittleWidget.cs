@@ -1,4 +1,3 @@
-using Def;
 using DG.Tweening;
 using BattleSystem;
 using System;
@@ -17,7 +16,6 @@ using HonorFore.GUI.AorUI;
 using UnityEngine;
 using UnityEngine.UI;
 using Color = UnityEngine.Color;
-using AorAPI;
 
 namespace GameLib
 {

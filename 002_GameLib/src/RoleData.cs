@@ -5,10 +5,7 @@ using UnityEngine;
 using HonorCore.Net.Erl;
 using HonorCore.Enent;
 using HonorFore.App;
-using GameLib.data.role;
-using GameLib.src.data.item;
 using HonorCore.Config;
-using GameLib.Config;
 using BattleSystem;
 
 namespace GameLib
