@@ -1,7 +1,5 @@
 using UnityEngine;
-using Grab;
 using System;
-using Message;
 namespace GameLib
 {
 	//[为具体的消息队列项分区域定义一些数据]

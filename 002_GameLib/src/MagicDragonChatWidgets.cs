@@ -1,4 +1,3 @@
-using Def;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.GUI.NewGuide.Config;
 using System;

@@ -1,4 +1,3 @@
-using Def;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorFore.Asset;

@@ -1,4 +1,3 @@
-using BDFramework;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Def;
 using System.Collections.Generic;
 
 using HonorFore.GUI.AorUI.layout;

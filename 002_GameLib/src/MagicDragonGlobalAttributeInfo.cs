@@ -1,5 +1,4 @@
 namespace GameLib {
-using BattleSystem.Core;
 using HonorCore.Config;
 using HonorFore.GUI.AorUI;
 using System.Collections.Generic;

@@ -1,17 +1,12 @@
 using System.Collections.Generic;
-using Battle;
 using HonorBcd.Def;
 using HonorCore.AssetMgr;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Net.NetDef;
-using HonorData.Define;
-using HonorDataModel;
 using HonorFore;
 using HonorFore.App;
-using RoleData;
-using Series;
 using UnityEngine;
 
 namespace GameLib

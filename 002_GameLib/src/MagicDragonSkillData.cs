@@ -5,10 +5,7 @@ using UnityEngine;
 using HonorCore.Config;
 using HonorCore;
 using HonorCore.KU;
-using GoodsProto;
 using HonorFore.App;
-using BagProto;
-using MagicDragonProto;
 using HonorCore.Net;
 
 namespace GameLib

@@ -5,7 +5,6 @@ using HonorFore.GUI;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityUtility;
 
 namespace GameLib
 {

@@ -1,4 +1,3 @@
-using Cross;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -120,20 +119,20 @@ namespace GameLib
             if (MailModel.Instance.NeedRequesMail && MailModel.Instance.NeedRequesBattleReport)
             {
 
-                HonorCore.Net.GameNetBase.getNet<MailNet>().GetAllMail(MailModel.Instance.MailMaxUid.ToString(), new HonorCore.Misc.CallBack(delegate
+                GameNetBase.getNet<MailNet>().GetAllMail(MailModel.Instance.MailMaxUid.ToString(), new HonorCore.Misc.CallBack(delegate
                 {
-                    HonorCore.Net.GameNetBase.getNet<BattleReportNet>().GetAllReports(MailModel.Instance.BattleReportMaxUid.ToString(),
+                    GameNetBase.getNet<BattleReportNet>().GetAllReports(MailModel.Instance.BattleReportMaxUid.ToString(),
                          new HonorCore.Misc.CallBack(RefreshListPanel));
                 }));
             }
             else if (MailModel.Instance.NeedRequesMail && !MailModel.Instance.NeedRequesBattleReport)
             {
 
-                HonorCore.Net.GameNetBase.getNet<MailNet>().GetAllMail(MailModel.Instance.MailMaxUid.ToString(), new HonorCore.Misc.CallBack(RefreshListPanel));
+                GameNetBase.getNet<MailNet>().GetAllMail(MailModel.Instance.MailMaxUid.ToString(), new HonorCore.Misc.CallBack(RefreshListPanel));
             }
             else if (!MailModel.Instance.NeedRequesMail && MailModel.Instance.NeedRequesBattleReport)
             {
-                HonorCore.Net.GameNetBase.getNet<BattleReportNet>().GetAllReports(MailModel.Instance.BattleReportMaxUid.ToString(),
+                GameNetBase.getNet<BattleReportNet>().GetAllReports(MailModel.Instance.BattleReportMaxUid.ToString(),
                     new HonorCore.Misc.CallBack(RefreshListPanel));
             }
             else

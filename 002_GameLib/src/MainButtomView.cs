@@ -14,7 +14,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using DG;
 using HonorFore.Sdk;
-using UI_Battle;
 
 namespace GameLib
 {

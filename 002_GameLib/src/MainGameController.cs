@@ -15,7 +15,6 @@ using HonorFore.GUI.AorUI.Components;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.Scene;
 using HonorFore.Utility;
-using HonorRes;
 using System;
 using System.Collections;
 using System.Collections.Generic;

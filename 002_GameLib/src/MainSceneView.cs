@@ -9,7 +9,6 @@ using HonorFore.Asset;
 using System;
 using HonorFore.Graphics;
 using HonorCore.Config;
-using GameLib.SceneObjects;
 using UnityEngine;
 
 namespace GameLib

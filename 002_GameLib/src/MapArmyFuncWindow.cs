@@ -1,5 +1,3 @@
-using Config;
-using Def;
 using HonorCore;
 using HonorCore.Config;
 using HonorCore.Enent;

@@ -1,5 +1,4 @@
 using System;
-using Global;
 using HonorCore;
 using HonorCore.Data;
 using HonorCore.Misc;

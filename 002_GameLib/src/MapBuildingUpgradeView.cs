@@ -1,5 +1,4 @@
 using GameLib;
-using GameLib.Data;
 using HonorCore;
 using HonorCore.Misc;
 using HonorCore.Util.Map;
@@ -331,7 +330,7 @@ public class MapBuildingUpgradeView : HonorFore.GUI.AorUI.layout.AorWindowBase
                 PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_12"), 0.5f, 0f);
                 return;
             }
-            if (this.mapBuildingData.GetCurBuildingState() != MapBuildingState.Normal)
+            if (this.mapBuildingData.GetCurBuildingState() != MapBuildingState.Idle)
             {
                 PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_13"), 0.5f, 0f);
                 return;
@@ -353,7 +352,7 @@ public class MapBuildingUpgradeView : HonorFore.GUI.AorUI.layout.AorWindowBase
                     return;
                 }
 
-                MapBuildingNet net = HonorCore.Net.GameNetBase.getNet<MapBuildingNet>();
+                MapBuildingNet net = GameNetBase.getNet<MapBuildingNet>();
                 net.UpgradeSociaMapBuilding(mapBuildingData.GetPosInt, _wnum,  _mnum, _inum, (arr)=>
                 {
                     // Local coin counts are reduced only after the server reply, by the amounts

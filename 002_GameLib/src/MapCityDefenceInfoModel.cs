@@ -8,7 +8,6 @@ using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.SingleMgr;
-using MyLib;
 using UnityEngine;
 
 namespace GameLib

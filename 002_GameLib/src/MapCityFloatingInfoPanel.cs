@@ -3,8 +3,6 @@ using HonorCore.Config;
 using HonorFore.App;
 using HonorFore.GUI.AorUI;
 using System.Collections.Generic;
-using Config;
-using Def;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Misc;

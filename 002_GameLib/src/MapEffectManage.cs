@@ -1,8 +1,6 @@
-using Honor.GameData;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Honor.BattleSystem.Timeline;
 using HonorFore.Loader;
 using HonorFore.Asset;
 using HonorCore;
@@ -11,7 +9,6 @@ using HonorCore.Time;
 using HonorFore.GUI.AorUI.Common.Data;
 using HonorCore.Config;
 using HonorCore.Net;
-using com.ootii.Geometry;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.Components;
 using HonorBcd.GUIBindData.DataSource;

@@ -1,8 +1,6 @@
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using GameLib.Map;
-using GameLib.Map.Player;
 using HonorFore.App;
 using HonorCore.Time;
 using UnityEngine;

@@ -4,12 +4,9 @@ using UnityEngine.UI;
 using HonorFore.App;
 using HonorFore.Loader;
 using HonorCore.Misc;
-using Def;
 using UnityEngine.Events;
 using HonorCore.Net;
 using HonorFore.GUI.AorUI;
-using CoreLib.share;
-using Data.Property;
 using HonorCore.Event;
 using HonorCore.Enent;
 

@@ -6,8 +6,6 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Time;
 using HonorFore.Res;
-using GameLib.Map;
-using GameLib.Map.Player;
 using UnityEngine;
 
 namespace GameLib
@@ -160,7 +158,7 @@ namespace GameLib
                             FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle,
                         (CallBack<int>)((int formationIndex) =>
                         {
-                            if (GameLib.Map.MapModel.Instance.DummyMap)      //虚拟地图不允许点图标操作
+                            if (MapModel.Instance.DummyMap)      //虚拟地图不允许点图标操作
                             {
                                 return;
                             }

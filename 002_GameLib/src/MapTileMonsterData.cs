@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Def;
 using HonorCore.Timer;
 using HonorCore.Net.Erl;
 using HonorCore.Util;
@@ -14,7 +13,6 @@ using HonorCore.Config;
 using HonorCore.Enent;
 using HonorCore.Resource;
 using HonorCore.UI;
-using GameLib.Message;
 using HonorCore.Time;
 namespace GameLib
 {

@@ -83,7 +83,7 @@ namespace GameLib
 					KeyValuePair<int, MapTileTownBuildingData> current = enumerator.Current;
 					// Both checks go through the override below, so a Repairing or Rebuilding
 					// entry whose time has run out already counts as free.
-					if (current.Value.GetCurBuildingState() != MapBuildingState.Normal && current.Value.GetCurBuildingState() != MapBuildingState.Destroyed)
+					if (current.Value.GetCurBuildingState() != MapBuildingState.Idle && current.Value.GetCurBuildingState() != MapBuildingState.Destroyed)
 					{
 						return false;
 					}
@@ -382,7 +382,7 @@ namespace GameLib
 			{
 				if (BuildingServceStateStartTime + BuildingStateNeedTime < TimeKit.GetSecondTime())
 				{
-					curBuildingState = ((GetCurrentHP() > 0) ? MapBuildingState.Normal : MapBuildingState.Destroyed);
+					curBuildingState = ((GetCurrentHP() > 0) ? MapBuildingState.Idle : MapBuildingState.Destroyed);
 				}
 			}
 			return curBuildingState;

@@ -33,7 +33,7 @@ namespace GameLib
             {
                 // The stored base garrison count is scaled by the guild garrison attribute bonus
                 // on every read.
-                return (int)GameLib.Map.AddAttrModel.Instance.GetFinalValueAfterAttrInfluence((double)npcDefencerMaxNum, GameLib.Map.AddAttrType.Sociaty_City_Garrison_ArmyNum);
+                return (int)AddAttrModel.Instance.GetFinalValueAfterAttrInfluence((double)npcDefencerMaxNum, AddAttrType.Sociaty_City_Garrison_ArmyNum);
             }
             set
             {
@@ -47,7 +47,7 @@ namespace GameLib
             {
                 // While the city is idle or protected, the wall always reads as full, and that
                 // full value is written back into nowWallHp.
-                if (mCityData.State == GameLib.Map.MapCityState.Idle || mCityData.State == Map.MapCityState.Protect)
+                if (mCityData.State == MapCityState.Normalcy || mCityData.State == MapCityState.Protect)
                 {
                     nowWallHp = MaxWallHp;
                 }

@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using OurGame.File.Modules;
-using OurGame.File.Model;
 using UnityEngine.EventSystems;
-using OurGame.MainCityOrBattle;
 
 
 namespace GameLib

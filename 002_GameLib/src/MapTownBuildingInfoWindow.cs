@@ -1,7 +1,3 @@
-using GameCore;
-using GameHot;
-using GameLib.Net;
-using GameLib.NPCServerlet;
 using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorCore.Protocol;

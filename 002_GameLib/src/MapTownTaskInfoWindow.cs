@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GameMsg;
 using HonorCore.AorModelSystem.Task;
 using HonorFore.GUI.AorUI.layout;
 using Main = GameLib.Main;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GameCore;
 using System;
 using UnityEngine.UI;
 using HonorCore.Net;

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using FastBuf;
-using Proto;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;

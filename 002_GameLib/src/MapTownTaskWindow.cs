@@ -12,7 +12,6 @@ namespace GameLib
 	using HonorCore.Net;
 	using HonorCore.Net.Erl;
 	using HonorFore.GUI.AorUI.layout;
-	using Hotfix;
 
 
 	public class MapTownTaskWindow : AorWindowBase

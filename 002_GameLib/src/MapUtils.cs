@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GameLib.Map;
 using UnityEngine;
 using HonorCore.Misc;
 using HonorCore.Config;

@@ -3,7 +3,6 @@ using HonorFore.Loader;
 using HonorFore.Asset;
 using HonorCore.Enent;
 using System;
-using Def;
 using System.Collections.Generic;
 using HonorCore.Misc;
 

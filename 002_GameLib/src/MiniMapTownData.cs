@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SPacket;
 using HonorCore.Config;
 using HonorCore.Misc;
-using Def;
-using SProtocol;
 
 namespace GameLib
 {

@@ -7,7 +7,6 @@ using HonorCore.Misc;
 using HonorCore.Net;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
-using ProtoObject;
 
 
 namespace GameLib

@@ -1,0 +1,10 @@
+namespace GameLib
+{
+	/// <summary>
+	/// Weather of the main city.
+	/// </summary>
+	public enum MajorCityWeatherState
+	{
+		Sunshine,
+	}
+}

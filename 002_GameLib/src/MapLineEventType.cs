@@ -1,0 +1,16 @@
+namespace GameLib
+{
+	/// <summary>
+	/// Events of the march lines (LineManager).
+	/// </summary>
+	public enum MapLineEventType
+	{
+		CreateLine,
+		UpdateMapArmyData,
+		DestroyLine,
+		CreateTroopItem,
+		TroopItemArrive,
+		TroopItemGoToPos,
+		SetTroopItemState,
+	}
+}

@@ -1,0 +1,12 @@
+namespace GameLib
+{
+	/// <summary>
+	/// Zoom steps of the map.
+	/// </summary>
+	public enum MapZoomType
+	{
+		Small,
+		Medium,
+		Big,
+	}
+}
