@@ -4,7 +4,6 @@ using HonorCore.AssetMgr;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorCore.Net.NetDef;
 using HonorFore;
 using HonorFore.App;
 using UnityEngine;
@@ -48,7 +47,7 @@ namespace GameLib
                 {
                     callBack.Invoke(type1);
                 }
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
@@ -79,7 +78,7 @@ namespace GameLib
                 {
                     callBack.Invoke(array);
                 }
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
@@ -108,7 +107,7 @@ namespace GameLib
                 }
 
                 AppMain.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
@@ -133,7 +132,7 @@ namespace GameLib
                 ResourceUtils.RefreshResource(array.Value[1] as ErlArray);
 
                 callBack?.Invoke();
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
         }
 
 
@@ -166,7 +165,7 @@ namespace GameLib
             {
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ReadOpenLockMagicDragion(msg, call);
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
         }
 
 
@@ -252,7 +251,7 @@ namespace GameLib
                     call.Invoke();
                 }
 
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
 
 
         }
@@ -271,7 +270,7 @@ namespace GameLib
                 ErlKVMessage msg = obj as ErlKVMessage;
                 call.Invoke();
 
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
         }
     }
 

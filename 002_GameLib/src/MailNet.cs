@@ -62,7 +62,7 @@ namespace GameLib
 
             Access(msg, (c, obj, state) =>
             {
-                if (state != HonorCore.Net.NetDef.ReceiveFunState.Normal)
+                if (state != HonorCore.Net.NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -131,7 +131,7 @@ namespace GameLib
 
                     MailModel.Instance.GetAllUnreadOrUnattachCount();
                 }
-            },NetDef.SendType.ExcuteWithCB);
+            },NetDef.SendType.NORMAL);
         }
         /// <summary>
         /// 阅读邮件
@@ -143,7 +143,7 @@ namespace GameLib
             msg.AddValue("uid", new ErlString(uid));
             Access(msg, (c, obj, state) =>
             {
-                if (state != HonorCore.Net.NetDef.ReceiveFunState.Normal)
+                if (state != HonorCore.Net.NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -155,7 +155,7 @@ namespace GameLib
                 {
                     callback(info);
                 }
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
         /// <summary>
         /// 发送邮件
@@ -174,7 +174,7 @@ namespace GameLib
             msg.AddValue("uids", new ErlString(roleUids));
             Access(msg, (c, obj, state) =>
             {
-                if (state != HonorCore.Net.NetDef.ReceiveFunState.Normal)
+                if (state != HonorCore.Net.NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -183,7 +183,7 @@ namespace GameLib
                 {
                     callback();
                 }
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
         /// <summary>
         /// 获取邮件附件
@@ -197,7 +197,7 @@ namespace GameLib
             msg.AddValue("uids", new ErlString(uids));
             Access(msg, (c, obj, state) =>
             {
-                if (state != HonorCore.Net.NetDef.ReceiveFunState.Normal)
+                if (state != HonorCore.Net.NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -209,7 +209,7 @@ namespace GameLib
                 {
                     callback(info);
                 }
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -224,7 +224,7 @@ namespace GameLib
             msg.AddValue("flag", new ErlInt(flag));
             Access(msg, (c, obj, state) =>
             {
-                if (state != HonorCore.Net.NetDef.ReceiveFunState.Normal)
+                if (state != HonorCore.Net.NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -233,7 +233,7 @@ namespace GameLib
                 {
                     callback();
                 }
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -247,7 +247,7 @@ namespace GameLib
             msg.AddValue("uids", new ErlString(uids));
             Access(msg, (c, obj, state) =>
             {
-                if (state != HonorCore.Net.NetDef.ReceiveFunState.Normal)
+                if (state != HonorCore.Net.NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -256,7 +256,7 @@ namespace GameLib
                 {
                     callback();
                 }
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
         /// <summary>
         /// 删除邮件
@@ -268,7 +268,7 @@ namespace GameLib
             msg.AddValue("uids", new ErlString(uids));
             Access(msg, (c, obj, state) =>
             {
-                if (state != HonorCore.Net.NetDef.ReceiveFunState.Normal)
+                if (state != HonorCore.Net.NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -277,7 +277,7 @@ namespace GameLib
                 {
                     callback();
                 }
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
 
         
@@ -292,7 +292,7 @@ namespace GameLib
             msg.AddValue("uid", new ErlString(uid));
             Access(msg, (c, obj, state) =>
             {
-                if (state != HonorCore.Net.NetDef.ReceiveFunState.Normal)
+                if (state != HonorCore.Net.NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -308,7 +308,7 @@ namespace GameLib
                     if (callBack != null) { callBack(data); }
                 }
 
-            }, NetDef.SendType.ExcuteWithCB);
+            }, NetDef.SendType.NORMAL);
         }
     }
 }

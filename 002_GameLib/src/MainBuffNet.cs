@@ -1,4 +1,3 @@
-using HonorCore.Net.NetDef;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore.Net;

@@ -8,7 +8,7 @@ using HonorCore.Net.Erl;
 namespace GameLib
 {
     /// <summary>
-    /// Client side of the map building endpoints. Each request is sent with SendType.Normal, and
+    /// Client side of the map building endpoints. Each request is sent with SendType.NORMAL, and
     /// its callback runs only when the receive state is Succeed. On any other state the caller's
     /// callback is never invoked, so UI waiting on it must not depend on a failure reply.
     /// </summary>
@@ -48,7 +48,7 @@ namespace GameLib
                 {
                     callBack(data);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace GameLib
                 {
                     callBack(data);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void GetSociaBuildingList(int tsid, int bsid, CallBack<object> callBack)
@@ -99,7 +99,7 @@ namespace GameLib
                 {
                     callBack(data);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace GameLib
                 {
                     callBack(data);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace GameLib
                 {
                     onCompleted(data);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         #region 拆除建筑
@@ -217,7 +217,7 @@ namespace GameLib
                 {
                     callBack(data);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -236,7 +236,7 @@ namespace GameLib
                 {
                     callBack(data);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void GetBuildingInfo(int point, int sindex, CallBack<object> callBack)
@@ -253,7 +253,7 @@ namespace GameLib
                 {
                     callBack(data);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void GetTownBuildingData(int tsid, CallBack<ErlArray> onComplete)
@@ -271,7 +271,7 @@ namespace GameLib
                 {
                     onComplete(data);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -300,7 +300,7 @@ namespace GameLib
                 {
                     onComplete();
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -360,7 +360,7 @@ namespace GameLib
                 {
                     onComplete(data);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void RequireBuildingOperate(int tsid, int uvPos, MapBuildingOperateType operateType, CallBack onComplete)
@@ -380,7 +380,7 @@ namespace GameLib
                 {
                     onComplete();
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -403,7 +403,7 @@ namespace GameLib
                 {
                     onComplete();
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -434,7 +434,7 @@ namespace GameLib
                 {
                     onComplete();
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
         #endregion
 
@@ -454,7 +454,7 @@ namespace GameLib
                 {
                     callBack(data);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void AtkFlyOtherCity(int pos, int tpuid, CallBack<Object> callBack)
@@ -472,7 +472,7 @@ namespace GameLib
                 {
                     callBack(data);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         #region 军团战争权限广播

@@ -31,7 +31,7 @@ namespace GameLib
                     var a = msg.GetValue("msg") as ErlType;
                     callBack(a);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void GetPassAward(int _floor, CallBack<object> callBack)
@@ -53,7 +53,7 @@ namespace GameLib
                     var a = msg.GetValue("msg") as ErlArray;
                     callBack(a);
                 }
-            }, NetDef.SendType.Normal);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>

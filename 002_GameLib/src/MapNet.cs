@@ -27,7 +27,7 @@ namespace GameLib
 
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -39,7 +39,7 @@ namespace GameLib
                     _CallBack(erarr);
                 }
 
-            }, NetDef.SendType.HandlerNow);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void GetMapInfoWithPiont(string point, long townSid, CallBack<object> callBack)
@@ -49,7 +49,7 @@ namespace GameLib
             km.AddValue("town_flag", new ErlInt((int)townSid));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -58,7 +58,7 @@ namespace GameLib
                 {
                     callBack(tempERL);
                 }
-            }, NetDef.SendType.HandlerNow);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void GetMapInfoWithLine(string point, string endPoint, long townSid, CallBack<object> callBack)
@@ -69,7 +69,7 @@ namespace GameLib
             km.AddValue("town_flag", new ErlInt((int)townSid));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -78,7 +78,7 @@ namespace GameLib
                 {
                     callBack(tempERL);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void GetMapInfoExtra(int type, CallBack<object> callBack)
@@ -87,7 +87,7 @@ namespace GameLib
             km.AddValue("type", new ErlInt(type));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -97,7 +97,7 @@ namespace GameLib
                 {
                     callBack(msg);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void LeavseMap(string point)
@@ -105,7 +105,7 @@ namespace GameLib
             ErlKVMessage km = new ErlKVMessage("/game/point_port/leave");
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void MoveMapCity(string point, CityMoveType type, CallBack<object> callBack)
@@ -122,7 +122,7 @@ namespace GameLib
             km.AddValue("type", new ErlInt((int)type));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -133,7 +133,7 @@ namespace GameLib
                 {
                     callBack(dayiPoint);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void GetMapResInfo(string point, CallBack<object> callBack)
@@ -142,7 +142,7 @@ namespace GameLib
             km.AddValue("point", new ErlString(point));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -169,7 +169,7 @@ namespace GameLib
                 {
                     callBack(tileResData);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void GetMapResSimpleInfo(string points,CallBack<List<MapTileData>> callBack, int type = 0)
@@ -185,7 +185,7 @@ namespace GameLib
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage tempERL0 = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -227,7 +227,7 @@ namespace GameLib
                 {
                     callBack(backList);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace GameLib
             km.AddValue("o_uids", new ErlString(o_uids));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -285,7 +285,7 @@ namespace GameLib
                 {
                     callBack();
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -296,7 +296,7 @@ namespace GameLib
             ErlKVMessage km = new ErlKVMessage("/game/point_port/get_collect_point");
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -306,7 +306,7 @@ namespace GameLib
                 {
                     callBack();
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace GameLib
 
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -336,7 +336,7 @@ namespace GameLib
                     callBack(erKM.GetValue("msg"));
                 }
 
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -349,7 +349,7 @@ namespace GameLib
             km.AddValue("point", new ErlString(point));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -360,7 +360,7 @@ namespace GameLib
                 {
                     callBack(erKM.GetValue("msg"));
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
 
@@ -374,7 +374,7 @@ namespace GameLib
 
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -383,7 +383,7 @@ namespace GameLib
                 {
                     callBack(erKM);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -400,7 +400,7 @@ namespace GameLib
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage erKM = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     ErlType erarr = erKM.GetValue("msg") as ErlType;
                     // When the server reports garray_error, the local formation is reloaded from
@@ -415,7 +415,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -431,7 +431,7 @@ namespace GameLib
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage erKM = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     ErlType erarr = erKM.GetValue("msg") as ErlType;
                     if (erarr.GetValueString().Equals("garray_error"))
@@ -444,7 +444,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
         
         /// <summary>
@@ -462,7 +462,7 @@ namespace GameLib
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage erKM = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     ErlType erarr = erKM.GetValue("msg") as ErlType;
                     if (erarr.GetValueString().Equals("garray_error"))
@@ -475,7 +475,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -491,7 +491,7 @@ namespace GameLib
             km.AddValue("type", new ErlInt(!isUseRmb ? 0 : 1));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -500,7 +500,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -513,7 +513,7 @@ namespace GameLib
 
             Access(km,delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -523,7 +523,7 @@ namespace GameLib
                 {
                     callBack(erarr);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         #region 驻兵
@@ -540,7 +540,7 @@ namespace GameLib
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage erKM = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     ErlType erarr = erKM.GetValue("msg") as ErlType;
                     if (erarr.GetValueString().Equals("garray_error"))
@@ -553,7 +553,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -569,7 +569,7 @@ namespace GameLib
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage erKM = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     ErlType erarr = erKM.GetValue("msg") as ErlType;
                     if (erarr.GetValueString().Equals("garray_error"))
@@ -582,7 +582,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
         #endregion 驻兵
         #region 采集
@@ -596,7 +596,7 @@ namespace GameLib
             km.AddValue("point_uid", new ErlString((point)));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -605,7 +605,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -617,7 +617,7 @@ namespace GameLib
             km.AddValue("gid", new ErlInt(armyId));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -626,7 +626,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
         #endregion 采集
 
@@ -644,7 +644,7 @@ namespace GameLib
             km.AddValue("speed_up_type", new ErlInt(isTeam ? 2 : 1));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -653,7 +653,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -670,7 +670,7 @@ namespace GameLib
             km.AddValue("point_uid", new ErlString((uid)));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -679,7 +679,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, (isMy ? NetDef.SendType.Track : NetDef.SendType.HandlerNow));
+            }, (isMy ? NetDef.SendType.NORMAL : NetDef.SendType.NORMAL));
         }
 
         /// <summary>
@@ -692,7 +692,7 @@ namespace GameLib
             km.AddValue("point_uid", new ErlString(point));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -701,7 +701,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -713,7 +713,7 @@ namespace GameLib
             km.AddValue("point_uid", new ErlString((point)));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -722,7 +722,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.HandlerNow);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -958,7 +958,7 @@ namespace GameLib
             km.AddValue("point", new ErlString((MapModel.Instance.DummyMonsterInt.ToString())));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     if (_callBack != null)
                     {
@@ -992,7 +992,7 @@ namespace GameLib
                 {
                     _callBack(true);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
         #region 城池
         /// <summary>
@@ -1005,7 +1005,7 @@ namespace GameLib
             km.AddValue("point_uid", new ErlString(pos));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1016,7 +1016,7 @@ namespace GameLib
                 {
                     callBack(erarr);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -1034,7 +1034,7 @@ namespace GameLib
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage erKM = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     ErlType erarr = erKM.GetValue("msg") as ErlType;
                     if (erarr.GetValueString().Equals("garray_error"))
@@ -1047,7 +1047,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -1061,7 +1061,7 @@ namespace GameLib
             Access(km, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage erKM = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     ErlType erarr = erKM.GetValue("msg") as ErlType;
                     if (erarr.GetValueString().Equals("garray_error"))
@@ -1074,7 +1074,7 @@ namespace GameLib
                 {
                     _call();
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -1086,7 +1086,7 @@ namespace GameLib
             km.AddValue("town_sid", new ErlString(citysid.ToString()));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1095,7 +1095,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.HandlerNow);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -1108,7 +1108,7 @@ namespace GameLib
             km.AddValue("point_uid", new ErlString((pos)));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1117,7 +1117,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void MapCityBePlunderListener()
@@ -1175,7 +1175,7 @@ namespace GameLib
 
             Access(km, (c, obj, state) =>
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1196,7 +1196,7 @@ namespace GameLib
                 {
                     callBack((int)uv.x, (int)uv.y);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -1236,7 +1236,7 @@ namespace GameLib
             km.AddValue("uid", new ErlString(_uid));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1247,7 +1247,7 @@ namespace GameLib
                 {
                     callBack(pos);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -1260,7 +1260,7 @@ namespace GameLib
             km.AddValue("role_uid", new ErlString((uid)));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1270,7 +1270,7 @@ namespace GameLib
                 {
                     callBack(msg);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -1760,7 +1760,7 @@ namespace GameLib
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage erKM = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     ErlType erarr = erKM.GetValue("msg") as ErlType;
                     if (erarr.GetValueString().Equals("garray_error"))
@@ -1773,7 +1773,7 @@ namespace GameLib
                 {
                     callBack(null);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -1792,7 +1792,7 @@ namespace GameLib
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage erKM = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1856,7 +1856,7 @@ namespace GameLib
                     callBack(unLockID);
                 }
                 
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -1879,7 +1879,7 @@ namespace GameLib
             km.AddValue("flag", new ErlInt(startindex>1?0:1));
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1903,7 +1903,7 @@ namespace GameLib
                 {
                     callBack(eventDataList, playernearState, earsList,earcostList);
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         /// <summary>
@@ -2016,7 +2016,7 @@ namespace GameLib
             ErlKVMessage km = new ErlKVMessage("/game/get_look_time");
             Access(km, delegate(Connect c, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != NetDef.ReceiveFunState.Ok)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -2027,7 +2027,7 @@ namespace GameLib
                 {
                     callBack();
                 }
-            }, NetDef.SendType.Track);
+            }, NetDef.SendType.NORMAL);
         }
 
         #endregion

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HonorCore.Net.NetDef;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore.Net;
@@ -89,7 +88,7 @@ namespace GameLib
             kv.AddValue("type", new ErlInt((int)_AskType));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -100,7 +99,7 @@ namespace GameLib
                 {
                     _CallBack(msg);
                 }
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
@@ -114,7 +113,7 @@ namespace GameLib
             kv.AddValue("asid", new ErlInt((int)_StateID));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -128,7 +127,7 @@ namespace GameLib
                 {
                     _CallBack(haveRewared, haveProcess);
                 }
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
@@ -145,7 +144,7 @@ namespace GameLib
             kv.AddValue("csid", new ErlInt((int)donateSid));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -157,7 +156,7 @@ namespace GameLib
                 {
                     _CallBack(msg);
                 }
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
 
         public void MapTownUpgrade(long tsid, string costRes, CallBack onComplete)
@@ -167,7 +166,7 @@ namespace GameLib
             kv.AddValue("consume", new ErlString(costRes));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -179,7 +178,7 @@ namespace GameLib
                 {
                     onComplete();
                 }
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
@@ -199,7 +198,7 @@ namespace GameLib
             kv.AddValue("town_sid", new ErlString(townsSidStr));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -209,7 +208,7 @@ namespace GameLib
                 {
                     _CallBack(msg);
                 }
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
