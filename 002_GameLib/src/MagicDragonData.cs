@@ -392,7 +392,6 @@ namespace GameLib
         public AttributeClass GetMagicDragonTalentAttribute()
         {
             AttributeClass attribute = new AttributeClass();
-            // GetTalent ignores its argument and uses the current star.
             MagicDragonTalentEffectConfig talentConfig = GetTalent(star);
             long attrID = talentConfig.AttributeID;
             MagicDragonAllAttributeConfig attributeConfig = ConfigManager.Instance.GetConfigFromDic<MagicDragonAllAttributeConfig>(attrID);
@@ -444,8 +443,7 @@ namespace GameLib
         /// <returns></returns>
         public MagicDragonTalentEffectConfig GetTalent(int starLv)
         {
-            // Uses the field star, not starLv.
-            return MagicDragonStarModel.Instance.GetTalentByStar(StarCongfig,star);
+            return MagicDragonStarModel.Instance.GetTalentByStar(StarCongfig,starLv);
         }
         /// <summary>
         /// 是否满星

@@ -1,10 +1,11 @@
 namespace GameLib
 {
 	/// <summary>
-	/// State of a magic dragon as the server sends it.
+	/// MagicDragonData.state: the index of the formation the dragon is in, Leave (0) when it is
+	/// in none. A dragon out of every formation gives no battle bonuses.
 	/// </summary>
 	public enum MagicDragonState
 	{
-		Leave = 1,
+		Leave = 0,
 	}
 }

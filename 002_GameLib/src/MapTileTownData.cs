@@ -1173,7 +1173,7 @@ namespace GameLib
                     data.nowGetAwardList = awardList;
                     if (_call != null)
                     {
-                        string msg = Lang.get("MapTownTeamPatrol_Desc_3", MapPatrolData.GetExplore(formationId, this));
+                        string msg = Lang.get("MapTownTeamPatrol_Desc_3", data.GetAwardInHeroCardExpPool());
                         _call(msg);
                     }
                 });
