@@ -182,7 +182,7 @@ namespace GameLib
             // Cost display has three states: a positive amount shows icon and number, red when the
             // player can't afford it; zero with a cost type shows "Free"; no cost type shows
             // neither.
-            if (m_curInfo.m_nCostType != ResType.None && m_curInfo.m_nCostNum > 0)
+            if (m_curInfo.m_nCostType != ResType.Null && m_curInfo.m_nCostNum > 0)
             {
                 m_txtSureFree.gameObject.SetActive(false);
                 m_objSureCost.SetActive(true);
@@ -190,7 +190,7 @@ namespace GameLib
                 m_txtSureCost.text = m_curInfo.m_nCostNum.ToString();
                 m_txtSureCost.color = PlayerModel.Inst.CheckCoinEnough(m_curInfo.m_nCostType, (int)m_curInfo.m_nCostNum) ? ColorTools.Color_White : ColorTools.red;
             }
-            else if (m_curInfo.m_nCostType != ResType.None && m_curInfo.m_nCostNum == 0)
+            else if (m_curInfo.m_nCostType != ResType.Null && m_curInfo.m_nCostNum == 0)
             {
                 m_txtSureFree.gameObject.SetActive(true);
                 m_objSureCost.SetActive(false);
