@@ -369,7 +369,7 @@ namespace GameLib
         /// 关闭窗口
         public void CloseWindow()
         {
-            ShowWindowManager.Instance.CloseUI(eWindowType.MagicDragonCrystalWindow);
+            ShowWindowManager.Instance.CloseUI(Def.eWindowType.MagicDragonCrystalWindow);
         }
         protected override void OnDestroy()
         {

@@ -23,7 +23,7 @@ namespace GameLib
         /// <summary>
         /// 道具产出消耗
         /// </summary>
-        public readonly ShopType productionCave;
+        public readonly Def.ShopType productionCave;
         /// <summary>
         /// 搜索图片路径
         /// </summary>

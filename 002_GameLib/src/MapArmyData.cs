@@ -861,7 +861,7 @@ namespace GameLib
             }
             else
             {
-                ResConfig config = TileMapData.GetResConfig((int)endPosInfo);
+                MapResourseConfig config = TileMapData.GetResConfig((int)endPosInfo);
                 int baseSpeed = (int)config.output[1];
 
                 callback.Invoke(this.CalcCollectCount(speedtime, baseSpeed));
@@ -895,14 +895,14 @@ namespace GameLib
                     return 0;
                 }
 
-                ResConfig config = TileMapData.GetResConfig((int)endPosInfo);
+                MapResourseConfig config = TileMapData.GetResConfig((int)endPosInfo);
                 int baseSpeed = (int)config.output[1];
 
                 return this.CalcCollectCount(spendtime, baseSpeed);
             }
             else
             {
-                ResConfig config = TileMapData.GetResConfig((int)endPosInfo);
+                MapResourseConfig config = TileMapData.GetResConfig((int)endPosInfo);
                 int baseSpeed = (int)config.output[1];
 
                 return this.CalcCollectCount(spendtime, baseSpeed);
@@ -1050,7 +1050,7 @@ namespace GameLib
                                         // A team that is no longer waiting cannot be left. The
                                         // prompt text depends on whether the player is the
                                         // captain.
-                                        if (info.State != EMT_TEAM_STATE.ETS_WAIT)
+                                        if (info.State != TeamState.JiJieZhong)
                                         {
                                             PopViewManager.Instance.ShowFloatView(Lang.get((info.IsCaptain ? "Team_56" : "Team_73")));
                                         }

@@ -496,7 +496,7 @@ namespace GameLib
 			});
 
 
-			btn2.SetGray(unlockLv == -1 || needLv < unlockLv || SociatySystemModel.Inst.MySelf.Position!= PositionType.POSITION_CONSUL ||(currBuildingData.currBuildNum >= currBuildingData.GetBuildMaxNum()) ||
+			btn2.SetGray(unlockLv == -1 || needLv < unlockLv || SociatySystemModel.Inst.MySelf.Position!= SociatyPositionType.President ||(currBuildingData.currBuildNum >= currBuildingData.GetBuildMaxNum()) ||
 				(currBuildingData.currBuildNum >= currBuildingData.GetCanBuildNum()));
 
 			// Hidden for positions numbered above 7; shown but grayed for anyone who is not the

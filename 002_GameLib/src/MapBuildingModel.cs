@@ -6,7 +6,7 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Time;
 using UnityEngine;
-using TownBuildingType = Def.TownBuildingType;
+using TownBuildingType = GameLib.Def.TownBuildingType;
 
 namespace GameLib
 {

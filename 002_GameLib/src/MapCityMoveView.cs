@@ -134,7 +134,7 @@ namespace GameLib
             if (uiManager.IsNotchScreen)
             {
                 uiscale /= 0.965f;
-                var Canvas = uiManager.transform.Find("AorUICanvas#").GetComponent<Canvas>();
+                var Canvas = uiManager.transform.Find("AorUICanvas#").GetComponent<UnityEngine.Canvas>();
                 Rect rect = Canvas.pixelRect;
                 amendX = (rect.width - uiManager.Stage.sizeDelta.x * uiManager.StageScale.x) * 0.5f ;
                 amendY = 0.0175f * rect.height;

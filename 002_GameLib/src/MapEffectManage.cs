@@ -2602,7 +2602,7 @@ namespace GameLib
                     {
                         // Only towers with a level other than zero, in the normal service state,
                         // can fire.
-                        if (townBuildings.BuildingEffectType != MapBuildingEffectType.Tower || townBuildings.Lv == 0 || townBuildings.BuildingServceState != MapBuildingServceState.normal)
+                        if (townBuildings.BuildingEffectType != MapBuildingEffectType.Tower || townBuildings.Lv == 0 || townBuildings.BuildingServceState != MapBuildingState.Idle)
                         {
                             continue;
                         }

@@ -699,7 +699,7 @@ public void GetArmyDestinationInfo(MapArmyData _ArmyData,CallBack<string> _callb
 
 public List<PlayerMapFunc> GetTileFuncList(TileMapData45R _dataTile, int u, int v)
 {
-    byte spriteId = _dataTile.spriteId;
+    int spriteId = _dataTile.spriteId;
       // A town tile is swapped for the stored tile data at u, v before its MapTileData is fetched.
       if(TileMapData.IsMapTown(spriteId))
         _dataTile = MapModel.Instance.FindTileMapData(u, v);
@@ -974,7 +974,7 @@ private void HideFuncMenu(FuncMenuController menu, bool needResetLast,bool showA
     }
 }
 
-public void HideFuncMenu(bool needResetLast, bool showAnimation = true)
+public void HideFuncMenu(bool needResetLast = true, bool showAnimation = true)
 {
     // With nothing selected this returns early, so neither menu is hidden nor are the info windows
     // closed.

@@ -59,7 +59,7 @@ namespace GameLib
 
         void WorldBtnHandle()
         {
-            ShowWindowManager.Instance.OpenUI(eWindowType.MapWorldWindow, ELoadType.UnTemp);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapWorldWindow, ELoadType.UnTemp);
         }
 
         void SetBtnState()

@@ -1382,7 +1382,7 @@ namespace GameLib
 			MSGQueueItemData queueItemData = MSGQuequeManager.Inst.GetMSGQueue (formationSid, MSGQueueType.Formation);
 			if (queueItemData != null) {
 				MapArmyData _ArmyData =  (MapArmyData)queueItemData.Arg;
-				MapResourseConfig resconfig = TileMapData.GetResConfig(_ArmyData.endPosInfo);
+				MapResourseConfig resconfig = TileMapData.GetResConfig((int)_ArmyData.endPosInfo);
 
 				_ArmyData.CalcNowCollectCount (queueItemData.SpendTime, delegate(int num) {
 					string endPos = _ArmyData.endPosInt.ToString();
@@ -1438,7 +1438,7 @@ namespace GameLib
 			MSGQueueItemData queueItemData = MSGQuequeManager.Inst.GetMSGQueue (formationId, MSGQueueType.Formation);
 			if (queueItemData != null) {
 				MapArmyData _ArmyData =  (MapArmyData)queueItemData.Arg;
-				MapResourseConfig resconfig = TileMapData.GetResConfig(_ArmyData.endPosInfo);
+				MapResourseConfig resconfig = TileMapData.GetResConfig((int)_ArmyData.endPosInfo);
 
 				return Lang.get("Map_Recall_Tip_2", 
 					Lang.get(((ResType)(int)resconfig.output[0]).ToString()),
@@ -1462,7 +1462,7 @@ namespace GameLib
 					PopViewManager.Instance.ShowFloatView("Map_Recall_Tip_7",0.5f);
 					return;
 				}
-				MapResourseConfig resconfig = TileMapData.GetResConfig(_ArmyData.endPosInfo);
+				MapResourseConfig resconfig = TileMapData.GetResConfig((int)_ArmyData.endPosInfo);
 				int num = _ArmyData.GetNowCollectCount (queueItemData.SpendTime);
 				string endPos = _ArmyData.originalEndPosInt.ToString();
 				PopViewManager.Instance.ShowConfirmView (Lang.get ("Map_Recall_Tip_3"), "", "", delegate(object[] objs) {
@@ -1505,7 +1505,7 @@ namespace GameLib
 			MSGQueueItemData queueItemData = MSGQuequeManager.Inst.GetMSGQueue (formationSid, MSGQueueType.Formation);
 			if (queueItemData != null) {
 				MapArmyData _ArmyData =  (MapArmyData)queueItemData.Arg;
-				MapResourseConfig resconfig = TileMapData.GetResConfig(_ArmyData.endPosInfo);
+				MapResourseConfig resconfig = TileMapData.GetResConfig((int)_ArmyData.endPosInfo);
 				int num = _ArmyData.GetNowCollectCount (queueItemData.SpendTime);
 				string endPos = _ArmyData.endPosInt.ToString();
 				PopViewManager.Instance.ShowConfirmView (Lang.get ("Map_Recall_Tip_3"), "", "", delegate(object[] objs) {
@@ -1538,7 +1538,7 @@ namespace GameLib
 			MSGQueueItemData queueItemData = MSGQuequeManager.Inst.GetMSGQueue (formationSid, MSGQueueType.Formation);
 			if (queueItemData != null) {
 				MapArmyData _ArmyData =  (MapArmyData)queueItemData.Arg;
-				MapResourseConfig resconfig = TileMapData.GetResConfig(_ArmyData.endPosInfo);
+				MapResourseConfig resconfig = TileMapData.GetResConfig((int)_ArmyData.endPosInfo);
 				int num = _ArmyData.GetNowCollectCount (queueItemData.SpendTime);
 				string endPos = _ArmyData.endPosInt.ToString();
 				PopViewManager.Instance.ShowConfirmView (Lang.get ("Map_Recall_Tip_3"), "", "", delegate(object[] objs) {

@@ -37,7 +37,7 @@ namespace GameLib
              {
                  // Centred on the current tile. Initialization must have set mapView before any
                  // click.
-                 ShowWindowManager.Instance.OpenUI(eWindowType.DetailMiniMapWindow, ELoadType.UnTemp, new Vector2(mapView.logicIndexU, mapView.logicIndexV));
+                 ShowWindowManager.Instance.OpenUI(Def.eWindowType.DetailMiniMapWindow, ELoadType.UnTemp, new Vector2(mapView.logicIndexU, mapView.logicIndexV));
             });
 
         }

@@ -866,7 +866,7 @@ namespace GameLib
                         return false ;
                     }
                     MapBuildingModel.Instance.EnterSocArmamentAtk(this);
-                    MapFuncMenuManage.Inst.HideFuncMenu(isResetMarch: true);
+                    MapFuncMenuManage.Inst.HideFuncMenu(needResetLast: true);
                     break;
                 default:
                     break;

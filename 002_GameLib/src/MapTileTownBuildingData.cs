@@ -297,14 +297,14 @@ namespace GameLib
 			case PlayerMapFunc.Repair_MapBuilding:
 				// Both repair and rebuild open the same info window, and only after the map-button
 				// checks pass, which leave out cost and queue.
-				if (base.TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Repair, isShowErrorView: true, isMapFuncBtn: true))
+				if (TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Repair, isShowErrorView: true, isMapFuncBtn: true))
 				{
 					ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapTownBuildingInfoWindow, ELoadType.Initiative, mapView, ParenTileTownData, TownBuildingType, BuildingIndex);
 					return true;
 				}
 				break;
 			case PlayerMapFunc.Rebuild_MapBuilding:
-				if (base.TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Rebuild, isShowErrorView: true, isMapFuncBtn: true))
+				if (TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Rebuild, isShowErrorView: true, isMapFuncBtn: true))
 				{
 					ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapTownBuildingInfoWindow, ELoadType.Initiative, mapView, ParenTileTownData, TownBuildingType, BuildingIndex);
 					return true;

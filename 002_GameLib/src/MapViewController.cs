@@ -1087,7 +1087,7 @@ namespace GameLib
             }
             else
             {
-                if (townData.NowTowerState != TowerState.Idle)
+                if (townData.NowTowerState != CityTowerDamageState.Normal)
                 {
                     MapEffectManage.Inst.CreateInjured(_data, type, townData.NowTowerState);
                 }
@@ -1922,6 +1922,16 @@ namespace GameLib
         {
             MapArmyData _army = arr[0] as MapArmyData;
             MapEffectManage.Inst.OnClickArmy(_army);
+        }
+
+        public static void MoveCity()
+        {
+            MoveCity(0, 0, true);
+        }
+
+        public static void MoveCity(int u, int v)
+        {
+            MoveCity(u, v, false);
         }
 
         /// <summary>

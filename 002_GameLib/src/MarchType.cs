@@ -1,12 +1,12 @@
 namespace GameLib
 {
 	/// <summary>
-	/// How a march moves. Common is the default.
+	/// How a march moves. No kind has the value 0.
 	/// </summary>
 	public enum MarchType
 	{
-		Common = 0,
-		JiJie,
-		LiaoDuan,
+		Common = 1,
+		JiJie = 2,
+		LiaoDuan = 3,
 	}
 }

@@ -145,12 +145,12 @@ namespace GameLib
                 for (int i = 0; i < _mapBuildingData.Count; i++)
                 {
                     _mapBuildingData[i].ServerLv = newLv;
-                    if (item.Key != TownBuildingType.Storage)
+                    if (item.Key != Def.TownBuildingType.Storage)
                     {
                         _mapBuildingData[i].CurServerHP = _mapBuildingData[i].GetDefaultHpByLv(newLv);
                         switch (item.Key)
                         {
-                            case TownBuildingType.BowTower:
+                            case Def.TownBuildingType.BowTower:
                                 _mapBuildingData[i].BuildingServceState = MapBuildingState.Idle;
                                 _mapBuildingData[i].BuildingStateNeedTime = 0;
                                 break;
@@ -416,11 +416,11 @@ namespace GameLib
                 {
                     switch (config.TownBuildingType)
                     {
-                        case TownBuildingType.CityDefence:
+                        case Def.TownBuildingType.CityDefence:
                             // Two placeholder entries; they are not used for positions.
                             _townBoildingListDic.Add(config, new List<int>(){int.MaxValue,int.MaxValue });//实际不参与计算
                             break;
-                        case TownBuildingType.Storage:
+                        case Def.TownBuildingType.Storage:
                             _townBoildingListDic.Add(config, new List<int>(){int.MaxValue});//实际不参与计算
                             break;
                     }
