@@ -577,7 +577,7 @@ namespace GameLib
         public void PlayAnimation_2()
         {
             if (modelView != null)
-                modelView.CrossFadeAnim("stand", 0);
+                modelView.CrossFadeAnim("stand", 0, WrapMode.Default);
             if (mRotate != null)
             {
                 mRotate.gameObject.SetActive(true);

@@ -1689,7 +1689,7 @@ namespace GameLib
                 case BuildingLocateType.Rewind:
                     mUpgradeViewIsShow = false;
                     RefreshBuildingUpgrade();
-                    sceneView.MapCameraFCPAndFOVPlayBack();
+                    sceneView.MapCameraFCPAndFOVPlayBack(Vector3.zero);
                     break;
                 case BuildingLocateType.MainRoadMiddle:
                     mUpgradeViewIsShow = false;

@@ -55,7 +55,7 @@ namespace GameLib
 				// the map. For any other state, only this tile is redrawn.
 				if (BuildingServceState == MapBuildingState.Destorying)
 				{
-					MapTileData item = MapTileData.CreateData(u, v);
+					MapTileData item = MapTileData.CreateData(MapModel.Instance.FindTileMapData(u, v));
 					MapModel.Instance.UpdateTileDataMap(item);
 					List<MapTileData> list = new List<MapTileData>();
 					list.Add(item);
