@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using HonorCore;
 using HonorCore.Config;
-using HonorCore.Misc.OperatorUtils;
 using UnityEngine;
 
 namespace BattleSystem
@@ -102,7 +101,39 @@ namespace BattleSystem
         /// <summary>
         /// 引用的基础 Config对象
         /// </summary>
-        private List<Config> _configRef;
+        private List<Config> _configRef = new List<Config>();
+
+        public BattleBehaviorConfig()
+        {
+        }
+
+        /// <summary>
+        /// A private copy for effect-driven changes (isCopy is set): the lists that changes edit
+        /// (Times, BattleSkills, ConfigRef) are new lists; everything else is shared.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public BattleBehaviorConfig(BattleBehaviorConfig config)
+        {
+            id = config.id;
+            BehaviorAnim = config.BehaviorAnim;
+            EffectTimes = config.EffectTimes;
+            EffectPoints = config.EffectPoints;
+            BehaviorEffect = config.BehaviorEffect;
+            Duration = config.Duration;
+            firstCd = config.firstCd;
+            Cd = config.Cd;
+            AudioId = config.AudioId;
+            AudioDelayTime = config.AudioDelayTime;
+            Times = config.Times == null ? new List<double>() : new List<double>(config.Times);
+            BattleSkills = config.BattleSkills == null ? new List<BattleSkillConfig>() : new List<BattleSkillConfig>(config.BattleSkills);
+            SkillAudios = config.SkillAudios;
+            loongSkill = config.loongSkill;
+            SkillType = config.SkillType;
+            RageCost = config.RageCost;
+            ch = config.ch;
+            _configRef = config._configRef == null ? new List<Config>() : new List<Config>(config._configRef);
+            isCopy = true;
+        }
 
         /// <summary>
         /// Builds a fresh runtime behaviour from this config. Arrays and lists are handed over as
@@ -346,11 +377,11 @@ namespace BattleSystem
                                 object changeValue = ConfigManager.ParseConfigField(newEffect, pValues[i],
                                     oldValue.GetType(), ep.VaryingExtension);
 
-                                object _operator = Enum.Parse(typeof(OperatorCode), oprators[i]);
+                                object _operator = Enum.Parse(typeof(HonorCore.Misc.OperatorUtils.OperatorCode), oprators[i]);
 
-                                if (_operator is OperatorCode)
+                                if (_operator is HonorCore.Misc.OperatorUtils.OperatorCode)
                                 {
-                                    object nValue = ConfigUtils.ConfigOperator(oldValue, changeValue, (OperatorCode) _operator);
+                                    object nValue = ConfigUtils.ConfigOperator(oldValue, changeValue, (HonorCore.Misc.OperatorUtils.OperatorCode) _operator);
 
                                     ConfigUtils.SetConfigValue(newEffect, pNames[i], nValue);
                                 }
@@ -474,11 +505,11 @@ namespace BattleSystem
                             object changeValue = ConfigManager.ParseConfigField(newSkill, pNames[i],
                                 oldValue.GetType(), sp.VaryingExtension);
 
-                            object _operator = Enum.Parse(typeof(OperatorCode), oprators[i]);
+                            object _operator = Enum.Parse(typeof(HonorCore.Misc.OperatorUtils.OperatorCode), oprators[i]);
 
-                            if (_operator is OperatorCode)
+                            if (_operator is HonorCore.Misc.OperatorUtils.OperatorCode)
                             {
-                                object nValue = ConfigUtils.ConfigOperator(oldValue, changeValue, (OperatorCode) _operator);
+                                object nValue = ConfigUtils.ConfigOperator(oldValue, changeValue, (HonorCore.Misc.OperatorUtils.OperatorCode) _operator);
 
                                 ConfigUtils.SetConfigValue(newSkill, pValues[i], nValue);
                             }

@@ -54,7 +54,7 @@ namespace BattleSystem
         public double triggerInterval;
         protected List<List<IActionEvent>> bulletSkills;
 
-        protected HashSet<ulong> hitChecker;
+        protected HashSet<ulong> hitChecker = new HashSet<ulong>();
         protected double lastTriggerPassed;
 
         public double timeOut;
@@ -62,6 +62,18 @@ namespace BattleSystem
 
         public BattleBehavior behavior;
         
+        /// <summary>
+        /// One skill list per bullet event (Hit, Trigger, End).
+        /// </summary>
+        protected Bullet()
+        {
+            bulletSkills = new List<List<IActionEvent>>();
+            for (int i = 0; i < (int)EBulletEvent.Count; i++)
+            {
+                bulletSkills.Add(new List<IActionEvent>());
+            }
+        }
+
         public override void OnDummyRoleStart()
         {
             hitCount = 0;
@@ -159,7 +171,7 @@ namespace BattleSystem
             }
             // Time advances by a fixed frame step rather than real time, so bullets behave the
             // same at any frame rate.
-            timePassed += BattleManager.BATTLE_FRAME_TIME;
+            timePassed += BattleDefine.FRAME_DELTA;
             if (timePassed > timeOut)
             {
                 // With this flag and a nonzero limit, a bullet that has reached its hit count
@@ -243,7 +255,7 @@ namespace BattleSystem
         #region Data
 
         public BulletConfig Config { get; private set; }
-        private List<BattleRole> targetCache;
+        private List<BattleRole> targetCache = new List<BattleRole>();
         public void SetConfig(BulletConfig config)
         {
             Config = config;

@@ -1,4 +1,3 @@
-using HonorCore.Log;
 using UnityEngine;
 
 namespace BattleSystem
@@ -30,7 +29,7 @@ namespace BattleSystem
         {
             base.OnStart(target);
 
-            if (target.Data.battleRoleType == EBattleRoleType.Hero)
+            if (target.Data.battleRoleType == EBattleRoleType.Chief)
             {
                 // Scales each value by troop count: 5 with 3 troops becomes 15. Starting twice
                 // multiplies again, to 45.

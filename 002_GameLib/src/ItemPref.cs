@@ -11,11 +11,9 @@ using UnityEngine.EventSystems;
 using HonorCore.Config;
 using HonorFore.App;
 using HonorFore.Asset;
-using Def;
 using UnityEngine.UI;
 using HonorCore;
 using HonorBcd.BattleMsg.MessageComponent;
-using BriefTextPic;
 using HonorBcd.Trigger;
 using DG.Tweening;
 
@@ -1291,7 +1289,7 @@ namespace GameLib
             }
             // The lowest quality uses the plain gray name under nameBG. Every other quality hides
             // nameBG and uses the colored text set.
-            if (quality == ItemQuality.QUALITY_LOW)
+            if (quality == ItemQuality.gray)
             {
                 if (nameBg != null)
                 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Def;
 using System.Collections.Generic;
 
 using HonorFore.GUI.AorUI.layout;
@@ -370,7 +369,7 @@ namespace GameLib
         /// 关闭窗口
         public void CloseWindow()
         {
-            ShowWindowManager.Instance.CloseUI(eWindowType.MagicDragonCrystalWindow);
+            ShowWindowManager.Instance.CloseUI(Def.eWindowType.MagicDragonCrystalWindow);
         }
         protected override void OnDestroy()
         {

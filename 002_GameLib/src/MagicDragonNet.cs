@@ -1,17 +1,11 @@
 using System.Collections.Generic;
-using Battle;
 using HonorBcd.Def;
 using HonorCore.AssetMgr;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorCore.Net.NetDef;
-using HonorData.Define;
-using HonorDataModel;
 using HonorFore;
 using HonorFore.App;
-using RoleData;
-using Series;
 using UnityEngine;
 
 namespace GameLib
@@ -53,7 +47,7 @@ namespace GameLib
                 {
                     callBack.Invoke(type1);
                 }
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
@@ -84,7 +78,7 @@ namespace GameLib
                 {
                     callBack.Invoke(array);
                 }
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
@@ -113,7 +107,7 @@ namespace GameLib
                 }
 
                 AppMain.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
@@ -138,7 +132,7 @@ namespace GameLib
                 ResourceUtils.RefreshResource(array.Value[1] as ErlArray);
 
                 callBack?.Invoke();
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
         }
 
 
@@ -171,7 +165,7 @@ namespace GameLib
             {
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ReadOpenLockMagicDragion(msg, call);
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
         }
 
 
@@ -257,7 +251,7 @@ namespace GameLib
                     call.Invoke();
                 }
 
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
 
 
         }
@@ -276,7 +270,7 @@ namespace GameLib
                 ErlKVMessage msg = obj as ErlKVMessage;
                 call.Invoke();
 
-            }, SendType.COLLECTION_PRIORITY);
+            }, NetDef.SendType.Queue);
         }
     }
 

@@ -83,7 +83,7 @@ namespace GameLib
 					KeyValuePair<int, MapTileTownBuildingData> current = enumerator.Current;
 					// Both checks go through the override below, so a Repairing or Rebuilding
 					// entry whose time has run out already counts as free.
-					if (current.Value.GetCurBuildingState() != MapBuildingState.Normal && current.Value.GetCurBuildingState() != MapBuildingState.Destroyed)
+					if (current.Value.GetCurBuildingState() != MapBuildingState.Idle && current.Value.GetCurBuildingState() != MapBuildingState.Destroyed)
 					{
 						return false;
 					}
@@ -297,14 +297,14 @@ namespace GameLib
 			case PlayerMapFunc.Repair_MapBuilding:
 				// Both repair and rebuild open the same info window, and only after the map-button
 				// checks pass, which leave out cost and queue.
-				if (base.TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Repair, isShowErrorView: true, isMapFuncBtn: true))
+				if (TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Repair, isShowErrorView: true, isMapFuncBtn: true))
 				{
 					ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapTownBuildingInfoWindow, ELoadType.Initiative, mapView, ParenTileTownData, TownBuildingType, BuildingIndex);
 					return true;
 				}
 				break;
 			case PlayerMapFunc.Rebuild_MapBuilding:
-				if (base.TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Rebuild, isShowErrorView: true, isMapFuncBtn: true))
+				if (TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Rebuild, isShowErrorView: true, isMapFuncBtn: true))
 				{
 					ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapTownBuildingInfoWindow, ELoadType.Initiative, mapView, ParenTileTownData, TownBuildingType, BuildingIndex);
 					return true;
@@ -382,7 +382,7 @@ namespace GameLib
 			{
 				if (BuildingServceStateStartTime + BuildingStateNeedTime < TimeKit.GetSecondTime())
 				{
-					curBuildingState = ((GetCurrentHP() > 0) ? MapBuildingState.Normal : MapBuildingState.Destroyed);
+					curBuildingState = ((GetCurrentHP() > 0) ? MapBuildingState.Idle : MapBuildingState.Destroyed);
 				}
 			}
 			return curBuildingState;
