@@ -17,7 +17,7 @@ namespace BattleSystem
         public float[] effectTimes;
         public string[] behaviorEffect;
         public EffectPosType[] EffectPoints;
-        public bool enable;
+        public bool enable = true;
 
         public string[] armyEffect;
         public float[] armyDelayTime;
@@ -104,13 +104,13 @@ namespace BattleSystem
 
         public override bool Check(BattleRole role)
         {
-            // Any role whose status includes flag 8192 cannot use this behavior.
-            if (role.StatusCheck(8192u))
-            {
-                return false;
-            }
-            // The behavior registered as the plain attack is never selected through this check.
+            // The behavior registered as the plain attack is not stopped by the silence flag.
             if (role.behaviors.ContainsKey(EBehaviorType.Attack) && this == role.behaviors[EBehaviorType.Attack])
+            {
+                return enable;
+            }
+            // Any role whose status includes flag 8192 (silence) cannot use this behavior.
+            if (role.StatusCheck(8192u))
             {
                 return false;
             }

@@ -53,7 +53,7 @@ namespace BattleSystem
 		{
 			CONFUSESTATUS = (uint)ERoleStatus.Confuse;
 			NORAGE = (uint)ERoleStatus.NoAddRage;
-			CONTROLLERSTATUS = (uint)(ERoleStatus.Stun | ERoleStatus.Freeze | ERoleStatus.Fear | ERoleStatus.Confuse | ERoleStatus.NoBehavior);
+			CONTROLLERSTATUS = (uint)(ERoleStatus.Stun | ERoleStatus.Freeze | ERoleStatus.Fear | ERoleStatus.Confuse | ERoleStatus.Silence);
 			_replaceEffectConfigs = new Dictionary<long, BattleEffectConfig>();
 			InitCommBehaviors();
 		}

@@ -26,7 +26,7 @@ namespace BattleSystem
         public bool isCanRepell=false;
 
         //扩大或脆弱
-        public double damageFactor;
+        public double damageFactor = 1;
 
 
 

@@ -8,6 +8,6 @@ namespace BattleSystem
     [Flags]
     public enum EC2SBattleEffect : uint
     {
-        ShieldCalc = 1u << 30,  // 护盾: damage goes through the shield calculation
+        ShieldCalc = 1u << 14,  // 护盾: damage goes through the shield calculation (BattleUtils.ApplyShield)
     }
 }

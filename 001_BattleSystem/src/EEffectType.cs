@@ -9,8 +9,8 @@ namespace BattleSystem
     public enum EEffectType : uint
     {
         Cantaloupe = 1 << 0,    // 强化(战法)
-        Gain1 = 1 << 1,         // 增益
-        Gain2 = 1 << 2,         // 增益
+        Gain1 = 1 << 5,         // 增益
+        Gain2 = 1 << 6,         // 增益
         Strengthen = 1 << 7,    // 强化
     }
 }

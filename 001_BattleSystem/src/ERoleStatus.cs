@@ -15,7 +15,7 @@ namespace BattleSystem
         Stun = 1 << 5,          // 眩晕
         Freeze = 1 << 6,        // 冰冻
         Fear = 1 << 8,          // 恐惧
-        NoBehavior = 1 << 13,   // 缴械: no battle behavior (attack or skill) can start
+        Silence = 1 << 13,      // 沉默: no skill (battle behavior other than the plain attack) can start
         Confuse = 1 << 20,      // 混乱: attacks its own side
     }
 }

@@ -36,8 +36,8 @@ namespace BattleSystem
                 case eSkillType.SuperSkill:
                     checkBehavior = role.behaviors[EBehaviorType.SuperSkill] as BattleBehavior;
                     // Rage must be at least the skill's cost: with cost 100, rage 100 passes and
-                    // 99 fails.
-                    if (!(role.Data[ERoleProperty.Rage] >= checkBehavior.rageCost))
+                    // 99 fails. A role without a super skill never has it ready.
+                    if (checkBehavior == null || !(role.Data[ERoleProperty.Rage] >= checkBehavior.rageCost))
                     {
                         return false;
                     }
