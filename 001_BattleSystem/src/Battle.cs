@@ -169,7 +169,7 @@ namespace BattleSystem
         public ByteBuffer GetCMD()
         {
             ByteBuffer buffer = new ByteBuffer();
-            buffer.writeShort(_doneCmds.Count);
+            buffer.writeShort((short)_doneCmds.Count);
             for (int i = 0; i < _doneCmds.Count; i++)
             {
                 buffer.writeString(_doneCmds[i]);

@@ -1,6 +1,5 @@
 using HonorCore.Ref;
 using HonorCore.Set;
-using HonorCore.Pool;
 
 namespace BattleSystem
 {

@@ -1,5 +1,4 @@
 using HonorCore.Mathlib;
-using HonorCore.Utils;
 using System;
 using System.Runtime.CompilerServices;
 

@@ -1,4 +1,3 @@
-using HonorCore.Utils;
 using System.Runtime.CompilerServices;
 
 namespace BattleSystem
