@@ -15,8 +15,6 @@ namespace HonorCore.Net
             Succeed = 0,
             /// <summary>The server answered with an error; the reply's "msg" holds the error code.</summary>
             Error = 1,
-            /// <summary>No answer came in time, or the connection closed first.</summary>
-            TimeOut = 2,
         }
 
         /// <summary>
