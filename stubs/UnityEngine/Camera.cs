@@ -19,6 +19,13 @@ namespace UnityEngine
             set { m_FieldOfView = value; }
         }
 
+        [Obsolete("use Camera.fieldOfView instead.")]
+        public float fov
+        {
+            get { return m_FieldOfView; }
+            set { m_FieldOfView = value; }
+        }
+
         public float nearClipPlane
         {
             get { return m_NearClipPlane; }

@@ -50,6 +50,16 @@ namespace UnityEngine
             return GetString(key, string.Empty);
         }
 
+        public static void SetString(string key, string value)
+        {
+            s_Values[key] = value;
+        }
+
+        public static void DeleteKey(string key)
+        {
+            s_Values.Remove(key);
+        }
+
         internal static void Reset()
         {
             s_Values.Clear();

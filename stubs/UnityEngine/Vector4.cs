@@ -18,5 +18,10 @@ namespace UnityEngine
             this.z = z;
             this.w = w;
         }
+
+        public static implicit operator Vector4(Vector2 v)
+        {
+            return new Vector4(v.x, v.y, 0f, 0f);
+        }
     }
 }

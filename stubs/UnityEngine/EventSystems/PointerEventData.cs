@@ -16,6 +16,8 @@ namespace UnityEngine.EventSystems
 
         public Vector2 pressPosition { get; set; }
 
+        public Vector2 scrollDelta { get; set; }
+
         public GameObject pointerEnter { get; set; }
 
         public GameObject pointerDrag { get; set; }

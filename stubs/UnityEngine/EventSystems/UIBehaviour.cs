@@ -24,6 +24,10 @@ namespace UnityEngine.EventSystems
         {
         }
 
+        protected virtual void OnRectTransformDimensionsChange()
+        {
+        }
+
         public virtual bool IsActive()
         {
             return isActiveAndEnabled;

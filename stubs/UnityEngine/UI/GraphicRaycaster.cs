@@ -7,5 +7,12 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public partial class GraphicRaycaster : UIBehaviour
     {
+        [SerializeField] private bool m_IgnoreReversedGraphics = true;
+
+        public bool ignoreReversedGraphics
+        {
+            get { return m_IgnoreReversedGraphics; }
+            set { m_IgnoreReversedGraphics = value; }
+        }
     }
 }

@@ -1,15 +1,10 @@
 // Stand-in for Unity's Text (UnityEngine.UI): a UI label; keeps its text and settings, and gives a
-// preferred size measured from the text (half the font size a Latin character, a full one for
-// wider characters, rich-text tags left out); nothing is drawn.
-using System;
-using System.Text.RegularExpressions;
+// preferred size measured from the text by TextGenerator; nothing is drawn.
 
 namespace UnityEngine.UI
 {
     public partial class Text : MaskableGraphic
     {
-        private static readonly Regex RichTextTag = new Regex("</?(b|i|size|color|material|quad)(=[^>]*)?>", RegexOptions.IgnoreCase);
-
         [SerializeField] private string m_Text = string.Empty;
         [SerializeField] private Font m_Font;
         [SerializeField] private int m_FontSize = 14;
@@ -22,6 +17,8 @@ namespace UnityEngine.UI
         [SerializeField] private int m_MinSize = 10;
         [SerializeField] private int m_MaxSize = 40;
         [SerializeField] private float m_LineSpacing = 1f;
+        private TextGenerator m_TextCache;
+        private TextGenerator m_TextCacheForLayout;
 
         public virtual string text
         {
@@ -100,49 +97,44 @@ namespace UnityEngine.UI
             get { return 1f; }
         }
 
-        /// <summary>The width the text needs on one line per line break (the widest line).</summary>
+        public TextGenerator cachedTextGenerator
+        {
+            get { return m_TextCache ?? (m_TextCache = new TextGenerator()); }
+        }
+
+        public TextGenerator cachedTextGeneratorForLayout
+        {
+            get { return m_TextCacheForLayout ?? (m_TextCacheForLayout = new TextGenerator()); }
+        }
+
+        /// <summary>The settings the text is measured with, in a box of the given size.</summary>
+        public TextGenerationSettings GetGenerationSettings(Vector2 extents)
+        {
+            return new TextGenerationSettings
+            {
+                fontSize = m_FontSize,
+                lineSpacing = m_LineSpacing,
+                richText = m_RichText,
+                horizontalOverflow = m_HorizontalOverflow,
+                generationExtents = extents
+            };
+        }
+
+        public Rect GetPixelAdjustedRect()
+        {
+            return rectTransform.rect;
+        }
+
+        /// <summary>The width the text needs (its widest line).</summary>
         public virtual float preferredWidth
         {
-            get
-            {
-                float widest = 0f;
-                foreach (string line in ShownText.Split('\n'))
-                {
-                    widest = Math.Max(widest, LineWidth(line));
-                }
-                return widest;
-            }
+            get { return cachedTextGeneratorForLayout.GetPreferredWidth(m_Text, GetGenerationSettings(Vector2.zero)); }
         }
 
-        /// <summary>The height of the text's lines, wrapped to the element's width unless it overflows.</summary>
+        /// <summary>The height of the text's lines, wrapped to the element's width.</summary>
         public virtual float preferredHeight
         {
-            get
-            {
-                float width = rectTransform == null ? 0f : rectTransform.rect.width;
-                int lines = 0;
-                foreach (string line in ShownText.Split('\n'))
-                {
-                    float lineWidth = LineWidth(line);
-                    lines += m_HorizontalOverflow == HorizontalWrapMode.Wrap && width > 0f && lineWidth > width ? (int)Math.Ceiling(lineWidth / width) : 1;
-                }
-                return lines * m_FontSize * m_LineSpacing * 1.15f;
-            }
-        }
-
-        private string ShownText
-        {
-            get { return m_RichText ? RichTextTag.Replace(m_Text, string.Empty) : m_Text; }
-        }
-
-        private float LineWidth(string line)
-        {
-            float width = 0f;
-            foreach (char c in line)
-            {
-                width += c < 0x2E80 ? m_FontSize * 0.5f : m_FontSize;
-            }
-            return width;
+            get { return cachedTextGeneratorForLayout.GetPreferredHeight(m_Text, GetGenerationSettings(new Vector2(GetPixelAdjustedRect().width, 0f))); }
         }
     }
 }

@@ -1,0 +1,38 @@
+// Stand-in for Unity's ParticleSystem (UnityEngine): a particle effect; keeps its settings and
+// whether it plays; nothing is drawn.
+namespace UnityEngine
+{
+    public sealed partial class ParticleSystem : Component
+    {
+        [SerializeField] private bool m_Loop = true;
+        [SerializeField] private float m_StartSize = 1f;
+        private bool m_Playing;
+
+        public bool loop
+        {
+            get { return m_Loop; }
+            set { m_Loop = value; }
+        }
+
+        public float startSize
+        {
+            get { return m_StartSize; }
+            set { m_StartSize = value; }
+        }
+
+        public bool isPlaying
+        {
+            get { return m_Playing; }
+        }
+
+        public void Play()
+        {
+            m_Playing = true;
+        }
+
+        public void Stop()
+        {
+            m_Playing = false;
+        }
+    }
+}

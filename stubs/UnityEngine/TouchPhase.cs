@@ -1,0 +1,12 @@
+// Stand-in for Unity's TouchPhase (UnityEngine): the phase of a touch.
+namespace UnityEngine
+{
+    public enum TouchPhase
+    {
+        Began = 0,
+        Moved = 1,
+        Stationary = 2,
+        Ended = 3,
+        Canceled = 4
+    }
+}
