@@ -1,0 +1,134 @@
+// Stand-in for HonorFore's AppMain (HonorFore.App): the MonoBehaviour that runs the client: it makes
+// the framework's managers, keeps the app-wide events, and drives the net layer each frame.
+using System;
+using System.Collections.Generic;
+using HonorCore.Enent;
+using HonorFore.Audio;
+using HonorFore.Graphics;
+using HonorFore.GUI.AorUI;
+using HonorFore.Scene;
+using UnityEngine;
+
+namespace HonorFore.App
+{
+    /// <summary>
+    /// Awake sets Instance and calls InitResRoot; Start calls Init (so settings given between the
+    /// two, such as the SDK flags, are in place) and then marks the app inited. The framework's
+    /// managers (UI, graphics, audio, scene) are made by Init, each once, as a component on a child
+    /// object; the game adds its own through AddManager. GetManager gives null for a type that was
+    /// never added.
+    /// </summary>
+    public partial class AppMain : MonoBehaviour
+    {
+        public static AppMain Instance { get; private set; }
+
+        public static bool IsInited { get; private set; }
+
+        private readonly List<object> _managers = new List<object>();
+
+        /// <summary>App-wide events (login, logout, UI and game notices).</summary>
+        public EventListeners GlobalEvent { get; private set; }
+
+        /// <summary>Assets come from Resources here, never from asset bundles.</summary>
+        public bool UsedAssetBundle
+        {
+            get { return false; }
+        }
+
+        protected virtual void Awake()
+        {
+            Instance = this;
+            GlobalEvent = new EventListeners();
+            InitResRoot();
+        }
+
+        protected virtual void Start()
+        {
+            Init();
+            IsInited = true;
+        }
+
+        protected virtual void InitResRoot()
+        {
+        }
+
+        /// <summary>Makes the framework's managers, then lets the game pick its draw card.</summary>
+        public virtual void Init()
+        {
+            CreateManager<AorUIManager>();
+            CreateManager<GraphicsManager>();
+            CreateManager<AudioManager>();
+            CreateManager<SceneManager>();
+            SetupDrawCard();
+        }
+
+        protected virtual void SetupDrawCard()
+        {
+        }
+
+        private T CreateManager<T>() where T : Component
+        {
+            T manager = GetManager<T>();
+            if (manager == null)
+            {
+                GameObject go = new GameObject(typeof(T).Name);
+                go.transform.SetParent(transform, false);
+                manager = go.AddComponent<T>();
+                AddManager(manager);
+            }
+            return manager;
+        }
+
+        /// <summary>The manager of that type (or derived from it); null when none was added.</summary>
+        public T GetManager<T>() where T : class
+        {
+            for (int i = 0; i < _managers.Count; i++)
+            {
+                T manager = _managers[i] as T;
+                if (manager != null)
+                {
+                    UnityEngine.Object unityObject = _managers[i] as UnityEngine.Object;
+                    if (unityObject is null || unityObject != null)
+                    {
+                        return manager;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Adds a manager once; a component of another object is moved under the app.</summary>
+        public void AddManager(object manager)
+        {
+            if (manager == null || _managers.Contains(manager))
+            {
+                return;
+            }
+            _managers.Add(manager);
+            Component component = manager as Component;
+            if (component != null && component.transform.parent == null && component.gameObject != gameObject)
+            {
+                component.transform.SetParent(transform, false);
+            }
+        }
+
+        /// <summary>Path of a config table under Resources.</summary>
+        public string GetConfigPath(string path)
+        {
+            return "Config/" + path;
+        }
+
+        protected virtual void FixedUpdate()
+        {
+        }
+
+        protected virtual void Update()
+        {
+        }
+
+        /// <summary>Logs out: the game's subclass clears its data after this.</summary>
+        public virtual void ReleaseGame()
+        {
+        }
+    }
+}
