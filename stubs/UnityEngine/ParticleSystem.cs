@@ -6,6 +6,7 @@ namespace UnityEngine
     {
         [SerializeField] private bool m_Loop = true;
         [SerializeField] private float m_StartSize = 1f;
+        [SerializeField] private Color m_StartColor = Color.white;
         private bool m_Playing;
 
         public bool loop
@@ -18,6 +19,12 @@ namespace UnityEngine
         {
             get { return m_StartSize; }
             set { m_StartSize = value; }
+        }
+
+        public Color startColor
+        {
+            get { return m_StartColor; }
+            set { m_StartColor = value; }
         }
 
         public bool isPlaying

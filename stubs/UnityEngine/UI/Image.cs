@@ -34,6 +34,12 @@ namespace UnityEngine.UI
             set { m_FillAmount = Mathf.Clamp01(value); }
         }
 
+        /// <summary>The sprite's width (0 without a sprite).</summary>
+        public virtual float preferredWidth
+        {
+            get { return m_Sprite == null ? 0f : m_Sprite.rect.width; }
+        }
+
         public override Texture mainTexture
         {
             get { return m_Sprite == null ? null : m_Sprite.texture; }
