@@ -47,7 +47,7 @@ namespace GameLib {
                 GameNetBase.getNet<ActivityNet>().GetGiftPack(m_InputField.text, (erlArray) =>
                 {
                     // The second argument of ParseAward is 2; the awards window closes by itself.
-                    HonorFore.GUI.AorUI.Utility.GetAwardManager.Instance.ShowGetAwardWindow(PlayerModel.Inst.ParseAward(erlArray,2),HonorFore.GUI.AorUI.Utility.AwardCloseType.AutoClose);
+                    GetAwardManager.Instance.ShowGetAwardWindow(PlayerModel.Inst.ParseAward(erlArray,2),AwardCloseType.AutoClose);
                 });
             });
         }

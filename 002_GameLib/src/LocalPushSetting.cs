@@ -107,7 +107,7 @@ namespace GameLib
 			// e.g. bit 21 set gives value 2.
 			if((type.GetHashCode() & 0x7FF00000) > 0)
 			{//远程推送开关上传服务器
-				HonorCore.Net.GameNetBase.getNet<UserInfoNet> ().SendRemotePushSetting (LocalConvertToRemotePushIntValue (bitMask));
+				GameNetBase.getNet<UserInfoNet> ().SendRemotePushSetting (LocalConvertToRemotePushIntValue (bitMask));
 				// Troops-comeback is the only remote type that also has local entries to
 				// reschedule.
 				if(type!=PushType.PUSH_REMOTE_TROOPS_COMEBACK)//除部队返回外不改变本地推送

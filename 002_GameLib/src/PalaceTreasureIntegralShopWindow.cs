@@ -207,7 +207,7 @@ namespace GameLib
 			// reply arrives.
 			var tempData = mBuyWindowNowData;
 
-			HonorCore.Net.GameNetBase.getNet<ActivityNet>().PalaceTreasureIntegralBuy(mCurActivityData.sid, (int)mBuyWindowNowData.ShopItemData.sid, mBuyWindowNowCount, 
+			GameNetBase.getNet<ActivityNet>().PalaceTreasureIntegralBuy(mCurActivityData.sid, (int)mBuyWindowNowData.ShopItemData.sid, mBuyWindowNowCount, 
 				_Ret =>
 			{
 				// Points and bought count are updated locally from the request values rather than

@@ -79,7 +79,7 @@ namespace GameLib
             base.OnDisable();
 
             // OnDisable assumes the battle page window is open.
-            ShowWindowManager.Instance.FindWindow(HonorFore.GUI.AorUI.Def.eWindowType.TS_BattlePage).
+            ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage).
                 GetComponent<BattleController>().OnPauseDeatroy();
             Time.timeScale = oldTimescale;
 
@@ -138,7 +138,7 @@ namespace GameLib
         private void OnReset()
         {
             GameAudioManager.Inst.PlayAudioByID(113);
-            ShowWindowManager.Instance.FindWindow(HonorFore.GUI.AorUI.Def.eWindowType.TS_BattlePage).GetComponent<BattleController>().SetActive(true);
+            ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage).GetComponent<BattleController>().SetActive(true);
 
 
             // 重开按钮：如果体力足够，那么扣除体力打1次该关卡，如果体力不够则弹出体力不足的提示
@@ -184,7 +184,7 @@ namespace GameLib
             // Deactivating this view fires OnDisable, which restores the time scale before the
             // battle resumes.
             this.gameObject.SetActive(false);
-            ShowWindowManager.Instance.FindWindow(HonorFore.GUI.AorUI.Def.eWindowType.TS_BattlePage).GetComponent<BattleController>().SetActive(true);
+            ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage).GetComponent<BattleController>().SetActive(true);
             var manager = AppMain.Instance.GetManager<BattleManager>();
             manager.Pause = false;
 
@@ -242,7 +242,7 @@ namespace GameLib
                                 if (BattleReportWindow.FromBattleReportView)
                                 {
                                     BattleReportWindow.FromBattleReportView = false;
-                                    ShowWindowManager.Instance.OpenUI(HonorFore.GUI.AorUI.Def.eWindowType.MailView);
+                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView);
                                     
                                     ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, HonorFore.GUI.AorUI.ELoadType.E_AssetBundle, ReadMailForTeamReportWindow.CurrentArgs);
 
@@ -250,7 +250,7 @@ namespace GameLib
                                 else if(ChatModel.FromChatModel)
                                 {
                                     ChatModel.FromChatModel = false;
-                                    ShowWindowManager.Instance.OpenUI(HonorFore.GUI.AorUI.Def.eWindowType.ChatWindow);
+                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChatWindow);
 
                                     ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, HonorFore.GUI.AorUI.ELoadType.E_AssetBundle, ReadMailForTeamReportWindow.CurrentArgs);
                                 }
@@ -274,7 +274,7 @@ namespace GameLib
                     // Destroy is deferred to the end of the frame, so the lines after it still
                     // run.
                     GameObject.Destroy(this.gameObject);
-                    ShowWindowManager.Instance.FindWindow(HonorFore.GUI.AorUI.Def.eWindowType.TS_BattlePage).GetComponent<BattleController>().SetActive(true);
+                    ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage).GetComponent<BattleController>().SetActive(true);
                     var manager = AppMain.Instance.GetManager<BattleManager>();
                     manager.Pause = false;
 

@@ -71,7 +71,7 @@ namespace GameLib
             }
 
             // GetHashCode on an enum gives its underlying int, so this sends the rank number.
-            HonorCore.Net.GameNetBase.getNet<SociatySystemNet>().SetPosition(mCureData.Uid, mType.GetHashCode(), () =>
+            GameNetBase.getNet<SociatySystemNet>().SetPosition(mCureData.Uid, mType.GetHashCode(), () =>
             {
                 var data = SociatySystemModel.Inst.MySociatyData.GetMemberByUid(mCureData.Uid);
                 // The local member record is updated only after the server confirms. Listeners are

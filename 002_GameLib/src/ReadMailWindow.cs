@@ -219,7 +219,7 @@ namespace GameLib
 
                         if (!isFull)
                         {
-                            HonorCore.Net.GameNetBase.getNet<MailNet>().TakeMailAttachment(m_currentMailData.Uid.ToString(), delegate(ErlArray erlArray)
+                            GameNetBase.getNet<MailNet>().TakeMailAttachment(m_currentMailData.Uid.ToString(), delegate(ErlArray erlArray)
                             {
                                 // The local copy is marked claimed so lists show the change
                                 // without a refetch. Value[0] of the reply holds the granted

@@ -78,7 +78,7 @@ namespace GameLib
                 m_imgBtn.LoadImage("AtlasTest/Activity/Activity2_RGB", "btn_4");
                 UIUtils.JustAddOneButtonEvent(m_btn, () =>
                 {
-                    HonorCore.Net.GameNetBase.getNet<ActivityNet>().Get(m_activity.sid, data.Sid, 0, (erlArray) =>
+                    GameNetBase.getNet<ActivityNet>().Get(m_activity.sid, data.Sid, 0, (erlArray) =>
                     {
                         // After a claim the state is worked out locally: all claimed gives 2,
                         // unclaimed top-ups left give 0, otherwise 1, e.g. Current 2, Got 1 gives
