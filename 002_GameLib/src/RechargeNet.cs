@@ -22,7 +22,7 @@ public class RechargeNet : GameNetBase {
         Access(erlKV, OnReceiveRechargeSucceed);
     }
 
-    private void OnReceiveRechargeSucceed(Connect c, object obj, ReceiveFunState state)
+    private void OnReceiveRechargeSucceed(Connect c, object obj, NetDef.ReceiveFunState state)
     {
         ErlKVMessage erl = obj as ErlKVMessage;
         if (erl != null && erl.GetValue("msg") is ErlArray)
@@ -41,7 +41,7 @@ public class RechargeNet : GameNetBase {
         Access(erlKV, OnReceiveBuyLimitTimeGiftSucceed);
     }
 
-    private void OnReceiveBuyLimitTimeGiftSucceed(Connect c, object obj, ReceiveFunState state)
+    private void OnReceiveBuyLimitTimeGiftSucceed(Connect c, object obj, NetDef.ReceiveFunState state)
     {
         ErlKVMessage erl = obj as ErlKVMessage;
         if (erl != null && erl.GetValue("msg") is ErlArray)
@@ -59,7 +59,7 @@ public class RechargeNet : GameNetBase {
         Access(erlKV, OnReceiveGetFirstCashState);
     }
 
-    private void OnReceiveGetFirstCashState(Connect c, object obj, ReceiveFunState state)
+    private void OnReceiveGetFirstCashState(Connect c, object obj, NetDef.ReceiveFunState state)
     {
         ErlKVMessage erl = obj as ErlKVMessage;
         if (erl != null && erl.GetValue("msg") is ErlArray)
@@ -82,7 +82,7 @@ public class RechargeNet : GameNetBase {
         Access(erlKV, OnReceiveGetMonthCardState);
     }
 
-    private void OnReceiveGetMonthCardState(Connect c, object obj, ReceiveFunState state)
+    private void OnReceiveGetMonthCardState(Connect c, object obj, NetDef.ReceiveFunState state)
     {
         ErlKVMessage erl = obj as ErlKVMessage;
         if (erl != null && erl.GetValue("msg") is ErlArray)
@@ -107,7 +107,7 @@ public class RechargeNet : GameNetBase {
         Access(erlKV, OnReceiveGetMonthCardAward, NetDef.SendType.NORMAL);
     }
 
-    private void OnReceiveGetMonthCardAward(Connect c, object obj, ReceiveFunState state)
+    private void OnReceiveGetMonthCardAward(Connect c, object obj, NetDef.ReceiveFunState state)
     {
         ErlKVMessage erl = obj as ErlKVMessage;
         if (erl != null && erl.GetValue("msg") is ErlArray)
@@ -132,7 +132,7 @@ public class RechargeNet : GameNetBase {
         Access(erlKV, OnReceiveGetCashAward, NetDef.SendType.NORMAL);
     }
 
-    private void OnReceiveGetCashAward(Connect c, object obj, ReceiveFunState state)
+    private void OnReceiveGetCashAward(Connect c, object obj, NetDef.ReceiveFunState state)
     {
         ErlKVMessage erl = obj as ErlKVMessage;
         if (erl != null && erl.GetValue("msg") is ErlArray)
