@@ -14,6 +14,7 @@ namespace GameLib
     {
         BattleManager _battleManager;
         AorWindowBase _aorWindowBase;
+using static BattleSystem.SLGBattle;
         Dictionary<long, bool> _myRoleList;
         long _DragonSid;
         Dictionary<BattleRole, BattleSystem.SLGBattle.RoleBattleRecord> _battleRecordDic;

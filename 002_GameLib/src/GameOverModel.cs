@@ -7,6 +7,7 @@ using HonorFore.Event;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
 using BattleSystem;
+using static BattleSystem.SLGBattle;
 
 namespace GameLib
 {
@@ -40,12 +41,12 @@ namespace GameLib
                 if (result.Equals(0)) //胜利
                 {
                     // Win and lose windows receive the same argument array in the same order.
-                    ShowWindowManager.Instance.OpenUI(eWindowType.GameWinWindow, ELoadType.Web, new object[] { array, roles, dragonSid, BattleRecord, controller });
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.GameWinWindow, ELoadType.Web, new object[] { array, roles, dragonSid, BattleRecord, controller });
                 }
                 else//失败
                 {
 
-                    ShowWindowManager.Instance.OpenUI(eWindowType.GameLoseWindow, ELoadType.Web, new object[] { array, roles, dragonSid, BattleRecord, controller });
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.GameLoseWindow, ELoadType.Web, new object[] { array, roles, dragonSid, BattleRecord, controller });
                 }
             };
 
@@ -63,7 +64,7 @@ namespace GameLib
 
         public void ShowBackWindow(bool isWin, BattleController controller, CallBack<AorWindowBase> action)
         {
-            ShowWindowManager.Instance.OpenUIWindow(eWindowType.GameBackWindow, action, ELoadType.Web, new object[]{isWin,controller});
+            ShowWindowManager.Instance.OpenUIWindow(Def.eWindowType.GameBackWindow, action, ELoadType.Web, new object[]{isWin,controller});
         }
     }
 }

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using HonorCore.Net;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Net.Erl;
+using static BattleSystem.SLGBattle;
 using System.Collections.Generic;
 using BattleSystem;
 using HonorFore.App;

@@ -460,7 +460,7 @@ namespace GameLib
                         return false;
                     }
                 }
-                else if (obj == ObjectType.Coin)
+                else if (obj == ObjectType.Resource)
                 {
                     if (!PlayerModel.Inst.CheckCoinEnough((ResType)item.m_nCost[i].sid, num))
                     {

@@ -215,7 +215,7 @@ namespace GameLib
             mPalaceCoinConfig = BagManager.GetItemConfigByChildType(ItemChildType.PalaceTreasure_Coin);
 
             // The window expects an ActivityShortInfo as its first start argument.
-            mCurActivityShortInfo = ShowWindowManager.Instance.GetStartArgs(eWindowType.PalaceTreasureActivityWindow)[0] as ActivityShortInfo;
+            mCurActivityShortInfo = ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.PalaceTreasureActivityWindow)[0] as ActivityShortInfo;
 
             ShowPanel();
 
@@ -361,7 +361,7 @@ namespace GameLib
         #region 底部按钮事件和外部条用
         private void CloseView()
         {
-            ShowWindowManager.Instance.CloseUI(eWindowType.PalaceTreasureActivityWindow);
+            ShowWindowManager.Instance.CloseUI(Def.eWindowType.PalaceTreasureActivityWindow);
         }
 
         private void OnIntegralShopBtn()
@@ -372,7 +372,7 @@ namespace GameLib
                 return;
             }
             CallBack callBack = () => { RefreshIntegralInfo(); };
-            ShowWindowManager.Instance.OpenUI(eWindowType.PalaceTreasureIntegralShopWindow, ELoadType.EL_Addtive, mCurAcitvityData, callBack);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.PalaceTreasureIntegralShopWindow, ELoadType.EL_Addtive, mCurAcitvityData, callBack);
         }
 
         #endregion

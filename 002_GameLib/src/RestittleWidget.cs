@@ -153,14 +153,14 @@ namespace GameLib
                 btn.onClick.AddListener(() =>
             {
                 if (Main.Inst.IsOpenRecharge(true))
-                    ShowWindowManager.Instance.OpenUI(eWindowType.VIPView, ELoadType.Prefab, new object[]{VipViewTag.Recharge});
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.VIPView, ELoadType.Prefab, new object[]{VipViewTag.Recharge});
 
             });
             else if ((ResType)showResList[index] == ResType.Res_Wood|| (ResType)showResList[index] == ResType.Res_Iron || (ResType)showResList[index] == ResType.Res_Mineral || (ResType)showResList[index] == ResType.Res_Forage)
             {
                 btn.onClick.AddListener(() =>
                 {
-                    if (!ShowWindowManager.Instance.IsWindowExist(eWindowType.ResBuyUseView))
+                    if (!ShowWindowManager.Instance.IsWindowExist(Def.eWindowType.ResBuyUseView))
                         CommonModel.Inst.OpenResBuyUsePanel();
                     else
                         AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.ResBuyUse_Refresh);
@@ -283,7 +283,7 @@ namespace GameLib
 
         private void ShowStuffUpIcon(ResType type)
         {
-            var user = ShopModel.Instance.GetGoodsList(ShopType.Mall, ShopGoodsType.Buff);
+            var user = ShopModel.Instance.GetGoodsList(Def.ShopType.Mall, ShopGoodsType.Buff);
             var buffs = MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.Buff);
             for (int i = 0; i < user.Count; i++)
             {
