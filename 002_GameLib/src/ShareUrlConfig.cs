@@ -6,13 +6,13 @@ namespace GameLib
     public class ShareUrlConfig : HonorCore.Config.Config
     {
         public readonly Def.PlatFormType PlatformType;
-        public readonly ShareManager.EShareType ShareType;
+        public readonly ShareType ShareType;
         public readonly string URL_path;
 
         /// <summary>
         /// Off-SDK builds always get "". So do platforms with no matching row.
         /// </summary>
-        public static string GetUrl(ShareManager.EShareType shareType)
+        public static string GetUrl(ShareType shareType)
         {
             if (!Main.Inst.IsSDK)
             {
