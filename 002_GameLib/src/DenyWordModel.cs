@@ -1,11 +1,14 @@
 using System.Collections.Generic;
+using System.Text;
 
 namespace GameLib
 {
     /// <summary>
-    /// Words that names and chat must not contain.
+    /// Words that names, titles and chat must not contain, read from the DenyWordConfig text
+    /// (one word a line). Matching ignores case and the special characters put between letters to
+    /// slip a word through ("b.a.d" matches "bad").
     /// </summary>
-    public class DenyWordModel : ModelBase
+    public class DenyWordModel
     {
         private static DenyWordModel _instance;
         public static DenyWordModel Instance
@@ -20,12 +23,192 @@ namespace GameLib
             }
         }
 
-        /// <summary>
-        /// Drops the instance; the next Instance read starts from empty state.
-        /// </summary>
-        public override void Dispose()
+        private List<string> m_Words = new List<string>();
+
+        public void Init(string text)
         {
-            _instance = null;
+            m_Words.Clear();
+            if (string.IsNullOrEmpty(text))
+            {
+                return;
+            }
+            foreach (string line in text.Split('\n'))
+            {
+                string word = ReplaceSpecialCharcter(line).ToLowerInvariant();
+                if (word.Length > 0 && !m_Words.Contains(word))
+                {
+                    m_Words.Add(word);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Letters, digits and CJK characters are normal; everything else (spaces included) is special.
+        /// </summary>
+        private static bool IsNormalChar(char c)
+        {
+            return char.IsLetterOrDigit(c) || IsChinese(c);
+        }
+
+        private static bool IsChinese(char c)
+        {
+            return c >= 0x4e00 && c <= 0x9fa5;
+        }
+
+        public bool HasSpecialCharcter(string str)
+        {
+            foreach (char c in str)
+            {
+                if (!IsNormalChar(c))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public string ReplaceSpecialCharcter(string str)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (char c in str)
+            {
+                if (IsNormalChar(c))
+                {
+                    sb.Append(c);
+                }
+            }
+            return sb.ToString();
+        }
+
+        public bool IsExistSpace(string str)
+        {
+            foreach (char c in str)
+            {
+                if (char.IsWhiteSpace(c))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public string ReplaceSpace(string str)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (char c in str)
+            {
+                if (!char.IsWhiteSpace(c))
+                {
+                    sb.Append(c);
+                }
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// True when str is not empty and every character is Chinese.
+        /// </summary>
+        public bool CheckIsAllChienseName(string str)
+        {
+            if (string.IsNullOrEmpty(str))
+            {
+                return false;
+            }
+            foreach (char c in str)
+            {
+                if (!IsChinese(c))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// True when str is not empty and holds only ASCII letters and digits.
+        /// </summary>
+        public bool IsDigitOrNumber(string str)
+        {
+            if (string.IsNullOrEmpty(str))
+            {
+                return false;
+            }
+            foreach (char c in str)
+            {
+                if (!((c >= '0' && c <= '9') || (c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z')))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        public bool HasDenyWordIgnoreSpecialCharacter(string str)
+        {
+            return FindDenyChars(str) != null;
+        }
+
+        /// <summary>
+        /// str with each character of a deny word (special characters between them included)
+        /// turned into '*'.
+        /// </summary>
+        public string ReplaceWordIgnoreSpecialCharacterAndGetMaskWord(string str)
+        {
+            bool[] mask = FindDenyChars(str);
+            if (mask == null)
+            {
+                return str;
+            }
+            char[] chars = str.ToCharArray();
+            for (int i = 0; i < chars.Length; i++)
+            {
+                if (mask[i])
+                {
+                    chars[i] = '*';
+                }
+            }
+            return new string(chars);
+        }
+
+        /// <summary>
+        /// Marks the characters of str that belong to a deny word; null when there is none.
+        /// </summary>
+        private bool[] FindDenyChars(string str)
+        {
+            if (string.IsNullOrEmpty(str) || m_Words.Count == 0)
+            {
+                return null;
+            }
+            // The normal characters of str, lower-cased, and where each one sits in str.
+            StringBuilder plain = new StringBuilder();
+            List<int> index = new List<int>();
+            for (int i = 0; i < str.Length; i++)
+            {
+                if (IsNormalChar(str[i]))
+                {
+                    plain.Append(char.ToLowerInvariant(str[i]));
+                    index.Add(i);
+                }
+            }
+            string text = plain.ToString();
+            bool[] mask = null;
+            foreach (string word in m_Words)
+            {
+                int at = text.IndexOf(word, System.StringComparison.Ordinal);
+                while (at >= 0)
+                {
+                    if (mask == null)
+                    {
+                        mask = new bool[str.Length];
+                    }
+                    for (int i = index[at]; i <= index[at + word.Length - 1]; i++)
+                    {
+                        mask[i] = true;
+                    }
+                    at = text.IndexOf(word, at + 1, System.StringComparison.Ordinal);
+                }
+            }
+            return mask;
         }
     }
 }
