@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using HonorCore.Ref;
-using HonorCore.Debug;
 
 namespace BattleSystem
 {
@@ -29,6 +28,12 @@ namespace BattleSystem
         public virtual double Duration { get { return _duration * timeScale; } set { _duration = value; } }
 
         public List<double> AwakeTimes { get { return _awakeTimes; } }
+
+        protected Behavior()
+        {
+            _awakeTimes = new List<double>();
+            _awakeEvents = new Dictionary<double, List<IActionEvent>>();
+        }
 
         /// <summary>
         /// 添加行为事件

@@ -1,8 +1,5 @@
-using HonorCore.Log;
-using HonorCore.Math;
 using HonorCore.Mathlib;
 using HonorCore.Ref;
-using SkillSystem;
 
 namespace BattleSystem
 {

@@ -1,5 +1,4 @@
 using HonorCore.Net;
-using Def;
 using UnityEngine;
 using GameLib;
 using HonorCore.Net.Erl;
@@ -25,7 +24,7 @@ namespace GameLib
 
         private void OnReceviveLotteryBack(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Successful)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 if (m_CallBack != null)
                 {
@@ -70,7 +69,7 @@ namespace GameLib
         /// </summary>
         private void OnGetLotteryInfo(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Successful)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 return;
             }
