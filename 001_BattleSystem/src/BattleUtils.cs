@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using HonorCore.CommonInput.Property;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Mathlib;
 using HonorCore.Set;
+using GameLib;
 
 namespace BattleSystem
 {
@@ -44,7 +44,7 @@ namespace BattleSystem
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static uint CombineMask<T>(T[] enums) where T : IConvertible
+        public static uint CombineMask<T>(params T[] enums) where T : IConvertible
         {
             uint ret = 0;
             for (int i = 0; i < enums.Length; i++)
@@ -468,7 +468,7 @@ namespace BattleSystem
                         targets.Add(target);
                     }
 
-                    if (target.Data.battleRoleType == EBattleRoleType.Person)
+                    if (target.Data.battleRoleType == EBattleRoleType.Chief)
                     {
                         for (var j = target.mTroops.Length - 1; j > -1; j--)
                         {
@@ -504,9 +504,9 @@ namespace BattleSystem
                         targets.QuickSort((obj1, obj2) =>
                         {
                             var ret = 0;
-                            // A pair that includes a non-Person is reported as equal, so only
+                            // A pair that includes a non-chief is reported as equal, so only
                             // chiefs are ordered by formation property.
-                            if (obj1.Data.battleRoleType != EBattleRoleType.Person || obj2.Data.battleRoleType != EBattleRoleType.Person)
+                            if (obj1.Data.battleRoleType != EBattleRoleType.Chief || obj2.Data.battleRoleType != EBattleRoleType.Chief)
                             {
                                 return ret;
                             }
@@ -822,11 +822,11 @@ namespace BattleSystem
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void BattleTargetFilter(BattleRole role, List<BattleRole> targets, uint posLimitMask)
         {
-            // Removes targets whose position type has no bit in posLimitMask. A mask of 0 removes
-            // all of them.
+            // Removes targets whose position type has no bit in posLimitMask. A mask of 0 means
+            // no limit and keeps them all.
             targets.RemoveAll(obj =>
             {
-                if ((posLimitMask & (uint) obj.Data.posType) == 0)
+                if (posLimitMask != 0 && (posLimitMask & (uint) obj.Data.posType) == 0)
                 {
                     return true;
                 }
@@ -840,7 +840,7 @@ namespace BattleSystem
         {
             targets.RemoveAll(obj =>
             {
-                if ((posLimitMask & (uint) obj.Data.posType) == 0)
+                if (posLimitMask != 0 && (posLimitMask & (uint) obj.Data.posType) == 0)
                 {
                     return true;
                 }
@@ -949,11 +949,11 @@ namespace BattleSystem
                     }
                 }
 
-                // The kill events fire for Person chiefs and troops alike. TeamTroopDead requires
+                // The kill events fire for chiefs and troops alike. TeamTroopDead requires
                 // a chiefRole on every troop.
                 if (target.CheckWillDeath())
                 {
-                    if (target.Data.battleRoleType == EBattleRoleType.Person)
+                    if (target.Data.battleRoleType == EBattleRoleType.Chief)
                     {
                         caster.DispatchEvent(EActionEvent.KillChief, target, caster);
                     }

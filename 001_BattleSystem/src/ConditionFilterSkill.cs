@@ -1,8 +1,6 @@
-using HonorCore.Log;
 using HonorCore.Ref;
 using System;
 using System.Collections.Generic;
-using ProtoMsg.Msg.Aux;
 using System.Runtime.CompilerServices;
 
 namespace BattleSystem
@@ -56,7 +54,7 @@ namespace BattleSystem
 
                 if (isPhalanxBullet)
                 {
-                    BattleRole r = role.Data.battleRoleType == BattleRoleType.Friendly ? role : role.chiefRole;
+                    BattleRole r = role.Data.battleRoleType == EBattleRoleType.Chief ? role : role.chiefRole;
                     // A role with no chiefRole fires no bullet in formation mode.
                     if (r != null && !bulletOver.Contains(r))
                     {

@@ -1,8 +1,5 @@
-using HonorCore.Log;
-using HonorCore.Math;
 using HonorCore.Mathlib;
 using HonorCore.Ref;
-using SkillSystem;
 
 namespace BattleSystem
 {
@@ -29,7 +26,7 @@ namespace BattleSystem
         public bool isCanRepell=false;
 
         //扩大或脆弱
-        public double damageFactor;
+        public double damageFactor = 1;
 
 
 

@@ -15,7 +15,6 @@ using HonorFore.GUI.AorUI.Components;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.Scene;
 using HonorFore.Utility;
-using HonorRes;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -1690,7 +1689,7 @@ namespace GameLib
                 case BuildingLocateType.Rewind:
                     mUpgradeViewIsShow = false;
                     RefreshBuildingUpgrade();
-                    sceneView.MapCameraFCPAndFOVPlayBack();
+                    sceneView.MapCameraFCPAndFOVPlayBack(Vector3.zero);
                     break;
                 case BuildingLocateType.MainRoadMiddle:
                     mUpgradeViewIsShow = false;
