@@ -1,5 +1,5 @@
 using HonorCore.Net;
-using Def;
+using static GameLib.Def;
 using GameLib;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;

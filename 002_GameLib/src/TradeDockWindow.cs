@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Def;
 using HonorCore.Misc;
 using HonorFore.App;
 using HonorFore.GUI.AorUI;

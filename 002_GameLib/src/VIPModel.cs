@@ -1,7 +1,7 @@
 using HonorFore.App;
 using HonorCore.Enent;
 using HonorCore.Misc;
-using Def;
+using static GameLib.Def;
 using System.Collections.Generic;
 using HonorCore.Config;
 
