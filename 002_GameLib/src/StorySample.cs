@@ -870,8 +870,7 @@ namespace GameLib
                             (LabelEffect)EffectStyles[Mathf.Clamp(i, 0, EffectStyles.Length - 1)],//效果样式
                             parseColor(EffectColors[Mathf.Clamp(i, 0, EffectColors.Length - 1)]),//字体颜色
                             IsPaging[Mathf.Clamp(i, 0, IsPaging.Length - 1)],//是否滚动播放
-                            FontSizes[Mathf.Clamp(i, 0, FontSizes.Length - 1)],
-                            voiceId//声音Id
+                            FontSizes[Mathf.Clamp(i, 0, FontSizes.Length - 1)]
                             ));
                     }
 
