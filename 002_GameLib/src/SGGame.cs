@@ -82,6 +82,7 @@ namespace GameLib
         public void Start()
         {
             CreateRootView(Def.eWindowType.TS_LoginPage.ToString(), true);
+            AppMain.Instance.GlobalEvent.DispatchEvent(GameEvent.GAME_INIT);
         }
 
         /// <summary>
