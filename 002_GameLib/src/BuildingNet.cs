@@ -682,5 +682,27 @@ namespace GameLib
             });
         }
 
+        /// <summary>
+        /// Buys the missing flourish with diamonds. The reply is [flourish, last recovery time].
+        /// </summary>
+        public void BuyFlourish(CallBack _CallBack)
+        {
+            ErlKVMessage msg = new ErlKVMessage("/game/castle_port/buy_flourish");
+            Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
+            {
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
+                {
+                    return;
+                }
+                ErlKVMessage RevMessage = _ReturnMessage as ErlKVMessage;
+                ErlArray erlMsg = RevMessage == null ? null : RevMessage.GetValue("msg") as ErlArray;
+                if (erlMsg != null && erlMsg.Value.Length > 1)
+                {
+                    PlayerModel.Inst.InitFlourish(StringUtils.Str2Int(erlMsg.Value[0].GetValueString()), StringUtils.Str2Int(erlMsg.Value[1].GetValueString()));
+                    _CallBack?.Invoke();
+                }
+            }, NetDef.SendType.NORMAL);
+        }
+
     }
 }
