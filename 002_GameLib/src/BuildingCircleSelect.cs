@@ -135,7 +135,7 @@ namespace GameLib
                         {
                             // If a story node handles the portal click, the level window and its
                             // sound are skipped.
-                            if (!StoryNodeManager.Instance.CheckAndExecute(data_mgr.GameData.PlotType.CityPortalClick, null, null, PlayerModel.Inst.Lv, BuildingSID.Portal.ToString()))
+                            if (!StoryNodeManager.Instance.CheckAndExecute(PlotType.CityPortalClick, null, null, PlayerModel.Inst.Lv, BuildingSID.Portal.ToString()))
                             {
                                 ShowWindowManager.Instance.OpenUI(Def.eWindowType.LevelWindow);
                                 if (_AudioID != 0) GameAudioManager.Inst.PlayAudioByID(_AudioID);
@@ -531,7 +531,7 @@ namespace GameLib
                              {
                                  AorButton.IsDisableAllBtn = true;
                                  HideFunctionCircle(true, true);
-                                 CityDefenceModel.Instance.OpenPanel(data_mgr.GameData.CityDefenceTag.CityDefenceUpgrade);
+                                 CityDefenceModel.Instance.OpenPanel(CityDefenceTag.CityDefenceUpgrade);
                              });
                         }
                         break;
