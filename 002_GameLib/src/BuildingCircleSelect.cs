@@ -551,7 +551,7 @@ namespace GameLib
                                 // The window opens only after the server returns team data. The
                                 // circle itself is hidden immediately and does not wait for that
                                 // reply.
-                                HonorCore.Net.GameNetBase.getNet<TeamNet>().GetMagicDragonHoleAllTeamInfo(new CallBack<HonorCore.Net.Erl.ErlArray>((erlarr) =>
+                                GameNetBase.getNet<TeamNet>().GetMagicDragonHoleAllTeamInfo(new CallBack<HonorCore.Net.Erl.ErlArray>((erlarr) =>
                                 {
                                     List<DragonHoleTeamInfo> TeamInfos = DragonHoleTeamInfo.GetTeamInfoListByErlArray(erlarr, TeamTypeEnum.dragonHole);
                                     ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChallengeMagicDragonHoleView, HonorFore.Asset.ELoadType._NGUI_DEF_, TeamInfos);

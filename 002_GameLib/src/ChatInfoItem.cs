@@ -423,7 +423,7 @@ namespace GameLib
             {
                 if (m_Data.IsTeamInvit)
                 {
-                    HonorCore.Net.GameNetBase.getNet<TeamNet>().GetTeamInfoByTeamUID(m_Data.TeamUID, delegate (TeamInfo teamInfo)
+                    GameNetBase.getNet<TeamNet>().GetTeamInfoByTeamUID(m_Data.TeamUID, delegate (TeamInfo teamInfo)
                     {
                         m_TeamInfo = teamInfo;
                         // Inviting yourself to your own team only shows a notice.
@@ -480,7 +480,7 @@ namespace GameLib
                 }
                 else if (m_Data.MagicIsTeamInvit)
                 {
-                    HonorCore.Net.GameNetBase.getNet<TeamNet>().GetMagicTeamInfoByTeamUID(m_Data.MagicTeamUID, delegate (DragonHoleTeamInfo teamInfo)
+                    GameNetBase.getNet<TeamNet>().GetMagicTeamInfoByTeamUID(m_Data.MagicTeamUID, delegate (DragonHoleTeamInfo teamInfo)
                     {
                         // The reply is kept in the shared field so that SelectMagicFormationCall
                         // can use its TeamUID after a formation is picked.
@@ -528,7 +528,7 @@ namespace GameLib
             FormationData data = FormationManager.Instance.FormationDic[index];
             MapFuncMenuManage.Inst.ForamtionStateCheck(data, PlayerMapFunc.JiJieGongJi, () =>
             {
-                HonorCore.Net.GameNetBase.getNet<TeamNet>().JoinMagicTeam(m_TeamInfo.TeamUID, data.id.ToString(), ParseTeamInfo);
+                GameNetBase.getNet<TeamNet>().JoinMagicTeam(m_TeamInfo.TeamUID, data.id.ToString(), ParseTeamInfo);
             }, null);
         }
 
@@ -542,10 +542,10 @@ namespace GameLib
                 switch ((TeamType)m_TeamInfo.Sample.TeamType)
                 {
                     case TeamType.Dragon:
-                        HonorCore.Net.GameNetBase.getNet<TeamNet>().JoinMagicTeam(m_TeamInfo.TeamUID, data.id.ToString(), ParseTeamInfo);
+                        GameNetBase.getNet<TeamNet>().JoinMagicTeam(m_TeamInfo.TeamUID, data.id.ToString(), ParseTeamInfo);
                         break;
                     default:
-                        HonorCore.Net.GameNetBase.getNet<TeamNet>().JoinTeam(m_TeamInfo.TeamUID, data.id.ToString(), ParseTeamInfo);
+                        GameNetBase.getNet<TeamNet>().JoinTeam(m_TeamInfo.TeamUID, data.id.ToString(), ParseTeamInfo);
                         break;
                 }
 
