@@ -119,7 +119,7 @@ namespace GameLib
             var text = item.Find("name").GetComponent<AorText>();
              // The name and its color are set synchronously, even while the widget is still
              // loading.
-             text.text = Def.ColorTools.HandlerTextAddColor(GetColorByQuality(data.quality), data.mConfig.name);
+             text.text = ColorTools.HandlerTextAddColor(GetColorByQuality(data.quality), data.mConfig.name);
         }
 
         /// <summary>
@@ -132,22 +132,22 @@ namespace GameLib
             switch (quality)
             {
                 case 1:
-                    c = Def.ColorTools.Color_White;
+                    c = ColorTools.Color_White;
                     break;
                 case 2:
-                    c = Def.ColorTools.Qulity_Green;
+                    c = ColorTools.Qulity_Green;
                     break;
                 case 3:
-                    c = Def.ColorTools.Qulity_Blue;
+                    c = ColorTools.Qulity_Blue;
                     break;
                 case 4:
-                    c = Def.ColorTools.Qulity_Purple;
+                    c = ColorTools.Qulity_Purple;
                     break;
                 case 5:
-                    c = Def.ColorTools.Qulity_Orange;
+                    c = ColorTools.Qulity_Orange;
                     break;
                 case 6:
-                    c = Def.ColorTools.Qulity_red;
+                    c = ColorTools.Qulity_red;
                     break;
             }
             return c;

@@ -121,7 +121,7 @@ namespace GameLib
             {
                 FormationData formationData = FormationManager.Instance.FormationDic[index + 1];
                 //非空闲状态返回0
-                if (formationData.CurrentState != FormationData.FormationState.Free)
+                if (formationData.CurrentState != FormationState.Idle)
                     return 0;
                 int soilderNum = formationData.GetSoldierInFormation(false);
                 int soilderMaxNum = formationData.GetMaxSoilderCount();

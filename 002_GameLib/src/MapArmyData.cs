@@ -51,9 +51,9 @@ namespace GameLib
         {
             get
             {
-                // Any value set explicitly other than Normal wins. Normal means "derive it", so it
+                // Any value set explicitly other than None wins. None means "derive it", so it
                 // can never be returned from here.
-                if (armyAttribute != ArmyAtrr.Normal)
+                if (armyAttribute != ArmyAtrr.None)
                 {
                     return armyAttribute;
                 }

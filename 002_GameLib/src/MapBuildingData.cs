@@ -24,7 +24,7 @@ namespace GameLib
         public List<MapTileBuildingData> MapBuildList;
         public int Lv;
         public int currDonateValue;
-        public MapBuildingData(int _sid,int _townsid)
+        public MapBuildingData(int _sid,int _townsid = 0)
         {
             bsid = _sid;
             tsid = _townsid;

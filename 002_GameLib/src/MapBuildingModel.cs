@@ -772,8 +772,8 @@ public class MapBuildingModel : ModelBase
 	    if (!SociatySystemModel.Inst.HasSociaty()) {
 	        return false;
 	    }
-	    // Only positions whose enum value is at most Vp may build.
-	    if(SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Vp)
+	    // Only positions whose enum value is at most Vice_President7 may build.
+	    if(SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Vice_President7)
 	    {
 	        return false;
 	    }
@@ -802,7 +802,7 @@ public class MapBuildingModel : ModelBase
 	    if (!SociatySystemModel.Inst.HasSociaty()) {
 	        return false;
 	    }
-	    if(SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Vp)
+	    if(SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Vice_President7)
 	    {
 	        return false;
 	    }

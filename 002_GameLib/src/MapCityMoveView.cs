@@ -490,7 +490,7 @@ namespace GameLib
                 {
                     //暗魂召唤
                     var _activity = ActivityModel.Inst.GetActivityByScriptName("active_darkSoulAttack") as ActivitySociatyData_DarkSoul;
-                    if (_activity.ActivityShortInfo.State == ActivityState.Closed)
+                    if (_activity.ActivityShortInfo.State == ActivityState.Ended)
                     {
                         PopViewManager.Instance.ShowFloatView(Lang.get("ActivityTips_4"), 0.5f);
                         Close();

@@ -102,19 +102,19 @@ namespace GameLib
 			switch (_type)
 			{
 			case MapBuildingAttributeType.HP:
-				if (TownBuildingType == Def.TownBuildingType.TownDefence && BuildingDetailType == MapBuildingDetailType.DefenseFence)
+				if (TownBuildingType == Def.TownBuildingType.CityDefence && BuildingDetailType == MapBuildingDetailType.DefenseFence)
 				{
 					// The bonus result is truncated to int, so fractions are dropped rather than
 					// rounded.
 					return (int)AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(num, AddAttrType.Sociaty_City_fence_hp);
 				}
-				if (TownBuildingType == Def.TownBuildingType.TownDefence && BuildingDetailType == MapBuildingDetailType.Bower)
+				if (TownBuildingType == Def.TownBuildingType.CityDefence && BuildingDetailType == MapBuildingDetailType.Bower)
 				{
 					return (int)AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(num, AddAttrType.Sociaty_City_archer_hp);
 				}
 				return num;
 			case MapBuildingAttributeType.Atk:
-				if (TownBuildingType == Def.TownBuildingType.TownDefence && BuildingDetailType == MapBuildingDetailType.Bower)
+				if (TownBuildingType == Def.TownBuildingType.CityDefence && BuildingDetailType == MapBuildingDetailType.Bower)
 				{
 					return (int)AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(num, AddAttrType.Sociaty_City_archer_atk);
 				}
@@ -130,13 +130,13 @@ namespace GameLib
 			case MapBuildingAttributeType.IronLimit:
 				return (int)AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(num, AddAttrType.Sociaty_City_Warehouse_Capacity);
 			case MapBuildingAttributeType.ProductCostTime:
-				if (TownBuildingType == Def.TownBuildingType.TownDefence)
+				if (TownBuildingType == Def.TownBuildingType.CityDefence)
 				{
 					return (int)AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(num, AddAttrType.Sociaty_City_TrapTime);
 				}
 				return num;
 			case MapBuildingAttributeType.Defence:
-				if (TownBuildingType == Def.TownBuildingType.TownDefence && BuildingDetailType == MapBuildingDetailType.DefenseFence)
+				if (TownBuildingType == Def.TownBuildingType.CityDefence && BuildingDetailType == MapBuildingDetailType.DefenseFence)
 				{
 					return (int)AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(num, AddAttrType.Sociaty_City_fence_Def);
 				}
@@ -225,7 +225,7 @@ namespace GameLib
 			case ConditionState.QueueSpaceEnough:
 				if (!IsBuildingQueueFree())
 				{
-					if (TownBuildingType == Def.TownBuildingType.TownDefence)
+					if (TownBuildingType == Def.TownBuildingType.CityDefence)
 					{
 						str = Lang.get("MapBuilding_Tip_40");
 					}
@@ -325,7 +325,7 @@ namespace GameLib
 		{
 			get
 			{
-				if (TownBuildingType == Def.TownBuildingType.TownDefence)
+				if (TownBuildingType == Def.TownBuildingType.CityDefence)
 				{
 					return Lang.get("citybuilding_CityDefence_name");
 				}

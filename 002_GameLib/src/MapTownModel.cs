@@ -706,7 +706,7 @@ namespace GameLib
                 return config.type;
             }
             // An unknown sid is treated as the 3x3 type.
-            return (int)TileDataType.city_3; ;
+            return (int)TileDataType.city_Town; ;
         }
 
         public string GetTownTypeName(long sid)
@@ -714,15 +714,15 @@ namespace GameLib
             MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)sid);
             if (config != null)
             {
-                if (config.type == (int)TileDataType.city_3)
+                if (config.type == (int)TileDataType.city_Town)
                 {
                     return Lang.get("Map_3x3City");
                 }
-                else if (config.type == (int)TileDataType.city_4)
+                else if (config.type == (int)TileDataType.city_City)
                 {
                     return Lang.get("Map_4x4City");
                 }
-                else if (config.type == (int)TileDataType.city_5)
+                else if (config.type == (int)TileDataType.city_AvalonCity)
                 {
                     return Lang.get("Map_5x5City");
                 }

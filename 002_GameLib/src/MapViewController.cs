@@ -1940,7 +1940,7 @@ namespace GameLib
         public static void MoveCity(int u, int v, bool isRandom)
         {
             CityMoveType type = CityMoveType.Rmb;
-            ItemConfig config = BagManager.GetItemConfigByChildType(isRandom ? ItemChildType.CITY_RANDOM_MOVE_ITEM : ItemChildType.CITY_MOVE_ITEM);
+            ItemConfig config = BagManager.GetItemConfigByChildType(isRandom ? ItemChildType.city_move : ItemChildType.adv_city_move);
             ItemData data = BagManager.Inst.GetItemDataBySid(config.id);
             // The cost starts as the configured premium price and becomes the item sid when an
             // item is used.
