@@ -1,11 +1,12 @@
-using System.Collections.Generic;
+using HonorCore.Misc;
 
 namespace GameLib
 {
     /// <summary>
-    /// Hero stage cell activation.
+    /// What the stage cell activation panel shows: the hero, the cell, and what to run when the
+    /// player confirms the activation.
     /// </summary>
-    public class ActiveStageCellModel : ModelBase
+    public class ActiveStageCellModel
     {
         private static ActiveStageCellModel _instance;
         public static ActiveStageCellModel Instance
@@ -20,12 +21,26 @@ namespace GameLib
             }
         }
 
-        /// <summary>
-        /// Drops the instance; the next Instance read starts from empty state.
-        /// </summary>
-        public override void Dispose()
+        public RoleData CurRole;
+        public RiseStageCellConfig Config;
+        public CallBack CloseCallBack;
+
+        public void OpenPanel(RoleData role, RiseStageCellConfig config, CallBack closeCallBack)
         {
-            _instance = null;
+            CurRole = role;
+            Config = config;
+            CloseCallBack = closeCallBack;
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ActiveStageCellWindow.ToString());
+        }
+
+        /// <summary>
+        /// The panel is gone; what it showed is dropped.
+        /// </summary>
+        public void ClosePanel()
+        {
+            CurRole = null;
+            Config = null;
+            CloseCallBack = null;
         }
     }
 }

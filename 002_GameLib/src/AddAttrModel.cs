@@ -6,7 +6,7 @@ using HonorFore.App;
 namespace GameLib
 {
     /// <summary>
-    /// Attribute bonuses the player has from VIP, sociaty technology and the city skin. Each
+    /// Attribute bonuses the player has from VIP, sociaty technology, buffs and the city skin. Each
     /// source names AddAttrConfig rows with a level index; a row's ConstantAttr, PercentAttr and
     /// FinalAddAttr entries are {AddAttrType name, value at level index 0, at 1, ...}. Percent
     /// values are in ten-thousandths. A value becomes (value + constant) * (1 + percent / 10000)
@@ -86,6 +86,8 @@ namespace GameLib
                     return SociatySystemModel.Inst.TechAddAttrDic;
                 case AddAttrSource.ResSkin:
                     return ResSkinModel.Inst.GetMineSkinAttrList();
+                case AddAttrSource.Buff:
+                    return BuffModel.Instance.GetBuffAttrList();
                 default:
                     return new List<KeyValuePair<long, int>>();
             }
