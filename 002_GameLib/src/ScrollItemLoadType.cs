@@ -1,5 +1,4 @@
 using System;
-using pb = global::Google.ProtocolBuffers;
 
 namespace GameLib
 {

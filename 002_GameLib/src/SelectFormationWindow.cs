@@ -4,7 +4,6 @@ using HonorFore.App;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using DPWithUnity;
 using System;
 
 namespace GameLib

@@ -14,7 +14,6 @@ using HonorFore.GUI.AorUI.events;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using DG.Tweening;
-using PatchBuilder;
 
 namespace GameLib
 {

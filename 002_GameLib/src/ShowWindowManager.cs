@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using BattleMgr;
-using BattleMgr.Events;
-using DateTimeMgr;
 using GameLib;
-using Honor;
 using HonorBcd;
 using HonorCore.Config;
 using HonorCore.Enent;

@@ -1,4 +1,3 @@
-using GameData;
 using HonorCore.Resource;
 using HonorCore.Time;
 using HonorFore.GUI.AorUI.layout;

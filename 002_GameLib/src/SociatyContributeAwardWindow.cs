@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BuildSystem.Main.Game.GameLib.Code.Logic.Sciatys.UpgradeSystem;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Net;

@@ -10,7 +10,6 @@ using HonorFore.GUI.AorUI;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
-using DEngine;
 
 namespace GameLib
 {

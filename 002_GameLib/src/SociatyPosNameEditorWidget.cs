@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Game.Main;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Assets.Script.RewardDateCalculator;
 using HonorCore.Config;
 using HonorCore.Config.Attribute;
 using HonorCore.Enent;

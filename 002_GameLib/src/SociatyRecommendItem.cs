@@ -3,7 +3,6 @@ using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using UnityEngine;
 using UnityEngine.UI;
-using Lang = HonorGfx.Common.Lang.LeLocalization;
 
 namespace GameLib
 {

@@ -5,7 +5,6 @@ using HonorCore;
 using GameLib.City.Scene;
 using BattleSystem;
 using HonorCore.Config;
-using StoryStage;
 using HonorCore.Enent;
 using HonorCore.Misc;
 using GameLib;

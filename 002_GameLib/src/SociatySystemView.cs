@@ -16,14 +16,10 @@ using HonorCore.Time;
 using HonorFore.App;
 using BattleSystem.Data.Bean;
 using BattleSystem.Config;
-using GF.Model;
 using HonorCore.Log;
 using HonorFore.Asset;
 using HonorFore.Res;
-using GF;
-using CTSReconnect;
-using LoginEvent = eName;
-using GF.Res;
+using LoginEvent = GameLib.eName;
 
 
 namespace GameLib

@@ -9,7 +9,6 @@ using HonorCore.Config;
 using HonorCore.Language;
 using HonorCore.Misc;
 using HonorFore.App;
-using SDK.Lib;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -9,7 +9,6 @@ using HonorCore.Config;
 using HonorCore.Language;
 using HonorCore.Misc;
 using HonorFore.Asset;
-using SDK.Lib;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -17,7 +17,6 @@ using HonorFore.GUI.AorUI.controller;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.Utils;
 using UnityEngine.UI;
-using Config;
 using GameLib;
 
 namespace GameLib

@@ -10,7 +10,7 @@ using HonorFore.Game;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using static Def;
+using static GameLib.Def;
 
 namespace GameLib
 {

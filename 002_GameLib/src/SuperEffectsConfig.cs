@@ -1,4 +1,3 @@
-using Series;
 
 namespace GameLib
 {

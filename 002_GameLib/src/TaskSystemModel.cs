@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using HonorForeConfig.AssetsLib.config;
 using HonorCore.Config;
 using HonorFore.App;
 using HonorCore.Enent.Internal;
 using UnityEngine;
 using HonorCore.Net.Erl;
-using Game.HonorGloryModule.HonorGloryManager;
-using HonorForeConfig.UILang;
-using HonorForeConfig.PublicLogic;
 using HonorCore.Enent;
 using HonorCore.Net;
 using HonorCore.Log;

@@ -1,5 +1,4 @@
 using System;
-using Config;
 using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorCore.Time;

@@ -10,7 +10,6 @@ using HonorFore.GUI.AorUI.layout;
 using HonorFore.Model;
 using HonorFore.Net;
 using HonorFore.Res;
-using Honor_Res;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

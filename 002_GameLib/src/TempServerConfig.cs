@@ -1,5 +1,4 @@
 using UnityEngine;
-using Series;
 
 namespace GameLib
 {

@@ -1,6 +1,3 @@
-using Common;
-using Git.WelvaBex.HonorFore.GLibD3DT.DiskLoader;
-using Git.WelvaBex.HonorFore.GUIEngineDeveloper.Data;
 using HonorCore.Enent;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Net;
 using System;
-using Framework;
 using HonorCore.Enent;
-using Framework.DrawResource;
 using HonorCore.Misc;
 using HonorFore.App;
 

@@ -1,5 +1,3 @@
-using Honor.Config;
-using Series;
 
 namespace GameLib
 {

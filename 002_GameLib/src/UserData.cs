@@ -1,5 +1,4 @@
 using UnityEngine;
-using LanlaNia;
 namespace GameLib
 {
     public class UserData

@@ -1,6 +1,5 @@
 using HonorCore.Config;
 using HonorCore.Def;
-using HonorUtils;
 using System;
 using System.Collections.Generic;
 using HonorFore.Asset;

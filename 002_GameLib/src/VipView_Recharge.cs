@@ -6,7 +6,6 @@ using HonorFore.GUI.AorUI;
 using HonorCore.Time;
 using UnityEngine;
 using UnityEngine.UI;
-using DataConf;
 using HonorCore.MiniJson;
 
 namespace GameLib

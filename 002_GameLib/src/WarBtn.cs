@@ -1,5 +1,4 @@
 using System;
-using AldeDor.Misc;
 using UnityEngine;
 using UnityEngine.UI;
 namespace GameLib

@@ -1,9 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using VelroRio.App;
-using AldeDor.Misc;
-using AldeDor.Event;
-using AldeDor.Config;
 namespace GameLib
 {
     /// <summary>

@@ -3,14 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using VelroRio.App;
-using AldeDor.Misc;
-using AldeDor.Time;
-using AldeDor.Event;
-using AldeDor.Config;
-using AldeDor.Net;
-using AldeDor.Log;
-using AldeDor.Net.Erl;
 
 using DragonHoleTeamInfo = GameLib.DragonHoleTeamInfo;
 using TeamMangement = GameLib.TeamMangement;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Common;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.GUI.AorUI;
 using HonorFore.App;
