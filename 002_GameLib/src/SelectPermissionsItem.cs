@@ -96,7 +96,7 @@ namespace GameLib
             // PermissionsTypeIndex rather than the enum value. The tick is refreshed only in the
             // success callback, so it reflects the server's answer.
             var str = (int) mPositionType + "," + SociatySystemModel.Inst.MySociatyData.PermissionsTypeIndex[mPermissionsType];
-            HonorCore.Net.GameNetBase.getNet<SociatySystemNet>().SetSociatyPower(str, () =>
+            GameNetBase.getNet<SociatySystemNet>().SetSociatyPower(str, () =>
             {
                 mSelect.gameObject.SetActive(
                     SociatySystemModel.Inst.MySociatyData.StatusCheck(mPositionType, mPermissionsType));

@@ -21,7 +21,7 @@ namespace GameLib
         private void OnReceiveShareInfo(Connect c, object obj, NetDef.ReceiveFunState state)
         {
             // On any non-success state the callback is never invoked.
-            if (state != HonorCore.Net.NetDef.ReceiveFunState.Success)
+            if (state != HonorCore.Net.NetDef.ReceiveFunState.Succeed)
             {
                 return;
             }

@@ -80,7 +80,7 @@ namespace GameLib
 
             Access(msg, (c, obj, state) => {
                 ErlKVMessage m = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Successful)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -100,7 +100,7 @@ namespace GameLib
 
             Access(msg, (c, obj, state) => {
                 ErlKVMessage m = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Successful)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -118,7 +118,7 @@ namespace GameLib
 
             Access(msg, (c, obj, state) => {
                 ErlKVMessage m = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Successful)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -142,7 +142,7 @@ namespace GameLib
             msg.AddValue("number", new ErlInt(number));
             Access(msg, (c, obj, state) => {
                 ErlKVMessage m = obj as ErlKVMessage;
-                if (state != NetDef.ReceiveFunState.Successful)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }

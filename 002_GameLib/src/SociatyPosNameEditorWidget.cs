@@ -116,7 +116,7 @@ namespace GameLib
                 return;
             }
 
-            HonorCore.Net.GameNetBase.getNet<SociatySystemNet>().SetSociatyPosName(str, () =>
+            GameNetBase.getNet<SociatySystemNet>().SetSociatyPosName(str, () =>
             {
                 Main.Inst.GlobalEvent.DispatchEvent(eName.OnSociatyPositionChange);
                 ShowWindowManager.Instance.CloseUI(Def.eWindowType.SociatyEditorWindow);

@@ -80,7 +80,7 @@ namespace GameLib
                     return;
                 }
 
-                HonorCore.Net.GameNetBase.getNet<RankNet>().SearchSociatyRank(m_InputField.text, new CallBack<ErlArray>(
+                GameNetBase.getNet<RankNet>().SearchSociatyRank(m_InputField.text, new CallBack<ErlArray>(
                     (ErlArray erlArray) =>
                     {
                         // The reply's first element lists matched names; an empty list means no
@@ -143,7 +143,7 @@ namespace GameLib
                 // window, anything else opens the player profile.
                 if (RankModel.Inst.IsSociatyType(data.Type))
                 {
-                    HonorCore.Net.GameNetBase.getNet<SociatySystemNet>().GetSociatyOther(data.UID.ToString(),
+                    GameNetBase.getNet<SociatySystemNet>().GetSociatyOther(data.UID.ToString(),
                         new CallBack<ErlArray>(
                             (ErlArray erlArray) =>
                             {

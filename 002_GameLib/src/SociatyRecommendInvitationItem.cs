@@ -98,7 +98,7 @@ namespace GameLib
                         return;
                     }
 
-                    HonorCore.Net.GameNetBase.getNet<SociatySystemNet>().Invite(CurrentData.Uid, new CallBack<ErlArray>(
+                    GameNetBase.getNet<SociatySystemNet>().Invite(CurrentData.Uid, new CallBack<ErlArray>(
                         erlArray =>
                         {
                             // A sent invite removes the row so the same player cannot be invited

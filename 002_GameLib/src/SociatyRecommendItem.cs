@@ -86,7 +86,7 @@ namespace GameLib
                 m_BtnCancleApply.gameObject.SetActive(true);
                 m_BtnCancleApply.onClick.AddListener(() =>
                 {
-                    HonorCore.Net.GameNetBase.getNet<SociatySystemNet>().CancelApplay(CurrentData.Uid,
+                    GameNetBase.getNet<SociatySystemNet>().CancelApplay(CurrentData.Uid,
                         new CallBack(() =>
                         {
                             // The local applied list is kept in step with the server before the
@@ -109,7 +109,7 @@ namespace GameLib
                             Lang.get("JoinSociatyWindow_8", CurrentData.NeedLordLevel), 0.5f, 0, false);
                         return;
                     }
-                    HonorCore.Net.GameNetBase.getNet<SociatySystemNet>().Applay(CurrentData.Uid,
+                    GameNetBase.getNet<SociatySystemNet>().Applay(CurrentData.Uid,
                         new CallBack(() =>
                         {
                             // Adding the uid makes HasAppliedSociaty true on redraw, so the row
@@ -122,7 +122,7 @@ namespace GameLib
             m_BtnNotice.onClick.RemoveAllListeners();
             m_BtnNotice.onClick.AddListener(() =>
             {
-                HonorCore.Net.GameNetBase.getNet<SociatySystemNet>().GetSociatyOther(CurrentData.Uid,
+                GameNetBase.getNet<SociatySystemNet>().GetSociatyOther(CurrentData.Uid,
                     new CallBack<ErlArray>(
                         erlArray =>
                         {

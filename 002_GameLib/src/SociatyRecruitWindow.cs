@@ -51,7 +51,7 @@ namespace GameLib
             mBG.LoadImage("Texture/Common/bg_common_04");
             // Conditions load from the server; Init and the close handler wait for the reply, so
             // the controls keep their defaults until then.
-            HonorCore.Net.GameNetBase.getNet<SociatySystemNet>().GetCondition( SociatySystemModel.Inst.MySociatyData.Uid,
+            GameNetBase.getNet<SociatySystemNet>().GetCondition( SociatySystemModel.Inst.MySociatyData.Uid,
                 new CallBack<ErlArray>(erlArray =>
                 {
                      //公会是否需要审核
@@ -122,7 +122,7 @@ namespace GameLib
             string recruit = mInputField.text;
             // The text is copied before the call, so edits made while waiting do not change what
             // is stored locally.
-            HonorCore.Net.GameNetBase.getNet<SociatySystemNet>().SetNotice(1, recruit,
+            GameNetBase.getNet<SociatySystemNet>().SetNotice(1, recruit,
                 new CallBack(() =>
                 {
                     PopViewManager.Instance.ShowFloatView(Lang.get("HeroPalaceChangeName_Tip6"), 0.5f, 0, false);
@@ -226,7 +226,7 @@ namespace GameLib
         {
             // The second argument, the auto-approval value, is always sent as 1, whatever
             // m_applySet was loaded as.
-            HonorCore.Net.GameNetBase.getNet<SociatySystemNet>().SetCondition(m_needApply, 1,
+            GameNetBase.getNet<SociatySystemNet>().SetCondition(m_needApply, 1,
                 m_needPlayerLevel, new CallBack(() =>
                 {
                     ShowWindowManager.Instance.CloseUI(Def.eWindowType.SociatyRecruitWindow);

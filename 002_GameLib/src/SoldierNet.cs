@@ -19,7 +19,7 @@ namespace GameLib{
             // On any state other than Ok the callback is never invoked, so callers get no failure
             // signal.
             Access(msg, (connect, obj, state) => {
-                if(state != NetDef.ReceiveFunState.Ok) {
+                if(state != NetDef.ReceiveFunState.Succeed) {
                     return;
                 }
                 ErlKVMessage rMsg = obj as ErlKVMessage;
@@ -48,7 +48,7 @@ namespace GameLib{
             msg.AddValue("uid", new HonorCore.Net.Erl.ErlString(heroUid));
             msg.AddValue("index", new ErlInt(index));
             Access(msg, (connect, obj, state) => {
-                if(state != NetDef.ReceiveFunState.Ok) {
+                if(state != NetDef.ReceiveFunState.Succeed) {
                     return;
                 }
                 ErlKVMessage rMsg = obj as ErlKVMessage;
@@ -82,7 +82,7 @@ namespace GameLib{
             msg.AddValue("uid", new HonorCore.Net.Erl.ErlString(heroUid));
             msg.AddValue("index", new ErlInt(index));
             Access(msg, (connect, obj, state) => {
-                if(state != NetDef.ReceiveFunState.Ok) {
+                if(state != NetDef.ReceiveFunState.Succeed) {
                     return;
                 }
                 ErlKVMessage rMsg = obj as ErlKVMessage;

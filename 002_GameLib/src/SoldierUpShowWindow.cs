@@ -199,7 +199,7 @@ namespace GameLib
             // Passing true shows a notice when funds are short. Nothing is sent in that case.
             if (m_LeftData.ChangeRMBIsEnough(true) == false)
                 return;
-            HonorCore.Net.GameNetBase.getNet<SoldierNet>().SendSoldierChange(
+            GameNetBase.getNet<SoldierNet>().SendSoldierChange(
                 m_LeftData.HeroUID,
                 1,
                 delegate (int sid)

@@ -56,7 +56,7 @@ namespace GameLib
                 case TaskAwardBoxState.CanGetAward:
                     // Only here is the server asked for the reward. The other states only open the
                     // preview window.
-                    HonorCore.Net.GameNetBase.getNet<TaskSystemNet>().OnGetBoxReward(mIndex, new HonorCore.Misc.CallBack<object>(_ReturnAward =>
+                    GameNetBase.getNet<TaskSystemNet>().OnGetBoxReward(mIndex, new HonorCore.Misc.CallBack<object>(_ReturnAward =>
                     {
                         HonorCore.Net.Erl.ErlArray err = _ReturnAward as HonorCore.Net.Erl.ErlArray;
                         var _AwardData = PlayerModel.Inst.ParseAward(err, 2);

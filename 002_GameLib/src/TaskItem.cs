@@ -140,7 +140,7 @@ namespace GameLib
                         return;
                     }
 
-                    HonorCore.Net.GameNetBase.getNet<TaskSystemNet>().OnSpeedUpOfflineTask((int)mItemData.SID, new HonorCore.Misc.CallBack(() =>
+                    GameNetBase.getNet<TaskSystemNet>().OnSpeedUpOfflineTask((int)mItemData.SID, new HonorCore.Misc.CallBack(() =>
                     {
                         // Currency is deducted locally only inside the server callback, so a
                         // request with no callback leaves the player's balance untouched.

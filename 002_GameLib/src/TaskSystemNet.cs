@@ -3,7 +3,6 @@ namespace GameLib
     using HonorCore.Misc;
     using HonorCore.Net;
     using HonorCore.Net.Erl;
-    using HonorCore.Net.NetDef;
 
     /// <summary>
     /// Requests for town achievements, star boxes and offline tasks. Every callback runs only when
@@ -22,7 +21,7 @@ namespace GameLib
             message.AddValue("tsid", new ErlString(townId.ToString()));
             base.Access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state) {
                 ErlKVMessage response = obj as ErlKVMessage;
-                if (state == NetDef.ReceiveFunState.Success)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     if (_callBack != null)
                     {
@@ -43,7 +42,7 @@ namespace GameLib
             message.AddValue("m_sid", new ErlString(taskId.ToString()));
             base.Access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state) {
                 ErlKVMessage response = obj as ErlKVMessage;
-                if (state == NetDef.ReceiveFunState.Success)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     ErlArray parm = response.GetValue("msg") as ErlArray;
                     if (_callBack != null)
@@ -60,7 +59,7 @@ namespace GameLib
             message.AddValue("town_sid", new ErlString(townSid.ToString()));
             base.Access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state) {
                 ErlKVMessage response = obj as ErlKVMessage;
-                if (state == NetDef.ReceiveFunState.Success)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     ErlArray parm = response.GetValue("msg") as ErlArray;
                     if (_callBack != null)
@@ -80,7 +79,7 @@ namespace GameLib
             message.AddValue("index", new ErlInt(_BoxIndex));
             base.Access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state) {
                 ErlKVMessage response = obj as ErlKVMessage;
-                if (state == NetDef.ReceiveFunState.Success)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     ErlArray parm = response.GetValue("msg") as ErlArray;
                     if (_callBack != null)
@@ -99,7 +98,7 @@ namespace GameLib
             ErlKVMessage message = new ErlKVMessage("/game/offline_task/get_info");
             base.Access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state) {
                 ErlKVMessage response = obj as ErlKVMessage;
-                if (state == NetDef.ReceiveFunState.Success)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     ErlArray parm = response.GetValue("msg") as ErlArray;
                     if (_callBack != null)
@@ -107,7 +106,7 @@ namespace GameLib
                         _callBack();
                     }
                 }
-            }, NetDef.SendType.Waiting);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void OnGetOfflineTaskReward(int _TaskSID, CallBack<object> _callBack = null)
@@ -116,7 +115,7 @@ namespace GameLib
             message.AddValue("sid", new ErlInt(_TaskSID));
             base.Access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state) {
                 ErlKVMessage response = obj as ErlKVMessage;
-                if (state == NetDef.ReceiveFunState.Success)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     ErlArray parm = response.GetValue("msg") as ErlArray;
                     if (_callBack != null)
@@ -136,7 +135,7 @@ namespace GameLib
             ErlKVMessage message = new ErlKVMessage("/game/achieve/get_achieves");
             base.Access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state) {
                 ErlKVMessage response = obj as ErlKVMessage;
-                if (state == NetDef.ReceiveFunState.Success)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     ErlArray m = response.GetValue("msg") as ErlArray;
                     TaskSystemModel.Inst.ReadServerTaskData(m);
@@ -158,7 +157,7 @@ namespace GameLib
             message.AddValue("sid", new ErlInt((int) _TaskSID));
             message.AddValue("town_sid", new ErlString(townSid.ToString()));
             base.Access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state) {
-                if (state == NetDef.ReceiveFunState.Success)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     ErlKVMessage response = obj as ErlKVMessage;
                     ErlArray m = response.GetValue("msg") as ErlArray;
@@ -170,7 +169,7 @@ namespace GameLib
                     // the task sid as a long.
                     HonorFore.App.AppMain.Instance.GlobalEvent.DispatchEvent(eName.TaskGetAward, new object[] { _TaskSID });
                 }
-            }, NetDef.SendType.Waiting);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void OnRefreshOfflineTask(CallBack _callBack)
@@ -178,7 +177,7 @@ namespace GameLib
             ErlKVMessage message = new ErlKVMessage("/game/offline_task/refresh");
             base.Access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state) {
                 ErlKVMessage response = obj as ErlKVMessage;
-                if (state == NetDef.ReceiveFunState.Success)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     if (_callBack != null)
                     {
@@ -194,7 +193,7 @@ namespace GameLib
             message.AddValue("sid", new ErlInt(_TaskSID));
             base.Access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state) {
                 ErlKVMessage response = obj as ErlKVMessage;
-                if (state == NetDef.ReceiveFunState.Success)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     ErlArray parm = response.GetValue("msg") as ErlArray;
                     if (_callBack != null)
@@ -215,7 +214,7 @@ namespace GameLib
             message.AddValue("sid", new ErlInt(_TaskSID));
             base.Access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state) {
                 ErlKVMessage response = obj as ErlKVMessage;
-                if (state == NetDef.ReceiveFunState.Success)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     ErlType type = response.GetValue("msg") as ErlType;
                     if (_callBack != null)
@@ -242,7 +241,7 @@ namespace GameLib
             message.AddValue("sid", new ErlInt(sid));
             base.Access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state) {
                 ErlKVMessage response = obj as ErlKVMessage;
-                if (state == NetDef.ReceiveFunState.Success)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     if (call != null)
                     {

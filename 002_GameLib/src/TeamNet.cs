@@ -24,7 +24,7 @@ namespace GameLib
             ErlKVMessage package = new ErlKVMessage(api);
             package.AddValue("type", new ErlString(type.ToString()));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 callBack?.Invoke(msg.GetValue("msg") as ErlArray);
@@ -42,7 +42,7 @@ namespace GameLib
             package.AddValue("type", new ErlString(type.ToString()));
             package.AddValue("point", new ErlString(point));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlType val = msg.GetValue("msg") as ErlType;
@@ -64,7 +64,7 @@ namespace GameLib
             package.AddValue("point_id", new ErlString(point));
             package.AddValue("gid", new ErlString(gid));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlArray val = msg.GetValue("msg") as ErlArray;
@@ -95,7 +95,7 @@ namespace GameLib
             package.AddValue("town_fight_type", new ErlString(iswai? "1" : "2"));
              
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlArray val = msg.GetValue("msg") as ErlArray;
@@ -123,7 +123,7 @@ namespace GameLib
             package.AddValue("team_id", new ErlString(teamId));
             package.AddValue("gid", new ErlString(gid));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     // The team may already be full or gone, so listeners are told to refresh
                     // instead of keeping stale entries.
@@ -156,7 +156,7 @@ namespace GameLib
             ErlKVMessage package = new ErlKVMessage(api);
             package.AddValue("team_id", new ErlString(teamId));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlType VA = msg.GetValue("msg") as ErlType;
@@ -179,7 +179,7 @@ namespace GameLib
             package.AddValue("team_id", new ErlString(teamId));
             package.AddValue("level", new ErlString(lv.ToString()));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlType VA = msg.GetValue("msg") as ErlType;
@@ -205,7 +205,7 @@ namespace GameLib
             package.AddValue("team_id", new ErlString(teamId));
             package.AddValue("auto_marching", new ErlString((isAuto?1:0).ToString()));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlType VA = msg.GetValue("msg") as ErlType;
@@ -228,7 +228,7 @@ namespace GameLib
             ErlKVMessage package = new ErlKVMessage(api);
             package.AddValue("team_id", new ErlString(teamId));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlType VA = msg.GetValue("msg") as ErlType;
@@ -267,7 +267,7 @@ namespace GameLib
             package.AddValue("team_id", new ErlString(teamId));
             package.AddValue("role_uid", new ErlString(roleUid));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlArray VA = msg.GetValue("msg") as ErlArray;
@@ -289,7 +289,7 @@ namespace GameLib
             ErlKVMessage package = new ErlKVMessage(api);
             package.AddValue("team_id", new ErlString(teamId));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlType VA = msg.GetValue("msg") as ErlType;
@@ -311,7 +311,7 @@ namespace GameLib
             ErlKVMessage package = new ErlKVMessage(api);
             package.AddValue("team_id", new ErlString(teamId));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlArray VA = msg.GetValue("msg") as ErlArray;
@@ -335,7 +335,7 @@ namespace GameLib
             string api = "/game/cave_port/get_cave_teams";
             ErlKVMessage package = new ErlKVMessage(api);
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlType val = msg.GetValue("msg") as ErlType;
@@ -349,7 +349,7 @@ namespace GameLib
             ErlKVMessage package = new ErlKVMessage(api);
             package.AddValue("team_id", new ErlString(teamId));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlArray VA = msg.GetValue("msg") as ErlArray;
@@ -371,7 +371,7 @@ namespace GameLib
             ErlKVMessage package = new ErlKVMessage(api);
             package.AddValue("team_id", new ErlString(teamId));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlType VA = msg.GetValue("msg") as ErlType;
@@ -390,7 +390,7 @@ namespace GameLib
             package.AddValue("team_id", new ErlString(teamId));
             package.AddValue("role_uid", new ErlString(roleUid));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlArray VA = msg.GetValue("msg") as ErlArray;
@@ -408,7 +408,7 @@ namespace GameLib
             ErlKVMessage package = new ErlKVMessage(api);
             package.AddValue("team_id", new ErlString(teamId));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlType VA = msg.GetValue("msg") as ErlType;
@@ -440,7 +440,7 @@ namespace GameLib
             ErlKVMessage package = new ErlKVMessage(api);
             package.AddValue("team_id", new ErlString(teamId));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlType val = msg.GetValue("msg") as ErlType;
@@ -464,7 +464,7 @@ namespace GameLib
             package.AddValue("gid", new ErlString(gid));
             package.AddValue("floor", new ErlString(_floor.ToString()));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlArray val = msg.GetValue("msg") as ErlArray;
@@ -496,7 +496,7 @@ namespace GameLib
             package.AddValue("team_id", new ErlString(teamId));
             package.AddValue("gid", new ErlString(gid));
             Access(package, delegate (Connect connect, object obj, NetDef.ReceiveFunState state) {
-                if (state != NetDef.ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     TeamMangement.Instance.TeamEvent.DispatchEvent(TeamEventEnum.Team_Refresh);
                     return;

@@ -222,7 +222,7 @@ namespace GameLib
             // flourish update.
             ErlKVMessage message = new ErlKVMessage("/game/role/get_user");
             mCallback1 = callback;
-            Access(message, OnGetUserInfoCallBack, NetDef.SendType.Default);
+            Access(message, OnGetUserInfoCallBack, NetDef.SendType.NORMAL);
         }
 
         private void OnGetUserInfoCallBack(Connect c, object obj, NetDef.ReceiveFunState state)
@@ -1539,7 +1539,7 @@ namespace GameLib
             m_CallBack_1 = back;
             // Uses its own callback field so it does not interfere with a pending GetUserInfo.
             // Unlike that method, it does not reset the map model or dispatch the init-over event.
-            Access(message, ReGetUserInfoBack, NetDef.SendType.Default);
+            Access(message, ReGetUserInfoBack, NetDef.SendType.NORMAL);
         }
 
         /// <summary>

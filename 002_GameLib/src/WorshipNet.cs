@@ -17,7 +17,7 @@ namespace GameLib
             // Only one pending execute callback is kept, so a second send before the reply
             // replaces the first and the earlier caller is never called.
             m_Callback2 = back;
-            Access(message, OnWorshipExecuteCallBack, NetDef.SendType.AsyncAndToAsync);
+            Access(message, OnWorshipExecuteCallBack, NetDef.SendType.NoWaiting);
         }
 
         public void OnWorshipExecuteCallBack(Connect c, object obj, NetDef.ReceiveFunState state)
@@ -41,7 +41,7 @@ namespace GameLib
             ErlKVMessage message = new ErlKVMessage("/game/fete/get_info");
             // Like the execute callback, this one is overwritten by each new request.
             m_Callback1 = back;
-            Access(message, OnWorshipGetInfoCallBack, NetDef.SendType.AsyncAndToAsync);
+            Access(message, OnWorshipGetInfoCallBack, NetDef.SendType.NoWaiting);
         }
 
         public void OnWorshipGetInfoCallBack(Connect c, object obj, NetDef.ReceiveFunState state)

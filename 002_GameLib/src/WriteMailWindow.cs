@@ -152,7 +152,7 @@ namespace GameLib
             // The title is always overwritten before sending, so whatever the user typed as the
             // title is never sent; the server rejects an empty value.
             mTitleInputField.text = "null";//服务器如果该值为空会报错；
-            HonorCore.Net.GameNetBase.getNet<MailNet>().SendMail(m_type, mTitleInputField.text, mContentInputField.text, "0", delegate()
+            GameNetBase.getNet<MailNet>().SendMail(m_type, mTitleInputField.text, mContentInputField.text, "0", delegate()
             {
                 PopViewManager.Instance.ShowFloatView(Lang.get("Horn_Tip_2"));
                 Close();
