@@ -1,6 +1,6 @@
 // Stand-in for Unity's Transform (UnityEngine): position, rotation and scale of a GameObject and
 // the hierarchy (parent, ordered children, Find by path, sibling index). On a placeholder object
-// (made from a prefab path that has no file) Find creates the missing path.
+// (made from a prefab path that has no file) Find and GetChild create the missing children.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -201,8 +201,13 @@ namespace UnityEngine
             get { return m_Children.Count; }
         }
 
+        /// <summary>The child at the index; on a placeholder, missing children up to the index are made.</summary>
         public Transform GetChild(int index)
         {
+            while (index >= m_Children.Count && index >= 0 && m_GameObject.m_Placeholder)
+            {
+                SceneObjects.AddPlaceholderChild(this, "Child" + m_Children.Count);
+            }
             if (index < 0 || index >= m_Children.Count)
             {
                 throw new UnityException("Transform child out of bounds");
