@@ -135,7 +135,7 @@ namespace GameLib
                         {
                             // If a story node handles the portal click, the level window and its
                             // sound are skipped.
-                            if (!StoryNodeManager.Instance.CheckAndExecute(data_mgr.GameData.PlotType.CityPortalClick, null, null, PlayerModel.Inst.Lv, BuildingSID.Portal.ToString()))
+                            if (!StoryNodeManager.Instance.CheckAndExecute(PlotType.CityPortalClick, null, null, PlayerModel.Inst.Lv, BuildingSID.Portal.ToString()))
                             {
                                 ShowWindowManager.Instance.OpenUI(Def.eWindowType.LevelWindow);
                                 if (_AudioID != 0) GameAudioManager.Inst.PlayAudioByID(_AudioID);
@@ -531,7 +531,7 @@ namespace GameLib
                              {
                                  AorButton.IsDisableAllBtn = true;
                                  HideFunctionCircle(true, true);
-                                 CityDefenceModel.Instance.OpenPanel(data_mgr.GameData.CityDefenceTag.CityDefenceUpgrade);
+                                 CityDefenceModel.Instance.OpenPanel(CityDefenceTag.CityDefenceUpgrade);
                              });
                         }
                         break;
@@ -551,7 +551,7 @@ namespace GameLib
                                 // The window opens only after the server returns team data. The
                                 // circle itself is hidden immediately and does not wait for that
                                 // reply.
-                                HonorCore.Net.GameNetBase.getNet<TeamNet>().GetMagicDragonHoleAllTeamInfo(new CallBack<HonorCore.Net.Erl.ErlArray>((erlarr) =>
+                                GameNetBase.getNet<TeamNet>().GetMagicDragonHoleAllTeamInfo(new CallBack<HonorCore.Net.Erl.ErlArray>((erlarr) =>
                                 {
                                     List<DragonHoleTeamInfo> TeamInfos = DragonHoleTeamInfo.GetTeamInfoListByErlArray(erlarr, TeamTypeEnum.dragonHole);
                                     ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChallengeMagicDragonHoleView, HonorFore.Asset.ELoadType._NGUI_DEF_, TeamInfos);
