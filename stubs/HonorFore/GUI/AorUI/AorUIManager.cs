@@ -218,6 +218,11 @@ namespace HonorFore.GUI.AorUI
             return layer;
         }
 
+        /// <summary>Listens again for the switch of the UI camera's HDR (after the app's events were cleared); HDR is not drawn here.</summary>
+        public void AddEnableHDRChangeEvent()
+        {
+        }
+
         /// <summary>Fades the screen to cover over the time, then calls back (the fade is not drawn).</summary>
         public void RTFadeIn(float time, CallBack callBack)
         {
