@@ -75,6 +75,58 @@ namespace HonorCore.Enent
             _events.Remove(key);
         }
 
+        /// <summary>True when some handler is registered under the key.</summary>
+        public bool ContainsEvent(object key)
+        {
+            return ContainsEventCount(key) > 0;
+        }
+
+        /// <summary>True when the handler is registered under the key.</summary>
+        public bool ContainsEvent(object key, EventCallBack callBack)
+        {
+            List<Entry> list;
+            if (key == null || _events == null || !_events.TryGetValue(key, out list))
+            {
+                return false;
+            }
+            for (int i = 0; i < list.Count; i++)
+            {
+                if (list[i].callBack == callBack)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>How many handlers are registered under the key.</summary>
+        public int ContainsEventCount(object key)
+        {
+            List<Entry> list;
+            if (key == null || _events == null || !_events.TryGetValue(key, out list))
+            {
+                return 0;
+            }
+            return list.Count;
+        }
+
+        /// <summary>Removes every handler under every key.</summary>
+        public void Dispose()
+        {
+            if (_events == null)
+            {
+                return;
+            }
+            foreach (List<Entry> list in _events.Values)
+            {
+                for (int i = 0; i < list.Count; i++)
+                {
+                    list[i].removed = true;
+                }
+            }
+            _events.Clear();
+        }
+
         /// <summary>
         /// Calls the handlers registered under the key when the dispatch starts, with the given
         /// arguments. A handler removed by an earlier handler of the same dispatch is skipped;

@@ -25,6 +25,7 @@ namespace HonorCore.Net
             public ErlKVMessage message;
             public ReceiveFun callBack;
             public NetDef.SendType type;
+            public ErlConnect target;
             public Connect sentOn;
             public bool discarded;
         }
@@ -48,8 +49,12 @@ namespace HonorCore.Net
             return _instance;
         }
 
-        /// <summary>Sends a request; the callback gets its reply.</summary>
-        public void access(ErlKVMessage message, ReceiveFun callBack, NetDef.SendType type = NetDef.SendType.NORMAL)
+        /// <summary>
+        /// Sends a request on the connection (when it is null or not open: on the factory's
+        /// current connection, or, when none is open, on the next one given to OnReAccess); the
+        /// callback gets its reply.
+        /// </summary>
+        public void access(Connect connect, ErlKVMessage message, ReceiveFun callBack, NetDef.SendType type = NetDef.SendType.NORMAL)
         {
             if (message == null)
             {
@@ -71,6 +76,12 @@ namespace HonorCore.Net
             {
                 ConnectManager.Instance().gameEvent.DispatchEvent(eNetEvent.Access, message);
             }
+            ErlConnect target = connect as ErlConnect;
+            if (target == null || !target.Active)
+            {
+                target = ConnectManager.Instance().factory.Current();
+            }
+            request.target = target;
             if (type == NetDef.SendType.Queue && _queueInFlight != null)
             {
                 _queue.Enqueue(request);
@@ -81,7 +92,7 @@ namespace HonorCore.Net
                 _queueInFlight = request;
             }
             _pending.Add(request);
-            Send(request, ConnectManager.Instance().factory.Current());
+            Send(request, target);
         }
 
         private static void Send(Request request, ErlConnect connect)
@@ -183,7 +194,8 @@ namespace HonorCore.Net
                         Request next = _queue.Dequeue();
                         _queueInFlight = next;
                         _pending.Add(next);
-                        Send(next, ConnectManager.Instance().factory.Current());
+                        ErlConnect target = next.target != null && next.target.Active ? next.target : ConnectManager.Instance().factory.Current();
+                        Send(next, target);
                     }
                 }
             }

@@ -33,6 +33,24 @@ namespace HonorCore.Net.Erl
             get { return _values; }
         }
 
+        /// <summary>
+        /// The keys and values as one list in order: key 1 (a string), value 1 (an ErlType),
+        /// key 2, value 2, ... So for a reply whose first value is "msg", Value[1] is the msg.
+        /// </summary>
+        public object Value
+        {
+            get
+            {
+                List<object> list = new List<object>(_values.Count * 2);
+                for (int i = 0; i < _values.Count; i++)
+                {
+                    list.Add(_values[i].Key);
+                    list.Add(_values[i].Value);
+                }
+                return list;
+            }
+        }
+
         /// <summary>Sets the value of the key (a key added again keeps its place and takes the new value).</summary>
         public void AddValue(string key, ErlType value)
         {
