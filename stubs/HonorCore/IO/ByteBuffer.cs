@@ -27,28 +27,9 @@ namespace HonorCore.IO
             _length = _data.Length;
         }
 
-        /// <summary>Number of bytes held.</summary>
-        public int Length
-        {
-            get { return _length; }
-        }
-
-        /// <summary>Read position.</summary>
-        public int Position
-        {
-            get { return _position; }
-            set
-            {
-                if (value < 0 || value > _length)
-                {
-                    throw new ArgumentOutOfRangeException("value");
-                }
-                _position = value;
-            }
-        }
 
         /// <summary>Bytes left to read.</summary>
-        public int Available
+        internal int Available
         {
             get { return _length - _position; }
         }
@@ -75,15 +56,10 @@ namespace HonorCore.IO
             _data = grown;
         }
 
-        public void writeByte(byte value)
+        internal void writeByte(byte value)
         {
             Ensure(1);
             _data[_length++] = value;
-        }
-
-        public void writeBool(bool value)
-        {
-            writeByte(value ? (byte)1 : (byte)0);
         }
 
         public void writeShort(short value)
@@ -93,7 +69,7 @@ namespace HonorCore.IO
             _data[_length++] = (byte)value;
         }
 
-        public void writeInt(int value)
+        internal void writeInt(int value)
         {
             Ensure(4);
             _data[_length++] = (byte)(value >> 24);
@@ -102,23 +78,7 @@ namespace HonorCore.IO
             _data[_length++] = (byte)value;
         }
 
-        public void writeLong(long value)
-        {
-            writeInt((int)(value >> 32));
-            writeInt((int)value);
-        }
-
-        public void writeFloat(float value)
-        {
-            writeInt(BitConverter.SingleToInt32Bits(value));
-        }
-
-        public void writeDouble(double value)
-        {
-            writeLong(BitConverter.DoubleToInt64Bits(value));
-        }
-
-        public void writeBytes(byte[] bytes)
+        internal void writeBytes(byte[] bytes)
         {
             if (bytes == null)
             {
@@ -129,8 +89,8 @@ namespace HonorCore.IO
             _length += bytes.Length;
         }
 
-        /// <summary>Writes a text as a 16-bit byte count and its UTF-8 bytes.</summary>
-        public void writeUTF(string value)
+        /// <summary>Writes a text as a 16-bit byte count and its UTF-8 bytes (read back by readString or readUTF).</summary>
+        public void writeString(string value)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(value ?? string.Empty);
             if (bytes.Length > ushort.MaxValue)
@@ -139,12 +99,6 @@ namespace HonorCore.IO
             }
             writeShort((short)bytes.Length);
             writeBytes(bytes);
-        }
-
-        /// <summary>Same form as writeUTF.</summary>
-        public void writeString(string value)
-        {
-            writeUTF(value);
         }
 
         #endregion
@@ -159,15 +113,10 @@ namespace HonorCore.IO
             }
         }
 
-        public byte readByte()
+        internal byte readByte()
         {
             Need(1);
             return _data[_position++];
-        }
-
-        public bool readBool()
-        {
-            return readByte() != 0;
         }
 
         public short readShort()
@@ -178,7 +127,7 @@ namespace HonorCore.IO
             return value;
         }
 
-        public int readInt()
+        internal int readInt()
         {
             Need(4);
             int value = (_data[_position] << 24) | (_data[_position + 1] << 16) | (_data[_position + 2] << 8) | _data[_position + 3];
@@ -186,24 +135,7 @@ namespace HonorCore.IO
             return value;
         }
 
-        public long readLong()
-        {
-            long high = (uint)readInt();
-            long low = (uint)readInt();
-            return (high << 32) | low;
-        }
-
-        public float readFloat()
-        {
-            return BitConverter.Int32BitsToSingle(readInt());
-        }
-
-        public double readDouble()
-        {
-            return BitConverter.Int64BitsToDouble(readLong());
-        }
-
-        public byte[] readBytes(int count)
+        internal byte[] readBytes(int count)
         {
             Need(count);
             byte[] result = new byte[count];
@@ -212,7 +144,7 @@ namespace HonorCore.IO
             return result;
         }
 
-        /// <summary>Reads a text written by writeUTF.</summary>
+        /// <summary>Reads a text written by writeString.</summary>
         public string readUTF()
         {
             int count = (ushort)readShort();

@@ -101,17 +101,7 @@ namespace HonorCore.Mathlib
             return new Vector2d(a.x - b.x, a.y - b.y);
         }
 
-        public static Vector2d operator -(Vector2d a)
-        {
-            return new Vector2d(-a.x, -a.y);
-        }
-
         public static Vector2d operator *(Vector2d a, double d)
-        {
-            return new Vector2d(a.x * d, a.y * d);
-        }
-
-        public static Vector2d operator *(double d, Vector2d a)
         {
             return new Vector2d(a.x * d, a.y * d);
         }

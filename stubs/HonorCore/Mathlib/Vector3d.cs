@@ -35,36 +35,6 @@ namespace HonorCore.Mathlib
             return new Vector3d(a.x - b.x, a.y - b.y, a.z - b.z);
         }
 
-        public static Vector3d operator *(Vector3d a, double d)
-        {
-            return new Vector3d(a.x * d, a.y * d, a.z * d);
-        }
-
-        public static Vector3d operator /(Vector3d a, double d)
-        {
-            return new Vector3d(a.x / d, a.y / d, a.z / d);
-        }
-
-        public static bool operator ==(Vector3d a, Vector3d b)
-        {
-            return a.x == b.x && a.y == b.y && a.z == b.z;
-        }
-
-        public static bool operator !=(Vector3d a, Vector3d b)
-        {
-            return !(a == b);
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is Vector3d && this == (Vector3d)obj;
-        }
-
-        public override int GetHashCode()
-        {
-            return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
-        }
-
         public override string ToString()
         {
             System.Globalization.CultureInfo c = System.Globalization.CultureInfo.InvariantCulture;
