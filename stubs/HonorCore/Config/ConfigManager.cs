@@ -394,11 +394,9 @@ namespace HonorCore.Config
                     }
                     Type memberType = ConfigValueParser.MemberType(member);
                     object value = ConfigValueParser.ParseCell(cell, memberType, ex, owner + " " + name);
-                    if (value is string && GetLang != null && member.IsDefined(typeof(LangAssetAttribute), true))
+                    if (GetLang != null && member.IsDefined(typeof(LangAssetAttribute), true))
                     {
-                        string text = (string)value;
-                        GetLang(ref text);
-                        value = text;
+                        value = ConfigValueParser.Translate(value);
                     }
                     ConfigValueParser.SetMember(config, member, value);
                 }

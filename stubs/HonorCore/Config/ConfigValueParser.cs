@@ -358,11 +358,9 @@ namespace HonorCore.Config
                 {
                     value = FromJson(p.Value, memberType, ex, owner + "." + p.Name);
                 }
-                if (value is string && ConfigManager.GetLang != null && member.IsDefined(typeof(LangAssetAttribute), true))
+                if (ConfigManager.GetLang != null && member.IsDefined(typeof(LangAssetAttribute), true))
                 {
-                    string text = (string)value;
-                    ConfigManager.GetLang(ref text);
-                    value = text;
+                    value = Translate(value);
                 }
                 SetMember(obj, member, value);
             }
@@ -373,6 +371,32 @@ namespace HonorCore.Config
             }
             ConfigManager.Instance.QueueConfigRef(obj);
             return obj;
+        }
+
+        /// <summary>
+        /// A [LangAsset] value with each text (a string, or the strings of arrays and lists of
+        /// them) passed through ConfigManager.GetLang.
+        /// </summary>
+        public static object Translate(object value)
+        {
+            string text = value as string;
+            if (text != null)
+            {
+                ConfigManager.GetLang(ref text);
+                return text;
+            }
+            IList list = value as IList;
+            if (list != null)
+            {
+                for (int i = 0; i < list.Count; i++)
+                {
+                    if (list[i] is string || list[i] is IList)
+                    {
+                        list[i] = Translate(list[i]);
+                    }
+                }
+            }
+            return value;
         }
 
         /// <summary>The class named by "$type": a NamedSubConfig name, else a class name, assignable to the declared type.</summary>
