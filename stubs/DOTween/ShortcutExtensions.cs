@@ -185,6 +185,11 @@ namespace DG.Tweening
             return Alpha(target, () => target.color, c => target.color = c, endValue, duration);
         }
 
+        public static Tweener DOFade(this SpriteRenderer target, float endValue, float duration)
+        {
+            return Alpha(target, () => target.color, c => target.color = c, endValue, duration);
+        }
+
         public static Tweener DOValue(this Slider target, float endValue, float duration, bool snapping = false)
         {
             return Float(target, () => target.value, v => target.value = v, endValue, duration);

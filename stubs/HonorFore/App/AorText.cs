@@ -11,6 +11,9 @@ namespace HonorFore.App
         /// <summary>Called as each AorText wakes, with its authored text (the key) and itself.</summary>
         public static Action<string, AorText> OnAwake;
 
+        /// <summary>Called with the text's mesh as it is built (the stand-in builds no mesh).</summary>
+        public static Action<VertexHelper, GameObject> OnPopulateMeshAction;
+
         /// <summary>Extra space between letters.</summary>
         public float Spacing;
 

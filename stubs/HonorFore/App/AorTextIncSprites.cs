@@ -12,6 +12,9 @@ namespace HonorFore.App
         /// <summary>Called as each one wakes, with its authored text (the key) and itself.</summary>
         public static Action<string, AorTextIncSprites> OnAwake;
 
+        /// <summary>Called with the text's mesh as it is built (the stand-in builds no mesh).</summary>
+        public static Action<VertexHelper, GameObject> OnPopulateMeshAction;
+
         public UnityEvent<string> onHrefClick = new UnityEvent<string>();
 
         protected override void Awake()

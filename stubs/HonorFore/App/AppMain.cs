@@ -1,8 +1,10 @@
 // Stand-in for HonorFore's AppMain (HonorFore.App): the MonoBehaviour that runs the client: it makes
-// the framework's managers, keeps the app-wide events, and drives the net layer each frame.
+// the framework's managers, keeps the app-wide events, and drives the net layer and timers each frame.
 using System;
 using System.Collections.Generic;
 using HonorCore.Enent;
+using HonorCore.Net;
+using HonorCore.Time;
 using HonorFore.Audio;
 using HonorFore.Graphics;
 using HonorFore.GUI.AorUI;
@@ -122,8 +124,11 @@ namespace HonorFore.App
         {
         }
 
+        /// <summary>Runs the net layer's received work (replies, pushes, connect calls) and the timers.</summary>
         protected virtual void Update()
         {
+            ConnectManager.Instance().Update();
+            TimerManager.Update();
         }
 
         /// <summary>Logs out: the game's subclass clears its data after this.</summary>
