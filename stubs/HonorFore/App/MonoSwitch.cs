@@ -9,18 +9,18 @@ namespace HonorFore.App
         /// <summary>OnStart has run.</summary>
         public bool isStarted { get; private set; }
 
-        protected void Awake()
+        protected virtual void Awake()
         {
             OnAwake();
         }
 
-        protected void Start()
+        protected virtual void Start()
         {
             isStarted = true;
             OnStart();
         }
 
-        protected void Update()
+        protected virtual void Update()
         {
             OnUpdate();
         }

@@ -1,0 +1,9 @@
+// Stand-in for HonorFore's MaskPlus (HonorFore.App): a UI mask with soft edges; nothing is drawn.
+using UnityEngine;
+
+namespace HonorFore.App
+{
+    public partial class MaskPlus : MonoBehaviour
+    {
+    }
+}

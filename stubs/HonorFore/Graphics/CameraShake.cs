@@ -1,0 +1,9 @@
+// Stand-in for HonorFore's CameraShake (HonorFore.Graphics): shakes its camera.
+using UnityEngine;
+
+namespace HonorFore.Graphics
+{
+    public partial class CameraShake : MonoBehaviour
+    {
+    }
+}

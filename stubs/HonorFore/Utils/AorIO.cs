@@ -1,0 +1,8 @@
+// Stand-in for HonorFore's AorIO (HonorFore.Utils): reads files.
+
+namespace HonorFore.Utils
+{
+    public partial class AorIO
+    {
+    }
+}

@@ -1,0 +1,144 @@
+// Stand-in for HonorFore's ObjectView (HonorFore.View): the view of a game object in a 3D scene
+// (animations, effects, showing), driven by its controller.
+using System;
+using HonorCore.Misc;
+using HonorFore.Asset;
+using UnityEngine;
+
+namespace HonorFore.View
+{
+    /// <summary>
+    /// An effect is played in a root object of its own (under the given parent, or under the
+    /// shared effect root at the view's place) that PlayEffect returns at once; the effect's
+    /// prefab is made into it by the custom maker when given, else from Resources.
+    /// </summary>
+    public abstract partial class ObjectView : MonoBehaviour
+    {
+        private static GameObject s_EffectRoot;
+        private Transform _cacheTrans;
+
+        /// <summary>Parent of the effects played without a parent.</summary>
+        protected static GameObject _effectRoot
+        {
+            get
+            {
+                if (s_EffectRoot == null)
+                {
+                    s_EffectRoot = new GameObject("EffectRoot");
+                }
+                return s_EffectRoot;
+            }
+        }
+
+        public Transform cacheTrans
+        {
+            get
+            {
+                if (_cacheTrans == null)
+                {
+                    _cacheTrans = transform;
+                }
+                return _cacheTrans;
+            }
+        }
+
+        /// <summary>The controller driving the view.</summary>
+        public IViewController ActiveController { get; set; }
+
+        public bool IsVisible { get; private set; } = true;
+
+        /// <summary>The animation playing.</summary>
+        public abstract string CurrentAnim { get; }
+
+        /// <summary>The animations the view has.</summary>
+        public abstract string[] Anims { get; }
+
+        public abstract void PlayAnim(string aniName, WrapMode wrap, float speed = 1f, float startTime = 0f);
+
+        public abstract void CrossFadeAnim(string aniName, float transitionDuration, WrapMode wrap = WrapMode.Loop, float speed = 1f, float startTime = 0f);
+
+        public abstract void SetAnimSpeed(float speed);
+
+        protected virtual void Awake()
+        {
+        }
+
+        protected virtual void Update()
+        {
+        }
+
+        protected virtual void OnDestroy()
+        {
+        }
+
+        public virtual void Show()
+        {
+            IsVisible = true;
+        }
+
+        public virtual void Hide()
+        {
+            IsVisible = false;
+        }
+
+        /// <summary>Fades the view in or out over the time (not drawn here).</summary>
+        public virtual void Fade(bool isFadeIn, float time)
+        {
+        }
+
+        /// <summary>Lights the model or not (not drawn here).</summary>
+        public virtual void SetModelLight(bool isLight)
+        {
+        }
+
+        /// <summary>
+        /// Plays the effect prefab at the path; returns its root object. The callback gets the
+        /// effect's object (null when there is none).
+        /// </summary>
+        public virtual GameObject PlayEffect(string effect, Transform transform = null, CallBack<object> callBack = null, Action<string, Action<GameObject>, ELoadType> create = null)
+        {
+            GameObject effectRoot = new GameObject(effect);
+            if (transform != null)
+            {
+                effectRoot.transform.SetParent(transform, false);
+            }
+            else
+            {
+                effectRoot.transform.SetParent(_effectRoot.transform, false);
+                effectRoot.transform.position = cacheTrans.position;
+                effectRoot.transform.rotation = cacheTrans.rotation;
+            }
+            if (create != null)
+            {
+                create(effect, obj => CreatObjFinish(obj, effectRoot, callBack), ELoadType.Default);
+            }
+            else
+            {
+                ResourceTool.CreatObj(effect, obj => CreatObjFinish(obj, effectRoot, callBack));
+            }
+            return effectRoot;
+        }
+
+        /// <summary>Puts the made effect into its root and calls back with it.</summary>
+        protected void CreatObjFinish(GameObject obj, GameObject effectRoot, CallBack<object> callBack)
+        {
+            if (obj != null && effectRoot != null)
+            {
+                obj.transform.SetParent(effectRoot.transform, false);
+            }
+            if (callBack != null)
+            {
+                callBack(obj);
+            }
+        }
+
+        /// <summary>Ends an effect (its object is destroyed).</summary>
+        public static void DisposeEffect(GameObject effect)
+        {
+            if (effect != null)
+            {
+                Destroy(effect);
+            }
+        }
+    }
+}
