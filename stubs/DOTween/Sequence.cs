@@ -113,6 +113,10 @@ namespace DG.Tweening
             ApplyProgress(0f);
             isComplete = false;
             isPlaying = false;
+            if (onRewind != null)
+            {
+                onRewind();
+            }
         }
     }
 }

@@ -30,6 +30,8 @@ namespace DG.Tweening
         internal TweenCallback onStepComplete;
         internal TweenCallback onComplete;
         internal TweenCallback onKill;
+        internal TweenCallback onPause;
+        internal TweenCallback onRewind;
 
         /// <summary>Speed of the tween (kept; tweens here take one step).</summary>
         public float timeScale = 1f;
@@ -113,7 +115,7 @@ namespace DG.Tweening
             }
         }
 
-        /// <summary>Back to the start values, paused.</summary>
+        /// <summary>Back to the start values, paused (OnRewind is called).</summary>
         internal virtual void RewindNow()
         {
             if (started)
@@ -122,6 +124,10 @@ namespace DG.Tweening
             }
             isComplete = false;
             isPlaying = false;
+            if (onRewind != null)
+            {
+                onRewind();
+            }
         }
 
         internal void Kill()

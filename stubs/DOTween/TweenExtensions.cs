@@ -15,7 +15,14 @@ namespace DG.Tweening
 
         public static T Pause<T>(this T t) where T : Tween
         {
-            t.isPlaying = false;
+            if (t.isPlaying && !t.isKilled)
+            {
+                t.isPlaying = false;
+                if (t.onPause != null)
+                {
+                    t.onPause();
+                }
+            }
             return t;
         }
 

@@ -73,6 +73,18 @@ namespace DG.Tweening
             return t;
         }
 
+        public static T OnPause<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onPause = action;
+            return t;
+        }
+
+        public static T OnRewind<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.onRewind = action;
+            return t;
+        }
+
         public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onKill = action;

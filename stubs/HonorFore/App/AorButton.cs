@@ -1,6 +1,7 @@
 // Stand-in for HonorFore's AorButton (HonorFore.App): a Button that can be shown grey and whose
 // clicks can all be switched off at once.
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -20,6 +21,13 @@ namespace HonorFore.App
             {
                 base.OnPointerClick(eventData);
             }
+        }
+
+        /// <summary>Makes the call the button's only click listener (added from code).</summary>
+        public void JustAddOneButtonEvent(UnityAction call)
+        {
+            onClick.RemoveAllListeners();
+            onClick.AddListener(call);
         }
 
         /// <summary>Shows the button (and the graphics under it) grey or in colour; it stays clickable.</summary>

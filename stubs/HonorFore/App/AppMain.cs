@@ -114,6 +114,12 @@ namespace HonorFore.App
             }
         }
 
+        /// <summary>The shader of that name (the app keeps its shaders loaded; here from Resources).</summary>
+        public Shader GetConstShader(string name)
+        {
+            return Resources.Load<Shader>(name);
+        }
+
         /// <summary>Path of a config table under Resources.</summary>
         public string GetConfigPath(string path)
         {

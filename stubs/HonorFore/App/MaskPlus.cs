@@ -1,4 +1,5 @@
-// Stand-in for HonorFore's MaskPlus (HonorFore.App): a UI mask with soft edges; nothing is drawn.
+// Stand-in for HonorFore's MaskPlus (HonorFore.App): a UI mask with soft edges over its children;
+// nothing is drawn.
 using UnityEngine;
 
 namespace HonorFore.App

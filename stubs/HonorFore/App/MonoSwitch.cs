@@ -1,5 +1,7 @@
 // Stand-in for HonorFore's MonoSwitch (HonorFore.App): the base of the client's scripts; it turns
 // Unity's Awake/Start/Update calls into the OnAwake/OnStart/OnUpdate overrides.
+using HonorCore.Misc;
+using HonorFore.Asset;
 using UnityEngine;
 
 namespace HonorFore.App
@@ -23,6 +25,12 @@ namespace HonorFore.App
         protected virtual void Update()
         {
             OnUpdate();
+        }
+
+        /// <summary>Loads the asset at the path for this script and hands it over.</summary>
+        public void AorLoadObj(string path, CallBack<Object> callBack, ELoadType loadType = ELoadType.Default)
+        {
+            ResourceTool.LoadObj(path, callBack, loadType);
         }
 
         public virtual void OnAwake()

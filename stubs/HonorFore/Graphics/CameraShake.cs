@@ -1,4 +1,4 @@
-// Stand-in for HonorFore's CameraShake (HonorFore.Graphics): shakes its camera.
+// Stand-in for HonorFore's CameraShake (HonorFore.Graphics): shakes its camera; nothing is drawn.
 using UnityEngine;
 
 namespace HonorFore.Graphics

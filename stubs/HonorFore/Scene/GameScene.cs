@@ -16,5 +16,8 @@ namespace HonorFore.Scene
         public string path { get; private set; }
 
         public GameObject sceneRoot { get; private set; }
+
+        /// <summary>The scene's light and fog settings.</summary>
+        public EnvironmentSet environmentSet { get; } = new EnvironmentSet();
     }
 }

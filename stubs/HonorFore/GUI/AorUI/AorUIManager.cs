@@ -8,6 +8,7 @@ using HonorFore.GUI.AorUI.Components;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace HonorFore.GUI.AorUI
 {
@@ -71,6 +72,7 @@ namespace HonorFore.GUI.AorUI
             canvasObject.transform.SetParent(transform, false);
             canvasObject.AddComponent<RectTransform>();
             _canvas = canvasObject.AddComponent<Canvas>();
+            canvasObject.AddComponent<GraphicRaycaster>();
 
             Stage = CreateLayer("Stage", canvasObject.transform);
             UIBackLayer = CreateLayer("UIBackLayer", Stage);
@@ -216,6 +218,53 @@ namespace HonorFore.GUI.AorUI
                 _subFloatingLayers[name] = layer;
             }
             return layer;
+        }
+
+        /// <summary>The UI takes pointer input (false: clicks pass to nothing).</summary>
+        public bool CanRaycast
+        {
+            get
+            {
+                GraphicRaycaster raycaster = _canvas.GetComponent<GraphicRaycaster>();
+                return raycaster == null || raycaster.enabled;
+            }
+            set
+            {
+                GraphicRaycaster raycaster = _canvas.GetComponent<GraphicRaycaster>();
+                if (raycaster != null)
+                {
+                    raycaster.enabled = value;
+                }
+            }
+        }
+
+        /// <summary>Distance of the canvas plane from the UI camera.</summary>
+        public float CanvasPlaneDistance = 100f;
+
+        /// <summary>Shows or hides the floating items of the back layers.</summary>
+        public void ShowUIBackLayer(bool show)
+        {
+            UIBackLayer.gameObject.SetActive(show);
+            UIBackLayerB.gameObject.SetActive(show);
+        }
+
+        /// <summary>The named layer inside UIBackLayer (made the first time).</summary>
+        public RectTransform AddSubFloatingLayerToUIBackLayer(string name)
+        {
+            RectTransform layer = GetSubFloatingLayerFromUIBackLayer(name);
+            return layer != null ? layer : CreateLayer(name, UIBackLayer);
+        }
+
+        /// <summary>The named layer inside UIBackLayer, or null.</summary>
+        public RectTransform GetSubFloatingLayerFromUIBackLayer(string name)
+        {
+            return UIBackLayer.Find(name) as RectTransform;
+        }
+
+        /// <summary>Puts the item on the floating layer (the back layer when none is given).</summary>
+        public void AddToFloatingLayer(RectTransform item, RectTransform layer)
+        {
+            item.SetParent(layer != null ? layer : UIBackLayer, false);
         }
 
         /// <summary>Listens again for the switch of the UI camera's HDR (after the app's events were cleared); HDR is not drawn here.</summary>

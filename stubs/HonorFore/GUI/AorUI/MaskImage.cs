@@ -1,4 +1,5 @@
-// Stand-in for HonorFore's MaskImage (HonorFore.GUI.AorUI): the dark cover behind a window that blocks clicks to what is under it.
+// Stand-in for HonorFore's MaskImage (HonorFore.GUI.AorUI): the cover behind a window that blocks
+// clicks on what lies under it (while enabled); nothing is drawn.
 using UnityEngine;
 
 namespace HonorFore.GUI.AorUI

@@ -57,6 +57,16 @@ namespace HonorFore.GUI.AorUI.Components
             }
         }
 
+        /// <summary>Keeps the child at the offset from the target's screen point (seen through the UI camera).</summary>
+        public void SetFloatChild(Transform child, Vector3 offset, Camera uiCamera)
+        {
+            if (child != null)
+            {
+                child.SetParent(transform, false);
+                child.localPosition = offset;
+            }
+        }
+
         /// <summary>Moves the item over its target now.</summary>
         public void setPostionOnScreen()
         {

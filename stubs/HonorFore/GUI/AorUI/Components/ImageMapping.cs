@@ -1,4 +1,5 @@
-// Stand-in for HonorFore's ImageMapping (HonorFore.GUI.AorUI.Components): an image picked by key from a set.
+// Stand-in for HonorFore's ImageMapping (HonorFore.GUI.AorUI.Components): an image shown by key from a
+// set of pictures; nothing is drawn.
 using UnityEngine;
 
 namespace HonorFore.GUI.AorUI.Components

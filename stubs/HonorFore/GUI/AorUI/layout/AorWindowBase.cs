@@ -23,6 +23,12 @@ namespace HonorFore.GUI.AorUI.layout
 
         public WindowType WindowType;
 
+        /// <summary>Its parts play their open sound (no sound is heard here).</summary>
+        public bool IsOpenAudio = true;
+
+        /// <summary>Its parts play their close sound (no sound is heard here).</summary>
+        public bool IsCloseAudio = true;
+
         /// <summary>Called once after OnStart (the window's events are set up by then).</summary>
         public CallBack OnEventInit;
 
