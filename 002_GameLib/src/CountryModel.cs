@@ -6,6 +6,7 @@ using HonorFore.Asset;
 using HonorFore.GUI.AorUI;
 using HonorFore.Util;
 using System.Linq;
+using GameLib;
 public class CountryData
 {
 

@@ -7,6 +7,7 @@ using HonorFore.Time;
 using HonorFore.Util;
 using UnityEngine;
 using UnityEngine.UI;
+using GameLib;
 using UILogic.Item;
 
 public class CrystalItem : MonoSwitch

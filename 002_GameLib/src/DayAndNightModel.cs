@@ -3,6 +3,7 @@ using HonorCore.Config;
 using System.Collections.Generic;
 using HonorCore.Misc;
 using HonorCore.Time;
+using GameLib;
 
 /// <summary>
 /// Lazily created singleton. OnDispose drops it, so the next Inst access builds a fresh model with

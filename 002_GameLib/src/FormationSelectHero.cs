@@ -8,7 +8,6 @@ namespace GameLib
     #endregion
 
     #region
-    using eName = eEventName;
     using HonorFore.Asset;
     using HonorFore.App;
     using HonorFore.Sprite;
