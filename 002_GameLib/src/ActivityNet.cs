@@ -1,7 +1,6 @@
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
-using GameLib.Event;
 using System;
 
 namespace GameLib

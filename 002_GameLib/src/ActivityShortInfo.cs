@@ -1,5 +1,4 @@
 using System;
-using Data;
 using HonorCore.Config;
 using HonorCore.Events;
 using HonorCore.Net.Erl;

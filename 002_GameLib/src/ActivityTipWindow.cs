@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
-using TableConfig;
 using GameLib;
 
 namespace GameLib

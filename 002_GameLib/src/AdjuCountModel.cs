@@ -1,4 +1,3 @@
-using code.models;
 using HonorCore;
 using System;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GameLib.Collection;
 using HonorCore.Config;
 using HonorCore.Config.Types;
 using HonorFore;

@@ -9,7 +9,6 @@ using HonorFore.Event;
 
 
 
-using Def;
 
 namespace GameLib
 {

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using HonorCore.Time;
 using HonorCore.XClass;
 using HonorFore.Record.Player;
-using EvriLio;
 
 namespace GameLib
 {

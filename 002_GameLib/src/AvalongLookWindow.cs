@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using HonorCore.Time;
 using HonorCore.XClass;
 using HonorFore.Record.Player;
-using EvriLio;
 
 namespace GameLib
 {

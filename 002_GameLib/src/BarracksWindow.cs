@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Envision;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorCore.Net;
@@ -10,7 +9,6 @@ using HonorCore.Enent;
 using HonorCore.LitJson;
 using HonorCore.Global;
 using HonorFore.App;
-using GameDefine.Def;
 using HonorFore.GUI.AorUI.layout;
 
 namespace GameLib

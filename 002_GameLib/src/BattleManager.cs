@@ -10,7 +10,6 @@ using UnityEngine.UI;
 using BattleSystem;
 using HonorCore.Enent;
 using HonorCore.Config;
-using Def;
 using HonorCore.Time;
 using HonorCore.Misc;
 using HonorFore.Graphics;
@@ -18,7 +17,6 @@ using System.Diagnostics;
 using HonorFore.Asset;
 using HonorFore.Pool;
 using DG.Tweening;
-using Tweening;
 using Debug = UnityEngine.Debug;
 namespace GameLib
 {
@@ -951,7 +949,7 @@ namespace GameLib
             // A new battle and new event bindings are created. OnRoleAdd refills _battleViews,
             // which ReStartToClear emptied.
             BattleAPICreate(data);
-            ShowWindowManager.Instance.FindWindow(eWindowType.TS_BattlePage).GetComponent<BattleController>().ReSet();
+            ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage).GetComponent<BattleController>().ReSet();
             _battle.isRecordLog = BattleDefine.BATTLE_LOG_DEBUG;
             if (!isAgain)
             {
@@ -985,7 +983,7 @@ namespace GameLib
             Pause = false;
             _isPlaying = false;
             _isDialogueStart = false;
-            ShowWindowManager.Instance.FindWindow(eWindowType.TS_BattlePage).GetComponent<BattleController>().OnRefresh();
+            ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage).GetComponent<BattleController>().OnRefresh();
             StartBattle();
         }
 
@@ -1223,7 +1221,7 @@ namespace GameLib
             {
                 StartCoroutine(WaitingFor(3f, (() =>
                 {
-                    ShowWindowManager.Instance.FindWindow(eWindowType.TS_BattlePage).GetComponent<BattleController>().ShowBlood();
+                    ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage).GetComponent<BattleController>().ShowBlood();
                 })));
             }
             OnGameStoryEnd();
@@ -1246,7 +1244,7 @@ namespace GameLib
                        CreateEffectObj(_battleStar, (obj) =>
                        {
                            GameAudioManager.Inst.PlayAudioByID(battleStarAudio, false);
-                           obj.transform.SetParent(ShowWindowManager.Instance.FindWindow(eWindowType.TS_BattlePage).transform);
+                           obj.transform.SetParent(ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage).transform);
                            obj.transform.localPosition = Vector3.zero;
                            obj.transform.localScale = Vector3.one;
                            battleEffectList.Add(obj);
@@ -1261,7 +1259,7 @@ namespace GameLib
                            });
                            AddBattleTimer(3.2f, () =>
                            {
-                               ShowWindowManager.Instance.FindWindow(eWindowType.TS_BattlePage).GetComponent<BattleController>().ShowHp(true);
+                               ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage).GetComponent<BattleController>().ShowHp(true);
                            });
                        }, ELoadType.E_FROM_RESOURCE_BUNDLA);
                    }

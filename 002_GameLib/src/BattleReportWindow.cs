@@ -1,5 +1,4 @@
 using BattleSystem;
-using BattleSystem.SLGBattle;
 
 using DG.Tweening;
 

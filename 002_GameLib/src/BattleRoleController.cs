@@ -98,11 +98,11 @@ namespace GameLib
 
             _battleRole.RemoveEvent(ERoleEvent.EffectStart, OnEffectStart);
             _battleRole.RemoveEvent(ERoleEvent.EffectEnd, _OnEffectEnd);
-            if (_battleRole.Camp == CAMP.ENEMY)
+            if (_battleRole.Camp == BattleCamps.Deffener)
             {
                 _battleRole.RemoveEvent(EBattleRoleEvent.Hurted, _OnDamaged);
             }
-            if (_battleRole.Camp == CAMP.SELF)
+            if (_battleRole.Camp == BattleCamps.Attacker)
             {
                 _battleRole.RemoveEvent(EBattleRoleEvent.Dodge, _OnRoleDodge);
                 _battleRole.RemoveEvent(EBattleRoleEvent.Healed, _OnHealed);
@@ -163,11 +163,11 @@ namespace GameLib
 
             _battleRole.AddEvent(ERoleEvent.EffectStart, OnEffectStart);
             _battleRole.AddEvent(ERoleEvent.EffectEnd, _OnEffectEnd);
-            if (_battleRole.Camp == CAMP.ENEMY)
+            if (_battleRole.Camp == BattleCamps.Deffener)
             {
                 _battleRole.AddEvent(EBattleRoleEvent.Hurted, _OnDamaged);
             }
-            if (_battleRole.Camp == CAMP.SELF)
+            if (_battleRole.Camp == BattleCamps.Attacker)
             {
                 _battleRole.AddEvent(EBattleRoleEvent.Dodge, _OnRoleDodge);
                 _battleRole.AddEvent(EBattleRoleEvent.Healed, _OnHealed);
@@ -367,7 +367,7 @@ namespace GameLib
                     Bullet b = (Bullet)casterRole;
                     casterRole = ((DummyRole)(b)).RootCaster;
                 }
-                if (casterRole.Data.battleRoleType == EBattleRoleType.Loong && casterRole.Camp == CAMP.SELF)
+                if (casterRole.Data.battleRoleType == EBattleRoleType.Loong && casterRole.Camp == BattleCamps.Attacker)
                 {//策略 我方
                     ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage, null).GetComponent<BattleController>()
                         .OnStrategyHeal(e, heal);

@@ -68,7 +68,7 @@ namespace GameLib
 			m_ShieldSlider = m_Transform.Find("SjieldBar").GetComponent<Slider>();
 
             AorImage _image = m_HpSlider.transform.Find("Fill").GetComponent<AorImage>();
-            _image.LoadImage("Atlas/BattleView/RGBA/BattleView_RGBA", Camp == (int)ECamp.Ally ? buleBlood : redBlood); 
+            _image.LoadImage("Atlas/BattleView/RGBA/BattleView_RGBA", Camp == BattleCamps.Attacker ? buleBlood : redBlood); 
             _bm = AppMain.Instance.GetManager<BattleManager>();
             
             // Outside a battle the overlay removes itself and m_canUpdate stays false, so OnUpdate

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Data;
-using HW2020;
 using DataTable = GameLib.DataTable;
 using BuildingTable = GameLib.BuildingTable;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using SysUtils;
 using HonorCore.Misc;
 
 namespace GameLib

@@ -5,7 +5,6 @@ using HonorCore.Net;
 using HonorFore.GUI.AorUI; 
 using HonorFore.GUI.AorUI.layout; 
 using HonorFore.Res; 
-using SimpleJSON; 
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore;
 using HonorCore.Net.Http;
-using Def;
 using DG.Tweening;
 
 namespace GameLib

@@ -203,7 +203,7 @@ namespace GameLib
 
         private void OnBtnRecentSelectClick()
         {
-            GameAudioManager.Inst.PlayAudioByID((int)AudioType.UIClick);
+            GameAudioManager.Inst.PlayAudioByID((int)AudioId.UIClick);
             // With no recent partners, the button skips the list and reports null to the select
             // callback, which is the "add" request.
             if (m_nRecentUserCount > 0)
@@ -315,7 +315,7 @@ namespace GameLib
 
             private void OnBtnItemClick()
             {
-                GameAudioManager.Inst.PlayAudioByID((int)AudioType.UIClick);
+                GameAudioManager.Inst.PlayAudioByID((int)AudioId.UIClick);
                 m_parent.OnBtnPlayerClick(m_nData);
             }
         }

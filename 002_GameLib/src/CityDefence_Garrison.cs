@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using HonorCore.Misc;
 using HonorCore.Config;
-using ProtoBuf;
-using ProtoTypeDict;
 
 namespace GameLib
 {

@@ -1,9 +1,7 @@
-using Assets.Script.Common;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using HonorCore.UI;
-using AscendResLoad;
 using System.Collections.Generic;
 using HonorFore.Asset;
 using HonorCore.IO.Res;

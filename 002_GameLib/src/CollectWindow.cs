@@ -11,7 +11,6 @@ using HonorFore.ConfigViewer;
 using HonorCore.Value;
 using HonorCore.Net;
 using HonorFore.Record.Player;
-using EvriLio;
 
 namespace GameLib
 {

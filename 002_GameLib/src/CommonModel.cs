@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using FastBuilder;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
@@ -10,7 +9,6 @@ using HonorFore.App;
 using HonorFore.Game;
 using HonorCore.Enent;
 using HonorCore.Time;
-using STJYGame;
 using UnityEngine.SceneManagement;
 using HonorFore.GUI.AorUI;
 

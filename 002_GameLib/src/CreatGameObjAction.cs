@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using DG.Tweening;
-using SysUtils;
 using HonorCore.Misc;
 
 namespace GameLib

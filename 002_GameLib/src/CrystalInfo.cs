@@ -1,5 +1,4 @@
 using UnityEngine;
-using Def;
 using HonorCore.Misc;
 using HonorCore.Config;
 using HonorFore.GUI.AorUI.ATagUI;

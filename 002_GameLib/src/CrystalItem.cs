@@ -8,7 +8,6 @@ using HonorFore.Util;
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;
-using UILogic.Item;
 
 public class CrystalItem : MonoSwitch
 {

@@ -6,7 +6,6 @@ using HonorCore.ES;
 using HonorCore.AStar;
 using HonorCore.Enent;
 using DG.Tweening;
-using BattleSystem.DataRecord;
 
 #region NormalDef
 namespace GameLib

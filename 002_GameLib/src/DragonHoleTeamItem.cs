@@ -4,7 +4,6 @@ using HonorCore.Net;
 using HonorFore.App;
 using HonorFore.GUI.AorUI;
 using HonorFore.Utils;
-using SimpleJSON;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Net;
-using GameLib.Net.Cross;
-using GameLib.Net;
 
 namespace GameLib
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Common;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorForeEngneer.GUI.UIController.App;
@@ -9,9 +8,7 @@ using HonorFore.Def;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
-using GameLib.Net.Cross;
 using HonorFore.Core;
-using GameLib.Net;
 
 namespace GameLib
 {

@@ -1,4 +1,3 @@
-using Def;
 using HonorCore;
 using HonorCore.Config;
 using HonorCore.IO;
@@ -87,7 +86,7 @@ namespace GameLib
                             .ShowLoading(() =>
                             {
                                 SGGame.battleDataErlArray = battleData;   
-                                ShowWindowManager.Instance.OpenUI(eWindowType.TS_BattlePage, ELoadType.TYPE_FIGHT);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage, ELoadType.TYPE_FIGHT);
                             }, ELoadType.TYPE_FIGHT, 0, eSceneType.PVE);
                 }
             });
@@ -108,7 +107,7 @@ namespace GameLib
 						.ShowLoading(() =>
 					             {
 						SGGame.battleDataErlArray = battleData;   
-						ShowWindowManager.Instance.OpenUI(eWindowType.TS_BattlePage, ELoadType.TYPE_FIGHT);
+						ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage, ELoadType.TYPE_FIGHT);
 					}, ELoadType.TYPE_FIGHT, 0, eSceneType.PVE);
 				}
 			});
@@ -312,7 +311,7 @@ namespace GameLib
                     for (int i = 0; i < count; i++) { buff.Add(orders.readString()); }
                     SGGame.battleDebugCmd = buff;
                     
-                    ShowWindowManager.Instance.OpenUI(eWindowType.TS_BattlePage, ELoadType.TYPE_FIGHT);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage, ELoadType.TYPE_FIGHT);
                 }, ELoadType.TYPE_FIGHT, 0, eSceneType.PVE);
             }, false);
         }

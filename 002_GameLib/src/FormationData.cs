@@ -8,7 +8,6 @@ using HonorCore.Config;
 using Object = UnityEngine.Object;
 using System.Linq;
 using HonorFore.App;
-using GameLib.UI;
 
 namespace GameLib
 {

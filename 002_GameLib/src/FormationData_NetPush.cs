@@ -6,7 +6,6 @@ using DG.Tweening;
 using HonorCore.Config;
 using Object = UnityEngine.Object;
 using HonorFore.App;
-using GameLib.UI;
 
 namespace GameLib
 {

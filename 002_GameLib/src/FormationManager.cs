@@ -6,7 +6,6 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Config;
 using HonorCore.Misc;
-using BattleSystem.Datas;
 using HonorFore.App;
 namespace GameLib
 {

@@ -2,7 +2,6 @@ using HonorFore.App;
 using HonorCore.Enent;
 using HonorCore.Misc;
 using System;
-using Def;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -480,7 +479,7 @@ namespace GameLib
             {
                 m_callBack();
             }
-            ShowWindowManager.Instance.CloseUI(eWindowType.FormationWindow);
+            ShowWindowManager.Instance.CloseUI(Def.eWindowType.FormationWindow);
         }
 
         /// <summary>
@@ -488,7 +487,7 @@ namespace GameLib
         /// </summary>
         private void ArmPropertyOnClick()
         {
-            ShowWindowManager.Instance.OpenUI(eWindowType.ArmPropertyWindow);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ArmPropertyWindow);
         }
 
         /// <summary>
@@ -497,7 +496,7 @@ namespace GameLib
         private void GroupSelectClick()
         {
             FormationData _item = FormationManager.Instance.FormationDic[m_currentFormationIndex];
-            ShowWindowManager.Instance.OpenUI(eWindowType.HeroPalaceGroupWindow, ELoadType.ResourceLoad, _item.mGroupID, HeroPalaceModel.HERO_MANAGE_TYPE.GROUPAGER,_item.id);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroPalaceGroupWindow, ELoadType.ResourceLoad, _item.mGroupID, HeroPalaceModel.HERO_MANAGE_TYPE.GROUPAGER,_item.id);
         }
 
         /// <summary>

@@ -13,7 +13,6 @@ using HonorCore.Misc;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using HonorCore.Time;
-using TableTool;
 using HonorFore.Asset;
 
 namespace GameLib

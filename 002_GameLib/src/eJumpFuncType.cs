@@ -1,4 +1,3 @@
-using pb = global::Google.ProtocolBuffers;
 
 namespace GameLib
 {

@@ -1,5 +1,4 @@
 using BattleSystem;
-using Game.Comm;
 using GameLib;
 using HonorCore.Enent;
 using HonorFore.App;
