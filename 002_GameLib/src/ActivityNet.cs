@@ -215,7 +215,7 @@ namespace GameLib
                 {
                     callBack(msg);
                 }
-            }, NetDef.SendType.Directly );
+            }, NetDef.SendType.NORMAL );
         }
 
 

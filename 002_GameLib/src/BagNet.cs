@@ -33,7 +33,7 @@ namespace GameLib
 
         private void OnGetOneBagInfoCallBack(Connect _Connect, object _ReturnMessage, ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != ReceiveFunState.OK)
+            if (_ReceiveState != ReceiveFunState.Succeed)
             {
                 return;
             }
@@ -60,7 +60,7 @@ namespace GameLib
         /// </summary>
         private void OnGetAllBagInfoCallBack(Connect _Connect, object _ReturnMessage, ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != ReceiveFunState.OK)
+            if (_ReceiveState != ReceiveFunState.Succeed)
             {
                 return;
             }
@@ -96,7 +96,7 @@ namespace GameLib
             
             Access(sendMessage, (_Connection, _ReturnMessage, _ReceiveFunState) =>
             {
-                if (_ReceiveFunState != ReceiveFunState.OK)
+                if (_ReceiveFunState != ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -241,7 +241,7 @@ namespace GameLib
 
         private void OnRemoveBagPropCallBack(Connect _Connect, object _ReturnMessage, ReceiveFunState _ReceiveState)
         {
-            if (_ReceiveState != ReceiveFunState.OK)
+            if (_ReceiveState != ReceiveFunState.Succeed)
             {
                 // Only the multi-item overload sets a fail callback. On failure the success
                 // callback is never called.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using HonorCore;
-using HonorCore.Net.NetDef;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore.Net;
@@ -51,7 +50,7 @@ namespace GameLib
             kv.AddValue("max", new ErlString(maxUid));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -126,7 +125,7 @@ namespace GameLib
                 }
                 MailModel.Instance.GetAllUnreadOrUnattachCount();
                 MailModel.Instance.NeedRequesBattleReport = false;
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
 
         public void GetReportDetail(string roleUid, string reportUid, CallBack<ErlArray> callback)
@@ -136,7 +135,7 @@ namespace GameLib
             kv.AddValue("uid", new ErlString(reportUid));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -146,7 +145,7 @@ namespace GameLib
                 {
                     callback(msg);
                 }
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
@@ -162,7 +161,7 @@ namespace GameLib
             kv.AddValue("flag", new ErlInt(flag));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -170,7 +169,7 @@ namespace GameLib
                 {
                     callback();
                 }
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
@@ -184,7 +183,7 @@ namespace GameLib
             kv.AddValue("uids", new ErlString(uids));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -195,7 +194,7 @@ namespace GameLib
                 // The unread count is recomputed after the caller's callback, so the callback
                 // still sees the old count.
                 MailModel.Instance.GetAllUnreadOrUnattachCount();
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
 
         }
 
@@ -210,7 +209,7 @@ namespace GameLib
             kv.AddValue("uids", new ErlString(uids));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -220,7 +219,7 @@ namespace GameLib
                 }
                 // Recount after delete, likewise after the callback.
                 MailModel.Instance.GetAllUnreadOrUnattachCount();
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace GameLib
                 {
                     // On any unsuccessful receive state the callback is never called, so callers
                     // get no failure signal from this method.
-                    if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                    if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                     {
                         return;
                     }
@@ -71,7 +71,7 @@ namespace GameLib
             msg.AddValue("pos", new ErlInt((int)_BuildingAreaSID));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -104,7 +104,7 @@ namespace GameLib
             msg.AddValue("qid", new ErlInt(_QueuePos));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -126,7 +126,7 @@ namespace GameLib
             msg.AddValue("pos", new ErlInt((int)_BuildingAreaSID));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -148,7 +148,7 @@ namespace GameLib
             msg.AddValue("pos", new ErlInt((int)_BuildingAreaSID));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -175,7 +175,7 @@ namespace GameLib
             msg.AddValue("building_sid", new ErlString(_SIDs));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -204,7 +204,7 @@ namespace GameLib
             msg.AddValue("sid", new ErlString(_FunctionSID.ToString()));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -225,7 +225,7 @@ namespace GameLib
             msg.AddValue("type", new ErlInt(internalSid));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -248,7 +248,7 @@ namespace GameLib
             msg.AddValue("card_uid", new ErlString(_LinkRoleUID));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -269,7 +269,7 @@ namespace GameLib
             msg.AddValue("type", new ErlInt(_Type));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
                 {
-                    if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                    if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                     {
                         return;
                     }
@@ -292,7 +292,7 @@ namespace GameLib
             msg.AddValue("type", new ErlInt(_Type));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -317,7 +317,7 @@ namespace GameLib
             msg.AddValue("num", new ErlInt(_Number));
             msg.AddValue("type", new ErlInt(_Type));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState) {
-                    if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                    if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                     {
                         return;
                     }
@@ -342,7 +342,7 @@ namespace GameLib
             msg.AddValue("type", new ErlInt(_Type));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -366,7 +366,7 @@ namespace GameLib
             msg.AddValue("building_sid", new ErlString(_BuildingSID.ToString()));
             Access(msg, delegate (Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -395,7 +395,7 @@ namespace GameLib
             msg.AddValue("num", new ErlInt(num));
             Access(msg, delegate (Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -482,7 +482,7 @@ namespace GameLib
 
             Access(msg, delegate (Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -502,7 +502,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/online_award/award");
             Access(msg, delegate (Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     // On a failed award request the box state is fetched again and the countdown
                     // end time is reset from it, so the timer matches the server even though
@@ -540,7 +540,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/online_award/online_refresh");
             Access(msg, delegate (Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -563,7 +563,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/online_award/online_refresh");
             Access(msg, delegate (Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -592,7 +592,7 @@ namespace GameLib
             msg.AddValue("num", new ErlString(_Num.ToString()));
             Access(msg, delegate (Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -613,7 +613,7 @@ namespace GameLib
             msg.AddValue("type", new ErlInt(type));                        
             Access(msg,delegate (Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -632,7 +632,7 @@ namespace GameLib
             msg.AddValue("type", new ErlInt(type));
             Access(msg, delegate (Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -652,7 +652,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/building_port/city_weapon_cancle");
             Access(msg, delegate (Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if (_ReceiveState != NetDef.ReceiveFunState.SUCCESS)
+                if (_ReceiveState != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }

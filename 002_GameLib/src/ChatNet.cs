@@ -1,4 +1,3 @@
-using HonorCore.Net.NetDef;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore.Net;
@@ -23,13 +22,13 @@ namespace GameLib
         {
             ErlKVMessage kv = new ErlKVMessage("/game/chat/get_chat_info");
             m_callBack0 = back;
-            Access(kv, OnReceiveAllChatInfo, SendType.QUEUE);
+            Access(kv, OnReceiveAllChatInfo, NetDef.SendType.Queue);
         }
 
-        private void OnReceiveAllChatInfo(Connect c, object obj, ReceiveFunState state)
+        private void OnReceiveAllChatInfo(Connect c, object obj, NetDef.ReceiveFunState state)
         {
             // On any non-OK state nothing is parsed and the stored callback is not called.
-            if (state != ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 return;
             }
@@ -57,12 +56,12 @@ namespace GameLib
             kv.AddValue("str", new ErlString(content));
             kv.AddValue("uid", new ErlString(uid));
             m_callBack1 = back;
-            Access(kv, OnReceiveSendChatInfo, SendType.QUEUE);
+            Access(kv, OnReceiveSendChatInfo, NetDef.SendType.Queue);
         }
 
-        private void OnReceiveSendChatInfo(Connect c, object obj, ReceiveFunState state)
+        private void OnReceiveSendChatInfo(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 return;
             }
@@ -116,12 +115,12 @@ namespace GameLib
             // The path spelling must match the server route exactly.
             ErlKVMessage kv = new ErlKVMessage("/game/chat/get_chat_blanck");
             m_callBack2 = back;
-            Access(kv, OnReceiveGetBlackList, SendType.QUEUE);
+            Access(kv, OnReceiveGetBlackList, NetDef.SendType.Queue);
         }
 
-        private void OnReceiveGetBlackList(Connect c, object obj, ReceiveFunState state)
+        private void OnReceiveGetBlackList(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 return;
             }
@@ -145,12 +144,12 @@ namespace GameLib
             ErlKVMessage kv = new ErlKVMessage("/game/chat/add_chat_blanck");
             kv.AddValue("uid", new ErlString(roleUid));
             m_callBack3 = back;
-            Access(kv, OnReceiveBlackList_Add, SendType.QUEUE);
+            Access(kv, OnReceiveBlackList_Add, NetDef.SendType.Queue);
         }
 
-        private void OnReceiveBlackList_Add(Connect c, object obj, ReceiveFunState state)
+        private void OnReceiveBlackList_Add(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 return;
             }
@@ -170,12 +169,12 @@ namespace GameLib
             ErlKVMessage kv = new ErlKVMessage("/game/chat/delete_chat_blanck");
             kv.AddValue("uid", new ErlString(roleUid));
             m_callBack4 = back;
-            Access(kv, OnReceiveBlackList_Remove, SendType.QUEUE);
+            Access(kv, OnReceiveBlackList_Remove, NetDef.SendType.Queue);
         }
 
-        private void OnReceiveBlackList_Remove(Connect c, object obj, ReceiveFunState state)
+        private void OnReceiveBlackList_Remove(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != ReceiveFunState.OK)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 return;
             }

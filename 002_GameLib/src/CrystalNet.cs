@@ -2,7 +2,6 @@ using GameLib;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorCore.Net.NetDef;
 using HonorFore.Core;
 using System.Collections.Generic;
 
@@ -15,9 +14,9 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/dragon_port/get_dragon_crystal");
             // Failed replies return without calling callBack, so callers never learn of the
             // failure. DiscardPrevious drops an earlier pending request of the same kind.
-            this.Access(msg, delegate(Connect connect, object obj, ReceiveFunState state)
+            this.Access(msg, delegate(Connect connect, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != ReceiveFunState.Success)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -32,15 +31,15 @@ namespace GameLib
                 {
                     callBack();
                 }
-            }, SendType.DiscardPrevious);
+            }, NetDef.SendType.DiscardPrevious);
         }
         public void SetCrystal(long crystalSid, CallBack callBack = null)
         {
             ErlKVMessage msg = new ErlKVMessage("/game/dragon_port/set_dragon_crystal");
             msg.AddValue("dragon_crystal_sid", new ErlString(crystalSid.ToString()));
-            this.Access(msg, delegate(Connect connect, object obj, ReceiveFunState state)
+            this.Access(msg, delegate(Connect connect, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != ReceiveFunState.Success)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -55,7 +54,7 @@ namespace GameLib
                 {
                     callBack();
                 }
-            }, SendType.DiscardPrevious);
+            }, NetDef.SendType.DiscardPrevious);
         }
         public void GetCrystalAward(long time, CallBack callBack = null)
         {
@@ -63,9 +62,9 @@ namespace GameLib
             // The crystal's stored Countdown value is sent as the start time, so it must be the
             // one the server stored.
             msg.AddValue("start_time", new ErlString(time.ToString()));
-            this.Access(msg, delegate(Connect connect, object obj, ReceiveFunState state)
+            this.Access(msg, delegate(Connect connect, object obj, NetDef.ReceiveFunState state)
             {
-                if (state != ReceiveFunState.Success)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -92,7 +91,7 @@ namespace GameLib
                 {
                     callBack();
                 }
-            }, SendType.DiscardPrevious);
+            }, NetDef.SendType.DiscardPrevious);
         }
     }
 }

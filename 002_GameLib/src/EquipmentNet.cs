@@ -1,4 +1,3 @@
-using HonorCore.Net.NetDef;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore.Net;
@@ -22,7 +21,7 @@ namespace GameLib
             kv.AddValue("sid", new ErlString(sid));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -41,7 +40,7 @@ namespace GameLib
                 {
                     callback.Invoke(msg);
                 }
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
@@ -56,7 +55,7 @@ namespace GameLib
             kv.AddValue("uid", new ErlString(equipUid));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     // Only this request reports failure to the caller; the others just return.
                     if (errorCallBack != null)
@@ -72,7 +71,7 @@ namespace GameLib
                 {
                     callback(msg);
                 }
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
 
 
@@ -91,7 +90,7 @@ namespace GameLib
             kv.AddValue("number", new ErlInt(number));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -101,7 +100,7 @@ namespace GameLib
                 {
                     callback.Invoke(msg);
                 }
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
 
         /// <summary>
@@ -118,7 +117,7 @@ namespace GameLib
             kv.AddValue("up_streng", new ErlString(equipinfos));
             Access(kv, (c, obj, state) =>
             {
-                if (state != ReceiveFunState.OK)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -128,7 +127,7 @@ namespace GameLib
                 {
                     callback.Invoke(msg);
                 }
-            }, SendType.QUEUE);
+            }, NetDef.SendType.Queue);
         }
     }
 }

@@ -49,7 +49,7 @@ namespace GameLib
                 ErlKVMessage m = obj as ErlKVMessage;
                 // On failure the reply's "msg" is read as an error code; it is assumed present,
                 // since a missing value would throw here.
-                if (state != NetDef.ReceiveFunState.Successful)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     ErlType type = m.GetValue("msg") as ErlType;
                     // The formation was rejected, so local formation data is refreshed from the
@@ -79,7 +79,7 @@ namespace GameLib
             {
                 ErlKVMessage m = obj as ErlKVMessage;
 
-                if (state == NetDef.ReceiveFunState.Successful)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     ErlArray battleData = m.GetValue("msg") as ErlArray;
                     HonorFore.App.AppMain.Instance.GetManager<StageManager>().currentStage
@@ -100,7 +100,7 @@ namespace GameLib
 			{
 				ErlKVMessage m = obj as ErlKVMessage;
 				
-				if (state == NetDef.ReceiveFunState.Successful)
+				if (state == NetDef.ReceiveFunState.Succeed)
 				{
 					ErlArray battleData = m.GetValue("msg") as ErlArray;
 					HonorFore.App.AppMain.Instance.GetManager<StageManager>().currentStage
@@ -126,7 +126,7 @@ namespace GameLib
 				// shown in the log.
 				testCount++;
 				ErlKVMessage m = obj as ErlKVMessage;
-				if (state == NetDef.ReceiveFunState.Successful)
+				if (state == NetDef.ReceiveFunState.Succeed)
 				{
 					ErlArray battleData = m.GetValue("msg") as ErlArray;
 
@@ -145,7 +145,7 @@ namespace GameLib
 						Access(msg5, (c121, obj121, state121) =>
 						{
 							ErlKVMessage m2 = obj121 as ErlKVMessage;
-							if (state121 == NetDef.ReceiveFunState.Successful)
+							if (state121 == NetDef.ReceiveFunState.Succeed)
 							{
 								Log.Error("发送错误消息成功,测试停止！ 0000000000000000");
 							}
@@ -157,7 +157,7 @@ namespace GameLib
 					Access(msg2, (c2, obj2, state2) =>
 					{
 						ErlKVMessage m2 = obj2 as ErlKVMessage;
-						if (state2 == NetDef.ReceiveFunState.Successful)
+						if (state2 == NetDef.ReceiveFunState.Succeed)
 						{
 							ErlArray type = m2.GetValue("msg") as ErlArray;
 
@@ -206,7 +206,7 @@ namespace GameLib
 								Access(msg5, (c11, obj11, state11) =>
 								{
 									ErlKVMessage m3 = obj11 as ErlKVMessage;
-									if (state11 == NetDef.ReceiveFunState.Successful)
+									if (state11 == NetDef.ReceiveFunState.Succeed)
 									{
 										Log.Error("第 " + testCount + " 次验证成功！!");
 										// A pass starts the next round, so checks chain one after
@@ -226,7 +226,7 @@ namespace GameLib
 								Access(msg5, (c12, obj12, state12) =>
 								{
 									ErlKVMessage m3 = obj12 as ErlKVMessage;
-									if (state12 == NetDef.ReceiveFunState.Successful)
+									if (state12 == NetDef.ReceiveFunState.Succeed)
 									{
 										Log.Error("发送错误消息成功,测试停止!");
 									}
@@ -337,7 +337,7 @@ namespace GameLib
         private void GetEnemyFormationHandle(Connect _connect, object obj, NetDef.ReceiveFunState state)
         {
             ErlKVMessage m = obj as ErlKVMessage;
-            if (state == NetDef.ReceiveFunState.Successful && getEnemyFormationCallBack != null)
+            if (state == NetDef.ReceiveFunState.Succeed && getEnemyFormationCallBack != null)
             {
                 getEnemyFormationCallBack(m.GetValue("msg") as ErlList);
             }

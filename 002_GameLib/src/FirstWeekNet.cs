@@ -20,7 +20,7 @@ namespace GameLib
             ErlKVMessage _message = new ErlKVMessage("/game/task/get_tasks");
             Access(_message, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if(_ReceiveState!= NetDef.ReceiveFunState.OK)
+                if(_ReceiveState!= NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -33,7 +33,7 @@ namespace GameLib
                 {
                     callBack(arr);
                 }
-            }, NetDef.SendType.Delay);
+            }, NetDef.SendType.NoWaiting);
         }
         //领取任务奖励
         public void GetAward(int sid, CallBack callBack)
@@ -42,7 +42,7 @@ namespace GameLib
             _message.AddValue("sid", new ErlInt(sid));
             Access(_message, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if(_ReceiveState!= NetDef.ReceiveFunState.OK)
+                if(_ReceiveState!= NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -56,7 +56,7 @@ namespace GameLib
                 {
                     callBack();
                 }
-            }, NetDef.SendType.Delay);
+            }, NetDef.SendType.NoWaiting);
         }
         //设置任务任务流程完成
         public void SetFinish(List<long> taskSidList, CallBack<ErlArray> callBack)
@@ -71,7 +71,7 @@ namespace GameLib
             _message.AddValue("sids", new ErlString(_sidListStr));
             Access(_message, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if(_ReceiveState!= NetDef.ReceiveFunState.OK)
+                if(_ReceiveState!= NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -81,7 +81,7 @@ namespace GameLib
                 {
                     callBack(arr);
                 }
-            }, NetDef.SendType.Delay);
+            }, NetDef.SendType.NoWaiting);
         }
         
         //设置进度数据
@@ -98,7 +98,7 @@ namespace GameLib
             _message.AddValue("sid_step", new ErlString(_sidListStr));
             Access(_message, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
-                if(_ReceiveState!= NetDef.ReceiveFunState.OK)
+                if(_ReceiveState!= NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -108,7 +108,7 @@ namespace GameLib
                 {
                     callBack(arr);
                 }
-            }, NetDef.SendType.Delay);
+            }, NetDef.SendType.NoWaiting);
         }
 
         //监听服务器的任务进度推送

@@ -26,7 +26,7 @@ namespace GameLib
 
                 // Formations are only stored on a Normal reply; on other states the callback is
                 // never called.
-                if (state == NetDef.ReceiveFunState.Normal)
+                if (state == NetDef.ReceiveFunState.Succeed)
                 {
                     ErlArray formationArr = kv.GetValue("msg") as ErlArray;
 
@@ -42,7 +42,7 @@ namespace GameLib
                         callback(formationArr);
                     }
                 }
-            }, NetDef.SendType.Write);
+            }, NetDef.SendType.NORMAL);
         }
 
         //同一编队下交换武将位置, 不暴露index
@@ -70,7 +70,7 @@ namespace GameLib
                         callback();
                     }
                 }
-            }, NetDef.SendType.Write);
+            }, NetDef.SendType.NORMAL);
         }
 
         //同一编队下修改武将, 不暴露index
@@ -98,7 +98,7 @@ namespace GameLib
                         callback();
                     }
                 }
-            }, NetDef.SendType.Write);
+            }, NetDef.SendType.NORMAL);
         }
 
         //在同一位置调换不同编队之间的武将
@@ -128,7 +128,7 @@ namespace GameLib
                         callback();
                     }
                 }
-            }, NetDef.SendType.Write);
+            }, NetDef.SendType.NORMAL);
         }
 
         //设置武将上阵兵种
@@ -155,7 +155,7 @@ namespace GameLib
                         callback();
                     }
                 }
-            }, NetDef.SendType.Write);
+            }, NetDef.SendType.NORMAL);
         }
 
         //设置上阵武将兵种(一键满)
@@ -172,7 +172,7 @@ namespace GameLib
                 ErlArray retArray = kv.GetValue("msg") as ErlArray;
                 // On a failed reply the callback still runs, so callers cannot tell success from
                 // failure; the result array is only applied on success.
-                if (state != NetDef.ReceiveFunState.Normal)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     if (callback != null)
                     {
@@ -187,7 +187,7 @@ namespace GameLib
                     callback();
                 }
 
-            }, NetDef.SendType.Write);
+            }, NetDef.SendType.NORMAL);
 
         }
 
@@ -214,7 +214,7 @@ namespace GameLib
                         callback();
                     }
                 }
-            }, NetDef.SendType.Write);
+            }, NetDef.SendType.NORMAL);
         }
 
         //查看其他玩家编队
@@ -240,7 +240,7 @@ namespace GameLib
                         callback(arr);
                     }
                 }
-            }, NetDef.SendType.Write);
+            }, NetDef.SendType.NORMAL);
         }
         #region 军团守卫相关处理　
         public void SendGetGarrisonInfo(CallBack callBack = null)
@@ -249,7 +249,7 @@ namespace GameLib
             // reply arrives replaces the first caller's callback and only the latest one runs.
             m_callBack2 = callBack;
             ErlKVMessage msg = new ErlKVMessage("/game/garrison_port/get_garrison");
-            this.Access(msg, OnGetGarrisonInfoBack, NetDef.SendType.Write);
+            this.Access(msg, OnGetGarrisonInfoBack, NetDef.SendType.NORMAL);
         }
 
         void OnGetGarrisonInfoBack(Connect c, object obj, NetDef.ReceiveFunState state)
@@ -282,7 +282,7 @@ namespace GameLib
                 // On failure the reply is read as an error code; "garray_error" makes the client
                 // reload that formation from the server, and the success callback is not run
                 // either way.
-                if (state != NetDef.ReceiveFunState.Normal)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     var errorCode = kv.GetValue("msg") as ErlType;
                     if (errorCode.GetValueString().Equals("garray_error"))
@@ -300,7 +300,7 @@ namespace GameLib
                         back();
                     }
                 }
-            }, NetDef.SendType.Write);
+            }, NetDef.SendType.NORMAL);
         }
         CallBack m_callBack1;
         CallBack m_callBack2;
@@ -311,14 +311,14 @@ namespace GameLib
             // m_callBack1 is shared with repatriate and auto-supply requests; overlapping calls of
             // any of these three overwrite each other's callback.
             m_callBack1 = back;
-            this.Access(msg, OnReceiveCancelGarrisonTeamBack, NetDef.SendType.Write);
+            this.Access(msg, OnReceiveCancelGarrisonTeamBack, NetDef.SendType.NORMAL);
         }
 
         void OnReceiveCancelGarrisonTeamBack(Connect c, object obj, NetDef.ReceiveFunState state)
         {
             // Non-Normal replies are ignored and the stored callback is left in place for the next
             // request.
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 return;
             }
@@ -342,12 +342,12 @@ namespace GameLib
             // Shares m_callBack1 with cancel and auto-supply, so only the most recently issued of
             // those requests gets its callback.
             m_callBack1 = back;
-            this.Access(msg, OnReceiveRepatriatelGarrisonTeamBack, NetDef.SendType.Write);
+            this.Access(msg, OnReceiveRepatriatelGarrisonTeamBack, NetDef.SendType.NORMAL);
         }
 
         void OnReceiveRepatriatelGarrisonTeamBack(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 return;
             }
@@ -370,12 +370,12 @@ namespace GameLib
             // m_callBack3 is used only by this request, but a second swap before the first reply
             // still replaces the pending callback.
             m_callBack3 = back;
-            this.Access(msg, OnReceiveChangeGarrisonTeamPos, NetDef.SendType.Write);
+            this.Access(msg, OnReceiveChangeGarrisonTeamPos, NetDef.SendType.NORMAL);
         }
         CallBack m_callBack3;
         void OnReceiveChangeGarrisonTeamPos(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 return;
             }
@@ -399,12 +399,12 @@ namespace GameLib
             // Shares m_callBack1 with cancel and repatriate; issuing one while another is pending
             // redirects the earlier reply to this callback.
             m_callBack1 = back;
-            this.Access(msg, OnReceiveGarrisonSetAutoSupplyBack, NetDef.SendType.Write);
+            this.Access(msg, OnReceiveGarrisonSetAutoSupplyBack, NetDef.SendType.NORMAL);
         }
 
         void OnReceiveGarrisonSetAutoSupplyBack(Connect c, object obj, NetDef.ReceiveFunState state)
         {
-            if (state != NetDef.ReceiveFunState.Normal)
+            if (state != NetDef.ReceiveFunState.Succeed)
             {
                 return;
             }
@@ -489,12 +489,12 @@ namespace GameLib
             // Stored in a field, so overlapping PVE swaps invoke only the latest callback, once
             // per successful reply.
             pveExchangeCallBack = callback;
-            Access(msg, PveExchangeHandle,NetDef.SendType.Write);
+            Access(msg, PveExchangeHandle,NetDef.SendType.NORMAL);
         }
         void PveExchangeHandle(Connect _connect, object obj, NetDef.ReceiveFunState _fun)
         {
             var kv = obj as ErlKVMessage;
-            if (_fun == NetDef.ReceiveFunState.Normal)
+            if (_fun == NetDef.ReceiveFunState.Succeed)
             {
                 // GetValueString is read through ErlType, so this accepts either an atom or a
                 // string reply.
@@ -514,13 +514,13 @@ namespace GameLib
             // Same single-slot pattern as the PVE swap: a newer request replaces the pending
             // callback.
             pveChangeCallBack = callback;
-            Access(msg, PveChangeHandle,NetDef.SendType.Write);
+            Access(msg, PveChangeHandle,NetDef.SendType.NORMAL);
         }
 
         void PveChangeHandle(Connect _connect, object obj, NetDef.ReceiveFunState _fun)
         {
             var kv = obj as ErlKVMessage;
-            if (_fun == NetDef.ReceiveFunState.Normal)
+            if (_fun == NetDef.ReceiveFunState.Succeed)
             {
                 string result = (kv.GetValue("msg") as ErlType).GetValueString();
                 if (result.Equals("ok") && pveChangeCallBack != null)
@@ -552,7 +552,7 @@ namespace GameLib
                         callback();
                     }
                 }
-            }, NetDef.SendType.Write);
+            }, NetDef.SendType.NORMAL);
         }
 
         public void ChangeMagicDragonPve(int sid, CallBack callback)
@@ -574,7 +574,7 @@ namespace GameLib
                         callback();
                     }
                 }
-            }, NetDef.SendType.Write);
+            }, NetDef.SendType.NORMAL);
         }
         #endregion
 
@@ -586,7 +586,7 @@ namespace GameLib
             this.Access(msg, (c, obj, state) =>
             {
 
-            }, NetDef.SendType.Write);
+            }, NetDef.SendType.NORMAL);
         }
         #endregion
 
