@@ -124,7 +124,7 @@ namespace GameLib
         private void OpenPlatfromWindow()
         {
             bool fromLogin = ShowWindowManager.Instance.IsWindowExist(Def.eWindowType.TS_LoginPage);
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.PlatfromInfoWindow.ToString(), false, null, ELoadType.AssetBundle, m_WindowType, fromLogin);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.PlatfromInfoWindow.ToString(), false, null, ELoadType.Default, m_WindowType, fromLogin);
         }
 
         public void StartBind(string platfromType)

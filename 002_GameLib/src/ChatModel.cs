@@ -253,7 +253,7 @@ namespace GameLib
                 mail.Uid = reportUid;
                 mail.MailType = MailType.BattleReport;
                 mail.Attachment = body;
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportWindow.ToString(), false, null, HonorFore.Asset.ELoadType.AssetBundle, mail);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportWindow.ToString(), false, null, HonorFore.Asset.ELoadType.Default, mail);
             });
         }
 
@@ -264,7 +264,7 @@ namespace GameLib
         {
             GameNetBase.getNet<SociatySystemNet>().GetSociatyOther(unionUid, arr =>
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.JoinSociatyWindow.ToString(), false, null, HonorFore.Asset.ELoadType.AssetBundle, arr);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.JoinSociatyWindow.ToString(), false, null, HonorFore.Asset.ELoadType.Default, arr);
             });
         }
 
@@ -310,7 +310,7 @@ namespace GameLib
             {
                 AddPrivateChatPlayer(user);
             }
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChatWindow.ToString(), false, null, HonorFore.Asset.ELoadType.AssetBundle, channel, user);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChatWindow.ToString(), false, null, HonorFore.Asset.ELoadType.Default, channel, user);
         }
 
         public void SelectUserToChat(UserData user)

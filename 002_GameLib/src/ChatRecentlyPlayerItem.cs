@@ -1,3 +1,4 @@
+using HonorFore.App;
 using UnityEngine;
 
 namespace GameLib

@@ -58,7 +58,7 @@ namespace GameLib
                 return;
             }
             m_Args = args;
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow.ToString(), false, null, HonorFore.Asset.ELoadType.AssetBundle, args);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow.ToString(), false, null, HonorFore.Asset.ELoadType.Default, args);
         }
 
         public void CloseView()
