@@ -81,6 +81,14 @@ namespace GameLib
             m_ShortInfos.Sort((a, b) => a.serialNumber.CompareTo(b.serialNumber));
         }
 
+        /// <summary>
+        /// The short infos of the visible activities, in serial number order.
+        /// </summary>
+        public List<ActivityShortInfo> GetShowActivityShortInfos()
+        {
+            return m_ShortInfos.FindAll(s => s.Config == null || s.Config.visible != 0);
+        }
+
         public ActivityShortInfo GetActivityShortInfoBySid(int sid)
         {
             return m_ShortInfos.Find(s => s.sid == sid);
