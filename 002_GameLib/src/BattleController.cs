@@ -228,7 +228,7 @@ namespace GameLib
             m_StrategyGrid = mMoveDownNode.Find("LeftDown/StrategyGrid");
             InitView();
 
-            m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.END, BattleEnd);
+            m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.BattleEnd, BattleEnd);
             Main.Inst.GlobalEvent.AddEvent(eName.RefreshBattleRoleUI, BattleRoundEnd);
 
             // Auto is on if the battle forces it, or if manual control is allowed and this uid
@@ -1145,7 +1145,7 @@ namespace GameLib
 
         public void RemoveEvent()
         {
-            m_BattleManager.Battle.Scene.RemoveEvent(EBattleEvent.END, BattleEnd);
+            m_BattleManager.Battle.Scene.RemoveEvent(EBattleEvent.BattleEnd, BattleEnd);
         }
         bool LoseNoNetType(EBattleType type)
         {
@@ -1187,7 +1187,7 @@ namespace GameLib
             // 0 are skipped, and a repeated uid makes Add throw.
             for (int i = 0; i < m_BattleManager.Battle.Attackers.Count; i++)
             {
-                if (m_BattleManager.Battle.Attackers[i].Data.uid != 0 && m_BattleManager.Battle.Attackers[i].Data[ERoleProperty.HP] > 0)
+                if (m_BattleManager.Battle.Attackers[i].Data.uid != 0 && m_BattleManager.Battle.Attackers[i].Data[ERoleProperty.Hp] > 0)
                 {
                     m_myRoleList.Add(m_BattleManager.Battle.Attackers[i].Data.uid, true);
                 }
@@ -1195,7 +1195,7 @@ namespace GameLib
 
             for (int i = 0; i < m_BattleManager.Battle.Attackers.Count; i++)
             {
-                if (m_BattleManager.Battle.Attackers[i].Data.uid != 0 && m_BattleManager.Battle.Attackers[i].Data[ERoleProperty.HP] <= 0)
+                if (m_BattleManager.Battle.Attackers[i].Data.uid != 0 && m_BattleManager.Battle.Attackers[i].Data[ERoleProperty.Hp] <= 0)
                 {
                     m_myRoleList.Add(m_BattleManager.Battle.Attackers[i].Data.uid, false);
                 }

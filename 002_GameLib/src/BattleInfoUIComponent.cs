@@ -268,8 +268,8 @@ namespace GameLib
                 BattleRole role = MyTeam[i].GetController<BattleRoleController>().BattleRole;
                 if (role.Data.battleRoleType != EBattleRoleType.CAKE)
                 {
-                    _mybattleProcessMaxValue += role.Data[ERoleProperty.HP_MAX];
-                    _mybattleProcessValue += role.Data[ERoleProperty.HP];
+                    _mybattleProcessMaxValue += role.Data[ERoleProperty.MaxHp];
+                    _mybattleProcessValue += role.Data[ERoleProperty.Hp];
                 }
             }
 
@@ -280,8 +280,8 @@ namespace GameLib
 
                 if (EmenyTeam[i].Data.battleRoleType != EBattleRoleType.CAKE)
                 {
-                    _enemybattleProcessMaxValue += EmenyTeam[i].Data[ERoleProperty.HP_MAX];
-                    _enemybattleProcessValue += EmenyTeam[i].Data[ERoleProperty.HP];
+                    _enemybattleProcessMaxValue += EmenyTeam[i].Data[ERoleProperty.MaxHp];
+                    _enemybattleProcessValue += EmenyTeam[i].Data[ERoleProperty.Hp];
                 }
             }
 
@@ -479,8 +479,8 @@ namespace GameLib
 
                 if (EmenyTeam[i].Data.battleRoleType != EBattleRoleType.CAKE)
                 {
-                    _enemybattleProcessMaxValue += EmenyTeam[i].Data[ERoleProperty.HP_MAX];
-                    _enemybattleProcessValue += EmenyTeam[i].Data[ERoleProperty.HP];
+                    _enemybattleProcessMaxValue += EmenyTeam[i].Data[ERoleProperty.MaxHp];
+                    _enemybattleProcessValue += EmenyTeam[i].Data[ERoleProperty.Hp];
                 }
             }
             isEnd = false;
@@ -523,7 +523,7 @@ namespace GameLib
                 BattleRole role = MyTeam[i].GetController<BattleRoleController>().BattleRole;
                 if (role.Data.battleRoleType != EBattleRoleType.CAKE)
                 {
-                    _mybattleProcessValue += role.Data[ERoleProperty.HP];
+                    _mybattleProcessValue += role.Data[ERoleProperty.Hp];
                 }
             }
 
@@ -535,7 +535,7 @@ namespace GameLib
                 BattleRole role = EmenyTeam[i];
                 if (role.Data.battleRoleType != EBattleRoleType.CAKE)
                 {
-                    _enemybattleProcessValue += role.Data[ERoleProperty.HP];
+                    _enemybattleProcessValue += role.Data[ERoleProperty.Hp];
                 }
             }
 

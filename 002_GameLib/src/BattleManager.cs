@@ -908,12 +908,12 @@ namespace GameLib
         private void BattleAPICreate(BattleData data)
         {
             var battleScene = new BattleScene();
-            battleScene.AddEvent(EBattleEvent.RoleAdd, OnRoleAdd);
-            battleScene.AddEvent(EBattleEvent.End, OnBattleEnd);
-            battleScene.AddEvent(EBattleEvent.RoundStart, OnBattleRoundStart);
+            battleScene.AddEvent(EBattleEvent.AddRole, OnRoleAdd);
+            battleScene.AddEvent(EBattleEvent.BattleEnd, OnBattleEnd);
+            battleScene.AddEvent(EBattleEvent.BattleRoundStart, OnBattleRoundStart);
             battleScene.AddEvent(EBulletEvent.Add, OnBulletAdd);
             battleScene.AddEvent(EBulletEvent.AnalogAdd, OnAnalogBulletViewAdd);
-            battleScene.AddEvent(EBattleEvent.Start, OnBattleStart);
+            battleScene.AddEvent(EBattleEvent.BattleStart, OnBattleStart);
             battleScene.AddEvent(EBattleEvent.SetTheSiegeEffectCreateCount, SetTheSiegeEffectCreateCount);
             battleScene.AddEvent(EBattleEvent.SetTheSiegeEffectCreateTime, SetTheSiegeEffectCreateTime);
             _battle = BattleAPI.Create(battleScene, data) as SLGBattle;
@@ -922,11 +922,11 @@ namespace GameLib
         }
         public void OnPass()
         {
-            Battle.Scene.RemoveEvent(EBattleEvent.RoleAdd);
-            Battle.Scene.RemoveEvent(EBattleEvent.RoundStart);
+            Battle.Scene.RemoveEvent(EBattleEvent.AddRole);
+            Battle.Scene.RemoveEvent(EBattleEvent.BattleRoundStart);
             Battle.Scene.RemoveEvent(EBulletEvent.Add);
             Battle.Scene.RemoveEvent(EBulletEvent.AnalogAdd);
-            Battle.Scene.RemoveEvent(EBattleEvent.Start);
+            Battle.Scene.RemoveEvent(EBattleEvent.BattleStart);
             Battle.Scene.RemoveEvent(EBattleEvent.SetTheSiegeEffectCreateCount);
             Battle.Scene.RemoveEvent(EBattleEvent.SetTheSiegeEffectCreateTime);
             Battle.Scene.RemoveEvent(EActionEvent.RefreshPhalanxKillList);
@@ -1050,18 +1050,18 @@ namespace GameLib
             {
                 // Debug1_Reserved carries the hero level. Troop hosts read it from their chief,
                 // and every other role type uses level 0.
-                heroLevel = (int)role.Data[ERoleProperty.Debug1_Reserved];
+                heroLevel = (int)role.Data[ERoleProperty.Level];
             }
-            else if (role.Data.battleRoleType == EBattleRoleType.TroopHost)
+            else if (role.Data.battleRoleType == EBattleRoleType.Troop)
             {
-                heroLevel = (int)role.chiefRole.Data[ERoleProperty.Debug1_Reserved];
+                heroLevel = (int)role.chiefRole.Data[ERoleProperty.Level];
             }
             // Each added role opens an async handle that finishes when its view has loaded. The
             // create-finished callback waits for all of these handles together with the scene
             // handle.
             RoleView roleView = CreateRoleView(role, heroLevel, role.name, role.Camp, _asyncCombiner.CreateAsyncHandle().Finish);
             BattleRoleController controller = new BattleRoleController(role, this, roleView.config.attackTime);
-            if (role.Data.battleRoleType == EBattleRoleType.TroopHost || role.Data.battleRoleType == EBattleRoleType.Wall)
+            if (role.Data.battleRoleType == EBattleRoleType.Troop || role.Data.battleRoleType == EBattleRoleType.Wall)
             {
                 // Troop hosts and walls take their height from the phalanx config and do not use
                 // physics updates.
@@ -1320,7 +1320,7 @@ namespace GameLib
                 _isEnd = true;
                 // End is dispatched again on the scene. OnBattleEnd is also registered for End, so
                 // any re-entry depends on how the scene handles nested events.
-                _battle.Scene.DispatchEvent(EBattleEvent.End);
+                _battle.Scene.DispatchEvent(EBattleEvent.BattleEnd);
             }
         }
         
@@ -1338,7 +1338,7 @@ namespace GameLib
             AddBattleTimer(0.7f, () =>
             {
                 _isEnd = true;
-                _battle.Scene.DispatchEvent(EBattleEvent.End);
+                _battle.Scene.DispatchEvent(EBattleEvent.BattleEnd);
             });
         }
    
@@ -1645,7 +1645,7 @@ namespace GameLib
                     if (!temp.CheckDeath())
                     {
                         if (temp.Data.battleRoleType == EBattleRoleType.Chief ||
-                            temp.Data.battleRoleType == EBattleRoleType.TroopHost)
+                            temp.Data.battleRoleType == EBattleRoleType.Troop)
                         {
                             aabb.AddPoint(temp.position);
                             add = true;
@@ -1662,7 +1662,7 @@ namespace GameLib
                         if (!temp.CheckDeath())
                         {
                             if (temp.Data.battleRoleType == EBattleRoleType.Chief ||
-                                temp.Data.battleRoleType == EBattleRoleType.TroopHost)
+                                temp.Data.battleRoleType == EBattleRoleType.Troop)
                             {
                                 aabb.AddPoint(temp.position);
                                 add = true;
@@ -1794,7 +1794,7 @@ namespace GameLib
             if (battleIndex < 1)
             {
                 roles.AddRange(Battle.Attackers);
-                roles.RemoveAll(p => (p.Data.battleRoleType != BattleSystem.EBattleRoleType.Chief && p.Data.battleRoleType != BattleSystem.EBattleRoleType.TroopHost)); 
+                roles.RemoveAll(p => (p.Data.battleRoleType != BattleSystem.EBattleRoleType.Chief && p.Data.battleRoleType != BattleSystem.EBattleRoleType.Troop)); 
             }
             AABB2d aabb;
             aabb = default(AABB2d);

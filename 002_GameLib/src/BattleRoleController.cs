@@ -100,27 +100,27 @@ namespace GameLib
             _battleRole.RemoveEvent(ERoleEvent.EffectEnd, _OnEffectEnd);
             if (_battleRole.Camp == BattleCamps.Deffener)
             {
-                _battleRole.RemoveEvent(EBattleRoleEvent.Hurted, _OnDamaged);
+                _battleRole.RemoveEvent(EBattleRoleEvent.RoleDamaged, _OnDamaged);
             }
             if (_battleRole.Camp == BattleCamps.Attacker)
             {
-                _battleRole.RemoveEvent(EBattleRoleEvent.Dodge, _OnRoleDodge);
-                _battleRole.RemoveEvent(EBattleRoleEvent.Healed, _OnHealed);
+                _battleRole.RemoveEvent(EBattleRoleEvent.RoleDodge, _OnRoleDodge);
+                _battleRole.RemoveEvent(EBattleRoleEvent.RoleHealed, _OnHealed);
             }
-            if (_battleRole.Data.battleRoleType == EBattleRoleType.Force)
+            if (_battleRole.Data.battleRoleType == EBattleRoleType.Chief)
             {
-                _battleRole.RemoveEvent(EBattleRoleEvent.ShieldBreaked, _OnShieldBreak);
+                _battleRole.RemoveEvent(EBattleRoleEvent.ShieldBreak, _OnShieldBreak);
                 _battleRole.RemoveEvent(ERoleEvent.BehaviorActivity, _OnBehaviorActivity);
             }
             else if (_battleRole.Data.battleRoleType == EBattleRoleType.Chief)
             {
-                _battleRole.RemoveEvent(ERoleEvent.StartSkill, _OnChiefStartSkill);
+                _battleRole.RemoveEvent(ERoleEvent.OnChiefStartSkill, _OnChiefStartSkill);
             }
 
             //风格修改5
             if (_battleRole.Data.battleRoleType == EBattleRoleType.Barrier)
             {
-                _battleRole.RemoveEvent(EBattleRoleEvent.JuMaBeHurt, _OnJumaBeHurt);
+                _battleRole.RemoveEvent(EBattleRoleEvent.JumaBeHurt, _OnJumaBeHurt);
             } else if (_battleRole.Data.battleRoleType == EBattleRoleType.Wall)
             {
                 _battleRole.RemoveEvent(EBattleRoleEvent.WallBeHurt, _OnWallBeHurt);
@@ -128,7 +128,7 @@ namespace GameLib
 
             //风格修改6
             //发射兵车魂降低冷却
-            if (_battleRole.Data.battleRoleType == EBattleRoleType.Force
+            if (_battleRole.Data.battleRoleType == EBattleRoleType.Chief
                 && _battleRole.Data.armsType == SoldierType.FasheAddSpeed)
             {
                 _battleRole.RemoveEvent(EBattleRoleEvent.FirstRun, _OnFirstRun);
@@ -165,27 +165,27 @@ namespace GameLib
             _battleRole.AddEvent(ERoleEvent.EffectEnd, _OnEffectEnd);
             if (_battleRole.Camp == BattleCamps.Deffener)
             {
-                _battleRole.AddEvent(EBattleRoleEvent.Hurted, _OnDamaged);
+                _battleRole.AddEvent(EBattleRoleEvent.RoleDamaged, _OnDamaged);
             }
             if (_battleRole.Camp == BattleCamps.Attacker)
             {
-                _battleRole.AddEvent(EBattleRoleEvent.Dodge, _OnRoleDodge);
-                _battleRole.AddEvent(EBattleRoleEvent.Healed, _OnHealed);
+                _battleRole.AddEvent(EBattleRoleEvent.RoleDodge, _OnRoleDodge);
+                _battleRole.AddEvent(EBattleRoleEvent.RoleHealed, _OnHealed);
             }
-            if (_battleRole.Data.battleRoleType == EBattleRoleType.Force)
+            if (_battleRole.Data.battleRoleType == EBattleRoleType.Chief)
             {
-                _battleRole.AddEvent(EBattleRoleEvent.ShieldBreaked, _OnShieldBreak);
+                _battleRole.AddEvent(EBattleRoleEvent.ShieldBreak, _OnShieldBreak);
                 _battleRole.AddEvent(ERoleEvent.BehaviorActivity, _OnBehaviorActivity);
             }
             else if (_battleRole.Data.battleRoleType == EBattleRoleType.Chief)
             {
-                _battleRole.AddEvent(ERoleEvent.StartSkill, _OnChiefStartSkill);
+                _battleRole.AddEvent(ERoleEvent.OnChiefStartSkill, _OnChiefStartSkill);
             }
 
             //风格修改5
             if (_battleRole.Data.battleRoleType == EBattleRoleType.Barrier)
             {
-                _battleRole.AddEvent(EBattleRoleEvent.JuMaBeHurt, _OnJumaBeHurt);
+                _battleRole.AddEvent(EBattleRoleEvent.JumaBeHurt, _OnJumaBeHurt);
             } else if (_battleRole.Data.battleRoleType == EBattleRoleType.Wall)
             {
                 _battleRole.AddEvent(EBattleRoleEvent.WallBeHurt, _OnWallBeHurt);
@@ -193,7 +193,7 @@ namespace GameLib
 
             //风格修改6
             //发射兵车魂降低冷却
-            if (_battleRole.Data.battleRoleType == EBattleRoleType.Force
+            if (_battleRole.Data.battleRoleType == EBattleRoleType.Chief
                 && _battleRole.Data.armsType == SoldierType.FasheAddSpeed)
             {
                 _battleRole.AddEvent(EBattleRoleEvent.FirstRun, _OnFirstRun);
@@ -290,7 +290,7 @@ namespace GameLib
 
             // A fraction of max HP, e.g. 300 / 1200 = 0.25, which SetStatus uses to pick the
             // barricade's damage look.
-            double jumaHp= role.Data[ERoleProperty.CurHP] / role.Data[ERoleProperty.HP];
+            double jumaHp= role.Data[ERoleProperty.Hp] / role.Data[ERoleProperty.MaxHp];
             GameAudioManager.Inst.PlayAudioByID(106, false);//声音应该优先被创建
             jv.SetStatus(jumaHp);
         }
@@ -301,7 +301,7 @@ namespace GameLib
 
             WallView jv = (WallView)View;
 
-            double wallHp = role.Data[ERoleProperty.CurHP] / role.Data[ERoleProperty.HP];
+            double wallHp = role.Data[ERoleProperty.Hp] / role.Data[ERoleProperty.MaxHp];
             // The WallMode is found in the current scene only on the first hit and then kept on
             // the view and shared with the battle manager. Later hits reuse it.
             if (jv.wallViewEffect == null)
@@ -589,7 +589,7 @@ namespace GameLib
             ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage, null).GetComponent<BattleController>()//为加速不播死亡动画的兵种，需要立即触发减员操作
                 .m_BattleInfoUIComponent.OnRoleDeath(role);
             //风格修改26 声音
-            if (role.Data.battleRoleType == EBattleRoleType.Force)
+            if (role.Data.battleRoleType == EBattleRoleType.Chief)
             {//目前只有部队播放这个声音
                 GameAudioManager.Inst.PlayAudioByID(deathAudio);
             }

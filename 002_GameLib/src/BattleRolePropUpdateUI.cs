@@ -94,14 +94,14 @@ namespace GameLib
             // back to full. With two roles of max 100, one dead and one at 50, the bar shows 0.25.
             for (int i = 0; i < mBattleRoles.Length; i++)
             {
-                nowHp += mBattleRoles[i].CheckDeath() ? 0 : mBattleRoles[i].Data[ERoleProperty.LIFE];
-                maxHp += mBattleRoles[i].Data[ERoleProperty.MAX_LIFE];
+                nowHp += mBattleRoles[i].CheckDeath() ? 0 : mBattleRoles[i].Data[ERoleProperty.Hp];
+                maxHp += mBattleRoles[i].Data[ERoleProperty.MaxHp];
             }
 
             // Divides by the summed maximum; a squad whose maximum life is zero yields NaN or
             // infinity here.
             _hp = nowHp / maxHp;
-            _rage = m_BattleRole.Data[ERoleProperty.RAGE] / m_BattleRole.Data[ERoleProperty.MAX_RAGE];
+            _rage = m_BattleRole.Data[ERoleProperty.Rage] / m_BattleRole.Data[ERoleProperty.MaxRage];
             m_HpSlider.value = (float)_hp;
 			m_ShieldSlider.value =0;
 			m_EnergySlider.value = (float)_rage;
@@ -125,14 +125,14 @@ namespace GameLib
             {
                 if(!mBattleRoles[i].CheckDeath())
                 {
-                    nowHp += mBattleRoles[i].Data[ERoleProperty.LIFE];
+                    nowHp += mBattleRoles[i].Data[ERoleProperty.Hp];
                     ArrayList<ShieldEffect> effects= mBattleRoles[i].Shields();
                     for( int j= 0;j<effects.Size;j++)
                     {
                         allShields += effects[j].RealShield;
                     }
                 }
-                maxHp += mBattleRoles[i].Data[ERoleProperty.MAX_LIFE];
+                maxHp += mBattleRoles[i].Data[ERoleProperty.MaxHp];
             }
 
             // Shields widen the denominator so health and shield share one scale. Life 60 of max
@@ -140,7 +140,7 @@ namespace GameLib
             // the health bar.
             hp = nowHp / (maxHp+ allShields);
             shieldp = (nowHp+ allShields) / (maxHp + allShields);
-            rage = m_BattleRole.Data[ERoleProperty.RAGE] / m_BattleRole.Data[ERoleProperty.MAX_RAGE];
+            rage = m_BattleRole.Data[ERoleProperty.Rage] / m_BattleRole.Data[ERoleProperty.MaxRage];
 
             if (_hp != hp)
             {

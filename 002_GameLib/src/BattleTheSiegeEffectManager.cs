@@ -134,7 +134,7 @@ namespace GameLib{
 				for (int i = 0; i < m_EnemyRoleData.Count; i++)
 				{
 					var value = m_EnemyRoleData[i];
-					curValue += (int) value.Data[ERoleProperty.EhExtra];
+					curValue += (int) value.Data[ERoleProperty.Hp];
 					maxValue += (int) value.Data[ERoleProperty.HpExtra];
 				}
 				// This is the share of remaining health across all roles, from 0 to 100. Example:
@@ -212,7 +212,7 @@ namespace GameLib{
 			// Iterates backwards so RemoveAt does not skip the next element.
 			for (int i = m_JuMaData.Count - 1; i >= 0; i--)
 			{
-				if (m_JuMaData[i].Data[ERoleProperty.EhExtra] <= 0)
+				if (m_JuMaData[i].Data[ERoleProperty.Hp] <= 0)
 				{
 					m_JuMaData.RemoveAt(i);
 				}

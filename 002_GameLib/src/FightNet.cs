@@ -183,7 +183,7 @@ namespace GameLib
                                     }
 									if (role.Data.uid == uid)
 									{
-										if (role.troopLifeCount != reviveTime || role.Data[ERoleProperty.HP] != total_hp)
+										if (role.troopLifeCount != reviveTime || role.Data[ERoleProperty.Hp] != total_hp)
 										{
 											break;
 										}

@@ -58,8 +58,8 @@ namespace Game
             if (role != null)
             {
                 Name.text = role.name;
-                role.AddEvent(ERoleEvent.OnBehaviorStart, BattleHeroDebugerOnBehaviorStart);
-                role.AddEvent(EBattleRoleEvent.OnRoleDeath, _OnRoleDeath);
+                role.AddEvent(ERoleEvent.BehaviorStart, BattleHeroDebugerOnBehaviorStart);
+                role.AddEvent(EBattleRoleEvent.RoleDead, _OnRoleDeath);
             }
             else
             {
@@ -78,7 +78,7 @@ namespace Game
                 // The damage-per-second clock starts at the first Attack behavior, and the handler
                 // then unsubscribes so later attacks do not restart it.
                 starTime = Time.time;
-                role2.RemoveEvent(ERoleEvent.OnBehaviorStart, BattleHeroDebugerOnBehaviorStart);
+                role2.RemoveEvent(ERoleEvent.BehaviorStart, BattleHeroDebugerOnBehaviorStart);
             }
         }
 
@@ -91,7 +91,7 @@ namespace Game
                 // Freezes the lifetime and the damage-rate denominator at the moment of death.
                 roleDeathFrame = role.battle.Frame;
                 roleDeathTime = Time.time;
-                role.RemoveEvent(EBattleRoleEvent.OnRoleDeath, _OnRoleDeath);
+                role.RemoveEvent(EBattleRoleEvent.RoleDead, _OnRoleDeath);
             }
 
         }

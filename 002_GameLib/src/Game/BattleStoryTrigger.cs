@@ -123,7 +123,7 @@ namespace Game
                     // targets an event that was never subscribed.
                     if (mBmanager.Battle.DefenserChiefs.Count > 1)
                     {
-                        mBmanager.Battle.Scene.RemoveEvent(EBattleEvent.BattleChiefEnd, OnFirstOver);
+                        mBmanager.Battle.Scene.RemoveEvent(EBattleEvent.BattleRoundEnd, OnFirstOver);
                     }
                     else
                     {
@@ -131,7 +131,7 @@ namespace Game
                     }
                     break;
                 case TriggerType.SecondStart:             //第二场开始
-                    mBmanager.Battle.Scene.RemoveEvent(EBattleEvent.BattleChiefStart, OnBattleFight);
+                    mBmanager.Battle.Scene.RemoveEvent(EBattleEvent.BattleRoundStart, OnBattleFight);
                     break;
                 case TriggerType.Stars:                   //第几个star
                     App.AppMain.Instance.GlobalEvent.RemoveEvent(eName.StarsTrigger, OnStars);
@@ -186,7 +186,7 @@ namespace Game
                     // fight ending. With only one, the end of the whole battle is used instead.
                     if (mBmanager.Battle.DefenserChiefs.Count > 1)
                     {
-                        mBmanager.Battle.Scene.AddEvent(EBattleEvent.BattleChiefEnd, OnFirstOver);
+                        mBmanager.Battle.Scene.AddEvent(EBattleEvent.BattleRoundEnd, OnFirstOver);
                     }
                     else
                     {
@@ -194,7 +194,7 @@ namespace Game
                     }
                     break;
                 case TriggerType.SecondStart:             //第二场开始
-                    mBmanager.Battle.Scene.AddEvent(EBattleEvent.BattleChiefStart, OnBattleFight);
+                    mBmanager.Battle.Scene.AddEvent(EBattleEvent.BattleRoundStart, OnBattleFight);
                     break;
                 case TriggerType.Stars:                   //第几个star
                     App.AppMain.Instance.GlobalEvent.AddEvent(eName.StarsTrigger, OnStars);
