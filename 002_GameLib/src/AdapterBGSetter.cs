@@ -20,7 +20,7 @@ namespace GameLib
             if (CommonModel.Inst.IsNeedAdapter)
             {
                 mCurRect = GetComponent<RectTransform>();
-                if (type == AdapterType.Height_And_Width)
+                if (type == AdapterType.All)
                 {
                     // Both axes take BgWidth, so the result is always a square.
                     mCurRect.sizeDelta = new Vector2(CommonModel.Inst.BgWidth, CommonModel.Inst.BgWidth);

@@ -1236,7 +1236,7 @@ namespace GameLib
 		public bool HasRelativeSpeedItem(BuildingSpeedOnType _mUpgradeOrFucntion, BuildingSID _BuildingSID)
 		{
 			List<ItemData> _list = GetItemListWithBagTypeAndChildType (ItemBagType.goods, ItemChildType.speed_item);
-			if (_mUpgradeOrFucntion == BuildingSpeedOnType.BuildingScienceUpgrade)
+			if (_mUpgradeOrFucntion == BuildingSpeedOnType.TechResearch)
 			{
 				for (int i = 0; i < _list.Count; i++) 
 				{
@@ -1454,7 +1454,7 @@ namespace GameLib
 			AwardData awardData = new AwardData();
             awardData.type = _array.Value[0].GetValueString();
 			ObjectType objType = GameUtils.GetTypeWithAwardType(awardData.type);
-			if (objType == ObjectType.Res)
+			if (objType == ObjectType.Resource)
             {
                 awardData.sid = GameUtils.GetResourceSid(awardData.type);
                 int count = 0;

@@ -236,8 +236,8 @@ namespace GameLib
                     {
                         // Setting both times to zero moves RecruitType to WaitHavest, so the
                         // harvest path is available.
-                        GetQueueBarracks.NeedTime = 0L;
-                        GetQueueBarracks.LeftTime = 0L;
+                        GetQueueBarracks.NeedTime = 0;
+                        GetQueueBarracks.LeftTime = 0;
                     }
                     PopViewManager.Instance.ShowFloatView(Lang.get("Barrack_Finish2"), 0.5f);
                     Main.Inst.GlobalEvent.DispatchEvent((Enum)eNameUI.RefreshSoliderNum);

@@ -461,7 +461,7 @@ namespace GameLib
                     GameObject obj = UIUtils.AddChild(m_objCostFab, resCostGrid);
                     m_barrackCostList.Add(obj.GetComponent<ResCostItem>());
                 }
-                m_barrackCostList[i].InitCostData(ItemData.GetNewItemData(costList[i].sid, null, (long)costList[i].count));
+                m_barrackCostList[i].InitCostData(ItemData.GetNewItemData(costList[i].sid, null, (int)costList[i].count));
             }
             for (int i = costList.Count; i < m_barrackCostList.Count;++i)
             {

@@ -271,8 +271,8 @@ namespace GameLib
             GameUtils.AddUnityEvent(tirgger, EventTriggerType.Drag, OnDarg);
             GameUtils.AddUnityEvent(tirgger, EventTriggerType.EndDrag, OnEndDarg);
 
-            m_BattleManager.Battle.Scene.AddEvent(EActionEvent.STRATAGEM_ICON_TRIGGER_HURT, OnStrategyHurt);
-            m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.STRATAGEMS_CAST, _OnThirtySixCast);
+            m_BattleManager.Battle.Scene.AddEvent(EActionEvent.BeHurtByStrategy, OnStrategyHurt);
+            m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.StrategySkillCast, _OnThirtySixCast);
 
             string[] tMap = ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(108).value.Split('+');
 
@@ -411,7 +411,7 @@ namespace GameLib
             // Only hits on camp 0 roles are added to the damage display.
             if (target.Camp == 0)
             {
-                myLoong.AddValue(sb.id, hurt);
+                myLoong.AddValue(sb.id, hurt, false);
             }
         }
         public void OnStrategyHeal(Effect effect, int heal)
@@ -1281,7 +1281,7 @@ namespace GameLib
             BattleRole _temp_wall_data = null;
             for (int i = 0; i < vData.Count; i++)
             {
-                if (vData[i].Data.battleRoleType == EBattleRoleType.General)
+                if (vData[i].Data.battleRoleType == EBattleRoleType.Chief)
                 {
                     _temp_str += vData[i].name + " 剩余模型：" + vData[i].troopLifeCount + " / " + vData[i].mTroops.Length + "\r\n";
                 }

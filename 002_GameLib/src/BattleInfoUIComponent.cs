@@ -243,7 +243,7 @@ namespace GameLib
         /// </summary>
         public void OnRoleDeath(BattleRole role)
         {
-            if (role.Camp == 0 && role.Data.battleRoleType == EBattleRoleType.MAIN && !hadDeath.Contains(role.Data.sid) && hadDeath.Count < 3)
+            if (role.Camp == 0 && role.Data.battleRoleType == EBattleRoleType.Chief && !hadDeath.Contains(role.Data.sid) && hadDeath.Count < 3)
             {
                 hadDeath.Add(role.Data.sid);
 
@@ -334,7 +334,7 @@ namespace GameLib
         /// Returns without starting the fill when any marker is missing. Otherwise it records the
         /// target fill ratios and lets OnUpdate run UpdateStar each frame.
         /// </summary>
-        public void ShowStart(float tweenTime)
+        public void ShowStart(float tweenTime = 1f)
         {
             if (bluePoLight == null || bluePo == null || redPoLight == null || redPo == null)
             {

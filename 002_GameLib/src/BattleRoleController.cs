@@ -269,7 +269,7 @@ namespace GameLib
             if (behavior is BattleBehavior)
             {//战斗行为处理
                 // Throws KeyNotFoundException if the role has no NormalAttack behavior.
-                if (!(behavior == BattleRole.behaviors[EBehaviorType.NormalAttack]))
+                if (!(behavior == BattleRole.behaviors[EBehaviorType.Attack]))
                 {
                     starBehaviorIsOver = true;
                     if (suduEffect!=null)

@@ -72,7 +72,7 @@ namespace GameLib
             for (int i = 0; i < pointArray.Length; i++)
             {
                 BattleTheSiegePointConfig mConfig = pointArray[i];
-                if (mConfig.pointType != EBattleRoleType.Jumajiang)
+                if (mConfig.pointType != EBattleRoleType.Juma)
                 {
                     mBool = false;
                 }

@@ -135,7 +135,7 @@ namespace GameLib{
 				{
 					var value = m_EnemyRoleData[i];
 					curValue += (int) value.Data[ERoleProperty.Hp];
-					maxValue += (int) value.Data[ERoleProperty.HpExtra];
+					maxValue += (int) value.Data[ERoleProperty.MaxHp];
 				}
 				// This is the share of remaining health across all roles, from 0 to 100. Example:
 				// 300 remaining of 1000 gives 30.

@@ -409,7 +409,7 @@ namespace GameLib
         /// <summary>
         /// 获取对应LV每小时的产量
         /// </summary>
-        public int GetOutputRate(int lv, bool _IsAddPromotion)
+        public int GetOutputRate(int lv, bool _IsAddPromotion = true)
         {
             // Level 0 produces nothing. Other levels are clamped to 1..table length, then read
             // 1-based.
@@ -429,7 +429,7 @@ namespace GameLib
         /// <summary>
         /// 获取对应LV的存储上限
         /// </summary>
-        public int GetStorageLimit(int lv, bool _IsAddPromotion)
+        public int GetStorageLimit(int lv, bool _IsAddPromotion = true)
         {
             if (lv == 0)
             {

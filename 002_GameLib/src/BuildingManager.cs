@@ -537,13 +537,13 @@ namespace GameLib
             return list;
         }
 
-        public List<KeyValuePair<string, string>> GetUpgradeItemPairDes2(BuildingItemData mBuildingItemData, int lv, bool isShowOffset)
+        public List<KeyValuePair<string, string>> GetUpgradeItemPairDes2(BuildingItemData mBuildingItemData, int lv, bool isShowOffset = true)
         {
             List<KeyValuePair<string, string>> list = new List<KeyValuePair<string, string>>();
             return list;
         }
 
-        public List<KeyValuePair<string, string>> GetUpgradeItemPairDes3(BuildingItemData mBuildingItemData, int lv, bool isShowOffset)
+        public List<KeyValuePair<string, string>> GetUpgradeItemPairDes3(BuildingItemData mBuildingItemData, int lv, bool isShowOffset = true)
         {
             List<KeyValuePair<string, string>> list = new List<KeyValuePair<string, string>>();
             if (!mBuildingItemData.IsInDismantle())

@@ -1070,7 +1070,7 @@ namespace GameLib
             // building that can reach that level, and the building type used when there is none.
             if (mBuildingItemData.IsCanPromoteLV(out _PreBuildName, out _PreBuildLV, out _IfCanTMaxLVBuildingSID, out _BuildingType))
             {
-                _PreconditionUI.InitPrecondition(_PreBuildName, _PreBuildLV, true);
+                _PreconditionUI.InitPrecondition(_PreBuildName, _PreBuildLV, true, null);
                 return;
             }
             _PreconditionUI.InitPrecondition(_PreBuildName, _PreBuildLV, false, () =>

@@ -356,7 +356,7 @@ namespace GameLib
         {
             m_CreatInfo = TeamInfo.GetTeamInfoByTeamTypeEnum(TeamTypeEnum.dragonHole, mCurrentFloot);
             // If the participation check fails, nothing opens.
-            if (!m_CreatInfo.IsMeetParticipateCondition())
+            if (!m_CreatInfo.IsMeetParticipateCondition(true))
                 return;
             CallBack<int> call = SelectFormationCall;
 

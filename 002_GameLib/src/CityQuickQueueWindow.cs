@@ -1024,7 +1024,7 @@ namespace GameLib
             var _IsCanLvup = mBuildingItemAreaData.BuildingItemData.IsCanPromoteLV(out _PreBuildingSname, out _PreBuildingLv, out ifCanTMaxLVBuildingSID);
 
             if (_IsCanLvup)
-                _CostItemScript.InitPrecondition(_PreBuildingSname, _PreBuildingLv, true);
+                _CostItemScript.InitPrecondition(_PreBuildingSname, _PreBuildingLv, true, null);
             else
                 _CostItemScript.InitPrecondition(_PreBuildingSname, _PreBuildingLv, false, () => {
                     JumpItemCallBack(ifCanTMaxLVBuildingSID, () => PopViewManager.Instance.ShowFloatView(Lang.get("BuildingUpgrade_Tip14")));

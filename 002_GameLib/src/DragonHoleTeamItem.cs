@@ -70,7 +70,7 @@ namespace GameLib
             if (!mTeamInfo.IsMyTeam)
             {
                 //加入
-                if (mTeamInfo.IsMeetJoinCondition())
+                if (mTeamInfo.IsMeetJoinCondition(true))
                     JoinEvent(mTeamInfo);
             }
             else

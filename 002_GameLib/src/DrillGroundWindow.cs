@@ -82,7 +82,7 @@ namespace GameLib
         {
             _lvText.text = Lang.get("Common_Level_4", DrillGroundModel.Inst.Data.LV);
             RefrsehInfoLabel(_infoTrans[0], Lang.get("DrillGround_Solder"), ColorTools.HandlerTextAddColor(_color, DrillGroundModel.Inst.Data.TotalSoldierCount.ToString()), DrillGroundModel.Inst.Data.CurrentSolderMaxStorage);
-            RefrsehInfoLabel(_infoTrans[1], Lang.get("DrillGround_Injured"), ColorTools.HandlerTextAddColor(_color, InvalidesModel.Inst.Data.NowWoundedCount.ToString()), InvalidesModel.Inst.Data.GetStorageSoldierMaxNum());
+            RefrsehInfoLabel(_infoTrans[1], Lang.get("DrillGround_Injured"), ColorTools.HandlerTextAddColor(_color, InvalidesModel.Inst.Data.NowWoundedCount.ToString()), InvalidesModel.Inst.Data.GetStorageSoldierMaxNum(true));
             RefrsehInfoLabel(_infoTrans[2], Lang.get("DrillGround_CanUse"), ColorTools.HandlerTextAddColor(Color.white, DrillGroundModel.Inst.Data.IdleSoldierCount.ToString()));
             // Formation rows are rebuilt from scratch on every refresh.
             UIUtils.ClearChildren(_infoGrid);

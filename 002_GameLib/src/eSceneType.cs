@@ -9,6 +9,7 @@ namespace GameLib
     /// </summary>
     public enum eSceneType
     {
+        NONE = -1,
         BattleReport,
         PVE,
         Sociaty,
