@@ -14,7 +14,7 @@ namespace GameLib
         {
             float halfHeight = camera.orthographic
                 ? camera.orthographicSize
-                : distance * Mathf.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad);
+                : distance * (float)System.Math.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad);
             return new Vector2(halfHeight * camera.aspect, halfHeight);
         }
 

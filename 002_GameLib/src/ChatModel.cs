@@ -427,7 +427,7 @@ namespace GameLib
         public void PlayerAudio(string url, int length, string id)
         {
             SDKHandler.inst.playVedio(m_AudioServer + url);
-            CallBack end = null;
+            System.Action end = null;
             end = () =>
             {
                 TimerManager.RemoveTimer(end);
