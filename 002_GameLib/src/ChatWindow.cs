@@ -120,7 +120,7 @@ namespace GameLib
 
         private void OnSendClick()
         {
-            string content = DenyWordModel.Instance.ReplaceWordIgnoreSpecialCharacterAndGetMaskWord(m_Input.text);
+            string content = DenyWordModel.Instance.ReplaceWordIgnoreSpecialCharacterAndGetMaskWord(m_Input.text).Key;
             if (string.IsNullOrEmpty(content.Trim()))
             {
                 return;

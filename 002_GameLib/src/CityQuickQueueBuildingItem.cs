@@ -83,7 +83,7 @@ namespace GameLib
             if (IsInUpgrade || IsInDismantle)
             {
                 mMSGQueueItemData = MSGQuequeManager.Inst.GetMSGQueue(ThisBuildingAreaItemdata.BuildingItemData.SID,
-                    IsInUpgrade ? MSGQueueType.Upgrade : MSGQueueType.Dismantle);
+                    IsInUpgrade ? MSGQueueType.BuildingUpgrade : MSGQueueType.BuildingDismantle);
 
                 // Filling the countdown right away keeps the label from showing stale text until
                 // the first one-second tick.

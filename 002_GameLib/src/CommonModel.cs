@@ -467,7 +467,7 @@ namespace GameLib
                     {
                         // The close listener is added each time the popup callback runs, and
                         // OnUIClosed does nothing.
-                        if (needCloseUIEvent) { Main.Inst.GlobalEvent.AddEvent(GameEvent.OnUIClosedEvent, OnUIClosed); }
+                        if (needCloseUIEvent) { Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIClosed, OnUIClosed); }
                         FunctionGuide.Instance.GuideShop_Mall();
                     });
                 }

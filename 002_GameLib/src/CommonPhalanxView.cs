@@ -311,7 +311,7 @@ namespace GameLib
                 {
                     oldIsMoving = isMoving;
                     oldbeNoContrlCount = beNoContrlCount;
-                    isMoving = chief.TroopsIsMoving(ref beNoContrlCount);
+                    isMoving = chief.TroopsIsMoving(out beNoContrlCount);
                     // Replays when moving state changes, on the first frame after a pause, or when
                     // the uncontrolled count moves between zero and nonzero. For example, 0 to 3
                     // gives 0+3 == max(0,3), while 2 to 3 does not.

@@ -145,19 +145,20 @@ namespace GameLib
 
         public bool HasDenyWordIgnoreSpecialCharacter(string str)
         {
-            return FindDenyChars(str) != null;
+            return FindDenyChars(str, null) != null;
         }
 
         /// <summary>
-        /// str with each character of a deny word (special characters between them included)
-        /// turned into '*'.
+        /// Key: str with each character of a deny word (special characters between them
+        /// included) turned into '*'. Value: the deny words found, joined by ','.
         /// </summary>
-        public string ReplaceWordIgnoreSpecialCharacterAndGetMaskWord(string str)
+        public KeyValuePair<string, string> ReplaceWordIgnoreSpecialCharacterAndGetMaskWord(string str)
         {
-            bool[] mask = FindDenyChars(str);
+            List<string> found = new List<string>();
+            bool[] mask = FindDenyChars(str, found);
             if (mask == null)
             {
-                return str;
+                return new KeyValuePair<string, string>(str, "");
             }
             char[] chars = str.ToCharArray();
             for (int i = 0; i < chars.Length; i++)
@@ -167,13 +168,14 @@ namespace GameLib
                     chars[i] = '*';
                 }
             }
-            return new string(chars);
+            return new KeyValuePair<string, string>(new string(chars), string.Join(",", found));
         }
 
         /// <summary>
-        /// Marks the characters of str that belong to a deny word; null when there is none.
+        /// Marks the characters of str that belong to a deny word; null when there is none. The
+        /// words found go into found when given.
         /// </summary>
-        private bool[] FindDenyChars(string str)
+        private bool[] FindDenyChars(string str, List<string> found)
         {
             if (string.IsNullOrEmpty(str) || m_Words.Count == 0)
             {
@@ -195,6 +197,10 @@ namespace GameLib
             foreach (string word in m_Words)
             {
                 int at = text.IndexOf(word, System.StringComparison.Ordinal);
+                if (at >= 0 && found != null)
+                {
+                    found.Add(word);
+                }
                 while (at >= 0)
                 {
                     if (mask == null)
