@@ -1024,7 +1024,7 @@ namespace GameLib
         /// </summary>
         /// <param name="path"></param>
         /// <param name="_type"></param>
-        public void AddEffect(string path, eWindowType _type)
+        public void AddEffect(string path, Def.eWindowType _type)
         {
             Transform _effectRoot = this.transform.Find("effectRoot");
             // Earlier effects are removed before the new one loads, so only the most recently
