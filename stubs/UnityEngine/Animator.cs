@@ -88,9 +88,10 @@ namespace UnityEngine
             LayerState state;
             if (!m_Layers.TryGetValue(layerIndex, out state))
             {
-                return new AnimatorStateInfo(StringToHash(string.Empty), 0f);
+                return new AnimatorStateInfo(StringToHash(string.Empty), 0f, 1f);
             }
-            return new AnimatorStateInfo(StringToHash(state.Name), state.StartNormalizedTime + (Time.time - state.StartTime) * m_Speed);
+            float length = m_Speed == 0f ? float.PositiveInfinity : 1f / System.Math.Abs(m_Speed);
+            return new AnimatorStateInfo(StringToHash(state.Name), state.StartNormalizedTime + (Time.time - state.StartTime) * m_Speed, length);
         }
 
         /// <summary>The clip of the layer's state (none without a controller).</summary>

@@ -5,11 +5,19 @@ namespace UnityEngine
     {
         private readonly int m_Name;
         private readonly float m_NormalizedTime;
+        private readonly float m_Length;
 
-        internal AnimatorStateInfo(int nameHash, float normalizedTime)
+        internal AnimatorStateInfo(int nameHash, float normalizedTime, float length)
         {
             m_Name = nameHash;
             m_NormalizedTime = normalizedTime;
+            m_Length = length;
+        }
+
+        /// <summary>Seconds one pass of the state takes.</summary>
+        public float length
+        {
+            get { return m_Length; }
         }
 
         /// <summary>Time in the state: the whole part counts loops, the fraction is progress.</summary>
