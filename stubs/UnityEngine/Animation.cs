@@ -10,20 +10,6 @@ namespace UnityEngine
         private readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
         private AnimationState m_Playing;
 
-        /// <summary>The default clip.</summary>
-        public AnimationClip clip
-        {
-            get { return m_Clip; }
-            set
-            {
-                m_Clip = value;
-                if (value != null && !m_States.ContainsKey(value.name))
-                {
-                    m_States[value.name] = new AnimationState(value);
-                }
-            }
-        }
-
         /// <summary>The state of the named clip, or null when the animation has no such clip.</summary>
         public AnimationState this[string name]
         {

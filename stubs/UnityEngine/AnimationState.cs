@@ -47,7 +47,7 @@ namespace UnityEngine
 
         internal bool IsRunning
         {
-            get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever || time <= m_Clip.length; }
+            get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.ClampForever || time <= m_Clip.length; }
         }
     }
 }

@@ -73,7 +73,7 @@ namespace UnityEngine
                 foreach (Component component in SceneObjects.FindComponents(typeof(Camera)))
                 {
                     Camera camera = (Camera)component;
-                    if (camera.isActiveAndEnabled && camera.CompareTag("MainCamera"))
+                    if (camera.isActiveAndEnabled && camera.gameObject.tag == "MainCamera")
                     {
                         return camera;
                     }

@@ -5,11 +5,6 @@ namespace UnityEngine
 {
     public static partial class Debug
     {
-        public static void Log(object message)
-        {
-            Console.WriteLine(message);
-        }
-
         public static void LogWarning(object message)
         {
             Console.WriteLine("Warning: " + message);

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
     public enum FilterMode
     {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
+        Bilinear = 1
     }
 }

@@ -27,14 +27,6 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (Type type in components)
-            {
-                AddComponent(type);
-            }
-        }
-
         internal GameObject(string name, bool rectTransform)
         {
             this.name = name;
@@ -148,19 +140,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            List<T> found = new List<T>();
-            foreach (Component component in m_Components)
-            {
-                if (component is T)
-                {
-                    found.Add((T)(object)component);
-                }
-            }
-            return found.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -211,31 +190,6 @@ namespace UnityEngine
                 }
             }
             return default(T);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> found = new List<T>();
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!includeInactive && !t.m_GameObject.activeInHierarchy)
-                {
-                    continue;
-                }
-                foreach (Component component in t.m_GameObject.m_Components)
-                {
-                    if (component is T)
-                    {
-                        found.Add((T)(object)component);
-                    }
-                }
-            }
-            return found.ToArray();
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return m_Tag == tag;
         }
 
         /// <summary>Calls the named method on every behaviour of this object that has one.</summary>

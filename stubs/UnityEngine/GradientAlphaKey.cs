@@ -5,11 +5,5 @@ namespace UnityEngine
     {
         public float alpha;
         public float time;
-
-        public GradientAlphaKey(float alpha, float time)
-        {
-            this.alpha = alpha;
-            this.time = time;
-        }
     }
 }

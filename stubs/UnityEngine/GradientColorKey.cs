@@ -5,11 +5,5 @@ namespace UnityEngine
     {
         public Color color;
         public float time;
-
-        public GradientColorKey(Color col, float time)
-        {
-            color = col;
-            this.time = time;
-        }
     }
 }

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
     public enum LightType
     {
-        Spot = 0,
-        Directional = 1,
         Point = 2
     }
 }

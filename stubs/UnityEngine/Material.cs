@@ -14,14 +14,6 @@ namespace UnityEngine
         {
         }
 
-        public Material(Material source)
-        {
-            name = source.name;
-            m_Shader = source.m_Shader;
-            m_MainTexture = source.m_MainTexture;
-            m_Properties = new Dictionary<int, object>(source.m_Properties);
-        }
-
         internal override Object CloneAsset()
         {
             Material copy = (Material)base.CloneAsset();

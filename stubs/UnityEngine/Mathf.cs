@@ -20,7 +20,6 @@ namespace UnityEngine
         public static float Acos(float f) { return (float)Math.Acos(f); }
         public static float Atan(float f) { return (float)Math.Atan(f); }
         public static float Log(float f) { return (float)Math.Log(f); }
-        public static float Log(float f, float p) { return (float)Math.Log(f, p); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
         /// <summary>Rounds to the nearest integer, halves to even (as Unity does).</summary>
         public static float Round(float f) { return (float)Math.Round(f); }
@@ -33,20 +32,6 @@ namespace UnityEngine
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
-
-        public static float Max(params float[] values)
-        {
-            if (values.Length == 0)
-            {
-                return 0f;
-            }
-            float max = values[0];
-            foreach (float value in values)
-            {
-                max = value > max ? value : max;
-            }
-            return max;
-        }
 
         public static float Clamp(float value, float min, float max)
         {

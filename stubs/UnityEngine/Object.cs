@@ -19,11 +19,6 @@ namespace UnityEngine
             set { m_Name = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return m_InstanceId;
-        }
-
         /// <summary>False once the object is destroyed, as Unity's native side would say.</summary>
         internal bool IsAlive
         {
@@ -93,54 +88,15 @@ namespace UnityEngine
             return copy;
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return SceneObjects.Clone(original, null, false, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return SceneObjects.Clone(original, parent, false, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return SceneObjects.Clone(original, parent, instantiateInWorldSpace, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return SceneObjects.Clone(original, null, false, new SceneObjects.Placement(position, rotation));
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return SceneObjects.Clone(original, parent, false, new SceneObjects.Placement(position, rotation));
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)SceneObjects.Clone(original, null, false, null);
+            return (T)SceneObjects.Clone(original, null, false);
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)SceneObjects.Clone(original, parent, false, null);
-        }
-
+        /// <summary>A copy placed under parent; worldPositionStays keeps the original's world pose.</summary>
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
-            return (T)SceneObjects.Clone(original, parent, worldPositionStays, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)SceneObjects.Clone(original, null, false, new SceneObjects.Placement(position, rotation));
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)SceneObjects.Clone(original, parent, false, new SceneObjects.Placement(position, rotation));
+            return (T)SceneObjects.Clone(original, parent, worldPositionStays);
         }
 
         /// <summary>Destroys the object at the end of the current frame (or after t seconds).</summary>

@@ -27,11 +27,6 @@ namespace UnityEngine
             set { m_StartColor = value; }
         }
 
-        public bool isPlaying
-        {
-            get { return m_Playing; }
-        }
-
         public void Play()
         {
             m_Playing = true;

@@ -13,11 +13,6 @@ namespace UnityEngine
             return s_Values.TryGetValue(key, out value) && value is int ? (int)value : defaultValue;
         }
 
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
-        }
-
         public static void SetInt(string key, int value)
         {
             s_Values[key] = value;
@@ -27,11 +22,6 @@ namespace UnityEngine
         {
             object value;
             return s_Values.TryGetValue(key, out value) && value is float ? (float)value : defaultValue;
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
         }
 
         public static void SetFloat(string key, float value)

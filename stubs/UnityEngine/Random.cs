@@ -18,11 +18,6 @@ namespace UnityEngine
             return min + (float)s_Generator.NextDouble() * (max - min);
         }
 
-        public static int RandomRange(int min, int max)
-        {
-            return Range(min, max);
-        }
-
         public static float RandomRange(float min, float max)
         {
             return Range(min, max);

@@ -12,19 +12,6 @@ namespace UnityEngine
 {
     internal static partial class SceneObjects
     {
-        /// <summary>A world position and rotation given to Instantiate.</summary>
-        internal struct Placement
-        {
-            internal readonly Vector3 Position;
-            internal readonly Quaternion Rotation;
-
-            internal Placement(Vector3 position, Quaternion rotation)
-            {
-                Position = position;
-                Rotation = rotation;
-            }
-        }
-
         private struct PendingDestroy
         {
             internal Object Target;
@@ -153,12 +140,9 @@ namespace UnityEngine
             }
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new Type[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                if (go.GetComponentNoStandIn(require.m_Type0) == null)
                 {
-                    if (required != null && go.GetComponentNoStandIn(required) == null)
-                    {
-                        AddComponent(go, required);
-                    }
+                    AddComponent(go, require.m_Type0);
                 }
             }
             Component component = (Component)Activator.CreateInstance(type, true);
@@ -289,7 +273,7 @@ namespace UnityEngine
 
         internal static GameObject[] FindWithTag(string tag)
         {
-            return s_Objects.FindAll(go => go.CompareTag(tag) && go.activeInHierarchy && go.InScene).ToArray();
+            return s_Objects.FindAll(go => go.tag == tag && go.activeInHierarchy && go.InScene).ToArray();
         }
 
         internal static int RootIndex(Transform t)
@@ -472,7 +456,7 @@ namespace UnityEngine
         /// <summary>Instantiate: a copy of the original. A GameObject (or a component's GameObject) is
         /// copied with its children and components; references between the copied parts point into
         /// the copy; the copy's behaviours get Awake/OnEnable once it is placed.</summary>
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Placement? placement)
+        internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
             if ((object)original == null || !original.IsAlive)
             {
@@ -497,17 +481,7 @@ namespace UnityEngine
             }
             clone.name = originalObject.name + "(Clone)";
             Transform t = clone.m_Transform;
-            if (placement.HasValue)
-            {
-                if (parent != null)
-                {
-                    t.m_Parent = parent;
-                    parent.m_Children.Add(t);
-                }
-                t.position = placement.Value.Position;
-                t.rotation = placement.Value.Rotation;
-            }
-            else if (parent != null)
+            if (parent != null)
             {
                 t.m_Parent = parent;
                 parent.m_Children.Add(t);

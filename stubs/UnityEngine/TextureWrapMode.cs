@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public enum TextureWrapMode
     {
-        Repeat = 0,
         Clamp = 1
     }
 }

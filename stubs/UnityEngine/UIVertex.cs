@@ -4,7 +4,5 @@ namespace UnityEngine
     public partial struct UIVertex
     {
         public Vector3 position;
-        public Color32 color;
-        public Vector2 uv0;
     }
 }

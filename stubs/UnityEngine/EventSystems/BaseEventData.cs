@@ -11,11 +11,6 @@ namespace UnityEngine.EventSystems
             m_EventSystem = eventSystem;
         }
 
-        public bool used
-        {
-            get { return m_Used; }
-        }
-
         /// <summary>Marks the event handled.</summary>
         public void Use()
         {

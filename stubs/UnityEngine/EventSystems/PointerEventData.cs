@@ -22,8 +22,6 @@ namespace UnityEngine.EventSystems
 
         public GameObject pointerDrag { get; set; }
 
-        public GameObject pointerPress { get; set; }
-
         public RaycastResult pointerCurrentRaycast { get; set; }
 
         public Camera pressEventCamera { get; set; }

@@ -4,9 +4,5 @@ namespace UnityEngine.EventSystems
     public partial struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-
-        public Vector3 worldPosition;
-
-        public Vector2 screenPosition;
     }
 }

@@ -33,10 +33,5 @@ namespace UnityEngine.Events
         {
             m_Listeners.Clear();
         }
-
-        public int GetPersistentEventCount()
-        {
-            return 0;
-        }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's ContentSizeFitter (UnityEngine.UI): sizes its element to the preferred
-// size of what it holds (a Text's text) on the axes set to PreferredSize.
+// Stand-in for Unity's ContentSizeFitter (UnityEngine.UI): sizes its element's height to the
+// preferred height of its Text when verticalFit is PreferredSize.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -10,18 +10,10 @@ namespace UnityEngine.UI
         public enum FitMode
         {
             Unconstrained = 0,
-            MinSize = 1,
             PreferredSize = 2
         }
 
-        [SerializeField] private FitMode m_HorizontalFit;
         [SerializeField] private FitMode m_VerticalFit;
-
-        public FitMode horizontalFit
-        {
-            get { return m_HorizontalFit; }
-            set { m_HorizontalFit = value; }
-        }
 
         public FitMode verticalFit
         {
@@ -29,25 +21,18 @@ namespace UnityEngine.UI
             set { m_VerticalFit = value; }
         }
 
+        /// <summary>The width is left as it is (no horizontal fit is set here).</summary>
         public virtual void SetLayoutHorizontal()
         {
-            Fit(0, m_HorizontalFit);
         }
 
         public virtual void SetLayoutVertical()
         {
-            Fit(1, m_VerticalFit);
-        }
-
-        private void Fit(int axis, FitMode mode)
-        {
             Text text = GetComponent<Text>();
-            if (mode != FitMode.PreferredSize || text == null)
+            if (m_VerticalFit == FitMode.PreferredSize && text != null)
             {
-                return;
+                ((RectTransform)transform).SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, text.preferredHeight);
             }
-            RectTransform rect = (RectTransform)transform;
-            rect.SetSizeWithCurrentAnchors((RectTransform.Axis)axis, axis == 0 ? text.preferredWidth : text.preferredHeight);
         }
     }
 }

@@ -1,30 +1,15 @@
-// Stand-in for Unity's Image (UnityEngine.UI): shows a sprite; keeps its sprite, type and fill.
+// Stand-in for Unity's Image (UnityEngine.UI): shows a sprite; keeps its sprite and fill.
 namespace UnityEngine.UI
 {
     public partial class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
-            Filled = 3
-        }
-
         [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private Type m_Type;
         [SerializeField] private float m_FillAmount = 1f;
 
         public Sprite sprite
         {
             get { return m_Sprite; }
             set { m_Sprite = value; }
-        }
-
-        public Type type
-        {
-            get { return m_Type; }
-            set { m_Type = value; }
         }
 
         /// <summary>How much of a filled image shows, 0 to 1.</summary>

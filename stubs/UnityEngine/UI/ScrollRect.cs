@@ -2,7 +2,6 @@
 // normalised positions are worked out from the content's and the view's rectangles, and setting
 // one moves the content. Drags arrive through OnBeginDrag/OnDrag/OnEndDrag.
 using System;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -12,35 +11,20 @@ namespace UnityEngine.UI
         public enum MovementType
         {
             Unrestricted = 0,
-            Elastic = 1,
-            Clamped = 2
-        }
-
-        [Serializable]
-        public partial class ScrollRectEvent : UnityEvent<Vector2>
-        {
+            Elastic = 1
         }
 
         [SerializeField] private RectTransform m_Content;
-        [SerializeField] private RectTransform m_Viewport;
         [SerializeField] private bool m_Horizontal = true;
         [SerializeField] private bool m_Vertical = true;
         [SerializeField] private MovementType m_MovementType = MovementType.Elastic;
         [SerializeField] private float m_DecelerationRate = 0.135f;
-        [SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
-        private Vector2 m_Velocity;
         private bool m_Dragging;
 
         public RectTransform content
         {
             get { return m_Content; }
             set { m_Content = value; }
-        }
-
-        public RectTransform viewport
-        {
-            get { return m_Viewport; }
-            set { m_Viewport = value; }
         }
 
         public bool horizontal
@@ -67,21 +51,9 @@ namespace UnityEngine.UI
             set { m_DecelerationRate = value; }
         }
 
-        public ScrollRectEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
-        public Vector2 velocity
-        {
-            get { return m_Velocity; }
-            set { m_Velocity = value; }
-        }
-
+        /// <summary>Stops the content's inertia (it never moves by itself here).</summary>
         public void StopMovement()
         {
-            m_Velocity = Vector2.zero;
         }
 
         public float horizontalNormalizedPosition
@@ -98,7 +70,7 @@ namespace UnityEngine.UI
 
         private RectTransform ViewRect
         {
-            get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; }
+            get { return (RectTransform)transform; }
         }
 
         /// <summary>The content's rectangle in the view's space (min, max).</summary>
@@ -153,8 +125,6 @@ namespace UnityEngine.UI
                 Vector2 position = m_Content.anchoredPosition;
                 position[axis] += offset;
                 m_Content.anchoredPosition = position;
-                m_Velocity[axis] = 0f;
-                m_OnValueChanged.Invoke(new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition));
             }
         }
 
@@ -163,7 +133,6 @@ namespace UnityEngine.UI
             if (IsActive())
             {
                 m_Dragging = true;
-                m_Velocity = Vector2.zero;
             }
         }
 
@@ -186,7 +155,6 @@ namespace UnityEngine.UI
             if (delta != Vector2.zero)
             {
                 m_Content.anchoredPosition += delta;
-                m_OnValueChanged.Invoke(new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition));
             }
         }
 

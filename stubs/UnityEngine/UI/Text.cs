@@ -16,7 +16,6 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_BestFit;
         [SerializeField] private int m_MinSize = 10;
         [SerializeField] private int m_MaxSize = 40;
-        [SerializeField] private float m_LineSpacing = 1f;
         private TextGenerator m_TextCache;
         private TextGenerator m_TextCacheForLayout;
 
@@ -86,12 +85,6 @@ namespace UnityEngine.UI
             set { m_MaxSize = value; }
         }
 
-        public float lineSpacing
-        {
-            get { return m_LineSpacing; }
-            set { m_LineSpacing = value; }
-        }
-
         public float pixelsPerUnit
         {
             get { return 1f; }
@@ -113,7 +106,7 @@ namespace UnityEngine.UI
             return new TextGenerationSettings
             {
                 fontSize = m_FontSize,
-                lineSpacing = m_LineSpacing,
+                lineSpacing = 1f,
                 richText = m_RichText,
                 horizontalOverflow = m_HorizontalOverflow,
                 generationExtents = extents

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Toggle (UnityEngine.UI): an on/off switch; setting isOn to a new value calls
-// onValueChanged, a click flips it, and a ToggleGroup keeps at most one toggle on.
+// onValueChanged, and a click flips it.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -14,7 +14,6 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] private bool m_IsOn;
-        [SerializeField] private ToggleGroup m_Group;
         [SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
         public Graphic graphic;
 
@@ -24,52 +23,17 @@ namespace UnityEngine.UI
             set { m_OnValueChanged = value; }
         }
 
-        public ToggleGroup group
-        {
-            get { return m_Group; }
-            set
-            {
-                if (m_Group != null)
-                {
-                    m_Group.UnregisterToggle(this);
-                }
-                m_Group = value;
-                if (m_Group != null)
-                {
-                    m_Group.RegisterToggle(this);
-                    if (m_IsOn)
-                    {
-                        m_Group.NotifyToggleOn(this);
-                    }
-                }
-            }
-        }
-
         public bool isOn
         {
             get { return m_IsOn; }
-            set { Set(value, true); }
-        }
-
-        private void Set(bool value, bool sendCallback)
-        {
-            if (m_IsOn == value)
+            set
             {
-                return;
-            }
-            m_IsOn = value;
-            if (m_Group != null && m_Group.isActiveAndEnabled && IsActive())
-            {
-                // in a group that must keep one toggle on, the last one on stays on
-                if (m_IsOn || (!m_Group.AnyOtherOn(this) && !m_Group.allowSwitchOff))
+                if (m_IsOn == value)
                 {
-                    m_IsOn = true;
-                    m_Group.NotifyToggleOn(this);
+                    return;
                 }
-            }
-            if (sendCallback)
-            {
-                m_OnValueChanged.Invoke(m_IsOn);
+                m_IsOn = value;
+                m_OnValueChanged.Invoke(value);
             }
         }
 

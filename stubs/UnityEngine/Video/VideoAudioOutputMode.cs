@@ -3,8 +3,6 @@ namespace UnityEngine.Video
 {
     public enum VideoAudioOutputMode
     {
-        None = 0,
-        AudioSource = 1,
-        Direct = 2
+        AudioSource = 1
     }
 }

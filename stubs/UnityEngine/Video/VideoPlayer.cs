@@ -1,5 +1,5 @@
 // Stand-in for Unity's VideoPlayer (UnityEngine.Video): plays a video clip; nothing is shown or
-// heard. Prepare is done at once (prepareCompleted is called), Play only marks it playing.
+// heard. Prepare is done at once (prepareCompleted is called).
 namespace UnityEngine.Video
 {
     public sealed partial class VideoPlayer : Behaviour
@@ -22,8 +22,6 @@ namespace UnityEngine.Video
             get { return targetTexture; }
         }
 
-        public bool isPlaying { get; private set; }
-
         public void EnableAudioTrack(ushort trackIndex, bool enabled)
         {
         }
@@ -42,7 +40,6 @@ namespace UnityEngine.Video
 
         public void Play()
         {
-            isPlaying = true;
         }
     }
 }

@@ -3,7 +3,6 @@ namespace UnityEngine.Video
 {
     public enum VideoSource
     {
-        VideoClip = 0,
-        Url = 1
+        VideoClip = 0
     }
 }
