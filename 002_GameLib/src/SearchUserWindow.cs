@@ -59,7 +59,7 @@ namespace GameLib
             }
             CommonModel.Inst.SendFindUserData(m_inputName.text, (UserData data) =>
             {
-                if (m_kOp == SearchUserOp.ShowOtherUserInfoView)
+                if (m_kOp == SearchUserOp.ShowUserData)
                 {
                     // Passes UserData and the shield flag as entries 0 and 1, so the card keeps
                     // its defaults for invite, contact and report.

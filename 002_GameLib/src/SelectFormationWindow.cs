@@ -844,7 +844,7 @@ namespace GameLib
                     _cost = Lang.get("SelectFormationView_Destination5", m_TeamInfo.Sample.CostNum, PlayerModel.Inst.GetCoinCount(ResType.Res_Pvp));
                     costNum = m_TeamInfo.Sample.CostNum;
                     break;
-                case TeamState.DuiZhangZuDui:
+                case TeamState.JiJieZhong:
                     if (!m_TeamInfo.IsCaptain)
                     {
                         _pos = Lang.get("SelectFormationView_Destination3", m_TeamInfo.GetCaptainUV.x, m_TeamInfo.GetCaptainUV.y);

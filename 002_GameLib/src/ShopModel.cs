@@ -188,7 +188,7 @@ namespace GameLib
                 return new List<ShopGoodsData>();
 
             // ALL returns the cached list itself, so changing it changes the stored shop data.
-            if (goodsType == ShopGoodsType.ALL)
+            if (goodsType == ShopGoodsType.All)
                 return ShopDic[shopType].GoodsList;
 
             List<ShopGoodsData> _dataList =  ShopDic[shopType].GoodsList.FindAll(delegate(ShopGoodsData _data)

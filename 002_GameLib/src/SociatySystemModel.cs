@@ -370,16 +370,16 @@ namespace GameLib
                     // set. This way the dot goes out once the list has been viewed.
                     if (MySociatyData.IsFullOfMember)//满员
                     {
-                        // Positions ordered before Oither in the enum are the ones considered
+                        // Positions ordered before Elite in the enum are the ones considered
                         // here.
-                        if (!HasCheckApply && MySelf != null && MySelf.Position < SociatyPositionType.Oither)
+                        if (!HasCheckApply && MySelf != null && MySelf.Position < SociatyPositionType.Elite)
                         {
                             has = MySociatyData.GetApplyList().Count > 0;
                         }
                     }
                     else
                     {
-                        if (MySelf != null && MySelf.Position < SociatyPositionType.Oither)
+                        if (MySelf != null && MySelf.Position < SociatyPositionType.Elite)
                         {
                             has = MySociatyData.GetApplyList().Count > 0;
                         }

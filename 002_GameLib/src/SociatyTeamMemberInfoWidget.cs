@@ -60,7 +60,7 @@ namespace GameLib
             });
             // The disband button is hidden once at wake, so a position change while the panel is
             // open does not bring it back.
-            if (SociatySystemModel.Inst.MySelf.Position != SociatyPositionType.SociatyChief)
+            if (SociatySystemModel.Inst.MySelf.Position != SociatyPositionType.President)
             {
                 mSure.gameObject.SetActive(false);
             }
@@ -204,7 +204,7 @@ namespace GameLib
             }
             mTittle.text = Lang.get("Guild_name27", teamData.TeamName);
             SelectUpToDown();
-            if (SociatySystemModel.Inst.MySelf.Position != SociatyPositionType.SociatyChief && SociatySystemModel.Inst.MySelf.Uid != mTeamData.TeamerUID)
+            if (SociatySystemModel.Inst.MySelf.Position != SociatyPositionType.President && SociatySystemModel.Inst.MySelf.Uid != mTeamData.TeamerUID)
                 mAddBtn.gameObject.SetActive(false);
             else mAddBtn.gameObject.SetActive(true);
         }

@@ -122,7 +122,7 @@ namespace GameLib
             TaskItemData showItemData = _OriginCollection[0];
             // If the top task is not yet accepted but the second is finished and waiting for a
             // claim, the second one is shown so the claim is not hidden.
-            if (_OriginCollection[0].State == TaskState.NotAccepet && _OriginCollection.Count >= 2 && _OriginCollection[1].State == TaskState.FinishButNotAward)
+            if (_OriginCollection[0].State == TaskState.UnFinish && _OriginCollection.Count >= 2 && _OriginCollection[1].State == TaskState.FinishButNotAward)
             {
                 showItemData = _OriginCollection[1];
             }
@@ -146,7 +146,7 @@ namespace GameLib
                     mFinishAndNoAwardEffect.gameObject.SetActive(false);
                 }
             }
-            if (showItemData.State == TaskState.NotAccepet)
+            if (showItemData.State == TaskState.UnFinish)
             {
                 mGoToBtn.onClick.AddListener(() =>
                 {
@@ -159,7 +159,7 @@ namespace GameLib
                 {
                     // Tasks that are not MainLine open the task window on their own tab, and only
                     // MainLine tasks are claimed straight from the bar.
-                    if (showItemData.TaskType != TaskType.MainLine)
+                    if (showItemData.TaskType != TaskType.MainTask)
                     {
                         ShowWindowManager.Instance.OpenUI(Def.eWindowType.TaskSystemWindow, ELoadType.Instantiate, showItemData.TaskType);
                         return;

@@ -42,7 +42,7 @@ namespace GameLib
             mTran = transform;
             // Only the needed reference is looked up. m_Icon stays null for prefab cells, and
             // m_IconPoint stays null for icon cells.
-            if (m_Type == TeamZiYuanItemEnum.IsIcon)
+            if (m_Type == TeamZiYuanItemEnum.ZiYuan)
             {
                 m_Icon = mTran.Find("icon").GetComponent<AorRawImage>();
             }
@@ -55,7 +55,7 @@ namespace GameLib
         }
         private void RefreshUI()
         {
-            if (m_Type == TeamZiYuanItemEnum.IsIcon)
+            if (m_Type == TeamZiYuanItemEnum.ZiYuan)
             {
                 m_Icon.LoadImage(m_Item.baseData.alphaIcon);
             }
@@ -82,7 +82,7 @@ namespace GameLib
                         m_IconItem = obj.GetComponent<ItemPrefBase>();
                         // This branch only runs for non-icon types, so the condition always picks
                         // icon.
-                        m_IconItem.SetData(Item.baseData.quality, m_Type == TeamZiYuanItemEnum.IsIcon ?
+                        m_IconItem.SetData(Item.baseData.quality, m_Type == TeamZiYuanItemEnum.ZiYuan ?
                             Item.baseData.alphaIcon : Item.baseData.icon);
                         m_IconItem.SetClick(go => { ItemInfoModel.Inst.OpenPanel(Item, transform.position); });
                     });

@@ -72,7 +72,7 @@ namespace GameLib
             m_GID = erlArr.Value[i++].GetValueString();
             // State must be set after m_Time, since CountDown reads it; a deadline already reached
             // counts as assembled.
-            m_State = CountDown > 0 ? TeammateState.DuiWu : TeammateState.YiJiJie;
+            m_State = CountDown > 0 ? TeammateState.JiJieZhong : TeammateState.YiJiJie;
             if (erlArr.Value.Length > i)
             {
                 ParseSpecial(erlArr.Value[i++]);
@@ -143,7 +143,7 @@ namespace GameLib
                 // passed, so it has a side effect.
                 if (CountDown < 0)
                 {
-                    m_State = m_State == TeammateState.DuiWu ? TeammateState.YiJiJie : m_State;
+                    m_State = m_State == TeammateState.JiJieZhong ? TeammateState.YiJiJie : m_State;
                     return true;
                 }
                 return false;

@@ -500,7 +500,7 @@ namespace GameLib
                         // A formation whose team state is anything other than NotInTeam is not
                         // recalled. Instead a tip is shown, with different text for the captain
                         // and for a member.
-                        if (info.State != TeamState.NotInTeam)
+                        if (info.State != TeamState.JiJieZhong)
                         {
                             PopViewManager.Instance.ShowFloatView(Lang.get(info.IsCaptain ? "Team_56" : "Team_73"), 0.5f);
                             return;
