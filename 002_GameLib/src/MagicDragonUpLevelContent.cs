@@ -3,7 +3,6 @@ using HonorCore.Config;
 using HonorFore.Asset;
 using HonorCore.Misc;
 using HonorCore.Time;
-using HonorCore.Log;
 using UnityEngine.Events;
 using HonorCore.UI;
 using UnityEngine;

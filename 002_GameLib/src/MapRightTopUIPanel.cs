@@ -7,7 +7,6 @@ using HonorCore.Enent;
 
 namespace GameLib
 {
-    using HonorCore.Log;
     using HonorCore.Net;
     using HonorFore.App;
 

@@ -7,7 +7,6 @@ using HonorCore.Net.Erl;
 using HonorCore.Util;
 using HonorCore.Net;
 using HonorCore.Misc;
-using HonorCore.Log;
 using HonorCore.Pattern;
 using HonorCore.Config;
 using HonorCore.Enent;
