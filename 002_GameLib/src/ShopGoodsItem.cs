@@ -122,7 +122,7 @@ namespace GameLib
             // itemData is used here before the null check below, so a null result throws on this
             // line and the check only logs afterwards.
             ItemData itemData = ItemData.GetNewItemData(m_goodsData.Config.goodsId, null, 1);
-            if (itemData.baseData.childType == (int)ItemChildType.ProtectTime)
+            if (itemData.baseData.childType == (int)ItemChildType.protect_goods)
             {
                 m_bIsProtectedItem = true;
             }

@@ -1094,8 +1094,8 @@ namespace GameLib
                         List<AttackDistance> _list = GameUtils.GetAttackDistanceBySoldierType((SoldierType)m_nowPositionData.roleData.baseConfig.commanderType);
                         // A slot index below FormationData.nearIndex counts as near range and any
                         // other index as far range.
-                        AttackDistance _target = m_targetPositionData.Index < FormationData.nearIndex ? AttackDistance.NearDistance
-                                                 : AttackDistance.FarDistance;
+                        AttackDistance _target = m_targetPositionData.Index < FormationData.nearIndex ? AttackDistance.Near
+                                                 : AttackDistance.Far;
                         if (!_list.Contains(_target))
                         {
                             _isIndex = false;
@@ -1104,8 +1104,8 @@ namespace GameLib
                     if (m_targetPositionData.State == 1 & _isIndex)
                     {
                         List<AttackDistance> _list = GameUtils.GetAttackDistanceBySoldierType((SoldierType)m_targetPositionData.roleData.baseConfig.commanderType);
-                        AttackDistance _target = m_nowPositionData.Index < FormationData.nearIndex ? AttackDistance.NearDistance
-                                                 : AttackDistance.FarDistance;
+                        AttackDistance _target = m_nowPositionData.Index < FormationData.nearIndex ? AttackDistance.Near
+                                                 : AttackDistance.Far;
 
                         if (!_list.Contains(_target))
                         {

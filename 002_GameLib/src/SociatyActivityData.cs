@@ -21,7 +21,7 @@ namespace GameLib
     public class ActivitySociatyData_DarkSoul:SociatyActivityData
     {
         /// <summary>
-        /// While Closed or OnGoing, the shown level is the next one: one above the stored level
+        /// While Ended or OnGoing, the shown level is the next one: one above the stored level
         /// after a kill, one below after an escape. It is clamped to 1..config count-1, so stored
         /// level 3 with a kill shows 4.
         /// </summary>
@@ -30,7 +30,7 @@ namespace GameLib
             get
             {
                 int ans =darkSoulArmyLv;
-                if (State==ActivityState.Closed ||State==ActivityState.OnGoing)
+                if (State==ActivityState.Ended ||State==ActivityState.OnGoing)
                 {
                     if (IsKilledLast)
                         ans =darkSoulArmyLv+ 1;

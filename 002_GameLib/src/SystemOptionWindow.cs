@@ -41,7 +41,7 @@ namespace GameLib
             });
             m_HighQualityToggle.onValueChanged.AddListener(isOn =>
             {
-                EGraphicsQuality quality = isOn ? EGraphicsQuality.Better : EGraphicsQuality.Normal;
+                EGraphicsQuality quality = isOn ? EGraphicsQuality.Better : EGraphicsQuality.Davice;
                 PlayerPrefsManager.Instance.SetPicQuality(quality);
                 PlayerModel.Inst.SetGraphicsQuality(quality);
             });

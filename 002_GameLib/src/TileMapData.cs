@@ -402,7 +402,7 @@ namespace GameLib
 
         public static bool IsSociatyBuilding(int type)
         {
-            return type == (int)TileDataType.SociatyBuilding;
+            return type == (int)TileDataType.sociaty_building_1;
         }
 
         public static bool IsMonstor(int type)
@@ -437,12 +437,12 @@ namespace GameLib
 
 
         /// <summary>
-        /// Resource points form a contiguous enum range from FieldLeaf to BowlderName. Adding
+        /// Resource points form a contiguous enum range from liangshi_min to tiekuang_max. Adding
         /// values inside that range changes this check.
         /// </summary>
         public static bool IsConfigResPoint(int type)
         {
-            return type >= (int)TileDataType.FieldLeaf && type <= (int)TileDataType.BowlderName;
+            return type >= (int)TileDataType.liangshi_min && type <= (int)TileDataType.tiekuang_max;
         }
 
         public static bool IsRoleCity(TileDataType type)
@@ -473,7 +473,7 @@ namespace GameLib
         }
         public static bool IsWaterPoint(TileDataType type)
         {
-            return type >= TileDataType.WaterLake && type <= TileDataType.WaterOuter;
+            return type >= TileDataType.water_min && type <= TileDataType.water_max;
         }
         public static bool IsMountainPoint(int type)
         {
@@ -481,7 +481,7 @@ namespace GameLib
         }
         public static bool IsMountainPoint(TileDataType type)
         {
-            return type >= TileDataType.MountainLevel1 && type <= TileDataType.MountainLevel4;
+            return type >= TileDataType.xiaoshan_min && type <= TileDataType.xiaoshan_max;
         }
 
         public static bool IsCaodiPoint(int type)
@@ -491,7 +491,7 @@ namespace GameLib
 
         public static bool IsCaodiPoint(TileDataType type)
         {
-            return type >= TileDataType.Caodi_1 && type <= TileDataType.Caodi_Milk ;
+            return type >= TileDataType.caodi_min && type <= TileDataType.caodi_max ;
         }
 
         public static bool IsShuKenPoint(int type)
@@ -501,7 +501,7 @@ namespace GameLib
 
         public static bool IsShuKenPoint(TileDataType type)
         {
-            return type >= TileDataType.Shu_1 && type <= TileDataType.Shu_Dead ;
+            return type >= TileDataType.shuiken_min && type <= TileDataType.shuiken_max ;
         }
 
         public static bool IsMountain2Point(int type)
@@ -510,7 +510,7 @@ namespace GameLib
         }
         public static bool IsMountain2Point(TileDataType type)
         {
-            return type >= TileDataType.Mountain_1 && type <= TileDataType.Mountain_3;
+            return type >= TileDataType.shanmai_min && type <= TileDataType.shanmai_max;
         }
         public static bool IsShu2Point(int type)
         {
@@ -519,7 +519,7 @@ namespace GameLib
 
         public static  bool IsShu2Point(TileDataType type)
         {
-            return type >= TileDataType.Common_Shu && type <= TileDataType.Headland_Shu;
+            return type >= TileDataType.shu_min && type <= TileDataType.shu_max;
         }
 
         public static bool IsNonePoint(int type)
@@ -531,7 +531,7 @@ namespace GameLib
         /// </summary>
         public static bool IsNonePoint(TileDataType type)
         {
-            return type == TileDataType.None || type == TileDataType.city_dummy_2x2;
+            return type == TileDataType.none || type == TileDataType.city_dummy_2x2;
         }
 
         public static bool IsPlayerCity(int type)
