@@ -2,6 +2,7 @@ using UnityEngine;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine.UI;
 using HonorCore.Misc;
+using HonorFore.App;
 
 namespace GameLib
 {

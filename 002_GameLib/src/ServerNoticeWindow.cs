@@ -1,5 +1,6 @@
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -14,6 +14,7 @@ using HonorFore.GUI.AorUI.layout;
 using HonorFore.More;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 namespace GameLib
 {

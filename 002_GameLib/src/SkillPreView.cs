@@ -3,6 +3,7 @@ using HonorCore.Misc;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
+using HonorFore.App;
 
 namespace GameLib {
     /// <summary>

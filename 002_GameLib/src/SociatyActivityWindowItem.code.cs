@@ -11,6 +11,7 @@ using HonorFore.GUI;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using HonorFore.App;
 
 namespace GameLib
 {

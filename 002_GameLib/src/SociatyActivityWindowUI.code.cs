@@ -12,6 +12,7 @@ using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -7,6 +7,7 @@ using HonorCore.Misc;
 using HonorFore.Asset;
 using HonorFore.GUI.AorUI.layout;
 using DG.Tweening;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -6,7 +6,6 @@ using HonorFore.GUI.AorUI.layout;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SociatySystemEventEnum = GameLib.SociatySystemEnumEvent.eventName;
 
 namespace GameLib
 {

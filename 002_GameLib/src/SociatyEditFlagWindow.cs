@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using HonorCore.Misc;
 using HonorCore.Config;
 using HonorCore.Net;
+using HonorFore.App;
 
 namespace GameLib
 {

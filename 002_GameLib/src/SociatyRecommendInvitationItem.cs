@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Lang = HonorGfx.Common.Lang.LeLocalization;
+using HonorFore.App;
 
 namespace GameLib
 {

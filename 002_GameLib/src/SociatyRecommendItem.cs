@@ -3,6 +3,7 @@ using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

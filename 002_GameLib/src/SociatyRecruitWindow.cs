@@ -4,6 +4,7 @@ using HonorCore.Misc;
 using Lang = HonorGfx.Common.Lang.LeLocalization;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Lang = HonorGfx.Common.Lang.LeLocalization;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -7,6 +7,7 @@ using UObject = UnityEngine.Object;
 using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorFore.GUI.AorUI.layout;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using HonorCore;
-using GameLib.City.Scene;
 using BattleSystem;
 using HonorCore.Config;
 using HonorCore.Enent;

@@ -6,6 +6,7 @@ using HonorCore.Misc;
 using HonorFore.Asset;
 using UnityEngine.Events;
 using HonorCore.Net;
+using HonorFore.App;
 
 namespace GameLib
 {

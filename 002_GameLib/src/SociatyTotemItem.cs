@@ -3,7 +3,6 @@ using DG.Tweening;
 using HonorCore;
 using HonorCore.Time;
 using HonorCore.Net;
-using GameLib.Net;
 using HonorCore.Data;
 using HonorCore.Config;
 using HonorCore.Language;

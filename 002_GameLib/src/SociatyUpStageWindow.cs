@@ -3,7 +3,6 @@ using DG.Tweening;
 using HonorCore;
 using HonorCore.Time;
 using HonorCore.Net;
-using GameLib.Net;
 using HonorCore.Data;
 using HonorCore.Config;
 using HonorCore.Language;
@@ -13,6 +12,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
+using HonorFore.App;
 
 namespace GameLib
 {

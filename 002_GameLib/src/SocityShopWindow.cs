@@ -5,7 +5,6 @@ using System.Text;
 using HonorBcd;
 using HonorCore;
 using HonorCore.Config;
-using HonorCore.Log;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorCore.Ui.Layout;

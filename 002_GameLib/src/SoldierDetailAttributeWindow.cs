@@ -2,6 +2,7 @@ using HonorFore.GUI.AorUI.layout;
 using HonorFore.Asset;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -3,6 +3,7 @@ using HonorFore.Asset;
 using HonorCore.Misc;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

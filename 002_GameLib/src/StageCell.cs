@@ -10,6 +10,7 @@ using HonorFore.GUI.AorUI.events;
 using HonorFore.Message;
 using HonorFore.Asset;
 using System;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -10,6 +10,7 @@ using HonorCore.Location;
 using HonorCore;
 using HonorCore.Set;
 using HonorCore.Misc;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -4,6 +4,7 @@ using HonorCore.Misc;
 using HonorFore.Asset;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
+using HonorFore.App;
 
 namespace GameLib
 {

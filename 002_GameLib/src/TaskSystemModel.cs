@@ -8,7 +8,6 @@ using UnityEngine;
 using HonorCore.Net.Erl;
 using HonorCore.Enent;
 using HonorCore.Net;
-using HonorCore.Log;
 using HonorCore.Time;
 
 namespace GameLib

@@ -7,6 +7,7 @@ using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Enent;
+using HonorFore.App;
 
 namespace GameLib
 {

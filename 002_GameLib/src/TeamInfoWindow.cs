@@ -6,6 +6,7 @@ using HonorCore.Misc;
 using HonorFore.Asset;
 using HonorCore.Net;
 using HonorCore.Enent;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -5,6 +5,7 @@ using HonorCore;
 using HonorBcd;
 using BattleSystem;
 using HonorCore.Misc;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using HonorCore;
 using HonorBcd;
 using BattleSystem;
+using HonorFore.App;
 
 namespace GameLib
 {

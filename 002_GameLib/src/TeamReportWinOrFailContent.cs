@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using BattleSystem.SLGBattle;
+using static BattleSystem.SLGBattle;
 using BattleSystem;
 
 using HonorCore.Misc;

@@ -1,4 +1,3 @@
-using BattleSystem.SLGBattle;
 using HonorFore.App;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Protocol.Cs;
-using GameLib.Map;
 using HonorFore.Network;
 using HonorFore.Audio.Video;
 using HonorFore.Res;

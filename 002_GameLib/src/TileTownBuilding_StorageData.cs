@@ -4,7 +4,6 @@ using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using GameLib.Map;
 using HonorFore.Network;
 using HonorFore.UI.Particle.UGUI;
 using HonorFore.UI.UGUIExt;

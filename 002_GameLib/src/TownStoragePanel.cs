@@ -7,7 +7,6 @@ using HonorFore.App;
 using HonorFore.Asset;
 using HonorFore.Common;
 using BattleSystem;
-using BattleSystem.Battle;
 using HonorCore;
 using HonorFore.GUI.AorUI.Effect;
 

@@ -3,11 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using HonorFore.App;
-using HonorCore.Log;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.Def;
-using GameLib.Net.Cross;
-using GameLib.Net;
 
 namespace GameLib
 {

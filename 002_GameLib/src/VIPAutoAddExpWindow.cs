@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Misc;
 using HonorFore.Asset;
+using HonorFore.App;
 
 
 namespace GameLib

@@ -6,6 +6,7 @@ using HonorFore.Asset;
 using HonorFore.GUI.AorUI;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

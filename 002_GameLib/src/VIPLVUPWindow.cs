@@ -9,6 +9,7 @@ using  HonorCore.Time;
 using UnityEngine.Events;
 using HonorCore.Misc;
 using HonorCore.Config;
+using HonorFore.App;
 namespace GameLib {
     public class VIPLVUPWindow : AorWindowBase
     {

@@ -7,6 +7,7 @@ using HonorCore.Time;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.MiniJson;
+using HonorFore.App;
 
 namespace GameLib
 {

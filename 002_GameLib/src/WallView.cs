@@ -6,6 +6,7 @@ using HonorFore;
 using HonorFore.Core;
 using HonorFore.Res;
 using HonorFore.Graphics;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 namespace GameLib
 {
     /// <summary>

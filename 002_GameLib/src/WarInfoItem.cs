@@ -6,6 +6,7 @@ using UnityEngine.UI;
 
 using DragonHoleTeamInfo = GameLib.DragonHoleTeamInfo;
 using TeamMangement = GameLib.TeamMangement;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -6,6 +6,7 @@ using HonorFore.GUI.AorUI.layout;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore.Utiltiy;
+using HonorFore.App;
 
 namespace GameLib
 {
