@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using BattleMgr;
-using BattleMgr.Events;
-using DateTimeMgr;
 using GameLib;
-using Honor;
 using HonorBcd;
 using HonorCore.Config;
 using HonorCore.Enent;
@@ -18,6 +14,7 @@ using HonorFore.GUI.AorUI.layout;
 using HonorFore.More;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -1,9 +1,9 @@
-using GameData;
 using HonorCore.Resource;
 using HonorCore.Time;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

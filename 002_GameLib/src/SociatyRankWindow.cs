@@ -3,8 +3,8 @@ using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using UnityEngine;
 using UnityEngine.UI;
-using Lang = HonorGfx.Common.Lang.LeLocalization;
 using HonorFore.GUI.AorUI.layout;
+using HonorFore.App;
 
 namespace GameLib
 {
@@ -81,7 +81,7 @@ namespace GameLib
                     return;
                 }
 
-                HonorCore.Net.GameNetBase.getNet<RankNet>().SearchSociatyRank(m_InputField.text, new CallBack<ErlArray>(
+                GameNetBase.getNet<RankNet>().SearchSociatyRank(m_InputField.text, new CallBack<ErlArray>(
                     (ErlArray erlArray) =>
                     {
                         // The reply's first element lists matched names; an empty list means no
@@ -144,7 +144,7 @@ namespace GameLib
                 // window, anything else opens the player profile.
                 if (RankModel.Inst.IsSociatyType(data.Type))
                 {
-                    HonorCore.Net.GameNetBase.getNet<SociatySystemNet>().GetSociatyOther(data.UID.ToString(),
+                    GameNetBase.getNet<SociatySystemNet>().GetSociatyOther(data.UID.ToString(),
                         new CallBack<ErlArray>(
                             (ErlArray erlArray) =>
                             {

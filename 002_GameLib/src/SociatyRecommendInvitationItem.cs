@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Lang = HonorGfx.Common.Lang.LeLocalization;
+using HonorFore.App;
 
 namespace GameLib
 {
@@ -98,7 +99,7 @@ namespace GameLib
                         return;
                     }
 
-                    HonorCore.Net.GameNetBase.getNet<SociatySystemNet>().Invite(CurrentData.Uid, new CallBack<ErlArray>(
+                    GameNetBase.getNet<SociatySystemNet>().Invite(CurrentData.Uid, new CallBack<ErlArray>(
                         erlArray =>
                         {
                             // A sent invite removes the row so the same player cannot be invited

@@ -14,16 +14,9 @@ using HonorCore.Misc;
 using HonorCore.Net.Erl;
 using HonorCore.Time;
 using HonorFore.App;
-using BattleSystem.Data.Bean;
-using BattleSystem.Config;
-using GF.Model;
-using HonorCore.Log;
 using HonorFore.Asset;
 using HonorFore.Res;
-using GF;
-using CTSReconnect;
-using LoginEvent = eName;
-using GF.Res;
+using LoginEvent = GameLib.eName;
 
 
 namespace GameLib

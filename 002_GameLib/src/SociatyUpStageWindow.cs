@@ -3,17 +3,16 @@ using DG.Tweening;
 using HonorCore;
 using HonorCore.Time;
 using HonorCore.Net;
-using GameLib.Net;
 using HonorCore.Data;
 using HonorCore.Config;
 using HonorCore.Language;
 using HonorCore.Misc;
 using HonorFore.Asset;
-using SDK.Lib;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -5,7 +5,6 @@ using System.Text;
 using HonorBcd;
 using HonorCore;
 using HonorCore.Config;
-using HonorCore.Log;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorCore.Ui.Layout;
@@ -17,7 +16,6 @@ using HonorFore.GUI.AorUI.controller;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.Utils;
 using UnityEngine.UI;
-using Config;
 using GameLib;
 
 namespace GameLib

@@ -1,16 +1,10 @@
-using Common;
-using Git.WelvaBex.HonorFore.GLibD3DT.DiskLoader;
-using Git.WelvaBex.HonorFore.GUIEngineDeveloper.Data;
 using HonorCore.Enent;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using HonorFore.App;
-using HonorCore.Log;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.Def;
-using GameLib.Net.Cross;
-using GameLib.Net;
 
 namespace GameLib
 {

@@ -1,12 +1,12 @@
 using HonorCore.Config;
 using HonorCore.Def;
-using HonorUtils;
 using System;
 using System.Collections.Generic;
 using HonorFore.Asset;
 using HonorFore.GUI.AorUI;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

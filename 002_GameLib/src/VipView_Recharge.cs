@@ -6,8 +6,8 @@ using HonorFore.GUI.AorUI;
 using HonorCore.Time;
 using UnityEngine;
 using UnityEngine.UI;
-using DataConf;
 using HonorCore.MiniJson;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -1,7 +1,7 @@
 using System;
-using AldeDor.Misc;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 namespace GameLib
 {
     /// <summary>

@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using VelroRio.App;
-using AldeDor.Misc;
-using AldeDor.Event;
-using AldeDor.Config;
+using HonorFore.App;
 namespace GameLib
 {
     /// <summary>

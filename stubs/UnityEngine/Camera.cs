@@ -19,6 +19,13 @@ namespace UnityEngine
             set { m_FieldOfView = value; }
         }
 
+        [Obsolete("use Camera.fieldOfView instead.")]
+        public float fov
+        {
+            get { return m_FieldOfView; }
+            set { m_FieldOfView = value; }
+        }
+
         public float nearClipPlane
         {
             get { return m_NearClipPlane; }
@@ -66,7 +73,7 @@ namespace UnityEngine
                 foreach (Component component in SceneObjects.FindComponents(typeof(Camera)))
                 {
                     Camera camera = (Camera)component;
-                    if (camera.isActiveAndEnabled && camera.CompareTag("MainCamera"))
+                    if (camera.isActiveAndEnabled && camera.gameObject.tag == "MainCamera")
                     {
                         return camera;
                     }

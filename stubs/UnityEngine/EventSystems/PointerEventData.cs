@@ -16,11 +16,11 @@ namespace UnityEngine.EventSystems
 
         public Vector2 pressPosition { get; set; }
 
+        public Vector2 scrollDelta { get; set; }
+
         public GameObject pointerEnter { get; set; }
 
         public GameObject pointerDrag { get; set; }
-
-        public GameObject pointerPress { get; set; }
 
         public RaycastResult pointerCurrentRaycast { get; set; }
 

@@ -12,15 +12,11 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        protected virtual void Start()
-        {
-        }
-
         protected virtual void OnDisable()
         {
         }
 
-        protected virtual void OnDestroy()
+        protected virtual void OnRectTransformDimensionsChange()
         {
         }
 
