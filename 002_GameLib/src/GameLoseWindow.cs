@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using BattleSystem;
+using static BattleSystem.SLGBattle;
 using GameLib;
 
 namespace GameLib
@@ -14,7 +15,6 @@ namespace GameLib
     {
         BattleManager _battleManager;
         AorWindowBase _aorWindowBase;
-using static BattleSystem.SLGBattle;
         Dictionary<long, bool> _myRoleList;
         long _DragonSid;
         Dictionary<BattleRole, BattleSystem.SLGBattle.RoleBattleRecord> _battleRecordDic;
