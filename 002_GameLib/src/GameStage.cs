@@ -10,6 +10,7 @@ using HonorFore.GUI.AorUI;
 using HonorFore.App;
 using System;
 using HonorFore.Mono;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -2,6 +2,7 @@ using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using UnityEngine;
+using HonorFore.App;
 
 namespace GameLib
 {

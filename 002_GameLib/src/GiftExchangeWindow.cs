@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using HonorCore.Time;
 using HonorCore.Misc;
 using HonorCore.Net;
+using HonorFore.App;
 
 namespace GameLib {
     /// <summary>

@@ -3,6 +3,7 @@ using HonorCore.Time;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.Video;
+using HonorFore.App;
 namespace GameLib
 {
     /// <summary>

@@ -2,6 +2,7 @@ using DG.Tweening;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.events;
 using UnityEngine;
+using HonorFore.App;
 
 namespace GameLib
 {

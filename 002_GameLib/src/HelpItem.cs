@@ -1,4 +1,5 @@
 using HonorFore.GUI.AorUI.Components;using UnityEngine.UI;using System;using System.Collections;using System.Collections.Generic;using UnityEngine;using HonorCore.Enent;using GameLib;using DG.Tweening;
+using HonorFore.App;
 namespace GameLib {
 /// <summary>
 /// One expandable row in the help list; clicking its button opens an inline page and reports the

@@ -1,4 +1,5 @@
 using HonorCore.Config;using System.Collections.Generic;using UnityEngine;using HonorFore.GUI.AorUI.layout;using GameLib;using HonorCore.Misc;using UnityEngine.UI;using HonorFore.GUI.AorUI.Components;using HonorCore.Enent;
+using HonorFore.App;
 namespace GameLib {
 /// <summary>
 /// Help window: tabs come from HelpConfig entries with IsShow "1", and each tab fills the scroll

@@ -3,6 +3,7 @@ using HonorCore.Net;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

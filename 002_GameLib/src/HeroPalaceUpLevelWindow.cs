@@ -8,6 +8,7 @@ using HonorFore.GUI.Combat;
 using HonorCore.Enent;
 using HonorCore.Net;
 using HonorCore.Misc;
+using HonorFore.App;
 namespace GameLib
 {
     /// <summary>

@@ -7,6 +7,7 @@ using HonorCore.Net;
 using HonorCore.Config;
 using HonorFore.Math;
 using HonorFore.GUI.AorUI.layout;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -4,6 +4,7 @@ using HonorCore.Misc;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
+using HonorFore.App;
 
 
 namespace GameLib

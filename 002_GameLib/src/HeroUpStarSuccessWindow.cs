@@ -8,6 +8,7 @@ using HonorCore.Config;
 using UnityEngine.UI;
 using HonorFore.Tween;
 using DG.Tweening;
+using HonorFore.App;
 
 namespace GameLib
 {

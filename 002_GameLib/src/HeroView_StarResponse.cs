@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using HonorCore.Config;
 using HonorFore.Asset;
 using HonorCore.Misc;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -5,6 +5,7 @@ using HonorCore.Config;
 using HonorFore.Asset;
 using HonorCore.Misc;
 using HonorCore.Net;
+using HonorFore.App;
 
 namespace GameLib
 {

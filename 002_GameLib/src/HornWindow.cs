@@ -6,6 +6,7 @@ namespace GameLib
     using UnityEngine;
     using UnityEngine.Events;
     using UnityEngine.UI;
+    using HonorFore.App;
 
     /// <summary>
     /// Window for writing and sending a paid broadcast. The first start argument must be the item

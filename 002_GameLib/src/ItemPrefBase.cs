@@ -9,6 +9,7 @@ using HonorFore.DataNode;
 using HonorFore.GUI.AorUI;
 using System;
 using UnityEngine;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -5,6 +5,9 @@ using UnityEngine.UI;
 using DG.Tweening;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
+using HonorFore.App;
+using HonorFore.GUI.AorUI.layout;
+using HonorCore.Misc;
 
 namespace GameLib
 {

@@ -2,6 +2,7 @@ using HonorCore.Config;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

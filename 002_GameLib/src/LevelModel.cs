@@ -9,6 +9,7 @@ using HonorCore.Net.Erl;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using HonorFore.Asset;
 
 namespace GameLib
 {

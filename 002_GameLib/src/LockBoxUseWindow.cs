@@ -8,6 +8,7 @@ namespace GameLib
     using System.Collections.Generic;
     using UnityEngine;
     using UnityEngine.UI;
+    using HonorFore.App;
 
     /// <summary>
     /// 锦囊使用界面

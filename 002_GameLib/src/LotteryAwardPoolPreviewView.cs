@@ -2,6 +2,7 @@ using UnityEngine;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Config;
 using System.Collections.Generic;
+using HonorFore.App;
 /// <summary>
 /// 描述：奖池预览界面
 /// </summary>

@@ -6,6 +6,7 @@ using HonorCore.Translate;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorCore.Config;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -12,6 +12,7 @@ using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Time;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -7,6 +7,7 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorFore.GUI.AorUI.layout;
 using DG.Tweening;
+using HonorFore.App;
 
 namespace GameLib
 {

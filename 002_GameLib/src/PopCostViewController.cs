@@ -2,6 +2,7 @@ using System;
 using HonorCore;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

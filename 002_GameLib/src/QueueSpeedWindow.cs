@@ -7,6 +7,7 @@ using HonorCore.Time;
 using HonorFore.GUI.AorUI.Components;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.Asset;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -13,7 +13,6 @@ using UnityEngine.UI;
 
 namespace GameLib {
 	using UnityEngine.SceneManagement;
-	using global::Rank.Rank;
 	using HonorCore.Config.Attribute;
 
 	/// <summary>

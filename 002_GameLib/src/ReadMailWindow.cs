@@ -9,7 +9,7 @@ using HonorCore.Misc;
 using HonorCore.Utiltiy;
 using HonorCore.DataStruct;
 using System;
-using Ext = HonorFore.Extends;
+using HonorFore.App;
 
 namespace GameLib
 {

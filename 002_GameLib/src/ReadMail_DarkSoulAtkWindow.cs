@@ -4,6 +4,7 @@ using HonorFore.GUI.AorUI.layout;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -7,6 +7,7 @@ using HonorCore.Misc;
 using HonorCore.Config;
 using HonorCore.Net.Erl;
 using HonorCore;
+using HonorFore.App;
 
 
 

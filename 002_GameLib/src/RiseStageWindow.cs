@@ -5,6 +5,7 @@ using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore;
 using HonorFore.GUI.AorUI.layout;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -3,6 +3,7 @@ using BattleSystem;
 using HonorCore.Misc;
 using HonorFore.View;
 using UnityEngine;
+using HonorFore.Asset;
 
 namespace GameLib
 {
