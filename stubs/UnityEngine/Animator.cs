@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public partial class Animator : Behaviour
     {
-        private sealed class LayerState
+        private sealed partial class LayerState
         {
             internal string Name;
             internal float StartTime;

@@ -16,7 +16,7 @@ namespace UnityEngine
             EndOfFrame
         }
 
-        private sealed class Invocation
+        private sealed partial class Invocation
         {
             internal MonoBehaviour Owner;
             internal string MethodName;

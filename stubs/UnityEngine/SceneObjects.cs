@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     internal static partial class SceneObjects
     {
-        private struct PendingDestroy
+        private partial struct PendingDestroy
         {
             internal Object Target;
             internal float Time;
@@ -611,7 +611,7 @@ namespace UnityEngine
             return NotCopied;
         }
 
-        private sealed class ReferenceComparer : IEqualityComparer<Object>
+        private sealed partial class ReferenceComparer : IEqualityComparer<Object>
         {
             internal static readonly ReferenceComparer Instance = new ReferenceComparer();
 
