@@ -182,9 +182,18 @@ namespace UnityEngine
             return rect;
         }
 
-        /// <summary>On a placeholder, the component asked for and missing: added when it can be.</summary>
+        /// <summary>On a placeholder, the component asked for and missing: added when it can be (a
+        /// graphic asked for as such is an Image, a renderer a MeshRenderer).</summary>
         internal static Component AddStandIn(GameObject go, Type type)
         {
+            if (type == typeof(UI.Graphic) || type == typeof(UI.MaskableGraphic))
+            {
+                type = typeof(UI.Image);
+            }
+            else if (type == typeof(Renderer))
+            {
+                type = typeof(MeshRenderer);
+            }
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || typeof(Transform).IsAssignableFrom(type))
             {
                 return null;
