@@ -4,7 +4,6 @@ using HonorCore.Time;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Lang = HonorGfx.Common.Lang.LeLocalization;
 using HonorFore.App;
 
 namespace GameLib

@@ -1,7 +1,6 @@
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
-using Lang = HonorGfx.Common.Lang.LeLocalization;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.App;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Lang = HonorGfx.Common.Lang.LeLocalization;
 using HonorFore.App;
 
 namespace GameLib

@@ -8,7 +8,7 @@ namespace GameLib
     /// Button for one team action; its Type, set from outside, decides both whether it shows for a
     /// given team state and which icon and label it gets.
     /// </summary>
-    public class WarBtn : VelroRio.App.MonoSwitch
+    public class WarBtn : MonoSwitch
     {
         private AorImage m_BtnIcon;
         private AorText m_BtnText;
