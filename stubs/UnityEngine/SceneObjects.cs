@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     internal static partial class SceneObjects
     {
-        private struct PendingDestroy
+        private partial struct PendingDestroy
         {
             internal Object Target;
             internal float Time;
@@ -182,9 +182,18 @@ namespace UnityEngine
             return rect;
         }
 
-        /// <summary>On a placeholder, the component asked for and missing: added when it can be.</summary>
+        /// <summary>On a placeholder, the component asked for and missing: added when it can be (a
+        /// graphic asked for as such is an Image, a renderer a MeshRenderer).</summary>
         internal static Component AddStandIn(GameObject go, Type type)
         {
+            if (type == typeof(UI.Graphic) || type == typeof(UI.MaskableGraphic))
+            {
+                type = typeof(UI.Image);
+            }
+            else if (type == typeof(Renderer))
+            {
+                type = typeof(MeshRenderer);
+            }
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || typeof(Transform).IsAssignableFrom(type))
             {
                 return null;
@@ -611,7 +620,7 @@ namespace UnityEngine
             return NotCopied;
         }
 
-        private sealed class ReferenceComparer : IEqualityComparer<Object>
+        private sealed partial class ReferenceComparer : IEqualityComparer<Object>
         {
             internal static readonly ReferenceComparer Instance = new ReferenceComparer();
 
