@@ -37,7 +37,8 @@ namespace BattleSystem
 		}
 
 		protected double aiTriggerPassed = double.MaxValue;
-		protected double aiTriggerInterval = 5;
+		// The AI decides again every 5 frames (in seconds, like the other timers here).
+		protected double aiTriggerInterval = 5 * 0.03333333333333333;
 		protected double rageReplySpeed = 0.05f;
 		protected double rageReplySpeedTimePass = 0;
 

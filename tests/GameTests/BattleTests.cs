@@ -117,6 +117,13 @@ namespace GameTests
             return n;
         }
 
+        /// <summary>Starts the battle if needed and runs it up to the frame (or its end).</summary>
+        public static void RunTo(Battle battle, int frame)
+        {
+            if (!battle.IsStart) battle.Start();
+            while (battle.Frame < frame && !battle.IsEnd) battle.Update();
+        }
+
         public static double SideHp(IEnumerable<BattleRole> roles)
         {
             return roles.Where(r => r.Data.battleRoleType != EBattleRoleType.Loong).Sum(r => Math.Max(r.Data[ERoleProperty.Hp], 0));
@@ -207,11 +214,12 @@ namespace GameTests
             hero.AddEvent(EBattleRoleEvent.RoleSkillCast, a => casts.Add(a[1]));
             b.Start();
             b.Update();
+            double rage = hero.Data[ERoleProperty.Rage];
             b.DoCmdAction(new CastSkillCmdAction(hero.UUID));
             b.Update();
             Assert.Same(hero.behaviors[EBehaviorType.SuperSkill], hero.CurrentBehavior);
             Assert.Equal(new object[] { hero.behaviors[EBehaviorType.SuperSkill] }, casts);
-            Assert.True(hero.Data[ERoleProperty.Rage] < 60 - 50 + 1);
+            Assert.InRange(hero.Data[ERoleProperty.Rage], rage - 50, rage - 49);   // cost 50, one frame of regen at most
         }
 
         [Fact]
@@ -220,8 +228,7 @@ namespace GameTests
             SLGBattle b = BattleFixture.Create(BattleFixture.Data(manual: true));
             var casts = new List<object[]>();
             b.Scene.AddEvent(EBattleEvent.StrategySkillCast, a => casts.Add(a));
-            b.Start();
-            while (b.Frame < 160) b.Update();
+            BattleFixture.RunTo(b, 160);
             Assert.True(b.attackerStratagemsCaster.Infos[0].isCanCast);
             int magic = b.GetMagicValue(0);
             BattleRole enemy = b.DefenserChiefs[0][0];
@@ -233,7 +240,7 @@ namespace GameTests
             Assert.Equal(0, (int)casts[0][0]);
             Assert.Equal(new HonorCore.Mathlib.Vector2d(1.5, 2.5), (HonorCore.Mathlib.Vector2d)casts[0][2]);
             Assert.Equal(magic - 10, b.GetMagicValue(0));
-            for (int i = 0; i < 10; i++) b.Update();
+            BattleFixture.RunTo(b, b.Frame + 10);
             Assert.True(enemy.Data[ERoleProperty.Hp] <= hp - 300);   // the circle skill's 300 fixed damage
 
             // On cooldown now; in auto mode manual commands are refused as well.
@@ -249,11 +256,10 @@ namespace GameTests
         public void CommandsRecordedInOneBattleReplayIntoAnother()
         {
             SLGBattle b1 = BattleFixture.Create(BattleFixture.Data(seed: 9, manual: true, anger: 60));
-            b1.Start();
-            while (b1.Frame < 170) b1.Update();
+            BattleFixture.RunTo(b1, 170);
             b1.DoCmdAction(new CastSkillCmdAction(b1.AttackerChiefs[0].UUID));
             b1.DoCmdAction(new CastStrategyCmdAction(0));
-            while (b1.Frame < 400) b1.Update();
+            BattleFixture.RunTo(b1, 200);
             b1.DoCmdAction(new AutoFightCmdAction(true));
             int frames = b1.Frame + BattleFixture.Run(b1);
             List<string> cmds = b1.GetExternalActionCmds();
@@ -289,13 +295,15 @@ namespace GameTests
         {
             SLGBattle b = BattleFixture.Create(BattleFixture.Data());
             b.isRecordLog = true;
-            BattleFixture.Run(b, 100);
+            int frames = BattleFixture.Run(b);
             Assert.StartsWith("回合开始", b.logs[0]);
-            Assert.Contains(b.logs, l => l.StartsWith("当前帧: 50\r\n"));
+            for (int f = 1; f < frames; f++)
+                Assert.Contains(b.logs, l => l.Contains("当前帧: " + f + "\r\n"));
+            Assert.Contains(b.logs, l => l.Contains(" Cast Skill id:") || l.Contains(" DoBehavior id:2001"));
             Assert.Contains("Attacker name: Guan Yu", b.GetLogTxt());
 
             SLGBattle quiet = BattleFixture.Create(BattleFixture.Data());
-            BattleFixture.Run(quiet, 100);
+            BattleFixture.Run(quiet);
             Assert.Empty(quiet.logs);
         }
 
