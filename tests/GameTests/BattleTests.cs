@@ -191,6 +191,20 @@ namespace GameTests
         }
 
         [Fact]
+        public void DefendersWinWhenTimeRunsOut()
+        {
+            BattleFixture.Load();
+            var data = new BattleData();
+            data.Init(BattleFixture.Message(5, true,
+                new[] { BattleFixture.Fighter(1001, 11, 0, 300, 5000, 0) },
+                new[] { BattleFixture.Fighter(1002, 0, 0, 300, 1000000, 0) }));
+            SLGBattle b = BattleFixture.Create(data);
+            Assert.Equal(5491, BattleFixture.Run(b));
+            Assert.Equal(1, b.VictorCamp);
+            Assert.True(BattleFixture.SideHp(b.Attackers) > 0);
+        }
+
+        [Fact]
         public void AutoFightCommandSwitchesModeOnce()
         {
             SLGBattle b = BattleFixture.Create(BattleFixture.Data(manual: true));
