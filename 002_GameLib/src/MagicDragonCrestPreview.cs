@@ -1,4 +1,3 @@
-using Def;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorFore.Asset;
@@ -85,7 +84,7 @@ namespace GameLib
             // the current crest.
             UnityEngine.Events.UnityAction call = () =>
             {
-                ShowWindowManager.Instance.OpenUI(eWindowType.AttributePreview, ELoadType.Resources, config.des,
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.AttributePreview, ELoadType.Resources, config.des,
                     data, true);
             };
             // The first bind loads the widget asynchronously, and the callback may run after the
@@ -120,7 +119,7 @@ namespace GameLib
             var text = item.Find("name").GetComponent<AorText>();
              // The name and its color are set synchronously, even while the widget is still
              // loading.
-             text.text = Def.ColorTools.HandlerTextAddColor(GetColorByQuality(data.quality), data.mConfig.name);
+             text.text = ColorTools.HandlerTextAddColor(GetColorByQuality(data.quality), data.mConfig.name);
         }
 
         /// <summary>
@@ -133,22 +132,22 @@ namespace GameLib
             switch (quality)
             {
                 case 1:
-                    c = Def.ColorTools.Color_White;
+                    c = ColorTools.Color_White;
                     break;
                 case 2:
-                    c = Def.ColorTools.Qulity_Green;
+                    c = ColorTools.Qulity_Green;
                     break;
                 case 3:
-                    c = Def.ColorTools.Qulity_Blue;
+                    c = ColorTools.Qulity_Blue;
                     break;
                 case 4:
-                    c = Def.ColorTools.Qulity_Purple;
+                    c = ColorTools.Qulity_Purple;
                     break;
                 case 5:
-                    c = Def.ColorTools.Qulity_Orange;
+                    c = ColorTools.Qulity_Orange;
                     break;
                 case 6:
-                    c = Def.ColorTools.Qulity_red;
+                    c = ColorTools.Qulity_red;
                     break;
             }
             return c;
@@ -218,7 +217,7 @@ namespace GameLib
                 // Removes the trailing newline. With no attributes temp is empty, and Substring(0,
                 // -1) throws.
                 temp = temp.Substring(0, temp.Length - 1);
-                ShowWindowManager.Instance.OpenUI(eWindowType.AttributePreview, ELoadType.Resources, temp, mData);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.AttributePreview, ELoadType.Resources, temp, mData);
             };
             mItemPref.SetClick(call);
             if (data != null)

@@ -4,12 +4,9 @@ using UnityEngine.UI;
 using HonorFore.App;
 using HonorFore.Loader;
 using HonorCore.Misc;
-using Def;
 using UnityEngine.Events;
 using HonorCore.Net;
 using HonorFore.GUI.AorUI;
-using CoreLib.share;
-using Data.Property;
 using HonorCore.Event;
 using HonorCore.Enent;
 
@@ -62,7 +59,7 @@ namespace GameLib
 
         void WorldBtnHandle()
         {
-            ShowWindowManager.Instance.OpenUI(eWindowType.MapWorldWindow, ELoadType.UnTemp);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapWorldWindow, ELoadType.UnTemp);
         }
 
         void SetBtnState()

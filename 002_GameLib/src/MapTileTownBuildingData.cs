@@ -83,7 +83,7 @@ namespace GameLib
 					KeyValuePair<int, MapTileTownBuildingData> current = enumerator.Current;
 					// Both checks go through the override below, so a Repairing or Rebuilding
 					// entry whose time has run out already counts as free.
-					if (current.Value.GetCurBuildingState() != MapBuildingState.Normal && current.Value.GetCurBuildingState() != MapBuildingState.Destroyed)
+					if (current.Value.GetCurBuildingState() != MapBuildingState.Idle && current.Value.GetCurBuildingState() != MapBuildingState.Destroyed)
 					{
 						return false;
 					}
@@ -102,19 +102,19 @@ namespace GameLib
 			switch (_type)
 			{
 			case MapBuildingAttributeType.HP:
-				if (TownBuildingType == Def.TownBuildingType.TownDefence && BuildingDetailType == MapBuildingDetailType.DefenseFence)
+				if (TownBuildingType == Def.TownBuildingType.CityDefence && BuildingDetailType == MapBuildingDetailType.DefenseFence)
 				{
 					// The bonus result is truncated to int, so fractions are dropped rather than
 					// rounded.
 					return (int)AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(num, AddAttrType.Sociaty_City_fence_hp);
 				}
-				if (TownBuildingType == Def.TownBuildingType.TownDefence && BuildingDetailType == MapBuildingDetailType.Bower)
+				if (TownBuildingType == Def.TownBuildingType.CityDefence && BuildingDetailType == MapBuildingDetailType.Bower)
 				{
 					return (int)AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(num, AddAttrType.Sociaty_City_archer_hp);
 				}
 				return num;
 			case MapBuildingAttributeType.Atk:
-				if (TownBuildingType == Def.TownBuildingType.TownDefence && BuildingDetailType == MapBuildingDetailType.Bower)
+				if (TownBuildingType == Def.TownBuildingType.CityDefence && BuildingDetailType == MapBuildingDetailType.Bower)
 				{
 					return (int)AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(num, AddAttrType.Sociaty_City_archer_atk);
 				}
@@ -130,13 +130,13 @@ namespace GameLib
 			case MapBuildingAttributeType.IronLimit:
 				return (int)AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(num, AddAttrType.Sociaty_City_Warehouse_Capacity);
 			case MapBuildingAttributeType.ProductCostTime:
-				if (TownBuildingType == Def.TownBuildingType.TownDefence)
+				if (TownBuildingType == Def.TownBuildingType.CityDefence)
 				{
 					return (int)AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(num, AddAttrType.Sociaty_City_TrapTime);
 				}
 				return num;
 			case MapBuildingAttributeType.Defence:
-				if (TownBuildingType == Def.TownBuildingType.TownDefence && BuildingDetailType == MapBuildingDetailType.DefenseFence)
+				if (TownBuildingType == Def.TownBuildingType.CityDefence && BuildingDetailType == MapBuildingDetailType.DefenseFence)
 				{
 					return (int)AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(num, AddAttrType.Sociaty_City_fence_Def);
 				}
@@ -225,7 +225,7 @@ namespace GameLib
 			case ConditionState.QueueSpaceEnough:
 				if (!IsBuildingQueueFree())
 				{
-					if (TownBuildingType == Def.TownBuildingType.TownDefence)
+					if (TownBuildingType == Def.TownBuildingType.CityDefence)
 					{
 						str = Lang.get("MapBuilding_Tip_40");
 					}
@@ -297,14 +297,14 @@ namespace GameLib
 			case PlayerMapFunc.Repair_MapBuilding:
 				// Both repair and rebuild open the same info window, and only after the map-button
 				// checks pass, which leave out cost and queue.
-				if (base.TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Repair, isShowErrorView: true, isMapFuncBtn: true))
+				if (TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Repair, isShowErrorView: true, isMapFuncBtn: true))
 				{
 					ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapTownBuildingInfoWindow, ELoadType.Initiative, mapView, ParenTileTownData, TownBuildingType, BuildingIndex);
 					return true;
 				}
 				break;
 			case PlayerMapFunc.Rebuild_MapBuilding:
-				if (base.TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Rebuild, isShowErrorView: true, isMapFuncBtn: true))
+				if (TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Rebuild, isShowErrorView: true, isMapFuncBtn: true))
 				{
 					ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapTownBuildingInfoWindow, ELoadType.Initiative, mapView, ParenTileTownData, TownBuildingType, BuildingIndex);
 					return true;
@@ -325,7 +325,7 @@ namespace GameLib
 		{
 			get
 			{
-				if (TownBuildingType == Def.TownBuildingType.TownDefence)
+				if (TownBuildingType == Def.TownBuildingType.CityDefence)
 				{
 					return Lang.get("citybuilding_CityDefence_name");
 				}
@@ -382,7 +382,7 @@ namespace GameLib
 			{
 				if (BuildingServceStateStartTime + BuildingStateNeedTime < TimeKit.GetSecondTime())
 				{
-					curBuildingState = ((GetCurrentHP() > 0) ? MapBuildingState.Normal : MapBuildingState.Destroyed);
+					curBuildingState = ((GetCurrentHP() > 0) ? MapBuildingState.Idle : MapBuildingState.Destroyed);
 				}
 			}
 			return curBuildingState;

@@ -1087,7 +1087,7 @@ namespace GameLib
             }
             else
             {
-                if (townData.NowTowerState != TowerState.Idle)
+                if (townData.NowTowerState != CityTowerDamageState.Normal)
                 {
                     MapEffectManage.Inst.CreateInjured(_data, type, townData.NowTowerState);
                 }
@@ -1924,13 +1924,23 @@ namespace GameLib
             MapEffectManage.Inst.OnClickArmy(_army);
         }
 
+        public static void MoveCity()
+        {
+            MoveCity(0, 0, true);
+        }
+
+        public static void MoveCity(int u, int v)
+        {
+            MoveCity(u, v, false);
+        }
+
         /// <summary>
         /// 迁移主城
         /// </summary>
         public static void MoveCity(int u, int v, bool isRandom)
         {
             CityMoveType type = CityMoveType.Rmb;
-            ItemConfig config = BagManager.GetItemConfigByChildType(isRandom ? ItemChildType.CITY_RANDOM_MOVE_ITEM : ItemChildType.CITY_MOVE_ITEM);
+            ItemConfig config = BagManager.GetItemConfigByChildType(isRandom ? ItemChildType.city_move : ItemChildType.adv_city_move);
             ItemData data = BagManager.Inst.GetItemDataBySid(config.id);
             // The cost starts as the configured premium price and becomes the item sid when an
             // item is used.

@@ -3,7 +3,6 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore.Tools;
-using HonorCore.Net.NetDef;
 
 namespace GameLib
 {
@@ -23,7 +22,7 @@ public class RechargeNet : GameNetBase {
         Access(erlKV, OnReceiveRechargeSucceed);
     }
 
-    private void OnReceiveRechargeSucceed(Connect c, object obj, ReceiveFunState state)
+    private void OnReceiveRechargeSucceed(Connect c, object obj, NetDef.ReceiveFunState state)
     {
         ErlKVMessage erl = obj as ErlKVMessage;
         if (erl != null && erl.GetValue("msg") is ErlArray)
@@ -42,7 +41,7 @@ public class RechargeNet : GameNetBase {
         Access(erlKV, OnReceiveBuyLimitTimeGiftSucceed);
     }
 
-    private void OnReceiveBuyLimitTimeGiftSucceed(Connect c, object obj, ReceiveFunState state)
+    private void OnReceiveBuyLimitTimeGiftSucceed(Connect c, object obj, NetDef.ReceiveFunState state)
     {
         ErlKVMessage erl = obj as ErlKVMessage;
         if (erl != null && erl.GetValue("msg") is ErlArray)
@@ -60,7 +59,7 @@ public class RechargeNet : GameNetBase {
         Access(erlKV, OnReceiveGetFirstCashState);
     }
 
-    private void OnReceiveGetFirstCashState(Connect c, object obj, ReceiveFunState state)
+    private void OnReceiveGetFirstCashState(Connect c, object obj, NetDef.ReceiveFunState state)
     {
         ErlKVMessage erl = obj as ErlKVMessage;
         if (erl != null && erl.GetValue("msg") is ErlArray)
@@ -83,7 +82,7 @@ public class RechargeNet : GameNetBase {
         Access(erlKV, OnReceiveGetMonthCardState);
     }
 
-    private void OnReceiveGetMonthCardState(Connect c, object obj, ReceiveFunState state)
+    private void OnReceiveGetMonthCardState(Connect c, object obj, NetDef.ReceiveFunState state)
     {
         ErlKVMessage erl = obj as ErlKVMessage;
         if (erl != null && erl.GetValue("msg") is ErlArray)
@@ -105,10 +104,10 @@ public class RechargeNet : GameNetBase {
         erlKV.AddValue("item_id", new ErlString(id));
         m_CallBack_2 = back;
         // UILock keeps the UI locked during the request, so the claim cannot be sent twice.
-        Access(erlKV, OnReceiveGetMonthCardAward, SendType.UILock);
+        Access(erlKV, OnReceiveGetMonthCardAward, NetDef.SendType.NORMAL);
     }
 
-    private void OnReceiveGetMonthCardAward(Connect c, object obj, ReceiveFunState state)
+    private void OnReceiveGetMonthCardAward(Connect c, object obj, NetDef.ReceiveFunState state)
     {
         ErlKVMessage erl = obj as ErlKVMessage;
         if (erl != null && erl.GetValue("msg") is ErlArray)
@@ -130,10 +129,10 @@ public class RechargeNet : GameNetBase {
         // The sid is sent as an integer, unlike the string ids used by the other requests.
         erlKV.AddValue("sid", new ErlInt(id));
         m_CallBack_3 = back;
-        Access(erlKV, OnReceiveGetCashAward, SendType.UILock);
+        Access(erlKV, OnReceiveGetCashAward, NetDef.SendType.NORMAL);
     }
 
-    private void OnReceiveGetCashAward(Connect c, object obj, ReceiveFunState state)
+    private void OnReceiveGetCashAward(Connect c, object obj, NetDef.ReceiveFunState state)
     {
         ErlKVMessage erl = obj as ErlKVMessage;
         if (erl != null && erl.GetValue("msg") is ErlArray)
