@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using HonorCore;
-using GameLib.City.Scene;
 using BattleSystem;
 using HonorCore.Config;
 using HonorCore.Enent;
@@ -370,16 +369,16 @@ namespace GameLib
                     // set. This way the dot goes out once the list has been viewed.
                     if (MySociatyData.IsFullOfMember)//满员
                     {
-                        // Positions ordered before Oither in the enum are the ones considered
+                        // Positions ordered before Elite in the enum are the ones considered
                         // here.
-                        if (!HasCheckApply && MySelf != null && MySelf.Position < SociatyPositionType.Oither)
+                        if (!HasCheckApply && MySelf != null && MySelf.Position < SociatyPositionType.Elite)
                         {
                             has = MySociatyData.GetApplyList().Count > 0;
                         }
                     }
                     else
                     {
-                        if (MySelf != null && MySelf.Position < SociatyPositionType.Oither)
+                        if (MySelf != null && MySelf.Position < SociatyPositionType.Elite)
                         {
                             has = MySociatyData.GetApplyList().Count > 0;
                         }
