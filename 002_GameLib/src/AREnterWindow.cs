@@ -1,4 +1,5 @@
 using HonorFore.GUI.AorUI.layout;
+using HonorFore.App;
 
 namespace GameLib
 {

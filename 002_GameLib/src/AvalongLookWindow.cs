@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using HonorCore.Time;
 using HonorCore.XClass;
 using HonorFore.Record.Player;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -13,6 +13,7 @@ using HonorCore.Log;
 using HonorCore.Net.Erl;
 using HonorFore.GUI.AorUI.Components;
 using HonorFore.Asset;
+using HonorFore.App;
 
 
 namespace GameLib

@@ -1,5 +1,6 @@
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

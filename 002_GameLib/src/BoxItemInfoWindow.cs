@@ -6,6 +6,7 @@ using HonorCore.Misc;
 using HonorFore.Misc;
 using HonorCore.Language;
 using HonorFore.GUI.AorUI;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using HonorFore.GUI.AorUI.Other;
 using DG.Tweening;
+using HonorFore.App;
 namespace GameLib
 {
     /// <summary>

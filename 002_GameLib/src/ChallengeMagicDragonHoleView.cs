@@ -11,6 +11,7 @@ using System.Linq;
 using UnityEngine; 
 using UnityEngine.Events; 
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.Asset;
 using System.Linq;
+using HonorFore.App;
 namespace GameLib
 {
     /// <summary>

@@ -4,6 +4,7 @@ namespace GameLib
     using System.Collections.Generic;
     using HonorCore.Misc;
     using HonorFore.GUI.AorUI.layout;
+    using HonorFore.App;
     using UnityEngine;
     using UnityEngine.UI;
 

@@ -3,6 +3,7 @@ using HonorCore.ResourceRetrieval;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 namespace GameLib
 {
     /// <summary>

@@ -2,6 +2,7 @@ using HonorCore.Misc;
 using HonorCore.ResourceRetrieval;
 using System.Collections.Generic;
 using UnityEngine;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -4,6 +4,7 @@ using HonorCore.Misc;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Events;
+using HonorFore.App;
 namespace GameLib
 {
     public class CheckBuildingInfoWindow : AorWindowBase

@@ -2,6 +2,7 @@ using HonorCore.Config;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using HonorCore.Misc;
 using HonorCore.Config;
+using HonorFore.App;
 
 namespace GameLib
 {

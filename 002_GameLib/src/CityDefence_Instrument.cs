@@ -7,6 +7,7 @@ using HonorFore.Asset;
 using HonorCore.IO.Res;
 using HonorCore.Misc;
 using HonorCore.Config;
+using HonorFore.App;
 
 namespace GameLib
 {

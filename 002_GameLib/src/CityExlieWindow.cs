@@ -2,6 +2,7 @@ using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Misc;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -11,6 +11,7 @@ using HonorFore.ConfigViewer;
 using HonorCore.Value;
 using HonorCore.Net;
 using HonorFore.Record.Player;
+using HonorFore.App;
 
 namespace GameLib
 {

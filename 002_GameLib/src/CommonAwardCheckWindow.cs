@@ -4,6 +4,7 @@ using UnityEngine;
 using HonorFore.GUI.AorUI.Components;
 using HonorFore.Asset;
 using HonorCore.Misc;
+using HonorFore.App;
 
 namespace GameLib
 {

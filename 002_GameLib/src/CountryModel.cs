@@ -7,6 +7,7 @@ using HonorFore.GUI.AorUI;
 using HonorFore.Util;
 using System.Linq;
 using GameLib;
+using HonorFore.App;
 public class CountryData
 {
 

@@ -6,6 +6,7 @@ using HonorCore.ES;
 using HonorCore.AStar;
 using HonorCore.Enent;
 using DG.Tweening;
+using HonorFore.App;
 
 #region NormalDef
 namespace GameLib

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Net;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -8,6 +8,7 @@ using UnityEngine.Events;
 using HonorFore.Misc;
 using HonorCore.Net;
 using HonorCore.Misc;
+using HonorFore.App;
 
 
 namespace GameLib

@@ -3,6 +3,7 @@ using HonorCore.Time;
 using HonorCore.Config;
 using HonorFore.Audio;
 using System;
+using HonorFore.App;
 
 namespace GameLib
 {
