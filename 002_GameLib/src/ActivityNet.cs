@@ -1,7 +1,6 @@
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
-using GameLib.Event;
 using System;
 
 namespace GameLib
@@ -216,7 +215,7 @@ namespace GameLib
                 {
                     callBack(msg);
                 }
-            }, NetDef.SendType.Directly );
+            }, NetDef.SendType.NORMAL );
         }
 
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Envision;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorCore.Net;
@@ -10,7 +9,6 @@ using HonorCore.Enent;
 using HonorCore.LitJson;
 using HonorCore.Global;
 using HonorFore.App;
-using GameDefine.Def;
 using HonorFore.GUI.AorUI.layout;
 
 namespace GameLib
@@ -463,7 +461,7 @@ namespace GameLib
                     GameObject obj = UIUtils.AddChild(m_objCostFab, resCostGrid);
                     m_barrackCostList.Add(obj.GetComponent<ResCostItem>());
                 }
-                m_barrackCostList[i].InitCostData(ItemData.GetNewItemData(costList[i].sid, null, (long)costList[i].count));
+                m_barrackCostList[i].InitCostData(ItemData.GetNewItemData(costList[i].sid, null, (int)costList[i].count));
             }
             for (int i = costList.Count; i < m_barrackCostList.Count;++i)
             {

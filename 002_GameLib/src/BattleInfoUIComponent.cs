@@ -243,7 +243,7 @@ namespace GameLib
         /// </summary>
         public void OnRoleDeath(BattleRole role)
         {
-            if (role.Camp == 0 && role.Data.battleRoleType == EBattleRoleType.MAIN && !hadDeath.Contains(role.Data.sid) && hadDeath.Count < 3)
+            if (role.Camp == 0 && role.Data.battleRoleType == EBattleRoleType.Chief && !hadDeath.Contains(role.Data.sid) && hadDeath.Count < 3)
             {
                 hadDeath.Add(role.Data.sid);
 
@@ -268,8 +268,8 @@ namespace GameLib
                 BattleRole role = MyTeam[i].GetController<BattleRoleController>().BattleRole;
                 if (role.Data.battleRoleType != EBattleRoleType.CAKE)
                 {
-                    _mybattleProcessMaxValue += role.Data[ERoleProperty.HP_MAX];
-                    _mybattleProcessValue += role.Data[ERoleProperty.HP];
+                    _mybattleProcessMaxValue += role.Data[ERoleProperty.MaxHp];
+                    _mybattleProcessValue += role.Data[ERoleProperty.Hp];
                 }
             }
 
@@ -280,8 +280,8 @@ namespace GameLib
 
                 if (EmenyTeam[i].Data.battleRoleType != EBattleRoleType.CAKE)
                 {
-                    _enemybattleProcessMaxValue += EmenyTeam[i].Data[ERoleProperty.HP_MAX];
-                    _enemybattleProcessValue += EmenyTeam[i].Data[ERoleProperty.HP];
+                    _enemybattleProcessMaxValue += EmenyTeam[i].Data[ERoleProperty.MaxHp];
+                    _enemybattleProcessValue += EmenyTeam[i].Data[ERoleProperty.Hp];
                 }
             }
 
@@ -334,7 +334,7 @@ namespace GameLib
         /// Returns without starting the fill when any marker is missing. Otherwise it records the
         /// target fill ratios and lets OnUpdate run UpdateStar each frame.
         /// </summary>
-        public void ShowStart(float tweenTime)
+        public void ShowStart(float tweenTime = 1f)
         {
             if (bluePoLight == null || bluePo == null || redPoLight == null || redPo == null)
             {
@@ -479,8 +479,8 @@ namespace GameLib
 
                 if (EmenyTeam[i].Data.battleRoleType != EBattleRoleType.CAKE)
                 {
-                    _enemybattleProcessMaxValue += EmenyTeam[i].Data[ERoleProperty.HP_MAX];
-                    _enemybattleProcessValue += EmenyTeam[i].Data[ERoleProperty.HP];
+                    _enemybattleProcessMaxValue += EmenyTeam[i].Data[ERoleProperty.MaxHp];
+                    _enemybattleProcessValue += EmenyTeam[i].Data[ERoleProperty.Hp];
                 }
             }
             isEnd = false;
@@ -523,7 +523,7 @@ namespace GameLib
                 BattleRole role = MyTeam[i].GetController<BattleRoleController>().BattleRole;
                 if (role.Data.battleRoleType != EBattleRoleType.CAKE)
                 {
-                    _mybattleProcessValue += role.Data[ERoleProperty.HP];
+                    _mybattleProcessValue += role.Data[ERoleProperty.Hp];
                 }
             }
 
@@ -535,7 +535,7 @@ namespace GameLib
                 BattleRole role = EmenyTeam[i];
                 if (role.Data.battleRoleType != EBattleRoleType.CAKE)
                 {
-                    _enemybattleProcessValue += role.Data[ERoleProperty.HP];
+                    _enemybattleProcessValue += role.Data[ERoleProperty.Hp];
                 }
             }
 

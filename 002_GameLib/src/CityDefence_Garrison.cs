@@ -3,8 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using HonorCore.Misc;
 using HonorCore.Config;
-using ProtoBuf;
-using ProtoTypeDict;
+using HonorFore.App;
 
 namespace GameLib
 {

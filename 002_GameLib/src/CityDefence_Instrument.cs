@@ -1,14 +1,13 @@
-using Assets.Script.Common;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using HonorCore.UI;
-using AscendResLoad;
 using System.Collections.Generic;
 using HonorFore.Asset;
 using HonorCore.IO.Res;
 using HonorCore.Misc;
 using HonorCore.Config;
+using HonorFore.App;
 
 namespace GameLib
 {

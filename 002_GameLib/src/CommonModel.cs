@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using FastBuilder;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
@@ -10,7 +9,6 @@ using HonorFore.App;
 using HonorFore.Game;
 using HonorCore.Enent;
 using HonorCore.Time;
-using STJYGame;
 using UnityEngine.SceneManagement;
 using HonorFore.GUI.AorUI;
 
@@ -469,7 +467,7 @@ namespace GameLib
                     {
                         // The close listener is added each time the popup callback runs, and
                         // OnUIClosed does nothing.
-                        if (needCloseUIEvent) { Main.Inst.GlobalEvent.AddEvent(GameEvent.OnUIClosedEvent, OnUIClosed); }
+                        if (needCloseUIEvent) { Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIClosed, OnUIClosed); }
                         FunctionGuide.Instance.GuideShop_Mall();
                     });
                 }

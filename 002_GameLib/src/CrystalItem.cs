@@ -7,7 +7,7 @@ using HonorFore.Time;
 using HonorFore.Util;
 using UnityEngine;
 using UnityEngine.UI;
-using UILogic.Item;
+using GameLib;
 
 public class CrystalItem : MonoSwitch
 {

@@ -99,11 +99,6 @@ namespace UnityEngine
             return scale == 0f ? 0f : value / scale;
         }
 
-        public void Translate(Vector3 translation)
-        {
-            position += rotation * translation;
-        }
-
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
