@@ -709,7 +709,7 @@ namespace GameLib
         }
 
 
-        public void CreateEffectObj(string resPath, Action<GameObject> call, ELoadType LType)
+        public void CreateEffectObj(string resPath, Action<GameObject> call, ELoadType LType = ELoadType.Default)
         {
             if (!battleEffectSpawnPool.prefabPools.ContainsKey(resPath))
             {

@@ -1250,7 +1250,7 @@ namespace GameLib
         /// </summary>
         public string GetMonsterName()
         {
-            if (mReportType == TeamReportType.Single)
+            if (mReportType == TeamReportType.Once)
             {
                 return GeneralReport.GetName();
             }

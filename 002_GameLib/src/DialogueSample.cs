@@ -29,12 +29,12 @@ namespace GameLib
         protected Vector3 parseVector3(string str)
         {
             string[] parts = str.Split(',');
-            Vector3 v = Vector3.zero;
+            float[] v = new float[3];
             for (int i = 0; i < parts.Length && i < 3; i++)
             {
                 v[i] = StringUtils.Str2Float(parts[i]);
             }
-            return v;
+            return new Vector3(v[0], v[1], v[2]);
         }
 
         /// <summary>

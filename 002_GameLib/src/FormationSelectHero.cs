@@ -459,7 +459,7 @@ namespace GameLib
             {
                 case FormationSelectType.Hero:
                     List<RoleData> _roleData = GameUtils.HeroSortOrder(BagManager.Inst.GetRoleData(),
-                        ((mType == ShowFormationType.SlgFormation) ? RoleSortViewOrder.SlgFormation : RoleSortViewOrder.LevelFormation),
+                        ((mType == ShowFormationType.SlgFormation) ? RoleSortViewOrder.SlgFormationView : RoleSortViewOrder.LevelFormationView),
                         false,
                         false, m_SortOrder);
                     // During the tutorial, the hero whose sid comes from GlobalConfig 139 is moved
