@@ -158,7 +158,7 @@ namespace GameLib
                 btnTransUnSelect.onClick = new UnityEngine.UI.Button.ButtonClickedEvent();
                 btnTransUnSelect.onClick.AddListener(() =>
                 {
-                    GameAudioManager.Inst.PlayAudioByID(audioId: 103);
+                    GameAudioManager.Inst.PlayAudioByID(_ID: 103);
                     // The index comes from the cell's name, set to its position when created, so a
                     // cell keeps reporting its own slot even after the list is rebuilt with fewer
                     // or more tags.
