@@ -228,7 +228,7 @@ namespace GameLib
             m_StrategyGrid = mMoveDownNode.Find("LeftDown/StrategyGrid");
             InitView();
 
-            m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.END, BattleEnd);
+            m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.BattleEnd, BattleEnd);
             Main.Inst.GlobalEvent.AddEvent(eName.RefreshBattleRoleUI, BattleRoundEnd);
 
             // Auto is on if the battle forces it, or if manual control is allowed and this uid
@@ -271,8 +271,8 @@ namespace GameLib
             GameUtils.AddUnityEvent(tirgger, EventTriggerType.Drag, OnDarg);
             GameUtils.AddUnityEvent(tirgger, EventTriggerType.EndDrag, OnEndDarg);
 
-            m_BattleManager.Battle.Scene.AddEvent(EActionEvent.STRATAGEM_ICON_TRIGGER_HURT, OnStrategyHurt);
-            m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.STRATAGEMS_CAST, _OnThirtySixCast);
+            m_BattleManager.Battle.Scene.AddEvent(EActionEvent.BeHurtByStrategy, OnStrategyHurt);
+            m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.StrategySkillCast, _OnThirtySixCast);
 
             string[] tMap = ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(108).value.Split('+');
 
@@ -411,7 +411,7 @@ namespace GameLib
             // Only hits on camp 0 roles are added to the damage display.
             if (target.Camp == 0)
             {
-                myLoong.AddValue(sb.id, hurt);
+                myLoong.AddValue(sb.id, hurt, false);
             }
         }
         public void OnStrategyHeal(Effect effect, int heal)
@@ -1145,7 +1145,7 @@ namespace GameLib
 
         public void RemoveEvent()
         {
-            m_BattleManager.Battle.Scene.RemoveEvent(EBattleEvent.END, BattleEnd);
+            m_BattleManager.Battle.Scene.RemoveEvent(EBattleEvent.BattleEnd, BattleEnd);
         }
         bool LoseNoNetType(EBattleType type)
         {
@@ -1187,7 +1187,7 @@ namespace GameLib
             // 0 are skipped, and a repeated uid makes Add throw.
             for (int i = 0; i < m_BattleManager.Battle.Attackers.Count; i++)
             {
-                if (m_BattleManager.Battle.Attackers[i].Data.uid != 0 && m_BattleManager.Battle.Attackers[i].Data[ERoleProperty.HP] > 0)
+                if (m_BattleManager.Battle.Attackers[i].Data.uid != 0 && m_BattleManager.Battle.Attackers[i].Data[ERoleProperty.Hp] > 0)
                 {
                     m_myRoleList.Add(m_BattleManager.Battle.Attackers[i].Data.uid, true);
                 }
@@ -1195,7 +1195,7 @@ namespace GameLib
 
             for (int i = 0; i < m_BattleManager.Battle.Attackers.Count; i++)
             {
-                if (m_BattleManager.Battle.Attackers[i].Data.uid != 0 && m_BattleManager.Battle.Attackers[i].Data[ERoleProperty.HP] <= 0)
+                if (m_BattleManager.Battle.Attackers[i].Data.uid != 0 && m_BattleManager.Battle.Attackers[i].Data[ERoleProperty.Hp] <= 0)
                 {
                     m_myRoleList.Add(m_BattleManager.Battle.Attackers[i].Data.uid, false);
                 }
@@ -1281,7 +1281,7 @@ namespace GameLib
             BattleRole _temp_wall_data = null;
             for (int i = 0; i < vData.Count; i++)
             {
-                if (vData[i].Data.battleRoleType == EBattleRoleType.General)
+                if (vData[i].Data.battleRoleType == EBattleRoleType.Chief)
                 {
                     _temp_str += vData[i].name + " 剩余模型：" + vData[i].troopLifeCount + " / " + vData[i].mTroops.Length + "\r\n";
                 }

@@ -5,13 +5,13 @@ using HonorCore.Net;
 using HonorFore.GUI.AorUI; 
 using HonorFore.GUI.AorUI.layout; 
 using HonorFore.Res; 
-using SimpleJSON; 
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine; 
 using UnityEngine.Events; 
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {
@@ -357,7 +357,7 @@ namespace GameLib
         {
             m_CreatInfo = TeamInfo.GetTeamInfoByTeamTypeEnum(TeamTypeEnum.dragonHole, mCurrentFloot);
             // If the participation check fails, nothing opens.
-            if (!m_CreatInfo.IsMeetParticipateCondition())
+            if (!m_CreatInfo.IsMeetParticipateCondition(true))
                 return;
             CallBack<int> call = SelectFormationCall;
 

@@ -11,7 +11,7 @@ using HonorFore.ConfigViewer;
 using HonorCore.Value;
 using HonorCore.Net;
 using HonorFore.Record.Player;
-using EvriLio;
+using HonorFore.App;
 
 namespace GameLib
 {

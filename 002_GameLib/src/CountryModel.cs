@@ -6,6 +6,8 @@ using HonorFore.Asset;
 using HonorFore.GUI.AorUI;
 using HonorFore.Util;
 using System.Linq;
+using GameLib;
+using HonorFore.App;
 public class CountryData
 {
 

@@ -4,7 +4,6 @@ using HonorCore.Net;
 using HonorFore.App;
 using HonorFore.GUI.AorUI;
 using HonorFore.Utils;
-using SimpleJSON;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -71,7 +70,7 @@ namespace GameLib
             if (!mTeamInfo.IsMyTeam)
             {
                 //加入
-                if (mTeamInfo.IsMeetJoinCondition())
+                if (mTeamInfo.IsMeetJoinCondition(true))
                     JoinEvent(mTeamInfo);
             }
             else

@@ -1,8 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Net;
-using GameLib.Net.Cross;
-using GameLib.Net;
+using HonorFore.App;
 
 namespace GameLib
 {
