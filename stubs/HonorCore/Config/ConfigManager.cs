@@ -319,12 +319,6 @@ namespace HonorCore.Config
             return config != null && _tableConfigs.TryGetValue(config, out row);
         }
 
-        /// <summary>True when some table is kept for the type or one of its base types.</summary>
-        internal bool HasTableFor(Type type)
-        {
-            return FindTable(type) != null;
-        }
-
         private Table FindTable(Type type)
         {
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
