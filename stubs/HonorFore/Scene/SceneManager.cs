@@ -1,5 +1,6 @@
 // Stand-in for HonorFore's SceneManager (HonorFore.Scene): loads the game's 3D scenes (each a
 // placeholder object made from its prefab path, under the manager) and keeps the loaded ones.
+using System;
 using System.Collections.Generic;
 using HonorCore.Misc;
 using HonorFore.Asset;
@@ -44,13 +45,31 @@ namespace HonorFore.Scene
             return _scenes.Find(s => s.path == path);
         }
 
-        /// <summary>Makes an instance of the prefab at the path under the parent (the manager when null) and hands it over.</summary>
-        public void AddGameObject(Transform parent, string path, CallBack<GameObject> callBack, ELoadType loadType = ELoadType.Default)
+        /// <summary>
+        /// Makes an instance of the prefab at the path (by the custom maker when given, else from
+        /// Resources) under the parent (the manager when null) and hands it over.
+        /// </summary>
+        public void AddGameObject(Transform parent, string path, CallBack<GameObject> callBack, Action<string, Action<GameObject>, ELoadType> customCreate = null)
         {
-            GameObject go = ResourceTool.Instantiate(path, parent != null ? parent : transform, null);
-            if (callBack != null)
+            Transform root = parent != null ? parent : transform;
+            Action<GameObject> made = go =>
             {
-                callBack(go);
+                if (go != null)
+                {
+                    go.transform.SetParent(root, false);
+                }
+                if (callBack != null)
+                {
+                    callBack(go);
+                }
+            };
+            if (customCreate != null)
+            {
+                customCreate(path, made, ELoadType.Default);
+            }
+            else
+            {
+                made(ResourceTool.Instantiate(path, root, null));
             }
         }
 
