@@ -1,5 +1,6 @@
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -11,6 +11,7 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using UnityEngine.UI;
 using DG.Tweening;
+using HonorFore.Asset;
 
 
 namespace GameLib

@@ -5,6 +5,7 @@ using HonorCore.Net;
 using HonorFore.App;
 using System;
 using System.Collections.Generic;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using BattleSystem;
 using HonorFore.View;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -9,6 +9,7 @@ using UnityEngine.Events;
 using HonorFore.GUI.AorUI.Other;
 using DG.Tweening;
 using HonorFore.App;
+using HonorFore.Asset;
 namespace GameLib
 {
     /// <summary>

@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.Events; 
 using UnityEngine.UI;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.App;
+using HonorFore.Asset;
 namespace GameLib
 {
     /// <summary>

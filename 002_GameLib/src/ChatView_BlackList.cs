@@ -1,6 +1,7 @@
 using HonorFore.App;
 using UnityEngine;
 using System.Collections.Generic;
+using HonorFore.Asset;
 
 namespace GameLib
 {

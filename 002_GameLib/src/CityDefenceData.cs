@@ -38,7 +38,7 @@ namespace GameLib
             {
                 // Star is the wall level, not a value stored here. Every per-level array below is
                 // indexed by Star - 1, so wall level 1 reads element 0.
-                Building data = BuildingManager.Inst.GetMatchBuildingModel(BuildingSID.DefensiveWall);
+                BuildingItemData data = BuildingManager.Inst.GetMatchBuildingModel(BuildingSID.DefensiveWall);
                 return data.LV;
             }
         }

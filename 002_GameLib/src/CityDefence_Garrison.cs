@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using HonorCore.Misc;
 using HonorCore.Config;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

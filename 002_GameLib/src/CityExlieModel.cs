@@ -11,6 +11,7 @@ using HonorCore.Net.Erl;
 using HonorCore.Enent;
 using HonorFore.AddressAble;
 using HonorFore.Resource;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -6,6 +6,7 @@ using HonorCore.Time;
 using HonorFore.App;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.Asset;
 namespace GameLib
 {
 	/// <summary>

@@ -11,6 +11,7 @@ using HonorCore.Enent;
 using HonorCore.Time;
 using UnityEngine.SceneManagement;
 using HonorFore.GUI.AorUI;
+using HonorFore.Asset;
 
 
 namespace GameLib

@@ -17,6 +17,7 @@ using HonorFore.GUI.AorUI.complex;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.Asset;
 using Object = UnityEngine.Object;
 
 namespace GameLib

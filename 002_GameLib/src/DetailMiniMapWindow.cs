@@ -12,6 +12,7 @@ using HonorCore.Config;
 using HonorCore.Net;
 using HonorCore.Time;
 using HonorCore.Enent;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -7,6 +7,7 @@ using HonorFore.Utils;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 namespace GameLib
 {

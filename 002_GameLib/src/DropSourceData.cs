@@ -2,6 +2,7 @@ using System;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore;
+using HonorFore.Asset;
 namespace GameLib
 {
     /// <summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using HonorCore.Misc;
 using HonorCore.Net;
+using HonorFore.Asset;
 
 namespace GameLib
 {

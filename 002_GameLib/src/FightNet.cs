@@ -8,6 +8,7 @@ using HonorFore.App;
 using System.Collections.Generic;
 using BattleSystem;
 using UnityEngine;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -6,6 +6,7 @@ using HonorCore.Misc;
 using HonorCore.Config;
 using HonorFore.Game;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

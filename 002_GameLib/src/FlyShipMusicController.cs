@@ -4,6 +4,7 @@ using HonorCore.Config;
 using HonorFore.Audio;
 using System;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {
