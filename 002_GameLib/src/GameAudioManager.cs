@@ -189,7 +189,7 @@ namespace GameLib
                 return false;
             if (mAudioManager == null)
                 return false;
-            return mAudioManager.PlayAudio(curConfig.path, curConfig.type, isLoop, null, ELoadType.UseTempCache,v);
+            return mAudioManager.PlayAudio(curConfig.path, curConfig.type, isLoop, null, ELoadType.Default,v);
         }
 
         /// <summary>
@@ -216,7 +216,7 @@ namespace GameLib
             AudioConfig curConfig = ConfigManager.Instance.GetConfigFromDic<AudioConfig>(sid) as AudioConfig;
             if (curConfig != null && !string.IsNullOrEmpty(curConfig.path))
             {
-                ResourceTool.LoadObj(curConfig.path, ELoadType.UseTempCache);
+                ResourceTool.LoadObj(curConfig.path, ELoadType.Default);
             }
         }
         /// <summary>

@@ -78,7 +78,7 @@ namespace GameLib
                     else if (LevelModel.Instance.CurrentLevelItemData != null)
                     {
                         var levelid = LevelModel.Instance.CurrentLevelItemData.config.id;
-                        FunctionGuide.Instance.GuideFightFB(levelid, false, LevelDifficultyType.Normal, ELoadType.Smart);
+                        FunctionGuide.Instance.GuideFightFB(levelid, false, LevelDifficultyType.Normal, ELoadType.Default);
                         return;
                     }
                     else   //战报跳转回邮件
@@ -92,15 +92,15 @@ namespace GameLib
                             if (BattleReportWindow.FromBattleReportView)
                             {
                                 BattleReportWindow.FromBattleReportView = false;
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView, ELoadType.Prefabs);
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Prefabs, ReadMailForTeamReportWindow.CurrentArgs);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView, ELoadType.Default);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Default, ReadMailForTeamReportWindow.CurrentArgs);
                                 return;
                             }
                             if(ChatModel.FromChatModel)
                             {
                                 ChatModel.FromChatModel = false;
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChatWindow, ELoadType.Smart);
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Smart, ReadMailForTeamReportWindow.CurrentArgs);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChatWindow, ELoadType.Default);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Default, ReadMailForTeamReportWindow.CurrentArgs);
                                 return;
                             }
                         }
@@ -110,18 +110,18 @@ namespace GameLib
                         }
                     }
                 }
-                , AppMain.Instance.GetManager<StageManager>().PreSceneType, true, ELoadType.Smart);
+                , AppMain.Instance.GetManager<StageManager>().PreSceneType, true, ELoadType.Default);
             }
             else
             {
                 FunctionGuide.Instance.JumpFunction(() =>
                 {
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView, ELoadType.Smart, new object[] { SGGame.jumpArgs });
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView, ELoadType.Default, new object[] { SGGame.jumpArgs });
                     // Cleared after the mail view opens so the next battle takes the normal return
                     // path.
                     SGGame.jumpType = NewSpaperType.None;
                 }
-                , AppMain.Instance.GetManager<StageManager>().PreSceneType, true, ELoadType.Smart);
+                , AppMain.Instance.GetManager<StageManager>().PreSceneType, true, ELoadType.Default);
             }
 
         }

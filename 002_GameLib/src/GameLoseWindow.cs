@@ -137,7 +137,7 @@ namespace GameLib
                         ));
                 }
             }
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportStatisticsWindow, ELoadType.Prefabs, new object[] { m_BattleStatisticsDataList, SGGame._battleData.AttackName, SGGame._battleData.DefenceName });
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportStatisticsWindow, ELoadType.Default, new object[] { m_BattleStatisticsDataList, SGGame._battleData.AttackName, SGGame._battleData.DefenceName });
         }
 
         private void _OnCloseWindow()
@@ -160,7 +160,7 @@ namespace GameLib
 
                         LevelModel.Instance.SetRecordLevelItemData(LevelModel.Instance.CurrentDiffcultyType,LevelModel.Instance.DestinationItemData);
                         var levelid = LevelModel.Instance.DestinationItemData.config.id;
-                        FunctionGuide.Instance.GuideFightFB(levelid, false, LevelDifficultyType.Normal, ELoadType.Smart);
+                        FunctionGuide.Instance.GuideFightFB(levelid, false, LevelDifficultyType.Normal, ELoadType.Default);
                         return;
                     }
                     else   //战报跳转回邮件
@@ -173,15 +173,15 @@ namespace GameLib
                             if (BattleReportWindow.FromBattleReportView)
                             {
                                 BattleReportWindow.FromBattleReportView = false;
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView, ELoadType.Prefabs);
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Prefabs, ReadMailForTeamReportWindow.CurrentArgs);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView, ELoadType.Default);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Default, ReadMailForTeamReportWindow.CurrentArgs);
                                 return;
                             }
                             if (ChatModel.FromChatModel)
                             {
                                 ChatModel.FromChatModel = false;
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChatWindow, ELoadType.Smart);
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Smart, ReadMailForTeamReportWindow.CurrentArgs);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChatWindow, ELoadType.Default);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Default, ReadMailForTeamReportWindow.CurrentArgs);
                                 return;
                             }
                         }
@@ -191,16 +191,16 @@ namespace GameLib
                         }
                     }
                 }
-                , AppMain.Instance.GetManager<StageManager>().PreSceneType, true, ELoadType.Smart);
+                , AppMain.Instance.GetManager<StageManager>().PreSceneType, true, ELoadType.Default);
             else
                 FunctionGuide.Instance.JumpFunction(() =>
                 {
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView, ELoadType.Prefabs, new object[] { SGGame.jumpArgs });
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView, ELoadType.Default, new object[] { SGGame.jumpArgs });
                     // Cleared after the mail view opens so the next battle takes the normal return
                     // path.
                     SGGame.jumpType = NewSpaperType.None;
                 }
-                , AppMain.Instance.GetManager<StageManager>().PreSceneType, true, ELoadType.Smart);
+                , AppMain.Instance.GetManager<StageManager>().PreSceneType, true, ELoadType.Default);
         }
     }
 }

@@ -128,7 +128,7 @@ namespace GameLib
                     }
                     obj.transform.SetParent(loading, false);
                 }
-                , ELoadType.EAssetBundle,true);
+                , ELoadType.Default,true);
             }
         }
 

@@ -41,12 +41,12 @@ namespace GameLib
                 if (result.Equals(0)) //胜利
                 {
                     // Win and lose windows receive the same argument array in the same order.
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.GameWinWindow, ELoadType.Web, new object[] { array, roles, dragonSid, BattleRecord, controller });
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.GameWinWindow, ELoadType.Default, new object[] { array, roles, dragonSid, BattleRecord, controller });
                 }
                 else//失败
                 {
 
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.GameLoseWindow, ELoadType.Web, new object[] { array, roles, dragonSid, BattleRecord, controller });
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.GameLoseWindow, ELoadType.Default, new object[] { array, roles, dragonSid, BattleRecord, controller });
                 }
             };
 
@@ -64,7 +64,7 @@ namespace GameLib
 
         public void ShowBackWindow(bool isWin, BattleController controller, CallBack<AorWindowBase> action)
         {
-            ShowWindowManager.Instance.OpenUIWindow(Def.eWindowType.GameBackWindow, action, ELoadType.Web, new object[]{isWin,controller});
+            ShowWindowManager.Instance.OpenUIWindow(Def.eWindowType.GameBackWindow, action, ELoadType.Default, new object[]{isWin,controller});
         }
     }
 }

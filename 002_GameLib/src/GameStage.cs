@@ -306,7 +306,7 @@ namespace GameLib
         /// <summary>
         /// 地图加载动画
         /// </summary>
-        public void ShowMapLoading(CallBack openDoFun, CallBack closeDoFun = null, ELoadType loadType = ELoadType.FRAME, bool isStop=true)
+        public void ShowMapLoading(CallBack openDoFun, CallBack closeDoFun = null, ELoadType loadType = ELoadType.Default, bool isStop=true)
         {
             m_CallBack = openDoFun;
             Main.Inst.GetManager<StageManager>().SetLoadingCompleteEvent(closeDoFun);

@@ -58,7 +58,7 @@ namespace GameLib
         {
             GameNetBase.getNet<ActivityNet>().GetFundsInfo(() =>
             {           
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.GrowUpFundsView, ELoadType.SyncCreate);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.GrowUpFundsView, ELoadType.Sync);
             });
         }
 

@@ -48,7 +48,7 @@ namespace GameLib
                     SetWait(false);
                 });
                 
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.GuideAsideWindow, ELoadType.ResourcesLoad, AsideType.Normal, this, callBack);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.GuideAsideWindow, ELoadType.Default, AsideType.Normal, this, callBack);
             }
 
             return true;

@@ -22,7 +22,7 @@ namespace GameLib
 			// The wait stays set until the aside window calls OnCompelete.
 			SetWait(true);
 			HonorCore.Misc.CallBack call = new HonorCore.Misc.CallBack(OnCompelete);
-			ShowWindowManager.Instance.OpenUI(Def.eWindowType.GuideAsideWindow, ELoadType.eAviationLoad, 3, call);
+			ShowWindowManager.Instance.OpenUI(Def.eWindowType.GuideAsideWindow, ELoadType.Default, 3, call);
 			return true;
 		}
 

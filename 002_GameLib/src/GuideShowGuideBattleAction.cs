@@ -35,7 +35,7 @@ namespace GameLib
                     SGGame.isBattleReport = false;
                     SGGame._battleData = null;
                     SGGame.battleDataErlArray = data;
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage, ELoadType.ResourcesLoad);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage, ELoadType.Default);
                     IsCanNext = true;
                     SetIndex();
                     SetWait(false);

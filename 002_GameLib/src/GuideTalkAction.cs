@@ -44,7 +44,7 @@ namespace GameLib
                 {
                     m_TalkWindow = window as TriggerGuideTalkWindow;
                     m_IsInOpen = false;
-                }, ELoadType.Resource, this, callBack);
+                }, ELoadType.Default, this, callBack);
             }
             
             // Stays true while loading, while open, or once finished.

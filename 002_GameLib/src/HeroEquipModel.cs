@@ -81,7 +81,7 @@ namespace GameLib
   
 
             // State is set before the window opens so it can read this model at once.
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroEquipWindow, ELoadType.Permanent,args);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroEquipWindow, ELoadType.Default,args);
         }
 
         public void ChangeSelectEquipData(ItemData itemdata, EquipPart nowEquipPart)

@@ -286,7 +286,7 @@ namespace GameLib
         }
 
         private void PalaceUpLevelClcik() {
-            ShowWindowManager.Instance.OpenUI(HonorBcd.Def.eWindowType.HeroPalaceUpLevelWindow, ELoadType.Block, mData);
+            ShowWindowManager.Instance.OpenUI(HonorBcd.Def.eWindowType.HeroPalaceUpLevelWindow, ELoadType.Default, mData);
         }
         
         private void HeroItemStartDrag(params object[] arg) {

@@ -135,7 +135,7 @@ namespace GameLib
                     }
                     obj.transform.SetParent(m_objEffect.transform, false);
                     GameAudioManager.Inst.PlayAudioByID(100032L, false, null);
-                }, ELoadType.AutoSelect, true, null);
+                }, ELoadType.Default, true, null);
             }
 
             m_txtName.text = m_RoleConfig.name;
@@ -286,7 +286,7 @@ namespace GameLib
                     string model = config.GetModel("uishow");
                     view.InitRoleRenderView(model, m_roleImage, modelPose, scale, Vector3.zero, callBack,ELoadType.Sync,35.9f);
 
-                }, ELoadType.AutoSelect, true, null);
+                }, ELoadType.Default, true, null);
             }
             else
             {

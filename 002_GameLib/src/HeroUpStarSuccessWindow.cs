@@ -194,7 +194,7 @@ namespace GameLib
                 obj.transform.position = new Vector3(0,1000,0);
                 obj.transform.localScale = Vector3.one;
                 RoleModelRenderView view = obj.GetComponent<RoleModelRenderView>();
-                view.InitRoleRenderView(config, mRoleTex, modelPose, scale, callBack,loadType:ELoadType.Resources);
+                view.InitRoleRenderView(config, mRoleTex, modelPose, scale, callBack,loadType:ELoadType.Default);
                 view.SetCameraRolOrthographicSize(1.4f);
             });
         }

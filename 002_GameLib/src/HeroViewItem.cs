@@ -261,7 +261,7 @@ namespace GameLib
                     // The preview uses a new role at the config's starting stage and star, not any
                     // owned data.
                     RoleData roleData = new RoleData(_RoleConfig.id, _RoleConfig.originalStage, _RoleConfig.originalStar,null);
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonHeroPreView, ELoadType.Permanent, roleData);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonHeroPreView, ELoadType.Default, roleData);
                 });
 
                 m_btn2.gameObject.SetActive(true);

@@ -399,7 +399,7 @@ public class HeroWindow : AorWindowBase
                 callBack.Invoke();
             }
 
-        }, ELoadType.Scene, true);
+        }, ELoadType.Default, true);
 
     }
 
@@ -475,7 +475,7 @@ public class HeroWindow : AorWindowBase
             view.transform.SetParent(resTittleRoot, false);
             RestittleWidget restittleWidget = view.GetComponent<RestittleWidget>();
             restittleWidget.InitResTittle(resList);
-        }, ELoadType.Prefab, true);
+        }, ELoadType.Default, true);
     }
 
 
@@ -669,7 +669,7 @@ public class HeroWindow : AorWindowBase
                     {
                         star.transform.SetParent(root, false);
                         
-                    }, ELoadType.Prefab, true);
+                    }, ELoadType.Default, true);
                 }
                 else
                 {
@@ -765,7 +765,7 @@ public class HeroWindow : AorWindowBase
                 {
                     m_TagViewDic[_nowShowTag].HideWgt();
                 }
-            }, ELoadType.Prefab, true);
+            }, ELoadType.Default, true);
         }
         else
         {
@@ -863,7 +863,7 @@ public class HeroWindow : AorWindowBase
                 {
                     m_LeftTagViewDic[_nowShowTag].HideWgt();
                 }
-            }, ELoadType.Prefab, true);
+            }, ELoadType.Default, true);
 
         }
         else

@@ -184,7 +184,7 @@ namespace GameLib
         private void OpenLevelWindow()
         {
             // The level-up window receives the current role as its argument.
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroUpLevelWindow, ELoadType.AsyncAssetBundle, m_RoleData);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroUpLevelWindow, ELoadType.Async, m_RoleData);
         }
 
         #region 属性
@@ -378,7 +378,7 @@ namespace GameLib
         private void SkillItemClick(SkillData mData)
         {
             // The skill detail window gets both the skill and its owning role.
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroWindowSkill, ELoadType.AsyncAssetBundle, mData, m_RoleData);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroWindowSkill, ELoadType.Async, mData, m_RoleData);
         }
 
 

@@ -108,7 +108,7 @@ namespace GameLib
                         effect.transform.SetParent(root, false);
                         var particleHideCtrl = effect.GetComponent<ParticleHideController>();
                         particleHideCtrl.rootName = "HeroWindow";
-                    }, ELoadType.WWW_PERMANENT);
+                    }, ELoadType.Default);
                 }
             }
             else
@@ -130,7 +130,7 @@ namespace GameLib
                     mItem.transform.SetParent(m_parent.transform, false);
                     mAttributeWidgets = mItem.GetComponent<UpStageAttributeWidgets>();
                     mAttributeWidgets.InitData(m_RoleData);
-                }, ELoadType.WWW_PERMANENT);
+                }, ELoadType.Default);
             }
             else
             {
@@ -183,7 +183,7 @@ namespace GameLib
                             obj.transform.SetParent(m_effectArray[tmpIndex], false);
                             obj.transform.localPosition = new Vector3(0, 0, 0);
                             obj.transform.localScale = Vector3.one;
-                        }, ELoadType.WWW_PERMANENT);
+                        }, ELoadType.Default);
                     }    
                 }
                 tmpStageCell.InitView(_RiseStageCellConfig.icon, cellNameStr, _RiseStageCellConfig.desc, _RiseStageCellConfig.Attribute, canActiveCell, isActived);
@@ -241,7 +241,7 @@ namespace GameLib
                     return;
                 }
                 CallBack callBack = new CallBack(RiseStageTS);
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.RiseStageWindow, ELoadType.WWW_LIMIT, _RiseStageConfig, callBack, m_RoleData);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.RiseStageWindow, ELoadType.Default, _RiseStageConfig, callBack, m_RoleData);
             });
 
             Transform riseBtnTrans = m_objWgt.transform.Find("buttom/RiseStageBtn");
@@ -515,7 +515,7 @@ namespace GameLib
                     });
                     ShowEffect();
 
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroUpStageSuccessShowWindow,ELoadType.WWW_LIMIT, m_RoleData, callBack1);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroUpStageSuccessShowWindow,ELoadType.Default, m_RoleData, callBack1);
                     
                 });
             };

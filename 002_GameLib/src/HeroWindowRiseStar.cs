@@ -190,7 +190,7 @@ namespace GameLib
                     ResourceTool.CreatObj("Effect/uiEffect/UI_qianghuachenggong01_effect/UI_qianghuachenggong01_effect", delegate (GameObject effect) {
                         effect.transform.SetParent(root, false);
                         effect.GetComponent<ParticleHideController>().rootName = "HeroWindow";
-                    }, ELoadType.eLocalRes_Inside, true, null);
+                    }, ELoadType.Default, true, null);
                 }
             }
             else if (ShowWindowManager.Instance.CurrentWindow.ToString() == "HeroWindow")
@@ -205,7 +205,7 @@ namespace GameLib
             ResourceTool.CreatObj(path, delegate (GameObject obj) {
                 obj.name = name;
                 obj.transform.SetParent(mEffect, false);
-            }, ELoadType.eLocalRes_Inside, true, null);
+            }, ELoadType.Default, true, null);
         }
 
         private void GetPathClick()
@@ -398,7 +398,7 @@ namespace GameLib
                     this.starList.Add(child);
                 }
                 this.InitStar(actionNumber, actionCount);
-            }, ELoadType.eLocalRes_Inside, true, null);
+            }, ELoadType.Default, true, null);
             this.InitCostInfo();
             this.InitOtherInfo();
             // Both light buttons glow under the same condition, which is that at least one cell
@@ -445,7 +445,7 @@ namespace GameLib
                     PopViewManager.Instance.ShowFloatView(Lang.get("MagicDragon_Tab_55", new object[0]), 0.5f, 0f, false);
                     this.OnShowRole(this.m_RoleData, 0);
                 });
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroUpStarSuccessWindow, ELoadType.eLoadFromPrefab, new object[] { this.m_RoleData, mCallBack });
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroUpStarSuccessWindow, ELoadType.Default, new object[] { this.m_RoleData, mCallBack });
                 AppMain.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel, new object[0]);
                 // This runs before mCallBack, so it is passed the star from before the upgrade.
                 this.m_parent.ShowRiseStarEffect(this.m_RoleData.Star);

@@ -645,7 +645,7 @@ namespace GameLib
                     HeroWindow.View.RefreshSoldier(BagManager.Inst.GetRoleDataByUid(m_Data.HeroUID));
                 }
                 ///打开升星成功界面
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierSuccessShowWindow, ELoadType.Asynchron, oldSoldierData, m_Data, RoleInfo, OpenOper.UpStar);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierSuccessShowWindow, ELoadType.Async, oldSoldierData, m_Data, RoleInfo, OpenOper.UpStar);
                 RoleInfo.OnUpdateProp(RoleData.PropModelType.Soldier);
                 // 抛出事件刷新引导
                 AppMain.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
@@ -725,7 +725,7 @@ namespace GameLib
                      oldSoldierData.AwakenSid = sid;
                      oldSoldierData.AwakenLv = lv;
                     //打开觉醒成功界面
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierSuccessShowWindow, ELoadType.Asynchron, oldSoldierData, new SoldierData(sid, lv, m_Data.HeroSid, m_Data.HeroUID), RoleInfo, OpenOper.Awake);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierSuccessShowWindow, ELoadType.Async, oldSoldierData, new SoldierData(sid, lv, m_Data.HeroSid, m_Data.HeroUID), RoleInfo, OpenOper.Awake);
                      // 抛出事件刷新引导
                      AppMain.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
                      RoleInfo.OnUpdateProp(RoleData.PropModelType.Soldier);
@@ -752,7 +752,7 @@ namespace GameLib
             // star level.
             if (m_Data.config.ExchengeSoldierID != 0)
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierUpShowWindow, ELoadType.Asynchron, m_Data,
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierUpShowWindow, ELoadType.Async, m_Data,
                     new SoldierData(m_Data.config.ExchengeSoldierID, m_Data.StarLv, m_Data.HeroSid, m_Data.HeroUID),
                     RoleInfo);
             }
@@ -780,12 +780,12 @@ namespace GameLib
         private void HelpBtnEvent()
         {
             // The help popup opens at the current pointer position.
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierHelpWindow, ELoadType.Asynchron, Lang.get("Soldier_13"), Input.mousePosition);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierHelpWindow, ELoadType.Async, Lang.get("Soldier_13"), Input.mousePosition);
         }
 
         private void DetailBtnEvent()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierDetailAttributeWindow, ELoadType.Asynchron, RoleInfo);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierDetailAttributeWindow, ELoadType.Async, RoleInfo);
         }
 
         private void AwakeDetailBtnEvent()
@@ -794,7 +794,7 @@ namespace GameLib
             {
                 return;
             }
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierComparisonWindow, ELoadType.Asynchron, m_Data, m_ChooseItem.Data, RoleInfo);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierComparisonWindow, ELoadType.Async, m_Data, m_ChooseItem.Data, RoleInfo);
         }
 	}
 }

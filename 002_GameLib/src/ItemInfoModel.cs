@@ -36,7 +36,7 @@ namespace GameLib
                 {
                     if (_showData is RoleData)
                     {
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonHeroPreView, ELoadType.eLoadFromResourceSync, new object[] { (RoleData)_showData });
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonHeroPreView, ELoadType.Sync, new object[] { (RoleData)_showData });
 
                     }
                     else
@@ -44,13 +44,13 @@ namespace GameLib
                         // A config has no owned role, so a preview role is built from its id and
                         // original star with 0 in the second argument.
                         RoleData data = new RoleData(((RoleConfig)_showData).id, 0, ((RoleConfig)_showData).originalStar);
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonHeroPreView, ELoadType.eLoadFromResourceSync, new object[] { data });
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonHeroPreView, ELoadType.Sync, new object[] { data });
                     }
                     return;
                 }
             }
             itemPos = _itemPos;
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ItemInfoWindow, ELoadType.eLoadFromResourceSync);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ItemInfoWindow, ELoadType.Sync);
         }
     }
 }

@@ -98,7 +98,7 @@ namespace GameLib
         void LookAwardBtnClick()
         {
             List<ItemData> itemDatas = BagManager.Inst.GetItemListForConfig(mData.BaseData.rewardArr, 1);
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, Framework.ELoadType.Async, itemDatas, CommonAwardCheckWindow.CheckType.KnightGlory, "", false);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.Async, itemDatas, CommonAwardCheckWindow.CheckType.KnightGlory, "", false);
         }
     }
 }

@@ -347,7 +347,7 @@ namespace GameLib
                 // is null there, so this line throws.
                 var resultItemDataS = BagManager.Inst.GetItemListForConfig(mNextConfig.firstAward);
                 
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.Until, resultItemDataS, CommonAwardCheckWindow.CheckType.KnightGlory, "", false);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.Default, resultItemDataS, CommonAwardCheckWindow.CheckType.KnightGlory, "", false);
             }
         }
 
@@ -381,7 +381,7 @@ namespace GameLib
         //查询更多功勋途径按钮回调
         void GotoBtnClick()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.KnightGloryTaskWindow, ELoadType.Until);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.KnightGloryTaskWindow, ELoadType.Default);
         }
 
         void TipsClick()
@@ -398,12 +398,12 @@ namespace GameLib
 
         void OfficialClick()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.Official2rdWindow, ELoadType.Until);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.Official2rdWindow, ELoadType.Default);
         }
 
         void RankBtnClick()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.RankListWindow, ELoadType.Until);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.RankListWindow, ELoadType.Default);
         }
 
         void CloseClick()

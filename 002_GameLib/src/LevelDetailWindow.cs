@@ -264,7 +264,7 @@ namespace GameLib
             //排行
              UIUtils.JustAddOneButtonEvent(mBattleRankBtn, () =>
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.DuplicateRankWindow, ELoadType.SCENE);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.DuplicateRankWindow, ELoadType.Default);
             });
             //次数用完则显示重置，否则显示扫荡
              AorImage _img = cacheTrans.Find("root/Window#/DownNode/CostPve/Title/Num/Icon").GetComponent<AorImage>();
@@ -549,7 +549,7 @@ namespace GameLib
             // The skybox path is set as a static field before the formation view opens, so the
             // view can read it during its own start.
             FormationWindow.showFormationViewSkyPath = mCurrentLevelItemData.config.showSkyBox;
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.LevelFormationView, ELoadType.SCENE, new object[] { mCurrentLevelItemData.CurLevelEnemyDataList, callback, mCurrentLevelItemData.config.showSkyBox });
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.LevelFormationView, ELoadType.Default, new object[] { mCurrentLevelItemData.CurLevelEnemyDataList, callback, mCurrentLevelItemData.config.showSkyBox });
         }
 
         /// <summary>
@@ -568,12 +568,12 @@ namespace GameLib
 
                               //资源加载回调
                               ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage.ToString(),
-                                  false, null, ELoadType.SCENE);
+                                  false, null, ELoadType.Default);
                               // Stamina is deducted locally and the stage is recorded only after
                               // the server has returned battle data and loading has begun.
                               PlayerModel.Inst.UseCoinResource(ResType.Res_Pve, LevelModel.Instance.CurrentLevelItemData.config.costPve);
                               LevelModel.Instance.SetRecordLevelItemData(LevelModel.Instance.CurrentDiffcultyType, LevelModel.Instance.CurrentLevelItemData);
-                          }, ELoadType.SCENE, 0, eSceneType.PVE);
+                          }, ELoadType.Default, 0, eSceneType.PVE);
                       });
 
          
@@ -708,7 +708,7 @@ namespace GameLib
                 {
                     RefreshAll();
                 };
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.LevelSweepWindow, ELoadType.SCENE, new object[] { sweepCallBack });
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.LevelSweepWindow, ELoadType.Default, new object[] { sweepCallBack });
             }
             else
             {

@@ -397,7 +397,7 @@ namespace GameLib
 
         void ArmPropertyOnClick()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ArmPropertyWindow, ELoadType.Res);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ArmPropertyWindow, ELoadType.Default);
         }
 
         void OnFormationHeroStateUpdate(params object[] args)
@@ -431,7 +431,7 @@ namespace GameLib
 
         void GroupSelectClick()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroPalaceGroupWindow, ELoadType.Res, m_Data.mGroupID, (int)eGroupSelctType.FormationLevel, m_Data.id);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroPalaceGroupWindow, ELoadType.Default, m_Data.mGroupID, (int)eGroupSelctType.FormationLevel, m_Data.id);
         }
 
         void FightBtnHandle()

@@ -782,7 +782,7 @@ namespace GameLib
             return null;
         }
 
-        public void OnShowLevelPage(long id = -1L, bool showDetailWindow = false, LevelDifficultyType _type = LevelDifficultyType.Normal, ELoadType loadType = ELoadType.eLoadTypeExternal)
+        public void OnShowLevelPage(long id = -1L, bool showDetailWindow = false, LevelDifficultyType _type = LevelDifficultyType.Normal, ELoadType loadType = ELoadType.Default)
         {
             if (id != -1L)
             {
@@ -888,7 +888,7 @@ namespace GameLib
                         // callback instead. isHadStory then prevents a second open.
                         isHadStory = StoryNodeManager.Instance.CheckAndExecute(PlotType.CheckPointType, null, delegate
                         {
-                            ShowWindowManager.Instance.GotoUI(Def.eWindowType.LevelDetailWindow, false, null, ELoadType.eLoadTypeExternal, new object[]
+                            ShowWindowManager.Instance.GotoUI(Def.eWindowType.LevelDetailWindow, false, null, ELoadType.Default, new object[]
                             {
                                 _callBack
                             });
@@ -900,7 +900,7 @@ namespace GameLib
                     }
                     if (!isHadStory)
                     {
-                        ShowWindowManager.Instance.GotoUI(Def.eWindowType.LevelDetailWindow, false, null, ELoadType.eLoadTypeExternal, new object[]
+                        ShowWindowManager.Instance.GotoUI(Def.eWindowType.LevelDetailWindow, false, null, ELoadType.Default, new object[]
                         {
                             _callBack
                         });

@@ -450,7 +450,7 @@ namespace GameLib
                     if (LevelModel.Instance.StarAwardDic.ContainsKey(chapterId) && LevelModel.Instance.StarAwardDic[chapterId].Contains(_select))
                     {
                         string content = Lang.get("CommonAwardCheckWindow_1", _starCount, _ChapterConfig.StarCountArray[_select - 1]);
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.SYNC, _viewDataList[_select - 1], CommonAwardCheckWindow.CheckType.Dupilcate, content, true);
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.Sync, _viewDataList[_select - 1], CommonAwardCheckWindow.CheckType.Dupilcate, content, true);
                         return;
                     }
 
@@ -480,7 +480,7 @@ namespace GameLib
                         // Below the threshold, the box opens a preview of its rewards. The last
                         // argument is false here and true for a claimed box.
                         string content = Lang.get("CommonAwardCheckWindow_1", _starCount, _ChapterConfig.StarCountArray[_select - 1]);
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.SYNC, _viewDataList[_select - 1], CommonAwardCheckWindow.CheckType.Dupilcate, content, false);
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.Sync, _viewDataList[_select - 1], CommonAwardCheckWindow.CheckType.Dupilcate, content, false);
                         return;
                     }
                 });
@@ -702,7 +702,7 @@ namespace GameLib
                     // This runs after every item, so the fight effect attaches to the destination
                     // level once that item has been created.
                     ShowLevelItemEffect();
-                }, ELoadType.ASYNC, true, _root);
+                }, ELoadType.Async, true, _root);
             }
         }
 

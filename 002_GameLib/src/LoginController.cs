@@ -543,7 +543,7 @@ namespace GameLib
             {
                 this.serverData = data;
             };
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ServerListWindow, ELoadType.Layout, callback);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ServerListWindow, ELoadType.Default, callback);
         }
 
         /// <summary>
@@ -592,11 +592,11 @@ namespace GameLib
                             Main.Inst.GlobalEvent.DispatchEvent(eNameUI.SetLoadingCompletePercent, 30);
                             isThisOpen = false;
                             ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_MainPage.ToString(),
-                                true, null, ELoadType.Layout);
+                                true, null, ELoadType.Default);
                             HideLightEffect();
                         });
                     });
-                }, ELoadType.Layout, 100);
+                }, ELoadType.Default, 100);
             }
             else if (Main.Inst.IsShowTeach)
             {
@@ -621,7 +621,7 @@ namespace GameLib
                          PlayerModel.Inst.guideStep = 2;
                      });
 
-                }, ELoadType.Layout, 0, eSceneType.PVE);
+                }, ELoadType.Default, 0, eSceneType.PVE);
             }
             else
             {
@@ -633,9 +633,9 @@ namespace GameLib
                     MapModel.Instance.ImportMapAreaData(delegate()
                     {
                         Main.Inst.GlobalEvent.DispatchEvent(eNameUI.SetLoadingCompletePercent, 10);
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.RoleSelectPage, ELoadType.Layout);
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.RoleSelectPage, ELoadType.Default);
                     });
-                }, ELoadType.Layout, 100);
+                }, ELoadType.Default, 100);
             }
         }
 

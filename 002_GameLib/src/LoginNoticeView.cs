@@ -76,7 +76,7 @@ namespace GameLib
                 if (isBirthday && !ServerNoticeWindow.isThisOpen && LoginController.isThisOpen)
                 {
                     ServerNoticeWindow.isThisOpen = true;
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.ServerNoticeWindow, ELoadType.SyncCreate);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.ServerNoticeWindow, ELoadType.Sync);
 
                 }
             }
@@ -91,7 +91,7 @@ namespace GameLib
             if (!ServerNoticeWindow.isThisOpen)
             {
                 ServerNoticeWindow.isThisOpen = true;
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ServerNoticeWindow, ELoadType.SyncCreate);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ServerNoticeWindow, ELoadType.Sync);
             }
         }
 

@@ -563,7 +563,7 @@ namespace GameLib
 								FirstInitItemFinish();
 						}
 						asyncHandle.Finish();
-					}, ELoadType.InstantiateSync);
+					}, ELoadType.Sync);
 				}
 				else
 				{

@@ -72,7 +72,7 @@ namespace GameLib
                 {
                     item.transform.SetParent(this.mItemRoot.transform, false);
                     this.mItemPre = item.GetComponent<ItemPref>();
-                }, ELoadType.Resources, true, null);
+                }, ELoadType.Default, true, null);
             }
 
             /// <summary>
@@ -206,7 +206,7 @@ namespace GameLib
                             }
                             UIUtils.ClearChildren(this.m_objEffectRoot.transform);
                         }, true, false);
-                    }, ELoadType.Auto, true, null);
+                    }, ELoadType.Default, true, null);
                 }
                 else
                 {
@@ -242,7 +242,7 @@ namespace GameLib
                                 call();
                             }
                         }, true, false);
-                    }, ELoadType.Auto, true, null);
+                    }, ELoadType.Default, true, null);
                 }
             }
 

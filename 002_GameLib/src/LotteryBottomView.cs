@@ -177,7 +177,7 @@ namespace GameLib
         //打开抽卡活动奖池预览界面
         private void OpenAwardPoolPreview()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.LotteryAwardPoolPreviewView, ELoadType.Auto);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.LotteryAwardPoolPreviewView, ELoadType.Default);
         }
 
         /// <summary>

@@ -340,7 +340,7 @@ namespace GameLib
                  SetEffectShow(false,type);
 
                 m_GuideTarget.SetActive(false);
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.LotteryAwardWindow, ELoadType.Deferred, awardList, type, back, times);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.LotteryAwardWindow, ELoadType.Default, awardList, type, back, times);
                 TimerManager.RemoveTimer(jumpBack);
             };
             

@@ -130,7 +130,7 @@ namespace GameLib
       jumpBtn.onClick = new Button.ButtonClickedEvent();
       jumpBtn.onClick.AddListener(() =>
       {
-        ShowWindowManager.Instance.OpenUI(Def.eWindowType.ActivityWindow, ELoadType.FromResource, "active_corps_boss");
+        ShowWindowManager.Instance.OpenUI(Def.eWindowType.ActivityWindow, ELoadType.Default, "active_corps_boss");
       });
     }
 

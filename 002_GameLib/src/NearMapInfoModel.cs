@@ -57,12 +57,12 @@ namespace GameLib
         private int lastGetResInfoTime;
         public void OpenPanel(MapTileView _mapView)
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.NearMapWindow, ELoadType.Live, new object[] { _mapView});
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.NearMapWindow, ELoadType.Default, new object[] { _mapView});
         }
 
         public void OpenPanel(MapTileView _mapView, int curTypeIndex, int curDetailTypeIndex, int curSearchLv)
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.NearMapWindow, ELoadType.Live, new object[] { _mapView, curTypeIndex, curDetailTypeIndex, curSearchLv });
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.NearMapWindow, ELoadType.Default, new object[] { _mapView, curTypeIndex, curDetailTypeIndex, curSearchLv });
         }
 
         /// <summary>

@@ -98,7 +98,7 @@ namespace GameLib
                 NpcAnimSprite anim = obj.AddComponent<NpcAnimSprite>();
                 anim.Initialization(conf);
                 npcs.Add((int)conf.id, anim);
-            }, ELoadType.Common);
+            }, ELoadType.Default);
         }
 
         private void OnDestroy()

@@ -53,7 +53,7 @@ namespace GameLib {
         private void LookAward()
         {
             List<ItemData> itemList = BagManager.Inst.GetItemListForConfig(curConfig.firstAward);
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.MEMORY,itemList, CommonAwardCheckWindow.CheckType.KnightGlory, "", false);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.Default,itemList, CommonAwardCheckWindow.CheckType.KnightGlory, "", false);
         }
 
         public void InitData(OfficialConfig config,long mCurID)

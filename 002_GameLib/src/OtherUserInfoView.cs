@@ -332,7 +332,7 @@ namespace GameLib
             {
                 SociatyData data = new SociatyData(true);
                 data.ParseOtherData(erlArray);
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ArmyGroupInfoWindow, ELoadType.eAsyncLoad, data);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ArmyGroupInfoWindow, ELoadType.Async, data);
                 // Closing inside the callback leaves this card open if the request never answers.
                 CloseView();
             });

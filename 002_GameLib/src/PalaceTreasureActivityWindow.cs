@@ -373,7 +373,7 @@ namespace GameLib
                 return;
             }
             CallBack callBack = () => { RefreshIntegralInfo(); };
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.PalaceTreasureIntegralShopWindow, ELoadType.EL_Addtive, mCurAcitvityData, callBack);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.PalaceTreasureIntegralShopWindow, ELoadType.Default, mCurAcitvityData, callBack);
         }
 
         #endregion

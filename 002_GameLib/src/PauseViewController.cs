@@ -244,7 +244,7 @@ namespace GameLib
                                     BattleReportWindow.FromBattleReportView = false;
                                     ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView);
                                     
-                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, HonorFore.GUI.AorUI.ELoadType.E_AssetBundle, ReadMailForTeamReportWindow.CurrentArgs);
+                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Default, ReadMailForTeamReportWindow.CurrentArgs);
 
                                 }
                                 else if(ChatModel.FromChatModel)
@@ -252,7 +252,7 @@ namespace GameLib
                                     ChatModel.FromChatModel = false;
                                     ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChatWindow);
 
-                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, HonorFore.GUI.AorUI.ELoadType.E_AssetBundle, ReadMailForTeamReportWindow.CurrentArgs);
+                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Default, ReadMailForTeamReportWindow.CurrentArgs);
                                 }
 
                             }

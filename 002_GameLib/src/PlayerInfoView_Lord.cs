@@ -242,7 +242,7 @@ namespace GameLib
             int ChangeNickNameCost = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.ChangeNickNameCost));
             int ChangeNickInterval = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.ChangeNickInterval)) * 3600 + PlayerModel.Inst.LastChangeNickNameStamp;
             int ShowCounts = PlayerModel.Inst.ChangeNickNameCount;
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChangeNickNameWindow, ELoadType.IMMEDIATE, args, ChangeNickNameCost, ChangeNickInterval, ShowCounts, 
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChangeNickNameWindow, ELoadType.Sync, args, ChangeNickNameCost, ChangeNickInterval, ShowCounts, 
                     new CallBack<string>(
                         (newName) =>
                         {

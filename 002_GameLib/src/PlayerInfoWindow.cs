@@ -242,13 +242,13 @@ namespace GameLib
                     obj.transform.localScale = Vector3.one;
 
                     view = obj.GetComponent<RoleModelRenderView>();
-                    view.InitRoleRenderView(config, _roleImage, Vector3.zero, scale, callBack, ELoadType.E_FROM_COMMONRES, 35.9f);
+                    view.InitRoleRenderView(config, _roleImage, Vector3.zero, scale, callBack, ELoadType.Default, 35.9f);
 
                 });
             }
             else
             {
-                view.InitRoleRenderView(config, _roleImage, Vector3.zero, scale, callBack, ELoadType.E_FROM_RESOURCE_OLD, 35.9f);
+                view.InitRoleRenderView(config, _roleImage, Vector3.zero, scale, callBack, ELoadType.Default, 35.9f);
             }
         }
 

@@ -210,7 +210,7 @@ namespace GameLib
                     MapViewController.MoveCity();
                     break;
                 case ItemChildType.lock_Box:
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.LockBoxUseWindow, ELoadType.CACHE_NO_DESTROY,_data, action);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.LockBoxUseWindow, ELoadType.Default,_data, action);
                     break;
                 default:
                     PopViewManager.Instance.ShowFloatView(Lang.get("PropUseManager_1") + itemType, 0.5f);

@@ -85,7 +85,7 @@ namespace GameLib
         {
             // Flags the temporary building queue as checked before the window opens.
             BuildingManager.Inst.MainHasCheckTempQueue = true;
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CityQuickQueueWindow, ELoadType.NeedTitle);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CityQuickQueueWindow, ELoadType.Default);
         }
 
 
@@ -93,13 +93,13 @@ namespace GameLib
         //点击要塞队列
         private void OnClickQuickQueueFormationBtn(GameObject _ClickObject, EventSystems.PointerEventData _PointData)
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.WarInfoWindow, ELoadType.NeedTitle);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.WarInfoWindow, ELoadType.Default);
         }
 
         //点击军队快速队列
         private void OnClickQuickQueueMilitaryBtn(GameObject _ClickObject, EventSystems.PointerEventData _PointData)
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MilitaryQuickQueueWindow, ELoadType.NeedTitle);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MilitaryQuickQueueWindow, ELoadType.Default);
         }
 
 
@@ -107,7 +107,7 @@ namespace GameLib
         //点击科技快速队列
         private void OnClickQuickQueueTechBtn(GameObject _ClickObject, EventSystems.PointerEventData _PointData)
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TechnologyQueueWindow, ELoadType.NeedTitle);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TechnologyQueueWindow, ELoadType.Default);
         }
 
         //资源变动 刷新一下资源快速队列的数据显示

@@ -170,7 +170,7 @@ namespace GameLib
 					
 					data.ParseOtherData (erlArray);
 					
-					ShowWindowManager.Instance.OpenUI (Def.eWindowType.ArmyGroupInfoWindow, ELoadType.Addition, data);
+					ShowWindowManager.Instance.OpenUI (Def.eWindowType.ArmyGroupInfoWindow, ELoadType.Default, data);
 				});
 			}
 			else
@@ -178,7 +178,7 @@ namespace GameLib
 				CommonModel.Inst.SendFindUserData(mRankItemData.UID, (UserData data) => {
 					// The three false flags are passed positionally; their meaning is defined by
 					// the profile view.
-					ShowWindowManager.Instance.OpenUI (Def.eWindowType.OtherUserInfoView, ELoadType.Addition, new object[] {data, false, false, false});
+					ShowWindowManager.Instance.OpenUI (Def.eWindowType.OtherUserInfoView, ELoadType.Default, new object[] {data, false, false, false});
 				});
 			}
 		}

@@ -128,7 +128,7 @@ namespace GameLib
                 // Loads synchronously, then opens the battle page as a PVE scene.
                 App.AppMain.Instance.GetManager<StageManager>().currentStage.ShowLoading(()=> {
                     ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage);
-                }, loadType: ELoadType.LOAD_TYPE_SYNC, args: new object[] { 0, eSceneType.PVE });
+                }, loadType: ELoadType.Sync, args: new object[] { 0, eSceneType.PVE });
             }, NetDef.SendType.NoWaiting);
         }
     }

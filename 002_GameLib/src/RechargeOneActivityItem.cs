@@ -67,7 +67,7 @@ namespace GameLib
                 m_imgBtn.LoadImage("AtlasTest/Activity/Activity2_RGB", "btn_3");
                 UIUtils.JustAddOneButtonEvent(m_btn, () =>
                 {
-                    FunctionGuide.Instance.GuideRecharge(false, ELoadType.LoadAndCache, true);
+                    FunctionGuide.Instance.GuideRecharge(false, ELoadType.Default, true);
                     
                 });
 

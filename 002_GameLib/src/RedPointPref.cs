@@ -940,7 +940,7 @@ namespace GameLib
 
                 UIUtils.JustAddOneButtonEvent(m_btnBuildingFunctionHintBtn, () =>
                 {
-                    FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.KnightGlory, ELoadType.FirstLoadBundleAsset);
+                    FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.KnightGlory, ELoadType.Default);
                 });
             }
             UpdateView(bShow);
@@ -1536,7 +1536,7 @@ namespace GameLib
                 UIUtils.JustAddOneButtonEvent(m_btnBuildingFunctionHintBtn, () =>
                 {
                     AorButton.IsDisableAllBtn = true;
-                    FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Altar, ELoadType.FirstLoadBundleAsset);
+                    FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Altar, ELoadType.Default);
                 });
             }
             UpdateView(tyep != 0);
@@ -1587,7 +1587,7 @@ namespace GameLib
                         ShowSpecialFunctionBubble(FunctionHint, () =>
                         {
                             AorButton.IsDisableAllBtn = true;
-                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Barrack, ELoadType.FirstLoadBundleAsset);
+                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Barrack, ELoadType.Default);
                         });
                     }
                     break;
@@ -1618,7 +1618,7 @@ namespace GameLib
                         UIUtils.JustAddOneButtonEvent(m_btnBuildingFunctionHintBtn, () =>
                         {
                             AorButton.IsDisableAllBtn = true;
-                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Barrack, ELoadType.FirstLoadBundleAsset);
+                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Barrack, ELoadType.Default);
                         });
                     }
                     break;
@@ -1904,7 +1904,7 @@ namespace GameLib
                         UIUtils.JustAddOneButtonEvent(m_btnBuildingFunctionHintBtn, () =>
                         {
                             AorButton.IsDisableAllBtn = true;
-                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.DefensiveWall, ELoadType.FirstLoadBundleAsset);
+                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.DefensiveWall, ELoadType.Default);
                         });
                     }
                     break;
@@ -1959,7 +1959,7 @@ namespace GameLib
                         ShowSpecialFunctionBubble(FunctionHint, () =>
                         {
                             AorButton.IsDisableAllBtn = true;
-                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Invalides, ELoadType.FirstLoadBundleAsset);
+                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Invalides, ELoadType.Default);
                         });
                     }
                     break;
@@ -1973,7 +1973,7 @@ namespace GameLib
                         UIUtils.JustAddOneButtonEvent(m_btnBuildingFunctionHintBtn, () =>
                         {
                             AorButton.IsDisableAllBtn = true;
-                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Invalides, ELoadType.FirstLoadBundleAsset);
+                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Invalides, ELoadType.Default);
                         });
                     }
                     break;
@@ -1989,7 +1989,7 @@ namespace GameLib
                         UIUtils.JustAddOneButtonEvent(m_btnBuildingFunctionHintBtn, () =>
                         {
                             AorButton.IsDisableAllBtn = true;
-                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Invalides, ELoadType.FirstLoadBundleAsset);
+                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Invalides, ELoadType.Default);
                         });
                     }
                     break;
@@ -2110,7 +2110,7 @@ namespace GameLib
                         UIUtils.JustAddOneButtonEvent(m_btnBuildingFunctionHintBtn, () =>
                         {
                             AorButton.IsDisableAllBtn = true;
-                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.TechnologyAcademy, ELoadType.FirstLoadBundleAsset);
+                            FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.TechnologyAcademy, ELoadType.Default);
                         });
                     }
                     break;
@@ -2285,7 +2285,7 @@ namespace GameLib
                 {
                     AorButton.IsDisableAllBtn = true;
                     GameAudioManager.Inst.PlayAudioByID(300023);
-                    FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Lottery, ELoadType.FirstLoadBundleAsset);
+                    FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Lottery, ELoadType.Default);
                 });
             }
             UpdateView(tyep != 0);
@@ -2488,7 +2488,7 @@ namespace GameLib
                 }, "Atlas/MainBuildingBubbleIcon/RGBA/MainBuildingBubbleIconMat");
                 UIUtils.JustAddOneButtonEvent(m_btnBuildingFunctionHintBtn, () =>
                 {
-                    FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.HeroPalace, ELoadType.FirstLoadBundleAsset);
+                    FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.HeroPalace, ELoadType.Default);
                 });
             }
             else if (HeroPalaceModel.Instance.GroupIsCanSetHero())
@@ -2501,7 +2501,7 @@ namespace GameLib
                 }, "Atlas/MainBuildingBubbleIcon/RGBA/MainBuildingBubbleIconMat");
                 UIUtils.JustAddOneButtonEvent(m_btnBuildingFunctionHintBtn, () =>
                 {
-                    FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.HeroPalace, ELoadType.FirstLoadBundleAsset);
+                    FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.HeroPalace, ELoadType.Default);
                 });
             }
             // Either a locked palace or a closed function forces the tip hidden, whatever was

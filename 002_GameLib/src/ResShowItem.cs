@@ -96,7 +96,7 @@ namespace GameLib
             // later branches show the source tip instead.
             if (m_ResType == ResType.Res_Rmb && Main.Inst.IsOpenRecharge(true))
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.VIPView,ELoadType.ELOAD_TYSHBasic, VipViewTag.Recharge);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.VIPView,ELoadType.Default, VipViewTag.Recharge);
             }
             else if (m_ResType == ResType.Res_Wood || m_ResType == ResType.Res_Iron || m_ResType == ResType.Res_Mineral || m_ResType == ResType.Res_Forage)
             {

@@ -123,7 +123,7 @@ namespace GameLib
                         resItem.transform.localScale = Vector3.one;
                         resItem.transform.localPosition = Vector3.zero;
                         InitAllResItem(resItem.transform, itemIndex);
-                    }, ELoadType.eRuntime);
+                    }, ELoadType.Default);
                 }
                 else
                 {
@@ -222,7 +222,7 @@ namespace GameLib
                 }
                 // This refreshes again so the new marker picks up the current boost state.
                 OnResUpdate(showResList[index]);
-            }, ELoadType.eRuntime);
+            }, ELoadType.Default);
         }
 
         void RmbBuyBtnOnClick()

@@ -153,7 +153,7 @@ namespace GameLib
                 btn.onClick.AddListener(() =>
             {
                 if (Main.Inst.IsOpenRecharge(true))
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.VIPView, ELoadType.Prefab, new object[]{VipViewTag.Recharge});
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.VIPView, ELoadType.Default, new object[]{VipViewTag.Recharge});
 
             });
             else if ((ResType)showResList[index] == ResType.Res_Wood|| (ResType)showResList[index] == ResType.Res_Iron || (ResType)showResList[index] == ResType.Res_Mineral || (ResType)showResList[index] == ResType.Res_Forage)

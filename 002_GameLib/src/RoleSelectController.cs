@@ -246,7 +246,7 @@ namespace GameLib {
                                         Main.Inst.GlobalEvent.DispatchEvent(eNameUI.SetLoadingCompletePercent, 50);
 
                                           ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_MainPage.ToString(), true, null);
-                                    },ELoadType.Center,100);
+                                    },ELoadType.Default,100);
 
                                   
                                 }
@@ -271,7 +271,7 @@ namespace GameLib {
                                     Main.Inst.GlobalEvent.DispatchEvent(eNameUI.SetLoadingCompletePercent, 50);
                                     ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_MainPage.ToString(), true, null);
                                 }
-                            },ELoadType.Center,100);
+                            },ELoadType.Default,100);
 
                           
                         }
@@ -340,7 +340,7 @@ namespace GameLib {
                     effectObj.SetActive(false);
                     effectObj.SetActive(true);
                 }
-            }, ELoadType.Center, 35.9f);
+            }, ELoadType.Default, 35.9f);
         }
 
 
