@@ -11,6 +11,7 @@ using System.Linq;
 using UnityEngine; 
 using UnityEngine.Events; 
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {
@@ -356,7 +357,7 @@ namespace GameLib
         {
             m_CreatInfo = TeamInfo.GetTeamInfoByTeamTypeEnum(TeamTypeEnum.dragonHole, mCurrentFloot);
             // If the participation check fails, nothing opens.
-            if (!m_CreatInfo.IsMeetParticipateCondition())
+            if (!m_CreatInfo.IsMeetParticipateCondition(true))
                 return;
             CallBack<int> call = SelectFormationCall;
 
