@@ -105,7 +105,7 @@ namespace GameLib
                 // Follows the building's reference collider through the scene camera onto the
                 // screen.
                 m_FloatHandler = FloatingItemHandler.createFloatingItemHandler(Main.Inst.GetManager<AorUIManager>(), m_Action.BuildingInfo.BuildingPosReferCollider, m_HandEffect.GetComponent<RectTransform>(), m_Action.SceneCamera,
-                    ScaleType.fitToSreen, 288, ScaleModeType.horizontal);
+                    ScaleType.UniformScale, 288, ScaleModeType.HeightMatch);
                 // Buildings use a wider range and reference size than map tiles, 600 and 288
                 // against 200 and 15.
                 m_FloatHandler.DistanceLimit = 600;
@@ -172,7 +172,7 @@ namespace GameLib
 
                 // Map tiles are tracked with the map view's own camera, not the scene camera.
                 m_FloatHandler = FloatingItemHandler.createFloatingItemHandler(Main.Inst.GetManager<AorUIManager>(), m_Action.TileDataInfo.transform, m_HandEffect.GetComponent<RectTransform>(), MapViewController.Instance.mapView.viewCamera,
-                    ScaleType.fitToSreen, 15f, ScaleModeType.horizontal);
+                    ScaleType.UniformScale, 15f, ScaleModeType.HeightMatch);
                 m_FloatHandler.DistanceLimit = 200;
                 m_FloatHandler.SrceenOffset = m_Action.HandOffset;
 

@@ -111,8 +111,8 @@ namespace GameLib
             AppMain.Instance.GlobalEvent.AddEvent(eName.AddRole, DeleteRole);
             AppMain.Instance.GlobalEvent.AddEvent(eName.DeleteRole, DeleteRole);
             AppMain.Instance.GlobalEvent.AddEvent(eNameUI.HeroWindow_Close, OnReceiveHeroWindowClose);
-            Main.Inst.GlobalEvent.AddEvent(GameEvent.UIOpened, OnUIOpened);
-            Main.Inst.GlobalEvent.AddEvent(GameEvent.UIClosed, OnUIClosed);
+            Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
+            Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
             Main.Inst.GlobalEvent.AddEvent(eName.OnBagItemAdd, RefreshNowListAllItem);
             Main.Inst.GlobalEvent.AddEvent(eName.OnBagItemDel, RefreshNowListAllItem);
             WidgetInit();
@@ -405,8 +405,8 @@ namespace GameLib
             AppMain.Instance.GlobalEvent.RemoveEvent(eName.AddRole, DeleteRole);
             AppMain.Instance.GlobalEvent.RemoveEvent(eName.DeleteRole, DeleteRole);
             AppMain.Instance.GlobalEvent.RemoveEvent(eNameUI.HeroWindow_Close, OnReceiveHeroWindowClose);
-            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.UIOpened, OnUIOpened);
-            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.UIClosed, OnUIClosed);
+            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
+            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
             Main.Inst.GlobalEvent.RemoveEvent(eName.OnBagItemAdd, RefreshNowListAllItem);
             Main.Inst.GlobalEvent.RemoveEvent(eName.OnBagItemDel, RefreshNowListAllItem);
         }

@@ -235,8 +235,8 @@ public class HeroWindow : AorWindowBase
         }
         // 600 is the local x that MoveRoot slides to when the panels move aside in LeftMove.
         moveX = 600;
-        Main.Inst.GlobalEvent.AddEvent(GameEvent.Event_UpOpenWindowUI, OnUIOpened);
-        Main.Inst.GlobalEvent.AddEvent(GameEvent.Event_UpCloseWindowUI, OnUIClosed);
+        Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
+        Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
         // These three subscriptions are made in both modes and are removed in OnDestroy.
         Main.Inst.GlobalEvent.AddEvent(eName.OnBagItemAddOutBagList, OnRefreshRightPanelInfo);
     }
@@ -406,7 +406,7 @@ public class HeroWindow : AorWindowBase
     private void AddShadow()
     {
         AppMain.Instance.GetManager<GraphicsManager>().shadowMgr.GlobalShadowType = GlobalProjectorManager.ShadowType.RealtimeLowRes;
-        AppMain.Instance.GetManager<GraphicsManager>().ShadowResolution = GlobalProjectorManager.ShadowResolutions.high;
+        AppMain.Instance.GetManager<GraphicsManager>().ShadowResolution = GlobalProjectorManager.ShadowResolutions.High;
     }
     private void InitRedPoint()
     {
@@ -1091,8 +1091,8 @@ public class HeroWindow : AorWindowBase
         AppMain.Instance.GlobalEvent.RemoveEvent(eName.RiseStar, OnRedPointUpdate);
         Main.Inst.GlobalEvent.RemoveEvent(eName.RiseStar, RefreshScenceStar);
         Main.Inst.GlobalEvent.RemoveEvent(eNameUI.RedPoint_Update, OnRedPointUpdate);
-        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.Event_UpOpenWindowUI, OnUIOpened);
-        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.Event_UpCloseWindowUI, OnUIClosed);
+        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
+        Main.Inst.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
         Main.Inst.GlobalEvent.RemoveEvent(eName.OnBagItemAddOutBagList, OnRefreshRightPanelInfo);
         HeroInfoModel.Instance.ClosePanel();
         // These dispatches happen after this window's own handlers are removed, so only the hero

@@ -41,8 +41,8 @@ namespace GameLib
         public override void OnAwake()
         {
             base.OnAwake();
-            HonorFore.App.AppMain.Instance.GlobalEvent.AddEvent(HonorFore.Game.GameEvent.UI_WINDOW_CLOSE, new HonorCore.Enent.EventCallBack(this.OnUIClosed));
-            HonorFore.App.AppMain.Instance.GlobalEvent.AddEvent(HonorFore.Game.GameEvent.UI_WINDOW_OPEN, new HonorCore.Enent.EventCallBack(this.OnUIOpened));
+            HonorFore.App.AppMain.Instance.GlobalEvent.AddEvent(HonorFore.Game.GameEvent.SG_OnUIClosed, new HonorCore.Enent.EventCallBack(this.OnUIClosed));
+            HonorFore.App.AppMain.Instance.GlobalEvent.AddEvent(HonorFore.Game.GameEvent.SG_OnUIOpened, new HonorCore.Enent.EventCallBack(this.OnUIOpened));
         }
 
         protected override void OnStart()
@@ -283,8 +283,8 @@ namespace GameLib
             base.OnDestroy();
             // A new delegate built from the same instance method compares equal to the one that
             // was added, so this removes the earlier subscription.
-            HonorFore.App.AppMain.Instance.GlobalEvent.RemoveEvent(HonorFore.Game.GameEvent.UI_WINDOW_CLOSE, new HonorCore.Enent.EventCallBack(this.OnUIClosed));
-            HonorFore.App.AppMain.Instance.GlobalEvent.RemoveEvent(HonorFore.Game.GameEvent.UI_WINDOW_OPEN, new HonorCore.Enent.EventCallBack(this.OnUIOpened));
+            HonorFore.App.AppMain.Instance.GlobalEvent.RemoveEvent(HonorFore.Game.GameEvent.SG_OnUIClosed, new HonorCore.Enent.EventCallBack(this.OnUIClosed));
+            HonorFore.App.AppMain.Instance.GlobalEvent.RemoveEvent(HonorFore.Game.GameEvent.SG_OnUIOpened, new HonorCore.Enent.EventCallBack(this.OnUIOpened));
         }
     }
 }

@@ -133,7 +133,7 @@ namespace GameLib
             UIUtils.JustAddOneButtonEvent(this.m_btnSweep, SweepBtn);
             UIUtils.JustAddOneButtonEvent(this.m_btnClose, CloseView);
             // OnUIClosed subscribes on every InitView call, while CloseView removes it once.
-            Main.Inst.GlobalEvent.AddEvent(GameEvent.OnUIClosed, OnUIClosed);
+            Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
         }
 
         /// <summary>
@@ -242,7 +242,7 @@ namespace GameLib
         {
             ShowWindowManager.Instance.CloseUI(Def.eWindowType.LevelSweepWindow);
             // Unsubscribes the OnUIClosed listener added in InitView.
-            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.OnUIClosed, OnUIClosed);
+            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
         }
 
         private void OnUIClosed(params object[] args)

@@ -138,8 +138,8 @@ namespace GameLib
 
             Main.Inst.GlobalEvent.AddEvent(eNameUI.InLevelViewJumpChapter, JumpToAssignChapter);
 
-            AppMain.Instance.GlobalEvent.AddEvent(GameEvent.OnShowUI, OnUIOpened);
-            AppMain.Instance.GlobalEvent.AddEvent(GameEvent.OnHideUI, OnUIClosed);
+            AppMain.Instance.GlobalEvent.AddEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
+            AppMain.Instance.GlobalEvent.AddEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
             AppMain.Instance.GlobalEvent.AddEvent(eName.StartGuide, this.OnStartGuide);
             AppMain.Instance.GlobalEvent.AddEvent(eName.EndGuide, this.OnEndGuide);
         }
@@ -760,8 +760,8 @@ namespace GameLib
             Main.Inst.GlobalEvent.RemoveEvent(eNameUI.InLevelViewJumpChapter, JumpToAssignChapter);
 
             AppMain.Instance.GlobalEvent.DispatchEvent(eName.NeedChangeBGMusic);
-            AppMain.Instance.GlobalEvent.RemoveEvent(GameEvent.OnHideUI, OnUIClosed);
-            AppMain.Instance.GlobalEvent.RemoveEvent(GameEvent.OnShowUI, OnUIOpened);
+            AppMain.Instance.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
+            AppMain.Instance.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
             AppMain.Instance.GlobalEvent.RemoveEvent(eName.StartGuide, this.OnStartGuide);
             AppMain.Instance.GlobalEvent.RemoveEvent(eName.EndGuide, this.OnEndGuide);
         }

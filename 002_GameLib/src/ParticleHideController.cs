@@ -34,8 +34,8 @@ namespace GameLib
 
         void Start()
         {
-            Main.Inst.GlobalEvent.AddEvent(GameEvent.ET_UIClose, OnUIClosed);
-            Main.Inst.GlobalEvent.AddEvent(GameEvent.ET_UIOpen, OnUIOpened);
+            Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
+            Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
             if(LoadingWindow.IsShowLoading)
             {
                 // During loading the count starts at 2, so two unrelated closes are needed before
@@ -154,8 +154,8 @@ namespace GameLib
         void OnDestroy()
         {
             // Handlers are removed here because the global event object outlives this component.
-            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.ET_UIClose, OnUIClosed);
-            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.ET_UIOpen, OnUIOpened);
+            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
+            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
         }
     }
 }
