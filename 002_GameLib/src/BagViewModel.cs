@@ -1,7 +1,6 @@
 using UnityEngine;
 using HonorFore.GUI.AorUI.layout;
 using System.Collections.Generic;
-using HonorCore.Log;
 using HonorCore.Enent;
 using HonorCore.Config;
 using HonorFore.GUI.AorUI.customControl;

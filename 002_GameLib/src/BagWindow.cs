@@ -9,7 +9,6 @@ using HonorCore.Net;
 using HonorCore.Misc;
 using HonorCore.Config;
 using DG.Tweening;
-using HonorCore.Log;
 using HonorCore.Net.Erl;
 using HonorFore.GUI.AorUI.Components;
 using HonorFore.Asset;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using HonorCore.Log;
 using HonorCore.ES;
 using HonorCore.AStar;
 using HonorCore.Enent;
