@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Net.Erl;
+using HonorCore.Time;
 using HonorFore.App;
 
 namespace GameLib
