@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {
@@ -84,7 +85,7 @@ namespace GameLib
             // the current crest.
             UnityEngine.Events.UnityAction call = () =>
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.AttributePreview, ELoadType.Resources, config.des,
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.AttributePreview, ELoadType.Default, config.des,
                     data, true);
             };
             // The first bind loads the widget asynchronously, and the callback may run after the
@@ -217,7 +218,7 @@ namespace GameLib
                 // Removes the trailing newline. With no attributes temp is empty, and Substring(0,
                 // -1) throws.
                 temp = temp.Substring(0, temp.Length - 1);
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.AttributePreview, ELoadType.Resources, temp, mData);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.AttributePreview, ELoadType.Default, temp, mData);
             };
             mItemPref.SetClick(call);
             if (data != null)

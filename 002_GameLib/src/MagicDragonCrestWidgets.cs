@@ -8,6 +8,7 @@ using HonorCore.Utils;
 using HonorCore.Config;
 using HonorCore.Net;
 using System;
+using HonorFore.Asset;
 namespace GameLib
 {
     public class MagicDragonCrestWidgets : MonoSwitch
@@ -248,7 +249,7 @@ namespace GameLib
 
         private void RecommendBtnClick()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonCrestPreview, ELoadType.PreLoad, new object[] { });
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonCrestPreview, ELoadType.Default, new object[] { });
         }
 
         private void CrestBtnClick()

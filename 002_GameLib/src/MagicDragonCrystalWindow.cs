@@ -37,7 +37,7 @@ namespace GameLib
 
         public static void OpenWindow()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonCrystalWindow, ELoadType.Web);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonCrystalWindow, ELoadType.Default);
         }
         public override void OnAwake()
         {
@@ -89,7 +89,7 @@ namespace GameLib
                 {
                     callBack.Invoke();
                 }
-            }, ELoadType.Web, true);
+            }, ELoadType.Default, true);
         }
         private bool m_inited = false;
         private long mDragonSid;
@@ -171,7 +171,7 @@ namespace GameLib
                 modelView.ModelAnimator = anim;
                 modelView.CrossFadeAnim("idle", 0, WrapMode.Default, 1.0f, 0f);
 
-            }, ELoadType.Web, true);
+            }, ELoadType.Default, true);
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace GameLib
                     obj.transform.SetParent(mEffect, false);
                     obj.AddComponent<ParticleHideController>();
                     mEffect.gameObject.SetActive(true);
-                }, ELoadType.Mod, true);
+                }, ELoadType.Default, true);
             }
             else
             {
@@ -262,7 +262,7 @@ namespace GameLib
                     obj.transform.SetParent(mAddEffect, false);
                     obj.AddComponent<ParticleHideController>();
                     mAddEffect.gameObject.SetActive(true);
-                }, ELoadType.Mod, true);
+                }, ELoadType.Default, true);
             }
             else
             {

@@ -503,7 +503,7 @@ namespace GameLib
         {
             // Same info view as recovery. Argument 2 selects the charge page, and the mouse
             // position is passed along with it.
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonInfoView, ELoadType.AsyncLoad, m_Data, 2, Input.mousePosition);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonInfoView, ELoadType.Async, m_Data, 2, Input.mousePosition);
         }
         /// <summary>
         /// 打开神龙恢复界面
@@ -511,7 +511,7 @@ namespace GameLib
         private void OpenMagicRecoveryBtn()
         {
             // Argument 3 selects the recovery page.
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonInfoView, ELoadType.AsyncLoad, m_Data, 3, Input.mousePosition);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonInfoView, ELoadType.Async, m_Data, 3, Input.mousePosition);
         }
         /// <summary>
         /// 打开神龙属性描述界面

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using HonorBcd;
 using HonorCore.Misc;
 using HonorCore.Net;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -5,6 +5,7 @@ namespace GameLib {
     using System.Collections.Generic;
     using UnityEngine;
     using UnityEngine.UI;
+using HonorFore.App;
 
     /// <summary>
     /// Summary panel listing the dragon's global stat totals, one row per stat in the '+'-separated

@@ -4,6 +4,7 @@ using HonorFore.GUI.AorUI;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
     /// <summary>
     /// Detail window that breaks each global stat into per-source values and a total, driven by the

@@ -6,6 +6,7 @@ using HonorFore.App;
 using HonorFore.GUI.AorUI.Components;
 using UnityEngine;
 using UnityEngine.Events;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -110,7 +111,7 @@ namespace GameLib
                         {
                             obj.transform.SetParent(mEffect, false);
 
-                        }, ELoadType.UseCache, true, null);
+                        }, ELoadType.Default, true, null);
                     }
                     else
                     {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using HonorFore.App;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -99,7 +100,7 @@ namespace GameLib
         }
         private void CheckBtnOnClick()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonTierInfoView, ELoadType.SYNC,mData);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonTierInfoView, ELoadType.Sync,mData);
         }
 
         private void GetAwardOnClick()
@@ -125,10 +126,10 @@ namespace GameLib
                 case TaskAwardBoxState.CanTGetAward:
                     // Same preview window for locked and claimed rewards; the final flag is false
                     // here and true for already claimed rewards.
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.SYNC, _itemList,CommonAwardCheckWindow.CheckType.MagicDragonHoleChallenge, "", false);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.Sync, _itemList,CommonAwardCheckWindow.CheckType.MagicDragonHoleChallenge, "", false);
                     break;
                 case TaskAwardBoxState.HasGetAward:
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.SYNC, _itemList, CommonAwardCheckWindow.CheckType.MagicDragonHoleChallenge, "",true);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.Sync, _itemList, CommonAwardCheckWindow.CheckType.MagicDragonHoleChallenge, "",true);
                     break;
             }
         }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -170,14 +171,14 @@ namespace GameLib
                     obj.transform.localScale = Vector3.one;
 
                     m_RenderView = obj.GetComponent<RoleModelRenderView>();
-                    m_RenderView.InitMagicDragonRenderView(config, image, modelPose, scale, new Vector3(0, -45, 0), callBack, ELoadType.UseAssetLoad);
+                    m_RenderView.InitMagicDragonRenderView(config, image, modelPose, scale, new Vector3(0, -45, 0), callBack, ELoadType.Default);
 
                     m_RenderView.SetCameraRolOrthographicSize(5f);
                 });
             }
             else
             {
-                m_RenderView.InitMagicDragonRenderView(config, image, modelPose, scale, new Vector3(0, -45, 0), callBack, ELoadType.UseAssetLoad);
+                m_RenderView.InitMagicDragonRenderView(config, image, modelPose, scale, new Vector3(0, -45, 0), callBack, ELoadType.Default);
                 m_RenderView.SetCameraRolOrthographicSize(5f);
             }
         }

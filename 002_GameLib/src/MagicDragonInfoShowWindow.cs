@@ -6,6 +6,7 @@ namespace GameLib {
     using System.Collections.Generic;
     using HonorCore.Misc;
     using System;
+using HonorFore.App;
 
     /// <summary>
     /// Detail window for one dragon: talent, skill list and five emblem slots. Its data is the

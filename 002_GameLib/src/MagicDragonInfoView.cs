@@ -5,6 +5,7 @@ namespace GameLib {
     using HonorFore.GUI.AorUI.layout;
     using UnityEngine;
     using UnityEngine.UI;
+using HonorFore.App;
     /// <summary>
     /// 魔龙的部分信息界面，目前只有 -- 加成
     /// </summary>

@@ -26,7 +26,7 @@ namespace GameLib
             var kvPage = new ErlKVMessage("/game/dragon_port/up_exp");
             kvPage.AddValue("dragon_uid", new ErlString(sid.ToString()));
             kvPage.AddValue("type", new ErlString(type.ToString()));
-            Access(kvPage, delegate (Connect connect, object obj, ReceiveFunState state)
+            Access(kvPage, delegate (Connect connect, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage msg = obj as ErlKVMessage;
                 if (state != 0)
@@ -60,7 +60,7 @@ namespace GameLib
             kvPage.AddValue("dragon_uid", new ErlString(DragonSid.ToString()));
             kvPage.AddValue("skill_index", new ErlString(skillIndex.ToString()));
             kvPage.AddValue("type", new ErlString(type.ToString()));
-            Access(kvPage, delegate (Connect connect, object obj, ReceiveFunState state)
+            Access(kvPage, delegate (Connect connect, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage msg = obj as ErlKVMessage;
                 if (state != 0)
@@ -88,7 +88,7 @@ namespace GameLib
         {
             var kvPage = new ErlKVMessage("/game/dragon_port/up_star");
             kvPage.AddValue("dragon_uid", new ErlString(DragonSid.ToString()));
-            Access(kvPage, delegate (Connect connect, object obj, ReceiveFunState state)
+            Access(kvPage, delegate (Connect connect, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage msg = obj as ErlKVMessage;
                 if (state != 0)
@@ -118,7 +118,7 @@ namespace GameLib
             var kvPage = new ErlKVMessage("/game/dragon_port/debris_change");
             kvPage.AddValue("debris_uid", new ErlString(debris_uid.ToString()));
             kvPage.AddValue("props", new ErlString(wanSid + "," + num));
-            Access(kvPage, delegate (Connect connect, object obj, ReceiveFunState state)
+            Access(kvPage, delegate (Connect connect, object obj, NetDef.ReceiveFunState state)
             {
                 if (state != 0)
                 {
@@ -161,7 +161,7 @@ namespace GameLib
             ErlKVMessage EM = new ErlKVMessage("/game/dragon_port/deblocking_dragon");
             EM.AddValue("dragon_uid", new ErlString(id.ToString()));
             // Unlike the other requests, the reply is read without checking state.
-            Access(EM, delegate (Connect c, object obj, ReceiveFunState state)
+            Access(EM, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ReadOpenLockMagicDragion(msg, call);
@@ -225,7 +225,7 @@ namespace GameLib
                 EM.AddValue("locks", new ErlString(locks));
 
 
-            Access(EM, delegate (Connect c, object obj, ReceiveFunState state)
+            Access(EM, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlArray msgD = msg.GetValue("msg") as ErlArray;
@@ -265,7 +265,7 @@ namespace GameLib
             EM.AddValue("dragon_uid", new ErlString(sid));
             EM.AddValue("choose", new ErlString(choose));
 
-            Access(EM, delegate (Connect c, object obj, ReceiveFunState state)
+            Access(EM, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 ErlKVMessage msg = obj as ErlKVMessage;
                 call.Invoke();

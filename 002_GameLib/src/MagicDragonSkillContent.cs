@@ -324,7 +324,7 @@ namespace GameLib
             if (m_ChooseData.GetLv() > oldLv)
             {               
                 AddExpTipsShow(StringUtils.Str2Int(array.Value[1].GetValueString()));
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonSkillWindow, ELoadType.UIPrefab, m_ChooseData);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonSkillWindow, ELoadType.Default, m_ChooseData);
             }
             else
             {               

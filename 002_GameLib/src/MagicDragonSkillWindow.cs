@@ -6,6 +6,7 @@ using HonorFore.Asset;
 using HonorCore.Logger;
 using LitJson;
 using HonorFore.GUI;
+using HonorFore.App;
 
 namespace GameLib
 {

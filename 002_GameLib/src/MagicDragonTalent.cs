@@ -5,6 +5,7 @@ using HonorFore.GUI;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -8,6 +8,7 @@ using HonorCore.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Net;
+using HonorFore.App;
 
 
 namespace GameLib
@@ -106,7 +107,7 @@ namespace GameLib
                 }
                 mAttributeItemFab = attributeItemFab as GameObject;
                 InitAttributeItem(list);
-            }, ELoadType.eLoad_Require);
+            }, ELoadType.Default);
         }
 
         private void InitAttributeItem(List<AttributeEntity> list)

@@ -10,6 +10,7 @@ using UnityEngine.UI;
 using System;
 using HonorCore.Net;
 using DG.Tweening;
+using HonorFore.App;
 
 namespace GameLib
 {
@@ -148,7 +149,7 @@ namespace GameLib
                         var item = obj.GetComponent<MagicDragonCostItem>();
                         item.Cost = costList[index];
 
-                    },  ELoadType.eLoad_Require);
+                    },  ELoadType.Default);
                 }
             }
             bool bCanUpStar = Data.isCanUpStar();
@@ -163,7 +164,7 @@ namespace GameLib
                       {
                           mEffect = obj;
                           obj.transform.SetParent(mEffectRoot,false);
-                      }, ELoadType.eLoad_Require);
+                      }, ELoadType.Default);
                 }
                 else
                 {
@@ -206,7 +207,7 @@ namespace GameLib
          }
          mStarAttrItemFab = starAttrItemFab as GameObject;
          InitAttrList();
-     }, ELoadType.eLoad_Require);
+     }, ELoadType.Default);
         }
 
 
@@ -296,9 +297,9 @@ namespace GameLib
                         {
                             UIUtils.ClearChildren(mEffect);
                         });
-                    }, ELoadType.eLoad_Require);
+                    }, ELoadType.Default);
                 });
-            }, ELoadType.eLoad_Require);
+            }, ELoadType.Default);
 
         }
         /// <summary>
@@ -365,7 +366,7 @@ namespace GameLib
 
             // The exchange window calls back into RefreshUI, so the panel redraws afterwards.
             CallBack callBack = new CallBack(RefreshUI);
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonExchangeWindow, ELoadType.eLoad_Async, addCountList, StringUtils.Str2Float(valueList[1])
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonExchangeWindow, ELoadType.Async, addCountList, StringUtils.Str2Float(valueList[1])
                                               , callBack);
         }
 
@@ -429,7 +430,7 @@ namespace GameLib
                         m_MagicDragonTalent.Data = Data;
                         // Turns button input back on once the talent panel has loaded.
                         AorButton.IsDisableAllBtn = false;
-                    }, ELoadType.eLoad_Require);
+                    }, ELoadType.Default);
             }
             else
             {

@@ -172,7 +172,7 @@ namespace GameLib
             rightBtn.onClick.AddListener(RightClick);
             leftBtn.onClick.AddListener(RightClick);
             Main.Inst.GlobalEvent.AddEvent(eName.MagicDragonDrag, new EventCallBack(DragMaigcDragon));
-            Main.Inst.GlobalEvent.AddEvent(HonorFore.Game.GameEvent.OnWindowClosed, new EventCallBack(OnUIClosed));
+            Main.Inst.GlobalEvent.AddEvent(HonorFore.Game.GameEvent.SG_OnUIClosed, new EventCallBack(OnUIClosed));
             GameAudioManager.Inst.FadeChangeMainBg(0.5f, 1f);
 
         }
@@ -204,7 +204,7 @@ namespace GameLib
                 {
                     callBack();
                 }
-            }, ELoadType.AssetBundle);
+            }, ELoadType.Default);
         }
 
         void EnableBtn()
@@ -975,7 +975,7 @@ namespace GameLib
                 return;
             }
             SkillPreCloseCB();
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonDevelopWindow, ELoadType.Prefab, MagicDragonModel.Instance.GetCurDragonData());
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonDevelopWindow, ELoadType.Default, MagicDragonModel.Instance.GetCurDragonData());
         }
         void ShareBtnClick()
         {
@@ -984,7 +984,7 @@ namespace GameLib
 
         void CommentsBtnClick()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonChatWidgets, ELoadType.Prefab);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonChatWidgets, ELoadType.Default);
         }
 
         void OpenLockBtnClick()
@@ -1077,7 +1077,7 @@ namespace GameLib
                 {
                     PlayAnim();
                 });
-            }, ELoadType.Prefab);
+            }, ELoadType.Default);
         }
 
         void PlayAnim()
@@ -1091,7 +1091,7 @@ namespace GameLib
         }
         void AddShadow()
         {
-            AppMain.Instance.GetManager<HonorFore.Graphics.GraphicsManager>().shadowMgr.GlobalShadowType = HonorFore.Graphics.FastShadowProjector.GlobalProjectorManager.ShadowType.EnableRealtimeShadows;
+            AppMain.Instance.GetManager<HonorFore.Graphics.GraphicsManager>().shadowMgr.GlobalShadowType = HonorFore.Graphics.FastShadowProjector.GlobalProjectorManager.ShadowType.RealtimeLowRes;
             AppMain.Instance.GetManager<HonorFore.Graphics.GraphicsManager>().ShadowResolution = HonorFore.Graphics.FastShadowProjector.GlobalProjectorManager.ShadowResolutions.High;
 
         }
@@ -1107,7 +1107,7 @@ namespace GameLib
             // A new delegate over the same method is used for removal, relying on delegate
             // equality to match the one registered in OnAwake.
             Main.Inst.GlobalEvent.RemoveEvent(eName.MagicDragonDrag, new EventCallBack(DragMaigcDragon));
-            Main.Inst.GlobalEvent.RemoveEvent(HonorFore.Game.GameEvent.OnWindowClosed, new EventCallBack(OnUIClosed));
+            Main.Inst.GlobalEvent.RemoveEvent(HonorFore.Game.GameEvent.SG_OnUIClosed, new EventCallBack(OnUIClosed));
             GameAudioManager.Inst.FadeResetMainBg(1f);
             // Pending timers are cancelled so none fires on a destroyed window.
             TimerManager.RemoveTimer(EnableBtn);

@@ -3,6 +3,7 @@ using UnityEngine;
 using HonorFore.App;
 using HonorFore.View;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -109,7 +110,7 @@ namespace GameLib
                                 // These two battle types use the single team report view with a
                                 // final argument of true. The long group below differs only by
                                 // passing false.
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Instantiate, m_currentMailData, TeamReportType.Once, "", m_currentMailData.m_BattleReportData.GeneralReport.TeamBType, true);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Sync, m_currentMailData, TeamReportType.Once, "", m_currentMailData.m_BattleReportData.GeneralReport.TeamBType, true);
 
                                 break;
                             case GameBattleType.AttackWildMonster://消耗体力的PVE
@@ -131,18 +132,18 @@ namespace GameLib
                             case GameBattleType.AttackBuildingValue://攻击威望值
                             case GameBattleType.AttackNanman:
                                 m_currentMailData.m_BattleReportData.InitBattleData(m_currentMailData);
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Instantiate, m_currentMailData, TeamReportType.Once, "", m_currentMailData.m_BattleReportData.GeneralReport.TeamBType, false);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Sync, m_currentMailData, TeamReportType.Once, "", m_currentMailData.m_BattleReportData.GeneralReport.TeamBType, false);
                                 break;
                             case GameBattleType.MagicDragonHoleArmy:
                                 m_currentMailData.m_BattleReportData.InitBattleData(m_currentMailData);
                                 // The dragon hole battle uses the multi-team report and reads
                                 // TeamBType from multiReport rather than GeneralReport.
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Instantiate, m_currentMailData, TeamReportType.Multiy, "MagicDragonHole_Fight_Point", m_currentMailData.m_BattleReportData.multiReport.TeamBType, true);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailForTeamReportWindow, ELoadType.Sync, m_currentMailData, TeamReportType.Multiy, "MagicDragonHole_Fight_Point", m_currentMailData.m_BattleReportData.multiReport.TeamBType, true);
                                 break;
                             default:
                                 // Battle types not listed above open the plain battle report
                                 // window without InitBattleData.
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportWindow, ELoadType.Instantiate, m_currentMailData);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportWindow, ELoadType.Sync, m_currentMailData);
                                 break;
                         }
                         break;
@@ -152,16 +153,16 @@ namespace GameLib
                         if(m_currentMailData.m_battleType == GameBattleType.AtkCityAwardReport)
                         {
                             m_currentMailData.m_BattleReportData.InitBattleData(m_currentMailData);
-                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportWindow, ELoadType.Instantiate, m_currentMailData);
+                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportWindow, ELoadType.Sync, m_currentMailData);
                             return;
                         }
                         if (m_currentMailData.SourceType == MailSourceType.DarkSoulEnd)
                         {
-                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMail_DarkSoulAtkWindow, ELoadType.Instantiate, m_currentMailData, null);
+                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMail_DarkSoulAtkWindow, ELoadType.Sync, m_currentMailData, null);
                         }
                         else
                         {
-                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailWindow, ELoadType.Instantiate, m_currentMailData, null);
+                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ReadMailWindow, ELoadType.Sync, m_currentMailData, null);
                         }
                         break;
                 }

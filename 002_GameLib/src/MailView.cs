@@ -7,6 +7,7 @@ using HonorFore.GUI.AorUI.layout;
 using HonorCore.Net.Erl;
 using HonorCore.DataStruct;
 using Ext = HonorFore.Extends;
+using HonorFore.App;
 
 namespace GameLib
 {

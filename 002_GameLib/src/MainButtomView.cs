@@ -94,7 +94,7 @@ namespace GameLib
 
             heroBtn.onClick.AddListener(OnClickHeroBtn);
             formatBtn.onClick.AddListener(() => {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Frame, new object[] { FormationShowViewType.FormationView, 1, null, true });
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, new object[] { FormationShowViewType.FormationView, 1, null, true });
             });
 
             // The task hint bar only shows when no MapViewController exists, that is, outside the
@@ -109,7 +109,7 @@ namespace GameLib
             // click, whatever the prefab already wired.
             m_mailBtn.onClick.RemoveAllListeners();
             m_mailBtn.onClick.AddListener(() => {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView, ELoadType.Frame);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView, ELoadType.Default);
             });
             AppMain.Instance.GlobalEvent.AddEvent(eName.NewMail, NewMail);
         }
@@ -121,7 +121,7 @@ namespace GameLib
 
             // Subscribed here, in OnStart, and removed in OnDestroy, so the handler only runs once
             // the view has started.
-            Main.Inst.GlobalEvent.AddEvent(GameEvent.AfterWindowOpened, OnUIOpened, false, true);
+            Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIOpened, OnUIOpened, false, true);
 
             ShowMailEffectRoot(false);
             UpdateGuildEffectBtn();
@@ -210,7 +210,7 @@ namespace GameLib
                 GameUtils.AddParticleHideController(mSociatyHelpEffect, _type);
                 mSociatyHelpEffect.localPosition = Vector3.zero;
                 mSociatyHelpEffect.localScale = Vector3.one;
-			}, ELoadType.Normal);
+			}, ELoadType.Default);
         }
 
         void OnUIOpened(params object[] args)
@@ -279,7 +279,7 @@ namespace GameLib
 						default:
 							break;
 						}
-					}, ELoadType.Normal);
+					}, ELoadType.Default);
 
 				}
                 m_objGuildBtnEffectRoot.SetActive(true);
@@ -292,7 +292,7 @@ namespace GameLib
 
         void OnMagicDragonClick()
         {
-			ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonView, ELoadType.Frame);
+			ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonView, ELoadType.Default);
         }
 
         void OnClickBagBtn()
@@ -307,7 +307,7 @@ namespace GameLib
 
         void OnClickHeroBtn()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroView, ELoadType.Frame);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroView, ELoadType.Default);
         }
 
         /// <summary>
@@ -355,17 +355,17 @@ namespace GameLib
             if (ShowWindowManager.Instance.ContainMainUI())
             {
                 FavoriteWindowModel.Inst.GetNetInfo();
-				ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapViewPage, ELoadType.Frame);
+				ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapViewPage, ELoadType.Default);
                 return;
             }
             if (TriggerGuideModel.Instance.IsNoviceGuide)
             {
                 SDKHandler.inst.SendBIStep(eBIStep.LoadingToMainView);
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_MainPage.ToString(), true, null, ELoadType.Frame);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_MainPage.ToString(), true, null, ELoadType.Default);
                 MapModel.Instance.DummyMap = false;
             }
             else
-				ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_MainPage, ELoadType.Frame);
+				ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_MainPage, ELoadType.Default);
         }
 
         void SetMenuLayout(bool isHide, bool enableEffect)
@@ -391,7 +391,7 @@ namespace GameLib
             base.OnDestroy();
             AppMain.Instance.GlobalEvent.RemoveEvent(eName.NewMail, NewMail);
             AppMain.Instance.GlobalEvent.RemoveEvent(eName.SociatyDefenceCityUpdate, UpdateGuildEffectBtn);
-			Main.Inst.GlobalEvent.RemoveEvent(GameEvent.AfterWindowOpened, OnUIOpened);
+			Main.Inst.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
         }
     }
 }

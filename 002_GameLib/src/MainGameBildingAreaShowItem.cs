@@ -2,6 +2,7 @@ using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -117,7 +117,7 @@ namespace GameLib
                 mMainButtonView.transform.SetSiblingIndex(3);
 
                 mainButtonViewHandle.Finish();
-            }, ELoadType.Folder, true, mainView_HideNode.transform);
+            }, ELoadType.Default, true, mainView_HideNode.transform);
         }
 
         /// <summary>
@@ -168,8 +168,8 @@ namespace GameLib
                     // refers to this instance from elsewhere.
                     HarvestAninationUnit.mResTitleView = obj.GetComponent<ResTitleView>();
                     roleViewHandle.Finish();
-                }, ELoadType.Folder, true, resTranNode);
-            }, ELoadType.Folder, true, mainView_HideNode.transform);
+                }, ELoadType.Default, true, resTranNode);
+            }, ELoadType.Default, true, mainView_HideNode.transform);
         }
 
         /// <summary>
@@ -251,7 +251,7 @@ namespace GameLib
                 UIUtils.SetCanvasGroupIgnoreParentGroups(mainView_HideNode.transform, false);
 
                 Main.Inst.GlobalEvent.DispatchEvent(eName.AwardBoxCompass);
-            }, ELoadType.Folder, true);
+            }, ELoadType.Default, true);
         }
 
         /// <summary>
@@ -317,7 +317,7 @@ namespace GameLib
                         {
                             sceneBuldingHandle.Finish();
                         }
-                    }, ELoadType.Folder, true, m_RenderBulding.BuildingParentShowModel);
+                    }, ELoadType.Default, true, m_RenderBulding.BuildingParentShowModel);
                 }
                 else
                 {
@@ -380,8 +380,8 @@ namespace GameLib
             Main.Inst.GlobalEvent.AddEvent(eNameUI.CancelBuild, CancelBuildEvent);
             Main.Inst.GlobalEvent.AddEvent(eNameUI.StartBuild, StartBuildEvent);
             Main.Inst.GlobalEvent.AddEvent(eName.CityExlie, OnCityExlie);
-            Main.Inst.GlobalEvent.AddEvent(GameEvent.UIOpened, OnUIOpened);
-            Main.Inst.GlobalEvent.AddEvent(GameEvent.UIClosed, OnUIClosed);
+            Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
+            Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
             Main.Inst.GlobalEvent.AddEvent(eNameUI.CityWarningViewEffect, OnCityWarningViewEffect);
             Main.Inst.GlobalEvent.AddEvent(eNameUI.FlorishDefenceWallEffect, OnFlorishChangeDefenceEffect);
             Main.Inst.GlobalEvent.AddEvent(eNameUI.DismantleBuilded, BuildingDismantleEvent);
@@ -605,7 +605,7 @@ namespace GameLib
                         resItem.transform.localScale = Vector3.one;
                         resItem.transform.localPosition = Vector3.zero;
                         testObj = resItem;
-                    }, ELoadType.Prefab, true, null);
+                    }, ELoadType.Default, true, null);
                     Button btn = transform.Find("battletest/Button").GetComponent<Button>();
                     btn.onClick.RemoveAllListeners();
                     btn.onClick.AddListener(() =>
@@ -806,7 +806,7 @@ namespace GameLib
                             mMajorCityWeather.transform.SetParent(sceneView.scene.transform.Find("LookAt/Main Camera"), false);
                         }
 
-                     }, ELoadType.Folder, true, null);
+                     }, ELoadType.Default, true, null);
                 }
                 else
                 {
@@ -827,7 +827,7 @@ namespace GameLib
                             mWaterDrop.transform.SetParent(sceneView.scene.transform.Find("LookAt/Main Camera"), false);
                             mWaterDrop.transform.SetAsFirstSibling();
                         }
-                     }, ELoadType.Folder, true, null);
+                     }, ELoadType.Default, true, null);
                 }
                 else
                 {
@@ -1002,7 +1002,7 @@ namespace GameLib
                         Main.Inst.GlobalEvent.DispatchEvent(eNameUI.GuideViewCheckExcute);
                     });
                     InitSceneFinish();
-                }, ELoadType.Folder, true, null);
+                }, ELoadType.Default, true, null);
             }
         }
 
@@ -1174,7 +1174,7 @@ namespace GameLib
                 if (_ItemData.BuildingAreaSID == 10015) { _ItemData.ShowFloatingItem.transform.SetSiblingIndex(_ItemData.ShowFloatingItem.transform.GetSiblingIndex() - 1); }
                 _ItemData.ShowFloatingItem.DistanceLimit = 1000;
                 buildingShowItemHandle.Finish();
-            }, ELoadType.Folder, true, mManager.UIBackLayer);
+            }, ELoadType.Default, true, mManager.UIBackLayer);
         }
 
         void ShowHarvestFly(params object[] args)
@@ -1237,11 +1237,11 @@ namespace GameLib
                 Vector2 pivtoVect = Vector2.zero;
                 // Area labels use width only scaling with a value of 300 and a zero pivot offset.
                 // They hide beyond a distance of 600.
-                _ItemData.ShowFloatingItem = mManager.AddFloatingUiItemToUIBackLayer(_ItemData.BuildAreaPosTran, showItemRect, sceneView.sceneCamera, pivtoVect, Vector2.zero, ScaleType.WidthSingleScale, 300);
+                _ItemData.ShowFloatingItem = mManager.AddFloatingUiItemToUIBackLayer(_ItemData.BuildAreaPosTran, showItemRect, sceneView.sceneCamera, pivtoVect, Vector2.zero, ScaleType.UniformScale, 300);
                 _ItemData.BuildingShowItem = cloneShowItem.GetComponent<MainGameBildingAreaShowItem>();
                 _ItemData.BuildingShowItem.Init(_ItemData);
                 _ItemData.ShowFloatingItem.DistanceLimit = 600;
-            }, ELoadType.Prefab, true, mManager.UIBackLayer);
+            }, ELoadType.Default, true, mManager.UIBackLayer);
         }
 
         /// <summary>
@@ -1535,7 +1535,7 @@ namespace GameLib
                 _LoadPrefab.transform.localPosition = Vector3.zero;
                 ModelData.BuildingResourceShowModel = _LoadPrefab.transform;
                 mSceneManager.SetSceneObjLightMap(ModelData.BuildingResourceShowModel.gameObject);
-            }, ELoadType.Prefab, true, ModelData.BuildingParentShowModel);
+            }, ELoadType.Default, true, ModelData.BuildingParentShowModel);
 
             if (ModelData.BuildingShowUnlockEffect != null)
             {
@@ -1607,7 +1607,7 @@ namespace GameLib
                 _LoadPrefab.transform.localPosition = Vector3.zero;
                 ModelData.BuildingResourceShowModel = _LoadPrefab.transform;
                 mSceneManager.SetSceneObjLightMap(ModelData.BuildingResourceShowModel.gameObject);
-            }, ELoadType.Prefab, true, ModelData.BuildingParentShowModel);
+            }, ELoadType.Default, true, ModelData.BuildingParentShowModel);
         }
 
         #region 战报 点击跳转建筑
@@ -1790,8 +1790,8 @@ namespace GameLib
             Main.Inst.GlobalEvent.RemoveEvent(eNameUI.StartBuild, StartBuildEvent);
             Main.Inst.GlobalEvent.RemoveEvent(MainGame.OneKeyShowHarvestFly, OneKeyShowHarvestFly);
             Main.Inst.GlobalEvent.RemoveEvent(eName.CityExlie, OnCityExlie);
-            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.UIOpened, OnUIOpened);
-            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.UIClosed, OnUIClosed);
+            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
+            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
             Main.Inst.GlobalEvent.RemoveEvent(eNameUI.CityWarningViewEffect, OnCityWarningViewEffect);
             Main.Inst.GlobalEvent.RemoveEvent(eNameUI.FlorishDefenceWallEffect, OnFlorishChangeDefenceEffect);
             Main.Inst.GlobalEvent.RemoveEvent(eNameUI.DismantleBuilded, BuildingDismantleEvent);

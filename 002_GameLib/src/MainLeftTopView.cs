@@ -3,6 +3,8 @@ using HonorCore.Misc;
 using HonorFore.App;
 using UnityEngine;
 using UnityEngine.Events;
+using HonorFore.Asset;
+using HonorCore.Time;
 
 namespace GameLib
 {
@@ -155,7 +157,7 @@ namespace GameLib
 
         private void OnBtnActivityClick()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ActivityWindow, ELoadType.RESOURCE_PRELOAD);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.ActivityWindow, ELoadType.Default);
         }
         
         private void OnBtnLvAwardBoxClick()
@@ -168,7 +170,7 @@ namespace GameLib
                     break;
                 case LvRewardState.NotFinish:
                     string title = m_lvRewardModel.GetAwardLv.ToString();
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.RESOURCE_PRELOAD
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.Default
                         , m_lvRewardModel.GetCurAwardList(),                        // 奖励列表 
                         CommonAwardCheckWindow.CheckType.UserLvAward,               // 显示类型
                         title,                                                      // 标题      （可填可不填）

@@ -100,7 +100,7 @@ namespace GameLib
 
         void OnBtnFlourishClick()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FlourishWindow, ELoadType.Server);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FlourishWindow, ELoadType.Default);
         }
     }
 }

@@ -8,6 +8,7 @@ using HonorCore;
 using HonorCore.Mathlib;
 using HonorCore.Enent;
 using System;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -106,7 +107,7 @@ namespace GameLib
 		}
 		void OnClickHeadBtn()
 		{
-			ShowWindowManager.Instance.OpenUI(Def.eWindowType.PlayerInfoWindow, ELoadType.Fixed);
+			ShowWindowManager.Instance.OpenUI(Def.eWindowType.PlayerInfoWindow, ELoadType.Default);
 		}
         void RefreshPowerTxt(params object[] arg)
         {

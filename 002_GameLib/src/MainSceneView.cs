@@ -344,7 +344,7 @@ namespace GameLib
                             obj.transform.localEulerAngles = new UnityEngine.Vector3(0, 72.3f, 0);
                             obj.transform.localScale = new UnityEngine.Vector3(2.5f, 2.5f, 2.5f);
                         }, 
-                        ELoadType.Server);
+                        ELoadType.Default);
                 }
             }
         }
@@ -409,7 +409,7 @@ namespace GameLib
                 feichuanObjFab.transform.localEulerAngles = UnityEngine.Vector3.zero;
                 feichuanObjFab.transform.localScale = UnityEngine.Vector3.one;
                 Main.Inst.GlobalEvent.DispatchEvent(eName.TradeDockShipFly, mFlyShipRoot, feichuanObjFab);
-            }, ELoadType.Server);
+            }, ELoadType.Default);
         }
 
         /// <summary>

@@ -133,7 +133,7 @@ namespace GameLib
                             this.m_kParticleHide = _LoadObject.AddComponent<ParticleHideController>();
                         }
                     }
-                }, ELoadType.eLocalRes_Inside, true, null);
+                }, ELoadType.Default, true, null);
             }
         }
 

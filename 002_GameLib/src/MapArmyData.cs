@@ -9,6 +9,7 @@ using HonorCore.Time;
 using HonorCore.Config;
 using HonorCore.Net;
 using GameLib;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -1024,11 +1025,11 @@ namespace GameLib
                             GameAudioManager.Inst.PlayAudioByID(94L);//行军部队详情界面
                             if (IsJieJi)
                             {
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamInfoWindow, ELoadType.kUILoad, this);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamInfoWindow, ELoadType.Default, this);
                             }
                             else
                             {
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.CheckFormationWindow, ELoadType.kUILoad, armySid);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.CheckFormationWindow, ELoadType.Default, armySid);
                             }
                         }
                     }
@@ -1078,7 +1079,7 @@ namespace GameLib
                                     MapFuncMenuManage.Inst.GetArmyDestinationInfo(this, (string targetName) =>
                                     {
                                         ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapArmyFuncWindow,
-                                            ELoadType.kUILoad,
+                                            ELoadType.Default,
                                             MapArmyFuncWindow.State.GoBack, this,
                                             _btnName, new CallBack<ItemData>((ItemData costData) =>
                                         {
@@ -1152,8 +1153,8 @@ namespace GameLib
                             MapFuncMenuManage.Inst.GetArmyDestinationInfo(this, (string targetName) =>
                             {
                                 ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapArmyFuncWindow,
-                                    ELoadType.kUILoad,
-                                    IsJieJi ? MapArmyFuncWindow.State.SpeedIJ : MapArmyFuncWindow.State.Speed,
+                                    ELoadType.Default,
+                                    IsJieJi ? MapArmyFuncWindow.State.TeamSpeedUp : MapArmyFuncWindow.State.NormalSpeedUp,
                                     this, _btnName,
                                     new CallBack<ItemData>((ItemData costData) =>
                                 {

@@ -9,6 +9,7 @@ using HonorFore.GUI.AorUI.layout;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.App;
 
 namespace GameLib
 {
@@ -121,7 +122,7 @@ namespace GameLib
                     return;
                 }
                 Close();
-                FunctionGuide.Instance.GuideRecharge(false, ELoadType.clientOnly,true);               
+                FunctionGuide.Instance.GuideRecharge(false, ELoadType.Default,true);               
             });
         }
 
@@ -173,7 +174,7 @@ namespace GameLib
                 obj.transform.SetParent(mEffectRoot);
                 obj.transform.localPosition = Vector3.zero;
                 obj.transform.localScale = Vector3.one;
-            }, ELoadType.clientOnly);
+            }, ELoadType.Default);
         }
 
         public void RefreshView()

@@ -1,5 +1,6 @@
 using UnityEngine;
 using HonorCore.Config;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -11,6 +11,8 @@ using HonorCore.Logger;
 using HonorFore.LuaScript;
 using HonorCore.Time;
 using UnityEngine.UI;
+using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -182,7 +184,7 @@ namespace GameLib
       AorButton helpBtn = top.Find("helpBtn").GetComponent<AorButton>();
       UIUtils.JustAddOneButtonEvent(previewBtn, delegate
       {
-        ShowWindowManager.Instance.OpenUI(Def.eWindowType.ActivityPreviewAwardWindow, ELoadType.FromResource, m_currentData.ActivityRankAwardList);
+        ShowWindowManager.Instance.OpenUI(Def.eWindowType.ActivityPreviewAwardWindow, ELoadType.Default, m_currentData.ActivityRankAwardList);
       });
       UIUtils.JustAddOneButtonEvent(helpBtn, delegate
       {
@@ -203,7 +205,7 @@ namespace GameLib
         {
           helpInfo.Add(config.HelpInfo[i]);
         }
-        ShowWindowManager.Instance.OpenUI(Def.eWindowType.ActivityHelpWindow, ELoadType.FromResource, helpInfo);
+        ShowWindowManager.Instance.OpenUI(Def.eWindowType.ActivityHelpWindow, ELoadType.Default, helpInfo);
       });
     }
     private void RefreshItem(Transform Trns, int index)

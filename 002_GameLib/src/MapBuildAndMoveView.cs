@@ -10,6 +10,7 @@ using HonorCore.Enent;
 using HonorCore.Misc;
 using DG.Tweening;
 using HonorCore.Encapsulation;
+using HonorFore.App;
 
 namespace GameLib
 {

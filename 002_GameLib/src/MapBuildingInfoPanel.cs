@@ -14,6 +14,7 @@ using Erl = HonorCore.Net.Erl;
 using HonorCore.Net;
 using HonorCore.Language;
 using HonorCore.Misc;
+using HonorFore.Asset;
 
 
 namespace GameLib
@@ -515,7 +516,7 @@ namespace GameLib
 					PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_23"), 0.5f, 0);
 					return;
 				}
-				if(SociatySystemModel.Inst.MySelf.Position != PositionType.POSITION_CONSUL)
+				if(SociatySystemModel.Inst.MySelf.Position != SociatyPositionType.President)
 				{
 					PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_16"), 0.5f, 0);
 					return;
@@ -532,7 +533,7 @@ namespace GameLib
 				}
 
 				FunctionGuide.Instance.GuideMapView(()=>{
-					ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapBuildAndMoveView,HonorFore.GUI.System.ELoadType.Async, MapModel.Instance.GetMapViewCotroller().mapView, Lang.get("BuildingUpgrade_Build"), _dataTile
+					ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapBuildAndMoveView,ELoadType.Async, MapModel.Instance.GetMapViewCotroller().mapView, Lang.get("BuildingUpgrade_Build"), _dataTile
 						, new CallBack<object[]>(MapBuildingModel.Instance.BuildMapBuilding), currBuildingData.Config, null);
 				});
 				// The callback runs right after the map guide is requested, not when the build

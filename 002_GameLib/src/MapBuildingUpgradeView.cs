@@ -7,6 +7,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UObject = UnityEngine.Object;
+using HonorFore.App;
+using HonorFore.Asset;
 
 /// <summary>
 /// Upgrade window for a map building: shows current and next-level attributes, donation progress

@@ -138,7 +138,7 @@ namespace GameLib
 			}
 			Transform t = liveTile.transform.Find("tile#");
 			FloatingItemHandler item = null;
-			// With an empty pool the prefab loads with ELoadType.el_Immediate, so item is meant to
+			// With an empty pool the prefab loads with ELoadType.Sync, so item is meant to
 			// be assigned by the callback before the code below reads it.
 			if (this.flagPoolList.Count == 0)
 			{
@@ -146,8 +146,8 @@ namespace GameLib
 				{
 					cloneShowItem.SetActive(true);
 					RectTransform component = cloneShowItem.GetComponent<RectTransform>();
-					item = AppMain.Instance.GetManager<AorUIManager>().AddFloatingUiItemToUIBackLayer(t, component, this.mapView.viewCamera, Vector2.zero, Vector2.zero, ScaleType.FixWhenParentBigThan1, 100f, ScaleModeType.FixedScale);
-				}, ELoadType.el_Immediate, true, Main.Inst.GetManager<AorUIManager>().UIBackLayer);
+					item = AppMain.Instance.GetManager<AorUIManager>().AddFloatingUiItemToUIBackLayer(t, component, this.mapView.viewCamera, Vector2.zero, Vector2.zero, ScaleType.UniformScale, 100f, ScaleModeType.OnlyScale);
+				}, ELoadType.Sync, true, Main.Inst.GetManager<AorUIManager>().UIBackLayer);
 			}
 			else
 			{

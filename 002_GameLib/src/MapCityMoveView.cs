@@ -427,7 +427,7 @@ namespace GameLib
                     // Toggling active reinitialises the freshly added particle scale component.
                     res.SetActive(false);
                     res.SetActive(true);
-                }), ELoadType.EL_POOL, true);
+                }), ELoadType.Default, true);
             }));
         }
 

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.Asset;
+using HonorFore.App;
 namespace GameLib
 {
     public class MapCompassView : HonorFore.App.MonoSwitch

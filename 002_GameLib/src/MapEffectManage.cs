@@ -218,7 +218,7 @@ namespace GameLib
                 res.transform.position = liveTile.transform.Find("tile#").position;
                 res.transform.localScale = Vector3.one * 0.008f;
                 Destroy(res, 5);
-            }, ELoadType.AssetBundle);
+            }, ELoadType.Default);
         }
         #endregion
 
@@ -283,7 +283,7 @@ namespace GameLib
                     res.transform.localScale = Vector3.one;
                     CreateFightEffect(_state, res.transform);
                     InjuredDir[key] = res;
-                }, ELoadType.Resources, true, cityDamageGroup);
+                }, ELoadType.Default, true, cityDamageGroup);
             }
         }
 
@@ -421,7 +421,7 @@ namespace GameLib
                     res.transform.position = liveTile.ShowTile.position + Vector3.back * 10f + Vector3.up * 0.65f * (float)showSize;
                     res.transform.localScale = Vector3.one * (float)showSize;
                     ProtectDir[key] = (res);
-                }, ELoadType.Resources);
+                }, ELoadType.Default);
             }
 
         }
@@ -546,7 +546,7 @@ namespace GameLib
                         res.transform.position = liveTile.ShowTile.position;
                         ShowTownFightEffect(res.transform);
                         cityFightStoneDir[key] = res;
-                    }, ELoadType.Resources, true, mapTownFightGroup.transform);
+                    }, ELoadType.Default, true, mapTownFightGroup.transform);
 
 
                 }
@@ -815,7 +815,7 @@ namespace GameLib
                     spriteRenderer.sprite = _texture;
                     spriteRenderer.color = _tintColor;
                     citySkinDir[key] = res;
-                }, ELoadType.Resources);
+                }, ELoadType.Default);
             }
         }
 
@@ -1065,7 +1065,7 @@ namespace GameLib
                             effect.transform.localPosition = Vector3.zero;
                             Destroy(effect, 3f);
                         }
-                    }, ELoadType.Resources, true, monsterObj.transform);
+                    }, ELoadType.Default, true, monsterObj.transform);
                     _changeNum.Init(1f, 1f, 0f, 20f, (_alpha) =>
                     {
                         m_ShaderPlayer.mMeshMaterial.SetFloat("_Alpha", _alpha);
@@ -1929,7 +1929,7 @@ namespace GameLib
                     mapeffectMove.mapView = mapView;
                     mapeffectMove.movespeed = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.MapCloudMoveSpeed));
 
-                },ELoadType.Resources, true, mapCloudGroup);
+                },ELoadType.Default, true, mapCloudGroup);
             }
         }
 
@@ -2098,7 +2098,7 @@ namespace GameLib
                     mapeffectMove.mapView = mapView;
                     mapeffectMove.movespeed = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.MapCloudMoveSpeed));
 
-                }, ELoadType.Resources, true, mapCloudGroup);
+                }, ELoadType.Default, true, mapCloudGroup);
             }
 
 
@@ -2194,7 +2194,7 @@ namespace GameLib
                     res.AddComponent<ParticleHideController>().UseActiveHandle();
                     res.transform.localScale = Vector3.one * 100;
                     monsterMarkDir[key] = res;
-                }, ELoadType.Resources, true, null);
+                }, ELoadType.Default, true, null);
             }
         }
         public void ClearMonsterMark(int poskey)
@@ -2464,7 +2464,7 @@ namespace GameLib
                         return;
                     }
                     _callback(mapBuildingAreaSprite[_name], mapBuildingAreaMat[_name]);
-                }, ELoadType.Resources);
+                }, ELoadType.Default);
             });
         }
 
@@ -2764,7 +2764,7 @@ namespace GameLib
                     res.layer = townTowerEffectGroup.gameObject.layer;
                     res.transform.position = liveTile.transform.Find("tile#").position + Vector3.back * 10f;
                     townTowerEffectDir[key] = res;
-                }, ELoadType.Resources);
+                }, ELoadType.Default);
             }
             else
             {
@@ -2879,7 +2879,7 @@ namespace GameLib
                     res.transform.position = liveTile.transform.Find("tile#").position + Vector3.back * 10f;
                     res.transform.localScale = Vector3.one;
                     mapBuildingBuildEffectDir[key] = res;
-                }, ELoadType.Resources);
+                }, ELoadType.Default);
             }
         }
 

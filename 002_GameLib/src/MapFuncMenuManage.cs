@@ -73,7 +73,7 @@ void CreateFuncUI(Transform trans, System.Action initEnd,bool isFloat = true)
             RectTransform rectTran = go.GetComponent<RectTransform>();
             AorUIManager uiManager = AppMain.Instance.GetManager<AorUIManager>();
             uiManager.AddFloatingUiItemToUIBackLayer(trans, rectTran, mapView.viewCamera, Vector2.zero, Vector2.zero,
-                ScaleType.UniformScale, 3.74f, ScaleModeType.Height);
+                ScaleType.UniformScale, 3.74f, ScaleModeType.HeightMatch);
             floatingFuncUI.InitCallback = initEnd;
         }
         else
@@ -89,7 +89,7 @@ void CreateFuncUI(Transform trans, System.Action initEnd,bool isFloat = true)
             armyfloatingFuncUI.InitCallback = initEnd;
         }
         
-     },ELoadType.RESOURCES,true, isFloat?Main.Inst.GetManager<AorUIManager>().UIBackLayer:null);
+     },ELoadType.Default,true, isFloat?Main.Inst.GetManager<AorUIManager>().UIBackLayer:null);
 }
 
 /// <summary>
@@ -533,7 +533,7 @@ public bool OnFuncClick(PlayerMapFunc type,TileMapData45R _dataTile,params objec
                     });
                 };
             HideFuncMenu(true);
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.ASSETBUNDLE,FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, callback, _dataTile, mapView,type);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default,FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, callback, _dataTile, mapView,type);
             break;
         case PlayerMapFunc.ShouCang:
             {
@@ -555,7 +555,7 @@ public bool OnFuncClick(PlayerMapFunc type,TileMapData45R _dataTile,params objec
             }
             break;
             case PlayerMapFunc.QianCheng:
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapCityMoveWin, ELoadType.ASSETBUNDLE,mapView,_dataTile.u,_dataTile.v);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapCityMoveWin, ELoadType.Default,mapView,_dataTile.u,_dataTile.v);
                     HideFuncMenu(true);
             break;
         case PlayerMapFunc.FenXiangZuoBiao:
@@ -564,7 +564,7 @@ public bool OnFuncClick(PlayerMapFunc type,TileMapData45R _dataTile,params objec
         case PlayerMapFunc.ChaKan:
                     mapTileData = MapTileData.CreateData(_dataTile);
 
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapResouresInfoWindow, ELoadType.ASSETBUNDLE,mapTileData);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapResouresInfoWindow, ELoadType.Default,mapTileData);
                     break;
                 case PlayerMapFunc.XuanZe_DiTuJianZhu:
                     if (SociatySystemModel.Inst.HasSociaty())
@@ -579,7 +579,7 @@ public bool OnFuncClick(PlayerMapFunc type,TileMapData45R _dataTile,params objec
                                 PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Tip_26", lv), 0.5f, 0f, false);
                                 return false;
                             }
-                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapSociatyBuildingSelectBuildWindow, ELoadType.ASSETBUNDLE, mapView, _dataTile);
+                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapSociatyBuildingSelectBuildWindow, ELoadType.Default, mapView, _dataTile);
                         }                    
                     }
                     break;

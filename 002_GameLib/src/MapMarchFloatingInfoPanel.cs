@@ -65,7 +65,7 @@ namespace GameLib
                 // 查看对方
                 _btnLook.onClick.AddListener(() =>
                 {
-                    CommonModel.Inst.SendFindUserDataAndShowView(userData, isDirect: false, autoClosePanel: true);
+                    CommonModel.Inst.SendFindUserDataAndShowView(userData);
                 });
 
                 // 行军军队的主人的军团(不显示军团ID)

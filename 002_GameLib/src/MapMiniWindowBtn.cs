@@ -9,6 +9,7 @@ using HonorCore.Net;
 using HonorFore.GUI.AorUI;
 using HonorCore.Event;
 using HonorCore.Enent;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -59,7 +60,7 @@ namespace GameLib
 
         void WorldBtnHandle()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapWorldWindow, ELoadType.UnTemp);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapWorldWindow, ELoadType.Default);
         }
 
         void SetBtnState()

@@ -12,6 +12,8 @@ using HonorCore;
 using HonorCore.Time;
 using System;
 using HonorFore.GUI.AorUI;
+using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -379,7 +381,7 @@ namespace GameLib
 					call.Invoke((TextAsset)obj);
 					loader.Dispose ();
 				},
-				ELoadType.LoadRes);
+				ELoadType.Default);
 		}
 		#endregion
 
@@ -1015,7 +1017,7 @@ namespace GameLib
 							// A patrol march-back line asks the city to take the army back instead
 							// of reporting a plain arrival.
 							if (armyData.IsPatrolMarchBackLine ()) {
-								GameNetBase.getNet<MapNet> ().ArmyCityGoBack (armyData.originalEndPosInt + "");
+								GameNetBase.getNet<MapNet> ().ArmyCityGoBack (armyData.originalEndPosInt + "", null);
 							} else {
 								GameNetBase.getNet<MapNet> ().ArmyArrive (armyData.originalEndPosInt + "", armyData.IsMineArmy, null);
 							}

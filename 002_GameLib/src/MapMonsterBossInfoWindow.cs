@@ -10,6 +10,8 @@ namespace GameLib
     using System.Collections.Generic;
     using UnityEngine;
     using UnityEngine.UI;
+using HonorFore.App;
+using HonorFore.Asset;
 
     /// <summary>
     /// 军团BOSS活动的住处界面
@@ -141,7 +143,7 @@ namespace GameLib
             jumpBtn.onClick = new Button.ButtonClickedEvent();
             jumpBtn.onClick.AddListener(() =>
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ActivityWindow, ELoadType.eSync, "active_corps_boss");//打开 军团远征活动界面
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ActivityWindow, ELoadType.Sync, "active_corps_boss");//打开 军团远征活动界面
             });
         }
 
@@ -207,7 +209,7 @@ namespace GameLib
             allAwardBtn.onClick = new Button.ButtonClickedEvent();
             allAwardBtn.onClick.AddListener(() =>
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapMonsterBossRankAwardWindow,ELoadType.eSync,showData.Config);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapMonsterBossRankAwardWindow,ELoadType.Sync,showData.Config);
             });
 
             // The list is given at least loopcount - 2 rows to fill the view; rows past the data

@@ -6,6 +6,7 @@ namespace GameLib
     using System.Collections.Generic;
     using UnityEngine;
     using UnityEngine.UI;
+using HonorFore.App;
 
     /// <summary>
     /// 军团BOSS活动的排名奖励界面

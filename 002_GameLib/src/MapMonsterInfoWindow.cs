@@ -8,6 +8,7 @@ using UnityEngine.Events;
 using HonorCore;
 using HonorCore.Misc;
 using HonorCore.Time;
+using HonorFore.App;
 
 namespace GameLib
 {

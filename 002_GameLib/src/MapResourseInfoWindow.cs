@@ -6,6 +6,8 @@ namespace GameLib
 	using System.Text;
 	using UnityEngine;
 	using UnityEngine.UI;
+using HonorFore.App;
+using HonorFore.Asset;
 
 	public class MapResourseInfoWindow : AorWindowBase
 	{
@@ -102,7 +104,7 @@ namespace GameLib
 
             var onShowTipData = new CommonPopTipData(title, descDatas);
 
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonPopTipWindow, ELoadType.eSync, onShowTipData, mTipBtn.transform.position);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonPopTipWindow, ELoadType.Sync, onShowTipData, mTipBtn.transform.position);
         }
 
         void RefreshPanel()

@@ -9,6 +9,7 @@ namespace GameLib
 {
     using HonorCore.Net;
     using HonorFore.App;
+using HonorFore.Asset;
 
     class MapRightTopUIPanel : MonoSwitch
     {
@@ -36,7 +37,7 @@ namespace GameLib
              {
                  // Centred on the current tile. Initialization must have set mapView before any
                  // click.
-                 ShowWindowManager.Instance.OpenUI(Def.eWindowType.DetailMiniMapWindow, ELoadType.UnTemp, new Vector2(mapView.logicIndexU, mapView.logicIndexV));
+                 ShowWindowManager.Instance.OpenUI(Def.eWindowType.DetailMiniMapWindow, ELoadType.Default, new Vector2(mapView.logicIndexU, mapView.logicIndexV));
             });
 
         }

@@ -10,6 +10,8 @@ using HonorCore.Misc;
 using HonorCore.Language;
 using Erl = HonorCore.Net;
 using HonorCore.Net;
+using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -58,7 +60,7 @@ namespace GameLib
 		void SureClick(MapBuildingConfig config)
 		{
 			// Opens the build view for the chosen config first, then closes this window.
-			ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapBuildAndMoveView,HonorFore.GUI.System.ELoadType.Async, mapview, Lang.get("BuildingUpgrade_Build")
+			ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapBuildAndMoveView,ELoadType.Async, mapview, Lang.get("BuildingUpgrade_Build")
 				, new CallBack<object[]>(MapBuildingModel.Instance.BuildMapBuilding), config, null);
 			CloseClick();
 

@@ -8,6 +8,7 @@ using HonorCore.Misc;
 using HonorCore.Net;
 using UnityEngine;
 using HonorCore;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -782,7 +783,7 @@ namespace GameLib
                         {
                             menuManage.CheckMineProtect(() => type == PlayerMapFunc.JingGong_DiTuJianZhu && PlayerModel.Inst.CheckIsProtectedState(), () =>
                             {
-                                NetManager.getNet<MapNet>().ArmyToMapBuilding(formationIndex, this.GetPosInt.ToString(), type == PlayerMapFunc.JingGong_DiTuJianZhu, (msg) =>
+                                GameNetBase.getNet<MapNet>().ArmyToMapBuilding(formationIndex, this.GetPosInt.ToString(), type == PlayerMapFunc.JingGong_DiTuJianZhu, (msg) =>
                                 {
                                     Main.Inst.GlobalEvent.DispatchEvent(eNameUI.CloseSelectFormation);
                                     if (type == PlayerMapFunc.JingGong_DiTuJianZhu)
@@ -802,7 +803,7 @@ namespace GameLib
                     {
                         CallBack<object[]> _cb2 = (args2) =>
                           {
-                              ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.AsyncOpenWin,
+                              ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Async,
                                 FormationShowViewType.SelectFormationWindow,
                                 OpenSelectFormationType.GoToBattle, _cb, this,mapView);
                           };
@@ -810,7 +811,7 @@ namespace GameLib
                     }
                     else
                     {
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.AsyncOpenWin,
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Async,
                              FormationShowViewType.SelectFormationWindow,
                              OpenSelectFormationType.GoToBattle, _cb, this,mapView);
                     }
@@ -826,7 +827,7 @@ namespace GameLib
                     }
                     else
                     {
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapBuildingUpgradeView, ELoadType.AsyncOpenWin, this);
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapBuildingUpgradeView, ELoadType.Async, this);
                     }
                     break;
                 case PlayerMapFunc.CuiHui_DiTuJianZhu:

@@ -7,6 +7,7 @@ using HonorCore.Net.Erl;
 using HonorCore.Time;
 using HonorFore.Res;
 using UnityEngine;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -117,11 +118,11 @@ namespace GameLib
                         // server request.
                         if (this.MonsterType == MapMonsterType.GongHuiShengJie || this.MonsterType == MapMonsterType.MoJingBoss)
                         {
-                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapMonsterInfoWindow, ELoadType.Group_Remote, this);
+                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapMonsterInfoWindow, ELoadType.Default, this);
                         }
                         else if (this.MonsterType == MapMonsterType.DarkSoulArmyBoss)
                         {
-                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyActivityDescriptionWindow, ELoadType.Group_Remote
+                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyActivityDescriptionWindow, ELoadType.Default
                                 , new object[] { ActivityModel.Inst.GetActivityByScriptName("active_darkSoulAttack"), false });
                         }
                         else
@@ -136,7 +137,7 @@ namespace GameLib
                                     {
                                         return;
                                     }
-                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapMonsterBossInfoWindow, ELoadType.Group_Remote, this, _erlArr);
+                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapMonsterBossInfoWindow, ELoadType.Default, this, _erlArr);
                                 });
                         }
 
@@ -154,7 +155,7 @@ namespace GameLib
                         }
 
                         MapFuncMenuManage.Inst.HideFuncMenu(true, true);
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Group_Remote,
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default,
                             FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle,
                         (CallBack<int>)((int formationIndex) =>
                         {
@@ -222,7 +223,7 @@ namespace GameLib
                                 TeamCreatWindow.OpenWindow(
                                     info,
                                     erlarr
-                                    , (CallBack<CallBack<ErlArray>> Call) =>
+                                    , (CallBack<ErlArray> Call) =>
                                      {
                                          GameNetBase.getNet<TeamNet>().GetPointTeamInfo(
                                              TeamSample.GetTeamSample(this.GetTeamSampleConfigSid()).TeamType,

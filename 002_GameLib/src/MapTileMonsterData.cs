@@ -13,6 +13,7 @@ using HonorCore.Enent;
 using HonorCore.Resource;
 using HonorCore.UI;
 using HonorCore.Time;
+using HonorFore.Asset;
 namespace GameLib
 {
 	/// <summary>
@@ -174,7 +175,7 @@ namespace GameLib
 		{
 			switch (type) {
 			case PlayerMapFunc.ChaKan:
-				ShowWindowManager.Instance.OpenUI (Def.eWindowType.MapMonsterInfoWindow, ELoadType.WindowCache, new object[]{ this });
+				ShowWindowManager.Instance.OpenUI (Def.eWindowType.MapMonsterInfoWindow, ELoadType.Default, new object[]{ this });
 				break;
 			case PlayerMapFunc.GongJi:
 				switch (MonsterQuality) {
@@ -201,7 +202,7 @@ namespace GameLib
 				}
 
 				MapFuncMenuManage.Inst.HideFuncMenu (true, true);
-				ShowWindowManager.Instance.OpenUI (Def.eWindowType.FormationWindow, ELoadType.WindowCache, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, new CallBack<int> (formationIndex => {
+				ShowWindowManager.Instance.OpenUI (Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, new CallBack<int> (formationIndex => {
 
 					if (MapModel.Instance.DummyMap) {
 						DummyMapFightMonster(formationIndex);

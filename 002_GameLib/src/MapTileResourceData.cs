@@ -13,6 +13,7 @@ using HonorCore.Enent;
 using HonorCore.Resource;
 using HonorCore.UI;
 using HonorCore.Time;
+using HonorFore.Asset;
 
 
 namespace GameLib
@@ -314,7 +315,7 @@ namespace GameLib
 				break;
 			case PlayerMapFunc.ChaKan:
 				Action ShowResInfo = () => {
-					ShowWindowManager.Instance.OpenUI (Def.eWindowType.MapResouresInfoWindow, ELoadType.WindowCache, new object[]{ this });
+					ShowWindowManager.Instance.OpenUI (Def.eWindowType.MapResouresInfoWindow, ELoadType.Default, new object[]{ this });
 				};
 				if (armyData != null) {
 					// Owner info and collect additions come only from GetMapResInfo. If either is
@@ -411,18 +412,18 @@ namespace GameLib
 							if (SociatyAllyModel.Instance.IsMember(OwnerInfo.uid))
 							{
 								PopViewManager.Instance.ShowConfirmView(Lang.get("Map_Army_Tip26"), Lang.get("Common_Title"), "", (args2) => {
-									ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.WindowCache, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, _callback, this, mapView, type);
+									ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, _callback, this, mapView, type);
 								});
 							}
 							else
 							{
-								ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.WindowCache, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, _callback, this, mapView, type);
+								ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, _callback, this, mapView, type);
 							}
 						});
 						break;
 					}
 				}
-				ShowWindowManager.Instance.OpenUI (Def.eWindowType.FormationWindow, ELoadType.WindowCache, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, _callback, this, mapView, type);
+				ShowWindowManager.Instance.OpenUI (Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, _callback, this, mapView, type);
 				break;
 			}
 

@@ -5,6 +5,7 @@ using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Time;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -158,7 +159,7 @@ namespace GameLib
                              ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_MainPage.ToString());
                          }),
                          null,
-                         ELoadType.LoadPickTouch);
+                         ELoadType.Default);
                     }
                     break;
                 case PlayerMapFunc.ChaKan:
@@ -212,7 +213,7 @@ namespace GameLib
                                     });
                                 });
                         };
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.LoadPickTouch, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, callBack, this, mapView);
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, callBack, this, mapView);
                         break;
                     }
                 case PlayerMapFunc.YunBing:
@@ -280,13 +281,13 @@ namespace GameLib
                             PopViewManager.Instance.ShowConfirmView(Lang.get("Map_Func_Tip17"), Lang.get("Common_Title"), "",
                             (args2) =>
                             {
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.LoadPickTouch, FormationShowViewType.SelectFormationWindow,
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow,
                                 OpenSelectFormationType.TransportSolder, callBack, this, mapView, MapFuncMenuManage.Inst.GetFuncNameWithType(type));
                             });
                         }
                         else
                         {
-                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.LoadPickTouch, FormationShowViewType.SelectFormationWindow,
+                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow,
                             OpenSelectFormationType.TransportSolder, callBack, this, mapView, MapFuncMenuManage.Inst.GetFuncNameWithType(type));
                         }
                     }
@@ -345,7 +346,7 @@ namespace GameLib
                             });
                         };
 
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapLookBridInfoWindow, ELoadType.LoadPickTouch, this, callBack);
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapLookBridInfoWindow, ELoadType.Default, this, callBack);
                         break;
                     }
                 case PlayerMapFunc.ChuZheng:
@@ -451,13 +452,13 @@ namespace GameLib
                             PopViewManager.Instance.ShowConfirmView(Lang.get("Map_Army_Tip26"), Lang.get("Common_Title"), "",
                             (args2) =>
                             {
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.LoadPickTouch, FormationShowViewType.SelectFormationWindow,
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow,
                                 OpenSelectFormationType.GoToBattle, callBack, this, mapView);
                             });
                         }
                         else
                         {
-                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.LoadPickTouch, FormationShowViewType.SelectFormationWindow,
+                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow,
                             OpenSelectFormationType.GoToBattle, callBack, this, mapView);
                         }
                     }

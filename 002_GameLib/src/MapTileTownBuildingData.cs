@@ -5,6 +5,7 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Shell;
 using HonorCore.Time;
+using HonorFore.Asset;
 namespace GameLib
 {
 	/// <summary>
@@ -299,21 +300,21 @@ namespace GameLib
 				// checks pass, which leave out cost and queue.
 				if (TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Repair, isShowErrorView: true, isMapFuncBtn: true))
 				{
-					ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapTownBuildingInfoWindow, ELoadType.Initiative, mapView, ParenTileTownData, TownBuildingType, BuildingIndex);
+					ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapTownBuildingInfoWindow, ELoadType.Default, mapView, ParenTileTownData, TownBuildingType, BuildingIndex);
 					return true;
 				}
 				break;
 			case PlayerMapFunc.Rebuild_MapBuilding:
 				if (TileMapData.IsTownBuilding(spriteId) && IsMeetConditionOperateType(MapBuildingOperateType.Rebuild, isShowErrorView: true, isMapFuncBtn: true))
 				{
-					ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapTownBuildingInfoWindow, ELoadType.Initiative, mapView, ParenTileTownData, TownBuildingType, BuildingIndex);
+					ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapTownBuildingInfoWindow, ELoadType.Default, mapView, ParenTileTownData, TownBuildingType, BuildingIndex);
 					return true;
 				}
 				break;
 			case PlayerMapFunc.Check_DiTuJianZhu:
 				// Viewing opens the window but still returns false, like a failed repair or
 				// rebuild.
-				ShowWindowManager.Instance.OpenUI(Def.eWindowType.CheckBuildingInfoWindow, ELoadType.Initiative, this);
+				ShowWindowManager.Instance.OpenUI(Def.eWindowType.CheckBuildingInfoWindow, ELoadType.Default, this);
 				break;
 			default:
 				return base.UseMapTileFunction(mapView, type, args);

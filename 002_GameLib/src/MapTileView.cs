@@ -51,7 +51,7 @@ namespace GameLib
             mDragMoveComponent = GameUtils.AddComponent<AorUIDragMoveTrigger>(go);
             // The drag is limited by ModifBounds, set below, so the camera cannot leave the map.
             mDragMoveComponent.Init(viewCamera, 50.0f, 1.0f, false, CameraZDistance,
-                AorUIDragMoveTrigger.MoveType.DragPlane, AorUIDragMoveTrigger.MoveCoordType.WorldCoord, Vector3.one,
+                AorUIDragMoveTrigger.MoveType.DragPlane, AorUIDragMoveTrigger.MoveCoordType.World, Vector3.one,
                 viewCameraPos);
             mDragMoveComponent.SetMoveTween(5.0f, 4, go.transform, () =>
             {

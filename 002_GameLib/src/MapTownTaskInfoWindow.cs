@@ -3,6 +3,7 @@ using HonorCore.AorModelSystem.Task;
 using HonorFore.GUI.AorUI.layout;
 using Main = GameLib.Main;
 using UnityAction = UnityEngine.Events.UnityAction;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -3,6 +3,7 @@ using System;
 using UnityEngine.UI;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -12,6 +12,8 @@ namespace GameLib
 	using HonorCore.Net;
 	using HonorCore.Net.Erl;
 	using HonorFore.GUI.AorUI.layout;
+using HonorFore.App;
+using HonorFore.Asset;
 
 
 	public class MapTownTaskWindow : AorWindowBase
@@ -159,7 +161,7 @@ namespace GameLib
 			if (!tileData.mPatrolData.CanCheck())
 				return;
 			//皇城派遣跳转协防
-			ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.LEVEL_WINDOW, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, new CallBack<int>((formationIndex) => {
+			ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.GoToBattle, new CallBack<int>((formationIndex) => {
 				FormationData selectData = FormationManager.Instance.FormationDic[formationIndex];
 				MapFuncMenuManage.Inst.ForamtionStateCheck(selectData, PlayerMapFunc.Patrol, new CallBack(() =>
 				{
@@ -271,7 +273,7 @@ namespace GameLib
 
 				List<string> oneDescList = new List<string>();
 				oneDescList.Add(desc);
-				ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapTownTaskInfoWindow, ELoadType.LEVEL_WINDOW, oneDescList);
+				ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapTownTaskInfoWindow, ELoadType.Default, oneDescList);
 			});
 		}
 		

@@ -6,6 +6,7 @@ using HonorCore.Misc;
 using UnityEngine.UI;
 using HonorCore.Time;
 using UnityEngine;
+using HonorFore.App;
 
 namespace GameLib
 {

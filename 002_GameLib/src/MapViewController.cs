@@ -580,8 +580,8 @@ namespace GameLib
             Main.Inst.GlobalEvent.AddEvent(eNameUI.LocationMineMapArmy, _LocationMapArmy);
             Main.Inst.GlobalEvent.AddEvent(eNameUI.MarkTaskMonster, ShowTaskMonster);
             Main.Inst.GlobalEvent.AddEvent(eName.MapFightResult, _ShowMapFightEffect);
-            Main.Inst.GlobalEvent.AddEvent(GameEvent.UIOpened, OnUIOpened);
-            Main.Inst.GlobalEvent.AddEvent(GameEvent.UIClosed, OnUIClosed);
+            Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
+            Main.Inst.GlobalEvent.AddEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
             Main.Inst.GlobalEvent.AddEvent(TaskChangeEvent.RefreshView, OnTaskChange);
             Main.Inst.GlobalEvent.AddEvent(eName.SociatyMemberUpdate, _RefreshMapThingsShowWithSiciaty);
             Main.Inst.GlobalEvent.AddEvent(eName.SociatyJoinSuccessfully, _RefreshMapThingsShowWithSiciaty);
@@ -1255,7 +1255,7 @@ namespace GameLib
                 }
                 FloatingItemHandler _floatingItem = AppMain.Instance.GetManager<AorUIManager>()
                            .AddFloatingUiItemToUIBackLayer(scaleRoot, _floatingRect, mapView.viewCamera,
-                           new Vector2(0, 0), Vector3.zero, ScaleType.Linear, 10f, ScaleModeType.ControlScaleMode);
+                           new Vector2(0, 0), Vector3.zero, ScaleType.UniformScale, 10f, ScaleModeType.OnlyScale);
                 // This value sets the label's default scale.
                 _floatingItem.ItemScaleDef = 3.74f;
                 int posInt = MapUtils.UVToInt(u, v);
@@ -1264,7 +1264,7 @@ namespace GameLib
                 _floatingUI.Add(posInt, _floatingItem);
                 if (_cloudAndBirdRoot != null)
                     _cloudAndBirdRoot.SetAsLastSibling();
-            }, ELoadType.None, true, Main.Inst.GetManager<AorUIManager>().UIBackLayer);
+            }, ELoadType.Default, true, Main.Inst.GetManager<AorUIManager>().UIBackLayer);
         }
 
         /// <summary>
@@ -1999,8 +1999,8 @@ namespace GameLib
             Main.Inst.GlobalEvent.RemoveEvent(eName.CityExlie, OnCityExlie);
             Main.Inst.GlobalEvent.RemoveEvent(eName.OnCityLvUp, _OnCityLvUp);
             Main.Inst.GlobalEvent.RemoveEvent(eNameUI.RefreshMapFloatingInfo, RefreshAllFloatingUI);
-            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.UIOpened, OnUIOpened);
-            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.UIClosed, OnUIClosed);
+            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
+            Main.Inst.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIClosed, OnUIClosed);
             ConnectManager.Instance().gameEvent.RemoveEvent(eNetEvent.Reconnect, _OnReconnect);
             Main.Inst.GlobalEvent.RemoveEvent(eNameUI.CityWarningViewEffect, _OnCityWarningViewEffect);
             Main.Inst.GlobalEvent.RemoveEvent(eName.OnDayAndNightChange, _OnDayAndNightChange);

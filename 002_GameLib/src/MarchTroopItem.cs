@@ -446,7 +446,7 @@ namespace GameLib
                     // The dust faces opposite the march direction, hence the extra 180 degrees.
                     effect.transform.localRotation = Quaternion.Euler(new Vector3(0f, 0f, -direction.Angle+180));
                 }
-            }, ELoadType.RESOURCES, true, mEffectTran3);
+            }, ELoadType.Default, true, mEffectTran3);
 
             // An empty list means this is the first build. Indices with no material, beyond 12,
             // get no soldier, so the list can be shorter than the slot count.
@@ -691,7 +691,7 @@ namespace GameLib
 
                         effect.transform.localPosition = Vector3.zero;
                     }
-                }, ELoadType.RESOURCES, true, mEffectTran);
+                }, ELoadType.Default, true, mEffectTran);
             };
 
             var attackJinzhanEffectPath = GetAttackJinzhanAnimationEffectPath(_linedata);
@@ -709,7 +709,7 @@ namespace GameLib
 
                         effect.transform.localPosition = Vector3.zero;
                     }
-                }, ELoadType.RESOURCES, true, mEffectTran2);
+                }, ELoadType.Default, true, mEffectTran2);
             };
             for (int i = 0; i < m_SoldierPlayList.Count; i++)
             {
@@ -825,7 +825,7 @@ namespace GameLib
 
                         effect.transform.localPosition = Vector3.zero;
                     }
-                }, ELoadType.RESOURCES, true, mEffectTran);
+                }, ELoadType.Default, true, mEffectTran);
                 var attackJinzhanPath = GetAttackJinzhanAnimationEffectPath(_linedata);
                 ResourceTool.CreatObj(attackJinzhanPath, effect =>
                 {
@@ -839,7 +839,7 @@ namespace GameLib
 
                         effect.transform.localPosition = Vector3.zero;
                     }
-                }, ELoadType.RESOURCES, true, mEffectTran2);
+                }, ELoadType.Default, true, mEffectTran2);
                 if (_MapArmyData.endPosype == MapInfoType.mapcity)
                 {
                     //播放着火特效
@@ -1072,7 +1072,7 @@ namespace GameLib
                         CurArmyMusicSource = audioSource;
 
                     audioSource.Play();
-                }, ELoadType.RESOURCES);
+                }, ELoadType.Default);
             }
         }
 

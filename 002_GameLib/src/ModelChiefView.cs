@@ -167,7 +167,7 @@ namespace GameLib
                     obj.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
                     // The hide waits at least 1.8 seconds after the death effect loads.
                     TimerManager.AddTimer(System.Math.Max(1.8f, time), Hide, true);
-                }, ELoadType.Instance);
+                }, ELoadType.Default);
             }
         }
 
@@ -218,7 +218,7 @@ namespace GameLib
 
                     CreatObjFinish(obj, effectRoot, callBack);
                     
-                }, ELoadType.Instance);
+                }, ELoadType.Default);
             }
             else
             {
@@ -232,7 +232,7 @@ namespace GameLib
 
                     CreatObjFinish(obj, effectRoot, callBack);
 
-                }, ELoadType.Instance);
+                }, ELoadType.Default);
             }
 
             return effectRoot;

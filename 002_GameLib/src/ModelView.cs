@@ -15,6 +15,7 @@ using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.GUI.Component.RenderTextureUI;
 using HonorFore.Graphics.PlaneShadowProjector;
+using HonorFore.Asset;
 namespace GameLib
 {
 	/// <summary>

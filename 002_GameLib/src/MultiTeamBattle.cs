@@ -7,6 +7,7 @@ using HonorFore.App;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -596,8 +597,8 @@ namespace GameLib
             {
                 ShowWindowManager.Instance.HideWindow(Def.eWindowType.ChatWindow);//关聊天界面
                 ShowWindowManager.Instance.HideWindow(Def.eWindowType.BattleReportWindow);
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage, ELoadType.Cutscene, new object[0]);
-            }, ELoadType.Cutscene, new object[]
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage, ELoadType.Default, new object[0]);
+            }, ELoadType.Default, new object[]
 			{
 				0,
 				eSceneType.BattleReport
