@@ -20,6 +20,16 @@ public class MapBuildingModel : ModelBase
 	{
 	    BugMaterialNoMeet,
 	    ShutDown,
+	    None,
+	    ResourceEnough,
+	    BuildingLvRelativeTownLv,
+	    QueueSpaceEnough,
+	    TownIsPeace,
+	    IsCityOwnerOrSocialOwner,
+	    IsOurSociatyTown,
+	    IsNeedRepair,
+	    IsNeedRebuild,
+	    IsCanProduct,
 	}
 	public static MapBuildingModel Instance
 	{

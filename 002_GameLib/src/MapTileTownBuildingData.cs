@@ -6,6 +6,7 @@ using HonorCore.Net.Erl;
 using HonorCore.Shell;
 using HonorCore.Time;
 using HonorFore.Asset;
+using ConditionState = GameLib.MapBuildingModel.ConditionState;
 namespace GameLib
 {
 	/// <summary>

@@ -10,6 +10,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using ConditionState = GameLib.MapBuildingModel.ConditionState;
 
 namespace GameLib
 {
