@@ -64,7 +64,7 @@ namespace GameLib
                 {
                     // Passes UserData and the shield flag as entries 0 and 1, so the card keeps
                     // its defaults for invite, contact and report.
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.OtherUserInfoView,ELoadType.eAsyncLoad,data,m_kArg != null && m_kArg.bShowShieldBtn);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.OtherUserInfoView,ELoadType.Async,data,m_kArg != null && m_kArg.bShowShieldBtn);
                 }
                 else if (m_kOp == SearchUserOp.CallBackUserData)
                 {

@@ -71,7 +71,7 @@ namespace GameLib
             Def.eWindowType windownType = GetOpenPanelName(shopType);
             
             // index is passed as the window's open argument.
-            ShowWindowManager.Instance.OpenUI(windownType, ELoadType.WINDOW,index);
+            ShowWindowManager.Instance.OpenUI(windownType, ELoadType.Default,index);
         }
         #endregion
     }

@@ -227,7 +227,7 @@ namespace GameLib
                     mDelayDestroy.delayTime = 5f;
                     obj.transform.SetParent(_modelPatent);
                     obj.transform.localPosition = Vector3.zero;
-                }, ELoadType.async);
+                }, ELoadType.Async);
         }
 
         /// <summary>
@@ -587,10 +587,10 @@ namespace GameLib
                     // The floating UI item tracks the model on screen, 20 units above it.
                     mFloatItem = _UIManager.AddFloatingUiItemToUIBackLayerB(
                         obj.transform, _rect, parentView.SceneCamera,
-                        new Vector2(0, 20), Vector2.zero, ScaleType.ScaleToParent, 35,ScaleModeType.DontScaling);
+                        new Vector2(0, 20), Vector2.zero, ScaleType.UniformScale, 35,ScaleModeType.DontScaling);
                     SetModelActive(true);
                     _infoRoot.gameObject.SetActive(true);
-                }, mShowFormationType == FormationSelectType.Hero ? ELoadType.async : ELoadType.sync, true, _modelPatent);
+                }, mShowFormationType == FormationSelectType.Hero ? ELoadType.Async : ELoadType.Sync, true, _modelPatent);
             };
             if(_isDelay)
             {
@@ -839,12 +839,12 @@ namespace GameLib
             }
             if(mRoleData != null)
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonHeroPreView, ELoadType.async, mRoleData);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonHeroPreView, ELoadType.Async, mRoleData);
             }
             else if(mDragonSid != 0)
             {
                 MagicDragonData mData = MagicDragonModel.Instance.GetMagicDragonData(mDragonSid);
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonInfoShowWindow, ELoadType.async, mData);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonInfoShowWindow, ELoadType.Async, mData);
             }
             showHeroIcon = false;
             inHeroRect = false;

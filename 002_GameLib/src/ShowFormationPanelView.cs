@@ -380,7 +380,7 @@ namespace GameLib
                     obj.AddComponent<ES_DelayDestroy>().delayTime = 5;
                     obj.transform.SetParent(isLeft ? mDragonLeftEffectRoot : mDragonRightEffectRoot);
                     obj.transform.localPosition = Vector3.zero;
-                }, ELoadType.Effect);
+                }, ELoadType.Default);
             }
             else
             {
@@ -476,7 +476,7 @@ namespace GameLib
             {
                 AorLoadObj("Animator/Formation/buzhen", (con => {
                     mSceneAnimator.runtimeAnimatorController = con as RuntimeAnimatorController;
-                }), ELoadType.ModelPrefabs);
+                }), ELoadType.Default);
             }
 
             // The controller load above may finish after this method starts. Play calls that run
@@ -613,7 +613,7 @@ namespace GameLib
                     {
                         item.InitItemHero(m_FormationData, index, this, mFormationType, true);
                     }
-				}, ELoadType.ModelPrefabs, true, mModelUIRoot);
+				}, ELoadType.Default, true, mModelUIRoot);
             }
 			ResourceTool.CreatObj("TSUprefabs/FormationView/ShowFormationHeroItem", (obj) => {
 				GameObject resObj = obj;
@@ -629,7 +629,7 @@ namespace GameLib
                 {
                     item.InitMagicDragon(m_FormationData.mMagicDragonID, m_FormationData, this, mFormationType);
                 }
-			}, ELoadType.ModelPrefabs, true, mModelUIRoot);
+			}, ELoadType.Default, true, mModelUIRoot);
             InitEvent();
 			// Sorts the children of root by their numeric names. Callbacks that finish after this
 			// call are appended with SetAsLastSibling and are not sorted by it.

@@ -427,7 +427,7 @@ namespace GameLib
 
             if (type == Def.eWindowType.MapViewPage)
             {
-                FunctionGuide.Instance.JumpFunction(null, SceneType.MainGame, false, ELoadType.AssetBundle);
+                FunctionGuide.Instance.JumpFunction(null, SceneType.MainGame, false, ELoadType.Default);
                 return;
             }
             
@@ -584,7 +584,7 @@ namespace GameLib
 		/// <param name="callBack"></param>
 		/// <param name="loadType"></param>
 		/// <param name="args"></param>
-		public void OpenUI(string parentComponent,bool setRoot = false,CallBack callBack = null, ELoadType loadType = ELoadType.AssetBundle, params object[] args)
+		public void OpenUI(string parentComponent,bool setRoot = false,CallBack callBack = null, ELoadType loadType = ELoadType.Default, params object[] args)
         {
             isInOpenWindow = true;
             //获取相关打开窗口的资源配置
@@ -766,7 +766,7 @@ namespace GameLib
         }
 
         //根据特定窗口类型跳转至别的窗口
-        public void GotoUI(Def.eWindowType type, bool setRoot = false, CallBack back = null, ELoadType loadType = ELoadType.AssetBundle, params object[] args)
+        public void GotoUI(Def.eWindowType type, bool setRoot = false, CallBack back = null, ELoadType loadType = ELoadType.Default, params object[] args)
         {
             isInOpenWindow = true;
             WindowInfo info;

@@ -94,7 +94,7 @@ namespace GameLib
                                         // enabled.
                                         if (Main.Inst.IsOpenRecharge(true))
                                         {
-                                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.VIPView, ELoadType.WINDOW,
+                                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.VIPView, ELoadType.Default,
                                             VipViewTag.Recharge);
                                         }
                                     });

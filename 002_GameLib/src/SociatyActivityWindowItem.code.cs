@@ -72,7 +72,7 @@ namespace GameLib
 				Btn_HelpInfo.onClick.RemoveAllListeners();
 				Btn_HelpInfo.onClick.AddListener(delegate ()
 				{
-					ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyActivityDescriptionWindow, ELoadType.CREATE_NEW, activityData, true);
+					ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyActivityDescriptionWindow, ELoadType.Default, activityData, true);
 				});
 
 				text_name = _transform.Find("name").GetComponent<AorText>();
@@ -104,7 +104,7 @@ namespace GameLib
 								PopViewManager.Instance.ShowFloatView(Lang.get("Sociaty_Condition_5", activityData.SociatyLvLimit), 0.5f, 0f, false);
 								return;
 							}
-							ShowWindowManager.Instance.OpenUI(Def.eWindowType.DarkSoulAttackWindow, ELoadType.CREATE_NEW);
+							ShowWindowManager.Instance.OpenUI(Def.eWindowType.DarkSoulAttackWindow, ELoadType.Default);
 						});
 						RefreshDarkSoulItemData(new object[] { darkSoulData.State });
 						// The listener is removed in SociatyActivityWindow.OnDestroy through this

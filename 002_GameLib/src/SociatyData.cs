@@ -1382,8 +1382,8 @@ namespace GameLib
 		/// <param name="country"></param>
 		public static void SetCountry(Transform iconRoot, int country)
 		{
-			PrisatroImage icon = iconRoot.Find("icon").GetComponent<PrisatroImage>();
-			PrisatroText Text = iconRoot.Find("Text").GetComponent<PrisatroText>();
+			AorImage icon = iconRoot.Find("icon").GetComponent<AorImage>();
+			AorText Text = iconRoot.Find("Text").GetComponent<AorText>();
 			CountryConfig conf = GetCountryData(country);
             CountryModel.Inst.LoadCountry(icon, country);
 			Text.text = conf.name;
@@ -1420,10 +1420,10 @@ namespace GameLib
 
 			if (is2d)
 			{
-				PrisatroRawImage di = UIUtils.GetChild<PrisatroRawImage>(iconRoot, "di", true);//杆子
-				PrisatroRawImage bg = UIUtils.GetChild<PrisatroRawImage>(iconRoot, "bianwen", true);//背景
-				PrisatroRawImage logo = UIUtils.GetChild<PrisatroRawImage>(iconRoot, "shouwen", true);//图标
-				PrisatroRawImage frame = UIUtils.GetChild<PrisatroRawImage>(iconRoot, "frame", true);//外边框
+				AorRawImage di = UIUtils.GetChild<AorRawImage>(iconRoot, "di", true);//杆子
+				AorRawImage bg = UIUtils.GetChild<AorRawImage>(iconRoot, "bianwen", true);//背景
+				AorRawImage logo = UIUtils.GetChild<AorRawImage>(iconRoot, "shouwen", true);//图标
+				AorRawImage frame = UIUtils.GetChild<AorRawImage>(iconRoot, "frame", true);//外边框
 
 				
 				#region 设置默认值
@@ -1511,7 +1511,7 @@ namespace GameLib
 						callback.Invoke();
 					}
 								
-				}, ELoadType.Normal, true, null);
+				}, ELoadType.Default, true, null);
 			}
 			else
 			{

@@ -104,7 +104,7 @@ namespace GameLib
                 CountryModel.Inst.LoadCountry(mCountry, SociatySystemModel.Inst.MySociatyData.Country);
             });
             UIUtils.JustAddOneButtonEvent(editCountryBtn, () => {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditCountryWindow, ELoadType.eLT_BlurHigh, _call);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditCountryWindow, ELoadType.Default, _call);
             });
 
             editFlagBtn = transform.Find("root/EditPanel/editIcon/Btn").GetComponent<AorButton>();
@@ -115,7 +115,7 @@ namespace GameLib
             });
             SociatyData.SetFlag(iconRoot, SociatySystemModel.Inst.MySociatyData.IconInfoData, true, true);
             UIUtils.JustAddOneButtonEvent(editFlagBtn, () => {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditFlagWindow, ELoadType.eLT_BlurHigh, _call2);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditFlagWindow, ELoadType.Default, _call2);
             });
 
             this.mPlaceholderSX.text = SociatySystemModel.Inst.MySociatyData.NameSX;

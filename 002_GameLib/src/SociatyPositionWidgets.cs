@@ -65,7 +65,7 @@ namespace GameLib
             UIUtils.JustAddOneButtonEvent(mMaskSetBtn,
                 () =>
                 {
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditorWindow, ELoadType.EFullLoad, 1);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditorWindow, ELoadType.Default, 1);
                 });
         }
 

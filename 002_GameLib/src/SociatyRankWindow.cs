@@ -151,7 +151,7 @@ namespace GameLib
                                 SociatyData _SociatyData = new SociatyData(true);
                                 _SociatyData.ParseOtherData(erlArray);
                                 ShowWindowManager.Instance.OpenUI(Def.eWindowType.ArmyGroupInfoWindow,
-                                    ELoadType.eLoadType_Common, _SociatyData);
+                                    ELoadType.Default, _SociatyData);
                             }));
                 }
                 else
@@ -159,7 +159,7 @@ namespace GameLib
                     CommonModel.Inst.SendFindUserData(data.UID, new CallBack<UserData>((UserData serData) =>
                     {
                         ShowWindowManager.Instance.OpenUI(Def.eWindowType.OtherUserInfoView,
-                            ELoadType.eLoadType_Common, serData);
+                            ELoadType.Default, serData);
                     }));
                 }
             });

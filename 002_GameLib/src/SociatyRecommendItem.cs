@@ -130,7 +130,7 @@ namespace GameLib
                             SociatyData _SociatyData = new SociatyData(true);
                             _SociatyData.ParseOtherData(erlArray);
                             ShowWindowManager.Instance.OpenUI(Def.eWindowType.ArmyGroupInfoWindow,
-                                ELoadType.eLoadType_Common, _SociatyData);
+                                ELoadType.Default, _SociatyData);
                         }));
             });
         }

@@ -194,7 +194,7 @@ namespace GameLib
                     mSociatyFindView = go.GetComponent<SociatyFindView>();
                     mSociatyFindView.InitData(this);
                 }
-            }, ELoadType.Common);
+            }, ELoadType.Default);
         }
 
 

@@ -403,7 +403,7 @@ namespace GameLib
                     btn_WriteMail.onClick.RemoveAllListeners();
                     btn_WriteMail.onClick.AddListener(() =>
                     {
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.WriteMailWindow, ELoadType.AssetBundle, 1);
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.WriteMailWindow, ELoadType.Default, 1);
                     });
 
                 }
@@ -421,7 +421,7 @@ namespace GameLib
                 // adds another open handler to this button.
                 sociatyActivtyBtn.onClick.AddListener(() =>
                 {
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyActivityWindow,  ELoadType.AssetBundle);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyActivityWindow,  ELoadType.Default);
                 });
 
                 RedPointPref sociatyActivityRedPointPref =  sociatyActivtyBtn.transform.Find("RedPointPref").GetComponent<RedPointPref>();
@@ -490,7 +490,7 @@ namespace GameLib
                 AorButton btn_SociatySupport = _btnSociatySupportRoot.GetComponent<AorButton>();
                 UIUtils.JustAddOneButtonEvent(btn_SociatySupport, () =>
                 {
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatySupportWindow, ELoadType.AssetBundle);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatySupportWindow, ELoadType.Default);
                 });
             }
 
@@ -502,7 +502,7 @@ namespace GameLib
                 UIUtils.JustAddOneButtonEvent(btn_Contribution, () =>
                 {
                     GameNetBase.getNet<SociatySystemNet>().GetSocDonatePersonalTimes(result => {
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyContributeWindow, ELoadType.AssetBundle, SociatySystemModel.Inst.MySociatyData);
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyContributeWindow, ELoadType.Default, SociatySystemModel.Inst.MySociatyData);
                     });
 
                 });
@@ -519,7 +519,7 @@ namespace GameLib
                 {
                     UIUtils.JustAddOneButtonEvent(btn_GetAward, () =>
                     {
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyContributeAwardWindow, ELoadType.AssetBundle);
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyContributeAwardWindow, ELoadType.Default);
                     });
                 }
                 else
@@ -556,7 +556,7 @@ namespace GameLib
             AorButton btnShop = panel.Find("Btns/BtnShop").GetComponent<AorButton>();
             UIUtils.JustAddOneButtonEvent(btnShop, () =>
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyShopWindow, ELoadType.AssetBundle);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyShopWindow, ELoadType.Default);
             });
 
 
@@ -565,14 +565,14 @@ namespace GameLib
             AorButton btnRank = panel.Find("Btns/BtnRank").GetComponent<AorButton>();
             UIUtils.JustAddOneButtonEvent(btnRank, () =>
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyRankWindow, ELoadType.AssetBundle, parent_panel);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyRankWindow, ELoadType.Default, parent_panel);
             });
 
             //日志
             AorButton btnLog = panel.Find("Btns/BtnLog").GetComponent<AorButton>();
             UIUtils.JustAddOneButtonEvent(btnLog, () =>
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyLogWindow, ELoadType.AssetBundle, parent_panel);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyLogWindow, ELoadType.Default, parent_panel);
             });
 
             //军团标识
@@ -626,7 +626,7 @@ namespace GameLib
                 {
                     list.Add(sysHelpConfigList[i].info);
                 }
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyInfoHelpWindow, ELoadType.AssetBundle, list);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyInfoHelpWindow, ELoadType.Default, list);
             });
             //编辑
             AorButton bn_Edit = panel.Find("infoRoot/Btn_Edit").GetComponent<AorButton>();
@@ -639,7 +639,7 @@ namespace GameLib
                 {
                     RefreshView();
                 });
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditWindow, ELoadType.AssetBundle, _CallBack);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditWindow, ELoadType.Default, _CallBack);
 
             });
 
@@ -819,7 +819,7 @@ namespace GameLib
             {
                 m_kRedPoint_1.InitSociatyAllyManage();
             }
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyAlly, ELoadType.AssetBundle);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyAlly, ELoadType.Default);
         }
 
         private void OnSocNameChange(params object[] args)
@@ -1017,7 +1017,7 @@ namespace GameLib
             //招募设置
             UIUtils.JustAddOneButtonEvent(recuritingSet, () =>
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyRecruitWindow, ELoadType.AssetBundle);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyRecruitWindow, ELoadType.Default);
             });
 
             Transform rootPosition = position.transform.Find("position").GetChild(0);
@@ -1071,7 +1071,7 @@ namespace GameLib
 
             UIUtils.JustAddOneButtonEvent(infoBtn, () =>
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditorWindow, ELoadType.AssetBundle, 0);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditorWindow, ELoadType.Default, 0);
             });
 
             // Opening the tab always resets to ascending order by position.
@@ -1366,7 +1366,7 @@ namespace GameLib
 
             btnFight.gameObject.SetActive(SociatySystemModel.Inst.MySociatyData.StatusCheck(SociatySystemModel.Inst.MySelf.Position, SociatyPermissionsType.SociatyFight));
             UnityAction _actionNew = ()=> {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatySendFight, ELoadType.AssetBundle);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatySendFight, ELoadType.Default);
             };
             UIUtils.JustAddOneButtonEvent(btnFight, _actionNew);
           
@@ -1400,7 +1400,7 @@ namespace GameLib
             //进阶
             UIUtils.JustAddOneButtonEvent(btnStage, () =>
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyUpStageWindow, ELoadType.AssetBundle);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyUpStageWindow, ELoadType.Default);
             });
             //详细注释
             UIUtils.JustAddOneButtonEvent(infoBtn, () =>
@@ -1409,7 +1409,7 @@ namespace GameLib
                 List<string> sociatyCityHelpTipsList = new List<string>();
                 sociatyCityHelpTipsList.Add(resultStr);
                 Vector3 pos = new Vector3(-23, 180, 0);
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyInfoHelpWindow, ELoadType.AssetBundle, sociatyCityHelpTipsList, pos);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyInfoHelpWindow, ELoadType.Default, sociatyCityHelpTipsList, pos);
             });
 
             UIUtils.JustAddOneButtonEvent(btnBuilding, () =>
@@ -1494,7 +1494,7 @@ namespace GameLib
         private void SociatyAwardEvent()
         {
             GameNetBase.getNet<SociatySystemNet>().GetCityInfo(SociatySystemModel.Inst.MySociatyData.Uid, () => {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyCityAwardWindow, ELoadType.AssetBundle);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyCityAwardWindow, ELoadType.Default);
             });
         }
 

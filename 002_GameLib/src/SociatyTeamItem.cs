@@ -167,7 +167,7 @@ namespace GameLib
         {
             // The trailing true opens the window in edit mode; CreatBtnClick passes false for
             // create mode.
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyTeamCreatWindow, ELoadType.Dependence,mCurTeamData,true);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyTeamCreatWindow, ELoadType.Default,mCurTeamData,true);
         }
 
         /// <summary>
@@ -188,7 +188,7 @@ namespace GameLib
         /// </summary>
         private void CreatBtnClick()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyTeamCreatWindow, ELoadType.Dependence, mCurTeamData,false);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyTeamCreatWindow, ELoadType.Default, mCurTeamData,false);
         }
         /// <summary>
         /// 添加队员界面

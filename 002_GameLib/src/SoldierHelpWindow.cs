@@ -79,7 +79,7 @@ namespace GameLib
                 obj.SetActive(false);
                 this.m_TitleObj = obj;
                 titleContentHandle.Finish();
-            }, ELoadType.Pool);
+            }, ELoadType.Default);
 
             AsyncCombiner.AsyncHandle minContentHandle = asyncCombiner.CreateAsyncHandle();
             AorLoadObj(MIN_CONTENT_PATH, (Object obj) =>
@@ -91,7 +91,7 @@ namespace GameLib
                 }
                 this.m_MinContentObj = obj as GameObject;
                 minContentHandle.Finish();
-            }, ELoadType.Pool);
+            }, ELoadType.Default);
         }
 
         private void RefreshUI()

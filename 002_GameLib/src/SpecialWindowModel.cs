@@ -322,7 +322,7 @@ namespace GameLib
             {
                 // The queue itself is passed to the window, so the window's dequeues are visible
                 // here.
-                ShowWindowManager.Instance.OpenUI(eWindowType.UserLvUpWindow,ELoadType.LOAD_AB_ORTHER,new object[] { LVUpQueue, listener });
+                ShowWindowManager.Instance.OpenUI(eWindowType.UserLvUpWindow,ELoadType.Default,new object[] { LVUpQueue, listener });
             }
             else
             {
@@ -347,7 +347,7 @@ namespace GameLib
                     SetNeedShowWindow(SpecialWindowType.VIPLVUP, false);
                     SpecialWindowFinishCallBack();
                 };
-                ShowWindowManager.Instance.OpenUI(eWindowType.VIPLVUPWindow, ELoadType.LOAD_AB_ORTHER, new object[] { _action });
+                ShowWindowManager.Instance.OpenUI(eWindowType.VIPLVUPWindow, ELoadType.Default, new object[] { _action });
             }
         }
         #endregion
@@ -503,7 +503,7 @@ namespace GameLib
                     SetNeedShowWindow(SpecialWindowType.VIPEXPADD, false);
                     SpecialWindowFinishCallBack();
                 };
-            ShowWindowManager.Instance.OpenUI(eWindowType.VIPAutoAddExpWindow, ELoadType.LOAD_AB_ORTHER, new object[] { _action });
+            ShowWindowManager.Instance.OpenUI(eWindowType.VIPAutoAddExpWindow, ELoadType.Default, new object[] { _action });
         } 
         #endregion
 

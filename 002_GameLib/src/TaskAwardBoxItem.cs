@@ -72,10 +72,10 @@ namespace GameLib
                     }));
                     break;
                 case TaskAwardBoxState.CanTGetAward:
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.Instantiate, _dataList, CommonAwardCheckWindow.CheckType.ActivityTask, _IntegralStr, false);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.Sync, _dataList, CommonAwardCheckWindow.CheckType.ActivityTask, _IntegralStr, false);
                     break;
                 case TaskAwardBoxState.HasGetAward:
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.Instantiate, _dataList, CommonAwardCheckWindow.CheckType.ActivityTask, _IntegralStr, true);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonAwardCheckWindow, ELoadType.Sync, _dataList, CommonAwardCheckWindow.CheckType.ActivityTask, _IntegralStr, true);
                     break;
             }
         }

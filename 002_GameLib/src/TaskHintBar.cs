@@ -101,7 +101,7 @@ namespace GameLib
         }
         private void TaskBtnOnClick()
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TaskSystemWindow, ELoadType.Instantiate);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TaskSystemWindow, ELoadType.Sync);
         }
         private void RefreshStateEvent(params object[] args)
         {
@@ -161,7 +161,7 @@ namespace GameLib
                     // MainLine tasks are claimed straight from the bar.
                     if (showItemData.TaskType != TaskType.MainTask)
                     {
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.TaskSystemWindow, ELoadType.Instantiate, showItemData.TaskType);
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.TaskSystemWindow, ELoadType.Sync, showItemData.TaskType);
                         return;
                     }
                     // After the MainLine check the type cannot be City here, so this always yields

@@ -122,7 +122,7 @@ namespace GameLib
             }
             // Start args are read back in OnStart by position: target info, team list, then the
             // optional refresh action.
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamCreatWindow, ELoadType.STREAM, info, teamInfolist, _mRefreshAction);				
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamCreatWindow, ELoadType.Default, info, teamInfolist, _mRefreshAction);				
 				}
 
 				public override void OnAwake()
@@ -314,12 +314,12 @@ namespace GameLib
             if (m_CreatInfo is MoJingTeamInfo && CrystalManager.Instance.IsMax) {
                 PopViewManager.Instance.ShowConfirmView2(Lang.get("Team_74"), "", "", false, (object[] arg) => {
                     call = SelectFormationCall;
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.STREAM, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.JiJie, m_CreatInfo, call);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.JiJie, m_CreatInfo, call);
                 }, null);
             }
             else {
                 call = SelectFormationCall;
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.STREAM, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.JiJie, m_CreatInfo, call);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.JiJie, m_CreatInfo, call);
             }
         }
 
@@ -344,7 +344,7 @@ namespace GameLib
             ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamRoomWindow.ToString(), false, () =>
             {
                 Close();
-            }, ELoadType.STREAM, teamUID);
+            }, ELoadType.Default, teamUID);
         }
 
         public void CloseBtnClickEvent() {
@@ -358,7 +358,7 @@ namespace GameLib
             CallBack<int> call = SelectFormation;
             // Remembers the chosen team so the formation callback knows which team to join.
             m_TemInfo = info;
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.STREAM, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.JiJie, info, call);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.JiJie, info, call);
         }
 
         TeamInfo m_TemInfo;

@@ -48,7 +48,7 @@ namespace GameLib
                 if (arr != null && arr.Value.Length != 0){
                     _List = MapNet.HandleMapInfo(arr);
                 }
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamHallWindow, ELoadType.STREAM, _List ?? new List<MapTileData>(), type);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamHallWindow, ELoadType.Default, _List ?? new List<MapTileData>(), type);
             });
         }
 
@@ -264,7 +264,7 @@ namespace GameLib
         {
             CallBack<int> call = SelectFormation;
             m_TemInfo = info;
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.STREAM, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.JiJie, info, call);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.JiJie, info, call);
         }
 
         TeamInfo m_TemInfo;
@@ -281,7 +281,7 @@ namespace GameLib
         {
             // Unlike TeamCreatWindow, the room opens and this window closes at once, without
             // waiting for the room to load.
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamRoomWindow, ELoadType.STREAM, teamUID);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamRoomWindow, ELoadType.Default, teamUID);
             CloseWindow();
         }
     }

@@ -161,7 +161,7 @@ namespace GameLib
 
         private void MyTeamBtnEvent()
         {
-           ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamRoomWindow,ELoadType.Destroy,m_Info.TeamUID);
+           ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamRoomWindow,ELoadType.Default,m_Info.TeamUID);
         }
 
         private void NoMyTeamBtnEvent()

@@ -700,7 +700,7 @@ namespace GameLib
                                 array[i].role.Data.level, array[i].role.Data.starOrder, array[i].role.Data.stage));
                         }
                     }
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportStatisticsWindow,ELoadType.Dynamic,
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportStatisticsWindow,ELoadType.Default,
                         new object[] { m_BattleStatisticsDataList, data.AttackName, data.DefenceName });
                 });
             }

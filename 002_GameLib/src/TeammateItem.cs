@@ -89,7 +89,7 @@ namespace GameLib
                             m_IconItem = obj.GetComponent<ItemPrefBase>();
                             m_IconItem.SetData(2, m_TeammateInfo.TeamateData.Icon);
                         }
-                    }, ELoadType.Normal, true);
+                    }, ELoadType.Default, true);
             }
             else
             {

@@ -783,7 +783,7 @@ namespace GameLib
                                  _spritesEditorCache.Add(i.ToString(), sprites[i]);
                              }
                              mapEditorCacheIsEnd = true;
-                         }, ELoadType.KeepAliveWithTown);
+                         }, ELoadType.Default);
                 }
                 else
                 {
@@ -917,7 +917,7 @@ namespace GameLib
                 _tileWeather = GameUtils.AddComponent<TileWeatherView>(obj);
                 _tileWeather._tileMapView = this;
                 _tileWeather.OnShowTerrain();
-            }, ELoadType.DestroyImmediate, true, viewCamera.transform);
+            }, ELoadType.Sync, true, viewCamera.transform);
 
 
         }
@@ -1255,7 +1255,7 @@ namespace GameLib
                         obj.transform.localScale = Vector3.one;
                         mTerrain = obj;
                         isInitAvalong = false;
-                    }, ELoadType.KeepAliveWithTown, true, _tilesGroup.transform);
+                    }, ELoadType.Default, true, _tilesGroup.transform);
                 }
             }
             else

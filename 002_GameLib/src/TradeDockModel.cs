@@ -658,7 +658,7 @@ namespace GameLib
         #region UI相关打开界面
         public void OpenPanel()
         {           
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.TradeDockWindow, ELoadType.Load);       
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.TradeDockWindow, ELoadType.Default);       
         }
         #endregion
 

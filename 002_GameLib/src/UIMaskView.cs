@@ -27,7 +27,7 @@ namespace GameLib
 			m_Mask = m_Transform.Find("Mask");
 
 			Main.Inst.GlobalEvent.AddEvent(eNameUI.StartOpenUI, StartOpenUI);
-			AppMain.Instance.GlobalEvent.AddEvent(GameEvent.OnWindowOpen, OnUIOpened, false);
+			AppMain.Instance.GlobalEvent.AddEvent(GameEvent.SG_OnUIOpened, OnUIOpened, false);
 
             Main.Inst.GlobalEvent.AddEvent(eNameUI.OpenUIMask, OpenUIMask);
             Main.Inst.GlobalEvent.AddEvent(eNameUI.CloseUIMask, CloseUIMask);
@@ -101,7 +101,7 @@ namespace GameLib
             base.OnDestroy();
 
 			Main.Inst.GlobalEvent.RemoveEvent(eNameUI.StartOpenUI, StartOpenUI);
-            AppMain.Instance.GlobalEvent.RemoveEvent(GameEvent.OnWindowOpen, OnUIOpened);
+            AppMain.Instance.GlobalEvent.RemoveEvent(GameEvent.SG_OnUIOpened, OnUIOpened);
 
             Main.Inst.GlobalEvent.RemoveEvent(eNameUI.OpenUIMask, OpenUIMask);
             Main.Inst.GlobalEvent.RemoveEvent(eNameUI.CloseUIMask, CloseUIMask);

@@ -120,7 +120,7 @@ namespace GameLib
                     // window.
                     _LoadObject.transform.SetParent(transform, false);
                 }
-            }, ELoadType.Normal, true);
+            }, ELoadType.Default, true);
             GameAudioManager.Inst.PlayAudioByID(6);
 
             // Each shown level schedules its own timer for the next step. OnDestroy removes it so

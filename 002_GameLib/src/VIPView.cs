@@ -127,7 +127,7 @@ namespace GameLib
                     SDKHandler.inst.SendSDKMsg("selectMoney");
                 }
                 Init();
-            }, ELoadType.CACHE, true);
+            }, ELoadType.Default, true);
         }
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace GameLib
             }
             else
             {
-                FunctionGuide.Instance.GuideRecharge(false, ELoadType.DYNAMIC, true);
+                FunctionGuide.Instance.GuideRecharge(false, ELoadType.Default, true);
             }
         }
 

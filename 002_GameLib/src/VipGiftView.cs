@@ -163,7 +163,7 @@ namespace GameLib
 
                 if (!lvEnough)
                 {
-                    FunctionGuide.Instance.GuideRecharge(false, ELoadType.LoadAndCache, true);
+                    FunctionGuide.Instance.GuideRecharge(false, ELoadType.Default, true);
                     return;
 
                 }

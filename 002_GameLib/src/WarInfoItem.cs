@@ -463,7 +463,7 @@ namespace GameLib
                 GameNetBase.getNet<TeamNet>().GetMagicDragonHoleAllTeamInfo(erlarr =>
                   {
                       List<DragonHoleTeamInfo> teamList = DragonHoleTeamInfo.GetTeamInfoListByErlArray(erlarr,TeamTypeEnum.dragonHole);
-                      FunctionGuide.Instance.GuideBuildingFunction(BuildingSID.MagicDragonNest, ELoadType.LoadType_MagicDragonNest, teamList);
+                      FunctionGuide.Instance.GuideBuildingFunction(BuildingSID.MagicDragonNest, ELoadType.Default, teamList);
                   });
             });
         }

@@ -409,7 +409,7 @@ namespace GameLib
                             GameNetBase.getNet<TeamNet>().GetMagicDragonHoleAllTeamInfo((erlarr) =>
                             {
                                 List<DragonHoleTeamInfo> list = DragonHoleTeamInfo.GetTeamInfoListByErlArray(erlarr, TeamTypeEnum.dragonHole);
-                                FunctionGuide.Instance.GuideBuildingFunction(BuildingSID.MagicDragonNest, ELoadType.NotCache, list);
+                                FunctionGuide.Instance.GuideBuildingFunction(BuildingSID.MagicDragonNest, ELoadType.Default, list);
                             }
                             );
                             return;
@@ -529,7 +529,7 @@ namespace GameLib
         {
             // When the formation window finishes, RefreshDataEvent is called back to reload the
             // list.
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.NotCache, FormationShowViewType.FormationView, (int)m_ChooseData.id, new CallBack(RefreshDataEvent));
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.FormationView, (int)m_ChooseData.id, new CallBack(RefreshDataEvent));
         }
         /// <summary>
         /// 设置当前选中索引

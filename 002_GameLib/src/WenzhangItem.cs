@@ -120,7 +120,7 @@ namespace GameLib
             }
             if (s.Length > 0)
                 s = s.Substring(0, s .Length - 1);
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.AttributePreview,ELoadType.ELOAD_TYSHBasic,s,Data);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.AttributePreview,ELoadType.Default,s,Data);
         }
     }
 }

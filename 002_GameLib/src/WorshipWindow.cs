@@ -89,7 +89,7 @@ namespace GameLib
             ResourceTool.CreatObj("Effect/uiEffect/UI_qidao_effect/ui_qidaoputong_effect", (obj) => {
                 mNomarlEffectObj = obj;
                 obj.transform.SetParent(mEffectRoot, false);
-            }, ELoadType.CACHE);
+            }, ELoadType.Default);
             // Four vessels, one per ShowList entry; OnTagChange and OnBtnMaskClick index this list
             // with the ShowList index.
             for (int i = 0; i < 4; i++)
@@ -137,7 +137,7 @@ namespace GameLib
                 view.transform.SetParent(resTittleRoot, false);
                 RestittleWidget tittle = view.GetComponent<RestittleWidget>();
                 tittle.InitResTittle(resList);
-            }, ELoadType.CACHE);
+            }, ELoadType.Default);
         }
         void OnReceiveRefreshView(params object[] objs)
         {
@@ -357,7 +357,7 @@ namespace GameLib
                         // Award window opens by itself 2.5 seconds after the effect starts unless
                         // the mask click shows it first.
                         TimerManager.AddTimer(2.5f, ShowGetAward);
-                    }, ELoadType.INSTANTIATE);
+                    }, ELoadType.Sync);
                 });
                 call.Invoke();
             }
