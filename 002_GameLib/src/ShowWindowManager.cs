@@ -512,7 +512,7 @@ namespace GameLib
         }
 
         //打开窗口
-        public void OpenUI(Def.eWindowType type, ELoadType loadType, params object[] args)
+        public void OpenUI(Def.eWindowType type, ELoadType loadType = ELoadType.Default, params object[] args)
         {
             // This flag stays true for the whole open, which blocks the back key. Every early
             // return below clears it.
