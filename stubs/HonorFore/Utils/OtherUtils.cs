@@ -7,14 +7,13 @@ namespace HonorFore.Utils
     public static partial class OtherUtils
     {
         /// <summary>
-        /// A texture of the camera's view in the rectangle (blank here: nothing is drawn), saved
-        /// in the temporary folder; returns the file's path.
+        /// Gives the picture of the camera's view in the rectangle and the path of the file it is
+        /// saved to. Nothing is drawn here, so there is no picture: the texture is left as it is
+        /// and no file is written.
         /// </summary>
         public static string CaptrueCamera(Camera camera, Rect rect, ref Texture2D texture)
         {
-            texture = new Texture2D((int)rect.width, (int)rect.height);
-            string path = Path.Combine(Path.GetTempPath(), "capture.png");
-            return path;
+            return Path.Combine(Path.GetTempPath(), "capture.png");
         }
     }
 }
