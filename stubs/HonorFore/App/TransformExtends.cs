@@ -6,23 +6,34 @@ namespace HonorFore.App
 {
     public static partial class TransformExtends
     {
-        /// <summary>The components of the type on the children, in the children's order (each child's first one).</summary>
-        public static List<T> FindAllComponentsInChildrenInOrder<T>(Transform parent) where T : Component
+        /// <summary>The components of the type under the object (not on it), depth first in the children's order.</summary>
+        public static List<T> FindAllComponentsInChildrenInOrder<T>(this Transform parent) where T : Component
         {
             List<T> found = new List<T>();
-            if (parent == null)
+            if (parent != null)
             {
-                return found;
+                Collect(parent, found);
             }
+            return found;
+        }
+
+        public static List<T> FindAllComponentsInChildrenInOrder<T>(this GameObject parent) where T : Component
+        {
+            return parent == null ? new List<T>() : parent.transform.FindAllComponentsInChildrenInOrder<T>();
+        }
+
+        private static void Collect<T>(Transform parent, List<T> found) where T : Component
+        {
             for (int i = 0; i < parent.childCount; i++)
             {
-                T component = parent.GetChild(i).GetComponent<T>();
+                Transform child = parent.GetChild(i);
+                T component = child.GetComponent<T>();
                 if (component != null)
                 {
                     found.Add(component);
                 }
+                Collect(child, found);
             }
-            return found;
         }
 
         /// <summary>
