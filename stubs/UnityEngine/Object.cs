@@ -88,11 +88,6 @@ namespace UnityEngine
             return copy;
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)SceneObjects.Clone(original, null, false);
-        }
-
         /// <summary>A copy placed under parent; worldPositionStays keeps the original's world pose.</summary>
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {

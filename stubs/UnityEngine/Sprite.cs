@@ -15,10 +15,5 @@ namespace UnityEngine
         {
             get { return m_Rect; }
         }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { m_Texture = texture, m_Rect = rect };
-        }
     }
 }
