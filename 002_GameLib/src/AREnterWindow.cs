@@ -45,7 +45,7 @@ namespace GameLib
 		private void OnClickSingleBtn()
 		{
 			// Opens the single player AR window with preload.
-			ShowWindowManager.Instance.OpenUI(Def.eWindowType.ARSingleWindow,ELoadType.ELoad_PreLoad);
+			ShowWindowManager.Instance.OpenUI(Def.eWindowType.ARSingleWindow,ELoadType.Default);
 		}
 		
 		/// <summary>

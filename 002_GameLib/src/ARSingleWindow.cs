@@ -126,7 +126,7 @@ namespace GameLib
 
             // Everything that needs the scene is deferred to OnSceneLoaded, because the scene
             // loads asynchronously.
-            Main.Inst.GetManager<SceneManager>().EnterScene("Scenes/testDemo/testdemo_scene_combined", OnSceneLoaded, ELoadType.R);
+            Main.Inst.GetManager<SceneManager>().EnterScene("Scenes/testDemo/testdemo_scene_combined", OnSceneLoaded, ELoadType.Default);
 
 
         }
@@ -358,7 +358,7 @@ namespace GameLib
                 {
                     mUnityARAnchorManager.Dispose();
                 }
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.AREnterWindow,ELoadType.R);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.AREnterWindow,ELoadType.Default);
                 ShowWindowManager.Instance.CloseUI(Def.eWindowType.ARSingleWindow);
             });
             

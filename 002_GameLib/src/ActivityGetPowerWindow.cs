@@ -35,11 +35,11 @@ namespace GameLib
         /// <summary>
         /// 关闭
         /// </summary>
-        private Aor.AorButton _closeBtn;
+        private AorButton _closeBtn;
         /// <summary>
         /// 领取
         /// </summary>
-        private Aor.AorButton _getBtn;
+        private AorButton _getBtn;
         /// <summary>
         /// 活动开放的时间
         /// </summary>
@@ -96,10 +96,10 @@ namespace GameLib
         {
             base.OnAwake();
             var title = transform.Find("Window#");
-            _closeBtn = title.Find("Background/closeBtn/close").GetComponent<Aor.AorButton>();
+            _closeBtn = title.Find("Background/closeBtn/close").GetComponent<AorButton>();
             UIUtils.JustAddOneButtonEvent(_closeBtn,this.Close);
 
-            _getBtn = title.Find("GetBtn").GetComponent<Aor.AorButton>();
+            _getBtn = title.Find("GetBtn").GetComponent<AorButton>();
             _timeText = title.Find("Panel/Time/TimeText").GetComponent<Text>();
             _nextTimeText = title.Find("Panel/TimeNext/TimeText").GetComponent<Text>();
             _nextLeftTimeText = title.Find("Panel/TimeNext/TimeText_1").GetComponent<Text>();

@@ -139,7 +139,7 @@ namespace GameLib
             SelectIndex = Select;
             // Tells the first tab callback to keep this SelectIndex instead of resetting it to 0.
             IsInitOpen = true;
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BagWindow, ELoadType.FromResouces);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BagWindow, ELoadType.Default);
         }
 
         public string GetBagNameByType(ItemBagType type)

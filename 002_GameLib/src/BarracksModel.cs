@@ -194,7 +194,7 @@ namespace GameLib
             {
                 PopViewManager.Instance.ShowFloatView(Lang.get("Common_UnActive"));
             }
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BarracksWindow, ELoadType.Normal);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BarracksWindow, ELoadType.Default);
         }
 
         /// <summary>

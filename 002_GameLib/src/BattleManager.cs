@@ -347,7 +347,7 @@ namespace GameLib
                         _sceneHandle.Finish();
                         InitBattleCamera(points);
                     }
-                    , ELoadType.E_FROM_RESOURCE_BUNDLA);
+                    , ELoadType.Default);
         }
 
         private IEnumerator WaitingFor(float time, Action action)
@@ -541,13 +541,13 @@ namespace GameLib
             {
                 // The summed weight is used as both the cull threshold and the preload amount,
                 // with a hard limit of 50 instances.
-                CacheEffectObj(pair.Key, ELoadType.E_FROM_RESOURCE_BUNDLA, null, pair.Value, pair.Value, 50);
+                CacheEffectObj(pair.Key, ELoadType.Default, null, pair.Value, pair.Value, 50);
             }
             if (isBlood)
             {
-                CacheEffectObj("TSUprefabs/FloatingHPTip/FloatingHPTip", ELoadType.E_FROM_RESOURCE_BUNDLA, null, HpTipView.MAXCOUNT, HpTipView.MAXCOUNT, 50);
+                CacheEffectObj("TSUprefabs/FloatingHPTip/FloatingHPTip", ELoadType.Default, null, HpTipView.MAXCOUNT, HpTipView.MAXCOUNT, 50);
             }
-            CacheEffectObj(_battleStar, ELoadType.E_FROM_RESOURCE_BUNDLA, null, 1, 1, 50);
+            CacheEffectObj(_battleStar, ELoadType.Default, null, 1, 1, 50);
 
             // Only the first attacker stratagem that can be shown in the UI, scanning from the end
             // of the list, gets its UI effect and model preloaded.
@@ -557,8 +557,8 @@ namespace GameLib
                 var config = ConfigManager.Instance.GetConfigFromDic<MagicDragonSkillConfig>(Battle.attackerStratagemsCaster.Infos[k].behaviorid);
                 if (config.canUiShow)
                 {
-                    CacheEffectObj(config.uiEffect, ELoadType.E_FROM_RESOURCE_BUNDLA, null, 1, 1, 50);
-                    CacheEffectObj(config.modelPath, ELoadType.E_FROM_RESOURCE_BUNDLA, null, 1, 1, 50);
+                    CacheEffectObj(config.uiEffect, ELoadType.Default, null, 1, 1, 50);
+                    CacheEffectObj(config.modelPath, ELoadType.Default, null, 1, 1, 50);
                     break;
                 }
             }
@@ -605,7 +605,7 @@ namespace GameLib
                     }
                 }
             }
-                , ELoadType.E_FROM_RESOURCE_ASSETS);
+                , ELoadType.Default);
         }
 
         /// <summary>
@@ -1261,7 +1261,7 @@ namespace GameLib
                            {
                                ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage).GetComponent<BattleController>().ShowHp(true);
                            });
-                       }, ELoadType.E_FROM_RESOURCE_BUNDLA);
+                       }, ELoadType.Default);
                    }
             );
             f();

@@ -238,7 +238,7 @@ namespace GameLib
                 obj.transform.localScale = Vector3.one;
                 obj.transform.localRotation = Quaternion.Euler(0, 0, 0);
                 suduEffect = obj;
-            }, ELoadType.EditorAB,true,null);
+            }, ELoadType.Default,true,null);
         }
         private void _OnRoleDodge(params object[] args)
         {
@@ -724,9 +724,9 @@ namespace GameLib
                     floatingLayerCamera,
                     Vector2.zero,
                     Vector2.zero,
-                    HonorFore.GUI.AorUI.Components.ScaleType.FixAspectRatio,
+                    HonorFore.GUI.AorUI.Components.ScaleType.UniformScale,
                     100.0f,
-                    HonorFore.GUI.AorUI.ScaleModeType.Unknown);
+                    HonorFore.GUI.AorUI.ScaleModeType.OnlyScale);
             }
             if (!ht.gameObject.activeInHierarchy)
             {

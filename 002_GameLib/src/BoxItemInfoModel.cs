@@ -10,6 +10,7 @@ using HonorCore.Data;
 using BattleSystem;
 using Erl = HonorCore.Net.Erl;
 using HonorCore.Net;
+using HonorFore.Asset;
 
 
 namespace GameLib
@@ -62,7 +63,7 @@ namespace GameLib
 			}
 			// Must be set before opening the window, which reads it to place the popup.
 			itemPos = _itemPos;
-			ShowWindowManager.Instance.OpenUI(Def.eWindowType.BoxItemInfoWindow, HonorFore.GUI.System.ELoadType.Async);
+			ShowWindowManager.Instance.OpenUI(Def.eWindowType.BoxItemInfoWindow, ELoadType.Async);
 		}
 	
 	}

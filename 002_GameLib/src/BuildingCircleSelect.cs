@@ -554,7 +554,7 @@ namespace GameLib
                                 GameNetBase.getNet<TeamNet>().GetMagicDragonHoleAllTeamInfo(new CallBack<HonorCore.Net.Erl.ErlArray>((erlarr) =>
                                 {
                                     List<DragonHoleTeamInfo> TeamInfos = DragonHoleTeamInfo.GetTeamInfoListByErlArray(erlarr, TeamTypeEnum.dragonHole);
-                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChallengeMagicDragonHoleView, HonorFore.Asset.ELoadType._NGUI_DEF_, TeamInfos);
+                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChallengeMagicDragonHoleView, HonorFore.Asset.ELoadType.Default, TeamInfos);
                                 }));
 
                                 // Buttons are globally disabled so that no second tap starts
@@ -838,7 +838,7 @@ namespace GameLib
             // camera back to this building.
             AorButton.IsDisableAllBtn = true;
             HideFunctionCircle(true, true);
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingUpgradeWindow, ELoadType._NGUI_DEF_, mSelectBuildingAreaSID, BuildingUpgradeWindow.BuildingOperationType.Dismantle,
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingUpgradeWindow, ELoadType.Default, mSelectBuildingAreaSID, BuildingUpgradeWindow.BuildingOperationType.Dismantle,
                 new CallBack(() => AppMain.Instance.GlobalEvent.DispatchEvent(MainGame.GotoBuilding, mSelectBuildingAreaSID, BuildingLocateType.UpgradeView)));
         }
 
@@ -1146,7 +1146,7 @@ namespace GameLib
                 PopViewManager.Instance.ShowFloatView(Lang.get("BuildingUpgrade_HasReachMaxLV"));
                 return;
             }
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingUpgradeWindow, ELoadType._NGUI_DEF_,
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingUpgradeWindow, ELoadType.Default,
                 mSelectBuildingAreaSID, BuildingUpgradeWindow.BuildingOperationType.Upgrade, new CallBack(() => AppMain.Instance.GlobalEvent.DispatchEvent(MainGame.GotoBuilding, mSelectBuildingAreaSID, BuildingLocateType.UpgradeView)));
         }
 
@@ -1157,7 +1157,7 @@ namespace GameLib
         {
             AorButton.IsDisableAllBtn = true;
             HideFunctionCircle(true, true);
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingLinkRoleWindow, HonorFore.Asset.ELoadType._NGUI_DEF_, mSelectBuildingAreaSID);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingLinkRoleWindow, HonorFore.Asset.ELoadType.Default, mSelectBuildingAreaSID);
         }
 
         /// <summary>

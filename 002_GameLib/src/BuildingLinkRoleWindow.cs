@@ -284,7 +284,7 @@ namespace GameLib
                         return;
                     }
                     //打开关联角色界面
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingLinkSelectRoleWindow, ELoadType.WindowType_Pool, curAreaData, tempback);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.BuildingLinkSelectRoleWindow, ELoadType.Default, curAreaData, tempback);
                 }), true);
         }
         void RefreshMyScrollList()

@@ -245,7 +245,7 @@ namespace GameLib
                     {
                         AppMain.Instance.GetManager<GraphicsManager>().AddShadow(obj);
                     }
-                }, ELoadType.Asset, true);
+                }, ELoadType.Default, true);
             }
             return _view;
         }
@@ -310,7 +310,7 @@ namespace GameLib
                     obj.transform.localScale = Vector3.one;
                     obj.transform.localPosition = Vector3.zero;
                     mEndEffectTran = obj.transform;
-                }, ELoadType.Asset, true);
+                }, ELoadType.Default, true);
             }
             // The object is destroyed after 2 seconds so the end effect can play. The timer is
             // removed in OnDestroy if the object dies first.

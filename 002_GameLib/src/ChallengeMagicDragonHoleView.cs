@@ -373,18 +373,18 @@ namespace GameLib
                     MagicDragonHoleModel.Inst.SetAutoUseCave(()=> 
                     {
                         mMarkAutoUseTran.gameObject.SetActive(MagicDragonHoleModel.Inst.isAutoUseItem);
-                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.ELoadType_Resource, FormationShowViewType.SelectFormationWindow,
+                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow,
                         OpenSelectFormationType.JiJie, m_CreatInfo, call);
                     });
                 }
                 , null, (args2) =>
                 {
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.ELoadType_Resource, FormationShowViewType.SelectFormationWindow,
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow,
    OpenSelectFormationType.JiJie, m_CreatInfo, call);
                 });
             }
             else 
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.ELoadType_Resource, FormationShowViewType.SelectFormationWindow,
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default, FormationShowViewType.SelectFormationWindow,
                 OpenSelectFormationType.JiJie, m_CreatInfo, call);
 
         }
@@ -398,7 +398,7 @@ namespace GameLib
 
         private void ParseTeamInfo(string teamUID)
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamRoomWindow, ELoadType.ELoadType_Resource, teamUID);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamRoomWindow, ELoadType.Default, teamUID);
         }
 
         private void MarkBtnOnClick()

@@ -449,7 +449,7 @@ namespace GameLib
                                         if (teamInfo.IsMeetJoinCondition(true))
                                         {
                                             var action = new CallBack<int>(SelectFormationCall);
-                                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.NoEffect,
+                                            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default,
                                             FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.JiJie,
                                             teamInfo, action);
                                         }
@@ -460,7 +460,7 @@ namespace GameLib
                                     if (teamInfo.IsMeetJoinCondition(true))
                                     {
                                         var action = new CallBack<int>(SelectFormationCall);
-                                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.NoEffect,
+                                        ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default,
                                         FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.JiJie,
                                         teamInfo, action);
                                     }
@@ -471,7 +471,7 @@ namespace GameLib
                                 if (teamInfo.IsMeetJoinCondition(true))
                                 {
                                     var action = new CallBack<int>(SelectFormationCall);
-                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.NoEffect,
+                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default,
                                     FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.JiJie,
                                     teamInfo, action);
 
@@ -500,7 +500,7 @@ namespace GameLib
                                 // The sky path is set before the formation window opens, so the
                                 // window uses the dragon-hole sky.
                                 FormationWindow.showFormationViewSkyPath = FormationWindow.magicDragonHoleSkyPath;
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.NoEffect,
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default,
                                 FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.JiJie,
                                 teamInfo, action);
                             }
@@ -556,7 +556,7 @@ namespace GameLib
 
         void ParseTeamInfo(string teamUID)
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamRoomWindow, ELoadType.NoEffect, teamUID);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamRoomWindow, ELoadType.Default, teamUID);
         }
 
         void OnTranslateClickEvent()

@@ -43,7 +43,7 @@ namespace GameLib
                    m_objUserTemp = obj as GameObject;
                     UpdateList();
 
-               }, ELoadType.Net);
+               }, ELoadType.Default);
 
         }
 

@@ -123,7 +123,7 @@ namespace GameLib
                         item = obj.GetComponent<CityRankItem>();
                         item.Data = rankList[inx];
 
-                    }, ELoadType.E_AssetBundle);
+                    }, ELoadType.Default);
                 }
             }
 
@@ -158,7 +158,7 @@ namespace GameLib
                          item = obj.GetComponent<TeamZiYuanItem>();
                          item.Item = awardList[index].GetItemData;
 
-                     }, ELoadType.E_AssetBundle);
+                     }, ELoadType.Default);
                 }              
             }
         }

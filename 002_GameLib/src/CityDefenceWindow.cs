@@ -121,7 +121,7 @@ namespace GameLib
                 }
                 // Buttons are enabled again once the content is ready.
                 AorButton.IsDisableAllBtn = false;
-            }, ELoadType.ELoadType_InstantiateAsync, true);
+            }, ELoadType.Async, true);
         }
 
         protected override void OnDestroy()

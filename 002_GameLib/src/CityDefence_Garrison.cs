@@ -257,7 +257,7 @@ namespace GameLib
         private void OnBtnSelfEditClick()
         {
             CallBack callback = () => { UpdateData(); };
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.eInstant,
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Sync,
                  new object[] { FormationShowViewType.FormationView, m_nCurTeamIndex,callback});
         }
 

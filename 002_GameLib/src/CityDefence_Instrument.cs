@@ -159,7 +159,7 @@ namespace GameLib
                upgradeCostItem = UIUtils.AddChild(m_objCostFab, costResGrid1).GetComponent<ResCostItem>();
                 needLvCostItem = UIUtils.AddChild(m_objCostFab, costResGrid1).GetComponent<ResCostItem>();
                 needLvCostItem.gameObject.SetActive(false);
-            }, ELoadType.SINGLE);
+            }, ELoadType.Default);
         }
 
         public void OnUpdate()
@@ -546,7 +546,7 @@ namespace GameLib
                     obj.transform.SetParent(m_parent.gameObject.transform, false);
                     info = obj.GetComponent<SociatyAllyHelpInfo>();
                     info.InitDataWithPanelPos(tittle, content, new Vector3(423.9f, 160.8f));
-                }, ELoadType.SINGLE, true);
+                }, ELoadType.Default, true);
             }
             else
             {

@@ -92,12 +92,12 @@ public class CityExlieModel : ModelBase {
         {
             // Cleared before opening, so the notice shows only once.
             PlayerPrefsManager.Instance.ClearCityExlieInfo();
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CityExlieWindow , ELoadType.E_FULLSCREEN, new object[] { _gmailName, _attackName, _cityName, _exlieType ,cb});
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CityExlieWindow , ELoadType.Default, new object[] { _gmailName, _attackName, _cityName, _exlieType ,cb});
         }
         else if (_exlieType == 2)
         {
             PlayerPrefsManager.Instance.ClearCityExlieInfo();
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CityExlieWindow , ELoadType.E_FULLSCREEN, new object[] { _gmailName, _attackName, _cityName, _exlieType , cb});
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CityExlieWindow , ELoadType.Default, new object[] { _gmailName, _attackName, _cityName, _exlieType , cb});
         }
     }
 

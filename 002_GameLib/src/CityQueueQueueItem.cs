@@ -172,7 +172,7 @@ namespace GameLib
 						nextCanAddBuildingVipConfig.id
 					}), "", "", delegate(object[] _Data)
 					{
-						FunctionGuide.Instance.GuideRecharge(false, ELoadType.el_Normal, true);
+						FunctionGuide.Instance.GuideRecharge(false, ELoadType.Default, true);
 					}, null, 0L, new object[0]);
 				});
 			}

@@ -195,12 +195,12 @@ namespace GameLib
                     {
                         Debug.LogError(GetType().Name + ",view is null");
                     }
-                    view.InitRoleRenderView(path, _roleImage, Vector3.zero, Vector3.one, RoleModelRenderView.ModelType.Role, callBack, ELoadType.LoadForGameObjectCreat, 35.9f);
-                }, ELoadType.LoadFromInstance);
+                    view.InitRoleRenderView(path, _roleImage, Vector3.zero, Vector3.one, RoleModelRenderView.ModelType.Role, callBack, ELoadType.Default, 35.9f);
+                }, ELoadType.Default);
             }
             else
             {
-                view.InitRoleRenderView(path, _roleImage, Vector3.zero, Vector3.one, RoleModelRenderView.ModelType.Role, callBack, ELoadType.LoadForGameObjectCreat, 35.9f);
+                view.InitRoleRenderView(path, _roleImage, Vector3.zero, Vector3.one, RoleModelRenderView.ModelType.Role, callBack, ELoadType.Default, 35.9f);
             }
         }
 

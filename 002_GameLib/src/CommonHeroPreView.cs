@@ -357,13 +357,13 @@ namespace GameLib
                     {
                         if (callBack != null)
                             callBack(obj1);
-                    }, ELoadType.LoadFromInstance, 40);
+                    }, ELoadType.Default, 40);
                 });
             }
             else
             {
                 string path = config.GetModel("uishow");
-                view.InitRoleRenderView(path, m_roleImage, modelPose, scale, Vector3.zero, 1024, callBack, ELoadType.LoadFromInstance, 40);
+                view.InitRoleRenderView(path, m_roleImage, modelPose, scale, Vector3.zero, 1024, callBack, ELoadType.Default, 40);
             }
         }
         #endregion

@@ -201,7 +201,7 @@ namespace GameLib
             {
                 // The string-name overload passes only two arguments, while the uid overload
                 // passes five, so the view must accept both lengths.
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.OtherUserInfoView, ELoadType.LoadAndDisplay, new object[] { data, bShowSheldBtn });
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.OtherUserInfoView, ELoadType.Default, new object[] { data, bShowSheldBtn });
 
 
             });
@@ -212,13 +212,13 @@ namespace GameLib
         {
             CommonModel.Inst.SendFindUserData(roleUid, delegate (UserData data)
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.OtherUserInfoView, ELoadType.LoadAndDisplay, new object[] { data, bShowSheldBtn, bShowInvitBtn, bShowContactBtn, bShowReportBtn });
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.OtherUserInfoView, ELoadType.Default, new object[] { data, bShowSheldBtn, bShowInvitBtn, bShowContactBtn, bShowReportBtn });
             });
         }
 
         public void SendFindUserDataAndShowView(UserData data, bool bShowSheldBtn = false, bool bShowInvitBtn = false)
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.OtherUserInfoView, ELoadType.LoadAndDisplay, new object[] { data, bShowSheldBtn, bShowInvitBtn });
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.OtherUserInfoView, ELoadType.Default, new object[] { data, bShowSheldBtn, bShowInvitBtn });
         }
 
         public void SendHeroInfoData(string uid, CallBack<RoleData> call)
@@ -338,19 +338,19 @@ namespace GameLib
                     arg.callBack = callBack;
                     arg.bShowShieldBtn = showShieldBtn;
                 }
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SearchUserWindow, ELoadType.LoadAndDisplay, new object[] { op, arg });
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SearchUserWindow, ELoadType.Default, new object[] { op, arg });
             }
             else
             {
                 SearchUserOpArg arg = new SearchUserOpArg();
                 arg.bShowShieldBtn = showShieldBtn;
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SearchUserWindow, ELoadType.LoadAndDisplay, new object[] { op, arg });
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SearchUserWindow, ELoadType.Default, new object[] { op, arg });
             }
         }
 
         public void ShareMsgToChat(ShareType type, params object[] objs)
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportShareWindow, ELoadType.LoadAndDisplay, new object[] { type, objs });
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportShareWindow, ELoadType.Default, new object[] { type, objs });
         }
 
         public void OpenResBuyUsePanel(ResType type = ResType.Res_Mineral, bool needFastResTitle = true, bool needAdjustMoneyTitlePos = false)
@@ -358,7 +358,7 @@ namespace GameLib
             ShopModel.Instance.CheckAndGetShopInfo(Def.ShopType.Mall, (ShopData data) =>
             {
                 // needFastResTitle is not forwarded; false is always passed in its place.
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ResBuyUseView, ELoadType.LoadAndDisplay, new object[] { type, false, needAdjustMoneyTitlePos });
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.ResBuyUseView, ELoadType.Default, new object[] { type, false, needAdjustMoneyTitlePos });
             });
         }
 
@@ -491,7 +491,7 @@ namespace GameLib
 
         public void ShowHeroSummonWindow(RoleConfig config, CallBack call = null, bool backIsBlack = true)
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroSummonWindow, ELoadType.LoadAndDisplay, new object[] { config, call, backIsBlack });
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroSummonWindow, ELoadType.Default, new object[] { config, call, backIsBlack });
         }
 
         public void OnDispose()

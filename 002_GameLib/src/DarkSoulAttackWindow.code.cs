@@ -185,7 +185,7 @@ namespace GameLib
 							{
 								if (!ShowWindowManager.Instance.IsWindowExist(Def.eWindowType.MapCityMoveWin))
 								{
-									ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapCityMoveWin, ELoadType.CREATE_NEW, tileMapData, Convert.ToInt32(randPos.x), Convert.ToInt32(randPos.y), 1f, true);
+									ShowWindowManager.Instance.OpenUI(Def.eWindowType.MapCityMoveWin, ELoadType.Default, tileMapData, Convert.ToInt32(randPos.x), Convert.ToInt32(randPos.y), 1f, true);
 								}
 							}, MapJumpType.JustShowSelect);
 						}, MapJumpType.JustShowSelect);

@@ -740,14 +740,14 @@ namespace GameLib
                 {
                     influenceBackList.Add(backItem);
                 }
-            }, ELoadType.Resources, 60);
+            }, ELoadType.Default, 60);
         }
         void LoadMapBgItem(Transform parent)
         {
             CreateResObj("TSUprefabs/MiniMapWindow/detailMapBgItem", (go) =>
             {
                 go.transform.SetParent(parent, false);
-            }, ELoadType.Resources, 1);
+            }, ELoadType.Default, 1);
         }
         /// <summary>
         /// 检查范围
@@ -1046,7 +1046,7 @@ namespace GameLib
                     mResRangeItem.Add(mUIWindow.CreateFloatItem(_config.iconUV[0], _config.iconUV[1], DetailMapFloatType.ResPointEffect, _floatItem, _config));
                 });
                 mResRangeList.Add(item);
-            }, ELoadType.Resources);
+            }, ELoadType.Default);
         }
         #endregion
 
@@ -1397,7 +1397,7 @@ namespace GameLib
                 }
                 mTagList.Add(item);
                 call.Invoke(item);
-            }, ELoadType.Asb);
+            }, ELoadType.Default);
         }
 
         public DetailMapItem GetMapDatailItem(int u, int v)
@@ -1433,7 +1433,7 @@ namespace GameLib
                     call.Invoke();
             }, type);
         }
-        void CreateResObj(string resPath, CallBack<GameObject> call, ELoadType type = ELoadType.Asb, int maxPrefab = 300)
+        void CreateResObj(string resPath, CallBack<GameObject> call, ELoadType type = ELoadType.Default, int maxPrefab = 300)
         {
             // The first request for a path loads and pools the prefab before spawning. Later
             // requests spawn from the pool directly.

@@ -80,7 +80,7 @@ namespace GameLib
                             fightEffect = effect;
                             isLoadEffect = false;
                         }
-                    }, ELoadType.Normall, true, mFightEffectObj.transform);
+                    }, ELoadType.Default, true, mFightEffectObj.transform);
                 }
             }
             // Toggling the container shows or hides the effect whether or not loading has

@@ -319,7 +319,7 @@ namespace GameLib
 		private void ModifSociatyColorBtnOnClick ()
 		{
 			GameNetBase.getNet<SociatySystemNet> ().GetSociatyInfluenceColor (()=>{
-				ShowWindowManager.Instance.OpenUI (Def.eWindowType.ModifSociatyColorWindow,ELoadType.ELoadType_UseBackUILayer,SociatySystemModel.Inst.MySociatyData);				
+				ShowWindowManager.Instance.OpenUI (Def.eWindowType.ModifSociatyColorWindow,ELoadType.Default,SociatySystemModel.Inst.MySociatyData);				
 			});
 		}
        

@@ -80,7 +80,7 @@ namespace GameLib
                 GameNetBase.getNet<TeamNet>().GetMagicTeamInfoByTeamUID(mTeamInfo.TeamUID, (DragonHoleTeamInfo teamInfo) =>
                 {
                     //跳转至队伍界面
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamRoomWindow, ELoadType.ELoadType_Resource, mTeamInfo.TeamUID);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamRoomWindow, ELoadType.Default, mTeamInfo.TeamUID);
                 });
             }
         }
@@ -89,7 +89,7 @@ namespace GameLib
         private void JoinEvent(TeamInfo info)
         {
             CallBack<int> selectFormation = SelectFormation;
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.ELoadType_Resource,
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Default,
                 FormationShowViewType.SelectFormationWindow, OpenSelectFormationType.JiJie, info, selectFormation);
         }
 
@@ -110,7 +110,7 @@ namespace GameLib
         {
             // Keeps the row's info pointing at the team's record after joining.
             mTeamInfo = (DragonHoleTeamInfo)TeamMangement.Instance.GetTeamByTeamUID(teamUID);
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamRoomWindow, ELoadType.ELoadType_Resource, teamUID);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TeamRoomWindow, ELoadType.Default, teamUID);
         }
 
         private void InitEvent()

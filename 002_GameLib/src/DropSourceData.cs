@@ -147,7 +147,7 @@ namespace GameLib
                                     DropSourceModel.Instance.mLevelID = m_DropId;
                                     // The callback fires LevelFightCountChanged, which makes the
                                     // drop window reload its list with new attempt counts.
-                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.LevelSweepWindow, ELoadType.PREFAB, new CallBack(() =>
+                                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.LevelSweepWindow, ELoadType.Default, new CallBack(() =>
                                     {
                                         Main.Inst.GlobalEvent.DispatchEvent(eName.LevelFightCountChanged);
                                     }));

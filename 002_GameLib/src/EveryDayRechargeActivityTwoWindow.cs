@@ -16,19 +16,19 @@ namespace GameLib
 
         private Transform m_Transform;
 
-        private Aor.AorButton m_btnClose;
+        private AorButton m_btnClose;
 
-        private Aor.AorImage npcIcon;
+        private AorImage npcIcon;
 
         private MyScrollList m_MyScrollList;
 
-        private Aor.AorText m_Tips;
+        private AorText m_Tips;
 
-        private Aor.AorButton m_Surebtn;
+        private AorButton m_Surebtn;
 
-        private Aor.AorText m_SureBtnTxt;
+        private AorText m_SureBtnTxt;
 
-        private Aor.AorImage m_SureBtnImg;
+        private AorImage m_SureBtnImg;
 
         private Text m_CurrentCount;
 
@@ -56,14 +56,14 @@ namespace GameLib
             m_Transform = base.transform;
 
             m_MyScrollList = m_Transform.Find("Window#/Panel/InfoRoot/ScrollList").GetComponent<MyScrollList>();
-            npcIcon = m_Transform.Find("Window#/Panel/npcIcon").GetComponent<Aor.AorImage>();
-            m_btnClose = m_Transform.Find("Window#/closeBtn").GetComponent<Aor.AorButton>();
+            npcIcon = m_Transform.Find("Window#/Panel/npcIcon").GetComponent<AorImage>();
+            m_btnClose = m_Transform.Find("Window#/closeBtn").GetComponent<AorButton>();
 
-            m_Tips = m_Transform.Find("Window#/Panel/CollectDescBG/CollectDesc").GetComponent<Aor.AorText>();
+            m_Tips = m_Transform.Find("Window#/Panel/CollectDescBG/CollectDesc").GetComponent<AorText>();
 
-            m_Surebtn = m_Transform.Find("Window#/Panel/InfoRoot/btn").GetComponent<Aor.AorButton>();
-            m_SureBtnTxt = m_Transform.Find("Window#/Panel/InfoRoot/btn/Text").GetComponent<Aor.AorText>();
-            m_SureBtnImg = m_Transform.Find("Window#/Panel/InfoRoot/btn").GetComponent<Aor.AorImage>();
+            m_Surebtn = m_Transform.Find("Window#/Panel/InfoRoot/btn").GetComponent<AorButton>();
+            m_SureBtnTxt = m_Transform.Find("Window#/Panel/InfoRoot/btn/Text").GetComponent<AorText>();
+            m_SureBtnImg = m_Transform.Find("Window#/Panel/InfoRoot/btn").GetComponent<AorImage>();
 
             m_GotAwardObj = m_Transform.Find("Window#/Panel/InfoRoot/GotAward").gameObject;
 

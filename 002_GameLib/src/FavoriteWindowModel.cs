@@ -69,7 +69,7 @@ namespace GameLib
         {
             GetNetInfo(() =>
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FavoriteWindow, ELoadType.ManualClose, mapView);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.FavoriteWindow, ELoadType.Default, mapView);
             });
         }
 
@@ -93,7 +93,7 @@ namespace GameLib
 
         public void OpenCollectePanel(int u, int v, TileMapData45R info, MapTileView mapview)
         {
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CollectWindow, ELoadType.ManualClose, u, v, info, mapview);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.CollectWindow, ELoadType.Default, u, v, info, mapview);
         }
 
         public override void Dispose()

@@ -87,8 +87,8 @@ namespace GameLib
                             .ShowLoading(() =>
                             {
                                 SGGame.battleDataErlArray = battleData;   
-                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage, ELoadType.TYPE_FIGHT);
-                            }, ELoadType.TYPE_FIGHT, 0, eSceneType.PVE);
+                                ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage, ELoadType.Default);
+                            }, ELoadType.Default, 0, eSceneType.PVE);
                 }
             });
         }
@@ -108,8 +108,8 @@ namespace GameLib
 						.ShowLoading(() =>
 					             {
 						SGGame.battleDataErlArray = battleData;   
-						ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage, ELoadType.TYPE_FIGHT);
-					}, ELoadType.TYPE_FIGHT, 0, eSceneType.PVE);
+						ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage, ELoadType.Default);
+					}, ELoadType.Default, 0, eSceneType.PVE);
 				}
 			});
 		}
@@ -312,8 +312,8 @@ namespace GameLib
                     for (int i = 0; i < count; i++) { buff.Add(orders.readString()); }
                     SGGame.battleDebugCmd = buff;
                     
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage, ELoadType.TYPE_FIGHT);
-                }, ELoadType.TYPE_FIGHT, 0, eSceneType.PVE);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage, ELoadType.Default);
+                }, ELoadType.Default, 0, eSceneType.PVE);
             }, false);
         }
 

@@ -62,7 +62,7 @@ namespace GameLib
 
                 m_objItemPref = obj as GameObject;
                 UpdateView();
-            }, ELoadType.MergeAB);
+            }, ELoadType.Default);
         }
 
         protected override void OnDestroy()

@@ -141,7 +141,7 @@ namespace GameLib
                         audioShipSource.Play();
                         curShipMusicID = musicId;
 
-                    }, ELoadType.RESOURCE_PRELOAD);
+                    }, ELoadType.Default);
                 }
             }
             else
@@ -180,7 +180,7 @@ namespace GameLib
                         }
                         audioKuangcheSource.Play();
                         curKuangchaMusicID = musicId;
-                    }, ELoadType.RESOURCE_PRELOAD);
+                    }, ELoadType.Default);
                 }
             }
         }

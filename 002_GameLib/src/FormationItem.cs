@@ -104,7 +104,7 @@ namespace GameLib
             // Makes this UI rect follow the scene anchor as projected through the scene camera.
             mFloatItem = _uiManager.AddFloatingUiItemToUIBackLayerB(mSceneItem , _pRect , m_sceneCamera,
                 new Vector2(0, 0.5f), Vector2.zero,
-                HonorFore.GUI.AorUI.Components.ScaleType.ScaleByBack, 35,HonorFore.GUI.AorUI.ScaleModeType.various);
+                HonorFore.GUI.AorUI.Components.ScaleType.UniformScale, 35,HonorFore.GUI.AorUI.ScaleModeType.OnlyScale);
         }
 
         protected override void OnDestroy()

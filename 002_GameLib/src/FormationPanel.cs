@@ -132,7 +132,7 @@ namespace GameLib
                     {
                         asyncHandle.Finish();
                     }
-                },ELoadType.Persistent);
+                },ELoadType.Default);
             }
             
         }

@@ -387,7 +387,7 @@ namespace GameLib
                 // The model turns to face the side the formation view is on: -90 degrees when
                 // entered from the left and 90 from the right.
                 obj.transform.localEulerAngles = new Vector3(0, mShowFormationView.IsLeft ? -90 : 90, 0);
-            }, ELoadType.InRes, true, m_ModelRoot);
+            }, ELoadType.Default, true, m_ModelRoot);
         }
 
 
@@ -554,7 +554,7 @@ namespace GameLib
             _item.InitData(m_RoleList[index], () =>
             {
                 RoleData _uid = m_RoleList[index];
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonHeroPreView, ELoadType.InRes, _uid);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.CommonHeroPreView, ELoadType.Default, _uid);
             }, m_scrollRect, mType, mSelectType, mShowFormationView.SceneCamera);
             // Remembers the item built for the tutorial hero so GetHeroItem can return it without
             // searching.
@@ -571,7 +571,7 @@ namespace GameLib
             _item.gameObject.SetActive(true);
             _item.InitMagicData(m_DragonList[index], () =>
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonInfoShowWindow, ELoadType.InRes, m_DragonList[index]);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.MagicDragonInfoShowWindow, ELoadType.Default, m_DragonList[index]);
             }, m_scrollRect, mType, mSelectType, mShowFormationView.SceneCamera);
         }
         #endregion

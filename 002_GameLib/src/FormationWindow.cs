@@ -117,7 +117,7 @@ namespace GameLib
             AorUIManager AorUI = AppMain.Instance.GetManager<AorUIManager>();
             RectTransform rect = mInfoTran.GetComponent<RectTransform>();
             // Keeps the info panel following the panel's scene camera on the back UI layer.
-            mFloatItem = AorUI.AddFloatingUiItemToUIBackLayerB(mShowFormationPanel.FormationViewInfoUIRoot.transform, rect, mShowFormationPanel.SceneCamera, new Vector2(0, 0.5f), Vector2.zero, ScaleType.Overflow, 35.0f);
+            mFloatItem = AorUI.AddFloatingUiItemToUIBackLayerB(mShowFormationPanel.FormationViewInfoUIRoot.transform, rect, mShowFormationPanel.SceneCamera, new Vector2(0, 0.5f), Vector2.zero, ScaleType.UniformScale, 35.0f);
         }
 
         private void InitEvent()
@@ -387,7 +387,7 @@ namespace GameLib
                         {
                             _call();
                         }
-                    }, ELoadType.Normal, true, mTran);
+                    }, ELoadType.Default, true, mTran);
                     break;
                 default:
                     break;

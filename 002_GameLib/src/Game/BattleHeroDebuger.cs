@@ -16,18 +16,18 @@ namespace Game
     {
         BattleManager bm;
         BattleRole role;
-        PrisatroText Name, allHurt, normalHurt,miaoHurt, lifeTime;
+        AorText Name, allHurt, normalHurt,miaoHurt, lifeTime;
         float starTime;
         /// <summary>
         /// Must be called before Start, which reads bm to look up the hero.
         /// </summary>
         public void Set(BattleManager bm)
         {
-            Name = this.transform.Find("name").GetComponent<PrisatroText>();
-            allHurt = this.transform.Find("allhurt").GetComponent<PrisatroText>();
-            normalHurt = this.transform.Find("normalhurt").GetComponent<PrisatroText>();
-            miaoHurt = this.transform.Find("miaohurt").GetComponent<PrisatroText>();
-            lifeTime = this.transform.Find("time").GetComponent<PrisatroText>();
+            Name = this.transform.Find("name").GetComponent<AorText>();
+            allHurt = this.transform.Find("allhurt").GetComponent<AorText>();
+            normalHurt = this.transform.Find("normalhurt").GetComponent<AorText>();
+            miaoHurt = this.transform.Find("miaohurt").GetComponent<AorText>();
+            lifeTime = this.transform.Find("time").GetComponent<AorText>();
             this.bm = bm;
             Name.text = "";
             allHurt.text = "";
