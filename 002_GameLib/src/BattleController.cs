@@ -200,7 +200,7 @@ namespace GameLib
                         m_BattleManager.OnPass();
 
                         bool isEnd = false;
-                        m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.OVER, args =>
+                        m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.BattleEnd, args =>
                         {
                             isEnd = true;
                         });
@@ -248,7 +248,7 @@ namespace GameLib
             mAuto_Btn.transform.GetChild(0).gameObject.SetActive(_isAuto);
             // The battle can change auto on its own, so the button marker follows this event
             // rather than the local toggle.
-            m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.AUTO_UPDATE, args =>
+            m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.BattleModeChange, args =>
             {
                 bool autoFight = (bool)args[0];
                 _isAuto = autoFight;

@@ -138,8 +138,8 @@ namespace GameLib
 
             _bm = AppMain.Instance.GetManager<BattleManager>();
 
-            _bm.Battle.Scene.AddEvent(EBattleEvent.BATTLE_START, _OnBattleStart);
-            _bm.Battle.Scene.AddEvent(EBattleEvent.BATTLE_ROUND_START, _onBattleRoundStart);
+            _bm.Battle.Scene.AddEvent(EBattleEvent.BattleStart, _OnBattleStart);
+            _bm.Battle.Scene.AddEvent(EBattleEvent.BattleRoundStart, _onBattleRoundStart);
 
             isEnd = false;
 

@@ -911,8 +911,8 @@ namespace GameLib
             battleScene.AddEvent(EBattleEvent.AddRole, OnRoleAdd);
             battleScene.AddEvent(EBattleEvent.BattleEnd, OnBattleEnd);
             battleScene.AddEvent(EBattleEvent.BattleRoundStart, OnBattleRoundStart);
-            battleScene.AddEvent(EBulletEvent.Add, OnBulletAdd);
-            battleScene.AddEvent(EBulletEvent.AnalogAdd, OnAnalogBulletViewAdd);
+            battleScene.AddEvent(EBulletEvent.BulletAdd, OnBulletAdd);
+            battleScene.AddEvent(EBulletEvent.AnalogBulletViewAdd, OnAnalogBulletViewAdd);
             battleScene.AddEvent(EBattleEvent.BattleStart, OnBattleStart);
             battleScene.AddEvent(EBattleEvent.SetTheSiegeEffectCreateCount, SetTheSiegeEffectCreateCount);
             battleScene.AddEvent(EBattleEvent.SetTheSiegeEffectCreateTime, SetTheSiegeEffectCreateTime);
@@ -924,8 +924,8 @@ namespace GameLib
         {
             Battle.Scene.RemoveEvent(EBattleEvent.AddRole);
             Battle.Scene.RemoveEvent(EBattleEvent.BattleRoundStart);
-            Battle.Scene.RemoveEvent(EBulletEvent.Add);
-            Battle.Scene.RemoveEvent(EBulletEvent.AnalogAdd);
+            Battle.Scene.RemoveEvent(EBulletEvent.BulletAdd);
+            Battle.Scene.RemoveEvent(EBulletEvent.AnalogBulletViewAdd);
             Battle.Scene.RemoveEvent(EBattleEvent.BattleStart);
             Battle.Scene.RemoveEvent(EBattleEvent.SetTheSiegeEffectCreateCount);
             Battle.Scene.RemoveEvent(EBattleEvent.SetTheSiegeEffectCreateTime);

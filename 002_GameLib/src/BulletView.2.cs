@@ -75,7 +75,7 @@ namespace GameLib
             bulletView._startHeight = bulletGo.transform.position.y + heigh;
             // Hits arrive through DestroyAll; the view itself is removed only on the Destroy event
             // registered below.
-            bullet.AddEvent(Bullet.EBulletEvent.DestroyAll, bulletView._OnBulletHit);
+            bullet.AddEvent(Bullet.EBulletEvent.Hit, bulletView._OnBulletHit);
             bulletGo.transform.SetParent(bulletRoot.transform,true);
             if (!string.IsNullOrEmpty(bullet.startEffect))
             {
@@ -121,7 +121,7 @@ namespace GameLib
                     }
                 }
             }
-            bullet.AddEvent(Bullet.EBulletEvent.Destroy, bulletView._OnBulletDestroy);
+            bullet.AddEvent(EBulletEvent.BulletDispose, bulletView._OnBulletDestroy);
 
 
             if (bullet is ChainBullet)

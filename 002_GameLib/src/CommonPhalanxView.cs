@@ -165,7 +165,7 @@ namespace GameLib
             manager = bm;
             battle = bm.Battle;
 
-            chief.AddEvent(EBattleRoleEvent.StarSkillEnd, OnStarSkillEnd, true);
+            chief.AddEvent(EBattleRoleEvent.RoleStarSkillEnd, OnStarSkillEnd, true);
             // This global event is not filtered by chief, so every phalanx starts its star sound
             // when any chief casts.
             AppMain.Instance.GlobalEvent.AddEvent(eName.BattleStarInUnity, _OnChiefStartSkill, true);
