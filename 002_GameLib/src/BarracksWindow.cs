@@ -197,7 +197,7 @@ namespace GameLib
         //关闭界面
         private void Close()
 		{
-			ShowWindowManager.Instance.CloseUI(eWindowType.BarracksWindow);
+			ShowWindowManager.Instance.CloseUI(Def.eWindowType.BarracksWindow);
 		}
 
 		/// <summary>

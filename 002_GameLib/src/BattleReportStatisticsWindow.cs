@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using HonorFore.App;
+using HonorFore.GUI.AorUI.layout;
 
 namespace GameLib
 {

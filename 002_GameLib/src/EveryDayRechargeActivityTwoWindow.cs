@@ -3,6 +3,8 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Time;
 using HonorFore.GUI.AorUI.layout;
+using HonorFore.App;
+using HonorCore.Config;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
