@@ -1,5 +1,5 @@
-// Stand-in for HonorFore's ListItem (HonorFore.GUI.AorUI.Components): a row of a UI list; given its
-// data it draws itself (drawListItem).
+// Stand-in for HonorFore's ListItem (HonorFore.GUI.AorUI.Components): a row of a ScrollList; given
+// its data it draws itself (drawListItem).
 using HonorFore.App;
 
 namespace HonorFore.GUI.AorUI.Components
@@ -9,9 +9,12 @@ namespace HonorFore.GUI.AorUI.Components
         /// <summary>The row's data.</summary>
         protected object _data;
 
-        /// <summary>Gives the row its data and draws it.</summary>
-        public void SetData(object data)
+        /// <summary>The row's place in its list.</summary>
+        public int id;
+
+        internal void SetItemData(int id, object data)
         {
+            this.id = id;
             _data = data;
             drawListItem();
         }
