@@ -1,6 +1,4 @@
 using UnityEngine;
-using DataTable = GameLib.DataTable;
-using BuildingTable = GameLib.BuildingTable;
 
 namespace GameLib {
     public class BuildingAreaItemData {
