@@ -7,7 +7,8 @@ namespace GameLib
 {
     /// <summary>
     /// Base of the *Net request classes. getNet&lt;T&gt;() gives the one instance of each; Access
-    /// sends a request over the game server connection and hands the reply to the callback. The static flags hold the connection state the login, reconnect
+    /// sends a request over the game server connection (PlayerModel.Ip and Port) and hands the
+    /// reply to the callback. The static flags hold the connection state the login, reconnect
     /// and tip views share.
     /// </summary>
     public class GameNetBase
@@ -57,7 +58,8 @@ namespace GameLib
             {
                 return;
             }
-            DataAccess.getInstance().access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
+            Connect connect = ConnectManager.Instance().factory.GetConnect(PlayerModel.Ip, PlayerModel.Port);
+            DataAccess.getInstance().access(connect, message, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 if (isDropRecv || callback == null)
                 {
