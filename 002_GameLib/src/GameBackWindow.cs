@@ -5,6 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using BattleSystem;
 using GameLib;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using BattleSystem;
 using static BattleSystem.SLGBattle;
 using GameLib;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -52,7 +52,7 @@ namespace GameLib
         /// (its "msg" value is the answer, or the error code string when the state is not
         /// Succeed).
         /// </summary>
-        protected void Access(ErlKVMessage message, ReceiveFun callback, NetDef.SendType sendType = NetDef.SendType.NORMAL)
+        public void Access(ErlKVMessage message, ReceiveFun callback, NetDef.SendType sendType = NetDef.SendType.NORMAL)
         {
             if (isDropSend)
             {

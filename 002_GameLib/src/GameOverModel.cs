@@ -7,6 +7,7 @@ using HonorFore.Event;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
 using BattleSystem;
+using HonorFore.Asset;
 using static BattleSystem.SLGBattle;
 
 namespace GameLib

@@ -12,6 +12,7 @@ using HonorCore.Config;
 using HonorCore.Time;
 using DG.Tweening;
 using System.Linq;
+using HonorFore.Asset;
 
 namespace GameLib
 {

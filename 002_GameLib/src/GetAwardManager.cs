@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using HonorCore.Misc;
+using HonorFore.Asset;
 
 namespace GameLib
 {

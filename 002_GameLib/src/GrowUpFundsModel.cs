@@ -5,6 +5,7 @@ using HonorCore.Misc;
 using HonorCore.Net.Erl;
 using HonorFore.App;
 using HonorCore.Net;
+using HonorFore.Asset;
 
 namespace GameLib
 {

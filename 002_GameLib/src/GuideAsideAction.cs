@@ -1,4 +1,5 @@
 using HonorCore.Misc;
+using HonorFore.Asset;
 
 namespace GameLib
 {

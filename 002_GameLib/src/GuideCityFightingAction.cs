@@ -5,6 +5,7 @@ namespace GameLib
 	using UnityEngine;
     using HonorFore.Language;
     using HonorFore.DataType;
+    using HonorFore.Asset;
 
 	public class GuideCityFightingAction : GuideAction
 	{

@@ -1,3 +1,4 @@
+using HonorFore.Asset;
 namespace GameLib
 {
     public class GuideCreateRoleAction : GuideAction
@@ -17,7 +18,7 @@ namespace GameLib
                 IsCanNext = true;
                 SetIndex();
                 SetWait(false);
-            });
+            }, ELoadType.Default);
             return true;
         }
 

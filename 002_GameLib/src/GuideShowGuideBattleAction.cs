@@ -2,6 +2,7 @@ using HonorCore.Config;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using UnityEngine;
+using HonorFore.Asset;
 
 namespace GameLib
 {

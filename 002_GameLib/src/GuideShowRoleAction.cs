@@ -1,6 +1,7 @@
 using HonorCore.Config;
 using HonorCore.Misc;
 using UnityEngine;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -3,6 +3,7 @@ namespace GameLib
     using UnityEngine;
     using HonorFore.GUI.AorUI.layout;
     using HonorCore.Misc;
+    using HonorFore.Asset;
 
     public class GuideTalkAction : GuideAction
     {

@@ -3,6 +3,7 @@ using System.Linq;
 using GameLib;
 using HonorCore.Misc;
 using UnityEngine;
+using HonorFore.Asset;
 
 // 英雄装备面板
 namespace GameLib

@@ -1,3 +1,4 @@
+using HonorFore.Asset;
 namespace GameLib
 {
     /// <summary>

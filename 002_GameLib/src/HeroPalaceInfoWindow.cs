@@ -282,11 +282,11 @@ namespace GameLib
         }
 
         private void CloseClick() {
-            ShowWindowManager.Instance.CloseUI(HonorBcd.Def.eWindowType.HeroPalaceInfoWindow);
+            ShowWindowManager.Instance.CloseUI(Def.eWindowType.HeroPalaceInfoWindow);
         }
 
         private void PalaceUpLevelClcik() {
-            ShowWindowManager.Instance.OpenUI(HonorBcd.Def.eWindowType.HeroPalaceUpLevelWindow, ELoadType.Default, mData);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroPalaceUpLevelWindow, ELoadType.Default, mData);
         }
         
         private void HeroItemStartDrag(params object[] arg) {

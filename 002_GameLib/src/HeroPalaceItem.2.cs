@@ -8,6 +8,7 @@ using GameLib;
 using UnityEngine.UI.Extensions;
 using HonorCore.Config;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

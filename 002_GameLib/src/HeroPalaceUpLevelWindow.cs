@@ -140,7 +140,7 @@ namespace GameLib
 
         private void CloseClick()
         {
-            ShowWindowManager.Instance.CloseUI(HonorBcd.Def.eWindowType.HeroPalaceUpLevelWindow);
+            ShowWindowManager.Instance.CloseUI(Def.eWindowType.HeroPalaceUpLevelWindow);
         }
 
         #region 升级

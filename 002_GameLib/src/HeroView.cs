@@ -221,7 +221,7 @@ namespace GameLib
             string name = args[0] as string;
             // Only the hero detail window closing forces a refresh, since it can change the hero
             // list.
-            if (name.Equals(HonorFore.Game.Def.eWindowType.HeroWindow.ToString()))
+            if (name.Equals(Def.eWindowType.HeroWindow.ToString()))
             {
                 RefreshView(true);
             }

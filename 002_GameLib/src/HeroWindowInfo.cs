@@ -8,6 +8,7 @@ using UnityEngine.UI;
 using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorFore.App;
+using HonorFore.Asset;
 
 #pragma warning disable 1591
 namespace GameLib

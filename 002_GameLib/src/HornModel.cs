@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Net.Erl;
+using HonorFore.Asset;
 
 namespace GameLib
 {

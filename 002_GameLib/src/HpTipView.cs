@@ -44,7 +44,7 @@ namespace GameLib
         /// </summary>
         public void ApplyValue(BattleManager bm, EHpTipType type, float random, BattleRole role)
         {
-            Text text = GetComponentInChildren<Text>(true);
+            Text text = GetComponentInChildren<Text>();
             switch (type)
             {
                 case EHpTipType.Miss:

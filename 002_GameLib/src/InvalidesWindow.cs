@@ -190,7 +190,7 @@ namespace GameLib
 			{
 				if (MSGQueueType.BuildingUpgrade == (MSGQueueType)objs[0])
 				{
-					if ((long)objs[1] != BuildingSID.Invalides)
+					if ((long)objs[1] != (long)BuildingSID.Invalides)
 					{
 						return;
 					}

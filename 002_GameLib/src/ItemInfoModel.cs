@@ -1,5 +1,6 @@
 using HonorCore.Msg;
 using UnityEngine;
+using HonorFore.Asset;
 
 namespace GameLib
 {

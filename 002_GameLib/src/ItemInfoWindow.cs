@@ -12,6 +12,7 @@ using UnityEngine.UI.Extensions;
 using Object = UnityEngine.Object;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.layout;
+using HonorFore.Asset;
 
 namespace GameLib
 {

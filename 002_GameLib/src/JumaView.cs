@@ -101,7 +101,7 @@ namespace GameLib
             get { return null; }
         }
 
-        public override void PlayAnim(string anim, WrapMode wrap, float speed, float startTime)
+        public override void PlayAnim(string anim, WrapMode wrap, float speed, float startTime = 0)
         {
             base.PlayAnim(anim, wrap, speed, startTime);
         }

@@ -5,6 +5,7 @@ using HonorFore.App;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -1124,7 +1124,7 @@ namespace GameLib
                 }
             }
             // Dispatched after both collections are zeroed, so listeners read the reset counts.
-            HonorCore.Main.Inst.GlobalEvent.DispatchEvent(eName.LevelTimeUpdate);
+            Main.Inst.GlobalEvent.DispatchEvent(eName.LevelTimeUpdate);
         }
     }
 }

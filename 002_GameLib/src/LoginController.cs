@@ -22,6 +22,7 @@ using HonorCore.Time;
 
 using HonorFore.GUI.UITween;
 using HonorFore.GUI.AorUI.effects;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -672,7 +673,7 @@ namespace GameLib
             _resetButton = cacheTrans.Find("root/ResetButton").GetComponent<AorButton>();
             mSwitchAccountBtn = cacheTrans.Find("root/SwitchAccountBtn").GetComponent<AorButton>();
             // The switch-account button starts grey at wake.
-            UIUtils.SetButtonGray(mSwitchAccountBtn);
+            UIUtils.SetButtonGray(mSwitchAccountBtn, true);
 
             VerTxt = cacheTrans.Find("root/VerTxt").GetComponent<Text>();
             BelnelinTxt = cacheTrans.Find("root/BelnelinTxt").GetComponent<Text>();

@@ -5,6 +5,7 @@ using HonorCore.Misc;
 using System.Collections.Generic;
 using HonorCore.MiniJson;
 using HonorCore.Enent;
+using HonorFore.Asset;
 
 namespace GameLib
 {

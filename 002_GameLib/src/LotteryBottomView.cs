@@ -7,6 +7,7 @@ using HonorCore.Misc;
 using HonorCore.Time;
 using HonorCore.Config;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -13,6 +13,7 @@ using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Time;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -8,6 +8,7 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Time;
 using UnityEngine;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -45,9 +45,9 @@ namespace GameLib
             get
             {
                 float totaltime = 0;
-                for (int i = 0; i < Sample.Time.Length; i++)
+                for (int i = 0; i < cmx.Time.Length; i++)
                 {
-                    totaltime += Sample.Time[i];
+                    totaltime += cmx.Time[i];
                 }
                 return totaltime;
             }
@@ -60,23 +60,23 @@ namespace GameLib
         void Move()
 		{
             TargetObj[0].SetActive(true);
-            ModelTypeEnum ModelType = (ModelTypeEnum)Sample.ModelType;
+            ModelTypeEnum ModelType = (ModelTypeEnum)cmx.ModelType;
             if (ModelType == ModelTypeEnum.NPC)
             {
                 Ctrl = TargetObj[0].GetComponent<ModelView>();
-                if (Sample.AnimaClip != "")
+                if (cmx.AnimaClip != "")
                 {
-                    Ctrl.PlayAnim(Sample.AnimaClip, WrapMode.Loop);
+                    Ctrl.PlayAnim(cmx.AnimaClip, WrapMode.Loop);
                 }
             }
-            TargetObj[0].transform.localPosition = Sample.From;
+            TargetObj[0].transform.localPosition = cmx.From;
 
             // With several waypoints a single linear path runs over MoveTime and faces along the
             // path. With a single waypoint only To[0] and Time[0] are used.
-            if (Sample.To.Count > 1)
+            if (cmx.To.Count > 1)
             {
                 List<Vector3> to = new List<Vector3>();
-                to.AddRange(Sample.To);
+                to.AddRange(cmx.To);
                 Vector3 sourcepos = TargetObj[0].transform.localPosition;
                 Tweener tween = TargetObj[0].transform.DOLocalPath(to.ToArray(), MoveTime, PathType.Linear, PathMode.Full3D, 10).SetLookAt(0.05f).OnComplete(actionCompleteCallBack);
                 if (IsGoto)
@@ -85,9 +85,9 @@ namespace GameLib
                     // duration, so it finishes at once. Example: Delay 1, times 2 and 3 give
                     // Length 6, Goto(5).
                     if(GotoLength >= Length){
-                        tween.Goto(Length - Sample.Delay,true);
+                        tween.Goto(Length - cmx.Delay,true);
                     }else{
-                        tween.Goto(GotoLength - Sample.Delay,IsPlay);
+                        tween.Goto(GotoLength - cmx.Delay,IsPlay);
                     }
                     
                     IsGoto = false;
@@ -95,22 +95,22 @@ namespace GameLib
             }
             else
             {
-                if (Sample.IsLook)
+                if (cmx.IsLook)
                 {
                     // The facing is set once before the move, so the object turns toward the
                     // destination instead of turning during it.
-                    TargetObj[0].transform.LookAt(StoryPlayerCtrl.Instance.StoryRootToWorldPos(Sample.To[0]));
+                    TargetObj[0].transform.LookAt(StoryPlayerCtrl.Instance.StoryRootToWorldPos(cmx.To[0]));
                 }
-                Tweener tween = TargetObj[0].transform.DOLocalMove(Sample.To[0], Sample.Time[0]).OnComplete(actionCompleteCallBack).SetEase(Ease.Linear);
+                Tweener tween = TargetObj[0].transform.DOLocalMove(cmx.To[0], cmx.Time[0]).OnComplete(actionCompleteCallBack).SetEase(Ease.Linear);
                 if (IsGoto)
                 {
                     if (GotoLength >= Length)
                     {
-                        tween.Goto(Length - Sample.Delay, true);
+                        tween.Goto(Length - cmx.Delay, true);
                     }
                     else
                     {
-                        tween.Goto(GotoLength - Sample.Delay, IsPlay);
+                        tween.Goto(GotoLength - cmx.Delay, IsPlay);
                     }
                     IsGoto = false;
                 }
@@ -122,7 +122,7 @@ namespace GameLib
         /// </summary>
         public override void Exit()
         {
-            ModelTypeEnum ModelType = (ModelTypeEnum)Sample.ModelType;
+            ModelTypeEnum ModelType = (ModelTypeEnum)cmx.ModelType;
             if (ModelType == ModelTypeEnum.NPC)
             {
                 if (Ctrl != null)
@@ -141,11 +141,11 @@ namespace GameLib
             get
             {
                 float totaltime = 0;
-                for (int i = 0; i < Sample.Time.Length; i++)
+                for (int i = 0; i < cmx.Time.Length; i++)
                 {
-                    totaltime += Sample.Time[i];
+                    totaltime += cmx.Time[i];
                 }
-                return Sample.Delay + totaltime;
+                return cmx.Delay + totaltime;
             }
         }
 

@@ -8,6 +8,7 @@ using HonorCore.Net.Erl;
 using HonorFore.GUI.AorUI.layout;
 using DG.Tweening;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -6,6 +6,7 @@ using HonorFore.App;
 using HonorFore.GUI.AorUI;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -18,7 +18,7 @@ namespace GameLib
             {
                 // A Time of -1 means the step does not wait: the animation starts and the step
                 // completes at once.
-                if (Sample.Time == -1)
+                if (cmx.Time == -1)
                 {
                     for (int i = 0; i < TargetObj.Count; i++)
                     {
@@ -26,7 +26,7 @@ namespace GameLib
                         Ctrl = TargetObj[i].GetComponent<ModelView>();
                         if (Ctrl != null)
                         {
-                            Ctrl.PlayAnim(Sample.AnimaClip, Sample.Wrap);
+                            Ctrl.PlayAnim(cmx.AnimaClip, cmx.Wrap);
                         }
                     }
                     actionCompleteCallBack();
@@ -39,17 +39,17 @@ namespace GameLib
                         Ctrl = TargetObj[i].GetComponent<ModelView>();
                         if (Ctrl != null)
                         {
-                            Ctrl.PlayAnim(Sample.AnimaClip, Sample.Wrap);
+                            Ctrl.PlayAnim(cmx.AnimaClip, cmx.Wrap);
                         }
                     }
                     // Seconds already elapsed inside this step when jumping, measured from the end
                     // of its Delay.
-                    float runtime = GotoLength - Sample.Delay;
+                    float runtime = GotoLength - cmx.Delay;
                     if (IsGoto)
                     {
                         // The jump lands past the animation's end, so the step completes
                         // immediately.
-                        if (runtime >= Sample.Time)
+                        if (runtime >= cmx.Time)
                         {
                             actionCompleteCallBack();
                         }
@@ -65,7 +65,7 @@ namespace GameLib
                     }
                     else
                     {
-                        StoryPlayerCtrl.Instance.StartCoroutine(UIUtils.DelayRun(() => { actionCompleteCallBack(); }, Sample.Time));
+                        StoryPlayerCtrl.Instance.StartCoroutine(UIUtils.DelayRun(() => { actionCompleteCallBack(); }, cmx.Time));
                     }
                 }
             }
@@ -83,7 +83,7 @@ namespace GameLib
         {
             if (TargetObj != null && TargetObj.Count > 0)
             {
-                if (Sample.Time != -1 )
+                if (cmx.Time != -1 )
                 {
                     for (int i = 0; i < TargetObj.Count; i++)
                     {
@@ -102,7 +102,7 @@ namespace GameLib
         {
             get
             {
-                return Sample.Delay + Sample.Time;
+                return cmx.Delay + cmx.Time;
             }
         }
 

@@ -9,6 +9,7 @@ using HonorFore.Resource;
 using HonorFore.App;
 using HonorCore.Time;
 using HonorBcd.ns;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -45,7 +45,7 @@ namespace GameLib
                 }
                 // Any other state, such as an army that is no longer patrolling, drops its pending
                 // city patrol refresh entry.
-                MSGQuequeManager.Inst.RemoveFromMSGQueue(sid, MSGQueueType.CityPatrolEventRefresh, null);
+                MSGQuequeManager.Inst.RemoveFromMSGQueue(sid, MSGQueueType.CityPatrolEventRefresh);
             });
             LocalPushModel.Inst.Initialization();
             GameNetBase.getNet<UserInfoNet>().BuildingTempQueueAddoListen();

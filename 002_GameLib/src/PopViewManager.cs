@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using HonorCore.Misc;
 using HonorCore.Time;
 using UnityEngine;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -29,7 +30,7 @@ namespace GameLib
 
         private Queue<PopViewInfo> m_popQueue = new Queue<PopViewInfo>();
         private bool m_bShowingPop;
-        private List<CallBack> m_delayFloatList = new List<CallBack>();
+        private List<System.Action> m_delayFloatList = new List<System.Action>();
 
         #region 确认框
         /// <summary>
@@ -294,7 +295,7 @@ namespace GameLib
                 OpenFloat(info);
                 return;
             }
-            CallBack show = null;
+            System.Action show = null;
             show = () =>
             {
                 m_delayFloatList.Remove(show);

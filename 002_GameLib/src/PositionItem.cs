@@ -64,7 +64,7 @@ namespace GameLib
             }
 
             if (SociatySystemModel.Inst.MySociatyData.VicPresidentCout >= SociatySystemModel.Inst.MySociatyData.MaxVicPresidentCout
-                && mType < SociatyPositionType.Member)
+                && mType < SociatyPositionType.Elite)
             {
                 PopViewManager.Instance.ShowFloatView(Lang.get("SociatyMemberItem_3",Lang.get("SociatyPositionType_Vice_President")));
                 return;

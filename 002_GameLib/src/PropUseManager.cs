@@ -5,6 +5,7 @@ using HonorCore;
 using UnityEngine;
 using HonorCore.Asset;
 using HonorCore.Unity;
+using HonorFore.Asset;
 
 namespace GameLib
 {

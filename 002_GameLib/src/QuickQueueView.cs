@@ -7,6 +7,7 @@ using HonorFore.App;
 using HonorCore.Enent;
 using System.Collections.Generic;
 using HonorFore.GUI.AorUI.layout;
+using HonorFore.Asset;
 using EventSystems = UnityEngine.EventSystems;
 
 namespace GameLib

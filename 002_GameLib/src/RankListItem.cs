@@ -9,6 +9,7 @@ using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 namespace GameLib
 {

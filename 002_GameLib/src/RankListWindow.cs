@@ -340,12 +340,12 @@ namespace GameLib {
 				GameUtils.GetTagIconName(NewTagIconType.Personal, TagState.UnSelect),
 				GameUtils.GetTagIconName(NewTagIconType.Guild, TagState.UnSelect)
         };
-			IEnumerable<string> unselect_en = unselect;
+			List<string> unselect_en = unselect;
 			List<string> selected = new List<string>() {
 				GameUtils.GetTagIconName(NewTagIconType.Personal, TagState.Select),
 				GameUtils.GetTagIconName(NewTagIconType.Guild, TagState.Select)
         };
-			IEnumerable<string> selected_en = selected;
+			List<string> selected_en = selected;
 			// Reselects the current kind if it is shown, else the first tab, e.g. Personal.
 			int findIndex = mALLShowRankType.FindIndex((RankType type) => {
 				return type == mSelectRankType;

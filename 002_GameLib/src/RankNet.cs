@@ -10,6 +10,7 @@ using HonorFore;
 using HonorFore.App;
 
 using BattleSystem;
+using HonorFore.Asset;
 
 namespace GameLib
 {

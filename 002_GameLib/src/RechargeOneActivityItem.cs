@@ -7,6 +7,7 @@ using HonorBcd;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
 using GameLib;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Game;
+using HonorFore.Asset;
 namespace GameLib
 {
     /// <summary>

@@ -456,7 +456,7 @@ namespace GameLib
                 var shopData = ShopModel.Instance.ShopDic[Def.ShopType.Mall];
                 // The purchase is recorded locally only after the server callback, so limit counts
                 // change only after success.
-                shopData.Buy(child.m_Data.id);
+                shopData.Buy(child.m_Data.id, 1);
                 
                 child.Refresh();
                 OnTimer();

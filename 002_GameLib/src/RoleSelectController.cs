@@ -324,7 +324,7 @@ namespace GameLib {
                 mModelRoot = go;
                 mRenderView.SetModelShadow();
 
-                rotateController.Inite(mModelRoot.transform);
+                rotateController.Inite(mModelRoot.transform, true);
                 rotateController.ResetQuaternion();
 
                 if (effectObj == null) {
