@@ -2,12 +2,28 @@
 // Unity's Awake/Start/Update calls into the OnAwake/OnStart/OnUpdate overrides.
 using HonorCore.Misc;
 using HonorFore.Asset;
+using HonorFore.Loader;
 using UnityEngine;
 
 namespace HonorFore.App
 {
     public partial class MonoSwitch : MonoBehaviour
     {
+        private AorLoader _loader;
+
+        /// <summary>Loads this script's assets.</summary>
+        private AorLoader AssetLoader
+        {
+            get
+            {
+                if (_loader == null)
+                {
+                    _loader = new AorLoader();
+                }
+                return _loader;
+            }
+        }
+
         /// <summary>OnStart has run.</summary>
         public bool isStarted { get; private set; }
 
@@ -30,7 +46,13 @@ namespace HonorFore.App
         /// <summary>Loads the asset at the path for this script and hands it over.</summary>
         public void AorLoadObj(string path, CallBack<Object> callBack, ELoadType loadType = ELoadType.Default)
         {
-            ResourceTool.LoadObj(path, callBack, loadType);
+            AssetLoader.AorLoadObj(path, callBack, loadType);
+        }
+
+        /// <summary>The sprite of that name in the atlas, with the material (from materialPath when given), for this script.</summary>
+        public void AorLoadSprite(string atlasPath, string materialPath, string spriteName, CallBack<Sprite, Material> callBack)
+        {
+            AssetLoader.AorLoadSprite(atlasPath, materialPath, spriteName, callBack);
         }
 
         public virtual void OnAwake()
