@@ -6,7 +6,7 @@ namespace DG.Tweening
 {
     public partial class Sequence : Tween
     {
-        private struct Item
+        private partial struct Item
         {
             public float time;
             public Tween tween;

@@ -22,7 +22,7 @@ namespace HonorFore.App
             base.Awake();
             if (OnAwake != null)
             {
-                OnAwake(text, this);
+                OnAwake(text ?? string.Empty, this);
             }
         }
     }

@@ -40,6 +40,7 @@ namespace HonorFore.App
         protected virtual void Awake()
         {
             Instance = this;
+            IsInited = false;
             GlobalEvent = new EventListeners();
             InitResRoot();
         }

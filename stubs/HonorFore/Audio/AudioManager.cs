@@ -9,7 +9,7 @@ namespace HonorFore.Audio
 {
     public partial class AudioManager : MonoBehaviour
     {
-        private sealed class Playing
+        private sealed partial class Playing
         {
             public string path;
             public SLGAudioType type;

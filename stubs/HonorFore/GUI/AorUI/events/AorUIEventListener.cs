@@ -9,7 +9,7 @@ namespace HonorFore.GUI.AorUI.events
     public partial class AorUIEventListener : MonoBehaviour, IPointerClickHandler, IPointerDownHandler, IPointerUpHandler, IDragHandler
     {
         /// <summary>An event with the object and the pointer's data.</summary>
-        public class AorUIEventListenerEvent : UnityEvent<GameObject, PointerEventData>
+        public partial class AorUIEventListenerEvent : UnityEvent<GameObject, PointerEventData>
         {
         }
 
