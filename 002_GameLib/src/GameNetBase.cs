@@ -7,7 +7,8 @@ namespace GameLib
 {
     /// <summary>
     /// Base of the *Net request classes. getNet&lt;T&gt;() gives the one instance of each; Access
-    /// sends a request over the game server connection and hands the reply to the callback. The static flags hold the connection state the login, reconnect
+    /// sends a request over the game server connection (PlayerModel.Ip and Port) and hands the
+    /// reply to the callback. The static flags hold the connection state the login, reconnect
     /// and tip views share.
     /// </summary>
     public class GameNetBase
@@ -51,13 +52,14 @@ namespace GameLib
         /// (its "msg" value is the answer, or the error code string when the state is not
         /// Succeed).
         /// </summary>
-        protected void Access(ErlKVMessage message, ReceiveFun callback, NetDef.SendType sendType = NetDef.SendType.NORMAL)
+        public void Access(ErlKVMessage message, ReceiveFun callback, NetDef.SendType sendType = NetDef.SendType.NORMAL)
         {
             if (isDropSend)
             {
                 return;
             }
-            DataAccess.getInstance().access(message, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
+            Connect connect = ConnectManager.Instance().factory.GetConnect(PlayerModel.Ip, PlayerModel.Port);
+            DataAccess.getInstance().access(connect, message, delegate (Connect c, object obj, NetDef.ReceiveFunState state)
             {
                 if (isDropRecv || callback == null)
                 {
