@@ -6,5 +6,11 @@ namespace UnityEngine
         private Texture2D()
         {
         }
+
+        public Texture2D(int width, int height)
+        {
+            m_Width = width;
+            m_Height = height;
+        }
     }
 }

@@ -33,13 +33,21 @@ namespace HonorCore.Set
             {
                 return false;
             }
+            RemoveAtFast(index);
+            return true;
+        }
+
+        /// <summary>
+        /// Removes the item at index by moving the last item into its slot.
+        /// </summary>
+        public void RemoveAtFast(int index)
+        {
             int last = Count - 1;
             if (index != last)
             {
                 this[index] = this[last];
             }
             RemoveAt(last);
-            return true;
         }
     }
 }

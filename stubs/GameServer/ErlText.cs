@@ -1,0 +1,141 @@
+// Stand-in of the game's server: reads the Erlang terms of the reply file, written as in Erlang's
+// own syntax: {a, b} a tuple, [a, b] a list, "text" a string, 12 an integer, word an atom, and
+// $key the value that the request holds under key ($now: the server's time in seconds).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using HonorCore.Net.Erl;
+
+namespace GameServer
+{
+    public class ErlText
+    {
+        private readonly string text;
+        private readonly ErlKVMessage request;
+        private int pos;
+
+        private ErlText(string text, ErlKVMessage request)
+        {
+            this.text = text;
+            this.request = request;
+        }
+
+        public static ErlType Parse(string text, ErlKVMessage request)
+        {
+            ErlText parser = new ErlText(text, request);
+            ErlType term = parser.Term();
+            parser.SkipBlanks();
+            if (parser.pos != text.Length)
+            {
+                throw new FormatException("Text after the term at " + parser.pos + ": " + text);
+            }
+            return term;
+        }
+
+        private void SkipBlanks()
+        {
+            while (pos < text.Length && char.IsWhiteSpace(text[pos]))
+            {
+                pos++;
+            }
+        }
+
+        private ErlType Term()
+        {
+            SkipBlanks();
+            if (pos >= text.Length)
+            {
+                throw new FormatException("A term is missing: " + text);
+            }
+            char c = text[pos];
+            if (c == '{' || c == '[')
+            {
+                List<ErlType> items = Items(c == '{' ? '}' : ']');
+                if (c == '{')
+                {
+                    return new ErlArray(items.ToArray());
+                }
+                return items.Count == 0 ? (ErlType)new ErlNullList() : new ErlList(items.ToArray());
+            }
+            if (c == '"')
+            {
+                int end = text.IndexOf('"', pos + 1);
+                if (end < 0)
+                {
+                    throw new FormatException("A string is not closed: " + text);
+                }
+                string value = text.Substring(pos + 1, end - pos - 1);
+                pos = end + 1;
+                return new ErlString(value);
+            }
+            int start = pos;
+            if (c == '-' || c == '$')
+            {
+                pos++;
+            }
+            while (pos < text.Length && (char.IsLetterOrDigit(text[pos]) || text[pos] == '_'))
+            {
+                pos++;
+            }
+            string word = text.Substring(start, pos - start);
+            if (word.Length == 0)
+            {
+                throw new FormatException("Unexpected '" + c + "' at " + pos + ": " + text);
+            }
+            if (word[0] == '$')
+            {
+                return Variable(word.Substring(1));
+            }
+            long number;
+            if (long.TryParse(word, NumberStyles.Integer, CultureInfo.InvariantCulture, out number))
+            {
+                return number >= int.MinValue && number <= int.MaxValue ? (ErlType)new ErlInt((int)number) : new ErlLong(number);
+            }
+            return new ErlAtom(word);
+        }
+
+        private List<ErlType> Items(char close)
+        {
+            List<ErlType> items = new List<ErlType>();
+            pos++;
+            SkipBlanks();
+            if (pos < text.Length && text[pos] == close)
+            {
+                pos++;
+                return items;
+            }
+            while (true)
+            {
+                items.Add(Term());
+                SkipBlanks();
+                if (pos < text.Length && text[pos] == ',')
+                {
+                    pos++;
+                }
+                else if (pos < text.Length && text[pos] == close)
+                {
+                    pos++;
+                    return items;
+                }
+                else
+                {
+                    throw new FormatException("Expected ',' or '" + close + "' at " + pos + ": " + text);
+                }
+            }
+        }
+
+        private ErlType Variable(string key)
+        {
+            if (key == "now")
+            {
+                return new ErlInt((int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+            }
+            ErlType value = request == null ? null : request.GetValue(key);
+            if (value == null)
+            {
+                throw new FormatException("The request holds no value " + key);
+            }
+            return value;
+        }
+    }
+}

@@ -1,0 +1,199 @@
+// Stand-in of the game's server (the real one is not part of this project): a console program that
+// listens on 127.0.0.1 at the port that settings.txt gives, reads the client's ErlKVMessage
+// requests and answers each path from the reply file (replies.txt). A path it holds no reply for
+// gets the error string "no_reply". It pushes nothing by itself.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using HonorCore.Net.Erl;
+
+namespace GameServer
+{
+    public class ReplyServer
+    {
+        /// <summary>One line of the reply file: path, the request value it asks for (or none), kind and term.</summary>
+        private class Reply
+        {
+            public string Path;
+            public string Key;
+            public string Value;
+            public string Kind;
+            public string Term;
+        }
+
+        private readonly List<Reply> replies = new List<Reply>();
+        private readonly TcpListener listener;
+        private readonly List<TcpClient> clients = new List<TcpClient>();
+
+        public int Port
+        {
+            get { return ((IPEndPoint)listener.LocalEndpoint).Port; }
+        }
+
+        /// <summary>
+        /// Reply file lines: PATH[?KEY=VALUE] TAB ok|error TAB TERM. A line with ?KEY=VALUE answers
+        /// only requests whose KEY holds VALUE and goes before the plain line of the same path.
+        /// </summary>
+        private ReplyServer(int port, string repliesPath)
+        {
+            foreach (string raw in File.ReadAllLines(repliesPath))
+            {
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                string[] cells = line.Split('\t');
+                if (cells.Length != 3)
+                {
+                    throw new FormatException("Reply line needs path, kind and term: " + line);
+                }
+                Reply reply = new Reply { Path = cells[0], Kind = cells[1], Term = cells[2] };
+                int q = reply.Path.IndexOf('?');
+                if (q >= 0)
+                {
+                    string[] kv = reply.Path.Substring(q + 1).Split('=');
+                    reply.Key = kv[0];
+                    reply.Value = kv[1];
+                    reply.Path = reply.Path.Substring(0, q);
+                }
+                replies.Add(reply);
+            }
+            listener = new TcpListener(IPAddress.Loopback, port);
+        }
+
+        public static ReplyServer Start(int port, string repliesPath)
+        {
+            ReplyServer server = new ReplyServer(port, repliesPath);
+            server.listener.Start();
+            Thread thread = new Thread(server.AcceptLoop) { IsBackground = true, Name = "GameServer" };
+            thread.Start();
+            Console.WriteLine("GameServer: listening on 127.0.0.1:" + server.Port);
+            return server;
+        }
+
+        public void Stop()
+        {
+            listener.Stop();
+            lock (clients)
+            {
+                foreach (TcpClient client in clients)
+                {
+                    client.Close();
+                }
+                clients.Clear();
+            }
+        }
+
+        private void AcceptLoop()
+        {
+            try
+            {
+                while (true)
+                {
+                    TcpClient client = listener.AcceptTcpClient();
+                    lock (clients)
+                    {
+                        clients.Add(client);
+                    }
+                    new Thread(() => Serve(client)) { IsBackground = true, Name = "GameServer client" }.Start();
+                }
+            }
+            catch (SocketException)
+            {
+                // The listener was stopped.
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+        }
+
+        private void Serve(TcpClient client)
+        {
+            try
+            {
+                NetworkStream stream = client.GetStream();
+                string kind;
+                int id;
+                ErlKVMessage request;
+                while (ErlFrame.Read(stream, out kind, out id, out request))
+                {
+                    ErlKVMessage answer = new ErlKVMessage(request.Cmd);
+                    string answerKind = Answer(request, answer);
+                    Console.WriteLine("GameServer: " + request.Cmd + " -> " + answerKind);
+                    ErlFrame.Write(stream, answerKind, id, answer);
+                }
+            }
+            catch (IOException)
+            {
+                // The client went away.
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+            finally
+            {
+                client.Close();
+            }
+        }
+
+        /// <summary>Fills the answer's msg from the first reply line that fits; returns its kind.</summary>
+        public string Answer(ErlKVMessage request, ErlKVMessage answer)
+        {
+            Reply found = null;
+            foreach (Reply reply in replies)
+            {
+                if (reply.Path != request.Cmd)
+                {
+                    continue;
+                }
+                if (reply.Key == null)
+                {
+                    found = found ?? reply;
+                    continue;
+                }
+                ErlType value = request.GetValue(reply.Key);
+                if (value != null && value.GetValueString() == reply.Value)
+                {
+                    found = reply;
+                    break;
+                }
+            }
+            if (found == null)
+            {
+                answer.AddValue("msg", new ErlString("no_reply"));
+                return ErlFrame.Error;
+            }
+            answer.AddValue("msg", ErlText.Parse(found.Term, request));
+            return found.Kind == "error" ? ErlFrame.Error : ErlFrame.Ok;
+        }
+
+        /// <summary>Starts on the port of settings.txt (or the first argument) and runs until stopped.</summary>
+        public static int Main(string[] args)
+        {
+            string dir = AppContext.BaseDirectory;
+            int port = args.Length > 0 ? int.Parse(args[0]) : ReadPort(Path.Combine(dir, "settings.txt"));
+            ReplyServer server = Start(port, Path.Combine(dir, "replies.txt"));
+            Thread.Sleep(Timeout.Infinite);
+            server.Stop();
+            return 0;
+        }
+
+        /// <summary>The port line of a settings file: port TAB number.</summary>
+        public static int ReadPort(string settingsPath)
+        {
+            foreach (string line in File.ReadAllLines(settingsPath))
+            {
+                string[] cells = line.Split('\t');
+                if (cells.Length == 2 && cells[0].Trim() == "port")
+                {
+                    return int.Parse(cells[1].Trim());
+                }
+            }
+            throw new FormatException("No port line in " + settingsPath);
+        }
+    }
+}
