@@ -1,7 +1,6 @@
 using UnityEngine;
 using HonorFore.GUI.AorUI.layout;
 using System.Collections.Generic;
-using HonorCore.Log;
 using HonorCore.Enent;
 using HonorCore.Config;
 using HonorFore.GUI.AorUI.customControl;
@@ -11,6 +10,7 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using UnityEngine.UI;
 using DG.Tweening;
+using HonorFore.Asset;
 
 
 namespace GameLib

@@ -319,12 +319,6 @@ namespace HonorCore.Config
             return config != null && _tableConfigs.TryGetValue(config, out row);
         }
 
-        /// <summary>True when some table is kept for the type or one of its base types.</summary>
-        internal bool HasTableFor(Type type)
-        {
-            return FindTable(type) != null;
-        }
-
         private Table FindTable(Type type)
         {
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
@@ -394,11 +388,9 @@ namespace HonorCore.Config
                     }
                     Type memberType = ConfigValueParser.MemberType(member);
                     object value = ConfigValueParser.ParseCell(cell, memberType, ex, owner + " " + name);
-                    if (value is string && GetLang != null && member.IsDefined(typeof(LangAssetAttribute), true))
+                    if (GetLang != null && member.IsDefined(typeof(LangAssetAttribute), true))
                     {
-                        string text = (string)value;
-                        GetLang(ref text);
-                        value = text;
+                        value = ConfigValueParser.Translate(value);
                     }
                     ConfigValueParser.SetMember(config, member, value);
                 }
