@@ -1,6 +1,5 @@
 // Stand-in for HonorFore's AppMain (HonorFore.App): the MonoBehaviour that runs the client: it makes
 // the framework's managers, keeps the app-wide events, and drives the net layer and timers each frame.
-using System;
 using System.Collections.Generic;
 using HonorCore.Enent;
 using HonorCore.Net;
@@ -82,22 +81,24 @@ namespace HonorFore.App
             return manager;
         }
 
-        /// <summary>The manager of that type (or derived from it); null when none was added.</summary>
+        /// <summary>The manager of that type (or derived from it); null when none was added (or it was destroyed).</summary>
         public T GetManager<T>() where T : class
         {
-            for (int i = 0; i < _managers.Count; i++)
+            foreach (object manager in _managers)
             {
-                T manager = _managers[i] as T;
-                if (manager != null)
+                T found = manager as T;
+                if (found != null && !IsDestroyed(manager))
                 {
-                    UnityEngine.Object unityObject = _managers[i] as UnityEngine.Object;
-                    if (unityObject is null || unityObject != null)
-                    {
-                        return manager;
-                    }
+                    return found;
                 }
             }
             return null;
+        }
+
+        private static bool IsDestroyed(object manager)
+        {
+            UnityEngine.Object unityObject = manager as UnityEngine.Object;
+            return !ReferenceEquals(unityObject, null) && unityObject == null;
         }
 
         /// <summary>Adds a manager once; a component of another object is moved under the app.</summary>

@@ -10,7 +10,7 @@ namespace HonorFore.GUI.AorUI.layout
     /// <summary>
     /// Made by AorUIManager.GetUI (Awake calls OnAwake), given its StartArgs, then opened: Open shows
     /// it, raises GameEvent.SG_OnUIOpened (name, GameObject) and calls back; Unity's Start then calls
-    /// OnStart and the OnEventInit hook. Close calls closeCallBack, raises SG_OnUIClosed and the
+    /// OnStart and after it the OnEventInit hook. Close calls closeCallBack, raises SG_OnUIClosed and the
     /// caller's callback, and destroys the window (OnDestroy follows at the end of the frame).
     /// </summary>
     public partial class AorWindowBase : MonoSwitch
@@ -42,9 +42,9 @@ namespace HonorFore.GUI.AorUI.layout
 
         public bool IsOpen { get; private set; }
 
-        protected override void OnStart()
+        protected override void Start()
         {
-            base.OnStart();
+            base.Start();
             if (OnEventInit != null)
             {
                 CallBack call = OnEventInit;
