@@ -21,7 +21,6 @@ namespace HonorFore.GUI.AorUI.Core
             World
         }
 
-        private Camera _camera;
         private Transform _target;
         private float _speed;
         private Vector3 _axisScale;
@@ -43,7 +42,6 @@ namespace HonorFore.GUI.AorUI.Core
         /// <param name="target">What is moved (the camera's when null).</param>
         public void Init(Camera camera, float speed, float scale, bool invert, float zDistance, MoveType moveType, MoveCoordType coordType, Vector3 axisScale, Transform target)
         {
-            _camera = camera;
             _speed = invert ? -speed : speed;
             dragScale = scale;
             _moveType = moveType;

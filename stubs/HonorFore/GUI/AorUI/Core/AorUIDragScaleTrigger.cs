@@ -1,11 +1,12 @@
 // Stand-in for HonorFore's AorUIDragScaleTrigger (HonorFore.GUI.AorUI.Core): zooms a camera between a
-// smallest and largest value by pinches (or the mouse wheel) on its UI object.
+// smallest and largest value by the scroll wheel (pinches on a touch screen) on its UI object.
 using HonorCore.Misc;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace HonorFore.GUI.AorUI.Core
 {
-    public partial class AorUIDragScaleTrigger : MonoBehaviour
+    public partial class AorUIDragScaleTrigger : MonoBehaviour, IScrollHandler
     {
         /// <summary>How the pinch's size is measured.</summary>
         public enum AorUITriggerScaleType
@@ -32,8 +33,16 @@ namespace HonorFore.GUI.AorUI.Core
             _onScale = onScale;
         }
 
+        public void OnScroll(PointerEventData eventData)
+        {
+            if (enabled)
+            {
+                Scale(eventData.scrollDelta.y);
+            }
+        }
+
         /// <summary>Zooms by the amount (positive: closer), within the limits.</summary>
-        public void Scale(float amount)
+        private void Scale(float amount)
         {
             if (_camera == null)
             {
