@@ -16,7 +16,8 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit().</summary>
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>The exceptions scripts threw during frames (Unity logs them and goes on).</summary>
+        /// <summary>The exceptions scripts threw in message methods (Awake, Update ...), coroutines and
+        /// delayed calls; Unity logs them and goes on, and so does the loop.</summary>
         public static IList<Exception> Exceptions
         {
             get { return s_Exceptions; }

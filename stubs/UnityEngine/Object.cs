@@ -27,12 +27,11 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            Object obj = other as Object;
-            if (obj == null && other != null && !(other is Object))
+            if (other != null && !(other is Object))
             {
                 return false;
             }
-            return CompareBaseObjects(this, obj);
+            return CompareBaseObjects(this, other as Object);
         }
 
         public override int GetHashCode()
