@@ -201,7 +201,7 @@ namespace GameLib
             if (m_remainRefreshTime < 0)
             {
                 // Allows the shop to refresh before asking the server for new goods.
-                ShopModel.Instance.ShopDic[curShopType].OnAllowRefresh();
+                ShopModel.Instance.ShopDic[curShopType].OnAllowRefresh(true);
                 InitView();
             }
             // The timer re-arms itself every second, including after a refresh. Only RemoveTimer

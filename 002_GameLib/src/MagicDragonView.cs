@@ -342,7 +342,7 @@ namespace GameLib
             HeroChildPanel _com = null;
             if (_nowShowTag == TagIconType.Biography)
             {
-                m_HeroWindowBiography = new HeroWindowBiography(_panel);
+                m_HeroWindowBiography = new HeroWindowBiography(_panel, null);
                 _com = m_HeroWindowBiography;
                 m_HeroWindowBiography.ShowRole(MagicDragonModel.Instance.GetCurDragonData().mBaseConfig.history, MagicDragonModel.Instance.GetCurDragonData().mBaseConfig.name);
             }

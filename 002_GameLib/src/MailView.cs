@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Net.Erl;
 using HonorCore.DataStruct;
-using Ext = HonorFore.Extends;
 using HonorFore.App;
 
 namespace GameLib

@@ -8,7 +8,6 @@ using HonorFore.Data;
 using HonorFore.Game;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.Core;
-using cn.sharesdk.unity3d;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;

@@ -1,6 +1,5 @@
 using HonorFore.App;
 using HonorFore.GUI.AorUI;
-using Lang = HonorCore.Mathlib.Lang;
 using HonorFore;
 using UnityEngine;
 using UnityEngine.UI;

@@ -451,7 +451,7 @@ namespace GameLib
                 troopView.transform.localEulerAngles = rotate;
                 troopView.transform.localScale = Vector3.one*scale;
                 troopView.SetMainSceneAni(aniStr);
-                troopView.PlayAnim(aniStr, WrapMode.Loop, 1);
+                troopView.PlayAnim(aniStr, WrapMode.Loop, 1, 0);
             });
         }
 

@@ -209,7 +209,7 @@ namespace GameLib
 
 
                         TeamInfo info = TeamInfo.GetTeamInfoByMapTileData(this);
-                        if (!info.IsMeetParticipateCondition())
+                        if (!info.IsMeetParticipateCondition(true))
                         {
                             return false;
                         }

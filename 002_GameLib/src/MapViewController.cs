@@ -810,7 +810,7 @@ namespace GameLib
 
         public void OnCityExlie(params object[] args)
         {
-            SpecialWindowModel.Inst.SetNeedShowWindow(SpecialWindowType.CITYEXLIE);
+            SpecialWindowModel.Inst.SetNeedShowWindow(SpecialWindowType.CITYEXLIE, true);
         }
 
         /// <summary>
