@@ -977,7 +977,7 @@ namespace GameLib
         private void ArmyDataRefresh(params object[] args)
         {
             // Only the recall modes follow army queue changes.
-            if (_type != OpenSelectFormationType.VisitRecall && _type != OpenSelectFormationType.ShowPosVisitRecall)
+            if (this._type != OpenSelectFormationType.VisitRecall && this._type != OpenSelectFormationType.ShowPosVisitRecall)
             {
                 return;
             }

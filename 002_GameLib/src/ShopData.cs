@@ -176,7 +176,7 @@ namespace GameLib
         }
 
         // 允许刷新
-        public void OnAllowRefresh(bool value)
+        public void OnAllowRefresh(bool value = true)
         {
             m_needRefresh = value;
         }

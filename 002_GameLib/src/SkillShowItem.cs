@@ -97,7 +97,7 @@ namespace GameLib
         /// 设置点击事件
         /// </summary>
         /// <param name="clickEvent"></param>
-        public void SetData(MagicDragonSkillData _data,HonorCore.Misc.CallBack<MagicDragonSkillData> clickEvent)
+        public void SetData(MagicDragonSkillData _data,HonorCore.Misc.CallBack<MagicDragonSkillData> clickEvent = null)
         {
             // Setting Data redraws first, so the tile shows the new skill even when no click
             // handler is given.

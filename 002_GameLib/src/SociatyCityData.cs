@@ -80,7 +80,7 @@ namespace GameLib
         {
             // Only a member whose position is Normal, or the player whose Uid matches this city's
             // CityerUID, is ever checked against resources; everyone else gets false.
-            if (SociatySystemModel.Inst.MySelf.Position == UnionPosition.Normal || SociatySystemModel.Inst.MySelf.Uid == GetMiniData().CityerUID.ToString())
+            if (SociatySystemModel.Inst.MySelf.Position == SociatyPositionType.Normal || SociatySystemModel.Inst.MySelf.Uid == GetMiniData().CityerUID.ToString())
             {
                 // Stored resources must cover the exp still missing for the current level, e.g.
                 // 1000 needed and 700 held leaves 300 to price.

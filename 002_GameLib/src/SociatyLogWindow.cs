@@ -97,7 +97,7 @@ namespace GameLib
                 m_bHasGetInfo[(SociatyLogType)(i + 1)] = false;
             }
             GameObject nameText = UIUtils.GetChild(gameObject, "Window#/Panel/TopPageTagPref/Pref");
-            m_kPageTagManager.InitData(tagNameList, m_unselectedIconNameList, m_selectedIconNameList, OnTag, nameText, new Vector2(-4, -63), 0, atlasName: "Atlas/NewTagIcon/NewTagIconAtlas_RGB");
+            m_kPageTagManager.InitData(tagNameList, m_unselectedIconNameList, m_selectedIconNameList, OnTag, nameText, new Vector2(-4, -63), 0, _AtlasPath: "Atlas/NewTagIcon/NewTagIconAtlas_RGB");
 
             _MyScrollList = transform.Find("Window#/Panel/ScrollList").GetComponent<MyScrollList>();
 

@@ -115,7 +115,7 @@ namespace GameLib
                 nowDataList = _GetRankData;
                 _MyScrollList.StartUpdataDragInfo(nowDataList.Count,
                     RefreshItem,
-                    "TSUprefabs/SociatySystemView/Item/SociatyRankItem", heroScrollRect_onCreateItem: null);
+                    "TSUprefabs/SociatySystemView/Item/SociatyRankItem");
             });
 
         }

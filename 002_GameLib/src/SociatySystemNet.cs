@@ -369,7 +369,7 @@ namespace GameLib
                     // cleared. Other members only lose the entry.
                     if (PlayerModel.Inst.Uid.Equals(uid))
                     {
-                        SociatySystemModel.Inst.MySociatyData.Quit();
+                        SociatySystemModel.Inst.MySociatyData.Quit(false);
                         AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyMemberUpdate, uid);
                         ShowWindowManager.Instance.CloseAllWindowUIExcept(Def.eWindowType.TS_MainPage);
                         ChatModel.Instance.ClearChatRecordByChannel(ChatChannel.Legion);
@@ -787,7 +787,7 @@ namespace GameLib
                     int giveUpTime = StringUtils.Str2Int(msg.Value[2].GetValueString());
                     // The map town is cleared to no owner (0, empty name, empty icon), keeping the
                     // give-up time from the push.
-                    MapTownModel.Instance.OnCityChange(citySid, 0, "", giveUpTime, new IconInfo(0));
+                    MapTownModel.Instance.OnCityChange(citySid, 0, "", giveUpTime, new IconInfo(0), null, true);
                     // The local city is dropped and the remaining give-up count is decreased only
                     // when the push concerns this player's guild and the city is in the occupied
                     // list. The map model is updated for every guild.
@@ -1617,7 +1617,7 @@ namespace GameLib
                 ErlKVMessage erlMsg = obj as ErlKVMessage;
                 ErlArray msgErlArray = erlMsg.GetValue("msg") as ErlArray;
 
-                List<AwardData> messageCenterAwardList = PlayerModel.Inst.ParseAward(msgErlArray, eMessageCenterMessageType.TipMessage);
+                List<AwardData> messageCenterAwardList = PlayerModel.Inst.ParseAward(msgErlArray, 2);
                 // The award window is shown before the callback, with the parsed awards.
                 GetAwardManager.Instance.ShowGetAwardWindow(messageCenterAwardList, AwardCloseType.AutoClose);
                 if (callback != null)
@@ -2514,7 +2514,7 @@ namespace GameLib
                 if (data != null && data.Value.Length != 0)
                 {
                     SociatySystemModel.Inst.IsCanSociatyAward = false;
-                    List<AwardData> messageCenterAwardList = PlayerModel.Inst.ParseAward(data, eMessageCenterMessageType.TipMessage);
+                    List<AwardData> messageCenterAwardList = PlayerModel.Inst.ParseAward(data, 2);
                     if (messageCenterAwardList != null && messageCenterAwardList.Count > 0)
                     {
                         GetAwardManager.Instance.ShowGetAwardWindow(messageCenterAwardList, AwardCloseType.AutoClose);

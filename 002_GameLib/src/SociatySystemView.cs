@@ -184,7 +184,7 @@ namespace GameLib
                 if (mCDTime != null)
                 {
                     mCDRoot.gameObject.SetActive(true);
-                    mCDTime.text = TimeUtils.GetTimeDesc(timer, TimeFormat.MinSec);
+                    mCDTime.text = TimeUtils.GetTimeDesc(timer, 2);
                 }
             }
             else

@@ -405,7 +405,7 @@ namespace GameLib
             FormationData _fd = FormationManager.Instance.FormationDic[1];
             // Reads index 0 of formation 1. The summary's slot number does not match the index.
             var _pos = _fd.PositionDataArray[0];
-            return _pos.State == FormationPosState.Empty;
+            return _pos.State == 0;
         }
         bool IsCanShowTroopPosOpenWindow()
         {

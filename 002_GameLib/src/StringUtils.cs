@@ -60,6 +60,19 @@ namespace GameLib
         {
             return TimeKit.GetDateTime(_Data).ToString("MM/dd HH:mm");
         }
+        /// <summary>
+        /// The width of the text in half-width units: a character beyond Latin-1 (such as a
+        /// Chinese one) counts 2, any other 1.
+        /// </summary>
+        public static int GetUWidthLength(this string str)
+        {
+            int length = 0;
+            for (int i = 0; i < str.Length; i++)
+            {
+                length += str[i] > 0xFF ? 2 : 1;
+            }
+            return length;
+        }
         public static int Str2Int(this string str)
         {
             if (string.IsNullOrEmpty(str))
@@ -71,7 +84,7 @@ namespace GameLib
             // bad text; only null and empty are caught above.
             return System.Convert.ToInt32(str);
         }
-        public static int[] Str2IntArray(this string str, char symbol)
+        public static int[] Str2IntArray(this string str, char symbol = ',')
         {
             if (string.IsNullOrEmpty(str))
             {
@@ -97,7 +110,7 @@ namespace GameLib
             return arr;
         }
 
-        public static float[] Str2FloatArray(this string str, char symbol)
+        public static float[] Str2FloatArray(this string str, char symbol = ',')
         {
             if (string.IsNullOrEmpty(str))
             {

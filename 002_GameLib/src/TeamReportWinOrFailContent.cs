@@ -667,7 +667,7 @@ namespace GameLib
             List<TeamGroupInfo> list = ShowTeamGroupInfo;
             if (list != null && list.Count > 0)
             {
-                list[0].Playback();
+                list[0].Playback(null);
             }
         }
         public void ShareBtnEvent()

@@ -127,7 +127,7 @@ namespace GameLib
                     // using the captain's id.
                     if (m_IsArrive && m_TeamInfo.IsFullArrive)
                     {
-                        GameNetBase.getNet<MapNet>().ArmyArrive(m_TeamInfo.GetCaptainUVUId.ToString(),m_TeammateInfo.IsMe);
+                        GameNetBase.getNet<MapNet>().ArmyArrive(m_TeamInfo.GetCaptainUVUId.ToString(),m_TeammateInfo.IsMe, null);
                     }
                 }
                 else
@@ -145,7 +145,7 @@ namespace GameLib
 
                     if (m_IsArrive && m_TeamInfo.IsFullArrive)
                     {
-                        GameNetBase.getNet<MapNet>().ArmyArrive(m_TeamInfo.GetCaptainUVUId.ToString(),m_TeammateInfo.IsMe);
+                        GameNetBase.getNet<MapNet>().ArmyArrive(m_TeamInfo.GetCaptainUVUId.ToString(),m_TeammateInfo.IsMe, null);
                     }
                 }
                 else

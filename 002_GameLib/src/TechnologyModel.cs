@@ -364,7 +364,7 @@ namespace GameLib
                     return;
                 }
             }
-            BuildingManager.Inst.StartDevelopment(BuildingSID.TechnologyAcademy, sid, BuildingDevelopmentType.Normal, (techSid, startTime, endTime) =>
+            BuildingManager.Inst.StartDevelopment((long)BuildingSID.TechnologyAcademy, sid, BuildingDevelopmentType.Normal, (techSid, startTime, endTime) =>
             {
                 UseCost(cost);
                 MSGQueueItemData queue = new MSGQueueItemData(MSGQueueType.Technology, techSid, startTime, endTime - startTime);
@@ -392,7 +392,7 @@ namespace GameLib
                 return;
             }
             List<ItemData> cost = GetUpgradeCost(sid, lv);
-            BuildingManager.Inst.StartDevelopment(BuildingSID.TechnologyAcademy, sid, BuildingDevelopmentType.UseGold, (techSid, startTime, endTime) =>
+            BuildingManager.Inst.StartDevelopment((long)BuildingSID.TechnologyAcademy, sid, BuildingDevelopmentType.UseGold, (techSid, startTime, endTime) =>
             {
                 UseCost(cost);
                 PlayerModel.Inst.UseCoinResource(ResType.Res_Rmb, rmb);
@@ -459,7 +459,7 @@ namespace GameLib
                 }
                 return;
             }
-            BuildingManager.Inst.FinishDevelopment(BuildingSID.TechnologyAcademy, sid, type, (buildingSid, techSid, costRmb) =>
+            BuildingManager.Inst.FinishDevelopment((long)BuildingSID.TechnologyAcademy, sid, type, (buildingSid, techSid, costRmb) =>
             {
                 if (type == BuildingDevelopmentType.UseGold)
                 {

@@ -141,8 +141,8 @@ namespace GameLib
                                noLightName,
                                LightName,
                                OnTagTypeChange,
-                               pos: new Vector2(3, -101), 
-                               atlas_ab:"Atlas/NewTagIcon/NewTagIconAtlas_RGB");
+                               null, new Vector2(3, -101), 
+                               _AtlasPath:"Atlas/NewTagIcon/NewTagIconAtlas_RGB");
             });
 
         }

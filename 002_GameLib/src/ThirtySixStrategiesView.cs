@@ -97,7 +97,7 @@ namespace GameLib
             _StrategyConfig = ConfigManager.Instance.GetConfigFromDic<MagicDragonSkillConfig>(_bm.Battle.attackerStratagemsCaster.Infos[_index].behaviorid);
             skillLv = _bm.Battle.attackerStratagemsCaster.Infos[_index].level;
             config = _bm.Battle.attackerStratagemsCaster.Infos[_index].behavior.Config.loongSkill;
-            attackRadius = config.AttackRange;
+            attackRadius = (float)config.AttackRange;
             magicValue.text = config.MagicCost.ToString();
             _icon.LoadImage(_StrategyConfig.SkillIconPath, null);
             _cd.fillAmount = 1f;
@@ -105,9 +105,9 @@ namespace GameLib
             kuang.LoadImage(kuangPath);
             kuangBlack.LoadImage(kuangBlackPath);
 
-            // The Stop event hides the ready glow. OnUpdate only re-shows it while the battle has
+            // The BattleEnd event hides the ready glow. OnUpdate only re-shows it while the battle has
             // started.
-            _bm.Battle.Scene.AddEvent(EBattleEvent.Stop, args =>
+            _bm.Battle.Scene.AddEvent(EBattleEvent.BattleEnd, args =>
             {
                 if (fullEffect.activeInHierarchy)
                 {
@@ -358,7 +358,7 @@ namespace GameLib
         {
             switch (type)
             {
-                case ERoleRelationType.Ally:
+                case ERoleRelationType.Allies:
                     return 0;
                 case ERoleRelationType.Enemy:
                     return 1;

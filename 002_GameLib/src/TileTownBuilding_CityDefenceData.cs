@@ -151,7 +151,7 @@ namespace GameLib
             //当前，检查此城镇的储存
             int curStorageNum = 0;
             MapBuildingOperateType operateType = GetNextMayOperateState();
-            Dictionary<ResType, int> costResDic = GetOperateCostResTypes(operateType);
+            Dictionary<ResType, long> costResDic = GetOperateCostResTypes(operateType);
             costResDic.Keys.ToList().ForEach(
                 (ResType resType) =>
                 {

@@ -432,7 +432,7 @@ namespace GameLib
             if (operateType == MapBuildingOperateType.None)
                 return;
 
-            if (curTileBuildingData.IsMeetConditionOperateType(operateType))
+            if (curTileBuildingData.IsMeetConditionOperateType(operateType, true, false))
             {
                 var buildingType = curTileBuildingData.TownBuildingType;
                 var buildingIndex = curTileBuildingData.BuildingIndex;

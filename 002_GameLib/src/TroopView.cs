@@ -230,7 +230,7 @@ namespace GameLib
         {
 
         }
-        public override void PlayAnim(string aniName, WrapMode wrap, float speed, float startTime)
+        public override void PlayAnim(string aniName, WrapMode wrap, float speed = 1f, float startTime = 0f)
         {
             if (this._playerAction != null)
             {

@@ -21,9 +21,9 @@ namespace GameLib
                 for (int i = 0; i < TargetObj.Count; i++)
                 {
                     TargetObj[i].SetActive(true);
-                    TargetObj[i].transform.DOLocalRotate(Sample.Euler,0.2f);
+                    TargetObj[i].transform.DOLocalRotate(cmx.Euler,0.2f);
                 }
-                float runtime = GotoLength - Sample.Delay;
+                float runtime = GotoLength - cmx.Delay;
                 if (IsGoto)
                 {
                     // A jump of 0.2 s or more past Delay lands after the turn, so the step
@@ -62,7 +62,7 @@ namespace GameLib
         {
             get
             {
-                return Sample.Delay + 0.2f;
+                return cmx.Delay + 0.2f;
             }
         }
       

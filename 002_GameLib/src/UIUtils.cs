@@ -20,7 +20,7 @@ public static class UIUtils
 	/// Returns null without logging when parent is null; otherwise it has the same lookup and
 	/// logging as the Transform overload.
 	/// </summary>
-	public static GameObject GetChild(GameObject parent, string childPath, bool needLog = true)
+	public static GameObject GetChild(this GameObject parent, string childPath, bool needLog = true)
 	{
 		if (null == parent)
 		{
@@ -34,7 +34,7 @@ public static class UIUtils
 		return null;
 	}
 
-	public static Transform GetChild(Transform parentTrans, string childPath, bool needLog = true)
+	public static Transform GetChild(this Transform parentTrans, string childPath, bool needLog = true)
 	{
 		if (null == parentTrans)
 		{
@@ -50,7 +50,7 @@ public static class UIUtils
 		return childTrans;
 	}
 
-	public static T GetChild<T>(GameObject parent, string childPath, bool needLog = true) where T : Component
+	public static T GetChild<T>(this GameObject parent, string childPath, bool needLog = true) where T : Component
 	{
 		if (null == parent)
 		{
@@ -63,7 +63,7 @@ public static class UIUtils
 	/// Logs a different warning for a missing child and for a child without component T; needLog =
 	/// false silences both.
 	/// </summary>
-	public static T GetChild<T>(Transform parentTrans, string childPath, bool needLog = true) where T : Component
+	public static T GetChild<T>(this Transform parentTrans, string childPath, bool needLog = true) where T : Component
 	{
 		if (null == parentTrans)
 		{
@@ -187,7 +187,7 @@ public static class UIUtils
 		child.localScale = temp_LocalScale;
 	}
 
-	public static GameObject AddChild(GameObject child, Transform parent = null, bool notModifyTransform = true)
+	public static GameObject AddChild(this GameObject child, Transform parent = null, bool notModifyTransform = true)
 	{
 		GameObject childobj;
 		if (null != parent)
@@ -235,7 +235,7 @@ public static class UIUtils
         return trans;
     }
 
-	public static void ClearChildren(Transform tran)
+	public static void ClearChildren(this Transform tran)
 	{
 		if (null != tran)
 		{

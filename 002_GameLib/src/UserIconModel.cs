@@ -108,7 +108,7 @@ namespace GameLib
             long id = IconList[SelectIndex].id;
             GameNetBase.getNet<UserInfoNet>().SendUpdateUserIcon(id, () =>
             {
-                PlayerModel.Inst.IconId = id;
+                PlayerModel.Inst.IconId = (int)id;
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.OnIconUpdate);
                 if (callBack != null)
                 {

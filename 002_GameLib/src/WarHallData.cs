@@ -58,7 +58,7 @@ namespace GameLib
             get { return GetConfigByLv().transportNumLimit; }
         }
 
-        public int GetSolderTransportLimit(int lv, bool isShowAttr)
+        public int GetSolderTransportLimit(int lv, bool isShowAttr = true)
         {
             return GetConfigByLv(lv).transportNumLimit;
         }
@@ -71,7 +71,7 @@ namespace GameLib
             get { return GetConfigByLv().recieveNumLimit; }
         }
 
-        public int GetSolderRecieveLimit(int lv,bool isShowAttr)
+        public int GetSolderRecieveLimit(int lv,bool isShowAttr = true)
         {
             return GetConfigByLv(lv).recieveNumLimit;
         }
@@ -80,7 +80,7 @@ namespace GameLib
         /// 兵员增员量
         /// </summary>
         /// <returns></returns>
-        public int GetSolderAdditNum(int lv, bool isShowAttr)
+        public int GetSolderAdditNum(int lv, bool isShowAttr = true)
         {
             // Base reinforcement count taken from the level's config row.
             int result = GetConfigByLv(lv).countAddit;

@@ -7,6 +7,8 @@ using UnityEngine.UI;
 using DragonHoleTeamInfo = GameLib.DragonHoleTeamInfo;
 using TeamMangement = GameLib.TeamMangement;
 using HonorFore.App;
+using HonorCore.Time;
+using HonorCore.Config;
 
 namespace GameLib
 {

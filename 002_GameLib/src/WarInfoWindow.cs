@@ -510,9 +510,9 @@ namespace GameLib
                             // Leaving a dragon hole team uses its own exit request; every other
                             // team uses the general one.
                             if (info is DragonHoleTeamInfo)
-                                GameNetBase.getNet<TeamNet>().MagicDragonTeamExit(info.TeamUID);
+                                GameNetBase.getNet<TeamNet>().MagicDragonTeamExit(info.TeamUID, null);
                             else
-                                GameNetBase.getNet<TeamNet>().TeamExit(info.TeamUID);
+                                GameNetBase.getNet<TeamNet>().TeamExit(info.TeamUID, null);
                         }, null);
                         break;
                     }

@@ -102,7 +102,7 @@ namespace GameLib
             ReqWorshipInfo();
             // Refreshes the info again once the seconds from GetSecondsToSpecDay run out, so
             // counts reset without reopening the window.
-            int second = TimeUtils.GetSecondsToSpecDay();
+            int second = TimeUtils.GetSecondsToSpecDay(0, 0, 1);
             TimerManager.AddTimer(second, ReqWorshipInfo);
 
             List<string> nameList = WorshipModel.Instance.WorshipTypeListToNameList(ShowList);
