@@ -3,6 +3,7 @@ using HonorFore.GUI.AorUI.layout;
 using UnityEngine.UI;
 using HonorCore.Misc;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

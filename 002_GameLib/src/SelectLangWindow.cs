@@ -2,6 +2,7 @@ using System;
 using HonorCore.Config;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
+using HonorFore.App;
 
 namespace GameLib
 {

@@ -1,4 +1,5 @@
 using DicStr2Int = System.Collections.Generic.Dictionary<string, int>;
+using HonorFore.Asset;
 namespace GameLib
 {
     /// <summary>

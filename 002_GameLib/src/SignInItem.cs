@@ -4,6 +4,7 @@ namespace GameLib
 {
     using UnityEngine;
     using UnityEngine.UI;
+    using HonorFore.Asset;
 
     /// <summary>
     /// One cell of the sign-in calendar; shows the day's reward and routes clicks by whether the

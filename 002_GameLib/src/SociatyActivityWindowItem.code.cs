@@ -12,6 +12,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

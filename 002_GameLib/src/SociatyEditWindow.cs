@@ -7,6 +7,7 @@ using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using HonorFore.Asset;
 #pragma warning disable CS0618 //忽略Unity提示接口过时警告
 
 namespace GameLib

@@ -3,6 +3,7 @@ using DG.Tweening;
 using HonorFore.App;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -4,6 +4,7 @@ using HonorCore.Misc;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -10,6 +10,7 @@ using GameLib;
 using HonorCore.Net;
 using HonorCore.Update.Resource;
 using HonorCore.Net.Erl;
+using HonorFore.Asset;
 
 namespace GameLib
 {

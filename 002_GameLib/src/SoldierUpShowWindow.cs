@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

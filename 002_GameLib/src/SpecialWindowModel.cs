@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using static GameLib.Def;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -10,6 +10,7 @@ using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

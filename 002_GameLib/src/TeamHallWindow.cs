@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Enent;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {

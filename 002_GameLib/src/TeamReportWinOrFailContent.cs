@@ -9,6 +9,7 @@ using HonorCore.Misc;
 using HonorFore.App;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -12,6 +12,7 @@ using HonorFore.Utils;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Random = System.Random;
+using HonorFore.App;
 
 namespace GameLib
 {

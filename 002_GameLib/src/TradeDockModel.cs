@@ -20,6 +20,7 @@ namespace GameLib
     using HonorCore.Net.Erl;
     using HonorCore.Utility;
     using UnityEngine;
+    using HonorFore.Asset;
 
     /// <summary>
     /// Model for the trade dock building. It keeps the convert amounts per target resource,

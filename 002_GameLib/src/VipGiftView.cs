@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using GameLib;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
+using HonorFore.Asset;
 namespace GameLib
 {
 	/// <summary>

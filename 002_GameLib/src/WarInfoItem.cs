@@ -9,6 +9,7 @@ using TeamMangement = GameLib.TeamMangement;
 using HonorFore.App;
 using HonorCore.Time;
 using HonorCore.Config;
+using HonorFore.Asset;
 
 namespace GameLib
 {

@@ -7,6 +7,7 @@ using HonorCore.Misc;
 using HonorFore.App;
 using HonorCore.Enent;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 /// <summary>
 /// 作 用:军队预览界面

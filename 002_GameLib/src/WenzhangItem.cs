@@ -4,6 +4,7 @@ using HonorFore.App;
 using HonorFore.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 namespace GameLib
 {
