@@ -2,6 +2,7 @@ using HonorCore.Config;
 using HonorFore.App;
 using UnityEngine;
 using UnityEngine.UI;
+using BattleSystem;
 
 namespace GameLib
 {
