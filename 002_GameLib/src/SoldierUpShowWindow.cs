@@ -86,7 +86,7 @@ namespace GameLib
             // The cost is read from the old soldier's config. It turns red when it exceeds the
             // Res_Rmb coin balance, for example cost 500 against 300 coins.
             int cost = m_LeftData.config.ExchengeCost;
-            m_CostNum.text = HonorFore.Util.ColorTools.HandlerTextAddColor(cost > vGold ? ColorTools.red : Color.white, cost.ToString());
+            m_CostNum.text = ColorTools.HandlerTextAddColor(cost > vGold ? ColorTools.red : Color.white, cost.ToString());
         }
 
         private GameObject mAttributeItemObj;
