@@ -250,7 +250,7 @@ namespace GameLib
             if (!PlayerModel.Inst.CheckCoinEnough(_resType, configArr[mIndex].Cost))
             {
               PopViewManager.Instance.ShowConfirmView(Lang.get("Common_Money_No_Enough"),
-                              Lang.get("Common_Title"));
+                              Lang.get("Common_Title"), "", null);
 
               return;
             }
