@@ -205,9 +205,12 @@ namespace GameLib
             }
         }
 
+        /// <summary>
+        /// Logout: the session's data goes. The stage path stays, so the next root view closes
+        /// the stages still open.
+        /// </summary>
         public void OnDispose()
         {
-            _path.Clear();
             _passData.Clear();
             _pendingSwitch.Clear();
             _switchFinish = null;
