@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -115,7 +116,7 @@ namespace GameLib
                 nowDataList = _GetRankData;
                 _MyScrollList.StartUpdataDragInfo(nowDataList.Count,
                     RefreshItem,
-                    "TSUprefabs/SociatySystemView/Item/SociatyRankItem", heroScrollRect_onCreateItem: null);
+                    "TSUprefabs/SociatySystemView/Item/SociatyRankItem");
             });
 
         }
