@@ -7,6 +7,7 @@ using HonorCore.Misc;
 using HonorFore.App;
 using HonorCore.Enent;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 /// <summary>
 /// 作 用:军队预览界面
@@ -510,9 +511,9 @@ namespace GameLib
                             // Leaving a dragon hole team uses its own exit request; every other
                             // team uses the general one.
                             if (info is DragonHoleTeamInfo)
-                                GameNetBase.getNet<TeamNet>().MagicDragonTeamExit(info.TeamUID);
+                                GameNetBase.getNet<TeamNet>().MagicDragonTeamExit(info.TeamUID, null);
                             else
-                                GameNetBase.getNet<TeamNet>().TeamExit(info.TeamUID);
+                                GameNetBase.getNet<TeamNet>().TeamExit(info.TeamUID, null);
                         }, null);
                         break;
                     }
