@@ -55,7 +55,7 @@ namespace GameLib
             // listener invokes showWindowCallback; if none invokes it, no result window opens.
             if ((result.Equals(0) && winStory) || (!result.Equals(0) && loseStory))
             {
-                AppMain.Instance.GlobalEvent.DispatchEvent(result.Equals(0) ? eName.BattleFinished_Win : eName.BattleFinished_Lose, showWindowCallback);
+                AppMain.Instance.GlobalEvent.DispatchEvent(result.Equals(0) ? eName.BattleWin : eName.BattleLose, showWindowCallback);
             }
             else
             {

@@ -56,7 +56,7 @@ namespace GameLib
             return Enum.IsDefined(typeof(T), id);
         }
 
-        public static List<T> SetListSize<T>(List<T> list, int size)
+        public static List<T> SetListSize<T>(this List<T> list, int size)
         {
             if (list == null)
             {

@@ -150,7 +150,7 @@ namespace GameLib
             {
                 FunctionGuide.Instance.JumpFunction(delegate()
                 {
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView, params_: SGGame.jumpArgs);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.MailView, ELoadType.Default, SGGame.jumpArgs);
                     // The jump type is reset inside the callback, so it is cleared only once the
                     // jump has actually run.
                     SGGame.jumpType = NewSpaperType.None;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using HonorCore.Misc;
 using HonorCore.Time;
+using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 

@@ -110,7 +110,7 @@ namespace GameLib
             m_currentIndex = int.Parse(item.name);
             CurrentItem = nowDataList[m_currentIndex];
             m_objEquipSelect.SetActive(true);
-            showEquipPanel.RefreshPanel(CurrentItem);
+            showEquipPanel.RefreshPanel(CurrentItem, HeroEquipModel.Inst.roleData);
             m_objEquipNow.SetActive(false);
             //替换当前装备
             UpdateBtn();
@@ -371,7 +371,7 @@ namespace GameLib
                     CurrentItem = nowDataList[m_currentIndex];
                 }
                 m_objEquipSelect.SetActive(true);
-                showEquipPanel.RefreshPanel(CurrentItem);
+                showEquipPanel.RefreshPanel(CurrentItem, HeroEquipModel.Inst.roleData);
                 m_objEquipNow.SetActive(false);
             }
 

@@ -38,13 +38,13 @@ namespace GameLib
             });
         }
         //英烈上阵驻守
-        public void SetHeroPos(int hallPalaceID, string uid, int upPosIndex, int groupID, CallBack callback)
+        public void SetHeroPos(int hallPalaceID, string uid, int upPosIndex, long groupID, CallBack callback)
         {
             ErlKVMessage message = new ErlKVMessage("/game/card_hall_port/change_group_card");
             message.AddValue("hall_type", new ErlInt(hallPalaceID));
             message.AddValue("pos", new ErlInt(upPosIndex));
             message.AddValue("card_id", new ErlString(uid));
-            message.AddValue("group_id", new ErlInt(groupID));
+            message.AddValue("group_id", new ErlInt((int)groupID));
             Access(message, (c, obj, state) =>
             {
                 if (state != NetDef.ReceiveFunState.Succeed)

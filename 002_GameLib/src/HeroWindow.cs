@@ -785,7 +785,7 @@ public class HeroWindow : AorWindowBase
         // and icons are put back on the previous tab and no panel changes.
         if (m_TagList[index]==TagIconType.Equip)
         {
-            if (FunctionModel.Instance.IsOpen(HonorCore.FUNCTION_ID.Hero_Equip, true))
+            if (FunctionModel.Instance.IsOpen(FUNCTION_ID.Hero_Equip, true))
             {
                 m_currentBtnIndex = index;
                 RefreshPanel(index);

@@ -306,7 +306,7 @@ namespace GameLib
             {
                 PopViewManager.Instance.ShowFloatView(Lang.get("Receive_error_equipment_lib_put_equipment_card_level"), 0.5f, 0, false);
             }
-            else if (_RiseStageLimitType == RiseStageLimitType.Limit)
+            else if (_RiseStageLimitType == RiseStageLimitType.PlayerLevel)
             {
                 PopViewManager.Instance.ShowFloatView(Lang.get("HeroView_RiseStar_1"), 0.5f, 0, false);
             }

@@ -97,7 +97,7 @@ namespace GameLib
         {
             // type is 1 for a single cell and 2 for all affordable cells. The reply holds the new
             // lit-cell count at index 0 and resource changes at index 1.
-            GameNetBase.getNet<HeroNet>().ActionRiseStar((long) this.m_RoleData.uid, type, new CallBack<object>((object array) => {
+            GameNetBase.getNet<HeroNet>().ActionRiseStar(this.m_RoleData.uid, type, new CallBack<object>((object array) => {
                 GameAudioManager.Inst.PlayAudioByID(0x2723L, false, null);
                 ErlArray array2 = array as ErlArray;
                 int num = StringUtils.ToInt(array2.Value[0].GetValueString());
@@ -427,7 +427,7 @@ namespace GameLib
         {
             // The reply holds the new star and cell count at index 0 and resource changes at index
             // 1. The role data is only updated once the success window invokes mCallBack.
-            GameNetBase.getNet<HeroNet>().RiseStar((long) this.m_RoleData.uid, delegate (object array) {
+            GameNetBase.getNet<HeroNet>().RiseStar(this.m_RoleData.uid, delegate (object array) {
                 GameAudioManager.Inst.PlayAudioByID(0x2724L, false, null);
                 ErlArray array2 = array as ErlArray;
                 ErlArray array3 = array2.Value[0] as ErlArray;

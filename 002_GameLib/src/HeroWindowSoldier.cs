@@ -187,7 +187,7 @@ namespace GameLib
             // The right-hand preview is one star above the current one. For example, star 3 shows
             // a star 4 preview. It stays null at max, so the right item is hidden.
             SoldierData nextLvData = isMaxLv ? null : new SoldierData((int)m_Data.config.id, m_Data.StarLv + 1, m_Data.HeroSid, 
-                m_Data.HeroUID, isShowAttr: true);
+                m_Data.HeroUID, IsShowArow: true);
 
             
             InitSoldierItem(m_Data, nextLvData, true, false, null);

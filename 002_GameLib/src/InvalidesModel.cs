@@ -172,7 +172,7 @@ namespace GameLib
 
 		private void Over(HonorCore.Misc.CallBack<bool> _CallBack,BuildingOperatorType operatorType)
 		{
-			GameNetBase.getNet<BuildingNet>().BarrackRecruitFinish(BuildingSID.Invalides, (int)operatorType, (num,_CostRmb) =>
+			GameNetBase.getNet<BuildingNet>().BarrackRecruitFinish((long)BuildingSID.Invalides, (int)operatorType, (num,_CostRmb) =>
 			{
 				// Read after the server replies, before the queue entry is removed below.
 				var invalidesQueueItemData = GetQueueInvalides;

@@ -363,7 +363,7 @@ namespace GameLib
             }
             buildingLv.text = Lang.get("Common_Level", InvalidesModel.Inst.Data.LV);
             infoTrans[0].text = Lang.get("Invalides_Num1", InvalidesModel.Inst.Data.NowWoundedCount,
-                InvalidesModel.Inst.Data.GetStorageSoldierMaxNum());
+                InvalidesModel.Inst.Data.GetStorageSoldierMaxNum(true));
         }
 
         public void RefreshCost()

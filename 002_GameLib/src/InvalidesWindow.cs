@@ -270,7 +270,7 @@ namespace GameLib
 			{
 				// Flag 1 finishes at once, so no queue entry is made. Troops are returned and
 				// currency is deducted in the reply.
-				GameNetBase.getNet<BuildingNet>().BarrackRecruit(BuildingSID.Invalides, chooseCount, 1, (startTime) =>
+				GameNetBase.getNet<BuildingNet>().BarrackRecruit((long)BuildingSID.Invalides, chooseCount, 1, (startTime) =>
 				{
 					GameAudioManager.Inst.PlayAudioByID(10034L);
 					InvalidesModel.Inst.TreatOver(chooseCount);
@@ -296,7 +296,7 @@ namespace GameLib
 				var costList = InvalidesModel.Inst.Data.CalcCostItemWithNum(chooseCount);
 				if (!BagManager.Inst.CheckItemCountEnough(costList)) return;
 				// Flag 0 starts a timed treatment. The reply is [start time, needed time].
-				GameNetBase.getNet<BuildingNet>().BarrackRecruit(BuildingSID.Invalides, chooseCount, 0, (msg) =>
+				GameNetBase.getNet<BuildingNet>().BarrackRecruit((long)BuildingSID.Invalides, chooseCount, 0, (msg) =>
 				{
 					GameAudioManager.Inst.PlayAudioByID(10034L);
 					var msgqueueitemdata = new MSGQueueItemData();

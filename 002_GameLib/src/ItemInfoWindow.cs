@@ -138,7 +138,7 @@ namespace GameLib
 
                 // Hero shards show how many are owned against the count needed to assemble the
                 // hero, and enable the button that opens the hero preview.
-                if (item.baseData.childType == (int)childType.HeroPiece)
+                if (item.baseData.childType == (int)ItemChildType.card_part)
                 {
                     int count = BagManager.Inst.GetItemDataCountBySid(item.baseData.id);
                     var compoundConfig =
@@ -182,7 +182,7 @@ namespace GameLib
                 showData.name = item.name;
                 showData.iconQulity = item.quality;
 
-                if (item.childType == (int)childType.HeroPiece)
+                if (item.childType == (int)ItemChildType.card_part)
                 {
                     int count = BagManager.Inst.GetItemDataCountBySid(item.id);
                     var compoundConfig =
@@ -220,7 +220,7 @@ namespace GameLib
                 mItemPref.SetClick(null);
                 showData.name = item.name;
                 showData.count = Lang.get("Bag_HasCount", BagManager.Inst.GetItemDataCountBySid(item.id));
-                showData.desc = item.describe;
+                showData.desc = item.desc;
                 showData.iconPath = item.icon;
                 showData.iconQulity = item.quality;
             }

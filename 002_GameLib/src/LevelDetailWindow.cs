@@ -8,6 +8,7 @@ using DG.Tweening.Plugins.Options;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Misc;
+using HonorCore.Config;
 using HonorFore.Asset;
 
 namespace GameLib

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 

@@ -451,7 +451,7 @@ namespace GameLib
 
             // The cost turns red when it exceeds the player's premium currency. The buy button
             // still stays clickable.
-            Color32 color = nowCost > PlayerModel.Inst.GetCoinCount(ResType.Res_Rmb) ? ColorTools.Color_NewRed : Def.Def.YellowColor;
+            Color32 color = nowCost > PlayerModel.Inst.GetCoinCount(ResType.Res_Rmb) ? ColorTools.Color_NewRed : Def.YellowColor;
             mExchangeNeedCost.text = ColorTools.HandlerTextAddColor(color, nowCost.ToString());
         }
 

@@ -273,7 +273,7 @@ namespace GameLib
                                             // The guild record caches the master's name. It is
                                             // patched here so guild views show the new name
                                             // without a reload.
-                                            if (SociatySystemModel.Inst.HasSociaty() && SociatySystemModel.Inst.MySelf.Position == Sociaty_Post.SP_Master)
+                                            if (SociatySystemModel.Inst.HasSociaty() && SociatySystemModel.Inst.MySelf.Position == SociatyPositionType.President)
                                             {
                                                 SociatySystemModel.Inst.MySociatyData.masterName = newName;
                                             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using HonorCore;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Net.Erl;

@@ -11,5 +11,6 @@ namespace GameLib
 		CheckPointType = 3,
 		FormationType = 4,
 		BattleType = 5,
+		CityPortalClick = 6,
 	}
 }

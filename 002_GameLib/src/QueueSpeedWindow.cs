@@ -442,7 +442,7 @@ namespace GameLib
                     case MSGQueueType.BuildingUpgrade:
                         // For upgrades the cost is taken from the building, not from the
                         // remaining-time formula used by the price label.
-                        int todoRmb = BuildingAccountingCenter.GetUpgradeNeedGoldIngot(curBuildingItemData.SID, true);
+                        int todoRmb = BuildingAccountingCenter.GetUpgradeNeedGoldIngot(curBuildingItemData.SID, true, MSGQueueType.BuildingUpgrade);
                         if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, todoRmb, true))
                         {
                             return;

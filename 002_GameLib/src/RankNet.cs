@@ -127,7 +127,7 @@ namespace GameLib
                 SGGame.battleDebugCmd = debugCmd;
                 SGGame.jumpType = NewSpaperType.None;
                 // Loads synchronously, then opens the battle page as a PVE scene.
-                App.AppMain.Instance.GetManager<StageManager>().currentStage.ShowLoading(()=> {
+                AppMain.Instance.GetManager<StageManager>().currentStage.ShowLoading(()=> {
                     ShowWindowManager.Instance.OpenUI(Def.eWindowType.TS_BattlePage);
                 }, loadType: ELoadType.Sync, args: new object[] { 0, eSceneType.PVE });
             }, NetDef.SendType.NoWaiting);

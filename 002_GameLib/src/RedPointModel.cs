@@ -423,9 +423,10 @@ namespace GameLib
             return data != null && HonorCore.Time.TimeKit.GetSecondTime() - data.OutputStartTime >= HARVEST_SHOW_TIME ? (int)BuildingBubbleState.Receive : 0;
         }
 
-        public bool CheckBuildingBubbleCarnival()
+        /// <summary>Nonzero when an activity has something to collect.</summary>
+        public int CheckBuildingBubbleCarnival()
         {
-            return CheckActivityRedPoint_MainView();
+            return CheckActivityRedPoint_MainView() ? 1 : 0;
         }
         #endregion
 

@@ -223,7 +223,7 @@ namespace GameLib
             mGotoBtn.gameObject.SetActive(!state);
             mGotoBtn.onClick.AddListener(() =>
             {
-                GameAudioManager.Inst.PlayAudioByID((long)eGameAudio.Btn_General);
+                GameAudioManager.Inst.PlayAudioByID((long)AudioId.UIClick);
                 _GotoCallBack?.Invoke();
             });
             mDisplayWriting.text = ColorTools.HandlerTextAddColor(state ? ColorTools.Color_NewGreen : ColorTools.Color_NewRed, _PreBuildingName + " " + Lang.get("Common_Level_4", _PreconditionLV));
