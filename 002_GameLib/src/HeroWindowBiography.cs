@@ -22,7 +22,7 @@ namespace GameLib
         private AorText mTittle;
 
 
-        public HeroWindowBiography(GameObject obj, HeroWindow parent)
+        public HeroWindowBiography(GameObject obj, HeroWindow parent = null)
         {
             m_objWgt = obj;
             m_parent = parent;

@@ -66,6 +66,7 @@ namespace GameLib
 
         public static void InitLanguage(string text)
         {
+            symbols = null;
             Parse(text, language);
         }
 

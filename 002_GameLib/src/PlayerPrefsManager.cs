@@ -109,6 +109,16 @@ namespace GameLib
             return PlayerPrefs.GetInt("Sound", 1);
         }
 
+        public void SetMusic(int on)
+        {
+            PlayerPrefs.SetInt("Music", on);
+        }
+
+        public void SetSound(int on)
+        {
+            PlayerPrefs.SetInt("Sound", on);
+        }
+
         public EGraphicsQuality GetPicQuality()
         {
             return (EGraphicsQuality)PlayerPrefs.GetInt("PicQuality", (int)EGraphicsQuality.Better);
@@ -125,6 +135,11 @@ namespace GameLib
         public ISOLanguage GetPlayerPrefSystemLang()
         {
             return (ISOLanguage)PlayerPrefs.GetInt("SystemLang", (int)ISOLanguage.en);
+        }
+
+        public void SetPlayerPrefSystemLang(ISOLanguage lang)
+        {
+            PlayerPrefs.SetInt("SystemLang", (int)lang);
         }
 
         public string GetPlayerPrefSystemLangStr()

@@ -65,7 +65,7 @@ namespace GameLib
         /// A box with sure and cancel buttons. A box with an end time presses cancel by itself
         /// when that time (Unix seconds) comes.
         /// </summary>
-        public void ShowConfirmView(string content, string title, string bottomTip, CallBack<object[]> okHandler, CallBack<object[]> cancelHandler = null, long endTime = 0, params object[] args)
+        public void ShowConfirmView(string content, string title, string bottomTip = null, CallBack<object[]> okHandler = null, CallBack<object[]> cancelHandler = null, long endTime = 0, params object[] args)
         {
             AddPopView(CreatePopInfo(PopView_Type.Confirm, POP_TYPE.NONE, content, title, bottomTip, okHandler, args, cancelHandler, null, endTime));
         }
