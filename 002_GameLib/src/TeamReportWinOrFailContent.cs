@@ -9,6 +9,7 @@ using HonorCore.Misc;
 using HonorFore.App;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.Asset;
 
 namespace GameLib
 {
@@ -667,7 +668,7 @@ namespace GameLib
             List<TeamGroupInfo> list = ShowTeamGroupInfo;
             if (list != null && list.Count > 0)
             {
-                list[0].Playback();
+                list[0].Playback(null);
             }
         }
         public void ShareBtnEvent()

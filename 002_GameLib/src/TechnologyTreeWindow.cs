@@ -14,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using HonorFore.GUI.AorUI;
 
 namespace GameLib
 {
@@ -141,8 +142,8 @@ namespace GameLib
                                noLightName,
                                LightName,
                                OnTagTypeChange,
-                               pos: new Vector2(3, -101), 
-                               atlas_ab:"Atlas/NewTagIcon/NewTagIconAtlas_RGB");
+                               null, new Vector2(3, -101), 
+                               _AtlasPath:"Atlas/NewTagIcon/NewTagIconAtlas_RGB");
             });
 
         }
