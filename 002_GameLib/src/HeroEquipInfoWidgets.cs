@@ -46,14 +46,14 @@ namespace GameLib
         {
             base.OnAwake();
 
-            m_objEquipNow = GetChild("CurEquip");
-            m_objEquipSelect = GetChild("ReplaceEquip");
-            m_txtTipNotEquip = GetChild<AorText>("listPanel/Txt_NotEquipTip");
+            m_objEquipNow = gameObject.GetChild("CurEquip");
+            m_objEquipSelect = gameObject.GetChild("ReplaceEquip");
+            m_txtTipNotEquip = gameObject.GetChild<AorText>("listPanel/Txt_NotEquipTip");
             m_txtTipNotEquip.text = Lang.get("Tips_NotAvailabeEquip");
             m_txtReqLevel = m_objEquipSelect.GetChild<AorText>("Txt_ReqLv");
             m_btnPutOff = m_objEquipNow.GetChild<AorButton>("Btn_Putoff");            //脱下装备
             m_btnReplace = m_objEquipSelect.GetChild<AorButton>("Btn_replace");       //替换装备
-            m_kScrolllist = GetChild<MyScrollList>("listPanel/scrollView");      //滑动列表控件
+            m_kScrolllist = gameObject.GetChild<MyScrollList>("listPanel/scrollView");      //滑动列表控件
             m_btnPutOff.onClick.AddListener(OffEquipment);
             m_btnReplace.onClick.AddListener(PutEquipment);
         }
