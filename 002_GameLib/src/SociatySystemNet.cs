@@ -1617,7 +1617,7 @@ namespace GameLib
                 ErlKVMessage erlMsg = obj as ErlKVMessage;
                 ErlArray msgErlArray = erlMsg.GetValue("msg") as ErlArray;
 
-                List<AwardData> messageCenterAwardList = PlayerModel.Inst.ParseAward(msgErlArray, 2);
+                List<AwardData> messageCenterAwardList = PlayerModel.Inst.ParseAward(msgErlArray, (int)AwardViewType.NormalType);
                 // The award window is shown before the callback, with the parsed awards.
                 GetAwardManager.Instance.ShowGetAwardWindow(messageCenterAwardList, AwardCloseType.AutoClose);
                 if (callback != null)
@@ -2514,7 +2514,7 @@ namespace GameLib
                 if (data != null && data.Value.Length != 0)
                 {
                     SociatySystemModel.Inst.IsCanSociatyAward = false;
-                    List<AwardData> messageCenterAwardList = PlayerModel.Inst.ParseAward(data, 2);
+                    List<AwardData> messageCenterAwardList = PlayerModel.Inst.ParseAward(data, (int)AwardViewType.NormalType);
                     if (messageCenterAwardList != null && messageCenterAwardList.Count > 0)
                     {
                         GetAwardManager.Instance.ShowGetAwardWindow(messageCenterAwardList, AwardCloseType.AutoClose);

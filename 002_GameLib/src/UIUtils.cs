@@ -166,7 +166,7 @@ public static class UIUtils
 	/// </summary>
 	/// <param name="_Button"></param>
 	/// <param name="_Event"></param>
-	public static void JustAddOneButtonEvent(UnityEngine.UI.Button _Button, UnityEngine.Events.UnityAction _Event)
+	public static void JustAddOneButtonEvent(this UnityEngine.UI.Button _Button, UnityEngine.Events.UnityAction _Event)
 	{
 		// RemoveAllListeners drops only listeners added from code. Persistent listeners set in the
 		// inspector still fire.
@@ -432,7 +432,7 @@ public static class UIUtils
 	/// </summary>
 	/// <param name="root"></param>
 	/// <param name="_isState"></param>
-	public static void AddCanvasGroupSetIgnoreParentGroups(Transform root , bool _isState)
+	public static void AddCanvasGroupSetIgnoreParentGroups(this Transform root , bool _isState)
 	{
 		//没有CanvasGroup组就增加
 		UIUtils.AddCanvasGroup(root);
