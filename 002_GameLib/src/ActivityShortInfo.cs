@@ -137,7 +137,7 @@ namespace GameLib
                     }
                     // On the configured weekday, the week's outcome (killed, ran away, or not yet
                     // opened) decides the state.
-                    if ((int)TimeKit.GetDateTime().DayOfWeek == Config.StartTime)
+                    if ((int)TimeKit.GetNowDateTime().DayOfWeek == Config.StartTime)
                     {
                         if (data.IsOpenedActivityCurWeek)
                         {

@@ -85,6 +85,18 @@ namespace HonorCore.Mathlib
             return new Vector3d(x, height, y);
         }
 
+        /// <summary>The point in the engine's 3D space, lifted as ToVector3 does: (x, height, y).</summary>
+        public UnityEngine.Vector3 ToVector3U(double height = 0)
+        {
+            return new UnityEngine.Vector3((float)x, (float)height, (float)y);
+        }
+
+        /// <summary>The vector as the engine's 2D vector.</summary>
+        public UnityEngine.Vector2 ToVector2U()
+        {
+            return new UnityEngine.Vector2((float)x, (float)y);
+        }
+
         /// <summary>The point at t along the way from a to b (t is not clamped).</summary>
         public static Vector2d Lerp(Vector2d a, Vector2d b, double t)
         {
