@@ -629,6 +629,48 @@ namespace BattleSystem
             return null;
         }
 
+        /// <summary>
+        /// The asset paths the behaviour shows, for preloading: the [ConfigAsset] fields of this
+        /// config and of every config it references, each path once, empty ones left out.
+        /// </summary>
+        public List<string> Assets
+        {
+            get
+            {
+                List<string> assets = new List<string>();
+                AddAssets(this, assets);
+                for (int i = 0; i < ConfigRef.Count; i++)
+                {
+                    AddAssets(ConfigRef[i], assets);
+                }
+                return assets;
+            }
+        }
+
+        private static void AddAssets(Config config, List<string> assets)
+        {
+            foreach (System.Reflection.FieldInfo field in config.GetType().GetFields())
+            {
+                if (!field.IsDefined(typeof(ConfigAssetAttribute), true))
+                {
+                    continue;
+                }
+                object value = field.GetValue(config);
+                IEnumerable<string> paths = value is string ? new string[] { (string) value } : value as IEnumerable<string>;
+                if (paths == null)
+                {
+                    continue;
+                }
+                foreach (string path in paths)
+                {
+                    if (!string.IsNullOrEmpty(path) && !assets.Contains(path))
+                    {
+                        assets.Add(path);
+                    }
+                }
+            }
+        }
+
         public VaryingExtension VaryingExtension
         {
             [MethodImpl(MethodImplOptions.NoInlining)]

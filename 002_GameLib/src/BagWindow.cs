@@ -120,7 +120,7 @@ namespace GameLib
             List<GameObject> objList = tagManager.GetTagObjects();
             for (int i = 0; i < objList.Count; ++i)
             {
-                RedPointPref kRedPoint = UIUtils.GetChild<RedPointPref>(objList[i]);
+                RedPointPref kRedPoint = UIUtils.GetChild<RedPointPref>(objList[i], "RedPointPref");
                 // Red points are added in tab order, so m_kRedPointList[i] belongs to
                 // nowShowTypeList[i]. Only part and goods tabs get a type.
                 m_kRedPointList.Add(kRedPoint);
@@ -200,11 +200,11 @@ namespace GameLib
         #endregion
         private void RefreshPanelInfo2(object[] args)
         {
-            List<HonorCore.Config.ItemBagType> list_change_type = args[0] as List<HonorCore.Config.ItemBagType>;
+            List<ItemBagType> list_change_type = args[0] as List<ItemBagType>;
             bool is_find = false;
             for (int i = 0; i < list_change_type.Count; ++i)
             {
-                HonorCore.Config.ItemBagType bag_type = list_change_type[i];
+                ItemBagType bag_type = list_change_type[i];
                 if (bag_type == BagViewModel.Inst.NowShowBagType)
                 {
                     is_find = true;
@@ -279,11 +279,11 @@ namespace GameLib
         public void RefreshLeftPanelBtn(ItemData _data)
         {
             btn = leftPanel.Find("BtnGrid/Btn");
-            m_kRedPoint_Btn = UIUtils.GetChild<RedPointPref>(btn.gameObject);
+            m_kRedPoint_Btn = UIUtils.GetChild<RedPointPref>(btn.gameObject, "RedPointPref");
             btn1 = leftPanel.Find("BtnGrid/Btn1");
-            m_kRedPoint_Btn1 = UIUtils.GetChild<RedPointPref>(btn1.gameObject);
+            m_kRedPoint_Btn1 = UIUtils.GetChild<RedPointPref>(btn1.gameObject, "RedPointPref");
             btn2 = leftPanel.Find("BtnGrid/Btn2");
-            m_kRedPoint_Btn2 = UIUtils.GetChild<RedPointPref>(btn2.gameObject);
+            m_kRedPoint_Btn2 = UIUtils.GetChild<RedPointPref>(btn2.gameObject, "RedPointPref");
             // All buttons and badges are reset first, so each case below only turns on what it
             // needs. A null item leaves the panel with no buttons.
             btn.gameObject.SetActive(false);
@@ -360,7 +360,7 @@ namespace GameLib
                     SetBtn(btn1, Lang.get("Common_Get"), () => GetWayClick());
                     // Only items below orange quality can be broken down. The handler is still
                     // attached when the button is hidden.
-                    btn2.gameObject.SetActive(_data.baseData.quality < (int)QualityType.Orange);
+                    btn2.gameObject.SetActive(_data.baseData.quality < (int)ItemQuality.orange);
                     SetBtn(btn2, Lang.get("Common_Resolve2"), () => ResolveClick());
                     break;
                 case ItemBagType.part:

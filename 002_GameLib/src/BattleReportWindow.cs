@@ -1,4 +1,5 @@
 using BattleSystem;
+using static BattleSystem.SLGBattle;
 
 using DG.Tweening;
 

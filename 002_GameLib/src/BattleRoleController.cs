@@ -130,7 +130,7 @@ namespace GameLib
             //风格修改6
             //发射兵车魂降低冷却
             if (_battleRole.Data.battleRoleType == EBattleRoleType.Chief
-                && _battleRole.Data.armsType == SoldierType.FasheAddSpeed)
+                && _battleRole.Data.armsType == SoldierType.Magic)
             {
                 _battleRole.RemoveEvent(EBattleRoleEvent.FirstRun, _OnFirstRun);
                 _battleRole.RemoveEvent(ERoleEvent.BehaviorStart, _OnBeginBattleBehavior);
@@ -195,7 +195,7 @@ namespace GameLib
             //风格修改6
             //发射兵车魂降低冷却
             if (_battleRole.Data.battleRoleType == EBattleRoleType.Chief
-                && _battleRole.Data.armsType == SoldierType.FasheAddSpeed)
+                && _battleRole.Data.armsType == SoldierType.Magic)
             {
                 _battleRole.AddEvent(EBattleRoleEvent.FirstRun, _OnFirstRun);
                 // Joins the general BehaviorStart handler on the same event, so a FasheAddSpeed
@@ -616,7 +616,7 @@ namespace GameLib
         private void _OnBattleBehaviorStart(BattleRole role, Behavior behavior)
         {
             if (role.Data.battleRoleType == EBattleRoleType.Chief
-                && (role.Data.armsType == SoldierType.SoliderQIZ || role.Data.armsType == SoldierType.SoliderNuz))
+                && (role.Data.armsType == SoldierType.Assault || role.Data.armsType == SoldierType.Shooter))
             {//首领类型是日冕弓箭兵和日冕吴起时，才进行延时
 
                 // Chief archers of these two arms types wait a random 0 to 0.17 seconds so a group

@@ -36,7 +36,7 @@ namespace GameLib
 
 		void OnCloseBtn()
 		{
-			ShowWindowManager.Instance.CloseUI(HonorFore.GUI.System.Def.eWindowType.BoxItemInfoWindow);
+			ShowWindowManager.Instance.CloseUI(Def.eWindowType.BoxItemInfoWindow);
 		
 		}
 

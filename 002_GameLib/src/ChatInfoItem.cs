@@ -437,7 +437,7 @@ namespace GameLib
                         else
                         {
 
-                            if (teamInfo.Sample.TeamType == (int)TeamType.Source)
+                            if (teamInfo.Sample.TeamType == (int)TeamTypeEnum.Siege)
                             {
                                 MapTileTownData mapTileTownData = teamInfo.Target as MapTileTownData;
                                 // Source teams aimed at a town outside your own guild need a
@@ -541,9 +541,9 @@ namespace GameLib
             {
                 // Dragon-type teams join through the magic-team request; all other types use the
                 // normal join.
-                switch ((TeamType)m_TeamInfo.Sample.TeamType)
+                switch ((TeamTypeEnum)m_TeamInfo.Sample.TeamType)
                 {
-                    case TeamType.Dragon:
+                    case TeamTypeEnum.dragonHole:
                         GameNetBase.getNet<TeamNet>().JoinMagicTeam(m_TeamInfo.TeamUID, data.id.ToString(), ParseTeamInfo);
                         break;
                     default:

@@ -159,7 +159,7 @@ namespace GameLib
                 if (iconcfg != null)
                 {
                     m_kIcon.SetData(iconcfg);
-                    m_kIcon.SetQuality(Icon_Quality.Blue);
+                    m_kIcon.SetQuality((int)ItemQuality.blue);
                 }
 
                 m_objItem.SetActive(true);

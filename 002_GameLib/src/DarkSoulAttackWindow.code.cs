@@ -167,9 +167,9 @@ namespace GameLib
 					PlayerPrefsManager.Instance.Set_OperateDarkSoulActivity(true);
 					break;
 				case ActivityState.OnGoing:
-					// Only members whose Position is at or below Sociaty_Post.ZZ may start the
+					// Only members whose Position is at or below Vice_President7 may start the
 					// call; higher values only get a tip.
-					if (SociatySystemModel.Inst.MySelf.Position > Sociaty_Post.ZZ)
+					if (SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Vice_President7)
 					{
 						PopViewManager.Instance.ShowFloatView(Lang.@get("ActivityTips_5"), 0.5f, 0f, false);
 					}

@@ -165,9 +165,9 @@ namespace GameLib
 
 		private void InitMainLandInfo ()
 		{
-			// The colour button shows only for a member with a real guild uid (not "0") holding
-			// the SOCIATY_TEMPLE position.
-			if (SociatySystemModel.Inst.HasSociaty() && !SociatySystemModel.Inst.MySociatyData.Uid.Equals("0") && SociatySystemModel.Inst.MySelf.Position == SociatyEmpowerType.SOCIATY_TEMPLE) {
+			// The colour button shows only for a member with a real guild uid (not "0") who leads
+			// the guild (President).
+			if (SociatySystemModel.Inst.HasSociaty() && !SociatySystemModel.Inst.MySociatyData.Uid.Equals("0") && SociatySystemModel.Inst.MySelf.Position == SociatyPositionType.President) {
 				mModifColor.gameObject.SetActive (true);
 			}else{
 				mModifColor.gameObject.SetActive (false);

@@ -30,7 +30,7 @@ namespace GameLib
 
             // The slot index sent is one-based, so drag index 0 goes out as position 1; the drop
             // event is only dispatched once the server call's callback runs.
-            GameNetBase.getNet<HeroPalaceNet>().SetHeroPos(mCurPalaceID, "0", mDragItem.mIndex + 1, HeroPalaceModel.Instance.mCurGroupID, new CallBack(() =>
+            GameNetBase.getNet<HeroPalaceNet>().SetHeroPos(mCurPalaceID, "0", mDragItem.mIndex + 1, (int)HeroPalaceModel.Instance.mCurGroupID, new CallBack(() =>
             {
                 Main.Inst.GlobalEvent.DispatchEvent(eNameUI.HeroPalaceItemDropDown, mDragItem.mRoleData.uid);
             }));

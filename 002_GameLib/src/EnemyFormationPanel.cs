@@ -153,7 +153,7 @@ namespace GameLib
             }
             for (int i = 0; i < _list.Count; ++i)
             {
-                BattleSystem.SoldierType sdType = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<BattleSystem.BattleRoleConfig>(_list[i].sid).ArmsType;
+                SoldierType sdType = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<BattleSystem.BattleRoleConfig>(_list[i].sid).ArmsType;
                 SoldierType type = GameUtils.BattleSoldierTypeToGame(sdType);
                 // positionIndex must lie between 0 and formationHeroMaxCount - 1.
                 itemList[_list[i].positionIndex].Init((int)type);
