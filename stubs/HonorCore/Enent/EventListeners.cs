@@ -19,9 +19,13 @@ namespace HonorCore.Enent
 
         private Dictionary<object, List<Entry>> _events;
 
-        public void AddEvent(object key, EventCallBack callBack, bool once = false)
+        /// <summary>
+        /// Registers the handler under the key. With unique, a handler already registered under
+        /// the key is not added a second time.
+        /// </summary>
+        public void AddEvent(object key, EventCallBack callBack, bool once = false, bool unique = false)
         {
-            if (key == null || callBack == null)
+            if (key == null || callBack == null || (unique && ContainsEvent(key, callBack)))
             {
                 return;
             }
