@@ -17,7 +17,7 @@ namespace GameLib
         /// the running queue's remaining time is priced. Otherwise the whole action is priced
         /// before it starts. For an upgrade this also includes the resources the player lacks.
         /// </summary>
-        public static int GetUpgradeNeedGoldIngot(long _BuildingSID, bool _IsInUpgrade, MSGQueueType queueType = MSGQueueType.BuildingUpgrade)
+        public static int GetUpgradeNeedGoldIngot(long _BuildingSID, bool _IsInUpgrade, MSGQueueType queueType)
         {
             int time = 0;
             int result = 0;

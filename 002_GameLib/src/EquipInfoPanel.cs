@@ -49,7 +49,7 @@ namespace GameLib {
 		/// </summary>
 		/// <param name="_data">道具数据</param>
 		/// <param name="_owner">拥有者</param>
-		public void RefreshPanel(ItemData _data, RoleData _owner = null, bool bConfig = false, List<EquipData> mEquipDatas=null) {
+		public void RefreshPanel(ItemData _data, RoleData _owner, bool bConfig = false, List<EquipData> mEquipDatas=null) {
 			if (_data == null) {
 				UpdateNull();
 				return;
