@@ -121,7 +121,7 @@ namespace GameLib
                 return;
             }
             mMyTeams.Remove(teamUID);
-            if (resetFormation)
+            if (resetFormation && !string.IsNullOrEmpty(info.MyGID))
             {
                 FormationData data;
                 if (FormationManager.Instance.FormationDic.TryGetValue(StringUtils.Str2Int(info.MyGID), out data))
