@@ -8,7 +8,6 @@ using HonorFore.App;
 using HonorFore.Asset;
 using HonorFore.Graphics;
 using HonorFore.GUI.AorUI.events;
-using HonorFore.Graphics.Effect;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.Scene;
 using HonorFore.Utils;

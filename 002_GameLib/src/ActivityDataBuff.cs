@@ -1,5 +1,4 @@
 using System;
-using HonorBcd;
 using HonorCore.Net.Erl;
 
 namespace GameLib

@@ -3,7 +3,6 @@ using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorCore.Enent;
-using HonorCore.UI.MVC.ViewManager;
 using HonorCore.Net;
 
 namespace GameLib

@@ -1,8 +1,6 @@
 using System;
 using HonorCore.Config;
-using HonorCore.Events;
 using HonorCore.Net.Erl;
-using HonorCore.Platform.UI.Screen;
 using HonorCore.Time;
 using UnityEngine;
 

@@ -4,7 +4,6 @@ using HonorCore.Misc;
 using HonorFore;
 using HonorFore.App;
 using HonorFore.Graphics;
-using HonorFore.Misc;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

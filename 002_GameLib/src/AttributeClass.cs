@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using HonorCore.Config;
-using HonorCore.Config.Types;
 using HonorFore;
-using HonorFore.Debug;
-using HonorFore.IO;
 
 namespace GameLib
 {

@@ -2,10 +2,8 @@ using UnityEngine;
 
 using HonorFore;
 using HonorFore.App;
-using HonorFore.Core;
 using HonorCore.Misc;
 using HonorFore.Audio;
-using HonorFore.Event;
 
 
 

@@ -1,13 +1,8 @@
 using UnityEngine;
 using System;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.Record.Config;
-using HonorFore.Record;
-using HonorFore.Manager;
 using UnityEngine.UI;
 using HonorCore.Time;
-using HonorCore.XClass;
-using HonorFore.Record.Player;
 using HonorFore.App;
 
 namespace GameLib

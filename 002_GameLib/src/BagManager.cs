@@ -6,7 +6,6 @@ using HonorCore.Net.Erl;
 using HonorCore.Config;
 using HonorCore.Net;
 using HonorCore.Misc;
-using HonorFore.Login;
 
 namespace GameLib
 {

@@ -3,7 +3,6 @@ using HonorFore.GUI.AorUI.layout;
 using System.Collections.Generic;
 using HonorCore.Enent;
 using HonorCore.Config;
-using HonorFore.GUI.AorUI.customControl;
 using HonorCore.Misc;
 using HonorFore.GUI.AorUI.Components;
 using HonorCore.Net;

@@ -1,6 +1,4 @@
-using HonorBcd;
 using HonorCore.Config;
-using HonorCore.UI;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

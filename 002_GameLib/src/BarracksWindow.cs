@@ -6,8 +6,6 @@ using HonorCore.Time;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Enent;
-using HonorCore.LitJson;
-using HonorCore.Global;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
 

@@ -1,4 +1,3 @@
-using HonorBcd;
 using HonorCore.Config;
 using HonorCore.Enent;
 using HonorCore.IO;
@@ -6,7 +5,6 @@ using HonorCore.Misc;
 using HonorCore.Mathlib;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorCore.Res;
 using HonorCore.Time;
 using HonorFore.App;
 using HonorFore.Asset;
@@ -22,7 +20,6 @@ using UnityEngine.UI;
 using BattleSystem;
 
 using Game;
-using HonorCore.UI;
 using DG.Tweening;
 
 namespace GameLib

@@ -1,4 +1,3 @@
-using HonorCore.Asset;
 using HonorFore.Asset;
 using System.Collections.Generic;
 using UnityEngine;

@@ -4,7 +4,6 @@ using HonorFore.App;
 using UnityEngine.UI;
 using BattleSystem;
 using HonorCore.Mathlib;
-using HonorCore.Event;
 using HonorCore.Set;
 using HonorCore;
 

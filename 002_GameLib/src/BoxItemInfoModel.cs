@@ -1,12 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using HonorFore.GUI.System;
-using HonorBcd;
 using HonorCore.Misc;
-using HonorFore.Misc;
-using HonorFore.Task;
-using HonorCore.Language;
-using HonorCore.Data;
 using BattleSystem;
 using Erl = HonorCore.Net.Erl;
 using HonorCore.Net;

@@ -1,10 +1,6 @@
 using UnityEngine;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.System;
-using HonorBcd;
 using HonorCore.Misc;
-using HonorFore.Misc;
-using HonorCore.Language;
 using HonorFore.GUI.AorUI;
 using HonorFore.App;
 

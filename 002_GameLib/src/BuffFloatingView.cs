@@ -1,5 +1,4 @@
 using DG.Tweening;
-using HonorCore.Debug;
 using HonorFore.App;
 using HonorFore.GUI.AorUI;
 using HonorFore.View;

@@ -5,7 +5,6 @@ using HonorFore;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.Components;
 using HonorCore.Misc;
-using HonorCore.Asset;
 
 namespace GameLib
 {

@@ -1,7 +1,6 @@
 namespace GameLib
 {
     using DG.Tweening;
-    using HonorBCD.Res;
     using HonorCore;
     using HonorCore.Enent;
     using HonorCore.Misc;

@@ -6,7 +6,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using HonorFore.GUI.AorUI.Other;
 using DG.Tweening;
 using HonorFore.App;
 using HonorFore.Asset;

@@ -2,7 +2,6 @@ namespace GameLib
 {
     using HonorCore;
     using HonorCore.Config;
-    using HonorCore.Data;
     using HonorCore.Enent;
     using HonorCore.Misc;
     using HonorCore.Net;
@@ -10,7 +9,6 @@ namespace GameLib
     using HonorCore.Set;
     using HonorCore.Time;
     using HonorFore.App;
-    using HonorFore.Data.SDK;
     using System;
     using System.Collections.Generic;
     using System.Runtime.CompilerServices;

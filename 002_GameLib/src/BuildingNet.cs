@@ -4,7 +4,6 @@ using System.Linq;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore.Net;
-using HonorCore.Utils;
 
 namespace GameLib
 {

@@ -7,7 +7,6 @@ using HonorFore.View;
 using HonorFore.App;
 using HonorFore.Asset;
 using HonorFore.Scene;
-using HonorFore.Tween;
 using HonorCore.Misc;
 using HonorCore.Time;
 using DG.Tweening;

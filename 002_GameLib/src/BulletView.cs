@@ -5,9 +5,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using HonorFore.Graphics;
-using HonorCore.Pool;
 using HonorCore;
-using HonorCore.Loader;
 using HonorCore.Time;
 using BattleSystem;
 

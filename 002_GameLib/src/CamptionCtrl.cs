@@ -4,7 +4,6 @@ using HonorCore;
 using HonorCore.Misc;
 using DG.Tweening;
 using HonorFore.App;
-using HonorFore.AddressAble;
 
 namespace GameLib
 {

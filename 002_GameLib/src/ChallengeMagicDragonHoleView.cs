@@ -4,7 +4,6 @@ using HonorCore.Misc;
 using HonorCore.Net;
 using HonorFore.GUI.AorUI; 
 using HonorFore.GUI.AorUI.layout; 
-using HonorFore.Res; 
 using System;
 using System.Collections.Generic;
 using System.Linq;

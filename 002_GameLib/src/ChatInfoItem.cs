@@ -1,5 +1,4 @@
 using HonorCore.Misc;
-using HonorCore.ResourceRetrieval;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using HonorCore.Misc;
-using HonorCore.ResourceRetrieval;
 using System.Collections.Generic;
 using UnityEngine;
 using HonorFore.App;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore;
-using HonorCore.Net.Http;
 using DG.Tweening;
 
 namespace GameLib

@@ -1,5 +1,4 @@
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.Script;
 using System.Globalization;
 using System.Text;
 using UnityEngine;

@@ -5,7 +5,6 @@ using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorFore.Asset;
-using HonorFore.Debug;
 using HonorFore.GUI.AorUI;
 using HonorFore.View;
 using UnityEngine;

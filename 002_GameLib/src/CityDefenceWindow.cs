@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.UI;
 using UnityEngine;
 using HonorFore.Asset;
 using UnityEngine.UI;

@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using HonorCore.UI;
 using System.Collections.Generic;
 using HonorFore.Asset;
-using HonorCore.IO.Res;
 using HonorCore.Misc;
 using HonorCore.Config;
 using HonorFore.App;

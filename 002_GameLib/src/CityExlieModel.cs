@@ -3,14 +3,11 @@ using System;
 using HonorFore.App;
 using HonorCore;
 using GameLib;
-using HonorFore.HotFix;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Enent;
-using HonorFore.AddressAble;
-using HonorFore.Resource;
 using HonorFore.Asset;
 
 namespace GameLib

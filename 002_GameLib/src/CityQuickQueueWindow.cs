@@ -1,14 +1,11 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using UnityEngine.UI.AorUI;
 using HonorFore.App;
-using HonorFore.GUI.AorUI.Control;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore;
 using HonorCore.Misc;
 using HonorCore.Time;
-using HonorBcd;
 
 namespace GameLib
 {

@@ -1,12 +1,8 @@
 using HonorFore.App;
 using HonorCore;
-using HonorCore.Debug;
 using HonorCore.Misc;
 using HonorCore.Net;
-using HonorCore.OverwriteHandler;
 using HonorFore.GUI.AorUI;
-using HonorFore.Tool;
-using HonorFore.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Net.Erl;

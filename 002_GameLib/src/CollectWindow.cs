@@ -2,15 +2,9 @@ using UnityEngine;
 using System.Collections.Generic;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Config;
-using HonorFore.Record;
-using HonorFore.Manager;
 using HonorCore.Misc;
 using UnityEngine.UI;
-using HonorFore.Record.Config;
-using HonorFore.ConfigViewer;
-using HonorCore.Value;
 using HonorCore.Net;
-using HonorFore.Record.Player;
 using HonorFore.App;
 
 namespace GameLib

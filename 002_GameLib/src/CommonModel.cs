@@ -9,7 +9,6 @@ using HonorFore.App;
 using HonorFore.Game;
 using HonorCore.Enent;
 using HonorCore.Time;
-using UnityEngine.SceneManagement;
 using HonorFore.GUI.AorUI;
 using HonorFore.Asset;
 

@@ -10,9 +10,7 @@ using BattleSystem;
 using HonorFore.Asset;
 using DG.Tweening;
 using HonorCore;
-using HonorCore.Loader;
 using HonorCore.Enent;
-using HonorFore.PopView;
 using HonorFore.Graphics;
 
 namespace GameLib

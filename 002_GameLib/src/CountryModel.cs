@@ -4,7 +4,6 @@ using HonorCore.Misc;
 using HonorCore.Net;
 using HonorFore.Asset;
 using HonorFore.GUI.AorUI;
-using HonorFore.Util;
 using System.Linq;
 using GameLib;
 using HonorFore.App;

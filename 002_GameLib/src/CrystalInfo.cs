@@ -1,7 +1,6 @@
 using UnityEngine;
 using HonorCore.Misc;
 using HonorCore.Config;
-using HonorFore.GUI.AorUI.ATagUI;
 using HonorCore.Time;
 
 namespace GameLib

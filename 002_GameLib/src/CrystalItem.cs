@@ -3,8 +3,6 @@ using HonorCore.Misc;
 using HonorFore.App;
 using HonorFore.Asset;
 using HonorFore.GUI.AorUI;
-using HonorFore.Time;
-using HonorFore.Util;
 using UnityEngine;
 using UnityEngine.UI;
 using GameLib;

@@ -2,7 +2,6 @@ using GameLib;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorFore.Core;
 using System.Collections.Generic;
 
 namespace GameLib

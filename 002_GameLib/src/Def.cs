@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using HonorCore.ES;
-using HonorCore.AStar;
 using HonorCore.Enent;
 using DG.Tweening;
 using HonorFore.App;

@@ -1,7 +1,6 @@
 namespace GameLib
 {
     using HonorFore.GUI.AorUI;
-    using HonorFore.GUI.AorUI.MiniMap;
     using UnityEngine;
 
     public class DetailMapMiniEditor : MonoBehaviour

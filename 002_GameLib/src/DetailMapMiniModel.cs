@@ -1,6 +1,5 @@
 namespace GameLib
 {
-    using HonorCore.Asset;
     using HonorCore.Config;
     using HonorFore.Asset;
     using UnityEngine;

@@ -10,7 +10,6 @@ using HonorFore.GUI.AorUI.Components;
 using HonorFore.Pool;
 using UnityEngine;
 using HonorFore.Asset;
-using HonorFore.Asset.Model;
 using UnityEngine.EventSystems;
 using DG.Tweening;
 

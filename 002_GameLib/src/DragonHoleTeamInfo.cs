@@ -4,7 +4,6 @@ using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorFore.GUI.UGUI;
 
 namespace GameLib
 {

@@ -2,11 +2,9 @@ using System;
 using HonorFore.View;
 using HonorCore.Misc;
 using HonorFore.Asset;
-using HonorCore.Res;
 using HonorFore;
 using HonorFore.App;
 using HonorFore.Scene;
-using HonorFore.Tween;
 using UnityEngine;
 using HonorCore;
 

@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using HonorCore.Misc;
 using HonorCore.Net;
-using HonorForeEngneer.GUI.UIController.App;
 using HonorFore.App;
-using HonorFore.Def;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
-using HonorFore.Core;
 
 namespace GameLib
 {

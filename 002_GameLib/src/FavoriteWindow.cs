@@ -5,7 +5,6 @@ using HonorFore.GUI.AorUI.layout;
 using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.Events;
-using HonorFore.Misc;
 using HonorCore.Net;
 using HonorCore.Misc;
 using HonorFore.App;

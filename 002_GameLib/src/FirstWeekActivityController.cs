@@ -1,15 +1,10 @@
-using HonorCore.Helper;
-using HonorCore.Color;
 using HonorCore.Enent;
-using HonorCore.Event;
 using HonorCore.Time;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.NGUI.TagButton;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using HonorCore.Language;
 
 
 namespace GameLib

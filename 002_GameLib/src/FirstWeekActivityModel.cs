@@ -1,15 +1,11 @@
 using HonorCore.Config;
 using UnityEngine;
-using HonorCore.UI;
 using System.Collections.Generic;
-using HonorCore.CResource;
 using HonorCore.Net;
 using HonorCore.Misc;
-using HonorCore.JsonData;
 using HonorCore.Net.Erl;
 using System;
 using DG.Tweening;
-using HonorCore.Animation;
 using HonorCore.Enent;
 using HonorFore.App;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
-using HonorFore.Model;
 
 namespace GameLib
 {

@@ -1,7 +1,4 @@
-using HonorCore.Helper;
-using HonorCore.Language;
 using HonorFore.App;
-using HonorFore.Resource;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

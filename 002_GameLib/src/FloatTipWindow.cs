@@ -5,9 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Enent;
 using HonorCore.Misc;
-using HonorCore.Util;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.Resource;
 
 namespace GameLib
 {

@@ -1,12 +1,10 @@
 using DG.Tweening;
-using HonorBcd;
 using HonorCore.Misc;
 using HonorFore.App;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Config;
 using HonorCore.Enent;
-using HonorFore.GRes;
 using Color = UnityEngine.Color;
 
 namespace GameLib

@@ -2,12 +2,9 @@ using System;
 
 using UnityEngine;
 using HonorCore;
-using HonorCore.Xml;
 using HonorCore.Net;
 using HonorCore.Misc;
 using HonorCore.Net.Erl;
-using HonorCore.Services;
-using HonorCore.Utils;
 
 using NetDef = HonorCore.Net.NetDef;
 

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using HonorBcd;
 using HonorCore.Config;
 using HonorCore.Enent;
 using HonorCore.Misc;
-using HonorFore.Graphical3DUI;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore;

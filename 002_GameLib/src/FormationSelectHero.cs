@@ -10,13 +10,11 @@ namespace GameLib
     #region
     using HonorFore.Asset;
     using HonorFore.App;
-    using HonorFore.Sprite;
     using HonorFore.GUI.AorUI;
     using HonorCore;
     using System;
     using System.Linq;
     using HonorCore.Enent;
-    using Ins = HonorFore.Sprite.InsHandle;
     using HonorCore.Config;
     using HonorCore.Misc;
     #endregion

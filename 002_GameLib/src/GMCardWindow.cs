@@ -1,13 +1,8 @@
 using Game;
 using HonorCore.Config;
-using HonorFore.Asset.ExLoader;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.HonorUGUI.Component;
-using HonorFore.GUI.HonorUGUI.Component.Extension;
-using HonorFore.Performance;
 using System;
 using System.Collections.Generic;
-using HonorCore.BaseConfig;
 using HonorCore.Misc;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using HonorCore.Enent;
 using HonorFore.App;
 using HonorFore.Asset;
 using HonorFore.Audio;
-using HonorFore.Resource;
 using System;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Enent;
 using HonorCore.Net;
-using HonorFore.Lang;
 using HonorFore.Asset;
 using HonorCore.Time;
 using HonorCore.Misc;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using HonorCore.Net;
 using HonorCore.Misc;
 using HonorCore.Net.Erl;
-using HonorFore.Event;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
 using BattleSystem;

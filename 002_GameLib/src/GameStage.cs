@@ -9,7 +9,6 @@ using UnityEngine;
 using HonorFore.GUI.AorUI;
 using HonorFore.App;
 using System;
-using HonorFore.Mono;
 using HonorFore.Asset;
 
 namespace GameLib

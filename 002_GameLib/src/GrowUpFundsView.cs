@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore;
-using HonorCore.Ex;
 using HonorCore.Misc;
 using HonorCore.Enent;
 using HonorFore.GUI;
 using HonorFore.GUI.AorUI;
-using HonorFore.GUI.AorUI.panel;
 using HonorFore.GUI.AorUI.layout;
 using DG.Tweening;
 using HonorFore.App;
 using HonorCore.Config;
-using HonorCore.Object;
 
 namespace GameLib
 {

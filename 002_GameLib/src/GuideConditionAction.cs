@@ -1,7 +1,5 @@
-using HonorBcd.Client;
 using HonorCore.Config;
 using HonorFore.GUI.AorUI;
-using HonorFore.GUI.ShowWindow;
 using System;
 using UnityEngine;
 

@@ -1,10 +1,6 @@
 namespace GameLib
 {
-    using HonorCore.Guide;
-    using HonorFore.Template;
     using UnityEngine;
-    using HonorFore.Language;
-    using HonorFore.DataType;
 
     /// <summary>
     /// Overrides nothing, so this step runs entirely through GuideAction.

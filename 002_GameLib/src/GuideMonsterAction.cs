@@ -1,10 +1,6 @@
 namespace GameLib
 {
-    using HonorCore.Guide;
-    using HonorFore.Template;
     using UnityEngine;
-    using HonorFore.Language;
-    using HonorFore.DataType;
     using HonorFore.App;
     public class GuideMonsterAction : GuideAction
     {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using  HonorFore;
-using HonorFore.Model;
 
 using HonorCore.Net;
 using  HonorCore.Net.Erl;

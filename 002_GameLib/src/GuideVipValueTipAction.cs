@@ -1,11 +1,7 @@
 namespace GameLib
 {
-    using HonorCore.Guide;
 	using HonorCore.Misc;
-    using HonorFore.Template;
 	using UnityEngine;
-    using HonorFore.Language;
-    using HonorFore.DataType;
 	/// <summary>
 	/// Tutorial step that reports guide completion through SDKHandler and lets the tutorial advance
 	/// at once.

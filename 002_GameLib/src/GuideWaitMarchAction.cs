@@ -1,10 +1,6 @@
 namespace GameLib
 {
-    using HonorCore.Guide;
-    using HonorFore.Template;
     using UnityEngine;
-    using HonorFore.Language;
-    using HonorFore.DataType;
 
     public class GuideWaitMarchAction : GuideAction
     {

@@ -1,6 +1,4 @@
 using System;
-using HonorCore.Log;
-using HonorCore.UI.Base;
 using HonorCore.Time;
 
 namespace GameLib

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using HonorBcd.Hooks.DataHooks;
 using HonorFore;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.Components;

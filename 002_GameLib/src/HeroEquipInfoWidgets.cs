@@ -5,14 +5,10 @@ using HonorCore;
 using HonorFore.App;
 using HonorFore.Asset;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.Loader;
-using HonorCore.Res;
-using HonorFore.Res;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Enent;
 using HonorCore.Misc;
-using HonorFore.Tools;
 
 namespace GameLib
 {

@@ -4,7 +4,6 @@ using HonorCore.Misc;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
-using HonorFore.Utility;
 using HonorCore;
 using HonorFore.Asset;
 using BattleSystem;

@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using DG.Tweening.Core;
-using HonorBcd;
 using HonorCore;
 using HonorFore.Asset;
 using HonorFore.GUI.AorUI.layout;

@@ -1,11 +1,9 @@
-using HonorCore.Debugger;
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using HonorFore.GUI.AorUI.events;
 using GameLib;
-using UnityEngine.UI.Extensions;
 using HonorCore.Config;
 using HonorFore.App;
 using HonorFore.Asset;

@@ -1,4 +1,3 @@
-using HonorCore.Debugger;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using DG.Tweening.Core;
 using HonorFore.Asset;
-using HonorFore.GUI.Combat;
 using HonorCore.Enent;
 using HonorCore.Net;
 using HonorCore.Misc;

@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using DG.Tweening;
 using HonorCore.Enent;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.Loader;
 using HonorFore.App;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorFore.Asset;
-using HonorFore.Res;
-using HonorFore.GUI.Prop;
-using HonorFore.Tools;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -5,7 +5,6 @@ using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Config;
-using HonorFore.Math;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
 

@@ -6,7 +6,6 @@ using HonorFore.GUI.AorUI.Components;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Config;
 using UnityEngine.UI;
-using HonorFore.Tween;
 using DG.Tweening;
 using HonorFore.App;
 

@@ -3,7 +3,6 @@ namespace GameLib
     using HonorCore.Config;
     using HonorCore.Enent;
     using HonorCore.Misc;
-    using HonorBcd;
     using HonorFore.App;
     using HonorFore.GUI.AorUI;
     using HonorFore.GUI.AorUI.layout;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using HonorCore.Misc;
-using HonorCore.Ex;
 using HonorCore.Enent;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.layout;

@@ -8,28 +8,16 @@ using HonorCore.Misc;
 using HonorFore;
 using HonorFore.App;
 using HonorFore.Asset;
-using HonorFore.Core;
 using HonorFore.Game;
 using HonorFore.Graphics;
 using HonorFore.Graphics.FastShadowProjector;
 using HonorFore.Scene;
 using HonorFore.GUI;
 using HonorFore.Audio;
-using HonorFore.Generic.Encoding;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using HonorFore.Resource;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.AorUI.layout.widgets;
-using HonorFore.GUI.AorUI.extension.uitween;
-using HonorFore.GUI.AorUI.config;
-using HonorFore.GUI.AorUI.event_sys;
-using HonorFore.GUI.AorUI.atlas;
-using HonorFore.GUI.AorUI.popups;
-using HonorFore.GUI.AorUI.layout.widgets.image;
-using HonorFore.GUI.AorUI.layout.widgets.text;
-using HonorFore.GUI.AorUI.layout.widgets.button;
 
 namespace GameLib
 {

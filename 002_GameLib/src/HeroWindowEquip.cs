@@ -9,7 +9,6 @@ using HonorCore;
 
 using UnityEngine;
 using UnityEngine.UI;
-using HonorFore.Util;
 using HonorFore.Asset;
 using HonorFore.App;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using HonorCore.Config;
 using DG.Tweening;
-using HonorBcd;
 using UnityEngine.UI;
 using HonorCore.Enent;
 using HonorCore.Misc;

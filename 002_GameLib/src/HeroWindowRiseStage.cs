@@ -1,4 +1,3 @@
-using HonorCore.UI;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,8 +11,6 @@ using System.Text;
 using HonorCore.Net.Erl;
 using HonorFore.App;
 using HonorFore.Asset;
-using HonorFore.Events;
-using HonorFore.Extentions.Extentions;
 using HonorFore.View;
 
 namespace GameLib

@@ -3,7 +3,6 @@ namespace GameLib
     using DG.Tweening;
     using HonorCore;
     using HonorCore.Config;
-    using HonorCore.Log;
     using HonorCore.Misc;
     using HonorCore.Net;
     using HonorCore.Net.Erl;

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Object = UnityEngine.Object;
 using HonorCore.Net;
 using HonorCore.Misc;
-using HonorCore.Pattern;
 using GameLib;
 using HonorFore.Asset;
 using HonorFore.App;

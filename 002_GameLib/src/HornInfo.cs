@@ -1,5 +1,4 @@
 using UnityEngine;
-using HonorCore.Model;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 

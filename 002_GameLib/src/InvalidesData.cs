@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using HonorCore.DataBinding;
 using HonorCore.Enent;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using HonorCore.Enent;
 using HonorCore.Net;
 using HonorFore.App;
-using HonorFore.GUI.AorUI.Windows.Banchmark;
 using UnityEngine;
 
 namespace GameLib

@@ -1,4 +1,3 @@
-using HonorFore.GUI.AorUI.Windows.Banchmark;
 using System;
 using System.Collections.Generic;
 using HonorCore.Misc;

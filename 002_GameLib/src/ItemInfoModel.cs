@@ -1,4 +1,3 @@
-using HonorCore.Msg;
 using UnityEngine;
 using HonorFore.Asset;
 

@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.App;
 using HonorCore.Enent;
-using HonorFore.Actor;
 using HonorFore.Asset;
-using HonorBcd;
 
 namespace GameLib
 {

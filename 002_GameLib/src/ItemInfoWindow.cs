@@ -8,7 +8,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using Object = UnityEngine.Object;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.layout;

@@ -2,9 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using System;
 using System.Collections.Generic;
-using HonorFore.Task;
-using HonorBcd.AorUI.AorUIEvent;
-using HonorFore.Switch;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.events;
 using UnityEngine.EventSystems;
@@ -13,8 +10,6 @@ using HonorFore.App;
 using HonorFore.Asset;
 using UnityEngine.UI;
 using HonorCore;
-using HonorBcd.BattleMsg.MessageComponent;
-using HonorBcd.Trigger;
 using DG.Tweening;
 
 namespace GameLib

@@ -1,11 +1,7 @@
 using HonorCore;
-using HonorCore.Asset;
-using HonorCore.Script;
 using HonorCore.Misc;
 using HonorFore;
 using HonorFore.Asset;
-using HonorFore.Cache;
-using HonorFore.DataNode;
 using HonorFore.GUI.AorUI;
 using System;
 using UnityEngine;

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using HonorCore.Config;
-using HonorCore.Config.Varing;
 using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorCore.Resource;
 using HonorCore.Time;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;

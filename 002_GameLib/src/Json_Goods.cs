@@ -1,12 +1,8 @@
 using HonorCore;
-using HonorCore.Event;
 using HonorCore.Misc;
 using HonorCore.Set;
 using HonorCore.Time;
 using HonorFore;
-using HonorFore.DataNode;
-using HonorFore.DataNode.Json;
-using HonorFore.Log;
 using System;
 using System.Collections.Generic;
 

@@ -1,17 +1,14 @@
 using System;
 using DG.Tweening;
-using HonorCore.Assets;
 using HonorFore.App;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.GPUSkinning;
 using HonorCore.Config;
-using HonorCore.CAudio;
 using HonorCore.Misc;
 using HonorCore;
 using HonorCore.Time;
 using HonorFore.Scene;
-using HonorFore.ObjectPool;
 using BattleSystem;
 using HonorFore.Asset;
 

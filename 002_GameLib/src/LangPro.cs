@@ -1,5 +1,4 @@
 using HonorCore.Config;
-using HonorCore.Hotfix;
 using System.Collections.Generic;
 namespace GameLib
 {

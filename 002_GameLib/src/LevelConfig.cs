@@ -1,4 +1,3 @@
-using HonorCore.Util;
 using HonorCore;
 using HonorCore.Config;
 

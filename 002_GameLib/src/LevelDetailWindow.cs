@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Misc;

@@ -13,7 +13,6 @@ using HonorFore.App;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.Components;
 using HonorFore.Asset;
-using HonorFore.LocationManage;
 using HonorCore.Misc;
 
 namespace GameLib

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using HonorBcd;
 using HonorCore;
 using HonorCore.Config;
 using HonorCore.Enent;

@@ -11,7 +11,6 @@ using HonorFore.App;
 using HonorFore.Asset;
 using HonorFore.Game;
 using HonorCore.Config;
-using HonorCore.SoundMgr;
 
 namespace GameLib
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using HonorBcd;
 
 using HonorCore;
 using HonorCore.Enent;
@@ -10,9 +9,7 @@ using HonorCore.Time;
 
 using HonorFore.App;
 using HonorFore.Asset;
-using HonorFore.GUI.AMsg;
 using HonorFore.GUI.AorUI;
-using HonorFore.GUI.AorUI.asynload;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;

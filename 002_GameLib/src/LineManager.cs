@@ -5,7 +5,6 @@ using HonorFore.App;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.Components;
 using UnityEngine;
-using UnityEngine.Sprites;
 using UnityEngine.UI;
 using HorizontalWrapMode = UnityEngine.UI.HorizontalWrapMode;
 using VerticalWrapMode = UnityEngine.UI.VerticalWrapMode;

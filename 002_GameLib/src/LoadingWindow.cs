@@ -1,8 +1,6 @@
-using HonorBcd;
 using HonorCore.Config;
 using HonorFore.App;
 using HonorFore.Asset;
-using HonorFore.GameProcedure;
 using HonorFore.GUI.AorUI.layout;
 using System.Collections;
 using System.Collections.Generic;

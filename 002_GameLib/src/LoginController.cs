@@ -6,21 +6,14 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 using HonorCore.Enent;
-using HonorCore.Events;
 using HonorFore.App;
 using HonorCore.Net;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Misc;
-using HonorCore.ResLoader;
-using HonorCore.Init;
-using HonorCore.Util;
-using HonorCore.Log;
 using BattleSystem;
 using HonorCore.Config;
-using HonorCore.Util.VersionCheck;
 using HonorCore.Time;
 
-using HonorFore.GUI.UITween;
 using HonorFore.GUI.AorUI.effects;
 using HonorFore.Asset;
 

@@ -5,20 +5,9 @@ namespace GameLib
     using HonorCore.Config;
     using HonorCore.Misc;
     using HonorCore.Net;
-    using HonorCore.Net.Adapter;
     using HonorCore.Net.Erl;
-    using HonorCore.Pool;
-    using HonorCore.Res.AssetBundle;
     using HonorCore.Time;
-    using HonorCore.UI.Modal;
-    using HonorCore.UI.Window;
-    using HonorCore.Utils;
     using HonorFore.App;
-    using HonorFore.Config;
-    using HonorFore.ServerObj;
-    using HonorFore.UI;
-    using HonorFore.UI.Dialog;
-    using HonorFore.UI.Helpers;
     using UnityEngine;
     using UnityEngine.UI;
 

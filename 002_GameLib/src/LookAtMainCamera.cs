@@ -5,8 +5,6 @@ using HonorCore.Misc;
 
 
 using HonorFore.App;
-using HonorFore.Core;
-using HonorFore.Res;
 using HonorFore.Graphics;
 
 namespace GameLib

@@ -7,8 +7,6 @@ using UnityEngine.UI;
 using HonorFore.GUI.AorUI;
 using HonorCore.Misc;
 using HonorCore.Net;
-using HonorCore.Misc.Update;
-using HonorCore.Debug;
 using HonorFore.Asset;
 
 namespace GameLib

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using DG.Tweening;
-using HonorCore.Translate;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorCore.Config;

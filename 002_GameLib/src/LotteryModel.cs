@@ -6,9 +6,6 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Time;
 using HonorFore.App;
-using HonorFore.Math;
-using HonorFore.Reflection;
-using HonorFore.UIGame;
 using System;
 using System.Collections.Generic;
 

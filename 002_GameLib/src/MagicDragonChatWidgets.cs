@@ -1,5 +1,4 @@
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.NewGuide.Config;
 using System;
 using System.Collections.Generic;
 using System.Linq;

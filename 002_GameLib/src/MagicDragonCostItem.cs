@@ -1,6 +1,5 @@
 using DG.Tweening;
 using HonorCore;
-using HonorCore.Res;
 using HonorFore.App;
 using HonorFore.Asset;
 using System.Collections.Generic;

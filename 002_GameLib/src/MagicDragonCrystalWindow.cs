@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.AorUI.ATagUI;
 using HonorFore.Scene;
 using HonorFore.App;
 using HonorCore.Misc;

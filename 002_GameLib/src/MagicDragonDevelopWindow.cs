@@ -1,4 +1,3 @@
-using HonorBcd.Misc;
 using HonorFore.GUI.AorUI.layout;
 using System.Collections.Generic;
 using UnityEngine;
@@ -6,7 +5,6 @@ using UnityEngine.UI;
 using HonorFore.Scene;
 using HonorFore.App;
 using HonorFore.Asset;
-using HonorBcd;
 using HonorCore.Time;
 using HonorCore.Net;
 namespace GameLib

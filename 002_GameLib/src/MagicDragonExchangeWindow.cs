@@ -2,7 +2,6 @@ using HonorFore.GUI.AorUI.layout;
 using HonorFore.Asset;
 using UnityEngine;
 using UnityEngine.UI;
-using HonorBcd;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorFore.App;

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using HonorBcd.Def;
-using HonorCore.AssetMgr;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LitJson;
 using HonorCore.Config;
-using HonorCore.Logger;
 using HonorCore.Misc;
 using UnityEngine;
 using HonorCore.Net;

@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using HonorCore.Config;
 using HonorCore;
-using HonorCore.KU;
 using HonorFore.App;
 using HonorCore.Net;
 

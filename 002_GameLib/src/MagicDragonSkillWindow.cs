@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.Asset;
-using HonorCore.Logger;
 using LitJson;
 using HonorFore.GUI;
 using HonorFore.App;

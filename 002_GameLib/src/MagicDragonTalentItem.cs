@@ -3,7 +3,6 @@ using HonorCore.Config;
 using HonorCore.Enent;
 using HonorCore.Net;
 using HonorFore.App;
-using HonorFore.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

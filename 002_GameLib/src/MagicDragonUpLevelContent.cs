@@ -4,7 +4,6 @@ using HonorFore.Asset;
 using HonorCore.Misc;
 using HonorCore.Time;
 using UnityEngine.Events;
-using HonorCore.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorCore.Net;

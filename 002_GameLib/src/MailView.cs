@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Net.Erl;
-using HonorCore.DataStruct;
 using HonorFore.App;
 
 namespace GameLib

@@ -4,7 +4,6 @@ using HonorCore.Misc;
 using HonorFore;
 using HonorFore.App;
 using HonorFore.Asset;
-using HonorFore.Data;
 using HonorFore.Game;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.Core;
@@ -12,7 +11,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using DG;
-using HonorFore.Sdk;
 
 namespace GameLib
 {

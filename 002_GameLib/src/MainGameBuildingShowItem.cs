@@ -1,13 +1,9 @@
 using DG.Tweening;
-using HonorBcd.Common;
-using HonorBcd.Common.Base;
 using HonorCore.Enent;
-using HonorCore.Kit;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorFore.App;
 using HonorFore.Asset;
-using HonorFore.Asset.AB;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.Components;
 using UnityEngine;

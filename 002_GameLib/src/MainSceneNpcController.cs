@@ -1,26 +1,14 @@
 using UnityEngine;
 using System.Collections.Generic;
-using HonorFore.DataStructures;
 using HonorCore.Time;
 using HonorFore.App;
 using HonorFore.Audio;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.Resource;
 using HonorFore.View;
-using HonorFore.Manager;
-using HonorFore.Misc;
-using HonorFore.Record;
-using HonorFore.Record.Player;
 using HonorCore.Config;
-using HonorCore.Logging;
-using HonorCore.XClass;
 using DG.Tweening;
 using HonorCore.Net;
 using HonorCore.Misc;
-using HonorCore.Value;
-using HonorCore.Live.Module.Mvcs;
-using HonorCore.Utils;
-using HonorCore.Live;
 using HonorCore.Enent;
 namespace GameLib
 {

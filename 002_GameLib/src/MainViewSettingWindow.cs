@@ -1,5 +1,4 @@
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.AorUI.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.Asset;

@@ -3,9 +3,7 @@ using UnityEngine;
 using HonorCore;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.Components;
-using HonorFore.GUI.AorUI.Base;
 using DG.Tweening;
-using HonorCore.Event;
 
 namespace GameLib
 {

@@ -1,5 +1,4 @@
 using HonorCore.Config;
-using HonorCore.Util;
 
 namespace GameLib
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using HonorCore.MessageSystem;
 using HonorCore.Misc;
-using HonorCore.Res;
 using HonorCore;
 using System;
 using HonorCore.Time;

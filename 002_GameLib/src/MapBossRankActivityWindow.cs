@@ -7,8 +7,6 @@ using HonorCore.Config;
 using HonorCore.Net.Erl;
 using HonorCore.Net;
 using HonorCore.Misc;
-using HonorCore.Logger;
-using HonorFore.LuaScript;
 using HonorCore.Time;
 using UnityEngine.UI;
 using HonorFore.App;

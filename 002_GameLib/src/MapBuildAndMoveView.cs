@@ -9,7 +9,6 @@ using HonorFore.GUI.AorUI.layout;
 using HonorCore.Enent;
 using HonorCore.Misc;
 using DG.Tweening;
-using HonorCore.Encapsulation;
 using HonorFore.App;
 
 namespace GameLib

@@ -2,17 +2,12 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using HonorFore.Misc;
-using HonorFore.Task;
 using HonorFore.App;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.System;
 using BattleSystem;
-using HonorBcd.Game.Protocol;
 using Erl = HonorCore.Net.Erl;
 using HonorCore.Net;
-using HonorCore.Language;
 using HonorCore.Misc;
 using HonorFore.Asset;
 

@@ -1,6 +1,5 @@
 using System;
 using HonorCore;
-using HonorCore.Data;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;

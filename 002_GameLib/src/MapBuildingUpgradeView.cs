@@ -1,7 +1,6 @@
 using GameLib;
 using HonorCore;
 using HonorCore.Misc;
-using HonorCore.Util.Map;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -7,7 +7,6 @@ using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorCore.SingleMgr;
 using UnityEngine;
 
 namespace GameLib

@@ -6,13 +6,10 @@ using HonorFore.Asset;
 using HonorCore;
 using HonorCore.Misc;
 using HonorCore.Time;
-using HonorFore.GUI.AorUI.Common.Data;
 using HonorCore.Config;
 using HonorCore.Net;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.Components;
-using HonorBcd.GUIBindData.DataSource;
-using HonorCore.TaskModel;
 using static UnityEngine.Object;
 
 namespace GameLib

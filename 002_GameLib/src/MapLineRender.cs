@@ -7,7 +7,6 @@ using HonorCore.Time;
 using HonorFore.Asset;
 using HonorFore;
 using HonorCore.Misc;
-using HonorCore.Scene;
 using HonorFore.GUI.AorUI.Components;
 using HonorCore.Config;
 

@@ -7,7 +7,6 @@ using HonorCore.Misc;
 using UnityEngine.Events;
 using HonorCore.Net;
 using HonorFore.GUI.AorUI;
-using HonorCore.Event;
 using HonorCore.Enent;
 using HonorFore.Asset;
 

@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using HonorCore.Config;
-using HonorCore.Table;
 using HonorCore.Enent;
 using HonorFore.Loader;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorFore.Manager.UI;
 using HonorCore;
 using HonorCore.Time;
 using System;

@@ -1,4 +1,3 @@
-using HonorCore.Event;
 using HonorCore.Misc;
 using UnityEngine;
 using HonorFore.Loader;

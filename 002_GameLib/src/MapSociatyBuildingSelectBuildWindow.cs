@@ -1,13 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
-using HonorFore.GUI.System;
-using HonorFore.Misc;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.GUI.AorUI;
 using BattleSystem;
-using HonorBcd.Game.Protocol;
 using HonorCore.Misc;
-using HonorCore.Language;
 using Erl = HonorCore.Net;
 using HonorCore.Net;
 using HonorFore.App;

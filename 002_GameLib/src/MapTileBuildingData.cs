@@ -1,5 +1,4 @@
 using System;
-using HonorCore.Localization;
 using System.Collections.Generic;
 using HonorCore.Config;
 using GameLib;

@@ -1,10 +1,8 @@
 using UnityEngine;
-using HonorCore.MessageSystem;
 using HonorCore.Misc;
 using HonorCore.Config;
 using System.Collections.Generic;
 using HonorCore;
-using HonorCore.Res;
 using HonorCore.Net.Erl;
 
 namespace GameLib

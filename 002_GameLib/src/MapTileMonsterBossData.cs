@@ -5,7 +5,6 @@ using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Time;
-using HonorFore.Res;
 using UnityEngine;
 using HonorFore.Asset;
 

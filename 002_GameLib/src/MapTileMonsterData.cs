@@ -2,16 +2,11 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using HonorCore.Timer;
 using HonorCore.Net.Erl;
-using HonorCore.Util;
 using HonorCore.Net;
 using HonorCore.Misc;
-using HonorCore.Pattern;
 using HonorCore.Config;
 using HonorCore.Enent;
-using HonorCore.Resource;
-using HonorCore.UI;
 using HonorCore.Time;
 using HonorFore.Asset;
 namespace GameLib

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using HonorCore.DataManage;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorCore.Shell;
 using HonorCore.Time;
 using HonorFore.Asset;
 using ConditionState = GameLib.MapBuildingModel.ConditionState;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using HonorCore.Misc;
 using HonorCore.Time;
-using HonorFore.Init;
-using HonorFore.Log;
 using UnityEngine;
 
 namespace GameLib

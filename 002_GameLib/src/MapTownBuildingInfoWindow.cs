@@ -1,6 +1,5 @@
 using HonorCore.Enent;
 using HonorCore.Misc;
-using HonorCore.Protocol;
 using HonorFore.App;
 using HonorFore.Asset;
 using HonorFore.GUI.AorUI.layout;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HonorCore.AorModelSystem.Task;
 using HonorFore.GUI.AorUI.layout;
 using Main = GameLib.Main;
 using UnityAction = UnityEngine.Events.UnityAction;

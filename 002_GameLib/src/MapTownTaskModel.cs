@@ -4,7 +4,6 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Enent;
 using HonorCore.Config;
-using HonorCore.Helper;
 using HonorCore.Time;
 
 namespace GameLib

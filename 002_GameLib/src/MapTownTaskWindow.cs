@@ -5,9 +5,7 @@ namespace GameLib
 	using System;
 	using System.Collections.Generic;
 	using HonorCore;
-	using HonorCore.GUI.AorUI;
 	using HonorCore.Enent;
-	using HonorCore.GUI.Widgets;
 	using HonorCore.Misc;
 	using HonorCore.Net;
 	using HonorCore.Net.Erl;

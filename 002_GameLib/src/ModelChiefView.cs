@@ -4,7 +4,6 @@ using HonorCore.Misc;
 using HonorFore;
 using HonorFore.App;
 using HonorFore.Asset;
-using HonorFore.Extensions;
 using HonorFore.Graphics;
 using HonorFore.Scene;
 using UnityEngine;

@@ -13,7 +13,6 @@ using DG.Tweening;
 using HonorFore.Graphics;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.Component.RenderTextureUI;
 using HonorFore.Graphics.PlaneShadowProjector;
 using HonorFore.Asset;
 namespace GameLib

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using HonorBcd;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Net;

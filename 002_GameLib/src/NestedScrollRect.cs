@@ -1,5 +1,3 @@
-using HonorFore.Misc;
-using HonorFore.Msg;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

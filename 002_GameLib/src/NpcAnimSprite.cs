@@ -5,12 +5,9 @@ using HonorCore;
 using DG.Tweening;
 using HonorCore.Config;
 using HonorCore.Time;
-using DG.Tweening.Plugins;
 
 using HonorFore.GUI.AorUI.Components;
 using DG.Tweening.Core;
-using DG.Tweening.Core.Easing;
-using DG.Tweening.Core.Enums;
 
 namespace GameLib
 {

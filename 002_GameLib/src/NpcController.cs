@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using HonorCore;
 using HonorCore.Config;
 using HonorCore.Enent;
-using HonorCore.Event;
 using HonorFore.App;
 using HonorFore.Asset;
 using UnityEngine;

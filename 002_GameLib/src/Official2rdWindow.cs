@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
-using HonorFore.Game.Message;
 
 namespace GameLib
 {

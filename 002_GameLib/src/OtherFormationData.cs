@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using HonorCore;
 using HonorCore.Net.Erl;
-using HonorFore.Data;
 using HonorCore.Config;
 using HonorFore.App;
 

@@ -1,12 +1,9 @@
 using UnityEngine;
 
 using System;
-using HonorCore.MessageSystem;
 using HonorCore.Misc;
-using HonorCore.Res;
 using HonorCore;
 using GameLib;
-using HonorCore.Event;
 using UnityEngine.UI;
 
 namespace GameLib

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using HonorBcd;
-using HonorBcd.List;
 using UnityEngine.UI;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;

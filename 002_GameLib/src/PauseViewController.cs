@@ -1,4 +1,3 @@
-using HonorCore.Debug;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;

@@ -4,11 +4,8 @@ using HonorCore.Enent;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Misc;
 using HonorCore.Net;
-using HonorFore.Tool;
-using HonorFore.Resource;
 using HonorFore.App;
 using HonorCore.Time;
-using HonorBcd.ns;
 using HonorFore.Asset;
 
 namespace GameLib

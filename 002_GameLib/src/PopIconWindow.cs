@@ -2,18 +2,12 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using HonorCore.LogEx;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorFore.App;
-using HonorFore.GUI.AorUI.animation;
-using HonorFore.GUI.AorUI.controls;
 using HonorFore.GUI.AorUI.events;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.AorUI.utils;
-using DG.Tweening.Plugins.Options;
-using HonorCore.Config.Data;
 
 namespace GameLib
 {

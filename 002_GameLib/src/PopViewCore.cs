@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using HonorCore.UI;
-using HonorCore.Core.Event;
 using BattleSystem;
 
 namespace GameLib

@@ -1,6 +1,4 @@
 using System;
-using HonorFore.Logger;
-using HonorBcd.Conf;
 namespace GameLib
 {
     public class PositionData

@@ -3,8 +3,6 @@ using HonorCore.Misc;
 using HonorCore.Net.Erl;
 using HonorCore;
 using UnityEngine;
-using HonorCore.Asset;
-using HonorCore.Unity;
 using HonorFore.Asset;
 
 namespace GameLib

@@ -4,11 +4,6 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Time;
 using HonorFore.App;
-using HonorFore.App.Controller.View;
-using HonorFore.App.Controller.ViewKit;
-using HonorFore.App.Data.ConstData;
-using HonorFore.App.Data.ConstData.Message;
-using HonorFore.App.Model;
 namespace GameLib
 {
     public class QueueSpeedUpModel : ModelBase

@@ -1,6 +1,5 @@
 using System;
 using HonorCore.Config;
-using HonorCore.Config.Attribute;
 using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorCore.Net;

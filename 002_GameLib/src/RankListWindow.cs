@@ -4,7 +4,6 @@ using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorFore.ABTools;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.Pool;
@@ -12,8 +11,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace GameLib {
-	using UnityEngine.SceneManagement;
-	using HonorCore.Config.Attribute;
 
 	/// <summary>
 	/// Leaderboard window. The right tabs pick personal or guild, the top tabs pick the metric, and

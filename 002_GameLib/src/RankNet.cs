@@ -5,7 +5,6 @@ using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.IO;
-using HonorFore.Model;
 using HonorFore;
 using HonorFore.App;
 

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
-using HonorCore.Utiltiy;
-using HonorCore.DataStruct;
 using System;
 using HonorFore.App;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
-using HonorCore.Tools;
 
 namespace GameLib
 {

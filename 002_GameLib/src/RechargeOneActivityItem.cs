@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using HonorBcd;
 using HonorFore.GUI.AorUI.layout;
 using HonorFore.App;
 using GameLib;

@@ -1,21 +1,13 @@
 using HonorFore.GUI.AorUI.layout;
-using HonorCore.UI;
-using HonorFore.UI.UIGrid;
 using UnityEngine.UI;
 using UnityEngine;
-using HonorCore.Mod;
 using HonorCore.Config;
 using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorCore.Net.Erl;
-using HonorFore.Net;
 using HonorCore.Time;
 using HonorFore.App;
 using HonorFore;
-using HonorCore.Security;
-using HonorFore.GUI.AorUnityAPI.UIView;
-using HonorFore.GUI.AorUI.AorUnityAPI;
-using HonorCore.Mod.RefProperty;
 
 namespace GameLib
 {

@@ -1,5 +1,4 @@
 using HonorFore.GUI.AorUI.layout;
-using HonorCore.UI;
 using UnityEngine.UI;
 using UnityEngine;
 using HonorCore.Enent;

@@ -1,5 +1,4 @@
 using HonorFore.App;
-using HonorFore.GUI.UI;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;

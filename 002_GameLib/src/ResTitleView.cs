@@ -6,11 +6,9 @@ using System.Collections.Generic;
 using HonorFore.Asset;
 using DG.Tweening;
 using HonorCore.Enent;
-using HonorCore.Debugs;
 using HonorCore.Config;
 using HonorCore.Time;
 using HonorFore.App;
-using HonorBcd;
 
 namespace GameLib
 {

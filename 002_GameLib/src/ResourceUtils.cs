@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using HonorCore.Net.Erl;
-using HonorCore.ReferenceObject;
 
 namespace GameLib
 {

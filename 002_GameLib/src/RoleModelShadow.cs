@@ -1,5 +1,4 @@
 using HonorFore.Graphics.FastShadowProjector;
-using HonorFore.Misc.Loader;
 using HonorFore.App;
 using UnityEngine;
 using HonorFore.GUI.AorUI;

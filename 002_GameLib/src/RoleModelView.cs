@@ -1,4 +1,3 @@
-using HonorCore.LOG;
 using HonorFore.Asset;
 using HonorFore.GUI.AorUI.Components;
 using System;

@@ -8,9 +8,7 @@ using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
 using Text = UnityEngine.UI.Text;
-using HonorCore.Net.Http;
 using HonorFore.App;
-using HonorCore.Utils;
 
 namespace GameLib
 {

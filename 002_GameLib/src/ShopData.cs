@@ -1,7 +1,6 @@
 using HonorCore;
 using HonorCore.Config;
 using HonorCore.Net.Erl;
-using HonorCore.Notify;
 using HonorCore.Time;
 using System;
 using System.Collections.Generic;

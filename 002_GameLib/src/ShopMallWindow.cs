@@ -2,7 +2,6 @@ using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.AorUI.UGUI;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -6,7 +6,6 @@ using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorCore.PopUI;
 using HonorCore.Time;
 using UnityEngine;
 

@@ -9,7 +9,6 @@ using HonorFore.Asset;
 using HonorFore.App;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.Components;
-using HonorFore.GUI.AorUI.customEvent;
 using HonorFore.GUI.AorUI.events;
 using UnityEngine;
 using UnityEngine.EventSystems;

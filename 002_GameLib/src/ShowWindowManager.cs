@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GameLib;
-using HonorBcd;
 using HonorCore.Config;
 using HonorCore.Enent;
 using HonorCore.Misc;
@@ -11,7 +10,6 @@ using HonorFore.Game;
 using HonorFore.GUI;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.More;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.Asset;

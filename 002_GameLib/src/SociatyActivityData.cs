@@ -5,7 +5,6 @@ using HonorCore.Enent;
 using HonorFore.App;
 using UnityEngine;
 using HonorCore.Misc;
-using HonorCore.UI.MVC.ViewManager;
 using HonorCore.Net;
 
 namespace GameLib

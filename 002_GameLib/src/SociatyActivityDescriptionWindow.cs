@@ -1,4 +1,3 @@
-using HonorCore.Resource;
 using HonorCore.Time;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;

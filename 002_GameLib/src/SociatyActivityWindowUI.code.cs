@@ -1,6 +1,5 @@
 using System;
 using Game;
-using HonorBcd;
 using HonorCore;
 using HonorCore.Config;
 using HonorCore.Enent;

@@ -3,7 +3,6 @@ using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorCore.Tools.Debugger;
 using HonorFore.App;
 using System;
 using System.Collections.Generic;

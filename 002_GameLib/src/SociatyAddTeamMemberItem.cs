@@ -1,7 +1,6 @@
 using HonorCore;
 using HonorCore.Enent;
 using HonorCore.Misc;
-using HonorCore.Tools.Debugger;
 using HonorFore.App;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,9 +1,7 @@
 using DG.Tweening;
-using HonorCore.Res;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace GameLib

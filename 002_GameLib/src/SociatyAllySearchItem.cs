@@ -2,7 +2,6 @@ using DG.Tweening;
 using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Net;
-using HonorCore.UI;
 using HonorFore.App;
 using UnityEngine;
 using UnityEngine.UI;

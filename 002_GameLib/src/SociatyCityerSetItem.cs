@@ -1,8 +1,6 @@
 using HonorCore.Misc;
 using HonorCore.Net;
-using HonorCore.UI;
 using HonorFore.App;
-using HonorFore.GUI.AorUI.culling;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,8 +3,6 @@ using HonorCore.Config;
 using HonorCore.Enent;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorCore.UI;
-using HonorFore.GUI.AorUI.culling;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;

@@ -10,7 +10,6 @@ using HonorCore.Net;
 using HonorCore.Misc;
 using HonorFore.App;
 using HonorFore.Asset;
-using HonorFore.UI.Module;
 
 namespace GameLib
 {

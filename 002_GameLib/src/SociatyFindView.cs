@@ -4,8 +4,6 @@ using UnityEngine.UI;
 using UnityEngine;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
-using UnityEngine.SceneManagement;
-using HonorFore.Net;
 using HonorFore.GUI.AorUI;
 using HonorCore.Net;
 using HonorCore.Net.Erl;

@@ -1,6 +1,5 @@
 #region using
 using HonorCore.Net.Erl;
-using HonorCore.Utility;
 using UnityEngine;
 using HonorCore.Enent;
 #endregion

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using HonorBcd;
 using HonorCore.Net;
 using HonorFore.App;
 using HonorCore.Misc;

@@ -1,4 +1,3 @@
-using HonorBcd;
 using HonorCore;
 using HonorCore.Misc;
 using HonorCore.Net;

@@ -1,4 +1,3 @@
-using HonorBcd;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorFore.App;

@@ -1,5 +1,4 @@
 using HonorCore.Config;
-using HonorCore.Config.Attribute;
 using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorCore.Net;

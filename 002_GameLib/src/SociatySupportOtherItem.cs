@@ -5,7 +5,6 @@ using HonorFore.App;
 using UnityEngine.EventSystems; 
 using DG.Tweening;
 using HonorCore.Net;
-using HonorCore.Lang;
 
 namespace GameLib
 {

@@ -1,4 +1,3 @@
-using HonorCore.Asset;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -8,7 +8,6 @@ using HonorCore.Enent;
 using HonorCore.Misc;
 using GameLib;
 using HonorCore.Net;
-using HonorCore.Update.Resource;
 using HonorCore.Net.Erl;
 using HonorFore.Asset;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using HonorFore.Event;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -15,7 +14,6 @@ using HonorCore.Net.Erl;
 using HonorCore.Time;
 using HonorFore.App;
 using HonorFore.Asset;
-using HonorFore.Res;
 using LoginEvent = GameLib.eName;
 
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.Asset;
-using HonorFore.UI.Control;
 using System;
 using HonorCore;
 using HonorCore.Net;

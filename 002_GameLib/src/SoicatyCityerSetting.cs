@@ -1,10 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.App;
-using HonorFore.GUI.AorUI.AorBak;
 using System.Collections.Generic;
 using System.Linq;
-using HonorFore.GUI.AorUI.AorForeStable.DynItem;
 
 
 namespace GameLib

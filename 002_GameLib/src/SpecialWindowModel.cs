@@ -1,6 +1,4 @@
-using HonorCore.Asset;
 using HonorCore.Config;
-using HonorCore.Expand.Misc;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;

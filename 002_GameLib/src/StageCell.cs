@@ -1,13 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using HonorCore.Res;
-using HonorCore.Msg;
 using HonorCore.Misc;
 using HonorCore.Time;
-using HonorFore.App.Pool;
 using HonorFore.GUI.AorUI.events;
-using HonorFore.Message;
 using HonorFore.Asset;
 using System;
 using HonorFore.App;

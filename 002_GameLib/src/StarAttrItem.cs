@@ -1,6 +1,5 @@
 using HonorCore;
 using HonorFore.App;
-using HonorFore.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,7 +4,6 @@ using DG.Tweening;
 using HonorFore.View;
 using HonorFore.Splines;
 using HonorCore.Misc;
-using HonorCore.Localization;
 using HonorFore.Scene;
 using HonorFore.Asset;
 using HonorFore;

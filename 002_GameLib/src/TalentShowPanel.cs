@@ -4,7 +4,6 @@ using HonorFore.App;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using HonorFore.UI;
 
 namespace GameLib
 {

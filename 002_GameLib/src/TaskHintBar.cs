@@ -3,7 +3,6 @@ using UnityEngine;
 using HonorFore.App;
 using UnityEngine.UI;
 using HonorFore.View;
-using HonorFore.Window;
 using HonorFore.Asset;
 using HonorCore.Net.Erl;
 using HonorCore.Net;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using HonorCore.Config;
 using HonorFore.App;
-using HonorCore.Enent.Internal;
 using UnityEngine;
 using HonorCore.Net.Erl;
 using HonorCore.Enent;

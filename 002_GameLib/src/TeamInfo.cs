@@ -4,7 +4,6 @@ using System.Linq;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorCore;
-using HonorCore.DataReader;
 using UnityEngine;
 using HonorCore.Misc;
 

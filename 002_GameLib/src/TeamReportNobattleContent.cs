@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using HonorCore;
-using HonorBcd;
 using BattleSystem;
 using HonorFore.App;
 

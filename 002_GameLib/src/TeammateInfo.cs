@@ -1,6 +1,4 @@
 using System;
-using HonorCore.Net.Requests;
-using HonorCore.Net.Responses;
 using HonorCore.Net.Erl;
 using HonorCore.Time;
 using HonorCore.Config;

@@ -3,9 +3,7 @@ using HonorCore.Enent;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorFore.App;
-using HonorFore.GUI.AorUI.AorBak;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using HonorBcd;
 using HonorCore;
 using HonorCore.Enent;
 using HonorCore.Net;
@@ -7,9 +6,6 @@ using HonorCore.Time;
 using HonorFore;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.Model;
-using HonorFore.Net;
-using HonorFore.Res;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

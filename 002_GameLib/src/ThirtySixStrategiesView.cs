@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using HonorCore;
-using HonorCore.Asset;
 using HonorCore.Config;
 using HonorCore.Enent;
 using HonorCore.Time;

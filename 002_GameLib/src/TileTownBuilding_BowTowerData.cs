@@ -3,13 +3,6 @@ using UnityEngine;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorCore.Protocol.Cs;
-using HonorFore.Network;
-using HonorFore.Audio.Video;
-using HonorFore.Res;
-using HonorFore.UI.Particle.UGUI;
-using HonorFore.UI;
-using HonorFore.UI.UGUIExt;
 
 namespace GameLib {
     public class TileTownBuilding_BowTowerData : MapTileTownBuildingData {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using HonorCore.Time;
 using UnityEngine;
+using ConditionState = GameLib.MapBuildingModel.ConditionState;
 
 namespace GameLib
 {

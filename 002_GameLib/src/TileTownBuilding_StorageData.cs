@@ -4,9 +4,6 @@ using HonorCore.Config;
 using HonorCore.Misc;
 using HonorCore.Net;
 using HonorCore.Net.Erl;
-using HonorFore.Network;
-using HonorFore.UI.Particle.UGUI;
-using HonorFore.UI.UGUIExt;
 
 namespace GameLib
 {

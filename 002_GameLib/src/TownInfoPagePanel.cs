@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using HonorCore.GUI;
-using HonorCore.Tools;
 using HonorCore.Time;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,10 +5,8 @@ using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.Components;
 using HonorFore.App;
 using HonorFore.Asset;
-using HonorFore.Common;
 using BattleSystem;
 using HonorCore;
-using HonorFore.GUI.AorUI.Effect;
 
 namespace GameLib
 {

@@ -7,7 +7,6 @@ using HonorCore.Misc;
 using HonorCore.Net.Erl;
 using HonorCore.Time;
 using HonorCore.Config;
-using HonorCore.Utility;
 using HonorFore.App;
 using DG.Tweening;
 
@@ -18,7 +17,6 @@ namespace GameLib
     using HonorCore.Misc;
     using HonorCore.Net;
     using HonorCore.Net.Erl;
-    using HonorCore.Utility;
     using UnityEngine;
     using HonorFore.Asset;
 

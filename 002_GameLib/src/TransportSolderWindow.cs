@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using HonorFore.App;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.Def;
 
 namespace GameLib
 {

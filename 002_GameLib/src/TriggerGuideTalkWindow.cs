@@ -6,7 +6,6 @@ using HonorFore.App;
 using HonorFore.Asset;
 using HonorFore.GUI.AorUI.Components;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.AorUI.UIDef;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -7,7 +7,6 @@ using HonorCore.Net.Erl;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorFore.App;
-using HonorFore.DataCenter.Unity;
 
 namespace GameLib
 {

@@ -1,4 +1,3 @@
-using HonorBcd;
 using HonorCore;
 using HonorCore.Enent;
 using HonorCore.Misc;
@@ -6,10 +5,8 @@ using HonorCore.Net;
 using HonorCore.Time;
 using HonorFore.App;
 using HonorFore.Asset;
-using HonorFore.Config;
 using HonorFore.GUI.AorUI.events;
 using HonorFore.GUI.AorUI.layout;
-using HonorFore.GUI.AorUI.loader;
 using HonorFore.Utils;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using HonorCore.Config;
-using HonorCore.Def;
 using System;
 using System.Collections.Generic;
 using HonorFore.Asset;

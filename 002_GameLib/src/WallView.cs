@@ -3,8 +3,6 @@ using HonorCore.Config;
 using System;
 using HonorCore.Misc;
 using HonorFore;
-using HonorFore.Core;
-using HonorFore.Res;
 using HonorFore.Graphics;
 using HonorFore.Asset;
 

@@ -3,17 +3,13 @@ using HonorFore.Graphics;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Rendering;
 
-using HonorCore.Common;
 using HonorFore.App;
-using HonorCore.GameScene;
 using HonorCore.Misc;
 using HonorCore.Time;
 using HonorCore.Net;
 using HonorFore.Utils;
 using DG.Tweening;
-using HonorBcd;
 using BattleSystem;
 
 namespace GameLib

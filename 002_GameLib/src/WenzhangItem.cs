@@ -1,7 +1,6 @@
 using HonorCore;
 using HonorCore.Config;
 using HonorFore.App;
-using HonorFore.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using HonorFore.Asset;

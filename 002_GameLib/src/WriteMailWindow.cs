@@ -5,7 +5,6 @@ using UnityEngine.EventSystems;
 using HonorFore.GUI.AorUI.layout;
 using HonorCore.Net.Erl;
 using HonorCore.Misc;
-using HonorCore.Utiltiy;
 using HonorFore.App;
 
 namespace GameLib

@@ -1,7 +1,6 @@
 using GameLib;
 using UnityEngine;
 using System.Collections.Generic;
-using HonorFore.Misc;
 using BattleSystem;
 using App=HonorFore.App;
 using DG.Tweening;
