@@ -851,7 +851,7 @@ namespace GameLib
                 Text defenceText = defenceObj.Find("Text").GetComponent<Text>();
                 // The label text depends on the dragon's state, but visibility depends on the PvP
                 // formation lookup. -1 from that lookup hides the marker.
-                defenceText.text = (_data.state != (int)DragonState.None) ? Lang.get("MSGQueue_Formation") + StringUtils.GetChineseNumDesc(FormationManager.Instance.GetMagicDragonInFormationInPvp(_data.mSid)) : "";
+                defenceText.text = (_data.state != (int)MagicDragonState.Leave) ? Lang.get("MSGQueue_Formation") + StringUtils.GetChineseNumDesc(FormationManager.Instance.GetMagicDragonInFormationInPvp(_data.mSid)) : "";
                 defenceObj.gameObject.SetActive(!(FormationManager.Instance.GetMagicDragonInFormationInPvp(_data.mSid) == -1));
             }
             Transform roleStage = transform.Find("quality");

@@ -394,7 +394,7 @@ namespace GameLib
             MapEffectManage.Inst.GetCitySkinSeasonSprite(_skinData.Config, (CallBack<Sprite>)((Sprite _sprite) =>
             {
                 string path = _skinData.Config.path[0];
-                ResourceTool.CreatObj(path, (System.Action<GameObject>)((res) =>
+                ResourceTool.CreatObj(path, (CallBack<GameObject>)((res) =>
                 {
                     if (null == res)
                     {

@@ -1,6 +1,6 @@
-// Replacement of HonorCore's CallbackObj (HonorCore.Misc, outside framework): a callback that gives back a value of the
-// type it takes.
+// Replacement of HonorCore's CallbackObj (HonorCore.Misc, outside framework): a callback that takes a value
+// and gives back a value made from it, as an object.
 namespace HonorCore.Misc
 {
-    public delegate T CallbackObj<T>(T value);
+    public delegate object CallbackObj<T>(T value);
 }

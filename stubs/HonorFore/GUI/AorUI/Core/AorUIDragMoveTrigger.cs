@@ -84,7 +84,7 @@ namespace HonorFore.GUI.AorUI.Core
                 move = new Vector3(move.x, move.z, 0f);
             }
             Vector3 position = _target.position - move;
-            _target.position = _bound != null ? _bound(position) : position;
+            _target.position = _bound != null ? (Vector3)_bound(position) : position;
         }
 
         public void OnBeginDrag(PointerEventData eventData)
