@@ -45,6 +45,11 @@ namespace DG.Tweening
             return Tweener.Create(null, getter, setter, endValue, duration, (a, b, t) => (int)System.Math.Round(a + (b - a) * t));
         }
 
+        public static Tweener To(DOGetter<long> getter, DOSetter<long> setter, long endValue, float duration)
+        {
+            return Tweener.Create(null, getter, setter, endValue, duration, (a, b, t) => (long)System.Math.Round(a + (b - a) * (double)t));
+        }
+
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
         {
             return Tweener.Create(null, getter, setter, endValue, duration, Vector3.Lerp);

@@ -58,6 +58,12 @@ namespace UnityEngine
             return m_GameObject.GetComponentsInChildren<T>(includeInactive);
         }
 
+        /// <summary>Calls the named method on every behaviour of this object that has one.</summary>
+        public void SendMessage(string methodName)
+        {
+            m_GameObject.SendMessage(methodName, null);
+        }
+
         public void SendMessage(string methodName, object value)
         {
             m_GameObject.SendMessage(methodName, value);

@@ -73,6 +73,12 @@ namespace UnityEngine
                 Report(e.InnerException ?? e);
                 return null;
             }
+            catch (ArgumentException e)
+            {
+                // The value does not fit the method's parameter: logged, as Unity logs it.
+                Report(e);
+                return null;
+            }
         }
 
         internal static void Report(Exception e)

@@ -30,6 +30,37 @@ namespace UnityEngine
 
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
+
+        /// <summary>The least of the values (0 when there is none).</summary>
+        public static float Min(params float[] values)
+        {
+            if (values.Length == 0)
+            {
+                return 0f;
+            }
+            float min = values[0];
+            for (int i = 1; i < values.Length; i++)
+            {
+                min = values[i] < min ? values[i] : min;
+            }
+            return min;
+        }
+
+        /// <summary>The least of the values (0 when there is none).</summary>
+        public static int Min(params int[] values)
+        {
+            if (values.Length == 0)
+            {
+                return 0;
+            }
+            int min = values[0];
+            for (int i = 1; i < values.Length; i++)
+            {
+                min = values[i] < min ? values[i] : min;
+            }
+            return min;
+        }
+
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
 

@@ -21,7 +21,13 @@ namespace UnityEngine
         /// <summary>Starts the named method (which returns an IEnumerator) as a coroutine.</summary>
         public Coroutine StartCoroutine(string methodName)
         {
-            IEnumerator routine = Lifecycle.CallByName(this, methodName, null) as IEnumerator;
+            return StartCoroutine(methodName, null);
+        }
+
+        /// <summary>Starts the named method, given the value as its one parameter, as a coroutine.</summary>
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            IEnumerator routine = Lifecycle.CallByName(this, methodName, value) as IEnumerator;
             if (routine == null)
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");

@@ -18,10 +18,14 @@ namespace HonorFore.Scene
             get { return _scenes.Count > 0 ? _scenes[_scenes.Count - 1] : null; }
         }
 
-        /// <summary>Loads the scene at the path and hands it over.</summary>
-        public void EnterScene(string path, CallBack<GameScene> callBack, ELoadType loadType = ELoadType.Default)
+        /// <summary>Loads the scene at the path (its root active or not) and hands it over.</summary>
+        public void EnterScene(string path, CallBack<GameScene> callBack, ELoadType loadType = ELoadType.Default, bool active = true)
         {
             GameObject root = ResourceTool.Instantiate(path, transform, null);
+            if (root != null)
+            {
+                root.SetActive(active);
+            }
             GameScene scene = new GameScene(path, root);
             _scenes.Add(scene);
             if (callBack != null)

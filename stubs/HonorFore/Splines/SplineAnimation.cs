@@ -17,7 +17,9 @@ namespace HonorFore.Splines
         public bool IsPlaying { get; private set; }
 
         /// <param name="value">The time of the walk when valueIsTime, else its speed (units a second).</param>
-        public void Play(Spline spline, SplineWalkerMode mode, Vector3 offsetPos, bool reverse, bool applyDirection, bool lockUpDirection, float value, bool valueIsTime, Action<GameObject> onEnd)
+        /// <param name="runAnimTime">The time of the walker's run animation (nothing is animated here).</param>
+        /// <param name="easeCurve">Shapes the walk's progress (the stand-in's curves hold no keys: the walk is even).</param>
+        public void Play(Spline spline, SplineWalkerMode mode, Vector3 offsetPos, bool reverse, bool applyDirection, bool lockUpDirection, float value, bool valueIsTime, Action<GameObject> onEnd, float runAnimTime = 0f, AnimationCurve easeCurve = null)
         {
             _spline = spline;
             _offset = offsetPos;

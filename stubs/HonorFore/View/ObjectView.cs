@@ -1,6 +1,7 @@
 // Stand-in for HonorFore's ObjectView (HonorFore.View): the view of a game object in a 3D scene
 // (animations, effects, showing), driven by its controller.
 using System;
+using System.Collections.Generic;
 using HonorCore.Misc;
 using HonorFore.Asset;
 using UnityEngine;
@@ -10,12 +11,14 @@ namespace HonorFore.View
     /// <summary>
     /// An effect is played in a root object of its own (under the given parent, or under the
     /// shared effect root at the view's place) that PlayEffect returns at once; the effect's
-    /// prefab is made into it by the custom maker when given, else from Resources.
+    /// prefab is made into it by the custom maker when given, else from Resources. The view holds
+    /// the controllers added to it; at most one of them is active and is stepped each frame.
     /// </summary>
     public abstract partial class ObjectView : MonoBehaviour
     {
         private static GameObject s_EffectRoot;
         private Transform _cacheTrans;
+        private readonly List<IViewController> _controllers = new List<IViewController>();
 
         /// <summary>Parent of the effects played without a parent.</summary>
         protected static GameObject _effectRoot
@@ -42,8 +45,8 @@ namespace HonorFore.View
             }
         }
 
-        /// <summary>The controller driving the view.</summary>
-        public IViewController ActiveController { get; set; }
+        /// <summary>The controller driving the view (null when none is enabled).</summary>
+        public IViewController ActiveController { get; private set; }
 
         public bool IsVisible { get; private set; } = true;
 
@@ -65,10 +68,70 @@ namespace HonorFore.View
 
         protected virtual void Update()
         {
+            if (ActiveController != null)
+            {
+                ActiveController.Update();
+            }
         }
 
         protected virtual void OnDestroy()
         {
+            SetControllerDisable();
+            foreach (IViewController controller in _controllers.ToArray())
+            {
+                controller.OnDestroy();
+            }
+            _controllers.Clear();
+        }
+
+        /// <summary>Gives the view the controllers (each one once); none of them is enabled yet.</summary>
+        public void AddControllers(params IViewController[] controllers)
+        {
+            foreach (IViewController controller in controllers)
+            {
+                if (controller != null && !_controllers.Contains(controller))
+                {
+                    controller.View = this;
+                    _controllers.Add(controller);
+                }
+            }
+        }
+
+        /// <summary>The view's first controller of the type, or the default when it has none.</summary>
+        public T GetController<T>() where T : IViewController
+        {
+            foreach (IViewController controller in _controllers)
+            {
+                if (controller is T)
+                {
+                    return (T)controller;
+                }
+            }
+            return default(T);
+        }
+
+        /// <summary>Makes the view's controller of the type the active one (the one before is disabled).</summary>
+        public void SetControllerEnable<T>() where T : IViewController
+        {
+            T controller = GetController<T>();
+            if (controller == null || ReferenceEquals(controller, ActiveController))
+            {
+                return;
+            }
+            SetControllerDisable();
+            ActiveController = controller;
+            controller.OnEnable();
+        }
+
+        /// <summary>Disables the active controller; the view then has none.</summary>
+        public void SetControllerDisable()
+        {
+            IViewController active = ActiveController;
+            if (active != null)
+            {
+                ActiveController = null;
+                active.OnDisable();
+            }
         }
 
         public virtual void Show()
@@ -81,8 +144,18 @@ namespace HonorFore.View
             IsVisible = false;
         }
 
+        /// <summary>Shows the view's renderers or hides them (the object stays active).</summary>
+        public void SetVisible(bool visible)
+        {
+            IsVisible = visible;
+            foreach (Renderer renderer in GetComponentsInChildren<Renderer>(true))
+            {
+                renderer.enabled = visible;
+            }
+        }
+
         /// <summary>Fades the view in or out over the time (not drawn here).</summary>
-        public virtual void Fade(bool isFadeIn, float time)
+        public virtual void Fade(bool isFadeIn, float time = 0.5f)
         {
         }
 
