@@ -55,20 +55,6 @@ namespace HonorFore.App
             AssetLoader.AorLoadSprite(atlasPath, materialPath, spriteName, callBack);
         }
 
-        /// <summary>The object at the path under this one (null when there is none).</summary>
-        public GameObject GetChild(string path)
-        {
-            Transform child = transform.Find(path);
-            return child != null ? child.gameObject : null;
-        }
-
-        /// <summary>The component of the type on the object at the path under this one (null when there is none).</summary>
-        public T GetChild<T>(string path) where T : Component
-        {
-            Transform child = transform.Find(path);
-            return child != null ? child.GetComponent<T>() : null;
-        }
-
         public virtual void OnAwake()
         {
         }
