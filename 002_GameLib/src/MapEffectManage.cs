@@ -10,6 +10,7 @@ using HonorCore.Config;
 using HonorCore.Net;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.Components;
+using HonorFore.App;
 using static UnityEngine.Object;
 
 namespace GameLib

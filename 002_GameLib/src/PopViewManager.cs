@@ -226,6 +226,23 @@ namespace GameLib
         }
 
         /// <summary>
+        /// Shows at once the tips still waiting on their play delay (as the player enters the
+        /// game); with keepDelay they go on waiting.
+        /// </summary>
+        public void ShowFloatView(bool keepDelay)
+        {
+            if (keepDelay)
+            {
+                return;
+            }
+            foreach (System.Action show in m_delayFloatList.ToArray())
+            {
+                TimerManager.RemoveTimer(show);
+                show();
+            }
+        }
+
+        /// <summary>
         /// A floating tip listing gained items with their counts.
         /// </summary>
         public void ShowFloatView(List<ItemData> items, float delay, bool lockScreen)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using HonorCore.Time;
 using UnityEngine;
 using UnityEngine.UI;
+using ConditionState = GameLib.MapBuildingModel.ConditionState;
 
 using HonorFore.App;
 using HonorFore.GUI.AorUI.Components;
