@@ -1,8 +1,6 @@
 using System;
 using HonorCore.Config;
-using HonorCore.Events;
 using HonorCore.Net.Erl;
-using HonorCore.Platform.UI.Screen;
 using HonorCore.Time;
 using UnityEngine;
 
@@ -137,7 +135,7 @@ namespace GameLib
                     }
                     // On the configured weekday, the week's outcome (killed, ran away, or not yet
                     // opened) decides the state.
-                    if ((int)TimeKit.GetDateTime().DayOfWeek == Config.StartTime)
+                    if ((int)TimeKit.GetNowDateTime().DayOfWeek == Config.StartTime)
                     {
                         if (data.IsOpenedActivityCurWeek)
                         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using DG.Tweening;
 using Game;
-using HonorBcd;
 using HonorCore;
 using HonorCore.Config;
 using HonorCore.Enent;
@@ -13,7 +12,6 @@ using HonorFore;
 using HonorFore.App;
 using HonorFore.GUI;
 using HonorFore.GUI.AorUI.Animtion;
-using HonorFore.GUI.AorUI.complex;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.UI;
@@ -167,9 +165,9 @@ namespace GameLib
 					PlayerPrefsManager.Instance.Set_OperateDarkSoulActivity(true);
 					break;
 				case ActivityState.OnGoing:
-					// Only members whose Position is at or below Sociaty_Post.ZZ may start the
+					// Only members whose Position is at or below Vice_President7 may start the
 					// call; higher values only get a tip.
-					if (SociatySystemModel.Inst.MySelf.Position > Sociaty_Post.ZZ)
+					if (SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Vice_President7)
 					{
 						PopViewManager.Instance.ShowFloatView(Lang.@get("ActivityTips_5"), 0.5f, 0f, false);
 					}

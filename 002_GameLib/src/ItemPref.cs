@@ -2,9 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using System;
 using System.Collections.Generic;
-using HonorFore.Task;
-using HonorBcd.AorUI.AorUIEvent;
-using HonorFore.Switch;
 using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.events;
 using UnityEngine.EventSystems;
@@ -13,8 +10,6 @@ using HonorFore.App;
 using HonorFore.Asset;
 using UnityEngine.UI;
 using HonorCore;
-using HonorBcd.BattleMsg.MessageComponent;
-using HonorBcd.Trigger;
 using DG.Tweening;
 
 namespace GameLib
@@ -856,7 +851,7 @@ namespace GameLib
                 Text defenceText = defenceObj.Find("Text").GetComponent<Text>();
                 // The label text depends on the dragon's state, but visibility depends on the PvP
                 // formation lookup. -1 from that lookup hides the marker.
-                defenceText.text = (_data.state != (int)DragonState.None) ? Lang.get("MSGQueue_Formation") + StringUtils.GetChineseNumDesc(FormationManager.Instance.GetMagicDragonInFormationInPvp(_data.mSid)) : "";
+                defenceText.text = (_data.state != (int)MagicDragonState.Leave) ? Lang.get("MSGQueue_Formation") + StringUtils.GetChineseNumDesc(FormationManager.Instance.GetMagicDragonInFormationInPvp(_data.mSid)) : "";
                 defenceObj.gameObject.SetActive(!(FormationManager.Instance.GetMagicDragonInFormationInPvp(_data.mSid) == -1));
             }
             Transform roleStage = transform.Find("quality");

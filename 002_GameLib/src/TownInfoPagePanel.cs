@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using HonorCore.GUI;
-using HonorCore.Tools;
 using HonorCore.Time;
 using UnityEngine;
 using UnityEngine.UI;
+using ConditionState = GameLib.MapBuildingModel.ConditionState;
 
 using HonorFore.App;
 using HonorFore.GUI.AorUI.Components;
