@@ -1,0 +1,95 @@
+using System.Linq;
+using GameLib;
+using HonorCore.Net;
+using Xunit;
+
+namespace GameTests
+{
+    [CollectionDefinition("Start", DisableParallelization = true)]
+    public class StartCollection
+    {
+    }
+
+    /// <summary>
+    /// The start: Main boots to the login page, and an account logs in against the game-server
+    /// stand-in (stubs/GameServer, its replies.txt).
+    /// </summary>
+    [Collection("Start")]
+    public class StartTests
+    {
+        private static bool MainPageOpen()
+        {
+            return ShowWindowManager.Instance.IsWindowExist(Def.eWindowType.TS_MainPage);
+        }
+
+        [Fact]
+        public void BootOpensTheLoginPageWithTheServerList()
+        {
+            StartFixture.BootToLogin();
+
+            // Server 2 (open, new and hot) ranks before server 1 and is chosen, as no server was
+            // used before.
+            Assert.Equal(new[] { 2, 1 }, LoginModel.Inst.ServerList.Select(s => s.sid).ToArray());
+            Assert.Equal(2, LoginModel.Inst.NearList[0].sid);
+            Assert.Equal("Server 2", StartFixture.LoginPage().Find("root/SeverSelector/LeftRegionNameWriting").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        [Fact]
+        public void AnAccountWithARoleReachesTheMainPage()
+        {
+            StartFixture.BootToLogin();
+            StartFixture.Login("hero");
+
+            Assert.True(StartFixture.RunUntil(MainPageOpen), "the main page did not open");
+            Assert.Equal("Commander", PlayerModel.Inst.Nickname);
+            Assert.Equal(5, PlayerModel.Inst.Lv);
+            Assert.Equal(new[] { 1, 2 }, ActivityModel.Inst.RewardTheTroopsList.ToArray());
+        }
+
+        [Fact]
+        public void AnAccountWithoutARoleCreatesOneThenReachesTheMainPage()
+        {
+            StartFixture.BootToLogin();
+            StartFixture.Login("newbie");
+
+            Assert.True(StartFixture.RunUntil(() => StartFixture.IsStarted(Def.eWindowType.RoleSelectPage)), "the role-select page did not open");
+            StartFixture.Press(Def.eWindowType.RoleSelectPage, "Btn_Sure");
+            Assert.True(StartFixture.RunUntil(MainPageOpen), "the main page did not open");
+            Assert.Equal(new UnityEngine.Vector2(100, 100), MapModel.Instance.myCityMapPos);
+        }
+
+        [Fact]
+        public void AnEmptyAccountNameIsRefused()
+        {
+            StartFixture.BootToLogin();
+            StartFixture.Login("");
+
+            Assert.True(StartFixture.RunUntil(() => StartFixture.PopText() != null));
+            Assert.Equal(Lang.get("Tips_LoginName"), StartFixture.PopText());
+            Assert.Empty(ConnectManager.Instance().factory.connectArray);
+        }
+
+        [Fact]
+        public void AServerThatIsNotOpenIsRefused()
+        {
+            StartFixture.BootToLogin("1");
+            StartFixture.Login("hero");
+
+            Assert.True(StartFixture.RunUntil(() => StartFixture.PopText() != null));
+            Assert.Equal(Lang.get("Common_weihu2"), StartFixture.PopText());
+            Assert.Empty(ConnectManager.Instance().factory.connectArray);
+        }
+
+        [Fact]
+        public void AnotherDataVersionDisconnects()
+        {
+            StartFixture.BootToLogin();
+            StartFixture.Login("oldclient");
+
+            Assert.True(StartFixture.RunUntil(() => StartFixture.PopText() != null));
+            Assert.Equal(Lang.get("Common_Net_Tips4", "0.9.0", "1.0.0"), StartFixture.PopText());
+            Assert.Empty(ConnectManager.Instance().factory.connectArray);
+            Assert.False(GameNetBase.isLogin);
+        }
+    }
+}
