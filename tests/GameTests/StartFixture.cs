@@ -99,9 +99,9 @@ namespace GameTests
         }
 
         /// <summary>
-        /// Ends the last run: the window manager, pop-up queue, requests, connections and timers
-        /// the game keeps in statics start afresh, the Main object is destroyed (its windows' and
-        /// behaviours' OnDestroy run), and the engine drops every object.
+        /// Ends the last run: the window manager, pop-up queue, requests, connections, timers and
+        /// player data that the game keeps in statics start afresh, the Main object is destroyed
+        /// (its windows' and behaviours' OnDestroy run), and the engine drops every object.
         /// </summary>
         private static void Shutdown()
         {
@@ -113,6 +113,8 @@ namespace GameTests
                 DataAccess.getInstance().clear();
                 ConnectManager.Instance().factory.DisposeAllConnects();
                 TimerManager.Dispose();
+                PlayerModel.Inst.Dispose();
+                ActivityModel.Inst.Dispose();
                 UnityEngine.Object.Destroy(GameLib.Main.Inst.gameObject);
                 EngineLoop.Frame();
             }

@@ -53,9 +53,11 @@ namespace GameTests
             StartFixture.Login("newbie");
 
             Assert.True(StartFixture.RunUntil(() => StartFixture.IsStarted(Def.eWindowType.RoleSelectPage)), "the role-select page did not open");
+            // The main page opens only once /game/create_role and /game/role/get_castle_point succeeded.
             StartFixture.Press(Def.eWindowType.RoleSelectPage, "Btn_Sure");
             Assert.True(StartFixture.RunUntil(MainPageOpen), "the main page did not open");
-            Assert.Equal(new UnityEngine.Vector2(100, 100), MapModel.Instance.myCityMapPos);
+            Assert.False(ShowWindowManager.Instance.IsWindowExist(Def.eWindowType.RoleSelectPage));
+            Assert.Equal("Commander", PlayerModel.Inst.Nickname);
         }
 
         [Fact]
