@@ -166,10 +166,22 @@ namespace UnityEngine
             return GetComponentsInChildren<T>(false);
         }
 
+        /// <summary>
+        /// On a placeholder that has none, an engine part (layout, graphic, renderer...) asked for is
+        /// filled in as one stand-in on the object; the game's own scripts are not.
+        /// </summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             List<Component> found = new List<Component>();
             SceneObjects.CollectComponents(m_Transform, typeof(T), includeInactive, found, false);
+            if (found.Count == 0 && m_Placeholder && typeof(T).Namespace != null && typeof(T).Namespace.StartsWith("UnityEngine"))
+            {
+                Component standIn = SceneObjects.AddStandIn(this, typeof(T));
+                if (standIn != null)
+                {
+                    found.Add(standIn);
+                }
+            }
             return found.ConvertAll(c => (T)(object)c).ToArray();
         }
 
