@@ -84,7 +84,7 @@ namespace HonorFore.GUI.AorUI.Core
                 move = new Vector3(move.x, move.z, 0f);
             }
             Vector3 position = _target.position - move;
-            object bounded = _bound != null ? (object)_bound(position) : position;
+            object bounded = _bound != null ? _bound(position) : position;
             _target.position = bounded is Vector3 ? (Vector3)bounded : position;
         }
 
