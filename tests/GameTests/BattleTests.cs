@@ -328,6 +328,8 @@ namespace GameTests
             Assert.Equal(3, BattleAPI.GetTroopCount(1001, 1, 1500));
             Assert.Equal(5, BattleAPI.GetTroopCount(1002, 1, 5000));
             Assert.Equal(0, BattleAPI.GetTroopCount(1001, 1, 20000));
+            // 1002's troop table head varies with its level: at level 2 it is 12, which has no rows.
+            Assert.Equal(0, BattleAPI.GetTroopCount(1002, 2, 5000));
         }
     }
 }
