@@ -267,7 +267,7 @@ namespace GameLib
                     tran.transform.DOScale(1.25f, 0.2f).OnComplete(() =>
                     {
                         if (tran.gameObject.activeInHierarchy)
-                            StartCoroutine("DoTextRolling", new[] {type});
+                            StartCoroutine("DoTextRolling", new object[] {type});
                         else
                             tran.transform.localScale = Vector3.one;
                     });
