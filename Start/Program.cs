@@ -1,10 +1,14 @@
 // The host's part of the game (what the Unity player does): makes the GameObject with GameLib.Main
 // and runs its frames at the game's frame rate until the game quits, logging the windows that
-// open and close, the pop-up texts and the requests to the game server. An account name given as
-// the first argument is typed into the login page's name field and its start button pressed, as a
-// player would; for an account without a role, the role shown on the role-select page is taken.
+// open and close, the pop-up and tip texts, the requests to the game server, its replies and
+// pushes. An account name given as the first argument is typed into the login page's name field
+// and its start button pressed, as a player would; for an account without a role, the role shown
+// on the role-select page is taken. Each further argument is a step the player takes, once the
+// step before has settled (see Step).
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Threading;
 using GameLib;
 using HonorCore.Net;
@@ -20,93 +24,370 @@ namespace Start
 {
     public static class Program
     {
+        /// <summary>Frames in a row without a waiting request before a step is taken.</summary>
+        private const int QuietFrames = 5;
+
+        /// <summary>Seconds a step waits for its window (and the requests before it) at most.</summary>
+        private const double StepWaitSeconds = 15;
+
+        /// <summary>Where the host writes its log (the console; a test may read it).</summary>
+        public static TextWriter Log = Console.Out;
+
+        /// <summary>The pop-up and tip windows (their names begin with Pop or hold Tip).</summary>
+        private static readonly string[] TipWindows = Array.FindAll(Enum.GetNames(typeof(Def.eWindowType)), w => w.StartsWith("Pop") || w.Contains("Tip"));
+
+        private static int waiting;
+        private static readonly Dictionary<Component, string> shownTips = new Dictionary<Component, string>();
+
         public static int Main(string[] args)
         {
-            string account = args.Length > 0 ? args[0] : null;
+            return Play(args, false);
+        }
+
+        /// <summary>
+        /// Runs the game with the account and steps of the arguments. With endAfterSteps it
+        /// returns once the last step has settled; otherwise it runs until the game quits.
+        /// Returns 1 when a step's window or path isn't there.
+        /// </summary>
+        public static int Play(string[] args, bool endAfterSteps)
+        {
+            string account = args.Length > 0 && !IsStep(args[0]) ? args[0] : null;
+            Queue<string> steps = new Queue<string>(args);
+            if (account != null)
+            {
+                steps.Dequeue();
+            }
             bool chooseRole = false;
-            string popText = null;
-            Console.WriteLine("Start: creating the GameObject with Main");
-            new GameObject("Main").AddComponent<GameLib.Main>();
             bool listening = false;
+            int quiet = 0;
+            Stopwatch stepClock = Stopwatch.StartNew();
+            waiting = 0;
+            shownTips.Clear();
+            Say("Start: creating the GameObject with Main");
+            new GameObject("Main").AddComponent<GameLib.Main>();
             Stopwatch clock = Stopwatch.StartNew();
             double due = 0;
-            while (!EngineLoop.QuitRequested)
+            try
             {
-                EngineLoop.Frame();
-                if (!listening && AppMain.IsInited)
+                while (!EngineLoop.QuitRequested)
                 {
-                    listening = true;
-                    Listen();
-                }
-                if (account != null && LoginController.isThisOpen)
-                {
-                    Login(account);
-                    account = null;
-                    chooseRole = true;
-                }
-                if (chooseRole && IsStarted(Def.eWindowType.RoleSelectPage))
-                {
-                    Press(Def.eWindowType.RoleSelectPage, "Btn_Sure");
-                    chooseRole = false;
-                }
-                string text = PopText();
-                if (text != popText && text != null)
-                {
-                    Console.WriteLine("Start: pop-up: " + text);
-                }
-                popText = text;
-                int rate = Application.targetFrameRate > 0 ? Application.targetFrameRate : 30;
-                due += 1000.0 / rate;
-                int wait = (int)(due - clock.ElapsedMilliseconds);
-                if (wait > 0)
-                {
-                    Thread.Sleep(wait);
+                    EngineLoop.Frame();
+                    if (!listening && AppMain.IsInited)
+                    {
+                        listening = true;
+                        Listen(true);
+                    }
+                    if (account != null && LoginController.isThisOpen)
+                    {
+                        Login(account);
+                        account = null;
+                        chooseRole = true;
+                    }
+                    if (chooseRole && IsStarted(Def.eWindowType.RoleSelectPage.ToString()))
+                    {
+                        Press(Def.eWindowType.RoleSelectPage.ToString(), "Btn_Sure");
+                        chooseRole = false;
+                    }
+                    LogTips();
+                    quiet = waiting > 0 ? 0 : quiet + 1;
+                    if (steps.Count > 0 && account == null && quiet >= QuietFrames && Ready(steps.Peek()))
+                    {
+                        if (!Step(steps.Dequeue()))
+                        {
+                            return 1;
+                        }
+                        quiet = 0;
+                        stepClock.Restart();
+                    }
+                    else if (steps.Count > 0 && stepClock.Elapsed.TotalSeconds > StepWaitSeconds)
+                    {
+                        Say("Start: step " + steps.Peek() + ": " + (waiting > 0 ? "a request is still waiting for its reply" : "the window " + WindowOf(steps.Peek()) + " is not open"));
+                        return 1;
+                    }
+                    else if (endAfterSteps && steps.Count == 0 && account == null && quiet >= QuietFrames)
+                    {
+                        return 0;
+                    }
+                    int rate = Application.targetFrameRate > 0 ? Application.targetFrameRate : 30;
+                    due += 1000.0 / rate;
+                    int wait = (int)(due - clock.ElapsedMilliseconds);
+                    if (wait > 0)
+                    {
+                        Thread.Sleep(wait);
+                    }
                 }
             }
-            Console.WriteLine("Start: the game quit");
+            finally
+            {
+                if (listening)
+                {
+                    Listen(false);
+                }
+            }
+            Say("Start: the game quit");
             return 0;
         }
 
-        /// <summary>Logs the windows that open and close, the requests, their replies and a lost connection.</summary>
-        private static void Listen()
+        private static void Say(string line)
         {
-            AppMain.Instance.GlobalEvent.AddEvent(GameEvent.SG_OnUIOpened, (object[] e) => Console.WriteLine("Start: window open: " + e[0]));
-            AppMain.Instance.GlobalEvent.AddEvent(GameEvent.SG_OnUIClosed, (object[] e) => Console.WriteLine("Start: window closed: " + e[0]));
-            ConnectManager.Instance().gameEvent.AddEvent(eNetEvent.Access, (object[] e) => Console.WriteLine("Start: request " + ((ErlKVMessage)e[0]).Cmd));
-            ConnectManager.Instance().gameEvent.AddEvent(eNetEvent.Receive, (object[] e) => Console.WriteLine("Start: reply to " + ((ErlKVMessage)e[0]).Cmd));
-            ConnectManager.Instance().gameEvent.AddEvent(eNetEvent.OnDisconnected, (object[] e) => Console.WriteLine("Start: disconnected"));
+            Log.WriteLine(line);
+        }
+
+        /// <summary>An argument that is a step, not an account name.</summary>
+        private static bool IsStep(string arg)
+        {
+            return arg.Contains("/") || arg.EndsWith("?") || arg.StartsWith("key:");
+        }
+
+        /// <summary>The window a step acts in (none for a key).</summary>
+        private static string WindowOf(string step)
+        {
+            if (step.StartsWith("key:"))
+            {
+                return null;
+            }
+            int slash = step.IndexOf('/');
+            return slash < 0 ? step.TrimEnd('?') : step.Substring(0, slash);
+        }
+
+        /// <summary>The step's window is open and started (a key needs none).</summary>
+        private static bool Ready(string step)
+        {
+            string window = WindowOf(step);
+            return window == null || IsStarted(window);
+        }
+
+        /// <summary>
+        /// Takes one step: key:Name presses the key for a frame; Window? prints the texts shown in
+        /// the window; Window/path=text types the text into the input field at the path;
+        /// Window/path presses the button or toggle at the path. False when the path isn't there.
+        /// </summary>
+        private static bool Step(string step)
+        {
+            if (step.StartsWith("key:"))
+            {
+                KeyCode key;
+                if (!Enum.TryParse(step.Substring(4), out key))
+                {
+                    Say("Start: step " + step + ": no key " + step.Substring(4));
+                    return false;
+                }
+                Say("Start: key " + key + " pressed");
+                EngineLoop.PressKey(key);
+                return true;
+            }
+            string window = WindowOf(step);
+            Transform root = GameObject.Find(window).transform;
+            if (step == window + "?")
+            {
+                Say("Start: " + window + " shows:");
+                List<KeyValuePair<Component, string>> texts = new List<KeyValuePair<Component, string>>();
+                Texts(root, window, texts);
+                texts.ForEach(t => Say("  " + t.Value));
+                return true;
+            }
+            int eq = step.IndexOf('=');
+            string path = step.Substring(window.Length + 1, (eq < 0 ? step.Length : eq) - window.Length - 1);
+            Transform target = Child(root, path);
+            if (target == null)
+            {
+                Say("Start: step " + step + ": no " + path + " shown in " + window);
+                return false;
+            }
+            try
+            {
+                if (eq >= 0)
+                {
+                    InputField field = Shown<InputField>(target);
+                    if (field == null)
+                    {
+                        Say("Start: step " + step + ": " + path + " in " + window + " is not an input field");
+                        return false;
+                    }
+                    field.text = step.Substring(eq + 1);
+                    field.onEndEdit.Invoke(field.text);
+                    Say("Start: " + window + ": " + path + " typed: " + field.text);
+                    return true;
+                }
+                IPointerClickHandler button = Shown<IPointerClickHandler>(target);
+                if (button == null)
+                {
+                    Say("Start: step " + step + ": " + path + " in " + window + " is not a button");
+                    return false;
+                }
+                Say("Start: " + window + ": " + path + " pressed");
+                button.OnPointerClick(new PointerEventData(EventSystem.current));
+            }
+            catch (Exception e)
+            {
+                // As Unity does with a script's exception: it is logged and the game goes on.
+                UnityEngine.Debug.LogException(e);
+            }
+            return true;
+        }
+
+        /// <summary>The shown child at the path (names of existing children; nothing is made).</summary>
+        private static Transform Child(Transform root, string path)
+        {
+            Transform current = root;
+            foreach (string name in path.Split('/'))
+            {
+                Transform next = null;
+                for (int i = 0; i < current.childCount && next == null; i++)
+                {
+                    Transform child = current.GetChild(i);
+                    if (child.name == name && child.gameObject.activeInHierarchy)
+                    {
+                        next = child;
+                    }
+                }
+                if (next == null)
+                {
+                    return null;
+                }
+                current = next;
+            }
+            return current;
+        }
+
+        /// <summary>The object's first component of the type, when it has one.</summary>
+        private static T Shown<T>(Transform target) where T : class
+        {
+            T[] found = target.gameObject.GetComponents<T>();
+            return found.Length > 0 ? found[0] : null;
+        }
+
+        /// <summary>Every shown, non-empty text (Text, AorText, input field) under the object, by its path.</summary>
+        private static void Texts(Transform node, string path, List<KeyValuePair<Component, string>> found)
+        {
+            foreach (Component c in node.gameObject.GetComponents<Component>())
+            {
+                string text = c is Text ? ((Text)c).text : c is InputField ? ((InputField)c).text : null;
+                if (!string.IsNullOrEmpty(text))
+                {
+                    found.Add(new KeyValuePair<Component, string>(c, path + ": " + text.Replace("\n", "\\n")));
+                }
+            }
+            for (int i = 0; i < node.childCount; i++)
+            {
+                Transform child = node.GetChild(i);
+                if (child.gameObject.activeInHierarchy)
+                {
+                    Texts(child, path + "/" + child.name, found);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Logs each text that the pop-up and tip windows newly show (the pop-up box, the float
+        /// tips, the tip and introduction windows...): what the game answers a player with.
+        /// </summary>
+        private static void LogTips()
+        {
+            foreach (string window in TipWindows)
+            {
+                if (!IsStarted(window))
+                {
+                    continue;
+                }
+                string label = window == Def.eWindowType.PopWindow.ToString() ? "pop-up" : "tip";
+                List<KeyValuePair<Component, string>> texts = new List<KeyValuePair<Component, string>>();
+                Texts(GameObject.Find(window).transform, window, texts);
+                foreach (KeyValuePair<Component, string> text in texts)
+                {
+                    string last;
+                    if (!shownTips.TryGetValue(text.Key, out last) || last != text.Value)
+                    {
+                        Say("Start: " + label + ": " + text.Value);
+                    }
+                    shownTips[text.Key] = text.Value;
+                }
+            }
+        }
+
+        /// <summary>Logs (or stops logging) the windows that open and close, the requests, their replies, pushes and a lost connection.</summary>
+        private static void Listen(bool on)
+        {
+            if (on)
+            {
+                AppMain.Instance.GlobalEvent.AddEvent(GameEvent.SG_OnUIOpened, OnOpened);
+                AppMain.Instance.GlobalEvent.AddEvent(GameEvent.SG_OnUIClosed, OnClosed);
+                AppMain.Instance.GlobalEvent.AddEvent(eNetEvent.NET_RECEIVE, OnPush);
+                ConnectManager.Instance().gameEvent.AddEvent(eNetEvent.Access, OnAccess);
+                ConnectManager.Instance().gameEvent.AddEvent(eNetEvent.Receive, OnReceive);
+                ConnectManager.Instance().gameEvent.AddEvent(eNetEvent.ReceiveErrorMsg, OnErrorReply);
+                ConnectManager.Instance().gameEvent.AddEvent(eNetEvent.OnDisconnected, OnDisconnected);
+                return;
+            }
+            ConnectManager.Instance().gameEvent.RemoveEvent(eNetEvent.Access, OnAccess);
+            ConnectManager.Instance().gameEvent.RemoveEvent(eNetEvent.Receive, OnReceive);
+            ConnectManager.Instance().gameEvent.RemoveEvent(eNetEvent.ReceiveErrorMsg, OnErrorReply);
+            ConnectManager.Instance().gameEvent.RemoveEvent(eNetEvent.OnDisconnected, OnDisconnected);
+        }
+
+        private static void OnOpened(object[] e)
+        {
+            Say("Start: window open: " + e[0]);
+        }
+
+        private static void OnClosed(object[] e)
+        {
+            Say("Start: window closed: " + e[0]);
+        }
+
+        private static void OnPush(object[] e)
+        {
+            Say("Start: push " + ((ErlKVMessage)e[0]).Cmd);
+        }
+
+        private static void OnAccess(object[] e)
+        {
+            waiting++;
+            Say("Start: request " + ((ErlKVMessage)e[0]).Cmd);
+        }
+
+        private static void OnReceive(object[] e)
+        {
+            waiting = Math.Max(0, waiting - 1);
+            Say("Start: reply to " + ((ErlKVMessage)e[0]).Cmd);
+        }
+
+        private static void OnErrorReply(object[] e)
+        {
+            Say("Start: error reply: " + e[0]);
+        }
+
+        private static void OnDisconnected(object[] e)
+        {
+            waiting = 0;
+            Say("Start: disconnected");
         }
 
         /// <summary>Types the account name into the login page and presses its start button.</summary>
         private static void Login(string account)
         {
             GameObject.Find(Def.eWindowType.TS_LoginPage.ToString()).transform.Find("root/InputID").GetComponent<AorInputField>().text = account;
-            Console.WriteLine("Start: account " + account + " typed");
-            Press(Def.eWindowType.TS_LoginPage, "root/StartGameBtn");
+            Say("Start: account " + account + " typed");
+            Press(Def.eWindowType.TS_LoginPage.ToString(), "root/StartGameBtn");
         }
 
         /// <summary>The window is open and started (its buttons answer).</summary>
-        private static bool IsStarted(Def.eWindowType window)
+        private static bool IsStarted(string window)
         {
-            GameObject go = GameObject.Find(window.ToString());
-            return go != null && go.GetComponent<AorWindowBase>().isStarted;
-        }
-
-        /// <summary>The text of the pop-up box, once one is shown.</summary>
-        private static string PopText()
-        {
-            if (!IsStarted(Def.eWindowType.PopWindow))
+            GameObject go = GameObject.Find(window);
+            if (go == null)
             {
-                return null;
+                return false;
             }
-            return GameObject.Find(Def.eWindowType.PopWindow.ToString()).transform.Find("root/Lbl_Content").GetComponent<Text>().text;
+            AorWindowBase[] found = go.GetComponents<AorWindowBase>();
+            return found.Length > 0 && found[0].isStarted;
         }
 
         /// <summary>Presses the button at the path in the window, as a player would.</summary>
-        private static void Press(Def.eWindowType window, string button)
+        private static void Press(string window, string button)
         {
-            Console.WriteLine("Start: " + window + ": " + button + " pressed");
-            GameObject.Find(window.ToString()).transform.Find(button).GetComponent<AorButton>().OnPointerClick(new PointerEventData(EventSystem.current));
+            Say("Start: " + window + ": " + button + " pressed");
+            GameObject.Find(window).transform.Find(button).GetComponent<AorButton>().OnPointerClick(new PointerEventData(EventSystem.current));
         }
     }
 }

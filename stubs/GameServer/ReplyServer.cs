@@ -1,7 +1,8 @@
 // Stand-in of the game's server (the real one is not part of this project): a console program that
 // listens on 127.0.0.1 at the port that settings.txt gives, reads the client's ErlKVMessage
 // requests and answers each path from the reply file (replies.txt). A path it holds no reply for
-// gets the error string "no_reply". It pushes nothing by itself.
+// gets the error string "no_reply". It pushes only what a push line of the file names, after the
+// reply to a request of that line's path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,9 +23,21 @@ namespace GameServer
             public string Value;
             public string Kind;
             public string Term;
+
+            /// <summary>The request holds the value the line asks for (or the line asks for none).</summary>
+            public bool Fits(ErlKVMessage request)
+            {
+                if (Path != request.Cmd)
+                {
+                    return false;
+                }
+                ErlType value = Key == null ? null : request.GetValue(Key);
+                return Key == null || (value != null && value.GetValueString() == Value);
+            }
         }
 
         private readonly List<Reply> replies = new List<Reply>();
+        private readonly List<Reply> pushes = new List<Reply>();
         private readonly TcpListener listener;
         private readonly List<TcpClient> clients = new List<TcpClient>();
 
@@ -36,6 +49,8 @@ namespace GameServer
         /// <summary>
         /// Reply file lines: PATH[?KEY=VALUE] TAB ok|error TAB TERM. A line with ?KEY=VALUE answers
         /// only requests whose KEY holds VALUE and goes before the plain line of the same path.
+        /// PATH[?KEY=VALUE] TAB push NAME TAB TERM: after the reply to such a request, the server
+        /// pushes the message NAME with TERM as its msg (each fitting push line, in file order).
         /// </summary>
         private ReplyServer(int port, string repliesPath)
         {
@@ -60,7 +75,7 @@ namespace GameServer
                     reply.Value = kv[1];
                     reply.Path = reply.Path.Substring(0, q);
                 }
-                replies.Add(reply);
+                (reply.Kind.StartsWith("push ") ? pushes : replies).Add(reply);
             }
             listener = new TcpListener(IPAddress.Loopback, port);
         }
@@ -125,6 +140,13 @@ namespace GameServer
                     string answerKind = Answer(request, answer);
                     Console.WriteLine("GameServer: " + request.Cmd + " -> " + answerKind);
                     ErlFrame.Write(stream, answerKind, id, answer);
+                    foreach (Reply push in pushes.FindAll(p => p.Fits(request)))
+                    {
+                        ErlKVMessage message = new ErlKVMessage(push.Kind.Substring(5));
+                        message.AddValue("msg", ErlText.Parse(push.Term, request));
+                        Console.WriteLine("GameServer: push " + message.Cmd);
+                        ErlFrame.Write(stream, ErlFrame.Push, 0, message);
+                    }
                 }
             }
             catch (IOException)
@@ -146,7 +168,7 @@ namespace GameServer
             Reply found = null;
             foreach (Reply reply in replies)
             {
-                if (reply.Path != request.Cmd)
+                if (!reply.Fits(request))
                 {
                     continue;
                 }
@@ -155,12 +177,8 @@ namespace GameServer
                     found = found ?? reply;
                     continue;
                 }
-                ErlType value = request.GetValue(reply.Key);
-                if (value != null && value.GetValueString() == reply.Value)
-                {
-                    found = reply;
-                    break;
-                }
+                found = reply;
+                break;
             }
             if (found == null)
             {

@@ -101,6 +101,13 @@ namespace UnityEngine
             return done();
         }
 
+        /// <summary>Presses the key: Input.GetKeyDown gives it in the next frame, GetKeyUp in the one after.</summary>
+        public static void PressKey(KeyCode key)
+        {
+            Input.s_PressedKey = key;
+            Input.s_PressedFrame = Time.frameCount + 1;
+        }
+
         /// <summary>Drops every object, coroutine, loaded asset and saved preference and sets the clock
         /// back to zero (for tests).</summary>
         public static void Reset()
@@ -114,6 +121,7 @@ namespace UnityEngine
             Time.Reset();
             Application.Reset();
             s_Exceptions.Clear();
+            Input.s_PressedFrame = -1;
             QuitRequested = false;
         }
     }

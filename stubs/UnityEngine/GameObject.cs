@@ -128,6 +128,20 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The object's own components of the type (none are made on a placeholder).</summary>
+        public T[] GetComponents<T>()
+        {
+            List<T> found = new List<T>();
+            foreach (Component component in m_Components)
+            {
+                if (component is T)
+                {
+                    found.Add((T)(object)component);
+                }
+            }
+            return found.ToArray();
+        }
+
         public Component GetComponent(string type)
         {
             foreach (Component component in m_Components)

@@ -1,5 +1,6 @@
-// Stand-in for Unity's Input (UnityEngine): there is no input device here: no key is pressed, no
-// finger touches, no axis moves and the mouse stays at the screen's corner.
+// Stand-in for Unity's Input (UnityEngine): there is no input device here: no finger touches, no
+// axis moves and the mouse stays at the screen's corner. A key is pressed only by the host
+// (EngineLoop.PressKey): down in the next frame, up in the one after.
 using System;
 
 namespace UnityEngine
@@ -26,14 +27,17 @@ namespace UnityEngine
             return 0f;
         }
 
+        internal static KeyCode s_PressedKey;
+        internal static int s_PressedFrame = -1;
+
         public static bool GetKeyDown(KeyCode key)
         {
-            return false;
+            return key == s_PressedKey && Time.frameCount == s_PressedFrame;
         }
 
         public static bool GetKeyUp(KeyCode key)
         {
-            return false;
+            return key == s_PressedKey && Time.frameCount == s_PressedFrame + 1;
         }
     }
 }

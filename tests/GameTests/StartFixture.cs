@@ -24,8 +24,32 @@ namespace GameTests
         private static readonly object _lock = new object();
         private static ReplyServer _server;
 
-        /// <summary>Boots Main (with the saved server history, when given) and waits for the login page.</summary>
-        public static void BootToLogin(string serverHistory = null)
+        /// <summary>The exit code of the last Play.</summary>
+        public static int LastExit;
+
+        /// <summary>
+        /// Plays the game as `dotnet run --project Start -- ARGS` does (an account, then the
+        /// player's steps) until the last step has settled; returns the host's log.
+        /// </summary>
+        public static string Play(params string[] args)
+        {
+            StartServer();
+            Shutdown();
+            StringWriter log = new StringWriter();
+            Start.Program.Log = log;
+            try
+            {
+                LastExit = Start.Program.Play(args, true);
+            }
+            finally
+            {
+                Start.Program.Log = Console.Out;
+            }
+            return log.ToString();
+        }
+
+        /// <summary>Starts the game-server stand-in once, on the port of its settings.</summary>
+        public static void StartServer()
         {
             lock (_lock)
             {
@@ -35,6 +59,25 @@ namespace GameTests
                     _server = ReplyServer.Start(ReplyServer.ReadPort(Path.Combine(dir, "settings.txt")), Path.Combine(dir, "replies.txt"));
                 }
             }
+        }
+
+        /// <summary>Stops the game-server stand-in (the next StartServer starts it again).</summary>
+        public static void StopServer()
+        {
+            lock (_lock)
+            {
+                if (_server != null)
+                {
+                    _server.Stop();
+                    _server = null;
+                }
+            }
+        }
+
+        /// <summary>Boots Main (with the saved server history, when given) and waits for the login page.</summary>
+        public static void BootToLogin(string serverHistory = null)
+        {
+            StartServer();
             Shutdown();
             if (serverHistory != null)
             {

@@ -93,5 +93,25 @@ namespace GameTests
             Assert.Empty(ConnectManager.Instance().factory.connectArray);
             Assert.False(GameNetBase.isLogin);
         }
+    
+        [Fact]
+        public void TheMainPageShowsTheLevelAndResourcesOfGetUser()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("TS_MainPage/MainView_HideNode/RoleView/head/lv: Lv.5", log);
+            Assert.Contains("ResTitleView/Res2/text_num: <color=#ffffffff>5000</color>", log);
+            Assert.Contains("ResTitleView/Res4/text_num: <color=#ffffffff>3000</color>", log);
+        }
+
+        [Fact]
+        public void AStepOnAPathThatIsNotThereEndsTheRun()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage/nothing/here", "TS_MainPage?");
+
+            Assert.Equal(1, StartFixture.LastExit);
+            Assert.EndsWith("Start: step TS_MainPage/nothing/here: no nothing/here shown in TS_MainPage", log.Trim());
+        }
     }
 }
