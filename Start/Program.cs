@@ -24,11 +24,11 @@ namespace Start
 {
     public static class Program
     {
-        /// <summary>Frames in a row without a waiting request before a step is taken.</summary>
+        /// <summary>Frames in a row with the step's window started and no waiting request before the step is taken.</summary>
         private const int QuietFrames = 5;
 
         /// <summary>Seconds a step waits for its window (and the requests before it) at most.</summary>
-        private const double StepWaitSeconds = 15;
+        private const double StepWaitSeconds = 30;
 
         /// <summary>Where the host writes its log (the console; a test may read it).</summary>
         public static TextWriter Log = Console.Out;
@@ -58,6 +58,7 @@ namespace Start
                 steps.Dequeue();
             }
             bool chooseRole = false;
+            bool loggingIn = false;
             bool listening = false;
             int quiet = 0;
             Stopwatch stepClock = Stopwatch.StartNew();
@@ -82,15 +83,22 @@ namespace Start
                         Login(account);
                         account = null;
                         chooseRole = true;
+                        loggingIn = true;
                     }
                     if (chooseRole && IsStarted(Def.eWindowType.RoleSelectPage.ToString()))
                     {
                         Press(Def.eWindowType.RoleSelectPage.ToString(), "Btn_Sure");
                         chooseRole = false;
                     }
+                    // The login has settled once the main page is up, or a pop-up answers it.
+                    loggingIn = loggingIn && !IsStarted(Def.eWindowType.TS_MainPage.ToString()) && !IsStarted(Def.eWindowType.PopWindow.ToString());
                     LogTips();
-                    quiet = waiting > 0 ? 0 : quiet + 1;
-                    if (steps.Count > 0 && account == null && quiet >= QuietFrames && Ready(steps.Peek()))
+                    if (account != null || loggingIn)
+                    {
+                        stepClock.Restart();
+                    }
+                    quiet = waiting > 0 || (steps.Count > 0 && !Ready(steps.Peek())) ? 0 : quiet + 1;
+                    if (steps.Count > 0 && account == null && !loggingIn && quiet >= QuietFrames)
                     {
                         if (!Step(steps.Dequeue()))
                         {
@@ -104,7 +112,7 @@ namespace Start
                         Say("Start: step " + steps.Peek() + ": " + (waiting > 0 ? "a request is still waiting for its reply" : "the window " + WindowOf(steps.Peek()) + " is not open"));
                         return 1;
                     }
-                    else if (endAfterSteps && steps.Count == 0 && account == null && quiet >= QuietFrames)
+                    else if (endAfterSteps && steps.Count == 0 && account == null && !loggingIn && quiet >= QuietFrames)
                     {
                         return 0;
                     }
@@ -150,11 +158,12 @@ namespace Start
             return slash < 0 ? step.TrimEnd('?') : step.Substring(0, slash);
         }
 
-        /// <summary>The step's window is open and started (a key needs none).</summary>
+        /// <summary>No loading screen is up, and the step's window is open and started (a key needs none).</summary>
         private static bool Ready(string step)
         {
             string window = WindowOf(step);
-            return window == null || IsStarted(window);
+            return GameObject.Find(Def.eWindowType.LoadingWindow.ToString()) == null && GameObject.Find(Def.eWindowType.MapLoadingView.ToString()) == null
+                && (window == null || IsStarted(window));
         }
 
         /// <summary>

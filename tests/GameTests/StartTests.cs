@@ -27,9 +27,9 @@ namespace GameTests
         {
             StartFixture.BootToLogin();
 
-            // Server 2 (open, new and hot) ranks before server 1 and is chosen, as no server was
+            // Server 2 (open, new and hot) ranks before servers 3 and 1 and is chosen, as no server was
             // used before.
-            Assert.Equal(new[] { 2, 1 }, LoginModel.Inst.ServerList.Select(s => s.sid).ToArray());
+            Assert.Equal(new[] { 2, 3, 1 }, LoginModel.Inst.ServerList.Select(s => s.sid).ToArray());
             Assert.Equal(2, LoginModel.Inst.NearList[0].sid);
             Assert.Equal("Server 2", StartFixture.LoginPage().Find("root/SeverSelector/LeftRegionNameWriting").GetComponent<UnityEngine.UI.Text>().text);
         }
