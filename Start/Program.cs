@@ -4,8 +4,9 @@
 // pushes. An account name given as the first argument is typed into the login page's name field
 // and its start button pressed, as a player would; for an account without a role, the role shown
 // on the role-select page is taken. Each further argument is a step the player takes, once the
-// step before has settled (see Step).
+// step before has settled (see Step); so is each line typed while the game runs.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -36,11 +37,25 @@ namespace Start
         /// <summary>The pop-up and tip windows (their names begin with Pop or hold Tip).</summary>
         private static readonly string[] TipWindows = Array.FindAll(Enum.GetNames(typeof(Def.eWindowType)), w => w.StartsWith("Pop") || w.Contains("Tip"));
 
+        /// <summary>The steps typed on the standard input while the game runs.</summary>
+        private static readonly ConcurrentQueue<string> Typed = new ConcurrentQueue<string>();
+
         private static int waiting;
         private static readonly Dictionary<Component, string> shownTips = new Dictionary<Component, string>();
 
+        /// <summary>Plays the arguments' steps, then each step typed on the standard input, one a line.</summary>
         public static int Main(string[] args)
         {
+            new Thread(() =>
+            {
+                for (string line = Console.ReadLine(); line != null; line = Console.ReadLine())
+                {
+                    if (line.Trim().Length > 0)
+                    {
+                        Typed.Enqueue(line.Trim());
+                    }
+                }
+            }) { IsBackground = true }.Start();
             return Play(args, false);
         }
 
@@ -97,7 +112,14 @@ namespace Start
                     {
                         stepClock.Restart();
                     }
-                    quiet = waiting > 0 || (steps.Count > 0 && !Ready(steps.Peek())) ? 0 : quiet + 1;
+                    string typed;
+                    if (steps.Count == 0 && !endAfterSteps && Typed.TryDequeue(out typed))
+                    {
+                        steps.Enqueue(typed);
+                        stepClock.Restart();
+                    }
+                    // A pop-up shown while a request waits (a lost connection) is for the player to answer.
+                    quiet = (waiting > 0 && !IsStarted(Def.eWindowType.PopWindow.ToString())) || (steps.Count > 0 && !Ready(steps.Peek())) ? 0 : quiet + 1;
                     if (steps.Count > 0 && account == null && !loggingIn && quiet >= QuietFrames)
                     {
                         if (!Step(steps.Dequeue()))

@@ -77,11 +77,13 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Called once the client has set up: the login page becomes the root view.
+        /// Called once the client has set up: the login page becomes the root view, and the net
+        /// tips (the waiting mask, reconnects and error replies) go on top.
         /// </summary>
         public void Start()
         {
             CreateRootView(Def.eWindowType.TS_LoginPage.ToString(), true);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.GameNetTips);
             AppMain.Instance.GlobalEvent.DispatchEvent(GameEvent.GAME_INIT);
         }
 
