@@ -310,6 +310,10 @@ namespace UnityEngine
             GameObject go = new GameObject(name, true);
             go.m_Placeholder = true;
             go.m_IsAsset = true;
+            RectTransform rect = (RectTransform)go.m_Transform;
+            rect.anchorMin = Vector2.zero;
+            rect.anchorMax = Vector2.one;
+            rect.sizeDelta = Vector2.zero;
             return go;
         }
 

@@ -1,0 +1,103 @@
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>
+    /// The city: its buildings and their queues, played from the main page as a player does
+    /// against the game-server stand-in (the City block of replies.txt).
+    /// </summary>
+    [Collection("Start")]
+    public class CityTests
+    {
+        private const string QuickQueue = "TS_MainPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/";
+        private const string Buildings = "CityQuickQueueWindow/CityQuickQueueLeftPanel/";
+        private const string Buttons = "CityQuickQueueWindow/CityQuickQueueBtnS/btns_grid/";
+        private const string Tip = "Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): ";
+
+        /// <summary>
+        /// The city's models of the last run are let go as the game's logout does (Main.ReleaseData),
+        /// so that its buildings and queues start afresh on the next login.
+        /// </summary>
+        public CityTests()
+        {
+            if (GameLib.Main.Inst != null && GameLib.Main.Inst.Game != null)
+            {
+                GameLib.MSGQuequeManager.Inst.Dispose();
+                GameLib.BuildingManager.Inst.Dispose();
+            }
+        }
+
+        private static string Play(params string[] steps)
+        {
+            string[] args = new string[steps.Length + 1];
+            args[0] = "hero";
+            steps.CopyTo(args, 1);
+            string log = StartFixture.Play(args);
+            Assert.True(StartFixture.LastExit == 0, log);
+            return log;
+        }
+
+        private static int Count(string log, string text)
+        {
+            return log.Split(text).Length - 1;
+        }
+
+        /// <summary>
+        /// Reads the quick queue window a few times: a player looks at the list (the window fills
+        /// it a row a frame) before picking a building.
+        /// </summary>
+        private static readonly string[] LookAtTheList = { "CityQuickQueueWindow?", "CityQuickQueueWindow?", "CityQuickQueueWindow?", "CityQuickQueueWindow?", "CityQuickQueueWindow?" };
+
+        private static string[] Steps(params object[] parts)
+        {
+            System.Collections.Generic.List<string> steps = new System.Collections.Generic.List<string>();
+            foreach (object part in parts)
+            {
+                if (part is string[])
+                {
+                    steps.AddRange((string[])part);
+                }
+                else
+                {
+                    steps.Add((string)part);
+                }
+            }
+            return steps.ToArray();
+        }
+
+        [Fact]
+        public void BuildOnAnEmptyPlotAndUpgradeABuilding()
+        {
+            string log = Play(Steps(QuickQueue + "1", "CityQuickQueueWindow?", Buttons + "UpgradeBtn/UpgradeBtn",
+                Buttons + "AccelerateBtn/AccelerateBtn", "PopWindow/root/Op/Btn_Sure", LookAtTheList,
+                Buildings + "3", Buttons + "UpgradeBtn/UpgradeBtn", "CityQuickQueueWindow?", "TS_MainPage?"));
+
+            // The plot's sawmill (level 0) is built in two minutes, then finished with 7 diamonds.
+            Assert.Contains(Buildings + "0/CurLV: Lv.0<color=#73fb3eff> can be built</color>", log);
+            Assert.Contains(Buttons + "UpgradeBtn/Cost: 00:02:00", log);
+            Assert.Contains(Tip + "Construction has started.", log);
+            Assert.Contains("PopWindow/root/Lbl_Content: Spend 7 diamonds to finish the Upgrade?", log);
+            Assert.Contains("request /game/building_port/up_over", log);
+            Assert.Contains(Tip + "Lv.1 Sawmill built", log);
+            Assert.Contains("ResTitleView/Res1/text_num: <color=#ffffffff>93</color>", log);
+            // The academy's level 3 takes half an hour in the one builder's queue.
+            Assert.Contains(Tip + "The upgrade has started.", log);
+            Assert.Contains(Buildings + "0/Progress/Label: 00:30:00", log);
+            Assert.Contains("CityQuickQueueQueuePanel/Content/QueueItemPref(Clone)/Writing: 00:30:00", log);
+            Assert.Contains("LeftView/QuikQueuePanel/1/Desc: 1/1", log);
+        }
+
+        [Fact]
+        public void AnUpgradeNeedsItsResourcesAndAFreeBuilder()
+        {
+            string log = Play(Steps(QuickQueue + "1", LookAtTheList, Buildings + "5", Buttons + "UpgradeBtn/UpgradeBtn",
+                Buildings + "3", Buttons + "UpgradeBtn/UpgradeBtn", LookAtTheList, Buildings + "4", Buttons + "UpgradeBtn/UpgradeBtn"));
+
+            // The trade dock's level 3 costs 4000 wood (3000 held): nothing is sent.
+            Assert.Contains(Tip + "Not enough resources.", log);
+            Assert.Equal(1, Count(log, "request /game/building_port/up\n"));
+            // The one builder of VIP 0 is busy with the academy.
+            Assert.Contains("PopWindow/root/Lbl_Content: Reach VIP 2 for one more builder.", log);
+        }
+    }
+}
