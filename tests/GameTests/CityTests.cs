@@ -99,5 +99,23 @@ namespace GameTests
             // The one builder of VIP 0 is busy with the academy.
             Assert.Contains("PopWindow/root/Lbl_Content: Reach VIP 2 for one more builder.", log);
         }
+    
+        [Fact]
+        public void CancelAQueueAndSpeedOneUpWithDiamonds()
+        {
+            string log = Play(Steps(QuickQueue + "1", LookAtTheList, Buildings + "3", Buttons + "UpgradeBtn/UpgradeBtn",
+                "CityQuickQueueWindow/CityQuickQueueBtnS/CancleBtn", "PopWindow/root/Op/Btn_Sure", LookAtTheList,
+                Buildings + "10", Buttons + "ImmediatelyBtn/ImmediatelyBtn", "TS_MainPage?"));
+
+            // The academy's upgrade (400 wood, 300 food) is cancelled: half comes back.
+            Assert.Contains("PopWindow/root/Lbl_Content: Cancel the upgrade? Half of its cost comes back.", log);
+            Assert.Contains("request /game/building_port/queue_cancel", log);
+            Assert.Contains("ResTitleView/Res4/text_num: <color=#ffffffff>2800</color>", log);
+            Assert.Contains("ResTitleView/Res3/text_num: <color=#ffffffff>2850</color>", log);
+            Assert.Contains("LeftView/QuikQueuePanel/1/Desc: 0/1", log);
+            // The lord's mansion at once: an hour and the missing wood and food cost more than the
+            // 100 diamonds held.
+            Assert.Contains("PopWindow/root/Lbl_Content: Not enough diamonds.", log);
+        }
     }
 }
