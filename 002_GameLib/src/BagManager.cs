@@ -1499,7 +1499,7 @@ namespace GameLib
                     for (int i = 0; i < list.Value.Length; i++)
                     {
                         ErlArray _item = (ErlArray)list.Value[i];
-                        var _itemAwardData = new AwardData();
+                        var _itemAwardData = awardData;
                         _itemAwardData.type = awardData.type;
                         _itemAwardData.sid = long.Parse(_item.Value[0].GetValueString());
                         _itemAwardData.num = 1;

@@ -1,0 +1,133 @@
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>
+    /// Heroes, as the player goes from the main page's hero button, against the game-server
+    /// stand-in's Heroes block and the hero tables.
+    /// </summary>
+    [Collection("Start")]
+    public class HeroTests
+    {
+        private const string HeroBtn = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/heroBtn";
+        private const string ZhaoYun = "HeroView/ListPanelForHero/ScrollList/Panel/1/Btn";
+        private const string Info = "HeroWindow/MoveRoot/HeroWindow_Info/";
+
+        /// <summary>
+        /// Plays the steps after the hero button. A test that opens the hero window closes it
+        /// (key:Escape) before it ends: the next boot's window manager must not outlive it.
+        /// </summary>
+        private static string Play(params string[] steps)
+        {
+            string[] args = new string[steps.Length + 2];
+            args[0] = "hero";
+            args[1] = HeroBtn;
+            steps.CopyTo(args, 2);
+            string log = StartFixture.Play(args);
+            Assert.True(StartFixture.LastExit == 0, log);
+            return log;
+        }
+
+        [Fact]
+        public void TheHeroListShowsTheCardsAndPiecesThenAHeroLevelsUpToTheCommandersLimit()
+        {
+            string log = Play("HeroView?", ZhaoYun, Info + "HeroWindow_Info/Level/Btn_OpenLevel",
+                "HeroUpLevelWindow/Window#/Confirm/Op/Btn_One", "HeroUpLevelWindow?",
+                "HeroUpLevelWindow/Window#/Confirm/Op/Btn_Five", "HeroUpLevelWindow?",
+                "HeroUpLevelWindow/Window#/Confirm/Op/Btn_One", "key:Escape", "key:Escape");
+
+            Shows(log, "Panel/0/Btn/name: <color=#ffffffff>Huang Zhong</color>",
+                "Panel/1/Btn/level: Lv.3",
+                "Panel/3/Btn/NotPlay/pieceImg/pieceNum: <color=#ff0000ff>12</color>/30",
+                "Lbl_Level: Lv.4",
+                "Lbl_Level: Lv.8");
+            // Level 8 is the limit of a level 5 commander (UserConfig LevelLimit): no request.
+            Assert.True(log.IndexOf("Lbl_Content(Clone): A hero cannot rise past the commander's hero level limit.") > log.IndexOf("Lbl_Level: Lv.8"));
+            Assert.Equal(2, Count(log, "request /game/card_port/up_exp"));
+        }
+
+        [Fact]
+        public void StarCellsLightOneThenAllAndTheStarRises()
+        {
+            string log = Play(ZhaoYun, Info + "RightPageTagPref/2/UnSelect", Info + "HeroWindow_RiseStar/OpenCondition/ActionBtn",
+                Info + "HeroWindow_RiseStar/OpenCondition/OneKeyActionBtn", "HeroWindow?", Info + "HeroWindow_RiseStar/UpStar/UpStarBtn",
+                "HeroUpStarSuccessWindow?", "key:Escape", "key:Escape");
+
+            Shows(log, "Stars_1/3/0/Text: Attack<color=#00ff00> +5</color>",
+                "Stars_1/9/0/Text: Attack<color=#00ff00> +5</color>",
+                "request /game/card_port/up_star");
+            // Star 1 to 2: the attack growth of RoleConfig (per level, x10000).
+            Shows(log, "Root/AttributeGrid/Text(Clone)/Text: 100000.00",
+                "Root/AttributeGrid/Text(Clone)/Text1: 110000.00");
+        }
+
+        [Fact]
+        public void AStarCellNeedsTheHerosPieces()
+        {
+            string log = Play("HeroView/ListPanelForHero/ScrollList/Panel/0/Btn", Info + "RightPageTagPref/2/UnSelect", "HeroWindow?",
+                Info + "HeroWindow_RiseStar/OpenCondition/ActionBtn", "key:Escape");
+
+            Shows(log, "HeroWindow_RiseStar/OpenCondition/number: <color=#ff0000ff>3</color>/5",
+                "Lbl_Content(Clone): Not enough hero pieces.");
+            Assert.DoesNotContain("request /game/card_port/active_star", log);
+        }
+
+        [Fact]
+        public void QualityCellsLightThenTheQualityRisesThenTheNextNeedsAHigherLevel()
+        {
+            string log = Play(ZhaoYun, Info + "RightPageTagPref/3/UnSelect", Info + "HeroWindow_RiseStage/buttom/OneKeyRiseStageCellBtn",
+                Info + "HeroWindow_RiseStage/buttom/OneKeyRiseStageCellBtn", "HeroUpStageSuccessShowWindow/mask", "HeroWindow?",
+                Info + "HeroWindow_RiseStage/buttom/OneKeyRiseStageCellBtn", "key:Escape");
+
+            Shows(log, "Cells lit:\\nDefence<color=#00ff00> +5</color>\\nHealth<color=#00ff00> +100</color>",
+                "request /game/card_port/up_quality",
+                "Info/NameInfo/name: <color=#ffffffff>Zhao Yun+1</color>");
+            // The next step (RiseStageConfig 212) needs a level 4 hero.
+            Assert.Contains("Lbl_Content(Clone): The hero's level is too low.", log);
+        }
+
+        [Fact]
+        public void ASkillRisesToTheTopLevelOfTheHerosStar()
+        {
+            string log = Play(ZhaoYun, Info + "HeroWindow_Info/Skill/SkillItem(Clone)", "HeroWindowSkill/UpBtn", "HeroWindowSkill?", "key:Escape", "key:Escape");
+
+            Shows(log, "HeroWindowSkill/lv: Lv.2",
+                "Des: Strikes the enemy in front for <color=#7fb05eff>140%</color> of the attack.",
+                "HeroWindowSkill/OpenTips: Raise the hero's star to level the skill further.");
+        }
+
+        [Fact]
+        public void AHeroIsSummonedFromItsPiecesAndJoinsTheList()
+        {
+            string log = Play("HeroView/ListPanelForHero/ScrollList/Panel/2/Btn", "GetAwardWindow?", "HeroView?");
+
+            Shows(log, "request /game/exchange_port/exchange",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Ma Chao",
+                "Panel/2/Btn/name: <color=#ffffffff>Ma Chao</color>",
+                "Panel/2/Btn/level: Lv.1");
+        }
+
+        [Fact]
+        public void TooFewPiecesOnlyPreviewTheHero()
+        {
+            string log = Play("HeroView/ListPanelForHero/ScrollList/Panel/3/Btn", "CommonHeroPreView?");
+
+            Assert.DoesNotContain("request /game/exchange_port/exchange", log);
+            Shows(log, "CommonHeroPreView/root/Background/Txt_Title: <color=#ffffffff>Zhang Fei</color>",
+                "heroInfo/info1/info2: Troop: Shield");
+        }
+
+        private static void Shows(string log, params string[] texts)
+        {
+            foreach (string text in texts)
+            {
+                Assert.Contains(text, log);
+            }
+        }
+
+        private static int Count(string log, string text)
+        {
+            return log.Split(text).Length - 1;
+        }
+    }
+}
