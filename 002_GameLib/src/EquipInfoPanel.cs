@@ -113,7 +113,7 @@ namespace GameLib {
 			//装备强化属性
 			List<KeyValuePair<string, string>> _curAttrList = EquipmentModel.Instance.GetIntensifyAttrByLv(_equip, _equip.intersify);
 			//原始
-			List<KeyValuePair<string, string>> _originAttrList = EquipmentModel.Instance.GetOriginAttr(_equip);
+			List<KeyValuePair<string, string>> _originAttrList = EquipmentModel.Instance.GetOriginAttr(_equip, false);
 
 			//更新原生属性
 			for(int _nIndex = 0; _nIndex < m_OriginkAttrList.Count; _nIndex++) {

@@ -117,6 +117,39 @@ namespace GameTests
                 "heroInfo/info1/info2: Troop: Shield");
         }
 
+        [Fact]
+        public void EquipmentIsPutOnStrengthenedAndTakenOff()
+        {
+            const string E = "HeroEquipWindow/root/EquipRoot/HeroEquipInfoWidgets/";
+            const string S = "HeroEquipWindow/root/StrengthRoot/EquipmentStrengthWindow/Window/Strengthen/";
+            string log = Play(ZhaoYun, Info + "RightPageTagPref/1/UnSelect", Info + "HeroWindow_Equip/Equip/EquipList/3",
+                Info + "HeroWindow_Equip/Equip/EquipList/0", "HeroEquipWindow?", E + "listPanel/scrollView/1", E + "ReplaceEquip/Btn_replace",
+                "HeroEquipWindow/root/Background/Tabs/BtnStrength", S + "Btn_StrengthOnce", S + "Btn_StrengthAll", "HeroEquipWindow?",
+                "HeroEquipWindow/root/Background/Tabs/BtnReplace", E + "CurEquip/Btn_Putoff", "key:Escape", "key:Escape");
+
+            // Nothing in the bag for the fourth place; the Steel Blade needs a level 6 hero.
+            Shows(log, "Lbl_Content(Clone): No equipment for this place.",
+                "ReplaceEquip/Txt_ReqLv: <color=#ff0000>Needs hero level 6</color>",
+                "request /game/equipment/put_equipment",
+                "Lbl_AttrNum: <color=#73fb3eff> +30</color>",
+                "CurEquip/HeroSelectEquipInfo/Item/itemPos/Level: Lv.<color=#00ff00>5</color>/5",
+                "Lbl_AttrNum: <color=#00ff00>+24</color>",
+                "request /game/equipment/off_equipment",
+                "Lbl_AttrNum: <color=#ff4848ff> -60</color>");
+        }
+
+        [Fact]
+        public void AutoStrengthenRaisesTheWornEquipmentToItsTopThenHasNothingLeft()
+        {
+            string log = Play("HeroView/ListPanelForHero/ScrollList/Panel/0/Btn", Info + "RightPageTagPref/1/UnSelect",
+                Info + "HeroWindow_Equip/Equip/All", Info + "HeroWindow_Equip/Equip/All", "key:Escape");
+
+            // Leather Armour from level 2 to 5: 3 levels of +4 defence, for 300+400+500 money.
+            Shows(log, "Lbl_Content(Clone): Defence<color=#00ff00> +12</color>",
+                "Lbl_Content(Clone): The equipment is at its top level.");
+            Assert.Equal(1, Count(log, "request /game/equipment/auto_streng"));
+        }
+
         private static void Shows(string log, params string[] texts)
         {
             foreach (string text in texts)
