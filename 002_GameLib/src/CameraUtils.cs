@@ -19,7 +19,7 @@ namespace GameLib
         }
 
         /// <summary>
-        /// The view's corners at distance: top left, top right, bottom right, bottom left. The
+        /// The view's corners at distance: top left, top right, bottom left, bottom right. The
         /// half size is multiplied by scale and widened by buff world units on each side.
         /// </summary>
         public static Vector3[] GetCorners(Camera camera, float distance, float scale, float buff)
@@ -33,8 +33,8 @@ namespace GameLib
             {
                 center - right + up,
                 center + right + up,
-                center + right - up,
                 center - right - up,
+                center + right - up,
             };
         }
     }

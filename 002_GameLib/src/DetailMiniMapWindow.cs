@@ -64,7 +64,7 @@ namespace GameLib
 		/// </summary>
 		private Dictionary<DetailMapTagItem, FloatingItemHandler> mTagFloatingItemDic;
 		private ChangeNum mChange;
-		private List<long> mAllFightCityIDs;
+		private List<long> mAllFightCityIDs = new List<long>();
 		/// <summary>
 		/// 正在战斗中的城Id列表
 		/// </summary>

@@ -1359,12 +1359,12 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Throws when the named activity is missing, because data is not null-checked.
+        /// Without the guild's dark-soul activity (a player with no guild) there is no boss to watch.
         /// </summary>
         private static void JudgeDarkSoul(int pos, MapInfoType type)
         {
             ActivitySociatyData_DarkSoul data = ActivityModel.Inst.GetActivityByScriptName("active_darkSoulAttack") as ActivitySociatyData_DarkSoul;
-            if (data.State == ActivityState.AttackingBoss)
+            if (data != null && data.State == ActivityState.AttackingBoss)
             {
                 if (pos == data.MapTileBossData.GetPosInt)
                 {

@@ -1401,7 +1401,7 @@ namespace GameLib
                         TimerManager.RemoveTimer(GetMapInfoTimer);
                         // Removing and re-adding the timer debounces scrolling: only the last stop
                         // within 0.5 seconds sends a request.
-                        TimerManager.AddTimer(0.5f, GetMapInfoTimer);
+                        TimerManager.AddTimer(0.5f, GetMapInfoTimer, true);
                     }
                 }
                 else if (PlayerModel.Inst.Uid != null)
@@ -1409,7 +1409,7 @@ namespace GameLib
                     if (MapFuncMenuManage.Inst.armyfloatingFuncUI == null || !MapFuncMenuManage.Inst.armyfloatingFuncUI.gameObject.activeInHierarchy)
                     {
                         TimerManager.RemoveTimer(GetMapInfoTimer);
-                        TimerManager.AddTimer(0.5f, GetMapInfoTimer);
+                        TimerManager.AddTimer(0.5f, GetMapInfoTimer, true);
                     }
                     else
                     {

@@ -377,7 +377,7 @@ namespace GameLib
         void CullingLine(ref Vector3 startPoint,ref Vector3 endPoint)
         {
             Vector3[] vect = mapView.CurrentCorners;
-            // Corners are read in the order left-top, right-top, right-down, left-down.
+            // Corners are read in the order left-top, right-top, left-down, right-down.
             Vector2 LTP = new Vector3(vect[0].x, vect[0].y);
             Vector2 RDP = new Vector3(vect[2].x, vect[2].y);
             Vector2 RTP = new Vector3(vect[1].x, vect[1].y);

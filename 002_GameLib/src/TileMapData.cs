@@ -607,11 +607,11 @@ namespace GameLib
         }
 
         /// <summary>
-        /// The result is the same for every city level.
+        /// The result is the same for every city level: a player's city tile.
         /// </summary>
         public static byte GetIdForCityLv(int cityLv)
         {
-            return (byte)TileDataType.city_AvalonCity;
+            return (byte)TileDataType.city_Player;
         }
 
         public static string GetPalyerCityIcon(int type)

@@ -38,9 +38,13 @@ namespace DG.Tweening
             }
         }
 
-        /// <summary>Kills the tween, completing it first when asked.</summary>
+        /// <summary>Kills the tween, completing it first when asked (no tween: nothing).</summary>
         public static void Kill(this Tween t, bool complete = false)
         {
+            if (t == null)
+            {
+                return;
+            }
             if (complete)
             {
                 t.CompleteNow(true);

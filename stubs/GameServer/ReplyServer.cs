@@ -38,6 +38,7 @@ namespace GameServer
 
         private readonly List<Reply> replies = new List<Reply>();
         private readonly List<Reply> pushes = new List<Reply>();
+        private readonly List<Reply> keys = new List<Reply>();
         private readonly TcpListener listener;
         private readonly List<TcpClient> clients = new List<TcpClient>();
 
@@ -51,6 +52,8 @@ namespace GameServer
         /// only requests whose KEY holds VALUE and goes before the plain line of the same path.
         /// PATH[?KEY=VALUE] TAB push NAME TAB TERM: after the reply to such a request, the server
         /// pushes the message NAME with TERM as its msg (each fitting push line, in file order).
+        /// PATH[?KEY=VALUE] TAB key NAME TAB TERM: the reply to such a request also holds TERM under
+        /// NAME (each fitting key line, in file order), for handlers that read keys besides msg.
         /// </summary>
         private ReplyServer(int port, string repliesPath)
         {
@@ -75,7 +78,7 @@ namespace GameServer
                     reply.Value = kv[1];
                     reply.Path = reply.Path.Substring(0, q);
                 }
-                (reply.Kind.StartsWith("push ") ? pushes : replies).Add(reply);
+                (reply.Kind.StartsWith("push ") ? pushes : reply.Kind.StartsWith("key ") ? keys : replies).Add(reply);
             }
             listener = new TcpListener(IPAddress.Loopback, port);
         }
@@ -186,6 +189,10 @@ namespace GameServer
                 return ErlFrame.Error;
             }
             answer.AddValue("msg", ErlText.Parse(found.Term, request));
+            foreach (Reply key in keys.FindAll(k => k.Fits(request)))
+            {
+                answer.AddValue(key.Kind.Substring(4), ErlText.Parse(key.Term, request));
+            }
             return found.Kind == "error" ? ErlFrame.Error : ErlFrame.Ok;
         }
 
