@@ -58,10 +58,7 @@ namespace GameLib
 
         public static List<T> SetListSize<T>(this List<T> list, int size)
         {
-            if (list == null)
-            {
-                list = new List<T>();
-            }
+            list = list == null ? new List<T>() : new List<T>(list);
             while (list.Count < size)
             {
                 list.Add(default(T));
