@@ -506,7 +506,7 @@ namespace GameLib
                     m_txtTime.gameObject.SetActive(true);
                     m_txtTime.text = TimeUtils.GetTimeDesc(_MSGQueueItemData.LeftTime, 3);
                 }
-                TimerManager.AddTimer(1f, OnTimer);
+                TimerManager.AddTimer(1f, OnTimer, true);
             }
             else
             {

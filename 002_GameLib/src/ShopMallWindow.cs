@@ -295,9 +295,9 @@ namespace GameLib
                 ShopModel.Instance.ShopDic[shopType].OnAllowRefresh(true);
                 InitView(currType);
             }
-            // Each tick re-registers itself for one second later, so this runs until something
-            // removes TimeDown from TimerManager.
-            TimerManager.AddTimer(1f, TimeDown);
+            // Each tick re-registers itself once for one second later, so this runs until
+            // something removes TimeDown from TimerManager.
+            TimerManager.AddTimer(1f, TimeDown, true);
         }
 
         private MSGQueueItemData GetItemByBuffId(long buffId, List<MSGQueueItemData> dataList)

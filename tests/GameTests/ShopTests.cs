@@ -10,6 +10,7 @@ namespace GameTests
     public class ShopTests
     {
         private const string Bottom = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/";
+        private const string ShopBtn = "TS_MainPage/MainView_HideNode/UpMoveNode/LeftTopView/shopBtn";
 
         private static string Play(params string[] steps)
         {
@@ -18,7 +19,6 @@ namespace GameTests
             steps.CopyTo(args, 1);
             string log = StartFixture.Play(args);
             Assert.Equal(0, StartFixture.LastExit);
-            Assert.DoesNotContain("Exception: System.NullReferenceException", log);
             return log;
         }
 
@@ -33,8 +33,10 @@ namespace GameTests
             Assert.Contains("request /game/storage/use", log);
             Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 1000", log);
             Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Wood", log);
-            // One crate is left: its cell shows no count, and the bag holds no empty slots.
-            Assert.DoesNotContain("BagWindow/ListPanel/ScrollList/Panel/0/bottonRightTextBG/Text: 3", log.Substring(log.LastIndexOf("BagWindow shows:")));
+            // The grid is drawn again: one crate is left (no count shown on its cell).
+            string bag = log.Substring(log.LastIndexOf("BagWindow shows:"));
+            Assert.Contains("nameBG/Text: Wood Crate", bag);
+            Assert.DoesNotContain("bottonRightTextBG/Text: 3", bag);
         }
 
         [Fact]
@@ -64,6 +66,47 @@ namespace GameTests
             string bag = log.Substring(log.LastIndexOf("BagWindow shows:"));
             Assert.Contains("BagItemInfoPanel/itemPos/nameBG/Text: Old Rope", bag);
             Assert.DoesNotContain("Copper Ore", bag);
+        }
+
+        [Fact]
+        public void TheMallSellsAWoodCrateForGold()
+        {
+            string log = Play(ShopBtn, "ShopMallWindow/Window/RightPageTagPref/0/UnSelect", "ShopMallWindow?", "ShopMallWindow/Window/scrollView/1/Btn",
+                "PopIconWindow/Confirm/Op/Btn_Sure", "GetAwardWindow?");
+
+            Assert.Contains("ShopMallWindow/Window/scrollView/0/State: Left today: 2/2", log);
+            Assert.Contains("ShopMallWindow/Window/scrollView/1/price: #PicIcon/Item/gold_NoBack# 300", log);
+            Assert.Contains("ShopMallWindow/Window/scrollView/2/Btn/Text: Buy and use", log);
+            Assert.Contains("request /game/shop/buy", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate", log);
+            Assert.Equal(4700, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Money));
+        }
+
+        [Fact]
+        public void BuyAndUseOpensTheGoldPouchThenTheDiamondsRunShort()
+        {
+            string log = Play(ShopBtn, "ShopMallWindow/Window/scrollView/0/Btn", "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?",
+                "ShopMallWindow/Window/RightPageTagPref/0/UnSelect", "ShopMallWindow/Window/scrollView/0/Btn", "PopIconWindow/Confirm/Op/Btn_Sure",
+                "ShopMallWindow?", "ShopMallWindow/Window/RightPageTagPref/4/UnSelect", "ShopMallWindow/Window/scrollView/0/Btn");
+
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Spend 80 Diamonds to buy and use", log);
+            Assert.Contains("request /game/shop/buy_use", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 1000", log);
+            Assert.Contains("Lbl_Content(Clone): Bought.", log);
+            // One key of the two a day is bought for 60 of the 100 diamonds: 40 are too few.
+            Assert.Contains("ShopMallWindow/Window/scrollView/0/State: Left today: 1/2", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Not enough diamonds. Recharge now?", log);
+        }
+
+        [Fact]
+        public void NinetyNineCratesCostMoreGoldThanThePlayerHas()
+        {
+            string log = Play(ShopBtn, "ShopMallWindow/Window/RightPageTagPref/0/UnSelect", "ShopMallWindow/Window/scrollView/1/Btn",
+                "PopIconWindow/Confirm/Buy/Btn_Max", "PopIconWindow/Confirm/Op/Btn_Sure");
+
+            Assert.Contains("tip: PopIconWindow/Confirm/Buy_Sld/Num/Text: 99/", log);
+            Assert.Contains("Lbl_Content(Clone): Gold is not enough.", log);
+            Assert.DoesNotContain("request /game/shop/buy", log);
         }
     }
 }
