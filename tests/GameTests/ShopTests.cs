@@ -22,17 +22,27 @@ namespace GameTests
             return log;
         }
 
+        /// <summary>The log holds each of the texts.</summary>
+        private static void Shows(string log, params string[] texts)
+        {
+            foreach (string text in texts)
+            {
+                Assert.Contains(text, log);
+            }
+        }
+
         [Fact]
         public void TheBagUsesTwoWoodCratesAndShowsTheirWood()
         {
             string log = Play(Bottom + "bagBtn", "BagWindow?", "BagWindow/ListPanel/ScrollList/Panel/2", "BagWindow/BagItemInfoPanel/BtnGrid/Btn",
                 "PopIconWindow/Confirm/Buy/Btn_Add", "PopIconWindow/Confirm/Op/Btn_Sure", "GetAwardWindow?", "BagWindow?");
 
-            Assert.Contains("BagWindow/ListPanel/ScrollList/Panel/2/nameBG/Text: Wood Crate", log);
-            Assert.Contains("tip: PopIconWindow/Confirm/Lbl_Tip: You can use up to 3.", log);
-            Assert.Contains("request /game/storage/use", log);
-            Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 1000", log);
-            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Wood", log);
+            Shows(log,
+                "BagWindow/ListPanel/ScrollList/Panel/2/nameBG/Text: Wood Crate",
+                "tip: PopIconWindow/Confirm/Lbl_Tip: You can use up to 3.",
+                "request /game/storage/use",
+                "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 1000",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood");
             // The grid is drawn again: one crate is left (no count shown on its cell).
             string bag = log.Substring(log.LastIndexOf("BagWindow shows:"));
             Assert.Contains("nameBG/Text: Wood Crate", bag);
@@ -45,11 +55,13 @@ namespace GameTests
             string log = Play(Bottom + "bagBtn", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn",
                 "LockBoxUseWindow/Confirm/UseBtn/UseBtn", "GetAwardWindow?", "LockBoxUseWindow?");
 
-            Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 800", log);
-            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Diamonds", log);
+            Shows(log,
+                "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 800",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Diamonds");
             // One lockbox is left, and no key for it.
-            Assert.Contains("LockBoxUseWindow/Confirm/Num: Owned: 1", log);
-            Assert.Contains("LockBoxUseWindow/Confirm/Tip2/JumpBtn/Cost: <color=#ff3c3cff>0</color>/1", log);
+            Shows(log,
+                "LockBoxUseWindow/Confirm/Num: Owned: 1",
+                "LockBoxUseWindow/Confirm/Tip2/JumpBtn/Cost: <color=#ff3c3cff>0</color>/1");
         }
 
         [Fact]
@@ -59,9 +71,10 @@ namespace GameTests
                 "BagWindow/BagItemInfoPanel/BtnGrid/Btn2", "BagWindow/ListPanel/ScrollList/Panel/0", "BagWindow/BagItemInfoPanel/BtnGrid/Btn2",
                 "PopIconWindow/Confirm/Buy/Btn_Max", "PopIconWindow/Confirm/Op/Btn_Sure", "GetAwardWindow?", "BagWindow?");
 
-            Assert.Contains("tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): Old Rope cannot be sold.", log);
-            Assert.Contains("request /game/storage/sell", log);
-            Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 200", log);
+            Shows(log,
+                "tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): Old Rope cannot be sold.",
+                "request /game/storage/sell",
+                "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 200");
             // All five ores are sold: the rope alone is left.
             string bag = log.Substring(log.LastIndexOf("BagWindow shows:"));
             Assert.Contains("BagItemInfoPanel/itemPos/nameBG/Text: Old Rope", bag);
@@ -74,11 +87,12 @@ namespace GameTests
             string log = Play(ShopBtn, "ShopMallWindow/Window/RightPageTagPref/0/UnSelect", "ShopMallWindow?", "ShopMallWindow/Window/scrollView/1/Btn",
                 "PopIconWindow/Confirm/Op/Btn_Sure", "GetAwardWindow?");
 
-            Assert.Contains("ShopMallWindow/Window/scrollView/0/State: Left today: 2/2", log);
-            Assert.Contains("ShopMallWindow/Window/scrollView/1/price: #PicIcon/Item/gold_NoBack# 300", log);
-            Assert.Contains("ShopMallWindow/Window/scrollView/2/Btn/Text: Buy and use", log);
-            Assert.Contains("request /game/shop/buy", log);
-            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate", log);
+            Shows(log,
+                "ShopMallWindow/Window/scrollView/0/State: Left today: 2/2",
+                "ShopMallWindow/Window/scrollView/1/price: #PicIcon/Item/gold_NoBack# 300",
+                "ShopMallWindow/Window/scrollView/2/Btn/Text: Buy and use",
+                "request /game/shop/buy",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate");
             Assert.Equal(4700, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Money));
         }
 
@@ -89,13 +103,15 @@ namespace GameTests
                 "ShopMallWindow/Window/RightPageTagPref/0/UnSelect", "ShopMallWindow/Window/scrollView/0/Btn", "PopIconWindow/Confirm/Op/Btn_Sure",
                 "ShopMallWindow?", "ShopMallWindow/Window/RightPageTagPref/4/UnSelect", "ShopMallWindow/Window/scrollView/0/Btn");
 
-            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Spend 80 Diamonds to buy and use", log);
-            Assert.Contains("request /game/shop/buy_use", log);
-            Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 1000", log);
-            Assert.Contains("Lbl_Content(Clone): Bought.", log);
+            Shows(log,
+                "pop-up: PopWindow/root/Lbl_Content: Spend 80 Diamonds to buy and use",
+                "request /game/shop/buy_use",
+                "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 1000",
+                "Lbl_Content(Clone): Bought.");
             // One key of the two a day is bought for 60 of the 100 diamonds: 40 are too few.
-            Assert.Contains("ShopMallWindow/Window/scrollView/0/State: Left today: 1/2", log);
-            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Not enough diamonds. Recharge now?", log);
+            Shows(log,
+                "ShopMallWindow/Window/scrollView/0/State: Left today: 1/2",
+                "pop-up: PopWindow/root/Lbl_Content: Not enough diamonds. Recharge now?");
         }
 
         [Fact]
@@ -104,8 +120,9 @@ namespace GameTests
             string log = Play(ShopBtn, "ShopMallWindow/Window/RightPageTagPref/0/UnSelect", "ShopMallWindow/Window/scrollView/1/Btn",
                 "PopIconWindow/Confirm/Buy/Btn_Max", "PopIconWindow/Confirm/Op/Btn_Sure");
 
-            Assert.Contains("tip: PopIconWindow/Confirm/Buy_Sld/Num/Text: 99/", log);
-            Assert.Contains("Lbl_Content(Clone): Gold is not enough.", log);
+            Shows(log,
+                "tip: PopIconWindow/Confirm/Buy_Sld/Num/Text: 99/",
+                "Lbl_Content(Clone): Gold is not enough.");
             Assert.DoesNotContain("request /game/shop/buy", log);
         }
     }
