@@ -125,5 +125,49 @@ namespace GameTests
                 "Lbl_Content(Clone): Gold is not enough.");
             Assert.DoesNotContain("request /game/shop/buy", log);
         }
+
+        private const string Vip = "VIPView/root/Info/VipView_Info/";
+
+        [Fact]
+        public void TheVipLevelsShowTheirPrivilegesAndTheGiftOfVipZeroIsBought()
+        {
+            string log = Play("TS_MainPage/MainView_HideNode/RoleView/vipBtn", "VIPView?", Vip + "Vip/DownBounding/RightBounding/PurchaseBtn",
+                "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?");
+
+            Shows(log,
+                "Content/VIPItem/Tips: Your level",
+                "Content/Des: Privileges:\\nBuilding queues: <color=#73fb3e>1</color>\\nFree speed-up: <color=#73fb3e>300</color> s",
+                "VIPView/root/TopBounding/UpgradeProgressBar/CountDown: 0/100",
+                "pop-up: PopWindow/root/Lbl_Content: Buy the gift: Wood*2000, Wood Crate*1",
+                "pop-up: PopWindow/root/Op/Btn_Sure/Cost/Text: 10",
+                "request /game/shop/buy_use",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate");
+            // The gift's price at half off is taken once the server has sold it.
+            Assert.Equal(90, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
+        }
+
+        [Fact]
+        public void TheGiftOfAVipLevelNotReachedAsksForARecharge()
+        {
+            string log = Play("TS_MainPage/MainView_HideNode/RoleView/vipBtn", Vip + "Vip/DownBounding/AftCheckBtn", Vip + "Vip/DownBounding/RightBounding/PurchaseBtn");
+
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Your VIP level is too low for this gift. Recharge to raise it?", log);
+            Assert.DoesNotContain("request /game/shop/buy_use", log);
+        }
+
+        [Fact]
+        public void ARechargeIsRefusedUnpaidAndCreditsNothing()
+        {
+            string log = Play("TS_MainPage/MainView_HideNode/RoleView/ResTitleNode/ResTitleView/Res1", "VIPView?", Vip + "Recharge/ScrollList/Grid/Item/Item(Clone)");
+
+            Shows(log,
+                "Item(Clone)/Item/nameBG/Text: 60 Diamonds",
+                "Item(Clone)/Txt_Desc: Doubled on the first purchase: 60 diamonds",
+                "Item(Clone)/Txt_Cost: $4.99",
+                "request /game/cash/http_incr_cash",
+                "error reply: unpaid",
+                "pop-up: PopWindow/root/Lbl_Content: The purchase was not paid, so nothing was bought.");
+            Assert.Equal(100, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
+        }
     }
 }
