@@ -179,21 +179,22 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Marks the mails read on the server, then here.
+        /// Marks the mails read here at once (MailView redraws its list right after), then on the
+        /// server.
         /// </summary>
         public void SetReaded(List<MailData> list, CallBack callback)
         {
             List<MailData> mails = new List<MailData>(list);
+            for (int i = 0; i < mails.Count; i++)
+            {
+                if (!mails[i].Readed)
+                {
+                    mails[i].State = 1;
+                }
+            }
+            GetAllUnreadOrUnattachCount();
             SendByKind(mails, GameNetBase.getNet<BattleReportNet>().SetReportReaded, GameNetBase.getNet<MailNet>().SetMailReaded, delegate
             {
-                for (int i = 0; i < mails.Count; i++)
-                {
-                    if (!mails[i].Readed)
-                    {
-                        mails[i].State = 1;
-                    }
-                }
-                GetAllUnreadOrUnattachCount();
                 if (callback != null)
                 {
                     callback();
