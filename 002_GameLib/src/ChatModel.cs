@@ -87,23 +87,36 @@ namespace GameLib
             return m_Channels[channel];
         }
 
+        /// <summary>
+        /// The whole history (of the login data or get_chat_info): it replaces the one held.
+        /// </summary>
         public void OnReceiveAllChatInfo(ErlArray array)
         {
             if (array == null)
             {
                 return;
             }
+            foreach (ChatData chat in m_Channels.Values)
+            {
+                chat.ClearChatMsg();
+            }
             foreach (ErlType item in array.Value)
             {
                 AddMsg(ParseMsg(item as ErlArray), false);
             }
-            OnMsgUpdate();
+            foreach (ChatChannel channel in m_Channels.Keys)
+            {
+                OnMsgUpdate(channel);
+            }
         }
 
+        /// <summary>
+        /// A line the server sends to everyone: the player's own is shown already (SendChatData).
+        /// </summary>
         public void OnReceiveOthersChatData(ErlArray array)
         {
             ChatBaseData data = ParseMsg(array);
-            if (data == null || CheckIsInBlackList(data.UserInfo.Uid))
+            if (data == null || data.IsMe || CheckIsInBlackList(data.UserInfo.Uid))
             {
                 return;
             }
@@ -112,7 +125,7 @@ namespace GameLib
             {
                 AddPrivateChatPlayer(data.UserInfo);
             }
-            OnMsgUpdate();
+            OnMsgUpdate(data.Channel);
         }
 
         /// <summary>
@@ -174,20 +187,23 @@ namespace GameLib
             }
             if (dispatch)
             {
-                OnMsgUpdate();
+                OnMsgUpdate(data.Channel);
             }
         }
 
-        private void OnMsgUpdate()
+        /// <summary>
+        /// The channel's lines changed: the main view's preview of that channel redraws.
+        /// </summary>
+        private void OnMsgUpdate(ChatChannel channel)
         {
             AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.ChatView_MsgUpdate);
-            AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.ChatView_NewestMsgUpdate);
+            AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.ChatView_NewestMsgUpdate, channel);
         }
 
         public void ClearChatRecordByChannel(ChatChannel channel)
         {
             m_Channels[channel].ClearChatMsg();
-            OnMsgUpdate();
+            OnMsgUpdate(channel);
         }
 
         /// <summary>
@@ -279,7 +295,7 @@ namespace GameLib
                 if (args.Length > 0 && args[0] is string)
                 {
                     data.TranlateContent = (string)args[0];
-                    OnMsgUpdate();
+                    OnMsgUpdate(data.Channel);
                 }
             }, true);
             SDKHandler.inst.TranslateContent(data.Content, Lang.GetLanguagePackagePath());

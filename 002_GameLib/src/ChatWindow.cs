@@ -58,6 +58,7 @@ namespace GameLib
             AppMain.Instance.GlobalEvent.AddEvent(eNameUI.ChatView_MsgUpdate, OnMsgUpdate);
             AppMain.Instance.GlobalEvent.AddEvent(eNameUI.ChatView_Close, OnCloseEvent);
             SwitchChannel(m_Channel);
+            GameNetBase.getNet<ChatNet>().SendGetChatInfo(RefreshList);
             if (m_Partner != null)
             {
                 m_Recently.CurrentData = m_Partner;

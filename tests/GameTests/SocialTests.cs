@@ -12,6 +12,8 @@ namespace GameTests
     {
         private const string MailButton = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/Button";
         private const string SystemTab = "MailView/Window#/Tab/RightPageTagPref/1/UnSelect";
+        private const string ChatBar = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/chatList/Btn";
+        private const string ChatPreview = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/chatList/Panel#/1/Viewport/Content/";
 
         /// <summary>Each run starts with the mail the server gives (the fixture's Shutdown keeps this model).</summary>
         public SocialTests()
@@ -54,6 +56,33 @@ namespace GameTests
             Assert.Contains("Lbl_Content(Clone): Take the attachments first: 1 selected mail still hold some.", log);
             Assert.DoesNotContain("/game/mail/del_mails", log);
             Assert.Contains("MailView/Window#/CountBack/Count: 1/2", log);
+        }
+
+        [Fact]
+        public void AChatLineIsSentAndArrivesOnceInTheWindowAndTheMainPage()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage?", ChatBar, "ChatWindow/root/inputPanel/InputField=Hello all", "ChatWindow/root/inputPanel/SendBtn",
+                "ChatWindow?", "ChatWindow/root/closeBtn", "TS_MainPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(ChatPreview + "msg1/content: Anyone for the capital?", log);
+            Assert.Contains("Start: request /game/chat/get_chat_info", log);
+            Assert.Contains("ChatWindow/root/content/ScrollList/0/otherPanel/infoPanel/userInfoPoint/name: <color=#5caae6ff>Ariadne</color><color=#7fb05eff>[SH]</color>", log);
+            Assert.Contains("Start: push chat", log);
+            Assert.Contains("ChatWindow/root/content/ScrollList/2/myPanel/infoPanel/content/originalPanel/value: Hello all", log);
+            Assert.DoesNotContain("ChatWindow/root/content/ScrollList/3/", log);
+            Assert.Contains(ChatPreview + "msg1/content: Wood for iron, anyone?", log);
+            Assert.Contains(ChatPreview + "msg2/content: Hello all", log);
+        }
+
+        [Fact]
+        public void APrivateLineNeedsAPartner()
+        {
+            string log = StartFixture.Play("hero", ChatBar, "ChatWindow/root/channels/Private", "ChatWindow?", "ChatWindow/root/inputPanel/InputField=Hi", "ChatWindow/root/inputPanel/SendBtn");
+
+            Assert.Contains("ChatWindow/root/content/ScrollList/0/otherPanel/infoPanel/content/originalPanel/value: Hello, commander.", log);
+            Assert.Contains("Lbl_Content(Clone): Choose a player to chat with first.", log);
+            Assert.DoesNotMatch("(?m)request /game/chat\\r?$", log);
         }
     }
 }
