@@ -4,8 +4,9 @@
 // pushes. An account name given as the first argument is typed into the login page's name field
 // and its start button pressed, as a player would; for an account without a role, the role shown
 // on the role-select page is taken. Each further argument is a step the player takes, once the
-// step before has settled (see Step).
+// step before has settled (see Step); so is each line typed while the game runs.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -24,11 +25,11 @@ namespace Start
 {
     public static class Program
     {
-        /// <summary>Frames in a row without a waiting request before a step is taken.</summary>
+        /// <summary>Frames in a row with the step's window started and no waiting request before the step is taken.</summary>
         private const int QuietFrames = 5;
 
         /// <summary>Seconds a step waits for its window (and the requests before it) at most.</summary>
-        private const double StepWaitSeconds = 15;
+        private const double StepWaitSeconds = 30;
 
         /// <summary>Where the host writes its log (the console; a test may read it).</summary>
         public static TextWriter Log = Console.Out;
@@ -36,11 +37,25 @@ namespace Start
         /// <summary>The pop-up and tip windows (their names begin with Pop or hold Tip).</summary>
         private static readonly string[] TipWindows = Array.FindAll(Enum.GetNames(typeof(Def.eWindowType)), w => w.StartsWith("Pop") || w.Contains("Tip"));
 
+        /// <summary>The steps typed on the standard input while the game runs.</summary>
+        private static readonly ConcurrentQueue<string> Typed = new ConcurrentQueue<string>();
+
         private static int waiting;
         private static readonly Dictionary<Component, string> shownTips = new Dictionary<Component, string>();
 
+        /// <summary>Plays the arguments' steps, then each step typed on the standard input, one a line.</summary>
         public static int Main(string[] args)
         {
+            new Thread(() =>
+            {
+                for (string line = Console.ReadLine(); line != null; line = Console.ReadLine())
+                {
+                    if (line.Trim().Length > 0)
+                    {
+                        Typed.Enqueue(line.Trim());
+                    }
+                }
+            }) { IsBackground = true }.Start();
             return Play(args, false);
         }
 
@@ -58,6 +73,7 @@ namespace Start
                 steps.Dequeue();
             }
             bool chooseRole = false;
+            bool loggingIn = false;
             bool listening = false;
             int quiet = 0;
             Stopwatch stepClock = Stopwatch.StartNew();
@@ -82,15 +98,29 @@ namespace Start
                         Login(account);
                         account = null;
                         chooseRole = true;
+                        loggingIn = true;
                     }
                     if (chooseRole && IsStarted(Def.eWindowType.RoleSelectPage.ToString()))
                     {
                         Press(Def.eWindowType.RoleSelectPage.ToString(), "Btn_Sure");
                         chooseRole = false;
                     }
+                    // The login has settled once the main page is up, or a pop-up answers it.
+                    loggingIn = loggingIn && !IsStarted(Def.eWindowType.TS_MainPage.ToString()) && !IsStarted(Def.eWindowType.PopWindow.ToString());
                     LogTips();
-                    quiet = waiting > 0 ? 0 : quiet + 1;
-                    if (steps.Count > 0 && account == null && quiet >= QuietFrames && Ready(steps.Peek()))
+                    if (account != null || loggingIn)
+                    {
+                        stepClock.Restart();
+                    }
+                    string typed;
+                    if (steps.Count == 0 && !endAfterSteps && Typed.TryDequeue(out typed))
+                    {
+                        steps.Enqueue(typed);
+                        stepClock.Restart();
+                    }
+                    // A pop-up shown while a request waits (a lost connection) is for the player to answer.
+                    quiet = (waiting > 0 && !IsStarted(Def.eWindowType.PopWindow.ToString())) || (steps.Count > 0 && !Ready(steps.Peek())) ? 0 : quiet + 1;
+                    if (steps.Count > 0 && account == null && !loggingIn && quiet >= QuietFrames)
                     {
                         if (!Step(steps.Dequeue()))
                         {
@@ -104,7 +134,7 @@ namespace Start
                         Say("Start: step " + steps.Peek() + ": " + (waiting > 0 ? "a request is still waiting for its reply" : "the window " + WindowOf(steps.Peek()) + " is not open"));
                         return 1;
                     }
-                    else if (endAfterSteps && steps.Count == 0 && account == null && quiet >= QuietFrames)
+                    else if (endAfterSteps && steps.Count == 0 && account == null && !loggingIn && quiet >= QuietFrames)
                     {
                         return 0;
                     }
@@ -150,11 +180,12 @@ namespace Start
             return slash < 0 ? step.TrimEnd('?') : step.Substring(0, slash);
         }
 
-        /// <summary>The step's window is open and started (a key needs none).</summary>
+        /// <summary>No loading screen is up, and the step's window is open and started (a key needs none).</summary>
         private static bool Ready(string step)
         {
             string window = WindowOf(step);
-            return window == null || IsStarted(window);
+            return GameObject.Find(Def.eWindowType.LoadingWindow.ToString()) == null && GameObject.Find(Def.eWindowType.MapLoadingView.ToString()) == null
+                && (window == null || IsStarted(window));
         }
 
         /// <summary>
