@@ -266,6 +266,7 @@ namespace GameLib
                                             }
                                             PlayerModel.Inst.ChangeNickNameCount++;
                                             PlayerModel.Inst.Nickname = newName;
+                                            AppMain.Instance.GlobalEvent.DispatchEvent(eName.OnNickNameChange);
                                             PopViewManager.Instance.ShowFloatView(Lang.get("ChangeNickName_Tip6"), 0.5f, 0.0f);
                                             // The guild record caches the master's name. It is
                                             // patched here so guild views show the new name

@@ -12,6 +12,7 @@ namespace GameTests
     {
         private const string MailButton = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/Button";
         private const string SystemTab = "MailView/Window#/Tab/RightPageTagPref/1/UnSelect";
+        private const string Portrait = "TS_MainPage/MainView_HideNode/RoleView/head/btn";
         private const string ChatBar = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/chatList/Btn";
         private const string ChatPreview = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/chatList/Panel#/1/Viewport/Content/";
 
@@ -83,6 +84,48 @@ namespace GameTests
             Assert.Contains("ChatWindow/root/content/ScrollList/0/otherPanel/infoPanel/content/originalPanel/value: Hello, commander.", log);
             Assert.Contains("Lbl_Content(Clone): Choose a player to chat with first.", log);
             Assert.DoesNotMatch("(?m)request /game/chat\\r?$", log);
+        }
+
+        [Fact]
+        public void ThePlayerInfoShowsTheLordAndANewName()
+        {
+            string log = StartFixture.Play("hero", Portrait, "PlayerInfoWindow/Window#/Lord/Info/Txt_Name/Btn_ChangeName",
+                "ChangeNickNameWindow/Confirm/InputField=Perseus", "ChangeNickNameWindow/Confirm/EnsureBtn/Btn", "PlayerInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Sld_Exp/Lbl_Lv: Lv.5", log);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/Honour/Text: Knight", log);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_Vip/Txt_Vip: VIP 0", log);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Txt_Tili: 80/120", log);
+            Assert.Contains("Lbl_Content(Clone): Your name is changed.", log);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Txt_Name: Perseus", log);
+        }
+
+        [Fact]
+        public void AForbiddenOrTakenNameIsRefused()
+        {
+            string log = StartFixture.Play("hero", Portrait, "PlayerInfoWindow/Window#/Lord/Info/Txt_Name/Btn_ChangeName",
+                "ChangeNickNameWindow/Confirm/InputField=admin", "ChangeNickNameWindow/Confirm/EnsureBtn/Btn",
+                "ChangeNickNameWindow/Confirm/InputField=Ariadne", "ChangeNickNameWindow/Confirm/EnsureBtn/Btn", "PopWindow/root/Op/Btn_Sure");
+
+            Assert.Contains("Lbl_Content(Clone): Not allowed: admin", log);
+            Assert.Contains("Start: error reply: name_exist", log);
+            Assert.Contains("Start: pop-up: PopWindow/root/Lbl_Content: That name is taken.", log);
+            Assert.Equal("Commander", PlayerModel.Inst.Nickname);
+        }
+
+        [Fact]
+        public void TheCountryAndAnOpenPortraitAreChanged()
+        {
+            string log = StartFixture.Play("hero", Portrait, "PlayerInfoWindow/Window#/Lord/Info/countryIcon", "ChangePlayerCountryWindow/Window#/ListPanel/ScrollList/2/icon",
+                "ChangePlayerCountryWindow/Window#/SureBtn", "PlayerInfoWindow/Window#/Lord/Head", "ChangePlayerInfoWindow/Window#/ListPanel/ScrollList/2/icon",
+                "ChangePlayerInfoWindow/Window#/ListPanel/ScrollList/1/icon", "ChangePlayerInfoWindow/Window#/SureBtn");
+
+            Assert.Contains("Start: request /game/role/update_country", log);
+            Assert.Equal(0, PlayerModel.Inst.Country);
+            Assert.Contains("Lbl_Content(Clone): This portrait is not unlocked yet.", log);
+            Assert.Contains("Start: request /game/role/update_style", log);
+            Assert.Equal(2, PlayerModel.Inst.IconId);
         }
     }
 }
