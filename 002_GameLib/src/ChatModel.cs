@@ -380,7 +380,7 @@ namespace GameLib
                 }
                 UserData data = new UserData();
                 data.UpdateData(user.Value[0].GetValueString(), user.Value[2].GetValueString(), StringUtils.Str2Int(user.Value[1].GetValueString()),
-                    StringUtils.Str2Int(user.Value[4].GetValueString()), false, "", "", 0, StringUtils.Str2Int(user.Value[3].GetValueString()));
+                    StringUtils.Str2Int(user.Value[4].GetValueString()), false, "0", "", 0, StringUtils.Str2Int(user.Value[3].GetValueString()));
                 BlackList.Add(data);
             }
         }

@@ -6,9 +6,9 @@ using UnityEngine;
 namespace GameLib
 {
     /// <summary>
-    /// The chat window: one channel's messages, an input line to send to it, and for private
-    /// chat the partner picked from the recent partners. Opened through ChatModel.OpenPanel with
-    /// [channel, partner or null].
+    /// The chat window: one channel's messages, an input line to send to it, for private chat
+    /// the partner picked from the recent partners (or found by name), and the chat settings.
+    /// Opened through ChatModel.OpenPanel with [channel, partner or null].
     /// </summary>
     public class ChatWindow : AorWindowBase
     {
@@ -35,6 +35,7 @@ namespace GameLib
             m_Recently = transform.Find("root/inputPanel/RecentlyPlayer").GetComponent<ChatRecentlyPlayer>();
             transform.Find("root/inputPanel/SendBtn").GetComponent<AorButton>().onClick.AddListener(OnSendClick);
             transform.Find("root/closeBtn").GetComponent<AorButton>().onClick.AddListener(CloseWindow);
+            transform.Find("root/settingBtn").GetComponent<AorButton>().onClick.AddListener(() => ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChatSettingWindow));
             ChatChannel[] channels = { ChatChannel.World, ChatChannel.Union, ChatChannel.Legion, ChatChannel.Private };
             foreach (ChatChannel channel in channels)
             {
@@ -80,10 +81,11 @@ namespace GameLib
         {
             if (user == null)
             {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SearchUserWindow.ToString());
+                CommonModel.Inst.ShowSearchPlayerWindow(SearchUserOp.CallBackUserData, SwitchPlayer);
                 return;
             }
             m_Partner = user;
+            m_Recently.CurrentData = user;
             ChatModel.Instance.AddPrivateChatPlayer(user);
             RefreshList();
         }

@@ -328,9 +328,9 @@ namespace GameLib
 
         public void ShowSearchPlayerWindow(SearchUserOp op = SearchUserOp.ShowUserData, CallBack<UserData> callBack = null, bool showShieldBtn = false)
         {
-            // Only ShowUserData passes the result callback; other ops get just the shield button
-            // flag.
-            if (op == SearchUserOp.ShowUserData)
+            // Only CallBackUserData passes the result callback; other ops get just the shield
+            // button flag.
+            if (op == SearchUserOp.CallBackUserData)
             {
                 SearchUserOpArg arg = new SearchUserOpArg();
                 {

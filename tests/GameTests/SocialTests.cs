@@ -127,5 +127,46 @@ namespace GameTests
             Assert.Contains("Start: request /game/role/update_style", log);
             Assert.Equal(2, PlayerModel.Inst.IconId);
         }
+
+        [Fact]
+        public void APlayerFoundByNameBecomesThePrivatePartner()
+        {
+            string log = StartFixture.Play("hero", ChatBar, "ChatWindow/root/channels/Private", "ChatWindow/root/inputPanel/RecentlyPlayer/Item",
+                "SearchUserWindow/root/Btn_Find", "SearchUserWindow/root/InputField=Nobody", "SearchUserWindow/root/Btn_Find", "PopWindow/root/Op/Btn_Sure",
+                "SearchUserWindow/root/InputField=Ariadne", "SearchUserWindow/root/Btn_Find", "ChatWindow?");
+
+            Assert.Contains("Lbl_Content(Clone): Enter a player's name.", log);
+            Assert.Contains("Start: pop-up: PopWindow/root/Lbl_Content: No player has that name.", log);
+            Assert.Contains("ChatWindow/root/inputPanel/RecentlyPlayer/Item/Name: Ariadne", log);
+            Assert.Contains("ChatWindow/root/content/ScrollList/0/otherPanel/infoPanel/content/originalPanel/value: Hello, commander.", log);
+        }
+
+        [Fact]
+        public void AnotherPlayerIsLookedAtBlockedAndTheirGuildShown()
+        {
+            string log = StartFixture.Play("hero", ChatBar, "ChatWindow/root/content/ScrollList/0/otherPanel/itemPanel/RoleItemBase", "OtherUserInfoView?",
+                "OtherUserInfoView/Info/Op/Btn_Shield", "OtherUserInfoView/Info/root/unionPanel/Flagroot", "ArmyGroupInfoWindow?");
+
+            Assert.Contains("Start: request /game/role/get_role_by_id", log);
+            Assert.Contains("OtherUserInfoView/Info/root/Panel/Txt_Lv: Lv.12", log);
+            Assert.Contains("OtherUserInfoView/Info/root/FightValuePanel/Panel/Txt_FightValue: 15000", log);
+            Assert.Contains("OtherUserInfoView/Info/root/officePanel/Panel/Txt_Office: Knight", log);
+            Assert.Contains("Start: request /game/chat/add_chat_blanck", log);
+            Assert.Contains("Lbl_Content(Clone): The player is blocked.", log);
+            Assert.Contains("ArmyGroupInfoWindow/root/InfoRoot/SociatyName/Text: Silver Hawks", log);
+            Assert.Contains("ArmyGroupInfoWindow/root/InfoRoot/PresidentName/Text: Ariadne", log);
+        }
+
+        [Fact]
+        public void ABlockedPlayerIsUnblockedFromTheChatSettings()
+        {
+            string log = StartFixture.Play("hero", ChatBar, "ChatWindow/root/settingBtn", "ChatSettingWindow?",
+                "ChatSettingWindow/root/BlackContent/Panel/Grid/ChatView_BlackListItem(Clone)/root/root/Btn_Remove", "ChatSettingWindow?");
+
+            Assert.Contains("ChatView_BlackListItem(Clone)/root/root/Txt_Name: Boreas", log);
+            Assert.Contains("ChatView_BlackListItem(Clone)/root/root/Txt_Union: Guild: None", log);
+            Assert.Contains("Lbl_Content(Clone): The player is unblocked.", log);
+            Assert.Empty(ChatModel.Instance.BlackList);
+        }
     }
 }
