@@ -1,0 +1,172 @@
+using GameLib;
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>
+    /// Mail, chat and the player: each job played from the main page as a player goes, against
+    /// the replies of the game-server stand-in (its "Mail, chat and the player" block).
+    /// </summary>
+    [Collection("Start")]
+    public class SocialTests
+    {
+        private const string MailButton = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/Button";
+        private const string SystemTab = "MailView/Window#/Tab/RightPageTagPref/1/UnSelect";
+        private const string Portrait = "TS_MainPage/MainView_HideNode/RoleView/head/btn";
+        private const string ChatBar = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/chatList/Btn";
+        private const string ChatPreview = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/chatList/Panel#/1/Viewport/Content/";
+
+        /// <summary>Each run starts with the mail the server gives (the fixture's Shutdown keeps this model).</summary>
+        public SocialTests()
+        {
+            MailModel.Instance.Dispose();
+        }
+
+        [Fact]
+        public void MailIsListedByKindReadTakenAndDeleted()
+        {
+            string log = StartFixture.Play("hero", MailButton, SystemTab, "MailView?", "MailView/Window#/Scroll/0", "ReadMailWindow?",
+                "ReadMailWindow/Window#/content/Scroll View/Viewport/Content/Panel/btnPanel/BtnGet",
+                "MailView/Window#/Tab/RightPageTagPref/2/UnSelect", "MailView/Window#/Scroll/0", "ReadMailWindow/Window#/UpTitle/BtnDelet", "MailView?", "TS_MainPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("MailView/Window#/Scroll/0/Root/Content/Text: Supplies", log);
+            Assert.Contains("MailView/Window#/Scroll/1/Root/Content/Text: A new season starts ...", log);
+            Assert.Contains("Grid/CommonItem/nameBG/Text: Gold", log);
+            Assert.Contains("ReadMailWindow/Window#/content/Scroll View/Viewport/Content/Content: Supplies for your city, commander.", log);
+            Assert.Contains("Start: request /game/mail/take", log);
+            Assert.Contains("ResTitleView/Res2/text_num: <color=#ffffffff>5500</color>", log);
+            Assert.Contains("Start: request /game/mail/del_mails", log);
+            Assert.Contains("MailView/Window#/CountBack/Count: 0/0", log);
+        }
+
+        [Fact]
+        public void MailMarkedReadCountsAsReadAtOnce()
+        {
+            string log = StartFixture.Play("hero", MailButton, SystemTab, "MailView/Window#/Panel/BtnSelectAll", "MailView/Window#/Panel/BtnReaded", "MailView?");
+
+            Assert.Contains("MailView/Window#/CountBack/Count: 0/2", log);
+        }
+
+        [Fact]
+        public void MailWithAttachmentsOrNoneSelectedIsNotDeleted()
+        {
+            string log = StartFixture.Play("hero", MailButton, SystemTab, "MailView/Window#/Panel/BtnDelet", "MailView/Window#/Panel/BtnSelectAll", "MailView/Window#/Panel/BtnDelet", "MailView?");
+
+            Assert.Contains("Lbl_Content(Clone): No mail is selected.", log);
+            Assert.Contains("Lbl_Content(Clone): Take the attachments first: 1 selected mail still hold some.", log);
+            Assert.DoesNotContain("/game/mail/del_mails", log);
+            Assert.Contains("MailView/Window#/CountBack/Count: 1/2", log);
+        }
+
+        [Fact]
+        public void AChatLineIsSentAndArrivesOnceInTheWindowAndTheMainPage()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage?", ChatBar, "ChatWindow/root/inputPanel/InputField=Hello all", "ChatWindow/root/inputPanel/SendBtn",
+                "ChatWindow?", "ChatWindow/root/closeBtn", "TS_MainPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(ChatPreview + "msg1/content: Anyone for the capital?", log);
+            Assert.Contains("Start: request /game/chat/get_chat_info", log);
+            Assert.Contains("ChatWindow/root/content/ScrollList/0/otherPanel/infoPanel/userInfoPoint/name: <color=#5caae6ff>Ariadne</color><color=#7fb05eff>[SH]</color>", log);
+            Assert.Contains("Start: push chat", log);
+            Assert.Contains("ChatWindow/root/content/ScrollList/2/myPanel/infoPanel/content/originalPanel/value: Hello all", log);
+            Assert.DoesNotContain("ChatWindow/root/content/ScrollList/3/", log);
+            Assert.Contains(ChatPreview + "msg1/content: Wood for iron, anyone?", log);
+            Assert.Contains(ChatPreview + "msg2/content: Hello all", log);
+        }
+
+        [Fact]
+        public void APrivateLineNeedsAPartner()
+        {
+            string log = StartFixture.Play("hero", ChatBar, "ChatWindow/root/channels/Private", "ChatWindow?", "ChatWindow/root/inputPanel/InputField=Hi", "ChatWindow/root/inputPanel/SendBtn");
+
+            Assert.Contains("ChatWindow/root/content/ScrollList/0/otherPanel/infoPanel/content/originalPanel/value: Hello, commander.", log);
+            Assert.Contains("Lbl_Content(Clone): Choose a player to chat with first.", log);
+            Assert.DoesNotMatch("(?m)request /game/chat\\r?$", log);
+        }
+
+        [Fact]
+        public void ThePlayerInfoShowsTheLordAndANewName()
+        {
+            string log = StartFixture.Play("hero", Portrait, "PlayerInfoWindow/Window#/Lord/Info/Txt_Name/Btn_ChangeName",
+                "ChangeNickNameWindow/Confirm/InputField=Perseus", "ChangeNickNameWindow/Confirm/EnsureBtn/Btn", "PlayerInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Sld_Exp/Lbl_Lv: Lv.5", log);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/Honour/Text: Knight", log);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_Vip/Txt_Vip: VIP 0", log);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Txt_Tili: 80/120", log);
+            Assert.Contains("Lbl_Content(Clone): Your name is changed.", log);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Txt_Name: Perseus", log);
+        }
+
+        [Fact]
+        public void AForbiddenOrTakenNameIsRefused()
+        {
+            string log = StartFixture.Play("hero", Portrait, "PlayerInfoWindow/Window#/Lord/Info/Txt_Name/Btn_ChangeName",
+                "ChangeNickNameWindow/Confirm/InputField=admin", "ChangeNickNameWindow/Confirm/EnsureBtn/Btn",
+                "ChangeNickNameWindow/Confirm/InputField=Ariadne", "ChangeNickNameWindow/Confirm/EnsureBtn/Btn", "PopWindow/root/Op/Btn_Sure");
+
+            Assert.Contains("Lbl_Content(Clone): Not allowed: admin", log);
+            Assert.Contains("Start: error reply: name_exist", log);
+            Assert.Contains("Start: pop-up: PopWindow/root/Lbl_Content: That name is taken.", log);
+            Assert.Equal("Commander", PlayerModel.Inst.Nickname);
+        }
+
+        [Fact]
+        public void TheCountryAndAnOpenPortraitAreChanged()
+        {
+            string log = StartFixture.Play("hero", Portrait, "PlayerInfoWindow/Window#/Lord/Info/countryIcon", "ChangePlayerCountryWindow/Window#/ListPanel/ScrollList/2/icon",
+                "ChangePlayerCountryWindow/Window#/SureBtn", "PlayerInfoWindow/Window#/Lord/Head", "ChangePlayerInfoWindow/Window#/ListPanel/ScrollList/2/icon",
+                "ChangePlayerInfoWindow/Window#/ListPanel/ScrollList/1/icon", "ChangePlayerInfoWindow/Window#/SureBtn");
+
+            Assert.Contains("Start: request /game/role/update_country", log);
+            Assert.Equal(0, PlayerModel.Inst.Country);
+            Assert.Contains("Lbl_Content(Clone): This portrait is not unlocked yet.", log);
+            Assert.Contains("Start: request /game/role/update_style", log);
+            Assert.Equal(2, PlayerModel.Inst.IconId);
+        }
+
+        [Fact]
+        public void APlayerFoundByNameBecomesThePrivatePartner()
+        {
+            string log = StartFixture.Play("hero", ChatBar, "ChatWindow/root/channels/Private", "ChatWindow/root/inputPanel/RecentlyPlayer/Item",
+                "SearchUserWindow/root/Btn_Find", "SearchUserWindow/root/InputField=Nobody", "SearchUserWindow/root/Btn_Find", "PopWindow/root/Op/Btn_Sure",
+                "SearchUserWindow/root/InputField=Ariadne", "SearchUserWindow/root/Btn_Find", "ChatWindow?");
+
+            Assert.Contains("Lbl_Content(Clone): Enter a player's name.", log);
+            Assert.Contains("Start: pop-up: PopWindow/root/Lbl_Content: No player has that name.", log);
+            Assert.Contains("ChatWindow/root/inputPanel/RecentlyPlayer/Item/Name: Ariadne", log);
+            Assert.Contains("ChatWindow/root/content/ScrollList/0/otherPanel/infoPanel/content/originalPanel/value: Hello, commander.", log);
+        }
+
+        [Fact]
+        public void AnotherPlayerIsLookedAtBlockedAndTheirGuildShown()
+        {
+            string log = StartFixture.Play("hero", ChatBar, "ChatWindow/root/content/ScrollList/0/otherPanel/itemPanel/RoleItemBase", "OtherUserInfoView?",
+                "OtherUserInfoView/Info/Op/Btn_Shield", "OtherUserInfoView/Info/root/unionPanel/Flagroot", "ArmyGroupInfoWindow?");
+
+            Assert.Contains("Start: request /game/role/get_role_by_id", log);
+            Assert.Contains("OtherUserInfoView/Info/root/Panel/Txt_Lv: Lv.12", log);
+            Assert.Contains("OtherUserInfoView/Info/root/FightValuePanel/Panel/Txt_FightValue: 15000", log);
+            Assert.Contains("OtherUserInfoView/Info/root/officePanel/Panel/Txt_Office: Knight", log);
+            Assert.Contains("Start: request /game/chat/add_chat_blanck", log);
+            Assert.Contains("Lbl_Content(Clone): The player is blocked.", log);
+            Assert.Contains("ArmyGroupInfoWindow/root/InfoRoot/SociatyName/Text: Silver Hawks", log);
+            Assert.Contains("ArmyGroupInfoWindow/root/InfoRoot/PresidentName/Text: Ariadne", log);
+        }
+
+        [Fact]
+        public void ABlockedPlayerIsUnblockedFromTheChatSettings()
+        {
+            string log = StartFixture.Play("hero", ChatBar, "ChatWindow/root/settingBtn", "ChatSettingWindow?",
+                "ChatSettingWindow/root/BlackContent/Panel/Grid/ChatView_BlackListItem(Clone)/root/root/Btn_Remove", "ChatSettingWindow?");
+
+            Assert.Contains("ChatView_BlackListItem(Clone)/root/root/Txt_Name: Boreas", log);
+            Assert.Contains("ChatView_BlackListItem(Clone)/root/root/Txt_Union: Guild: None", log);
+            Assert.Contains("Lbl_Content(Clone): The player is unblocked.", log);
+            Assert.Empty(ChatModel.Instance.BlackList);
+        }
+    }
+}
