@@ -217,13 +217,13 @@ namespace GameLib
             ErlArray baseInfo = entry.Value[0] as ErlArray;
             ActivityDataBase data = CreateData(baseInfo.Value[4].GetValueString());
             data.ParseBaseInfo(baseInfo);
+            m_Activities.RemoveAll(a => a.sid == data.sid);
+            m_Activities.Add(data);
             data.InitActivityInfo(entry.Value[1] as ErlArray);
             if (entry.Value.Length > 2)
             {
                 data.InitActivityUserInfo(entry.Value[2] as ErlArray);
             }
-            m_Activities.RemoveAll(a => a.sid == data.sid);
-            m_Activities.Add(data);
         }
 
         /// <summary>

@@ -2,7 +2,8 @@
 // listens on 127.0.0.1 at the port that settings.txt gives, reads the client's ErlKVMessage
 // requests and answers each path from the reply file (replies.txt). A path it holds no reply for
 // gets the error string "no_reply". It pushes only what a push line of the file names, after the
-// reply to a request of that line's path.
+// reply to a request of that line's path. A line may answer only the connection that logged in
+// with one account.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,13 +22,17 @@ namespace GameServer
             public string Path;
             public string Key;
             public string Value;
+            public string Account;
             public string Kind;
             public string Term;
 
-            /// <summary>The request holds the value the line asks for (or the line asks for none).</summary>
-            public bool Fits(ErlKVMessage request)
+            /// <summary>
+            /// The request holds the value the line asks for (or the line asks for none), on a
+            /// connection of the line's account (or the line names none).
+            /// </summary>
+            public bool Fits(ErlKVMessage request, string account)
             {
-                if (Path != request.Cmd)
+                if (Path != request.Cmd || (Account != null && Account != account))
                 {
                     return false;
                 }
@@ -51,6 +56,8 @@ namespace GameServer
         /// only requests whose KEY holds VALUE and goes before the plain line of the same path.
         /// PATH[?KEY=VALUE] TAB push NAME TAB TERM: after the reply to such a request, the server
         /// pushes the message NAME with TERM as its msg (each fitting push line, in file order).
+        /// PATH@ACCOUNT (also PATH@ACCOUNT?KEY=VALUE) answers only on a connection whose last
+        /// /game/user_login request held userid ACCOUNT, before the plain line of the path.
         /// </summary>
         private ReplyServer(int port, string repliesPath)
         {
@@ -74,6 +81,12 @@ namespace GameServer
                     reply.Key = kv[0];
                     reply.Value = kv[1];
                     reply.Path = reply.Path.Substring(0, q);
+                }
+                int at = reply.Path.IndexOf('@');
+                if (at >= 0)
+                {
+                    reply.Account = reply.Path.Substring(at + 1);
+                    reply.Path = reply.Path.Substring(0, at);
                 }
                 (reply.Kind.StartsWith("push ") ? pushes : replies).Add(reply);
             }
@@ -134,13 +147,18 @@ namespace GameServer
                 string kind;
                 int id;
                 ErlKVMessage request;
+                string account = null;
                 while (ErlFrame.Read(stream, out kind, out id, out request))
                 {
+                    if (request.Cmd == "/game/user_login" && request.GetValue("userid") != null)
+                    {
+                        account = request.GetValue("userid").GetValueString();
+                    }
                     ErlKVMessage answer = new ErlKVMessage(request.Cmd);
-                    string answerKind = Answer(request, answer);
+                    string answerKind = Answer(request, answer, account);
                     Console.WriteLine("GameServer: " + request.Cmd + " -> " + answerKind);
                     ErlFrame.Write(stream, answerKind, id, answer);
-                    foreach (Reply push in pushes.FindAll(p => p.Fits(request)))
+                    foreach (Reply push in pushes.FindAll(p => p.Fits(request, account)))
                     {
                         ErlKVMessage message = new ErlKVMessage(push.Kind.Substring(5));
                         message.AddValue("msg", ErlText.Parse(push.Term, request));
@@ -162,17 +180,20 @@ namespace GameServer
             }
         }
 
-        /// <summary>Fills the answer's msg from the first reply line that fits; returns its kind.</summary>
-        public string Answer(ErlKVMessage request, ErlKVMessage answer)
+        /// <summary>
+        /// Fills the answer's msg from the first reply line that fits the request on a connection
+        /// of the account (lines with a value or an account before plain lines); returns its kind.
+        /// </summary>
+        public string Answer(ErlKVMessage request, ErlKVMessage answer, string account)
         {
             Reply found = null;
             foreach (Reply reply in replies)
             {
-                if (!reply.Fits(request))
+                if (!reply.Fits(request, account))
                 {
                     continue;
                 }
-                if (reply.Key == null)
+                if (reply.Key == null && reply.Account == null)
                 {
                     found = found ?? reply;
                     continue;

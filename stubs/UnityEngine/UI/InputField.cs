@@ -1,5 +1,6 @@
 // Stand-in for Unity's InputField (UnityEngine.UI): an editable text; setting text (cut to
-// characterLimit) calls onValueChanged, and EndEdit calls onEndEdit; nothing is typed here.
+// characterLimit) shows it in textComponent and calls onValueChanged, and EndEdit calls
+// onEndEdit; nothing is typed here.
 using System;
 using UnityEngine.Events;
 
@@ -24,6 +25,7 @@ namespace UnityEngine.UI
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         private OnValidateInput m_OnValidateInput;
+        private Text m_TextComponent;
 
         public string text
         {
@@ -40,8 +42,27 @@ namespace UnityEngine.UI
                     return;
                 }
                 m_Text = newText;
+                if (textComponent != null)
+                {
+                    textComponent.text = m_Text;
+                }
                 m_OnValueChanged.Invoke(m_Text);
             }
+        }
+
+        /// <summary>The Text that shows the input (unset: the child "Text", as Unity's default input field has).</summary>
+        public Text textComponent
+        {
+            get
+            {
+                if (m_TextComponent == null)
+                {
+                    Transform child = transform.Find("Text");
+                    m_TextComponent = child == null ? null : child.GetComponent<Text>();
+                }
+                return m_TextComponent;
+            }
+            set { m_TextComponent = value; }
         }
 
         /// <summary>The most characters the text may hold (0: no limit).</summary>
