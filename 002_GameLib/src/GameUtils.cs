@@ -634,11 +634,12 @@ namespace GameLib
         }
 
         /// <summary>
-        /// The rank list the server knows by one number: the list kind plus the ranking key.
+        /// The rank list the server knows by one number: the hundreds of the list kind plus the
+        /// ranking key (a guild's level 4, power 5, fight capacity 6, as RankModel reads them).
         /// </summary>
         public static int RankTypeSConvertToServerType(RankType rankType, Enum referType)
         {
-            return (int)rankType + Convert.ToInt32(referType);
+            return ((int)rankType + Convert.ToInt32(referType)) / 100;
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using GameLib;
 using Xunit;
 
 namespace GameTests
@@ -42,6 +43,32 @@ namespace GameTests
             Assert.Contains(Tip + "Your guild is founded!", log);
             Assert.Contains("SociatySystemView/root/Panel0/infoRoot/SociatyNameBg/SociatyName: [SBR]SteelBears", log);
             Assert.Contains("SociatySystemView/root/Panel0/BtnRoot/BtnExit/Text: Disband", log);
+        }
+
+        [Fact]
+        public void TheGuildPageShowsItsInfoHelpLogAndTheGuildRanking()
+        {
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView?", "SociatySystemView/root/Panel0/infoRoot/infoBtn", "SociatyInfoHelpWindow?",
+                "SociatySystemView/root/Panel0/Btns/BtnLog", "SociatyLogWindow?", "SociatySystemView/root/Panel0/Btns/BtnRank",
+                "SociatyRankWindow/root/Panel/search/InputField=Crows", "SociatyRankWindow/root/Panel/search/Btn", "SociatyRankWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("infoRoot/SociatyLevel/Text: Lv.3", log);
+            Assert.Contains("infoRoot/Sld_Exp/Exp: 50/300", log);
+            Assert.Contains("infoRoot/SociatyLevel/SociatyAdvanceText: Fort", log);
+            Assert.Contains("SociatyInfoHelpWindow/Window#/Panel/TextPrefab: Members donate resources", log);
+            Assert.Contains("SociatyLogWindow/Window#/Panel/ScrollList/2/name: Brenna is now Marshal.", log);
+            Assert.Contains(Tip + "No guild has that name.", log);
+            Assert.Contains("SociatyRankWindow/root/Panel/ScrollList/0/name: Grey Owls", log);
+            Assert.Contains("SociatyRankWindow/root/Panel/ScrollList/2/Power: <color=#73fb3eff>52000</color>", log);
+        }
+
+        [Fact]
+        public void TheGuildRankingsAreAskedForByTheServersGuildRankTypes()
+        {
+            Assert.Equal(4, GameUtils.RankTypeSConvertToServerType(RankType.ArmyGroup, RankArmyGroupReferType.LV));
+            Assert.Equal(5, GameUtils.RankTypeSConvertToServerType(RankType.ArmyGroup, RankArmyGroupReferType.Power));
+            Assert.True(RankModel.Inst.IsSociatyType(GameUtils.RankTypeSConvertToServerType(RankType.ArmyGroup, RankArmyGroupReferType.TotalFightCapacity)));
         }
     }
 }
