@@ -1,0 +1,73 @@
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>
+    /// Tasks and activities as the player goes: the task window, the first week, the activities,
+    /// the guide, the story and knight glory, against the game-server stand-in.
+    /// </summary>
+    [Collection("Start")]
+    public class TaskTests
+    {
+        private const string TaskBtn = "TS_MainPage/MainView_HideNode/TS_MainButtomView/TaskHintBar/TaskBtn";
+        private const string ActivityBtn = "TS_MainPage/MainView_HideNode/UpMoveNode/LeftTopView/activityBtn";
+        private const string Boxes = "TaskSystemWindow/TaskPanel/TaskShowNode/TaskWindow_ChestS/AwardBoxContent/ItemPref(Clone)";
+
+        [Fact]
+        public void TheMainTasksListAndOneIsClaimed()
+        {
+            string log = StartFixture.Play("hero", TaskBtn, "TaskSystemWindow?", "TaskSystemWindow/AwardPanel/awardBtns/GoToBtn", "GetAwardWindow?", "TaskSystemWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Level 5 reaches the first task; the second (level 10) waits below it.
+            Assert.Contains("MainLineTask/Title/Writing: Lord of the castle", log);
+            Assert.Contains("ScrollList/0/Title/Writing/TaskProgress: (5/10)", log);
+            Assert.Contains("awardBtns/GoToBtn/Writing: Claim", log);
+            Assert.Contains("Start: request /game/achieve/complete_achieve", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 500", log);
+            // The claimed task leaves the list; the next leads it.
+            Assert.Contains("MainLineTask/Title/Writing: A seasoned lord", log.Substring(log.IndexOf("push achieve")));
+            Assert.Contains("awardBtns/GoToBtn/Writing: Go", log);
+        }
+
+        [Fact]
+        public void TheDailyPointsOpenTheFirstBoxOnly()
+        {
+            string log = StartFixture.Play("hero", TaskBtn, "TaskSystemWindow/RightPageTagPref/1/UnSelect", "TaskSystemWindow?", Boxes, "GetAwardWindow?", Boxes, "CommonAwardCheckWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("ScrollList/1/Title/Writing/TaskProgress: (2/5)", log);
+            // Only the claimed task's 20 points count: the first box (20) opens, the others wait.
+            Assert.Contains("TaskWindow_ChestS/LOGO/Writing: Points today: 20", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 200", log);
+            // Pressed again, the claimed box only shows its awards.
+            Assert.Contains("CommonAwardCheckWindow/Window#/Info2: Reach <color=#90b999ff>20</color> points to open this box.", log);
+        }
+    
+        [Fact]
+        public void TheActivityListOpensTheDailySignInAndTodayIsSigned()
+        {
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow?", "ActivityWindow/root/tabList/ScrollList/0", "SignInWindow?", "SignInWindow/Window#/Panel/ScrollList/Panel/2/BagItem", "GetAwardWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("ActivityWindow/root/tabList/ScrollList/0/Name: Daily sign-in", log);
+            Assert.Contains("ActivityWindow/root/tabList/ScrollList/6/Name: Treasure dig", log);
+            // Day 3 of the loop: its 200 gold, double from VIP 1.
+            Assert.Contains("SignInWindow/Window#/Panel/ScrollList/Panel/2/Double/Text: VIP1 double", log);
+            Assert.Contains("Start: request /game/sign_in/sign_in", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Gold", log);
+        }
+
+        [Fact]
+        public void AGiftCodeIsAskedForThenAWrongOneRefusedThenTheRightOneGivesItsGift()
+        {
+            const string Code = "GiftCodeActivityWindow";
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/1", Code + "/Btn", Code + "/InputField=NOCODE", Code + "/Btn", "PopWindow/root/Op/Btn_Sure", Code + "/InputField=WELCOME", Code + "/Btn", "GetAwardWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): Please enter a gift code.", log);
+            Assert.Contains("Start: pop-up: PopWindow/root/Lbl_Content: This gift code is not valid.", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Diamonds", log);
+        }
+    }
+}
