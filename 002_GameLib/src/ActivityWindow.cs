@@ -68,7 +68,9 @@ namespace GameLib
 
         private static void OpenActivity(ActivityShortInfo info)
         {
-            ShowWindowManager.Instance.OpenUI(GetWindowType(info.scriptName).ToString(), false, null, HonorFore.Asset.ELoadType.Default, info);
+            // The rations' window reads the activity's config (its times of day).
+            object arg = info.scriptName == Def.ActivityScriptName_RewardTheTroops ? (object)info.Config : info;
+            ShowWindowManager.Instance.OpenUI(GetWindowType(info.scriptName).ToString(), false, null, HonorFore.Asset.ELoadType.Default, arg);
         }
 
         /// <summary>

@@ -218,7 +218,7 @@ namespace GameLib
             // The window expects an ActivityShortInfo as its first start argument.
             mCurActivityShortInfo = ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.PalaceTreasureActivityWindow)[0] as ActivityShortInfo;
 
-            ShowPanel();
+            ActivityModel.Inst.GetActivityDetailInfoByScriptNameFromNet(mCurActivityShortInfo.scriptName, ShowPanel);
 
             UIUtils.JustAddOneButtonEvent(mCloseBtn, CloseView);
             UIUtils.JustAddOneButtonEvent(mIntegralShop, OnIntegralShopBtn);

@@ -69,5 +69,71 @@ namespace GameTests
             Assert.Contains("Start: pop-up: PopWindow/root/Lbl_Content: This gift code is not valid.", log);
             Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Diamonds", log);
         }
+    
+        [Fact]
+        public void TheRationsOfTheTimeOfDayAreTaken()
+        {
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/2", "ActivityGetPowerWindow/Window#/GetBtn");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("Start: request /game/getpve_port/get_pve", log);
+            // The row of the time of day: 5 action points, and 50 stamina under the cap of 100.
+            Assert.Contains("Lbl_Content(Clone): Rations: 5 action points, stamina 50", log);
+        }
+
+        [Fact]
+        public void TheFestivalSignInClaimsTodaysDay()
+        {
+            const string Rows = "TimeSignInActivityWindow/Window#/Panel/panel/ScrollList/";
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/3", "TimeSignInActivityWindow?", Rows + "1/btn", "GetAwardWindow?", "TimeSignInActivityWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Day 1 claimed, day 2 today, day 3 not yet.
+            Assert.Contains(Rows + "1/btn/Text: Sign in", log);
+            Assert.Contains(Rows + "2/btn/Text: Not yet", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Iron", log);
+            Assert.DoesNotContain(Rows + "1/btn/Text", log.Substring(log.LastIndexOf("TimeSignInActivityWindow shows")));
+        }
+
+        [Fact]
+        public void TheRechargeActivitiesGiveTheirAwardsForRechargesMade()
+        {
+            const string One = "OneRechargeActivityWindow/Window#/Panel/ScrollList/";
+            const string Daily = "EveryDayRechargeActivityTwoWindow/Window#/Panel/InfoRoot/";
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/4", "OneRechargeActivityWindow?", One + "0/btn", "OneRechargeActivityWindow?",
+                "ActivityWindow/root/tabList/ScrollList/5", "EveryDayRechargeActivityTwoWindow?", Daily + "btn", "EveryDayRechargeActivityTwoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // The 60-diamond tier was recharged once of twice: its award is claimed, then it asks for a recharge again.
+            Assert.Contains(One + "0/stateBack/Text: Times：<color=#7fb05e>1/2</color>", log);
+            Assert.Contains(One + "0/btn/Text: Claim", log);
+            Assert.Contains(One + "1/btn/Text: Recharge", log);
+            Assert.Contains(One + "0/btn/Text: Recharge", log.Substring(log.IndexOf("reply to /game/active_port/get\n")));
+            // Today's 300 diamonds reached the goal: the day's award is claimed once.
+            Assert.Contains(Daily + "CurrentCount: 300", log);
+            Assert.Contains(Daily + "btn/Text: Claim", log);
+            Assert.DoesNotContain(Daily + "btn/Text", log.Substring(log.LastIndexOf("EveryDayRechargeActivityTwoWindow shows")));
+        }
+
+        [Fact]
+        public void TheTreasureDigBuysATokenDigsAndSpendsItsPoints()
+        {
+            const string Dig = "PalaceTreasureActivityWindow/";
+            const string Shop = "PalaceTreasureIntegralShopWindow/";
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/6", Dig + "RollPanel/DrawTen", Dig + "RollPanel/DrawOne", Dig + "HintWindow/Sure",
+                Dig + "ExchangeWindow/Buy/BuyBtn", Dig + "RollPanel/DrawOne", Dig + "RightPanel/IntegralShop", Shop + "ScrollList/1/BuyBtn", Shop + "BuyWindow/Buy/BuyBtn",
+                Shop + "ScrollList/0/BuyBtn", Shop + "BuyWindow/Buy/BuyBtn", "PalaceTreasureIntegralShopWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Five digs a day: ten at once are refused; without a token the player is offered to buy one.
+            Assert.Contains("Lbl_Content(Clone): Ten digs need ten digs left today.", log);
+            Assert.Contains("Start: request /game/active_port/buy_seek_token", log);
+            Assert.Contains("Start: request /game/active_port/seek_precious", log);
+            // 30 points and 10 for the dig: the 100-point goods are refused, the 20-point ones bought.
+            Assert.Contains("Lbl_Content(Clone): Not enough points.", log);
+            Assert.Contains("Start: request /game/active_port/score_shop", log);
+            Assert.Contains(Shop + "OwnIntegral: Points: 20", log);
+            Assert.Contains(Shop + "ScrollList/0/Limit: 2 left", log);
+        }
     }
 }
