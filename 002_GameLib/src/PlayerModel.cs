@@ -463,7 +463,7 @@ namespace GameLib
                     m_coinDic[type] = count;
                     break;
             }
-            if (isEvent && offset != 0)
+            if (isEvent)
             {
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.OnResUpdate, type, (int)offset);
             }

@@ -135,5 +135,25 @@ namespace GameTests
             Assert.Contains(Shop + "OwnIntegral: Points: 20", log);
             Assert.Contains(Shop + "ScrollList/0/Limit: 2 left", log);
         }
+    
+        [Fact]
+        public void KnightGloryPaysTheSalaryOnceAndItsTasksGiveFeats()
+        {
+            const string Glory = "KnightGloryWindow/Content/";
+            const string Tasks = "KnightGloryTaskWindow/Content/ScrollList/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/RoleView/head/btn", "PlayerInfoWindow/Window#/Lord/Honour/Btn_Honour", "KnightGloryWindow?",
+                Glory + "LeftDown/GetBtn", Glory + "LeftDown/GetBtn", "PopWindow/root/Op/Btn_Sure", Glory + "Right/GotoBtn", "KnightGloryTaskWindow?", Tasks + "0/Btns/GetBtn", "KnightGloryWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // A knight: the baron's 500 feats ahead.
+            Assert.Contains(Glory + "Middle/PosTittle: Knight", log);
+            Assert.Contains(Glory + "Middle/Sld_Exp/Exp: 0/500", log);
+            Assert.Contains("Start: request /game/official/get_award", log);
+            Assert.Contains("Start: pop-up: PopWindow/root/Lbl_Content: You have taken today's salary.", log);
+            Assert.Contains(Tasks + "0/Des: Gather wood 3 times.", log);
+            Assert.Contains(Tasks + "1/Sld_Exp/Exp: 1/5", log);
+            // The gathering task's 50 feats.
+            Assert.Contains(Glory + "Middle/Sld_Exp/Exp: 50/500", log);
+        }
     }
 }
