@@ -302,7 +302,7 @@ namespace GameLib
                 // Turns the remaining seconds into a gold price; the label turns red when the
                 // player cannot afford it.
                 int goldTime = GameUtils.GetTimeAndResChangeRmb(secondTime, null);
-                mAccelerateCost.GetComponent<Text>().text = ColorTools.HandlerTextAddColor(PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, goldTime) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed, goldTime.ToString());
+                mAccelerateCost.GetComponent<Text>().text = ColorTools.HandlerTextAddColor(PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, goldTime, false) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed, goldTime.ToString());
                 mAccelerateWriting.text = Lang.Get("Common_RMBSpeed");
             }
             else
@@ -313,7 +313,7 @@ namespace GameLib
                 mUpgradeWriting.text = Lang.Get("BuildingUpgrade_Upgrade");
 
                 int cost = TechnologyModel.Instance.GetUpgradeImmediatelyCost(mSelectData.Sid, mSelectData.Lv);
-                mImmediatelyCost.text = ColorTools.HandlerTextAddColor(PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, cost) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed, cost.ToString());
+                mImmediatelyCost.text = ColorTools.HandlerTextAddColor(PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, cost, false) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed, cost.ToString());
 
 
                 mImmediatelyBtn.transform.parent.gameObject.SetActive(true);
@@ -447,7 +447,7 @@ namespace GameLib
 			
 			int secondTime = mUpgradeData.LeftTime;
 			int goldTime = GameUtils.GetTimeAndResChangeRmb(secondTime, null);
-			mAccelerateCost.text = ColorTools.HandlerTextAddColor(PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, goldTime) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed, goldTime.ToString());
+			mAccelerateCost.text = ColorTools.HandlerTextAddColor(PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, goldTime, false) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed, goldTime.ToString());
 
 			// Stops once time runs out; the buttons change only when the next refresh event
 			// arrives.

@@ -154,7 +154,7 @@ namespace GameLib
                 int nCost = m_kModel.GetUpgradeImmediatelyCost(m_nSid, m_nLv);
                 m_txtUpgradeNow_NotFree.gameObject.SetActive(true);
                 m_btnUpgradeNow_NotFreeBtnWriting.text = Lang.get("Common_RMBSpeed");
-                Color strColor = PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, nCost) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed;
+                Color strColor = PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, nCost, false) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed;
                 m_txtUpgradeNow_NotFree.text = ColorTools.HandlerTextAddColor(strColor, nCost.ToString());
             }
             else
@@ -200,7 +200,7 @@ namespace GameLib
                 m_btnUpgradeNow_ItemSpeed.gameObject.SetActive(true);
 
                 int nCost = m_kModel.GetUpgradeImmediatelyCost(m_nSid, m_nLv);
-                Color strColor = PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, nCost) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed;
+                Color strColor = PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, nCost, false) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed;
                 m_txtUpgradeNow_NotFree.text = ColorTools.HandlerTextAddColor(strColor, nCost.ToString());
                 m_txtUpgradeNow_NotFree.gameObject.SetActive(true);
                 m_btnUpgradeNow_NotFreeBtnWriting.text = Lang.get("Common_RMBSpeed");
@@ -214,7 +214,7 @@ namespace GameLib
                 m_objFree.SetActive(true);
                 m_objUpgrading.SetActive(false);
                 int nCost = m_kModel.GetUpgradeImmediatelyCost(m_nSid, m_nLv);
-                Color strColor = PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, nCost) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed;
+                Color strColor = PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, nCost, false) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed;
                 m_txtUpgradeNow_Free.text = ColorTools.HandlerTextAddColor(strColor, nCost.ToString());
                 int nTime = m_kModel.GetUpgradeNeedTime(m_nSid, m_nLv);
                 m_txtUpgate_Time.text = TimeUtils.GetTimeDesc(nTime);

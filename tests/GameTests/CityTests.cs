@@ -24,6 +24,7 @@ namespace GameTests
             {
                 GameLib.MSGQuequeManager.Inst.Dispose();
                 GameLib.BuildingManager.Inst.Dispose();
+                GameLib.TechnologyModel.Instance.Dispose();
             }
         }
 
@@ -116,6 +117,33 @@ namespace GameTests
             // The lord's mansion at once: an hour and the missing wood and food cost more than the
             // 100 diamonds held.
             Assert.Contains("PopWindow/root/Lbl_Content: Not enough diamonds.", log);
+        }
+    
+        [Fact]
+        public void ResearchTechnologies()
+        {
+            const string list = "TechnologyQueueWindow/ScrollList/";
+            const string buttons = "TechnologyQueueWindow/Btns/btns_grid/";
+            string look = "TechnologyQueueWindow?";
+            string log = Play(Steps(QuickQueue + "2", look, look, look, list + "2", buttons + "UpgradeBtn/UpgradeBtn",
+                list + "1", buttons + "UpgradeBtn/UpgradeBtn", look, look, look, look, look, look, look, look, look, look, look, look,
+                list + "0", buttons + "ImmediatelyBtn/ImmediatelyBtn", "PopWindow/root/Op/Btn_Sure", look));
+
+            Assert.Contains(list + "0/Name: Logging", log);
+            Assert.Contains(list + "0/CurLV: Lv.1<color=#73fb3eff> can be upgraded</color>", log);
+            // Masonry needs the academy at level 3 (it is at 2): nothing is sent.
+            Assert.Contains(Tip + "Not open yet.", log);
+            // Farming is researched (study), and its research ends (study_over) with the queue
+            // timer's next second, while the player reads the list.
+            Assert.Contains("request /game/building_port/study\n", log);
+            Assert.Contains("request /game/building_port/study_over", log);
+            Assert.Contains(Tip + "Farming researched.", log);
+            Assert.Contains(list + "1/CurLV: Lv.1<color=#73fb3eff> can be upgraded</color>", log);
+            // Logging's next level at once for 43 diamonds.
+            Assert.Contains("PopWindow/root/Lbl_Content: Spend 43 diamonds to finish the Upgrade?", log);
+            Assert.Contains(Tip + "Logging researched.", log);
+            Assert.Contains(list + "0/CurLV: Lv.2<color=#73fb3eff> can be upgraded</color>", log);
+            Assert.DoesNotContain("Not enough diamonds.", log);
         }
     }
 }
