@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using GameLib;
+using UnityEngine;
 using Xunit;
 
 namespace GameTests
@@ -154,6 +158,49 @@ namespace GameTests
             Assert.Contains(Tasks + "1/Sld_Exp/Exp: 1/5", log);
             // The gathering task's 50 feats.
             Assert.Contains(Glory + "Middle/Sld_Exp/Exp: 50/500", log);
+        }
+    
+        private static string Talk(string side)
+        {
+            GameObject talk = GameObject.Find(Def.eWindowType.TriggerGuideTalkWindow.ToString());
+            return talk == null ? null : talk.transform.Find("root/" + side + "/value").GetComponent<UnityEngine.UI.Text>().text;
+        }
+
+        [Fact]
+        public void ARolesNoviceGuideTalksThroughItsStepsAndSavesEach()
+        {
+            // The guide runs where the game teaches (Main.IsShowTeach, set by the host as its scene
+            // has it); the player's data holds the guide's step 10. The server's log: each step saved.
+            TextWriter console = Console.Out;
+            StringWriter server = new StringWriter();
+            Console.SetOut(server);
+            try
+            {
+                // A logout (Main.ReleaseData) lets the guide model go; the fixture's end of the last
+                // run does not, so its listeners would stay on the last run's Main.
+                if (GameLib.Main.Inst != null)
+                {
+                    TriggerGuideModel.Instance.Dispose();
+                }
+                StartFixture.BootToLogin();
+                GameLib.Main.Inst.SetIsShowTeach(true);
+                StartFixture.Login("hero");
+                Assert.True(StartFixture.RunUntil(() => Talk("leftContent") == "Welcome to your city, commander."));
+                StartFixture.Press(Def.eWindowType.TriggerGuideTalkWindow, "root");
+                Assert.True(StartFixture.RunUntil(() => Talk("leftContent") == "Your tasks wait in the bar below."));
+                StartFixture.Press(Def.eWindowType.TriggerGuideTalkWindow, "root");
+                // The first action done: its step 11 saved; the second action talks on the right.
+                Assert.True(StartFixture.RunUntil(() => Talk("RightContent") == "Claim a task once it is done."));
+                Assert.Equal(11, PlayerModel.Inst.guideStep);
+                StartFixture.Press(Def.eWindowType.TriggerGuideTalkWindow, "root");
+                Assert.True(StartFixture.RunUntil(() => !TriggerGuideModel.Instance.IsInGuide && GameObject.Find(Def.eWindowType.TriggerGuideWindow.ToString()) == null));
+                Assert.Equal(12, PlayerModel.Inst.guideStep);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Equal(2, server.ToString().Split("GameServer: /game/drama/set_newbie_guide -> ok").Length - 1);
         }
     }
 }
