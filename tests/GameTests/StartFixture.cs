@@ -158,6 +158,7 @@ namespace GameTests
                 TimerManager.Dispose();
                 PlayerModel.Inst.Dispose();
                 ActivityModel.Inst.Dispose();
+                TriggerGuideModel.Instance.Dispose();
                 UnityEngine.Object.Destroy(GameLib.Main.Inst.gameObject);
                 EngineLoop.Frame();
                 ShowWindowManager.Instance.Dispose();
