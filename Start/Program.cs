@@ -174,8 +174,8 @@ namespace Start
             {
                 return null;
             }
-            int slash = step.IndexOf('/');
-            return slash < 0 ? step.TrimEnd('?') : step.Substring(0, slash);
+            int end = step.IndexOfAny(new[] { '/', '?', '@', '=' });
+            return end < 0 ? step : step.Substring(0, end);
         }
 
         /// <summary>No loading screen is up, and the step's window is open and started (a key needs none).</summary>
@@ -189,7 +189,9 @@ namespace Start
         /// <summary>
         /// Takes one step: key:Name presses the key for a frame; Window? prints the texts shown in
         /// the window; Window/path=text types the text into the input field at the path;
-        /// Window/path presses the button or toggle at the path. False when the path isn't there.
+        /// Window/path presses the button or toggle at the path (Window/ the window itself);
+        /// Window/path@x,y taps it at that point of the screen, Window/path@Object/path over that
+        /// object of the scene. False when the path isn't there.
         /// </summary>
         private static bool Step(string step)
         {
@@ -216,11 +218,19 @@ namespace Start
                 return true;
             }
             int eq = step.IndexOf('=');
-            string path = step.Substring(window.Length + 1, (eq < 0 ? step.Length : eq) - window.Length - 1);
-            Transform target = Child(root, path);
+            int at = eq < 0 ? step.IndexOf('@') : -1;
+            int end = eq >= 0 ? eq : at >= 0 ? at : step.Length;
+            string path = end > window.Length ? step.Substring(window.Length + 1, end - window.Length - 1) : "";
+            Transform target = path.Length == 0 ? root : Child(root, path);
             if (target == null)
             {
                 Say("Start: step " + step + ": no " + path + " shown in " + window);
+                return false;
+            }
+            PointerEventData tap = new PointerEventData(EventSystem.current);
+            if (at >= 0 && !Aim(step.Substring(at + 1), tap))
+            {
+                Say("Start: step " + step + ": nothing to tap at " + step.Substring(at + 1));
                 return false;
             }
             try
@@ -244,8 +254,8 @@ namespace Start
                     Say("Start: step " + step + ": " + path + " in " + window + " is not a button");
                     return false;
                 }
-                Say("Start: " + window + ": " + path + " pressed");
-                button.OnPointerClick(new PointerEventData(EventSystem.current));
+                Say("Start: " + window + ": " + path + (at >= 0 ? " tapped at " + step.Substring(at + 1) : " pressed"));
+                button.OnPointerClick(tap);
             }
             catch (Exception e)
             {
@@ -255,17 +265,31 @@ namespace Start
             return true;
         }
 
-        /// <summary>The shown child at the path (names of existing children; nothing is made).</summary>
+        /// <summary>
+        /// The shown child at the path (names of existing children; nothing is made); name#N is
+        /// the Nth shown child of that name.
+        /// </summary>
         private static Transform Child(Transform root, string path)
         {
             Transform current = root;
-            foreach (string name in path.Split('/'))
+            foreach (string part in path.Split('/'))
             {
+                int hash = part.LastIndexOf('#');
+                int nth;
+                string name = part;
+                if (hash > 0 && int.TryParse(part.Substring(hash + 1), out nth))
+                {
+                    name = part.Substring(0, hash);
+                }
+                else
+                {
+                    nth = 1;
+                }
                 Transform next = null;
                 for (int i = 0; i < current.childCount && next == null; i++)
                 {
                     Transform child = current.GetChild(i);
-                    if (child.name == name && child.gameObject.activeInHierarchy)
+                    if (child.name == name && child.gameObject.activeInHierarchy && --nth == 0)
                     {
                         next = child;
                     }
@@ -277,6 +301,31 @@ namespace Start
                 current = next;
             }
             return current;
+        }
+
+        /// <summary>
+        /// Where a tap lands: "x,y" is a point of the screen; a path of objects (the first a root
+        /// object of the scene) is the object under the finger, which the physics ray then hits.
+        /// </summary>
+        private static bool Aim(string where, PointerEventData tap)
+        {
+            string[] xy = where.Split(',');
+            float x, y;
+            if (xy.Length == 2 && float.TryParse(xy[0], out x) && float.TryParse(xy[1], out y))
+            {
+                tap.position = new Vector2(x, y);
+                return true;
+            }
+            int slash = where.IndexOf('/');
+            GameObject top = GameObject.Find(slash < 0 ? where : where.Substring(0, slash));
+            Transform touched = top == null ? null : slash < 0 ? top.transform : Child(top.transform, where.Substring(slash + 1));
+            Collider collider = touched == null ? null : touched.GetComponent<Collider>();
+            if (collider == null)
+            {
+                return false;
+            }
+            EngineLoop.AimAt(collider);
+            return true;
         }
 
         /// <summary>The object's first component of the type, when it has one.</summary>
@@ -400,7 +449,7 @@ namespace Start
             Press(Def.eWindowType.TS_LoginPage.ToString(), "root/StartGameBtn");
         }
 
-        /// <summary>The window is open and started (its buttons answer).</summary>
+        /// <summary>The window is open and started (its buttons answer); a shown object that is no window (a layer, a menu) counts as open.</summary>
         private static bool IsStarted(string window)
         {
             GameObject go = GameObject.Find(window);
@@ -409,7 +458,7 @@ namespace Start
                 return false;
             }
             AorWindowBase[] found = go.GetComponents<AorWindowBase>();
-            return found.Length > 0 && found[0].isStarted;
+            return found.Length > 0 ? found[0].isStarted : go.activeInHierarchy;
         }
 
         /// <summary>Presses the button at the path in the window, as a player would.</summary>

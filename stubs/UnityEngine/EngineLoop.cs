@@ -108,6 +108,12 @@ namespace UnityEngine
             Input.s_PressedFrame = Time.frameCount + 1;
         }
 
+        /// <summary>A tap aimed at the collider: the next physics ray hits it.</summary>
+        public static void AimAt(Collider collider)
+        {
+            Physics.s_Aimed = collider;
+        }
+
         /// <summary>Drops every object, coroutine, loaded asset and saved preference and sets the clock
         /// back to zero (for tests).</summary>
         public static void Reset()
@@ -122,6 +128,7 @@ namespace UnityEngine
             Application.Reset();
             s_Exceptions.Clear();
             Input.s_PressedFrame = -1;
+            Physics.s_Aimed = null;
             QuitRequested = false;
         }
     }

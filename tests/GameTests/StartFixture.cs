@@ -142,23 +142,18 @@ namespace GameTests
         }
 
         /// <summary>
-        /// Ends the last run: the window manager, pop-up queue, requests, connections, timers and
-        /// player data that the game keeps in statics start afresh, the Main object is destroyed
-        /// (its windows' and behaviours' OnDestroy run), and the engine drops every object.
+        /// Ends the last run: the game's own logout cleanup (Main.ReleaseData: the models, window
+        /// manager, pop-ups, requests, timers and guide that the game keeps in statics), the
+        /// connections closed, the Main object destroyed (its windows' and behaviours' OnDestroy
+        /// run), and the engine drops every object.
         /// </summary>
         private static void Shutdown()
         {
             if (GameLib.Main.Inst != null && GameLib.Main.Inst.Game != null)
             {
-                ShowWindowManager.Instance.Dispose();
-                PopViewManager.Instance.Dispose();
-                GameNetBase.Dispose();
+                GameLib.Main.Inst.ReleaseData();
                 DataAccess.getInstance().clear();
                 ConnectManager.Instance().factory.DisposeAllConnects();
-                TimerManager.Dispose();
-                PlayerModel.Inst.Dispose();
-                ActivityModel.Inst.Dispose();
-                TriggerGuideModel.Instance.Dispose();
                 UnityEngine.Object.Destroy(GameLib.Main.Inst.gameObject);
                 EngineLoop.Frame();
                 ShowWindowManager.Instance.Dispose();
