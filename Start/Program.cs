@@ -243,7 +243,14 @@ namespace Start
                         Say("Start: step " + step + ": " + path + " in " + window + " is not an input field");
                         return false;
                     }
-                    field.text = step.Substring(eq + 1);
+                    // Each character typed goes through the field's check, as Unity's input field does.
+                    string typed = "";
+                    foreach (char c in step.Substring(eq + 1))
+                    {
+                        char kept = field.onValidateInput == null ? c : field.onValidateInput(typed, typed.Length, c);
+                        typed += kept == 0 ? "" : kept.ToString();
+                    }
+                    field.text = typed;
                     field.onEndEdit.Invoke(field.text);
                     Say("Start: " + window + ": " + path + " typed: " + field.text);
                     return true;
