@@ -48,5 +48,57 @@ namespace GameTests
             Assert.Contains("Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): No Farmland of this level is near your castle.", log);
             Assert.Equal(0, StartFixture.LastExit);
         }
+
+        // The tile menu (FunctionCircle) is no window: the host's steps reach it once a shown
+        // object that is no window counts as open (see the report's Program.cs change).
+
+        [Fact]
+        public void AMonsterIsLookedAtAndTheSecondLevelNeedsTheFirstKilled()
+        {
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/SrollLsit/0/Info/CheckBtn", "MapMonsterInfoWindow?",
+                "MapMonsterInfoWindow/Panel/btn_close", "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle?", "FunctionCircle/BtnS/3/1");
+
+            Assert.Contains("MapMonsterInfoWindow/Panel/Title/Text: Bandits  Lv.1", log);
+            Assert.Contains("MapMonsterInfoWindow/Panel/recommendFightValue: Troops advised: 100", log);
+            Assert.Contains("FunctionCircle/InfoPanel/PositionText: <color=#73fb3eff>X:95 Y:99</color>", log);
+            Assert.Contains("FunctionCircle/BtnS/3/1/Writing: Attack", log);
+            Assert.Contains("Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): Defeat a level 1 Wolf Pack first: then level 2 may be attacked.", log);
+        }
+
+        [Fact]
+        public void AResourcePointIsLookedAtAndOneAboveThePlayersLevelIsNotGathered()
+        {
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/PageTagPref/1/UnSelect", "NearMapWindow?", "NearMapWindow/SrollLsit/0/Info/CheckBtn",
+                "MapResouresInfoWindow?", "MapResouresInfoWindow/Confirm/btn_close", "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle?", "FunctionCircle/BtnS/3/1",
+                NearBtn, "NearMapWindow/PageTagPref/0/UnSelect");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("MapResouresInfoWindow/Confirm/Title: Farmland", log);
+            Assert.Contains("FunctionCircle/ResPointInfoPanel/baseSpeed/baseText: 500 an hour", log);
+            Assert.Contains("FunctionCircle/BtnS/3/1/Writing: Gather", log);
+            Assert.Contains("Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): Gathering here needs level 6.", log);
+        }
+
+        [Fact]
+        public void FavouritesAreRenamedAndDeletedAndACityIsNotScoutedWithoutAnEagleTower()
+        {
+            string log = StartFixture.Play("hero", MapBtn, "MapViewPage/MainView_NoHide/top/Pos/favoriteBtn", "FavoriteWindow?",
+                "FavoriteWindow/ListPanel/ScrollList/0/InputField=Wolf den", "FavoriteWindow/ListPanel/ScrollList/1/root/Btn2", "FavoriteWindow?",
+                "FavoriteWindow/closeBtn/close", NearBtn, "NearMapWindow/PageTagPref/2/UnSelect", "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle?",
+                "FunctionCircle/BtnS/2/1", NearBtn, "NearMapWindow/PageTagPref/0/UnSelect");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // The list shows the server's points, last first.
+            Assert.Contains("FavoriteWindow/ListPanel/ScrollList/0/InputField: Farmland east", log);
+            Assert.Contains("FavoriteWindow/ListPanel/ScrollList/1/PosBtn/Text: X:104 Y:98", log);
+            Assert.Contains("Start: reply to /game/point_port/change_collect_name", log);
+            Assert.Contains("Lbl_Content(Clone): The point is renamed.", log);
+            Assert.Contains("Start: reply to /game/point_port/delete_collect_point", log);
+            string after = log.Substring(log.IndexOf("delete_collect_point"));
+            Assert.Contains("FavoriteWindow/ListPanel/ScrollList/0/InputField: Wolf den", after);
+            Assert.DoesNotContain("ScrollList/1/PosBtn", after.Substring(0, after.IndexOf("closeBtn")));
+            Assert.Contains("FunctionCircle/ProgressInfoPanel/ProgressValue: 1800/2400", log);
+            Assert.Contains("Lbl_Content(Clone): Build an eagle tower to scout.", log);
+        }
     }
 }
