@@ -56,12 +56,13 @@ namespace GameTests
         public void AMonsterIsLookedAtAndTheSecondLevelNeedsTheFirstKilled()
         {
             string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/SrollLsit/0/Info/CheckBtn", "MapMonsterInfoWindow?",
-                "MapMonsterInfoWindow/Panel/btn_close", "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle?", "FunctionCircle/BtnS/3/1");
+                "MapMonsterInfoWindow/Panel/btn_close", "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle?", "FunctionCircle/BtnS/2/1");
 
             Assert.Contains("MapMonsterInfoWindow/Panel/Title/Text: Bandits  Lv.1", log);
             Assert.Contains("MapMonsterInfoWindow/Panel/recommendFightValue: Troops advised: 100", log);
             Assert.Contains("FunctionCircle/InfoPanel/PositionText: <color=#73fb3eff>X:95 Y:99</color>", log);
-            Assert.Contains("FunctionCircle/BtnS/3/1/Writing: Attack", log);
+            Assert.Contains("FunctionCircle/BtnS/2/1/Writing: Attack", log);
+            Assert.Contains("FunctionCircle/BtnS/3/2/Writing: Gather a team", log);
             Assert.Contains("Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): Defeat a level 1 Wolf Pack first: then level 2 may be attacked.", log);
         }
 
@@ -99,6 +100,21 @@ namespace GameTests
             Assert.DoesNotContain("ScrollList/1/PosBtn", after.Substring(0, after.IndexOf("closeBtn")));
             Assert.Contains("FunctionCircle/ProgressInfoPanel/ProgressValue: 1800/2400", log);
             Assert.Contains("Lbl_Content(Clone): Build an eagle tower to scout.", log);
+        }
+
+        [Fact]
+        public void TheTeamsGatheringOnAMonsterAreListedAndNoneIsFormedWithoutMarchPoints()
+        {
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle/BtnS/3/2", "TeamCreatWindow?",
+                "TeamCreatWindow/root/content/leftInfo/CreatBtn");
+
+            Assert.Contains("Start: reply to /game/concentrate/get_team_info", log);
+            Assert.Contains("TeamCreatWindow/root/content/leftInfo/targetInfo/nameAndLv/name: Wolf Pack", log);
+            Assert.Contains("TeamCreatWindow/root/content/leftInfo/infoPanel/numLimit/value: 5", log);
+            Assert.Contains("ScrollList/0/root/left/P1/NamePanel/value: Baron Wolf's team", log);
+            Assert.Contains("ScrollList/1/root/left/P1/NamePanel/value: Lady Ash's team", log);
+            Assert.Contains("ScrollList/1/root/left/P1/NamePanel/value/PeoplePanel/value: 2/5", log);
+            Assert.Contains("Lbl_Content(Clone): Not enough march points to gather a team.", log);
         }
     }
 }
