@@ -103,10 +103,10 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheTeamsGatheringOnAMonsterAreListedAndNoneIsFormedWithoutMarchPoints()
+        public void TheTeamsGatheringOnAMonsterAreListedAndOneAboveThePlayersLevelIsNotJoined()
         {
             string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle/BtnS/3/2", "TeamCreatWindow?",
-                "TeamCreatWindow/root/content/leftInfo/CreatBtn");
+                "TeamCreatWindow/root/content/rightInfo/ScrollList/1/root/right/OkBtn");
 
             Assert.Contains("Start: reply to /game/concentrate/get_team_info", log);
             Assert.Contains("TeamCreatWindow/root/content/leftInfo/targetInfo/nameAndLv/name: Wolf Pack", log);
@@ -114,7 +114,8 @@ namespace GameTests
             Assert.Contains("ScrollList/0/root/left/P1/NamePanel/value: Baron Wolf's team", log);
             Assert.Contains("ScrollList/1/root/left/P1/NamePanel/value: Lady Ash's team", log);
             Assert.Contains("ScrollList/1/root/left/P1/NamePanel/value/PeoplePanel/value: 2/5", log);
-            Assert.Contains("Lbl_Content(Clone): Not enough march points to gather a team.", log);
+            // Lady Ash's team asks level 8; the player is level 5.
+            Assert.Contains("Lbl_Content(Clone): Your level is below the team's level limit.", log);
         }
     }
 }
