@@ -150,6 +150,24 @@ namespace GameTests
             Assert.Equal(1, Count(log, "request /game/equipment/auto_streng"));
         }
 
+        [Fact]
+        public void TheCityFormationShowsItsHeroesRefusesSoldiersWithoutIdleOnesAndTurnsAutoSupplyOnAndOff()
+        {
+            const string F = "FormationWindow/FormationView/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/formationBtn",
+                "FormationWindow?", F + "RightBottomRoot/BtnOneKeyAllocate", F + "RightRoot/AutoSupply/btn", F + "RightRoot/AutoSupply/btn");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            Shows(log, "iconRoot/Content/1/info/RoleItemNew/nameBG/Text: Zhao Yun",
+                "iconRoot/Content/1/info/RoleItemNew/formation/Text: 1",
+                "iconRoot/Content/0/info/RoleItemNew/formation/Text: 2",
+                "Lbl_Content(Clone): There are no idle soldiers in the drill ground.",
+                "Lbl_Content(Clone): The formation refills its soldiers by itself.",
+                "Lbl_Content(Clone): The formation no longer refills its soldiers.");
+            Assert.Equal(2, Count(log, "request /game/garray_port/set_auto_add_soldier"));
+            Assert.DoesNotContain("request /game/garray_port/set_soldiers_one_key", log);
+        }
+
         private static void Shows(string log, params string[] texts)
         {
             foreach (string text in texts)
