@@ -496,7 +496,7 @@ namespace GameLib
         private void GroupSelectClick()
         {
             FormationData _item = FormationManager.Instance.FormationDic[m_currentFormationIndex];
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroPalaceGroupWindow, ELoadType.Default, _item.mGroupID, HeroPalaceModel.HERO_MANAGE_TYPE.GROUPAGER,_item.id);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroPalaceGroupWindow, ELoadType.Default, _item.mGroupID, (int)HeroPalaceModel.HERO_MANAGE_TYPE.GROUPAGER,_item.id);
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace GameLib
         /// </summary>
         public enum HERO_MANAGE_TYPE
         {
-            GROUPAGER = 2,      //部队阵容管理
+            GROUPAGER = 1,      //部队阵容管理
         }
 
         private static HeroPalaceModel instance;

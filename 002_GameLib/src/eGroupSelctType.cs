@@ -5,6 +5,6 @@ namespace GameLib
     /// </summary>
     public enum eGroupSelctType
     {
-        FormationLevel = 1,     //关卡布阵
+        FormationLevel = 2,     //关卡布阵
     }
 }

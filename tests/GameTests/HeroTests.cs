@@ -168,6 +168,22 @@ namespace GameTests
             Assert.DoesNotContain("request /game/garray_port/set_soldiers_one_key", log);
         }
 
+        [Fact]
+        public void AFormationTakesAHeroPalaceGroup()
+        {
+            const string F = "FormationWindow/FormationView/RightBtnRoot/GroupBtn";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/formationBtn",
+                F, "HeroPalaceGroupWindow?", "HeroPalaceGroupWindow/Content/scrollView/Panel/GroupItem/OpenRoot/use", "FormationWindow?", F, "HeroPalaceGroupWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Formation 1 (no group yet) takes the Vanguard, the first group of card_hall.
+            Shows(log, "GroupItem/OpenRoot/name: Rearguard",
+                "GroupItem/LockRoot/name: Reserve",
+                "request /game/garray_port/choose_hall_group",
+                "RightBtnRoot/GroupBtn/Text: Vanguard",
+                "GroupItem/OpenRoot/state/Text: In use");
+        }
+
         private static void Shows(string log, params string[] texts)
         {
             foreach (string text in texts)
