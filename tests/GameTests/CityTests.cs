@@ -145,5 +145,31 @@ namespace GameTests
             Assert.Contains(list + "0/CurLV: Lv.2<color=#73fb3eff> can be upgraded</color>", log);
             Assert.DoesNotContain("Not enough diamonds.", log);
         }
+    
+        [Fact]
+        public void TrainSoldiersInTheBarracks()
+        {
+            const string barracks = "MilitaryQuickQueueWindow/root/MilitaryQuickQueueRightPanel/BarrackPanel/Window#/";
+            string look = "MilitaryQuickQueueWindow?";
+            string log = Play(QuickQueue + "3", look, barracks + "Before/rightBtn/rightBtn", look,
+                barracks + "After/Btn_UpgradeImmediate/Btn_UpgradeImmediate", "PopWindow/root/Op/Btn_Sure", look,
+                barracks + "End/Btn_Harvest", look, barracks + "Before/rightBtn/rightBtn");
+
+            // The barracks at level 3 recruit 600 soldiers at once, for 1200 food and 600 wood in
+            // 20 minutes.
+            Assert.Contains(barracks + "Before/chooseCount: 600/<color=#d58cffff>600</color>", log);
+            Assert.Contains(barracks + "Before/rightBtn/Cost: 00:20:00", log);
+            Assert.Contains("request /game/building_port/barracks\n", log);
+            Assert.Contains(Tip + "Recruitment has started.", log);
+            Assert.Contains(barracks + "After/surplusTime: 00:20:00", log);
+            // Finished now for diamonds, then the recruits are collected.
+            Assert.Contains("request /game/building_port/barracks_over", log);
+            Assert.Contains(barracks + "End/Tip: The recruits wait to be collected.", log);
+            Assert.Contains("request /game/building_port/get_barracks_over", log);
+            Assert.Contains(Tip + "600 soldiers join the drill ground.", log);
+            // The drill ground (600 at level 3) is full: no more recruits.
+            Assert.Contains(Tip + "The drill ground is full.", log);
+            Assert.Equal(1, Count(log, "request /game/building_port/barracks\n"));
+        }
     }
 }
