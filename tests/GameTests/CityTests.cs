@@ -171,5 +171,20 @@ namespace GameTests
             Assert.Contains(Tip + "The drill ground is full.", log);
             Assert.Equal(1, Count(log, "request /game/building_port/barracks\n"));
         }
+    
+        [Fact]
+        public void TheResourcesOfTheCityAndWhatTheWarehouseKeepsSafe()
+        {
+            const string item = "ResBuyUseView/root/All/Scroll/Grid/Item(Clone)/root/";
+            string log = Play("TS_MainPage/MainView_HideNode/RoleView/ResTitleNode/ResTitleView/Res4", "ResBuyUseView?");
+
+            // The sawmill and the farm at level 2 make 900 wood and 800 food an hour; the
+            // warehouse at level 3 keeps up to 8000 of each safe, so all 3000 held.
+            Assert.Contains(item + "Panel/titlePanel/Txt_Name: Wood", log);
+            Assert.Contains(item + "Panel/titlePanel/Panel/Txt_Count: +900 an hour", log);
+            Assert.Contains(item + "Panel/titlePanel/Panel/Txt_Count: +800 an hour", log);
+            Assert.Contains(item + "Txt_Num_All/value: 3000", log);
+            Assert.Contains(item + "Txt_Num_WareHorse/value: 3000 kept safe in the warehouse", log);
+        }
     }
 }
