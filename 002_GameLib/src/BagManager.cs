@@ -1475,9 +1475,9 @@ namespace GameLib
                     count = StringUtils.Str2Int(_array.Value[2].GetValueString());
                 }
 
-                // Parsing has side effects. The gained amount is added and then the total is
-                // overwritten with the server count, so the server total is what remains.
-                PlayerModel.Inst.AddCoinResource((ResType)awardData.sid, awardData.num, false);
+                // Parsing has side effects. The gained amount is added (and announced) and then the
+                // total is overwritten with the server count, so the server total is what remains.
+                PlayerModel.Inst.AddCoinResource((ResType)awardData.sid, awardData.num);
                 PlayerModel.Inst.SyncCoinCount((ResType)awardData.sid, count);
             }
             else if (objType == ObjectType.Prop)

@@ -415,12 +415,13 @@ namespace GameLib
         private const int HARVEST_SHOW_TIME = 3000;
 
         /// <summary>
-        /// A resource building whose store is full enough to harvest.
+        /// A resource building whose store is full enough to harvest: 2, the harvest bubble that
+        /// RedPointPref.CheckBuildingBubble_Resource shows (0 none).
         /// </summary>
         public int CheckBuildingBubbleResource(BuildingSID sid)
         {
             BuildingItemData data = BuildingManager.Inst.GetMatchBuildingModel(sid);
-            return data != null && HonorCore.Time.TimeKit.GetSecondTime() - data.OutputStartTime >= HARVEST_SHOW_TIME ? (int)BuildingBubbleState.Receive : 0;
+            return data != null && HonorCore.Time.TimeKit.GetSecondTime() - data.OutputStartTime >= HARVEST_SHOW_TIME ? 2 : 0;
         }
 
         /// <summary>Nonzero when an activity has something to collect.</summary>

@@ -186,5 +186,16 @@ namespace GameTests
             Assert.Contains(item + "Txt_Num_All/value: 3000", log);
             Assert.Contains(item + "Txt_Num_WareHorse/value: 3000 kept safe in the warehouse", log);
         }
+    
+        [Fact(Skip = "The harvest bubble floats over the city in the UI back layer, outside any window: the host's steps reach it once it takes steps in an object that is not a window (README Jobs, the City rows).")]
+        public void CollectTheResourcesOfAResourceBuilding()
+        {
+            string look = "TS_MainPage?";
+            string log = Play("UIBackLayer/20001/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint", look, look, look, look, look, look);
+
+            // The sawmills' full store (3000 wood) is collected: the count on the main page rolls up.
+            Assert.Contains("request /game/building_port/gain", log);
+            Assert.Contains("ResTitleView/Res4/text_num: <color=#ffb56cff>6000</color>", log);
+        }
     }
 }
