@@ -50,18 +50,35 @@ namespace GameTests
         }
 
         [Fact]
-        public void ALockboxTakesItsKeyAndGivesIronAndDiamonds()
+        public void ALockboxTakesAKeyBoughtInTheMallAndGivesIronAndDiamonds()
         {
-            string log = Play(Bottom + "bagBtn", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn",
-                "LockBoxUseWindow/Confirm/UseBtn/UseBtn", "GetAwardWindow?", "LockBoxUseWindow?");
+            string log = Play(Bottom + "bagBtn", ShopBtn, "ShopMallWindow/Window/RightPageTagPref/0/UnSelect", "ShopMallWindow/Window/scrollView/0/Btn",
+                "PopIconWindow/Confirm/Op/Btn_Sure", "ShopMallWindow/Window/Background/closeBtn/close", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn", "LockBoxUseWindow?",
+                "LockBoxUseWindow/Confirm/UseBtn/UseBtn", "LockBoxUseWindow?");
 
             Shows(log,
-                "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 800",
-                "GetAwardWindow/Content/CommonItem/nameBG/Text: Diamonds");
-            // One lockbox is left, and no key for it.
-            Shows(log,
+                "LockBoxUseWindow/Confirm/ItemsList/1/nameBG/Text: Diamonds",
+                "LockBoxUseWindow/Confirm/Tip2/JumpBtn/Cost: 1/1",
+                "request /game/storage/use",
+                // One lockbox is left, and no key for it.
                 "LockBoxUseWindow/Confirm/Num: Owned: 1",
                 "LockBoxUseWindow/Confirm/Tip2/JumpBtn/Cost: <color=#ff3c3cff>0</color>/1");
+            // The box's iron and diamonds (100 - 60 for the key + 20) are the server's totals.
+            Assert.Equal(800, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Iron));
+            Assert.Equal(60, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
+        }
+
+        [Fact]
+        public void ABannerFromTheBagUnlocksItsCitySkin()
+        {
+            string log = Play(Bottom + "bagBtn", "BagWindow?", "BagWindow/BagItemInfoPanel/BtnGrid/Btn", "BagWindow?");
+
+            Shows(log,
+                "BagItemInfoPanel/Info/goodsInfo: Unlocks the Lion city skin on the world map.",
+                "request /game/storage/use",
+                "Lbl_Content(Clone): Banner of the Lion: a new skin is unlocked.");
+            Assert.DoesNotContain("Banner of the Lion", log.Substring(log.LastIndexOf("BagWindow shows:")));
+            Assert.True(GameLib.ResSkinModel.Inst.GetResSkinData(590).IsUnClock());
         }
 
         [Fact]
