@@ -332,7 +332,7 @@ namespace GameLib
                 return;
             }
             string[] args = string.IsNullOrEmpty(config.jumpFuncArgs) ? new string[0] : config.jumpFuncArgs.Split(',');
-            long arg = args.Length > 0 ? StringUtils.Str2Long(args[0]) : -1L;
+            long arg = args.Length > 0 && config.jumpFuncType != eJumpFuncType.CustomOpen ? StringUtils.Str2Long(args[0]) : -1L;
             switch (config.jumpFuncType)
             {
                 case eJumpFuncType.FightNormalFB: GuideFightFB(arg, false, LevelDifficultyType.Normal); break;

@@ -470,7 +470,7 @@ namespace GameLib
         }
 
         /// <summary>
-        /// type 1 reads a preview list ([type, sid, count] for props, [type, count] for
+        /// type 1 reads a preview list ([type, sid, count] for props, [type, count, ...] for
         /// resources) without touching the player; any other type reads gained awards and adds
         /// them to the player and the bags.
         /// </summary>
@@ -494,7 +494,7 @@ namespace GameLib
                 }
                 AwardData data = new AwardData();
                 data.type = entry.Value[0].GetValueString();
-                if (entry.Value.Length > 2)
+                if (entry.Value.Length > 2 && GameUtils.GetTypeWithAwardType(data.type) != ObjectType.Resource)
                 {
                     data.sid = StringUtils.Str2Long(entry.Value[1].GetValueString());
                     data.num = StringUtils.Str2Int(entry.Value[2].GetValueString());

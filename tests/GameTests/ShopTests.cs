@@ -186,5 +186,26 @@ namespace GameTests
                 "pop-up: PopWindow/root/Lbl_Content: The purchase was not paid, so nothing was bought.");
             Assert.Equal(100, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
         }
+
+        [Fact]
+        public void TheOresSourceLeadsToTheAltarWhereWoodIsGivenFreeAndStoneWantsDiamonds()
+        {
+            string log = Play(Bottom + "bagBtn", "BagWindow/RightPageTagPref/2/UnSelect", "BagWindow/BagItemInfoPanel/BtnGrid/Btn1", "DropSourceWindow?",
+                "DropSourceWindow/Scroll/0", "WorshipWindow/LeftPageTagPref/1/UnSelect", "WorshipWindow?", "WorshipWindow/Info/Btn_Worship",
+                "WorshipWindow?", "WorshipWindow/EffectMask", "GetAwardWindow?", "WorshipWindow/LeftPageTagPref/2/UnSelect", "WorshipWindow?",
+                "WorshipWindow/Info/Btn_Worship");
+
+            Shows(log,
+                "DropSourceWindow/Scroll/0/Tips: Given at the Altar",
+                "WorshipWindow/Info/Times: Offerings left today: 3/3",
+                "WorshipWindow/Desc2/Desc1: Each offering gives <color=#73fb3eff>1000</color>.",
+                "WorshipWindow/Info/Times: Offerings left today: 2/3",
+                "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 1000",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood",
+                // Stone's free offerings are used up: 200 diamonds, 100 held.
+                "WorshipWindow/Info/Btn_Worship/Cost: <color=#ff0000ff>200</color>",
+                "pop-up: PopWindow/root/Lbl_Content: Not enough diamonds. Recharge now?");
+            Assert.Equal(4000, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Wood));
+        }
     }
 }
