@@ -213,7 +213,7 @@ namespace GameLib
                 m_txtAdvancedOnceCost.text = cost.ToString();
                 // The cost turns red when diamonds are short; the draw is still sent, and the
                 // server result decides.
-                bool enough = PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, cost);
+                bool enough = PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, cost, false);
                 m_txtAdvancedOnceCost.color = (enough ? ColorTools.Color_White : ColorTools.red);
             }
             // The coin countdown is blank when there are no free uses or no wait remains.
@@ -233,7 +233,7 @@ namespace GameLib
         public void UpdateAdvancedTenTimes()
         {
             int tenTimesCost = this.advancedLotteryData.GetTenTimesCost();
-            bool enough = PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, tenTimesCost);
+            bool enough = PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, tenTimesCost, false);
             m_txtAdvancedTenTimeCost.text = ColorTools.HandlerTextAddColor((enough ? ColorTools.Color_White : ColorTools.red), tenTimesCost.ToString());
         }
 

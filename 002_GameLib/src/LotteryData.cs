@@ -169,7 +169,7 @@ namespace GameLib
             }
         }
 
-        public void UpdateData(int todayTime, int freeTime, int nextTime, int sumTime, int sumTime_TenTime)
+        public void UpdateData(int sumTime, int sumTime_TenTime, int nextTime, int freeTime, int todayTime)
         {
             m_nTodayTime = todayTime;
             m_nFreeTime = freeTime;

@@ -207,5 +207,31 @@ namespace GameTests
                 "pop-up: PopWindow/root/Lbl_Content: Not enough diamonds. Recharge now?");
             Assert.Equal(4000, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Wood));
         }
+
+        private const string Draws = "LotteryWindow/Bottom/LotteryBottomView/Info/";
+
+        [Fact]
+        public void TheKeysSourceLeadsToTheTavernWhereADiamondDrawGivesAKeyAndTenAreTooDear()
+        {
+            string log = Play(Bottom + "bagBtn", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn",
+                "LockBoxUseWindow/Confirm/Tip2/JumpBtn/Cost/Jump", "DropSourceWindow?", "DropSourceWindow/Scroll/1", "LotteryWindow?",
+                Draws + "2/Once/Button", "LotteryWindow/Jump", "LotteryAwardWindow?", "LotteryWindow?", Draws + "2/Ten/Button");
+
+            Shows(log,
+                "DropSourceWindow/Scroll/1/Tips: Drawn at the Tavern",
+                Draws + "1/text_NextFreeLeftTime/Text: Draws left today: 8/10",
+                Draws + "2/Once/Cost/Cost/Text: 60",
+                Draws + "2/text_NextFreeLeftTime/Text: A sure reward in 10 draws",
+                Draws + "2/Ten/Cost/Text: <color=#ff0000ff>540</color>",
+                "request /game/lucky_draw/execute",
+                "LotteryAwardWindow/Info/CardRoot/Card(Clone)/Root/CommonItem/nameBG/Text: <color=#43aaffff>Lockbox Key</color>",
+                Draws + "2/text_NextFreeLeftTime/Text: A sure reward in 9 draws",
+                "pop-up: PopWindow/root/Lbl_Content: Not enough diamonds. Recharge now?");
+            // The ten-draw's price is only coloured until it is asked for.
+            Assert.True(log.IndexOf("Not enough diamonds") > log.IndexOf("2/Ten/Button pressed"));
+            // The key is in the bag, and one draw's 60 diamonds are paid.
+            Assert.Equal(1, GameLib.BagManager.Inst.GetItemDataCountBySid(504));
+            Assert.Equal(40, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
+        }
     }
 }
