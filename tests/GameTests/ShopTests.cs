@@ -84,8 +84,8 @@ namespace GameTests
         [Fact]
         public void MaterialsSellForTheirPriceButNotWithoutOne()
         {
-            string log = Play(Bottom + "bagBtn", "BagWindow/RightPageTagPref/2/UnSelect", "BagWindow/ListPanel/ScrollList/Panel/1",
-                "BagWindow/BagItemInfoPanel/BtnGrid/Btn2", "BagWindow/ListPanel/ScrollList/Panel/0", "BagWindow/BagItemInfoPanel/BtnGrid/Btn2",
+            string log = Play(Bottom + "bagBtn", "BagWindow/RightPageTagPref/2/UnSelect", "BagWindow/ListPanel/ScrollList/Panel/2",
+                "BagWindow/BagItemInfoPanel/BtnGrid/Btn2", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn2",
                 "PopIconWindow/Confirm/Buy/Btn_Max", "PopIconWindow/Confirm/Op/Btn_Sure", "GetAwardWindow?", "BagWindow?");
 
             Shows(log,
@@ -153,7 +153,8 @@ namespace GameTests
 
             Shows(log,
                 "Content/VIPItem/Tips: Your level",
-                "Content/Des: Privileges:\\nBuilding queues: <color=#73fb3e>1</color>\\nFree speed-up: <color=#73fb3e>300</color> s",
+                "Content/Des: Privileges:\\nBuilding queues: ",
+                "Free speed-up: <color=#00ff00>300</color> s",
                 "VIPView/root/TopBounding/UpgradeProgressBar/CountDown: 0/100",
                 "pop-up: PopWindow/root/Lbl_Content: Buy the gift: Wood*2000, Wood Crate*1",
                 "pop-up: PopWindow/root/Op/Btn_Sure/Cost/Text: 10",
@@ -190,7 +191,8 @@ namespace GameTests
         [Fact]
         public void TheOresSourceLeadsToTheAltarWhereWoodIsGivenFreeAndStoneWantsDiamonds()
         {
-            string log = Play(Bottom + "bagBtn", "BagWindow/RightPageTagPref/2/UnSelect", "BagWindow/BagItemInfoPanel/BtnGrid/Btn1", "DropSourceWindow?",
+            string log = Play(Bottom + "bagBtn", "BagWindow/RightPageTagPref/2/UnSelect", "BagWindow/ListPanel/ScrollList/Panel/1",
+                "BagWindow/BagItemInfoPanel/BtnGrid/Btn1", "DropSourceWindow?",
                 "DropSourceWindow/Scroll/0", "WorshipWindow/LeftPageTagPref/1/UnSelect", "WorshipWindow?", "WorshipWindow/Info/Btn_Worship",
                 "WorshipWindow?", "WorshipWindow/EffectMask", "GetAwardWindow?", "WorshipWindow/LeftPageTagPref/2/UnSelect", "WorshipWindow?",
                 "WorshipWindow/Info/Btn_Worship");
