@@ -235,5 +235,21 @@ namespace GameTests
             Assert.Equal(1, GameLib.BagManager.Inst.GetItemDataCountBySid(504));
             Assert.Equal(40, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
         }
+
+        [Fact]
+        public void TheLevelFiveBoxIsClaimedAndTheLevelTenBoxOnlyShowsItsAwards()
+        {
+            const string Box = "TS_MainPage/MainView_HideNode/UpMoveNode/LeftTopView/lvBoxBtn";
+            string log = Play("TS_MainPage?", Box, "GetAwardWindow?", "TS_MainPage?", Box, "CommonAwardCheckWindow?");
+
+            Shows(log,
+                "LeftTopView/lvBoxBtn/Text: Lv.5 box",
+                "request /game/role/box_award",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate",
+                "LeftTopView/lvBoxBtn/Text: Lv.10 box",
+                "CommonAwardCheckWindow/Window#/ScrollRect_1/Content/CommonItem/bottonRightTextBG/Text: 50",
+                "CommonAwardCheckWindow/Window#/Info2: Reach lord level 10 to open this box.");
+            Assert.Equal(1, log.Split("request /game/role/box_award").Length - 1);
+        }
     }
 }
