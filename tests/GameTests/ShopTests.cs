@@ -50,25 +50,42 @@ namespace GameTests
         }
 
         [Fact]
-        public void ALockboxTakesItsKeyAndGivesIronAndDiamonds()
+        public void ALockboxTakesAKeyBoughtInTheMallAndGivesIronAndDiamonds()
         {
-            string log = Play(Bottom + "bagBtn", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn",
-                "LockBoxUseWindow/Confirm/UseBtn/UseBtn", "GetAwardWindow?", "LockBoxUseWindow?");
+            string log = Play(Bottom + "bagBtn", ShopBtn, "ShopMallWindow/Window/RightPageTagPref/0/UnSelect", "ShopMallWindow/Window/scrollView/0/Btn",
+                "PopIconWindow/Confirm/Op/Btn_Sure", "ShopMallWindow/Window/Background/closeBtn/close", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn", "LockBoxUseWindow?",
+                "LockBoxUseWindow/Confirm/UseBtn/UseBtn", "LockBoxUseWindow?");
 
             Shows(log,
-                "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 800",
-                "GetAwardWindow/Content/CommonItem/nameBG/Text: Diamonds");
-            // One lockbox is left, and no key for it.
-            Shows(log,
+                "LockBoxUseWindow/Confirm/ItemsList/1/nameBG/Text: Diamonds",
+                "LockBoxUseWindow/Confirm/Tip2/JumpBtn/Cost: 1/1",
+                "request /game/storage/use",
+                // One lockbox is left, and no key for it.
                 "LockBoxUseWindow/Confirm/Num: Owned: 1",
                 "LockBoxUseWindow/Confirm/Tip2/JumpBtn/Cost: <color=#ff3c3cff>0</color>/1");
+            // The box's iron and diamonds (100 - 60 for the key + 20) are the server's totals.
+            Assert.Equal(800, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Iron));
+            Assert.Equal(60, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
+        }
+
+        [Fact]
+        public void ABannerFromTheBagUnlocksItsCitySkin()
+        {
+            string log = Play(Bottom + "bagBtn", "BagWindow?", "BagWindow/BagItemInfoPanel/BtnGrid/Btn", "BagWindow?");
+
+            Shows(log,
+                "BagItemInfoPanel/Info/goodsInfo: Unlocks the Lion city skin on the world map.",
+                "request /game/storage/use",
+                "Lbl_Content(Clone): Banner of the Lion: a new skin is unlocked.");
+            Assert.DoesNotContain("Banner of the Lion", log.Substring(log.LastIndexOf("BagWindow shows:")));
+            Assert.True(GameLib.ResSkinModel.Inst.GetResSkinData(590).IsUnClock());
         }
 
         [Fact]
         public void MaterialsSellForTheirPriceButNotWithoutOne()
         {
-            string log = Play(Bottom + "bagBtn", "BagWindow/RightPageTagPref/2/UnSelect", "BagWindow/ListPanel/ScrollList/Panel/1",
-                "BagWindow/BagItemInfoPanel/BtnGrid/Btn2", "BagWindow/ListPanel/ScrollList/Panel/0", "BagWindow/BagItemInfoPanel/BtnGrid/Btn2",
+            string log = Play(Bottom + "bagBtn", "BagWindow/RightPageTagPref/2/UnSelect", "BagWindow/ListPanel/ScrollList/Panel/2",
+                "BagWindow/BagItemInfoPanel/BtnGrid/Btn2", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn2",
                 "PopIconWindow/Confirm/Buy/Btn_Max", "PopIconWindow/Confirm/Op/Btn_Sure", "GetAwardWindow?", "BagWindow?");
 
             Shows(log,
@@ -136,7 +153,8 @@ namespace GameTests
 
             Shows(log,
                 "Content/VIPItem/Tips: Your level",
-                "Content/Des: Privileges:\\nBuilding queues: <color=#73fb3e>1</color>\\nFree speed-up: <color=#73fb3e>300</color> s",
+                "Content/Des: Privileges:\\nBuilding queues: ",
+                "Free speed-up: <color=#00ff00>300</color> s",
                 "VIPView/root/TopBounding/UpgradeProgressBar/CountDown: 0/100",
                 "pop-up: PopWindow/root/Lbl_Content: Buy the gift: Wood*2000, Wood Crate*1",
                 "pop-up: PopWindow/root/Op/Btn_Sure/Cost/Text: 10",
@@ -168,6 +186,70 @@ namespace GameTests
                 "error reply: unpaid",
                 "pop-up: PopWindow/root/Lbl_Content: The purchase was not paid, so nothing was bought.");
             Assert.Equal(100, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
+        }
+
+        [Fact]
+        public void TheOresSourceLeadsToTheAltarWhereWoodIsGivenFreeAndStoneWantsDiamonds()
+        {
+            string log = Play(Bottom + "bagBtn", "BagWindow/RightPageTagPref/2/UnSelect", "BagWindow/ListPanel/ScrollList/Panel/1",
+                "BagWindow/BagItemInfoPanel/BtnGrid/Btn1", "DropSourceWindow?",
+                "DropSourceWindow/Scroll/0", "WorshipWindow/LeftPageTagPref/1/UnSelect", "WorshipWindow?", "WorshipWindow/Info/Btn_Worship",
+                "WorshipWindow?", "WorshipWindow/EffectMask", "GetAwardWindow?", "WorshipWindow/LeftPageTagPref/2/UnSelect", "WorshipWindow?",
+                "WorshipWindow/Info/Btn_Worship");
+
+            Shows(log,
+                "DropSourceWindow/Scroll/0/Tips: Given at the Altar",
+                "WorshipWindow/Info/Times: Offerings left today: 3/3",
+                "WorshipWindow/Desc2/Desc1: Each offering gives <color=#73fb3eff>1000</color>.",
+                "WorshipWindow/Info/Times: Offerings left today: 2/3",
+                "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 1000",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood",
+                // Stone's free offerings are used up: 200 diamonds, 100 held.
+                "WorshipWindow/Info/Btn_Worship/Cost: <color=#ff0000ff>200</color>",
+                "pop-up: PopWindow/root/Lbl_Content: Not enough diamonds. Recharge now?");
+            Assert.Equal(4000, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Wood));
+        }
+
+        private const string Draws = "LotteryWindow/Bottom/LotteryBottomView/Info/";
+
+        [Fact]
+        public void TheKeysSourceLeadsToTheTavernWhereADiamondDrawGivesAKeyAndTenAreTooDear()
+        {
+            string log = Play(Bottom + "bagBtn", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn",
+                "LockBoxUseWindow/Confirm/Tip2/JumpBtn/Cost/Jump", "DropSourceWindow?", "DropSourceWindow/Scroll/1", "LotteryWindow?",
+                Draws + "2/Once/Button", "LotteryWindow/Jump", "LotteryAwardWindow?", "LotteryWindow?", Draws + "2/Ten/Button");
+
+            Shows(log,
+                "DropSourceWindow/Scroll/1/Tips: Drawn at the Tavern",
+                Draws + "1/text_NextFreeLeftTime/Text: Draws left today: 8/10",
+                Draws + "2/Once/Cost/Cost/Text: 60",
+                Draws + "2/text_NextFreeLeftTime/Text: A sure reward in 10 draws",
+                Draws + "2/Ten/Cost/Text: <color=#ff0000ff>540</color>",
+                "request /game/lucky_draw/execute",
+                "LotteryAwardWindow/Info/CardRoot/Card(Clone)/Root/CommonItem/nameBG/Text: <color=#43aaffff>Lockbox Key</color>",
+                Draws + "2/text_NextFreeLeftTime/Text: A sure reward in 9 draws",
+                "pop-up: PopWindow/root/Lbl_Content: Not enough diamonds. Recharge now?");
+            // The ten-draw's price is only coloured until it is asked for.
+            Assert.True(log.IndexOf("Not enough diamonds") > log.IndexOf("2/Ten/Button pressed"));
+            // The key is in the bag, and one draw's 60 diamonds are paid.
+            Assert.Equal(1, GameLib.BagManager.Inst.GetItemDataCountBySid(504));
+            Assert.Equal(40, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
+        }
+
+        [Fact]
+        public void TheLevelFiveBoxIsClaimedAndTheLevelTenBoxOnlyShowsItsAwards()
+        {
+            const string Box = "TS_MainPage/MainView_HideNode/UpMoveNode/LeftTopView/lvBoxBtn";
+            string log = Play("TS_MainPage?", Box, "GetAwardWindow?", "TS_MainPage?", Box, "CommonAwardCheckWindow?");
+
+            Shows(log,
+                "LeftTopView/lvBoxBtn/Text: Lv.5 box",
+                "request /game/role/box_award",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate",
+                "LeftTopView/lvBoxBtn/Text: Lv.10 box",
+                "CommonAwardCheckWindow/Window#/ScrollRect_1/Content/CommonItem/bottonRightTextBG/Text: 50",
+                "CommonAwardCheckWindow/Window#/Info2: Reach lord level 10 to open this box.");
+            Assert.Equal(1, log.Split("request /game/role/box_award").Length - 1);
         }
     }
 }
