@@ -70,5 +70,46 @@ namespace GameTests
             Assert.Equal(5, GameUtils.RankTypeSConvertToServerType(RankType.ArmyGroup, RankArmyGroupReferType.Power));
             Assert.True(RankModel.Inst.IsSociatyType(GameUtils.RankTypeSConvertToServerType(RankType.ArmyGroup, RankArmyGroupReferType.TotalFightCapacity)));
         }
+        [Fact]
+        public void TheLeaderSetsAPostKicksAMemberHandsOverTheLeadAndLeaves()
+        {
+            string member = "SociatySystemView/root/Panel1(Clone)/ScrollList/Panel/SociatyMemberItem(Clone)";
+            string byLevel = "SociatySystemView/root/Panel1/root/level";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/1/UnSelect", "SociatySystemView?",
+                byLevel, member + "/BtnSetPosition", member + "/BtnRoot/1", "SociatySystemView/SociatyPosition/Window/scrollView/Panel/Item(Clone)/sure",
+                "SociatySystemView/root/Panel1/BtnRoot/BtnExit",
+                byLevel, member + "/BtnSetPosition", member + "/BtnRoot/2", "PopWindow/root/Op/Btn_Sure",
+                byLevel, member + "/BtnSetPosition", member + "/BtnRoot/0", "PopWindow/root/Op/Btn_Sure", "SociatySystemView?",
+                "SociatySystemView/root/Panel1/BtnRoot/BtnExit", "PopWindow/root/Op/Btn_Sure", GuildBtn, "JoinSociatyWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(member + "/name: Tamsin", log);
+            Assert.Contains("request /game/corps/set_position", log);
+            Assert.Contains(Tip + "The leader cannot leave while the guild has other members.", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Remove this member from the guild?", log);
+            Assert.Contains("request /game/corps/kickout", log);
+            Assert.Contains("request /game/corps/trans_position", log);
+            string afterKick = log.Substring(log.IndexOf("request /game/corps/trans_position"));
+            Assert.DoesNotContain("name: Tamsin", afterKick);
+            Assert.Contains("request /game/corps/quit", log);
+            Assert.Contains("JoinSociatyWindow/Panel0/ScrollList/0/name: [IWF]Iron Wolves", log);
+        }
+
+        [Fact]
+        public void TheLeaderAcceptsARequestToJoinAndSetsTheJoiningLevel()
+        {
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/1/UnSelect", "SociatySystemView/root/Panel1/BtnRoot/apply", "SociatySystemView?",
+                "SociatySystemView/root/Panel1/PanelRoot/apply/root/ScrollList/0/BtnAgree", "SociatySystemView/root/Panel1/BtnRoot/RecruitingSet",
+                "SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/rightBtn", "SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/rightBtn", "SociatyRecruitWindow?",
+                "SociatyRecruitWindow/Window#/Background/closeBtn");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("apply/root/ScrollList/0/name: Wulfric", log);
+            Assert.Contains("apply/root/ScrollList/1/name: Elswyth", log);
+            Assert.Contains("request /game/corps/check_request", log);
+            Assert.Contains("SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/TextBg: 7", log);
+            Assert.Contains("request /game/corps/set_condition", log);
+            Assert.Contains("window closed: SociatyRecruitWindow", log);
+        }
     }
 }
