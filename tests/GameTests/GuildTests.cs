@@ -111,5 +111,27 @@ namespace GameTests
             Assert.Contains("request /game/corps/set_condition", log);
             Assert.Contains("window closed: SociatyRecruitWindow", log);
         }
+        [Fact]
+        public void TheLeaderRenamesTheGuildChangesItsCountryAndBannerAndPostsANotice()
+        {
+            string edit = "SociatyEditWindow/root/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/infoRoot/Btn_Edit",
+                edit + "EditPanel/editNameSX/Btn", edit + "ChangeName/InputField=IWF", edit + "ChangeName/changeBtn/Btn",
+                edit + "EditPanel/editName/Btn", edit + "ChangeName/InputField=WolfPack", edit + "ChangeName/changeBtn/Btn",
+                edit + "EditPanel/editCountry/Btn", "SociatyEditCountryWindow/EditCountryPanel/ListPanel/ScrollList/2/icon", "SociatyEditCountryWindow/EditCountryPanel/SureBtn",
+                edit + "EditPanel/editIcon/Btn", "SociatyEditFlagWindow/Window#/EditIconPanel/EditPanel/EditLogo/ScrollList/3/bg", "SociatyEditFlagWindow/Window#/EditIconPanel/BtnOk",
+                "SociatyEditWindow?", edit + "Background/closeBtn/close",
+                "SociatySystemView/root/Panel0/BtnWriteNotice", "SociatySystemView/root/Panel0/InputBG/InputField=March at dawn.", "SociatySystemView/root/Panel0/BtnSendNotice", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Tip + "That is the name the guild has.", log);
+            Assert.Contains("request /game/corps/change_name", log);
+            Assert.Contains("SociatyEditWindow/root/EditPanel/editName/InputField/Placeholder: WolfPack", log);
+            Assert.Contains("request /game/corps/change_country", log);
+            Assert.Contains("request /game/corps/change_banner", log);
+            Assert.Contains("infoRoot/SociatyNameBg/SociatyName: [IWF]WolfPack", log);
+            Assert.Contains(Tip + "The notice is posted.", log);
+            Assert.Contains("SociatySystemView/root/Panel0/InputBG/InputField: March at dawn.", log);
+        }
     }
 }
