@@ -122,6 +122,7 @@ namespace GameLib
 
             ShowMailEffectRoot(false);
             UpdateGuildEffectBtn();
+            ShowSociatyHelpBtnEcceft();
             // The label and icon point at the other stage. On the main page they offer the world
             // map, otherwise the player's own land.
             mapViewBtnDesc.text = ShowWindowManager.Instance.CurrentStage == Def.eWindowType.TS_MainPage ? Lang.get("TS_MainButtomView_5") : Lang.get("TS_MainButtomView_11");

@@ -133,5 +133,21 @@ namespace GameTests
             Assert.Contains(Tip + "The notice is posted.", log);
             Assert.Contains("SociatySystemView/root/Panel0/InputBG/InputField: March at dawn.", log);
         }
+        [Fact]
+        public void AMemberHelpsOneRequestThenAllAndTheMainPageHelpButtonFindsNoneLeft()
+        {
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnSociatySupport", "SociatySupportWindow?",
+                "SociatySupportWindow/root/AskInfoPanel2/ScrollRect/0/SpeedBtn", "SociatySupportWindow/root/AllSpeedBtn", "SociatySupportWindow/root/Background/closeBtn/close",
+                "SociatySystemView/root/Background/closeBtn/close", "TS_MainPage/MainView_HideNode/TS_MainButtomView/SociatyHelp/SociatySupportHintBtn");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("AskInfoPanel2/ScrollRect/0/Text: BrennaBuilding_LordMansionLv.8", log);
+            Assert.Contains("AskInfoPanel2/ScrollRect/1/Sld_Progress/SpeedProgress: 1/10", log);
+            Assert.Contains("AskInfoPanel1/ScrollRect/0/Sld_Progress/SpeedProgress: 2/10", log);
+            Assert.Contains(Tip + "You helped.", log);
+            Assert.Contains(Tip + "You helped every member who asked.", log);
+            Assert.Equal(2, log.Split("request /game/corps/help_other").Length - 1);
+            Assert.EndsWith(Tip + "No member needs help now.", log.Substring(0, log.LastIndexOf("Start: window closed: FloatTipWindow")).Trim());
+        }
     }
 }

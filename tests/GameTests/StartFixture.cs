@@ -160,6 +160,7 @@ namespace GameTests
                 ActivityModel.Inst.Dispose();
                 UnityEngine.Object.Destroy(GameLib.Main.Inst.gameObject);
                 EngineLoop.Frame();
+                ShowWindowManager.Instance.Dispose();
             }
             EngineLoop.Reset();
         }
