@@ -149,5 +149,27 @@ namespace GameTests
             Assert.Equal(2, log.Split("request /game/corps/help_other").Length - 1);
             Assert.EndsWith(Tip + "No member needs help now.", log.Substring(0, log.LastIndexOf("Start: window closed: FloatTipWindow")).Trim());
         }
+        [Fact]
+        public void AMemberDonatesUntilNoneAreLeftTakesTheRankAwardAndTheLeaderRaisesAScience()
+        {
+            string donate = "SociatyContributeWindow/Window#/Panel/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnContribution",
+                donate + "InfoPanel1/BtnOnce", donate + "InfoPanel2/BtnOnce", donate + "InfoPanel2/BtnOnce", "SociatyContributeWindow?", "SociatyContributeWindow/Window#/Background/closeBtn/close",
+                "SociatySystemView/root/Panel0/Btns/BtnGetAward", "SociatyContributeAwardWindow?", "SociatyContributeAwardWindow/Window/BtnGetAward", "SociatyContributeAwardWindow/Window/closeBtn",
+                "SociatySystemView/root/RightPageTagPref/3/UnSelect", "SociatySystemView/root/Panel3/ScrollList/0/btn", "SociatySystemView/root/Panel3/ScrollList/1/btn", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Equal(2, log.Split("request /game/corps/donate").Length - 1);
+            Assert.Contains(Tip + "Thank you for your donation!", log);
+            Assert.Contains(Tip + "Wood donations: none left today.", log);
+            Assert.Contains(donate + "numText: <color=#ff3c3cff>0</color>/5", log);
+            Assert.Contains("UpRoot/Title/contributionLv: Champion", log);
+            Assert.Contains("UpRoot/Sld_Exp/LimitText: 200/1000", log);
+            Assert.Contains("request /game/corps/position_award", log);
+            Assert.Contains("request /game/corps/up_grade_corps_science", log);
+            Assert.Contains("Panel3/ScrollList/0/name: Stout Walls\\nLv.3", log);
+            Assert.Contains("Panel3/root/icon/techNumber: 50", log);
+            Assert.Contains(Tip + "The guild lacks science points.", log);
+        }
     }
 }
