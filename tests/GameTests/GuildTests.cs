@@ -171,5 +171,29 @@ namespace GameTests
             Assert.Contains("Panel3/root/icon/techNumber: 50", log);
             Assert.Contains(Tip + "The guild lacks science points.", log);
         }
+        [Fact]
+        public void TheLeaderFormsAGroupOnlyWithALeaderRenamesItAndDismissesAnother()
+        {
+            string groups = "SociatySystemView/root/Panel4/ScrollList/";
+            string create = "SociatyTeamCreatWindow/Window/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/4/UnSelect", "SociatySystemView?",
+                groups + "1/CreatBtn", create + "teamName/InputArea=Rearguard", create + "Creat", "PopWindow/root/Op/Btn_Sure",
+                create + "teamerName/SetBtn", "SociatyTeamCreatWindow/SociatySetTeamerWidget/Window/ScrollList/1/SetBtn", create + "Creat", "SociatySystemView?",
+                groups + "0/Info/name/BtnWriteName", create + "teamName/InputArea=Spearhead", create + "sure",
+                groups + "1/Info/memberCount/SetBtn", "SociatySystemView/SociatyTeamMemberInfoWidget/Window/Grid/sure", "PopWindow/root/Op/Btn_Sure", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(groups + "0/Info/name/Name: Vanguard", log);
+            Assert.Contains("SociatySystemView/root/Panel4/teamNumber/value: 1/2", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Choose a leader for the group.", log);
+            Assert.Contains("request /game/corps/create_group", log);
+            Assert.Contains(groups + "0/Info/TeamerName: Tamsin", log);
+            Assert.Contains("SociatySystemView/root/Panel4/teamNumber/value: 2/2", log);
+            Assert.Contains("request /game/corps/change_group_name", log);
+            Assert.Contains("request /game/corps/dismiss_group", log);
+            string end = log.Substring(log.LastIndexOf("SociatySystemView shows:"));
+            Assert.Contains(groups + "0/Info/name/Name: Spearhead", end);
+            Assert.DoesNotContain("Vanguard", end);
+        }
     }
 }
