@@ -195,5 +195,28 @@ namespace GameTests
             Assert.Contains(groups + "0/Info/name/Name: Spearhead", end);
             Assert.DoesNotContain("Vanguard", end);
         }
+        [Fact]
+        public void TheLeaderAsksAGuildForAnAllianceAcceptsAnotherAndEndsIt()
+        {
+            string ally = "SociatyAlly/window/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/BtnManagement", "SociatyAlly?",
+                ally + "TopPageTagPref/2/UnSelect", ally + "Panel/Panel2/search/InputField=Hawks", ally + "Panel/Panel2/search/Btn", "SociatyAlly?",
+                ally + "Panel/Panel2/ScrollList/1/BtnAgree", ally + "Panel/Panel2/ScrollList/0/BtnAgree",
+                ally + "TopPageTagPref/1/UnSelect", "SociatyAlly?", ally + "Panel/panel1/panel/ScrollList/0/BtnAgree", "PopWindow/root/Op/Btn_Sure", ally + "closeBtn",
+                "SociatySystemView?", "SociatySystemView/root/Panel0/BtnManagement", "SociatyAlly?", ally + "Panel/panel0/infoRoot/RelieveAlly", "PopWindow/root/Op/Btn_Sure", "SociatyAlly?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("panel0/BtnRoot/allytip: The guild has no ally.", log);
+            Assert.Contains(ally + "Panel/Panel2/ScrollList/1/name: Hawkmoor", log);
+            Assert.Contains(Tip + "An alliance with that guild is already asked for.", log);
+            Assert.Contains(Tip + "Your request for an alliance is sent.", log);
+            Assert.Contains(ally + "Panel/panel1/panel/ScrollList/0/name: Grey Owls", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Ally with Grey Owls?", log);
+            Assert.Contains("push ally_reply", log);
+            Assert.Contains("SociatySystemView/root/Panel0/AllySociatyName: Grey Owls", log);
+            Assert.Contains(ally + "Panel/panel0/infoRoot/PowerValue/Text: 98000", log);
+            Assert.Contains("request /game/corps/ally_delete", log);
+            Assert.Contains("panel0/BtnRoot/allytip: A new alliance must wait.", log);
+        }
     }
 }
