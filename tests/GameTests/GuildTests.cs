@@ -218,5 +218,24 @@ namespace GameTests
             Assert.Contains("request /game/corps/ally_delete", log);
             Assert.Contains("panel0/BtnRoot/allytip: A new alliance must wait.", log);
         }
+        [Fact]
+        public void TheGuildActivitiesListTheDarkArmyItsDamageRankingAndItsDay()
+        {
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnSociatyActivity", "SociatyActivityWindow?",
+                "SociatyActivityWindow/root/scrollList/0/Btn_helpInfo", "SociatyActivityDescriptionWindow?",
+                "SociatyActivityWindow/root/scrollList/0", "DarkSoulAttackWindow?", "DarkSoulAttackWindow/root/btn_Goto");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("SociatyActivityWindow/root/scrollList/0/name: Dark Army", log);
+            Assert.Contains("SociatyActivityWindow/root/scrollList/0/text_bossDes: Dark Army Lv.", log);
+            Assert.Contains("SociatyActivityDescriptionWindow/root/text_desc: A leader of the guild calls the dark army", log);
+            Assert.Contains("request /game/corps/get_dark_army_rank", log);
+            Assert.Contains("DarkSoulAttackWindow/root/scrollList/0/text2: Brenna", log);
+            Assert.Contains("DarkSoulAttackWindow/root/scrollList/0/text3: 2400", log);
+            Assert.Contains("DarkSoulAttackWindow/root/myRank/text_myRanking: My place: 2", log);
+            Assert.Contains("DarkSoulAttackWindow/root/myRank/text_myScore: Damage: 1800", log);
+            // Not the army's day (Saturday) it has not come yet; on its day it is beaten already.
+            Assert.True(log.Contains(Tip + "The dark army comes on its day of the week.") || log.Contains(Tip + "The dark army is beaten for this week."));
+        }
     }
 }
