@@ -99,6 +99,7 @@ namespace Start
                         account = null;
                         chooseRole = true;
                         loggingIn = true;
+                        stepClock.Restart();
                     }
                     if (chooseRole && IsStarted(Def.eWindowType.RoleSelectPage.ToString()))
                     {
@@ -108,10 +109,6 @@ namespace Start
                     // The login has settled once the main page is up, or a pop-up answers it.
                     loggingIn = loggingIn && !IsStarted(Def.eWindowType.TS_MainPage.ToString()) && !IsStarted(Def.eWindowType.PopWindow.ToString());
                     LogTips();
-                    if (account != null || loggingIn)
-                    {
-                        stepClock.Restart();
-                    }
                     string typed;
                     if (steps.Count == 0 && !endAfterSteps && Typed.TryDequeue(out typed))
                     {
@@ -129,9 +126,10 @@ namespace Start
                         quiet = 0;
                         stepClock.Restart();
                     }
-                    else if (steps.Count > 0 && stepClock.Elapsed.TotalSeconds > StepWaitSeconds)
+                    else if ((steps.Count > 0 || endAfterSteps) && stepClock.Elapsed.TotalSeconds > StepWaitSeconds)
                     {
-                        Say("Start: step " + steps.Peek() + ": " + (waiting > 0 ? "a request is still waiting for its reply" : "the window " + WindowOf(steps.Peek()) + " is not open"));
+                        string step = steps.Count > 0 ? steps.Peek() : "(the last)";
+                        Say("Start: step " + step + ": " + (account != null || loggingIn ? "the login did not settle" : waiting > 0 ? "a request is still waiting for its reply" : "the window " + WindowOf(step) + " is not open"));
                         return 1;
                     }
                     else if (endAfterSteps && steps.Count == 0 && account == null && !loggingIn && quiet >= QuietFrames)

@@ -237,5 +237,20 @@ namespace GameTests
             // Not the army's day (Saturday) it has not come yet; on its day it is beaten already.
             Assert.True(log.Contains(Tip + "The dark army comes on its day of the week.") || log.Contains(Tip + "The dark army is beaten for this week."));
         }
+        [Fact]
+        public void TheTownsTabCountsTheGuildsTownsAndTheNextStageWaitsForItsNeeds()
+        {
+            string stage = "SociatyUpStageWindow/Window/panel/item2/SociatyUpStageItem/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView?",
+                "SociatySystemView/root/Panel2/Btns/BtnStage", "SociatyUpStageWindow?", stage + "BeginUpStage");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("SociatySystemView/root/Panel2/root/cityNumber: Towns 0/4", log);
+            Assert.Contains("panel/item1/SociatyUpStageItem/Background/Txt_Title: Fort", log);
+            Assert.Contains(stage + "Background/Txt_Title: Keep", log);
+            Assert.Contains(stage + "Par/NeedCityItem/Text: Towns <color=#ff3c3cff>0</color>/2", log);
+            Assert.Contains(Tip + "The guild does not meet this stage's needs yet.", log);
+            Assert.DoesNotContain("request /game/corps/start_up_grade", log);
+        }
     }
 }
