@@ -96,12 +96,13 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheLeaderAcceptsARequestToJoinAndSetsTheJoiningLevel()
+        public void TheLeaderAcceptsARequestToJoinSetsTheJoiningLevelAndInvitesNoMember()
         {
             string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/1/UnSelect", "SociatySystemView/root/Panel1/BtnRoot/apply", "SociatySystemView?",
                 "SociatySystemView/root/Panel1/PanelRoot/apply/root/ScrollList/0/BtnAgree", "SociatySystemView/root/Panel1/BtnRoot/RecruitingSet",
                 "SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/rightBtn", "SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/rightBtn", "SociatyRecruitWindow?",
-                "SociatyRecruitWindow/Window#/Background/closeBtn");
+                "SociatyRecruitWindow/Window#/Background/closeBtn",
+                "SociatySystemView/root/Panel1/BtnRoot/invitation", "SociatySystemView/root/Panel1/PanelRoot/invitation/root/ScrollList/1/BtnInvite", "SociatySystemView?");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("apply/root/ScrollList/0/name: Wulfric", log);
@@ -110,6 +111,9 @@ namespace GameTests
             Assert.Contains("SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/TextBg: 7", log);
             Assert.Contains("request /game/corps/set_condition", log);
             Assert.Contains("window closed: SociatyRecruitWindow", log);
+            Assert.Contains(Tip + "Oswin is in the guild already.", log);
+            Assert.Contains("invitation/root/ScrollList/0/name: Godric", log);
+            Assert.DoesNotContain("invitation/root/ScrollList/1/name: Oswin", log.Substring(log.LastIndexOf("SociatySystemView shows:")));
         }
         [Fact]
         public void TheLeaderRenamesTheGuildChangesItsCountryAndBannerAndPostsANotice()
