@@ -256,5 +256,19 @@ namespace GameTests
             Assert.Contains(Tip + "The guild does not meet this stage's needs yet.", log);
             Assert.DoesNotContain("request /game/corps/start_up_grade", log);
         }
+        [Fact]
+        public void TheLeaderTakesARightFromAPost()
+        {
+            string rights = "SociatyEditorWindow/Window/Panel/SociatyPermissionsWidget/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/1/UnSelect", "SociatySystemView/root/Panel1/root/infoBtn",
+                "SociatyEditorWindow/Window/RightPageTagPref/1/UnSelect", "SociatyEditorWindow?", rights + "ScrollList/0/Grid/SlectItem(Clone)");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(rights + "PermissionsGrid/Text(Clone): Recruiting", log);
+            Assert.Contains(rights + "ScrollList/0/TittleItem/Text: Marshal", log);
+            Assert.Contains("request /game/corps/set_power", log);
+            Assert.False(SociatySystemModel.Inst.MySociatyData.StatusCheck(SociatyPositionType.Vice_President1, SociatyPermissionsType.Set_Recruiting));
+            Assert.True(SociatySystemModel.Inst.MySociatyData.StatusCheck(SociatyPositionType.Vice_President1, SociatyPermissionsType.SociatyTec));
+        }
     }
 }
