@@ -1,0 +1,173 @@
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>
+    /// The bag, shops, lottery, worship, recharge and VIP, skins and gifts, played from the main
+    /// page against the game-server stand-in's Bag and shops block.
+    /// </summary>
+    [Collection("Start")]
+    public class ShopTests
+    {
+        private const string Bottom = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/";
+        private const string ShopBtn = "TS_MainPage/MainView_HideNode/UpMoveNode/LeftTopView/shopBtn";
+
+        private static string Play(params string[] steps)
+        {
+            string[] args = new string[steps.Length + 1];
+            args[0] = "hero";
+            steps.CopyTo(args, 1);
+            string log = StartFixture.Play(args);
+            Assert.Equal(0, StartFixture.LastExit);
+            return log;
+        }
+
+        /// <summary>The log holds each of the texts.</summary>
+        private static void Shows(string log, params string[] texts)
+        {
+            foreach (string text in texts)
+            {
+                Assert.Contains(text, log);
+            }
+        }
+
+        [Fact]
+        public void TheBagUsesTwoWoodCratesAndShowsTheirWood()
+        {
+            string log = Play(Bottom + "bagBtn", "BagWindow?", "BagWindow/ListPanel/ScrollList/Panel/2", "BagWindow/BagItemInfoPanel/BtnGrid/Btn",
+                "PopIconWindow/Confirm/Buy/Btn_Add", "PopIconWindow/Confirm/Op/Btn_Sure", "GetAwardWindow?", "BagWindow?");
+
+            Shows(log,
+                "BagWindow/ListPanel/ScrollList/Panel/2/nameBG/Text: Wood Crate",
+                "tip: PopIconWindow/Confirm/Lbl_Tip: You can use up to 3.",
+                "request /game/storage/use",
+                "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 1000",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood");
+            // The grid is drawn again: one crate is left (no count shown on its cell).
+            string bag = log.Substring(log.LastIndexOf("BagWindow shows:"));
+            Assert.Contains("nameBG/Text: Wood Crate", bag);
+            Assert.DoesNotContain("bottonRightTextBG/Text: 3", bag);
+        }
+
+        [Fact]
+        public void ALockboxTakesItsKeyAndGivesIronAndDiamonds()
+        {
+            string log = Play(Bottom + "bagBtn", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn",
+                "LockBoxUseWindow/Confirm/UseBtn/UseBtn", "GetAwardWindow?", "LockBoxUseWindow?");
+
+            Shows(log,
+                "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 800",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Diamonds");
+            // One lockbox is left, and no key for it.
+            Shows(log,
+                "LockBoxUseWindow/Confirm/Num: Owned: 1",
+                "LockBoxUseWindow/Confirm/Tip2/JumpBtn/Cost: <color=#ff3c3cff>0</color>/1");
+        }
+
+        [Fact]
+        public void MaterialsSellForTheirPriceButNotWithoutOne()
+        {
+            string log = Play(Bottom + "bagBtn", "BagWindow/RightPageTagPref/2/UnSelect", "BagWindow/ListPanel/ScrollList/Panel/1",
+                "BagWindow/BagItemInfoPanel/BtnGrid/Btn2", "BagWindow/ListPanel/ScrollList/Panel/0", "BagWindow/BagItemInfoPanel/BtnGrid/Btn2",
+                "PopIconWindow/Confirm/Buy/Btn_Max", "PopIconWindow/Confirm/Op/Btn_Sure", "GetAwardWindow?", "BagWindow?");
+
+            Shows(log,
+                "tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): Old Rope cannot be sold.",
+                "request /game/storage/sell",
+                "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 200");
+            // All five ores are sold: the rope alone is left.
+            string bag = log.Substring(log.LastIndexOf("BagWindow shows:"));
+            Assert.Contains("BagItemInfoPanel/itemPos/nameBG/Text: Old Rope", bag);
+            Assert.DoesNotContain("Copper Ore", bag);
+        }
+
+        [Fact]
+        public void TheMallSellsAWoodCrateForGold()
+        {
+            string log = Play(ShopBtn, "ShopMallWindow/Window/RightPageTagPref/0/UnSelect", "ShopMallWindow?", "ShopMallWindow/Window/scrollView/1/Btn",
+                "PopIconWindow/Confirm/Op/Btn_Sure", "GetAwardWindow?");
+
+            Shows(log,
+                "ShopMallWindow/Window/scrollView/0/State: Left today: 2/2",
+                "ShopMallWindow/Window/scrollView/1/price: #PicIcon/Item/gold_NoBack# 300",
+                "ShopMallWindow/Window/scrollView/2/Btn/Text: Buy and use",
+                "request /game/shop/buy",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate");
+            Assert.Equal(4700, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Money));
+        }
+
+        [Fact]
+        public void BuyAndUseOpensTheGoldPouchThenTheDiamondsRunShort()
+        {
+            string log = Play(ShopBtn, "ShopMallWindow/Window/scrollView/0/Btn", "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?",
+                "ShopMallWindow/Window/RightPageTagPref/0/UnSelect", "ShopMallWindow/Window/scrollView/0/Btn", "PopIconWindow/Confirm/Op/Btn_Sure",
+                "ShopMallWindow?", "ShopMallWindow/Window/RightPageTagPref/4/UnSelect", "ShopMallWindow/Window/scrollView/0/Btn");
+
+            Shows(log,
+                "pop-up: PopWindow/root/Lbl_Content: Spend 80 Diamonds to buy and use",
+                "request /game/shop/buy_use",
+                "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 1000",
+                "Lbl_Content(Clone): Bought.");
+            // One key of the two a day is bought for 60 of the 100 diamonds: 40 are too few.
+            Shows(log,
+                "ShopMallWindow/Window/scrollView/0/State: Left today: 1/2",
+                "pop-up: PopWindow/root/Lbl_Content: Not enough diamonds. Recharge now?");
+        }
+
+        [Fact]
+        public void NinetyNineCratesCostMoreGoldThanThePlayerHas()
+        {
+            string log = Play(ShopBtn, "ShopMallWindow/Window/RightPageTagPref/0/UnSelect", "ShopMallWindow/Window/scrollView/1/Btn",
+                "PopIconWindow/Confirm/Buy/Btn_Max", "PopIconWindow/Confirm/Op/Btn_Sure");
+
+            Shows(log,
+                "tip: PopIconWindow/Confirm/Buy_Sld/Num/Text: 99/",
+                "Lbl_Content(Clone): Gold is not enough.");
+            Assert.DoesNotContain("request /game/shop/buy", log);
+        }
+
+        private const string Vip = "VIPView/root/Info/VipView_Info/";
+
+        [Fact]
+        public void TheVipLevelsShowTheirPrivilegesAndTheGiftOfVipZeroIsBought()
+        {
+            string log = Play("TS_MainPage/MainView_HideNode/RoleView/vipBtn", "VIPView?", Vip + "Vip/DownBounding/RightBounding/PurchaseBtn",
+                "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?");
+
+            Shows(log,
+                "Content/VIPItem/Tips: Your level",
+                "Content/Des: Privileges:\\nBuilding queues: <color=#73fb3e>1</color>\\nFree speed-up: <color=#73fb3e>300</color> s",
+                "VIPView/root/TopBounding/UpgradeProgressBar/CountDown: 0/100",
+                "pop-up: PopWindow/root/Lbl_Content: Buy the gift: Wood*2000, Wood Crate*1",
+                "pop-up: PopWindow/root/Op/Btn_Sure/Cost/Text: 10",
+                "request /game/shop/buy_use",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate");
+            // The gift's price at half off is taken once the server has sold it.
+            Assert.Equal(90, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
+        }
+
+        [Fact]
+        public void TheGiftOfAVipLevelNotReachedAsksForARecharge()
+        {
+            string log = Play("TS_MainPage/MainView_HideNode/RoleView/vipBtn", Vip + "Vip/DownBounding/AftCheckBtn", Vip + "Vip/DownBounding/RightBounding/PurchaseBtn");
+
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Your VIP level is too low for this gift. Recharge to raise it?", log);
+            Assert.DoesNotContain("request /game/shop/buy_use", log);
+        }
+
+        [Fact]
+        public void ARechargeIsRefusedUnpaidAndCreditsNothing()
+        {
+            string log = Play("TS_MainPage/MainView_HideNode/RoleView/ResTitleNode/ResTitleView/Res1", "VIPView?", Vip + "Recharge/ScrollList/Grid/Item/Item(Clone)");
+
+            Shows(log,
+                "Item(Clone)/Item/nameBG/Text: 60 Diamonds",
+                "Item(Clone)/Txt_Desc: Doubled on the first purchase: 60 diamonds",
+                "Item(Clone)/Txt_Cost: $4.99",
+                "request /game/cash/http_incr_cash",
+                "error reply: unpaid",
+                "pop-up: PopWindow/root/Lbl_Content: The purchase was not paid, so nothing was bought.");
+            Assert.Equal(100, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
+        }
+    }
+}
