@@ -145,7 +145,7 @@ namespace GameTests
                 "SociatySystemView/root/Background/closeBtn/close", "TS_MainPage/MainView_HideNode/TS_MainButtomView/SociatyHelp/SociatySupportHintBtn");
 
             Assert.Equal(0, StartFixture.LastExit);
-            Assert.Contains("AskInfoPanel2/ScrollRect/0/Text: BrennaBuilding_LordMansionLv.8", log);
+            Assert.Contains("AskInfoPanel2/ScrollRect/0/Text: BrennaLord's MansionLv.8", log);
             Assert.Contains("AskInfoPanel2/ScrollRect/1/Sld_Progress/SpeedProgress: 1/10", log);
             Assert.Contains("AskInfoPanel1/ScrollRect/0/Sld_Progress/SpeedProgress: 2/10", log);
             Assert.Contains(Tip + "You helped.", log);
