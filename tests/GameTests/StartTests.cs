@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
 using GameLib;
+using HonorCore.Enent;
 using HonorCore.Net;
+using HonorCore.Net.Erl;
 using Xunit;
 
 namespace GameTests
@@ -112,6 +115,75 @@ namespace GameTests
 
             Assert.Equal(1, StartFixture.LastExit);
             Assert.EndsWith("Start: step TS_MainPage/nothing/here: no nothing/here shown in TS_MainPage", log.Trim());
+        }
+    
+        [Fact]
+        public void ALostConnectionGivesTheNetTipAndReconnectsOnceTheServerIsBack()
+        {
+            StartFixture.Play("hero");
+            List<int> loginTypes = new List<int>();
+            EventCallBack onAccess = e =>
+            {
+                ErlKVMessage request = (ErlKVMessage)e[0];
+                if (request.Cmd == "/game/user_login")
+                {
+                    loginTypes.Add(int.Parse(request.GetValue("login_type").GetValueString()));
+                }
+            };
+            ConnectManager.Instance().gameEvent.AddEvent(eNetEvent.Access, onAccess);
+            try
+            {
+                StartFixture.StopServer();
+                // The guild button asks the server for the members; no reply comes, and the net
+                // tips try to connect again, then ask the player.
+                StartFixture.Press(Def.eWindowType.TS_MainPage, "MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/guildBtn");
+                Assert.True(StartFixture.RunUntil(() => StartFixture.PopText() != null), "no net tip");
+                Assert.Equal(Lang.get("Common_Net_Tips3"), StartFixture.PopText());
+                Assert.Empty(loginTypes);
+
+                StartFixture.StartServer();
+                StartFixture.Press(Def.eWindowType.PopWindow, "root/Op/Btn_Sure");
+                Assert.True(StartFixture.RunUntil(() => StartFixture.IsStarted(Def.eWindowType.SociatySystemView)), "the request was not answered after the reconnect");
+                Assert.Equal(new[] { 1 }, loginTypes.ToArray());
+            }
+            finally
+            {
+                ConnectManager.Instance().gameEvent.RemoveEvent(eNetEvent.Access, onAccess);
+                StartFixture.StartServer();
+            }
+        }
+    
+        [Fact]
+        public void AnotherServerIsChosenInTheListAndLoggedInTo()
+        {
+            string log = StartFixture.Play("TS_LoginPage/root/SeverSelector", "ServerListWindow/root/LeftBounding/AllServer/1", "ServerListWindow/root/Ensure",
+                "TS_LoginPage?", "TS_LoginPage/root/InputID=hero", "TS_LoginPage/root/StartGameBtn", "TS_MainPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("TS_LoginPage/root/SeverSelector/LeftRegionNameWriting: Server 3", log);
+            Assert.Contains("Start: window open: TS_MainPage", log);
+            Assert.Equal("3", UnityEngine.PlayerPrefs.GetString("HistoryServer").Split('+')[0]);
+        }
+
+        [Fact]
+        public void EscapeClosesTheTopWindowThenAsksBeforeQuitting()
+        {
+            string log = StartFixture.Play("TS_LoginPage/root/SeverSelector", "key:Escape", "TS_LoginPage/root/InputID=hero", "TS_LoginPage/root/StartGameBtn",
+                "key:Escape", "PopWindow/root/Op/Btn_Cancel", "key:Escape", "PopWindow/root/Op/Btn_Sure");
+
+            Assert.Contains("Start: key Escape pressed\nStart: window closed: ServerListWindow", log.Replace("\r", ""));
+            Assert.Equal(2, log.Split("pop-up: PopWindow/root/Lbl_Content: " + Lang.get("Common_exitGame")).Length - 1);
+            Assert.EndsWith("Start: the game quit", log.Trim());
+        }
+
+        [Fact]
+        public void TheServersNoticesShowAsATipAndOpenTheNoticeBoard()
+        {
+            string log = StartFixture.Play("notice", "ServerNoticeWindow?", "ServerNoticeWindow/Window#/closeBtn");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): " + Lang.get("Notice_Maintenance"), log);
+            Assert.Contains("Start: window closed: ServerNoticeWindow", log);
         }
     }
 }
