@@ -1,7 +1,8 @@
 // Stand-in for Unity's Resources (UnityEngine): loads assets by path. A text asset is read from
 // <RootPath>/<path> with the extension .txt, .bytes, .json or .csv, or as named; anything else
-// (prefab, sprite, texture, sound, material...) is a blank placeholder of the type asked for, and a
-// prefab placeholder fills in the children and components asked of it.
+// (prefab, sprite, texture, sound, material...) is a blank placeholder of the type asked for (with
+// no type: of the class its "<path>.asset" text names, else a prefab), and a prefab placeholder
+// fills in the children and components asked of it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -64,6 +65,14 @@ namespace UnityEngine
                 {
                     return null;
                 }
+            }
+            if (type == typeof(Object))
+            {
+                // Loaded without a type: an asset other than a prefab (a font, a sound...) is
+                // described by the text "<path>.asset" naming its class.
+                TextAsset described = Find(path + ".asset", typeof(TextAsset)) as TextAsset;
+                Type assetType = described == null ? null : typeof(Object).Assembly.GetType(described.text.Trim());
+                type = assetType ?? type;
             }
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {

@@ -13,6 +13,7 @@ namespace GameTests
         private const string MailButton = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/Button";
         private const string SystemTab = "MailView/Window#/Tab/RightPageTagPref/1/UnSelect";
         private const string Portrait = "TS_MainPage/MainView_HideNode/RoleView/head/btn";
+        private const string Settings = "PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_Setting";
         private const string ChatBar = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/chatList/Btn";
         private const string ChatPreview = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/chatList/Panel#/1/Viewport/Content/";
 
@@ -167,6 +168,55 @@ namespace GameTests
             Assert.Contains("ChatView_BlackListItem(Clone)/root/root/Txt_Union: Guild: None", log);
             Assert.Contains("Lbl_Content(Clone): The player is unblocked.", log);
             Assert.Empty(ChatModel.Instance.BlackList);
+        }
+
+        [Fact]
+        public void TheSettingsShowTheTimeTakeAGiftCodeAndShowTheAccount()
+        {
+            string log = StartFixture.Play("hero", Portrait, Settings, "MainViewSettingWindow?", "MainViewSettingWindow/root/ButtonRoot/button_GiftExchange",
+                "GiftExchangeWindow/root/button_exchange", "GiftExchangeWindow/root/InputField=SPRING", "GiftExchangeWindow/root/button_exchange",
+                "MainViewSettingWindow/root/ButtonRoot/button_AccountManage", "AccountManagementWindow?", "AccountManagementWindow/root/BtnPanel/SwitchBtn", "PlatfromInfoWindow?", "TS_MainPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("MainViewSettingWindow/root/text_resetTimeDayPer: Daily reset at <color=#73fb3eff>00:00</color>", log);
+            Assert.Contains("Lbl_Content(Clone): Enter a gift code.", log);
+            Assert.Contains("ResTitleView/Res4/text_num: <color=#ffffffff>3500</color>", log);
+            Assert.Contains("AccountManagementWindow/root/InfoPanel/bindingTips: Bind your account for 200 gems.", log);
+            Assert.Contains("PlatfromInfoWindow/root/content/ScrollList/1/root/name: E-mail", log);
+        }
+
+        [Fact]
+        public void TheChosenLanguageGivesTheTexts()
+        {
+            try
+            {
+                string log = StartFixture.Play("hero", Portrait, Settings, "MainViewSettingWindow/root/ButtonRoot/button_SelectLang", "SelectLangWindow?",
+                    "SelectLangWindow/Window#/ScrollList/Grid/Item(Clone)", "MainViewSettingWindow/root/Background/closeBtn/close", "PlayerInfoWindow/Window#/closeBtn", Portrait, "PlayerInfoWindow?");
+
+                Assert.Contains("SelectLangWindow/Window#/ScrollList/Grid/Item(Clone): 中文", log);
+                Assert.Contains("Start: window open: TS_SwitchLangPage", log);
+                Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Sld_Exp/Lbl_Lv: 等级5", log);
+                Assert.Contains("PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_Vip/Txt_Vip: 贵族 0", log);
+            }
+            finally
+            {
+                PlayerPrefsManager.Instance.SetPlayerPrefSystemLang(ISOLanguage.en);
+            }
+        }
+
+        [Fact]
+        public void TheMusicIsSwitchedOff()
+        {
+            try
+            {
+                StartFixture.Play("hero", Portrait, Settings, "MainViewSettingWindow/root/ButtonRoot/button_SystemOption", "SystemOptionWindow/Window#/Music/Toggle");
+
+                Assert.Equal(0, PlayerPrefsManager.Instance.GetMusic());
+            }
+            finally
+            {
+                PlayerPrefsManager.Instance.SetMusic(1);
+            }
         }
     }
 }
