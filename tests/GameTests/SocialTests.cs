@@ -69,6 +69,8 @@ namespace GameTests
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains(ChatPreview + "msg1/content: Anyone for the capital?", log);
             Assert.Contains("Start: request /game/chat/get_chat_info", log);
+            Assert.Contains("Start: push broadcast", log);
+            Assert.Contains("Start: window open: MarqueeView", log);
             Assert.Contains("ChatWindow/root/content/ScrollList/0/otherPanel/infoPanel/userInfoPoint/name: <color=#5caae6ff>Ariadne</color><color=#7fb05eff>[SH]</color>", log);
             Assert.Contains("Start: push chat", log);
             Assert.Contains("ChatWindow/root/content/ScrollList/2/myPanel/infoPanel/content/originalPanel/value: Hello all", log);
