@@ -68,11 +68,10 @@ namespace UnityEngine
             }
             if (type == typeof(Object))
             {
-                // Loaded without a type: an asset other than a prefab (a font, a sound...) is
-                // described by the text "<path>.asset" naming its class.
+                // Loaded without a type: an asset other than a prefab (a material...) is described
+                // by the text "<path>.asset" naming its class.
                 TextAsset described = Find(path + ".asset", typeof(TextAsset)) as TextAsset;
-                Type assetType = described == null ? null : typeof(Object).Assembly.GetType(described.text.Trim());
-                type = assetType ?? type;
+                type = (described == null ? null : typeof(Object).Assembly.GetType(described.text.Trim())) ?? type;
             }
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {

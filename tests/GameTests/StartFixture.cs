@@ -158,8 +158,10 @@ namespace GameTests
                 TimerManager.Dispose();
                 PlayerModel.Inst.Dispose();
                 ActivityModel.Inst.Dispose();
+                TriggerGuideModel.Instance.Dispose();
                 UnityEngine.Object.Destroy(GameLib.Main.Inst.gameObject);
                 EngineLoop.Frame();
+                ShowWindowManager.Instance.Dispose();
             }
             EngineLoop.Reset();
         }

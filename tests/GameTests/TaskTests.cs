@@ -1,0 +1,206 @@
+using System;
+using System.IO;
+using GameLib;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>
+    /// Tasks and activities as the player goes: the task window, the first week, the activities,
+    /// the guide, the story and knight glory, against the game-server stand-in.
+    /// </summary>
+    [Collection("Start")]
+    public class TaskTests
+    {
+        private const string TaskBtn = "TS_MainPage/MainView_HideNode/TS_MainButtomView/TaskHintBar/TaskBtn";
+        private const string ActivityBtn = "TS_MainPage/MainView_HideNode/UpMoveNode/LeftTopView/activityBtn";
+        private const string Boxes = "TaskSystemWindow/TaskPanel/TaskShowNode/TaskWindow_ChestS/AwardBoxContent/ItemPref(Clone)";
+
+        [Fact]
+        public void TheMainTasksListAndOneIsClaimed()
+        {
+            string log = StartFixture.Play("hero", TaskBtn, "TaskSystemWindow?", "TaskSystemWindow/AwardPanel/awardBtns/GoToBtn", "GetAwardWindow?", "TaskSystemWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Level 5 reaches the first task; the second (level 10) waits below it.
+            Assert.Contains("MainLineTask/Title/Writing: Lord of the castle", log);
+            Assert.Contains("ScrollList/0/Title/Writing/TaskProgress: (5/10)", log);
+            Assert.Contains("awardBtns/GoToBtn/Writing: Claim", log);
+            Assert.Contains("Start: request /game/achieve/complete_achieve", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 500", log);
+            // The claimed task leaves the list; the next leads it.
+            Assert.Contains("MainLineTask/Title/Writing: A seasoned lord", log.Substring(log.IndexOf("push achieve")));
+            Assert.Contains("awardBtns/GoToBtn/Writing: Go", log);
+        }
+
+        [Fact]
+        public void TheDailyPointsOpenTheFirstBoxOnly()
+        {
+            string log = StartFixture.Play("hero", TaskBtn, "TaskSystemWindow/RightPageTagPref/1/UnSelect", "TaskSystemWindow?", Boxes, "GetAwardWindow?", Boxes, "CommonAwardCheckWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("ScrollList/1/Title/Writing/TaskProgress: (2/5)", log);
+            // Only the claimed task's 20 points count: the first box (20) opens, the others wait.
+            Assert.Contains("TaskWindow_ChestS/LOGO/Writing: Points today: 20", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 200", log);
+            // Pressed again, the claimed box only shows its awards.
+            Assert.Contains("CommonAwardCheckWindow/Window#/Info2: Reach <color=#90b999ff>20</color> points to open this box.", log);
+        }
+    
+        [Fact]
+        public void TheActivityListOpensTheDailySignInAndTodayIsSigned()
+        {
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow?", "ActivityWindow/root/tabList/ScrollList/0", "SignInWindow?", "SignInWindow/Window#/Panel/ScrollList/Panel/2/BagItem", "GetAwardWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("ActivityWindow/root/tabList/ScrollList/0/Name: Daily sign-in", log);
+            Assert.Contains("ActivityWindow/root/tabList/ScrollList/6/Name: Treasure dig", log);
+            // Day 3 of the loop: its 200 gold, double from VIP 1.
+            Assert.Contains("SignInWindow/Window#/Panel/ScrollList/Panel/2/Double/Text: VIP1 double", log);
+            Assert.Contains("Start: request /game/sign_in/sign_in", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Gold", log);
+        }
+
+        [Fact]
+        public void AGiftCodeIsAskedForThenAWrongOneRefusedThenTheRightOneGivesItsGift()
+        {
+            const string Code = "GiftCodeActivityWindow";
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/1", Code + "/Btn", Code + "/InputField=NOCODE", Code + "/Btn", "PopWindow/root/Op/Btn_Sure", Code + "/InputField=WELCOME", Code + "/Btn", "GetAwardWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): Please enter a gift code.", log);
+            Assert.Contains("Start: pop-up: PopWindow/root/Lbl_Content: This gift code is not valid.", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Diamonds", log);
+        }
+    
+        [Fact]
+        public void TheRationsOfTheTimeOfDayAreTaken()
+        {
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/2", "ActivityGetPowerWindow/Window#/GetBtn");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("Start: request /game/getpve_port/get_pve", log);
+            // The row of the time of day: 5 action points, and 50 stamina under the cap of 100.
+            Assert.Contains("Lbl_Content(Clone): Rations: 5 action points, stamina 50", log);
+        }
+
+        [Fact]
+        public void TheFestivalSignInClaimsTodaysDay()
+        {
+            const string Rows = "TimeSignInActivityWindow/Window#/Panel/panel/ScrollList/";
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/3", "TimeSignInActivityWindow?", Rows + "1/btn", "GetAwardWindow?", "TimeSignInActivityWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Day 1 claimed, day 2 today, day 3 not yet.
+            Assert.Contains(Rows + "1/btn/Text: Sign in", log);
+            Assert.Contains(Rows + "2/btn/Text: Not yet", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Iron", log);
+            Assert.DoesNotContain(Rows + "1/btn/Text", log.Substring(log.LastIndexOf("TimeSignInActivityWindow shows")));
+        }
+
+        [Fact]
+        public void TheRechargeActivitiesGiveTheirAwardsForRechargesMade()
+        {
+            const string One = "OneRechargeActivityWindow/Window#/Panel/ScrollList/";
+            const string Daily = "EveryDayRechargeActivityTwoWindow/Window#/Panel/InfoRoot/";
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/4", "OneRechargeActivityWindow?", One + "0/btn", "OneRechargeActivityWindow?",
+                "ActivityWindow/root/tabList/ScrollList/5", "EveryDayRechargeActivityTwoWindow?", Daily + "btn", "EveryDayRechargeActivityTwoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // The 60-diamond tier was recharged once of twice: its award is claimed, then it asks for a recharge again.
+            Assert.Contains(One + "0/stateBack/Text: Times：<color=#7fb05e>1/2</color>", log);
+            Assert.Contains(One + "0/btn/Text: Claim", log);
+            Assert.Contains(One + "1/btn/Text: Recharge", log);
+            Assert.Contains(One + "0/btn/Text: Recharge", log.Substring(log.IndexOf("reply to /game/active_port/get\n")));
+            // Today's 300 diamonds reached the goal: the day's award is claimed once.
+            Assert.Contains(Daily + "CurrentCount: 300", log);
+            Assert.Contains(Daily + "btn/Text: Claim", log);
+            Assert.DoesNotContain(Daily + "btn/Text", log.Substring(log.LastIndexOf("EveryDayRechargeActivityTwoWindow shows")));
+        }
+
+        [Fact]
+        public void TheTreasureDigBuysATokenDigsAndSpendsItsPoints()
+        {
+            const string Dig = "PalaceTreasureActivityWindow/";
+            const string Shop = "PalaceTreasureIntegralShopWindow/";
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/6", Dig + "RollPanel/DrawTen", Dig + "RollPanel/DrawOne", Dig + "HintWindow/Sure",
+                Dig + "ExchangeWindow/Buy/BuyBtn", Dig + "RollPanel/DrawOne", Dig + "RightPanel/IntegralShop", Shop + "ScrollList/1/BuyBtn", Shop + "BuyWindow/Buy/BuyBtn",
+                Shop + "ScrollList/0/BuyBtn", Shop + "BuyWindow/Buy/BuyBtn", "PalaceTreasureIntegralShopWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Five digs a day: ten at once are refused; without a token the player is offered to buy one.
+            Assert.Contains("Lbl_Content(Clone): Ten digs need ten digs left today.", log);
+            Assert.Contains("Start: request /game/active_port/buy_seek_token", log);
+            Assert.Contains("Start: request /game/active_port/seek_precious", log);
+            // 30 points and 10 for the dig: the 100-point goods are refused, the 20-point ones bought.
+            Assert.Contains("Lbl_Content(Clone): Not enough points.", log);
+            Assert.Contains("Start: request /game/active_port/score_shop", log);
+            Assert.Contains(Shop + "OwnIntegral: Points: 20", log);
+            Assert.Contains(Shop + "ScrollList/0/Limit: 2 left", log);
+        }
+    
+        [Fact]
+        public void KnightGloryPaysTheSalaryOnceAndItsTasksGiveFeats()
+        {
+            const string Glory = "KnightGloryWindow/Content/";
+            const string Tasks = "KnightGloryTaskWindow/Content/ScrollList/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/RoleView/head/btn", "PlayerInfoWindow/Window#/Lord/Honour/Btn_Honour", "KnightGloryWindow?",
+                Glory + "LeftDown/GetBtn", Glory + "LeftDown/GetBtn", "PopWindow/root/Op/Btn_Sure", Glory + "Right/GotoBtn", "KnightGloryTaskWindow?", Tasks + "0/Btns/GetBtn", "KnightGloryWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // A knight: the baron's 500 feats ahead.
+            Assert.Contains(Glory + "Middle/PosTittle: Knight", log);
+            Assert.Contains(Glory + "Middle/Sld_Exp/Exp: 0/500", log);
+            Assert.Contains("Start: request /game/official/get_award", log);
+            Assert.Contains("Start: pop-up: PopWindow/root/Lbl_Content: You have taken today's salary.", log);
+            Assert.Contains(Tasks + "0/Des: Gather wood 3 times.", log);
+            Assert.Contains(Tasks + "1/Sld_Exp/Exp: 1/5", log);
+            // The gathering task's 50 feats.
+            Assert.Contains(Glory + "Middle/Sld_Exp/Exp: 50/500", log);
+        }
+    
+        private static string Talk(string side)
+        {
+            GameObject talk = GameObject.Find(Def.eWindowType.TriggerGuideTalkWindow.ToString());
+            return talk == null ? null : talk.transform.Find("root/" + side + "/value").GetComponent<UnityEngine.UI.Text>().text;
+        }
+
+        [Fact]
+        public void ARolesNoviceGuideTalksThroughItsStepsAndSavesEach()
+        {
+            // The guide runs where the game teaches (Main.IsShowTeach, set by the host as its scene
+            // has it); the player's data holds the guide's step 10. The server's log: each step saved.
+            TextWriter console = Console.Out;
+            StringWriter server = new StringWriter();
+            Console.SetOut(server);
+            try
+            {
+                // A logout (Main.ReleaseData) lets the guide model go; the fixture's end of the last
+                // run does not, so its listeners would stay on the last run's Main.
+                if (GameLib.Main.Inst != null)
+                {
+                    TriggerGuideModel.Instance.Dispose();
+                }
+                StartFixture.BootToLogin();
+                GameLib.Main.Inst.SetIsShowTeach(true);
+                StartFixture.Login("hero");
+                Assert.True(StartFixture.RunUntil(() => Talk("leftContent") == "Welcome to your city, commander."));
+                StartFixture.Press(Def.eWindowType.TriggerGuideTalkWindow, "root");
+                Assert.True(StartFixture.RunUntil(() => Talk("leftContent") == "Your tasks wait in the bar below."));
+                StartFixture.Press(Def.eWindowType.TriggerGuideTalkWindow, "root");
+                // The first action done: its step 11 saved; the second action talks on the right.
+                Assert.True(StartFixture.RunUntil(() => Talk("RightContent") == "Claim a task once it is done."));
+                Assert.Equal(11, PlayerModel.Inst.guideStep);
+                StartFixture.Press(Def.eWindowType.TriggerGuideTalkWindow, "root");
+                Assert.True(StartFixture.RunUntil(() => !TriggerGuideModel.Instance.IsInGuide && GameObject.Find(Def.eWindowType.TriggerGuideWindow.ToString()) == null));
+                Assert.Equal(12, PlayerModel.Inst.guideStep);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Equal(2, server.ToString().Split("GameServer: /game/drama/set_newbie_guide -> ok").Length - 1);
+        }
+    }
+}
