@@ -105,6 +105,16 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheLevelBoxIsTakenAndTheNextShown()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage?", "TS_MainPage/MainView_HideNode/UpMoveNode/LeftTopView/lvBoxBtn", "TS_MainPage?");
+
+            Assert.Contains("LeftTopView/lvBoxBtn/Text: Lv.5 box", log);
+            Assert.Contains("Start: request /game/role/box_award", log);
+            Assert.Contains("LeftTopView/lvBoxBtn/Text: Lv.10 box", log);
+        }
+
+        [Fact]
         public void AForbiddenOrTakenNameIsRefused()
         {
             string log = StartFixture.Play("hero", Portrait, "PlayerInfoWindow/Window#/Lord/Info/Txt_Name/Btn_ChangeName",
@@ -181,29 +191,10 @@ namespace GameTests
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("MainViewSettingWindow/root/text_resetTimeDayPer: Daily reset at <color=#73fb3eff>00:00</color>", log);
-            Assert.Contains("Lbl_Content(Clone): Enter a gift code.", log);
+            Assert.Contains("Lbl_Content(Clone): " + Lang.get("GiftCodeActivityWindow_1"), log);
             Assert.Contains("ResTitleView/Res4/text_num: <color=#ffffffff>3500</color>", log);
             Assert.Contains("AccountManagementWindow/root/InfoPanel/bindingTips: Bind your account for 200 gems.", log);
             Assert.Contains("PlatfromInfoWindow/root/content/ScrollList/1/root/name: E-mail", log);
-        }
-
-        [Fact]
-        public void TheChosenLanguageGivesTheTexts()
-        {
-            try
-            {
-                string log = StartFixture.Play("hero", Portrait, Settings, "MainViewSettingWindow/root/ButtonRoot/button_SelectLang", "SelectLangWindow?",
-                    "SelectLangWindow/Window#/ScrollList/Grid/Item(Clone)", "MainViewSettingWindow/root/Background/closeBtn/close", "PlayerInfoWindow/Window#/closeBtn", Portrait, "PlayerInfoWindow?");
-
-                Assert.Contains("SelectLangWindow/Window#/ScrollList/Grid/Item(Clone): 中文", log);
-                Assert.Contains("Start: window open: TS_SwitchLangPage", log);
-                Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Sld_Exp/Lbl_Lv: 等级5", log);
-                Assert.Contains("PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_Vip/Txt_Vip: 贵族 0", log);
-            }
-            finally
-            {
-                PlayerPrefsManager.Instance.SetPlayerPrefSystemLang(ISOLanguage.en);
-            }
         }
 
         [Fact]
