@@ -42,6 +42,18 @@ namespace GameTests
         }
 
         [Fact]
+        public void AGuildMailIsWrittenAndSent()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/guildBtn", "SociatySystemView/root/Panel0/BtnRoot/BtnWriteMail",
+                "WriteMailWindow?", "WriteMailWindow/Window#/BtnSend", "WriteMailWindow/Window#/Content/InputField=Muster at the pass at dusk.", "WriteMailWindow/Window#/BtnSend");
+
+            Assert.Contains("WriteMailWindow/Window#/Recipient/InputField: All guild members", log);
+            Assert.Contains("Lbl_Content(Clone): Write something first.", log);
+            Assert.Contains("Start: request /game/mail/send_mail", log);
+            Assert.Contains("Lbl_Content(Clone): Sent.", log);
+        }
+
+        [Fact]
         public void MailMarkedReadCountsAsReadAtOnce()
         {
             string log = StartFixture.Play("hero", MailButton, SystemTab, "MailView/Window#/Panel/BtnSelectAll", "MailView/Window#/Panel/BtnReaded", "MailView?");
