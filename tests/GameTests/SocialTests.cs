@@ -210,6 +210,18 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheChosenLanguageGivesTheTexts()
+        {
+            string log = StartFixture.Play("hero", Portrait, Settings, "MainViewSettingWindow/root/ButtonRoot/button_SelectLang", "SelectLangWindow?",
+                "SelectLangWindow/Window#/ScrollList/Grid/Item(Clone)", "MainViewSettingWindow/root/Background/closeBtn/close", "PlayerInfoWindow/Window#/closeBtn", Portrait, "PlayerInfoWindow?");
+
+            Assert.Contains("SelectLangWindow/Window#/ScrollList/Grid/Item(Clone): 中文", log);
+            Assert.Contains("Start: window open: TS_SwitchLangPage", log);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Sld_Exp/Lbl_Lv: 等级5", log);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_Vip/Txt_Vip: 贵族 0", log);
+        }
+
+        [Fact]
         public void TheMusicIsSwitchedOff()
         {
             try
