@@ -28,7 +28,7 @@ namespace GameTests
         {
             string log = StartFixture.Play("hero", MailButton, SystemTab, "MailView?", "MailView/Window#/Scroll/0", "ReadMailWindow?",
                 "ReadMailWindow/Window#/content/Scroll View/Viewport/Content/Panel/btnPanel/BtnGet",
-                "MailView/Window#/Tab/RightPageTagPref/2/UnSelect", "MailView/Window#/Scroll/0", "ReadMailWindow/Window#/UpTitle/BtnDelet", "MailView?", "TS_MainPage?");
+                "MailView/Window#/Tab/RightPageTagPref/2/UnSelect", "MailView/Window#/Scroll/1", "ReadMailWindow/Window#/UpTitle/BtnDelet", "MailView?", "TS_MainPage?");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("MailView/Window#/Scroll/0/Root/Content/Text: Supplies", log);
@@ -38,7 +38,18 @@ namespace GameTests
             Assert.Contains("Start: request /game/mail/take", log);
             Assert.Contains("ResTitleView/Res2/text_num: <color=#ffffffff>5500</color>", log);
             Assert.Contains("Start: request /game/mail/del_mails", log);
-            Assert.Contains("MailView/Window#/CountBack/Count: 0/0", log);
+            Assert.Contains("MailView/Window#/CountBack/Count: 1/1", log);
+        }
+
+        [Fact]
+        public void TheDarkArmysEndShowsTheRanksAndChests()
+        {
+            string log = StartFixture.Play("hero", MailButton, "MailView/Window#/Tab/RightPageTagPref/2/UnSelect", "MailView/Window#/Scroll/0", "ReadMail_DarkSoulAtkWindow?");
+
+            Assert.Contains("ReadMail_DarkSoulAtkWindow/Window#/Panel/Content/text_MailTitle: The dark army is beaten.", log);
+            Assert.Contains("MyAttackRank/ScrollList/1/Num: 1800", log);
+            Assert.Contains("MyAwardItems/Panel/BagItem(Clone)/nameBG/Text: Bronze Chest", log);
+            Assert.Contains("DarkSoulRankItem(Clone)/Name: Brenna", log);
         }
 
         [Fact]
