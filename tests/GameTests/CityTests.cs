@@ -145,5 +145,57 @@ namespace GameTests
             Assert.Contains(list + "0/CurLV: Lv.2<color=#73fb3eff> can be upgraded</color>", log);
             Assert.DoesNotContain("Not enough diamonds.", log);
         }
+    
+        [Fact]
+        public void TrainSoldiersInTheBarracks()
+        {
+            const string barracks = "MilitaryQuickQueueWindow/root/MilitaryQuickQueueRightPanel/BarrackPanel/Window#/";
+            string look = "MilitaryQuickQueueWindow?";
+            string log = Play(QuickQueue + "3", look, barracks + "Before/rightBtn/rightBtn", look,
+                barracks + "After/Btn_UpgradeImmediate/Btn_UpgradeImmediate", "PopWindow/root/Op/Btn_Sure", look,
+                barracks + "End/Btn_Harvest", look, barracks + "Before/rightBtn/rightBtn");
+
+            // The barracks at level 3 recruit 600 soldiers at once, for 1200 food and 600 wood in
+            // 20 minutes.
+            Assert.Contains(barracks + "Before/chooseCount: 600/<color=#d58cffff>600</color>", log);
+            Assert.Contains(barracks + "Before/rightBtn/Cost: 00:20:00", log);
+            Assert.Contains("request /game/building_port/barracks\n", log);
+            Assert.Contains(Tip + "Recruitment has started.", log);
+            Assert.Contains(barracks + "After/surplusTime: 00:20:00", log);
+            // Finished now for diamonds, then the recruits are collected.
+            Assert.Contains("request /game/building_port/barracks_over", log);
+            Assert.Contains(barracks + "End/Tip: The recruits wait to be collected.", log);
+            Assert.Contains("request /game/building_port/get_barracks_over", log);
+            Assert.Contains(Tip + "600 soldiers join the drill ground.", log);
+            // The drill ground (600 at level 3) is full: no more recruits.
+            Assert.Contains(Tip + "The drill ground is full.", log);
+            Assert.Equal(1, Count(log, "request /game/building_port/barracks\n"));
+        }
+    
+        [Fact]
+        public void TheResourcesOfTheCityAndWhatTheWarehouseKeepsSafe()
+        {
+            const string item = "ResBuyUseView/root/All/Scroll/Grid/Item(Clone)/root/";
+            string log = Play("TS_MainPage/MainView_HideNode/RoleView/ResTitleNode/ResTitleView/Res4", "ResBuyUseView?");
+
+            // The sawmill and the farm at level 2 make 900 wood and 800 food an hour; the
+            // warehouse at level 3 keeps up to 8000 of each safe, so all 3000 held.
+            Assert.Contains(item + "Panel/titlePanel/Txt_Name: Wood", log);
+            Assert.Contains(item + "Panel/titlePanel/Panel/Txt_Count: +900 an hour", log);
+            Assert.Contains(item + "Panel/titlePanel/Panel/Txt_Count: +800 an hour", log);
+            Assert.Contains(item + "Txt_Num_All/value: 3000", log);
+            Assert.Contains(item + "Txt_Num_WareHorse/value: 3000 kept safe in the warehouse", log);
+        }
+    
+        [Fact(Skip = "The harvest bubble floats over the city in the UI back layer, outside any window: the host's steps reach it once it takes steps in an object that is not a window (README Jobs, the City rows).")]
+        public void CollectTheResourcesOfAResourceBuilding()
+        {
+            string look = "TS_MainPage?";
+            string log = Play("UIBackLayer/20001/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint", look, look, look, look, look, look);
+
+            // The sawmills' full store (3000 wood) is collected: the count on the main page rolls up.
+            Assert.Contains("request /game/building_port/gain", log);
+            Assert.Contains("ResTitleView/Res4/text_num: <color=#ffb56cff>6000</color>", log);
+        }
     }
 }

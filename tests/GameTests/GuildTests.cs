@@ -70,5 +70,205 @@ namespace GameTests
             Assert.Equal(5, GameUtils.RankTypeSConvertToServerType(RankType.ArmyGroup, RankArmyGroupReferType.Power));
             Assert.True(RankModel.Inst.IsSociatyType(GameUtils.RankTypeSConvertToServerType(RankType.ArmyGroup, RankArmyGroupReferType.TotalFightCapacity)));
         }
+        [Fact]
+        public void TheLeaderSetsAPostKicksAMemberHandsOverTheLeadAndLeaves()
+        {
+            string member = "SociatySystemView/root/Panel1(Clone)/ScrollList/Panel/SociatyMemberItem(Clone)";
+            string byLevel = "SociatySystemView/root/Panel1/root/level";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/1/UnSelect", "SociatySystemView?",
+                byLevel, member + "/BtnSetPosition", member + "/BtnRoot/1", "SociatySystemView/SociatyPosition/Window/scrollView/Panel/Item(Clone)/sure",
+                "SociatySystemView/root/Panel1/BtnRoot/BtnExit",
+                byLevel, member + "/BtnSetPosition", member + "/BtnRoot/2", "PopWindow/root/Op/Btn_Sure",
+                byLevel, member + "/BtnSetPosition", member + "/BtnRoot/0", "PopWindow/root/Op/Btn_Sure", "SociatySystemView?",
+                "SociatySystemView/root/Panel1/BtnRoot/BtnExit", "PopWindow/root/Op/Btn_Sure", GuildBtn, "JoinSociatyWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(member + "/name: Tamsin", log);
+            Assert.Contains("request /game/corps/set_position", log);
+            Assert.Contains(Tip + "The leader cannot leave while the guild has other members.", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Remove this member from the guild?", log);
+            Assert.Contains("request /game/corps/kickout", log);
+            Assert.Contains("request /game/corps/trans_position", log);
+            string afterKick = log.Substring(log.IndexOf("request /game/corps/trans_position"));
+            Assert.DoesNotContain("name: Tamsin", afterKick);
+            Assert.Contains("request /game/corps/quit", log);
+            Assert.Contains("JoinSociatyWindow/Panel0/ScrollList/0/name: [IWF]Iron Wolves", log);
+        }
+
+        [Fact]
+        public void TheLeaderAcceptsARequestToJoinSetsTheJoiningLevelAndInvitesNoMember()
+        {
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/1/UnSelect", "SociatySystemView/root/Panel1/BtnRoot/apply", "SociatySystemView?",
+                "SociatySystemView/root/Panel1/PanelRoot/apply/root/ScrollList/0/BtnAgree", "SociatySystemView/root/Panel1/BtnRoot/RecruitingSet",
+                "SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/rightBtn", "SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/rightBtn", "SociatyRecruitWindow?",
+                "SociatyRecruitWindow/Window#/Background/closeBtn",
+                "SociatySystemView/root/Panel1/BtnRoot/invitation", "SociatySystemView/root/Panel1/PanelRoot/invitation/root/ScrollList/1/BtnInvite", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("apply/root/ScrollList/0/name: Wulfric", log);
+            Assert.Contains("apply/root/ScrollList/1/name: Elswyth", log);
+            Assert.Contains("request /game/corps/check_request", log);
+            Assert.Contains("SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/TextBg: 7", log);
+            Assert.Contains("request /game/corps/set_condition", log);
+            Assert.Contains("window closed: SociatyRecruitWindow", log);
+            Assert.Contains(Tip + "Oswin is in the guild already.", log);
+            Assert.Contains("invitation/root/ScrollList/0/name: Godric", log);
+            Assert.DoesNotContain("invitation/root/ScrollList/1/name: Oswin", log.Substring(log.LastIndexOf("SociatySystemView shows:")));
+        }
+        [Fact]
+        public void TheLeaderRenamesTheGuildChangesItsCountryAndBannerAndPostsANotice()
+        {
+            string edit = "SociatyEditWindow/root/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/infoRoot/Btn_Edit",
+                edit + "EditPanel/editNameSX/Btn", edit + "ChangeName/InputField=IWF", edit + "ChangeName/changeBtn/Btn",
+                edit + "EditPanel/editName/Btn", edit + "ChangeName/InputField=WolfPack", edit + "ChangeName/changeBtn/Btn",
+                edit + "EditPanel/editCountry/Btn", "SociatyEditCountryWindow/EditCountryPanel/ListPanel/ScrollList/2/icon", "SociatyEditCountryWindow/EditCountryPanel/SureBtn",
+                edit + "EditPanel/editIcon/Btn", "SociatyEditFlagWindow/Window#/EditIconPanel/EditPanel/EditLogo/ScrollList/3/bg", "SociatyEditFlagWindow/Window#/EditIconPanel/BtnOk",
+                "SociatyEditWindow?", edit + "Background/closeBtn/close",
+                "SociatySystemView/root/Panel0/BtnWriteNotice", "SociatySystemView/root/Panel0/InputBG/InputField=March at dawn.", "SociatySystemView/root/Panel0/BtnSendNotice", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Tip + "That is the name the guild has.", log);
+            Assert.Contains("request /game/corps/change_name", log);
+            Assert.Contains("SociatyEditWindow/root/EditPanel/editName/InputField/Placeholder: WolfPack", log);
+            Assert.Contains("request /game/corps/change_country", log);
+            Assert.Contains("request /game/corps/change_banner", log);
+            Assert.Contains("infoRoot/SociatyNameBg/SociatyName: [IWF]WolfPack", log);
+            Assert.Contains(Tip + "The notice is posted.", log);
+            Assert.Contains("SociatySystemView/root/Panel0/InputBG/InputField: March at dawn.", log);
+        }
+        [Fact]
+        public void AMemberHelpsOneRequestThenAllAndTheMainPageHelpButtonFindsNoneLeft()
+        {
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnSociatySupport", "SociatySupportWindow?",
+                "SociatySupportWindow/root/AskInfoPanel2/ScrollRect/0/SpeedBtn", "SociatySupportWindow/root/AllSpeedBtn", "SociatySupportWindow/root/Background/closeBtn/close",
+                "SociatySystemView/root/Background/closeBtn/close", "TS_MainPage/MainView_HideNode/TS_MainButtomView/SociatyHelp/SociatySupportHintBtn");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("AskInfoPanel2/ScrollRect/0/Text: BrennaLord's MansionLv.8", log);
+            Assert.Contains("AskInfoPanel2/ScrollRect/1/Sld_Progress/SpeedProgress: 1/10", log);
+            Assert.Contains("AskInfoPanel1/ScrollRect/0/Sld_Progress/SpeedProgress: 2/10", log);
+            Assert.Contains(Tip + "You helped.", log);
+            Assert.Contains(Tip + "You helped every member who asked.", log);
+            Assert.Equal(2, log.Split("request /game/corps/help_other").Length - 1);
+            Assert.EndsWith(Tip + "No member needs help now.", log.Substring(0, log.LastIndexOf("Start: window closed: FloatTipWindow")).Trim());
+        }
+        [Fact]
+        public void AMemberDonatesUntilNoneAreLeftTakesTheRankAwardAndTheLeaderRaisesAScience()
+        {
+            string donate = "SociatyContributeWindow/Window#/Panel/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnContribution",
+                donate + "InfoPanel1/BtnOnce", donate + "InfoPanel2/BtnOnce", donate + "InfoPanel2/BtnOnce", "SociatyContributeWindow?", "SociatyContributeWindow/Window#/Background/closeBtn/close",
+                "SociatySystemView/root/Panel0/Btns/BtnGetAward", "SociatyContributeAwardWindow?", "SociatyContributeAwardWindow/Window/BtnGetAward", "SociatyContributeAwardWindow/Window/closeBtn",
+                "SociatySystemView/root/RightPageTagPref/3/UnSelect", "SociatySystemView/root/Panel3/ScrollList/0/btn", "SociatySystemView/root/Panel3/ScrollList/1/btn", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Equal(2, log.Split("request /game/corps/donate").Length - 1);
+            Assert.Contains(Tip + "Thank you for your donation!", log);
+            Assert.Contains(Tip + "Wood donations: none left today.", log);
+            Assert.Contains(donate + "numText: <color=#ff3c3cff>0</color>/5", log);
+            Assert.Contains("UpRoot/Title/contributionLv: Champion", log);
+            Assert.Contains("UpRoot/Sld_Exp/LimitText: 200/1000", log);
+            Assert.Contains("request /game/corps/position_award", log);
+            Assert.Contains("request /game/corps/up_grade_corps_science", log);
+            Assert.Contains("Panel3/ScrollList/0/name: Stout Walls\\nLv.3", log);
+            Assert.Contains("Panel3/root/icon/techNumber: 50", log);
+            Assert.Contains(Tip + "The guild lacks science points.", log);
+        }
+        [Fact]
+        public void TheLeaderFormsAGroupOnlyWithALeaderRenamesItAndDismissesAnother()
+        {
+            string groups = "SociatySystemView/root/Panel4/ScrollList/";
+            string create = "SociatyTeamCreatWindow/Window/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/4/UnSelect", "SociatySystemView?",
+                groups + "1/CreatBtn", create + "teamName/InputArea=Rearguard", create + "Creat", "PopWindow/root/Op/Btn_Sure",
+                create + "teamerName/SetBtn", "SociatyTeamCreatWindow/SociatySetTeamerWidget/Window/ScrollList/1/SetBtn", create + "Creat", "SociatySystemView?",
+                groups + "0/Info/name/BtnWriteName", create + "teamName/InputArea=Spearhead", create + "sure",
+                groups + "1/Info/memberCount/SetBtn", "SociatySystemView/SociatyTeamMemberInfoWidget/Window/Grid/sure", "PopWindow/root/Op/Btn_Sure", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(groups + "0/Info/name/Name: Vanguard", log);
+            Assert.Contains("SociatySystemView/root/Panel4/teamNumber/value: 1/2", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Choose a leader for the group.", log);
+            Assert.Contains("request /game/corps/create_group", log);
+            Assert.Contains(groups + "0/Info/TeamerName: Tamsin", log);
+            Assert.Contains("SociatySystemView/root/Panel4/teamNumber/value: 2/2", log);
+            Assert.Contains("request /game/corps/change_group_name", log);
+            Assert.Contains("request /game/corps/dismiss_group", log);
+            string end = log.Substring(log.LastIndexOf("SociatySystemView shows:"));
+            Assert.Contains(groups + "0/Info/name/Name: Spearhead", end);
+            Assert.DoesNotContain("Vanguard", end);
+        }
+        [Fact]
+        public void TheLeaderAsksAGuildForAnAllianceAcceptsAnotherAndEndsIt()
+        {
+            string ally = "SociatyAlly/window/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/BtnManagement", "SociatyAlly?",
+                ally + "TopPageTagPref/2/UnSelect", ally + "Panel/Panel2/search/InputField=Hawks", ally + "Panel/Panel2/search/Btn", "SociatyAlly?",
+                ally + "Panel/Panel2/ScrollList/1/BtnAgree", ally + "Panel/Panel2/ScrollList/0/BtnAgree",
+                ally + "TopPageTagPref/1/UnSelect", "SociatyAlly?", ally + "Panel/panel1/panel/ScrollList/0/BtnAgree", "PopWindow/root/Op/Btn_Sure", ally + "closeBtn",
+                "SociatySystemView?", "SociatySystemView/root/Panel0/BtnManagement", "SociatyAlly?", ally + "Panel/panel0/infoRoot/RelieveAlly", "PopWindow/root/Op/Btn_Sure", "SociatyAlly?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("panel0/BtnRoot/allytip: The guild has no ally.", log);
+            Assert.Contains(ally + "Panel/Panel2/ScrollList/1/name: Hawkmoor", log);
+            Assert.Contains(Tip + "An alliance with that guild is already asked for.", log);
+            Assert.Contains(Tip + "Your request for an alliance is sent.", log);
+            Assert.Contains(ally + "Panel/panel1/panel/ScrollList/0/name: Grey Owls", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Ally with Grey Owls?", log);
+            Assert.Contains("push ally_reply", log);
+            Assert.Contains("SociatySystemView/root/Panel0/AllySociatyName: Grey Owls", log);
+            Assert.Contains(ally + "Panel/panel0/infoRoot/PowerValue/Text: 98000", log);
+            Assert.Contains("request /game/corps/ally_delete", log);
+            Assert.Contains("panel0/BtnRoot/allytip: A new alliance must wait.", log);
+        }
+        [Fact]
+        public void TheGuildActivitiesListTheDarkArmyItsDamageRankingAndItsDay()
+        {
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnSociatyActivity", "SociatyActivityWindow?",
+                "SociatyActivityWindow/root/scrollList/0/Btn_helpInfo", "SociatyActivityDescriptionWindow?",
+                "SociatyActivityWindow/root/scrollList/0", "DarkSoulAttackWindow?", "DarkSoulAttackWindow/root/btn_Goto");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("SociatyActivityWindow/root/scrollList/0/name: Dark Army", log);
+            Assert.Contains("SociatyActivityWindow/root/scrollList/0/text_bossDes: Dark Army Lv.", log);
+            Assert.Contains("SociatyActivityDescriptionWindow/root/text_desc: A leader of the guild calls the dark army", log);
+            Assert.Contains("request /game/corps/get_dark_army_rank", log);
+            Assert.Contains("DarkSoulAttackWindow/root/scrollList/0/text2: Brenna", log);
+            Assert.Contains("DarkSoulAttackWindow/root/scrollList/0/text3: 2400", log);
+            Assert.Contains("DarkSoulAttackWindow/root/myRank/text_myRanking: My place: 2", log);
+            Assert.Contains("DarkSoulAttackWindow/root/myRank/text_myScore: Damage: 1800", log);
+            // Not the army's day (Saturday) it has not come yet; on its day it is beaten already.
+            Assert.True(log.Contains(Tip + "The dark army comes on its day of the week.") || log.Contains(Tip + "The dark army is beaten for this week."));
+        }
+        [Fact]
+        public void TheTownsTabCountsTheGuildsTownsAndTheNextStageWaitsForItsNeeds()
+        {
+            string stage = "SociatyUpStageWindow/Window/panel/item2/SociatyUpStageItem/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView?",
+                "SociatySystemView/root/Panel2/Btns/BtnStage", "SociatyUpStageWindow?", stage + "BeginUpStage");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("SociatySystemView/root/Panel2/root/cityNumber: Towns 0/4", log);
+            Assert.Contains("panel/item1/SociatyUpStageItem/Background/Txt_Title: Fort", log);
+            Assert.Contains(stage + "Background/Txt_Title: Keep", log);
+            Assert.Contains(stage + "Par/NeedCityItem/Text: Towns <color=#ff3c3cff>0</color>/2", log);
+            Assert.Contains(Tip + "The guild does not meet this stage's needs yet.", log);
+            Assert.DoesNotContain("request /game/corps/start_up_grade", log);
+        }
+        [Fact]
+        public void TheLeaderTakesARightFromAPost()
+        {
+            string rights = "SociatyEditorWindow/Window/Panel/SociatyPermissionsWidget/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/1/UnSelect", "SociatySystemView/root/Panel1/root/infoBtn",
+                "SociatyEditorWindow/Window/RightPageTagPref/1/UnSelect", "SociatyEditorWindow?", rights + "ScrollList/0/Grid/SlectItem(Clone)");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(rights + "PermissionsGrid/Text(Clone): Recruiting", log);
+            Assert.Contains(rights + "ScrollList/0/TittleItem/Text: Marshal", log);
+            Assert.Contains("request /game/corps/set_power", log);
+            Assert.False(SociatySystemModel.Inst.MySociatyData.StatusCheck(SociatyPositionType.Vice_President1, SociatyPermissionsType.Set_Recruiting));
+            Assert.True(SociatySystemModel.Inst.MySociatyData.StatusCheck(SociatyPositionType.Vice_President1, SociatyPermissionsType.SociatyTec));
+        }
     }
 }

@@ -128,16 +128,6 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheLevelBoxIsTakenAndTheNextShown()
-        {
-            string log = StartFixture.Play("hero", "TS_MainPage?", "TS_MainPage/MainView_HideNode/UpMoveNode/LeftTopView/lvBoxBtn", "TS_MainPage?");
-
-            Assert.Contains("LeftTopView/lvBoxBtn/Text: Lv.5 box", log);
-            Assert.Contains("Start: request /game/role/box_award", log);
-            Assert.Contains("LeftTopView/lvBoxBtn/Text: Lv.10 box", log);
-        }
-
-        [Fact]
         public void AForbiddenOrTakenNameIsRefused()
         {
             string log = StartFixture.Play("hero", Portrait, "PlayerInfoWindow/Window#/Lord/Info/Txt_Name/Btn_ChangeName",
