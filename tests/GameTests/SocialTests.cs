@@ -13,6 +13,7 @@ namespace GameTests
         private const string MailButton = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/Button";
         private const string SystemTab = "MailView/Window#/Tab/RightPageTagPref/1/UnSelect";
         private const string Portrait = "TS_MainPage/MainView_HideNode/RoleView/head/btn";
+        private const string Settings = "PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_Setting";
         private const string ChatBar = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/chatList/Btn";
         private const string ChatPreview = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/chatList/Panel#/1/Viewport/Content/";
 
@@ -27,7 +28,7 @@ namespace GameTests
         {
             string log = StartFixture.Play("hero", MailButton, SystemTab, "MailView?", "MailView/Window#/Scroll/0", "ReadMailWindow?",
                 "ReadMailWindow/Window#/content/Scroll View/Viewport/Content/Panel/btnPanel/BtnGet",
-                "MailView/Window#/Tab/RightPageTagPref/2/UnSelect", "MailView/Window#/Scroll/0", "ReadMailWindow/Window#/UpTitle/BtnDelet", "MailView?", "TS_MainPage?");
+                "MailView/Window#/Tab/RightPageTagPref/2/UnSelect", "MailView/Window#/Scroll/1", "ReadMailWindow/Window#/UpTitle/BtnDelet", "MailView?", "TS_MainPage?");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("MailView/Window#/Scroll/0/Root/Content/Text: Supplies", log);
@@ -37,7 +38,30 @@ namespace GameTests
             Assert.Contains("Start: request /game/mail/take", log);
             Assert.Contains("ResTitleView/Res2/text_num: <color=#ffffffff>5500</color>", log);
             Assert.Contains("Start: request /game/mail/del_mails", log);
-            Assert.Contains("MailView/Window#/CountBack/Count: 0/0", log);
+            Assert.Contains("MailView/Window#/CountBack/Count: 1/1", log);
+        }
+
+        [Fact]
+        public void TheDarkArmysEndShowsTheRanksAndChests()
+        {
+            string log = StartFixture.Play("hero", MailButton, "MailView/Window#/Tab/RightPageTagPref/2/UnSelect", "MailView/Window#/Scroll/0", "ReadMail_DarkSoulAtkWindow?");
+
+            Assert.Contains("ReadMail_DarkSoulAtkWindow/Window#/Panel/Content/text_MailTitle: The dark army is beaten.", log);
+            Assert.Contains("MyAttackRank/ScrollList/1/Num: 1800", log);
+            Assert.Contains("MyAwardItems/Panel/BagItem(Clone)/nameBG/Text: Bronze Chest", log);
+            Assert.Contains("DarkSoulRankItem(Clone)/Name: Brenna", log);
+        }
+
+        [Fact]
+        public void AGuildMailIsWrittenAndSent()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/guildBtn", "SociatySystemView/root/Panel0/BtnRoot/BtnWriteMail",
+                "WriteMailWindow?", "WriteMailWindow/Window#/BtnSend", "WriteMailWindow/Window#/Content/InputField=Muster at the pass at dusk.", "WriteMailWindow/Window#/BtnSend");
+
+            Assert.Contains("WriteMailWindow/Window#/Recipient/InputField: All guild members", log);
+            Assert.Contains("Lbl_Content(Clone): Write something first.", log);
+            Assert.Contains("Start: request /game/mail/send_mail", log);
+            Assert.Contains("Lbl_Content(Clone): Sent.", log);
         }
 
         [Fact]
@@ -68,6 +92,8 @@ namespace GameTests
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains(ChatPreview + "msg1/content: Anyone for the capital?", log);
             Assert.Contains("Start: request /game/chat/get_chat_info", log);
+            Assert.Contains("Start: push broadcast", log);
+            Assert.Contains("Start: window open: MarqueeView", log);
             Assert.Contains("ChatWindow/root/content/ScrollList/0/otherPanel/infoPanel/userInfoPoint/name: <color=#5caae6ff>Ariadne</color><color=#7fb05eff>[SH]</color>", log);
             Assert.Contains("Start: push chat", log);
             Assert.Contains("ChatWindow/root/content/ScrollList/2/myPanel/infoPanel/content/originalPanel/value: Hello all", log);
@@ -167,6 +193,48 @@ namespace GameTests
             Assert.Contains("ChatView_BlackListItem(Clone)/root/root/Txt_Union: Guild: None", log);
             Assert.Contains("Lbl_Content(Clone): The player is unblocked.", log);
             Assert.Empty(ChatModel.Instance.BlackList);
+        }
+
+        [Fact]
+        public void TheSettingsShowTheTimeTakeAGiftCodeAndShowTheAccount()
+        {
+            string log = StartFixture.Play("hero", Portrait, Settings, "MainViewSettingWindow?", "MainViewSettingWindow/root/ButtonRoot/button_GiftExchange",
+                "GiftExchangeWindow/root/button_exchange", "GiftExchangeWindow/root/InputField=SPRING", "GiftExchangeWindow/root/button_exchange",
+                "MainViewSettingWindow/root/ButtonRoot/button_AccountManage", "AccountManagementWindow?", "AccountManagementWindow/root/BtnPanel/SwitchBtn", "PlatfromInfoWindow?", "TS_MainPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("MainViewSettingWindow/root/text_resetTimeDayPer: Daily reset at <color=#73fb3eff>00:00</color>", log);
+            Assert.Contains("Lbl_Content(Clone): " + Lang.get("GiftCodeActivityWindow_1"), log);
+            Assert.Contains("ResTitleView/Res4/text_num: <color=#ffffffff>3500</color>", log);
+            Assert.Contains("AccountManagementWindow/root/InfoPanel/bindingTips: Bind your account for 200 gems.", log);
+            Assert.Contains("PlatfromInfoWindow/root/content/ScrollList/1/root/name: E-mail", log);
+        }
+
+        [Fact]
+        public void TheChosenLanguageGivesTheTexts()
+        {
+            string log = StartFixture.Play("hero", Portrait, Settings, "MainViewSettingWindow/root/ButtonRoot/button_SelectLang", "SelectLangWindow?",
+                "SelectLangWindow/Window#/ScrollList/Grid/Item(Clone)", "MainViewSettingWindow/root/Background/closeBtn/close", "PlayerInfoWindow/Window#/closeBtn", Portrait, "PlayerInfoWindow?");
+
+            Assert.Contains("SelectLangWindow/Window#/ScrollList/Grid/Item(Clone): 中文", log);
+            Assert.Contains("Start: window open: TS_SwitchLangPage", log);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Sld_Exp/Lbl_Lv: 等级5", log);
+            Assert.Contains("PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_Vip/Txt_Vip: 贵族 0", log);
+        }
+
+        [Fact]
+        public void TheMusicIsSwitchedOff()
+        {
+            try
+            {
+                StartFixture.Play("hero", Portrait, Settings, "MainViewSettingWindow/root/ButtonRoot/button_SystemOption", "SystemOptionWindow/Window#/Music/Toggle");
+
+                Assert.Equal(0, PlayerPrefsManager.Instance.GetMusic());
+            }
+            finally
+            {
+                PlayerPrefsManager.Instance.SetMusic(1);
+            }
         }
     }
 }
