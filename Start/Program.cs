@@ -85,9 +85,17 @@ namespace Start
             double due = 0;
             try
             {
+                // The player's input of a loop goes into the next frame, as Unity hands it on in its Update.
+                Action input = null;
+                bool stepFailed = false;
                 while (!EngineLoop.QuitRequested)
                 {
-                    EngineLoop.Frame();
+                    EngineLoop.Frame(input);
+                    input = null;
+                    if (stepFailed)
+                    {
+                        return 1;
+                    }
                     if (!listening && AppMain.IsInited)
                     {
                         listening = true;
@@ -95,7 +103,8 @@ namespace Start
                     }
                     if (account != null && LoginController.isThisOpen)
                     {
-                        Login(account);
+                        string name = account;
+                        input += () => Login(name);
                         account = null;
                         chooseRole = true;
                         loggingIn = true;
@@ -103,7 +112,7 @@ namespace Start
                     }
                     if (chooseRole && IsStarted(Def.eWindowType.RoleSelectPage.ToString()))
                     {
-                        Press(Def.eWindowType.RoleSelectPage.ToString(), "Btn_Sure");
+                        input += () => Press(Def.eWindowType.RoleSelectPage.ToString(), "Btn_Sure");
                         chooseRole = false;
                     }
                     // The login has settled once the main page is up, or a pop-up answers it.
@@ -119,10 +128,8 @@ namespace Start
                     quiet = (waiting > 0 && !IsStarted(Def.eWindowType.PopWindow.ToString())) || (steps.Count > 0 && !Ready(steps.Peek())) ? 0 : quiet + 1;
                     if (steps.Count > 0 && account == null && !loggingIn && quiet >= QuietFrames)
                     {
-                        if (!Step(steps.Dequeue()))
-                        {
-                            return 1;
-                        }
+                        string step = steps.Dequeue();
+                        input += () => stepFailed = !Step(step);
                         quiet = 0;
                         stepClock.Restart();
                     }

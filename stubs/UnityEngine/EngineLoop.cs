@@ -26,6 +26,13 @@ namespace UnityEngine
         /// <summary>Runs one frame.</summary>
         public static void Frame()
         {
+            Frame(null);
+        }
+
+        /// <summary>Runs one frame, handing the player's input (a press, a tap, typing) to the scripts
+        /// in its Update phase, as Unity's event system does.</summary>
+        public static void Frame(Action input)
+        {
             if (s_InFrame)
             {
                 throw new InvalidOperationException("EngineLoop.Frame called from inside a frame");
@@ -51,6 +58,10 @@ namespace UnityEngine
                 {
                     CallAll("FixedUpdate");
                     Time.EndFixedStep();
+                }
+                if (input != null)
+                {
+                    input();
                 }
                 CallAll("Update");
                 CoroutineRunner.RunInvokes();
