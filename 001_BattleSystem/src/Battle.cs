@@ -112,7 +112,7 @@ namespace BattleSystem
         }
 
         /// <summary>
-        /// Ends the battle once: OnBattleEnd runs, then BattleEnd is sent.
+        /// Ends the battle once: OnBattleEnd runs, then BattleOver is sent.
         /// </summary>
         public void End()
         {
@@ -122,7 +122,7 @@ namespace BattleSystem
             }
             _isEnd = true;
             OnBattleEnd();
-            _scene.DispatchEvent(EBattleEvent.BattleEnd, this);
+            _scene.DispatchEvent(EBattleEvent.BattleOver, this);
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace BattleSystem
             this._battle = battle;
             this._logs = new List<string>();
             battle.Scene.AddEvent(EBattleEvent.BattleStart, _OnBattleStart);
-            battle.Scene.AddEvent(EBattleEvent.BattleEnd, _OnBattleEnd);
+            battle.Scene.AddEvent(EBattleEvent.BattleOver, _OnBattleEnd);
         }
 
 

@@ -10,7 +10,8 @@ namespace BattleSystem
         BattleRoundStart,   // 回合开始 (battleIndex)
         BattleFight,        // 交战 (battleIndex, isNoChief)
         BattleRoundEnd,     // 回合结束 (battleIndex)
-        BattleEnd,          // 战斗结束 (battle)
+        BattleOver,         // 战斗逻辑结束 (battle): the battle itself has ended
+        BattleEnd,          // 战斗结束: the battle page has shown the end (after its close-up)
         BattleReady,        // 准备释放战法
         BattleModeChange,   // 自动/手动切换 (isAuto)
         StrategySkillCast,  // 释放计谋 (index, camp, point)

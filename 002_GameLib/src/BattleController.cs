@@ -197,7 +197,7 @@ namespace GameLib
                         m_BattleManager.OnPass();
 
                         bool isEnd = false;
-                        m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.BattleEnd, args =>
+                        m_BattleManager.Battle.Scene.AddEvent(EBattleEvent.BattleOver, args =>
                         {
                             isEnd = true;
                         });

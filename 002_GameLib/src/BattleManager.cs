@@ -909,7 +909,7 @@ namespace GameLib
         {
             var battleScene = new BattleScene();
             battleScene.AddEvent(EBattleEvent.AddRole, OnRoleAdd);
-            battleScene.AddEvent(EBattleEvent.BattleEnd, OnBattleEnd);
+            battleScene.AddEvent(EBattleEvent.BattleOver, OnBattleEnd);
             battleScene.AddEvent(EBattleEvent.BattleRoundStart, OnBattleRoundStart);
             battleScene.AddEvent(EBulletEvent.BulletAdd, OnBulletAdd);
             battleScene.AddEvent(EBulletEvent.AnalogBulletViewAdd, OnAnalogBulletViewAdd);
@@ -1318,8 +1318,7 @@ namespace GameLib
                 })));
 
                 _isEnd = true;
-                // End is dispatched again on the scene. OnBattleEnd is also registered for End, so
-                // any re-entry depends on how the scene handles nested events.
+                // The battle page's end follows the battle's own (BattleOver).
                 _battle.Scene.DispatchEvent(EBattleEvent.BattleEnd);
             }
         }

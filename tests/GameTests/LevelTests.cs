@@ -1,0 +1,104 @@
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>
+    /// The PVE levels and their battles as the player goes (the Levels and battle block of
+    /// replies.txt): the main task "The watch tower" leads to the level page.
+    /// </summary>
+    [Collection("Start")]
+    public class LevelTests
+    {
+        private const string ToTheLevels = "TS_MainPage/MainView_HideNode/TS_MainButtomView/TaskHintBar/TaskBtn";
+        private const string Levels = "LevelWindow/fbdi/lastRoot/levelRoot/";
+        private const string Detail = "LevelDetailWindow/root/Window#/";
+        private const string Tip = "Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): ";
+
+        /// <summary>The levels' model of the last run is let go as the game's logout does (Main.ReleaseData).</summary>
+        public LevelTests()
+        {
+            if (GameLib.Main.Inst != null && GameLib.Main.Inst.Game != null)
+            {
+                GameLib.LevelModel.Instance.Dispose();
+            }
+        }
+
+        /// <summary>Logs in as hero, goes to the level page by the main task's Go, then takes the steps.</summary>
+        private static string Play(params string[] steps)
+        {
+            string[] args = new string[steps.Length + 4];
+            args[0] = "hero";
+            args[1] = ToTheLevels;
+            args[2] = "TaskSystemWindow/TaskPanel/TaskShowNode/ScrollList/1";
+            args[3] = "TaskSystemWindow/AwardPanel/awardBtns/GoToBtn";
+            steps.CopyTo(args, 4);
+            string log = StartFixture.Play(args);
+            Assert.True(StartFixture.LastExit == 0, log);
+            return log;
+        }
+
+        [Fact]
+        public void TheLevelPageShowsTheChaptersStarsAndGivesABoxsAward()
+        {
+            string log = Play("LevelWindow?", "LevelWindow/LevelDownBox/BoxRoot/Box2/boxIcon", "GetAwardWindow?",
+                Levels + "303/icon", "LevelWindow/Right/Btn", "LevelWindow?");
+
+            // Chapter 1: the three levels and its 5 stars (3 + 2) against the boxes' 2, 4 and 9.
+            Assert.Contains("LevelWindow/Top/ChapterTitle: The Border", log);
+            Assert.Contains(Levels + "302/back/Text: Old Bridge", log);
+            Assert.Contains("BoxRoot/Box2/Text: 4/4", log);
+            Assert.Contains("BoxRoot/Box3/Text: 5/9", log);
+            Assert.Contains("Start: request /game/duplicate_port/star_award", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Iron", log);
+            // The watch tower is open (the bridge is cleared) but needs lord level 8.
+            Assert.Contains(Tip + "This level opens at lord level 8.", log);
+            Assert.Contains("LevelWindow/Top/ChapterTitle: The River", log);
+        }
+
+        [Fact]
+        public void ALevelWithoutFightsLeftIsResetOnceThenSwept()
+        {
+            string log = Play(Levels + "302/icon", "LevelDetailWindow?", Detail + "ResetBtn", "PopWindow/root/Op/Btn_Sure", "LevelDetailWindow?",
+                Detail + "SweepBtn", "LevelSweepWindow?", "LevelSweepWindow/Window#/Op/BtnSweep", "GetAwardWindow?", "LevelDetailWindow?");
+
+            Assert.Contains("FightNumTips/FightNum: <color=#ff4848ff>0</color>/3", log);
+            // VIP 0 resets a level once a day, for the first of its prices (20 diamonds).
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Reset the level's fights for diamonds? Resets left today: 1/1.", log);
+            Assert.Contains("Start: request /game/duplicate_port/reset_num", log);
+            Assert.Contains("FightNumTips/FightNum: <color=#ffffffff>3</color>/3", log);
+            Assert.Contains("LevelSweepWindow/Window#/Bg/Text: Fights left today: 3.", log);
+            Assert.Contains("Start: request /game/duplicate_port/sweep", log);
+            Assert.Contains(Tip + "Swept 1 times.", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Wood", log);
+            Assert.Contains("FightNumTips/FightNum: <color=#ffffffff>2</color>/3", log);
+            Assert.Contains("CostPve/Title/Num: 6/74", log);
+        }
+
+        [Fact]
+        public void AClearedLevelIsFoughtAgainToItsEndAndWon()
+        {
+            string log = Play(Levels + "301/icon", Detail + "FightBtn", "LevelFormationView?", "LevelFormationView/FightBtn", "TS_BattlePage?",
+                "GameWinWindow?", "GameWinWindow/Window#/WinRoot/btns/exitBtn", "LevelWindow/closeBtn");
+
+            Assert.Contains("Start: request /game/duplicate_port/fight", log);
+            Assert.Contains("TS_BattlePage/Content/MoveUpNode/BattleInfoBar/RightUI/playerName: Bandits", log);
+            // The battle ran to its end on the page and the client won it (the stand-in's win=0 line).
+            Assert.Contains("Start: request /game/match_port/result", log);
+            Assert.Contains("window open: GameWinWindow", log);
+            Assert.Contains("WinRoot/panelAward/grid/item(Clone)/bottonRightTextBG/Text: 200", log);
+            Assert.Contains("window closed: TS_BattlePage", log);
+            Assert.Contains("window closed: LevelWindow", log);
+        }
+
+        [Fact]
+        public void TheBridgesGuardsWinAndTheLoseWindowLeadsBackToTheLevels()
+        {
+            string log = Play(Levels + "302/icon", Detail + "FightBtn", "LevelFormationView/FightBtn", "GameLoseWindow?",
+                "GameLoseWindow/Window#/LoseRoot/btns/exitBtn", "LevelWindow?");
+
+            Assert.Contains("window open: GameLoseWindow", log);
+            Assert.DoesNotContain("window open: GameWinWindow", log);
+            Assert.Contains("LevelWindow/Top/ChapterTitle: The Border", log.Substring(log.IndexOf("window closed: GameLoseWindow")));
+        }
+    }
+}
