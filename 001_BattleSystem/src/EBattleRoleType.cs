@@ -1,11 +1,10 @@
 namespace BattleSystem
 {
     /// <summary>
-    /// 战斗角色类型
+    /// 战斗角色类型 (the battle statistics read them as numbers: 0 a hero, 2 a dragon)
     /// </summary>
     public enum EBattleRoleType
     {
-        None,
         Chief,          // 武将(统领), leads a phalanx of troops
         Troop,          // 武将所带士兵
         Loong,          // 军团(计谋)施法者
@@ -21,5 +20,6 @@ namespace BattleSystem
         SceneObject,
         SceneProp,
         GoalArrow,
+        None,
     }
 }

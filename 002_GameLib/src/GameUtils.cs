@@ -1118,19 +1118,15 @@ namespace GameLib
         #region 战斗统计
         /// <summary>
         /// Starts the statistics of a battle: one record a chief (troops count for their chief),
-        /// adding up damage dealt (normal attacks and skills apart), damage taken and healing.
+        /// adding up damage dealt (normal attacks and skills apart), damage taken and healing, of
+        /// the roles already on the field and of those added later.
         /// </summary>
         public static void AddRecord(SLGBattle battle)
         {
             Dictionary<BattleRole, RoleBattleRecord> records = new Dictionary<BattleRole, RoleBattleRecord>();
             battle.BattleRecord = records;
-            battle.Scene.AddEvent(EBattleEvent.AddRole, (object[] args) =>
+            Action<BattleRole> follow = role =>
             {
-                BattleRole role = args[1] as BattleRole;
-                if (role == null)
-                {
-                    return;
-                }
                 GetRecord(records, role);
                 role.AddEvent(EBattleRoleEvent.RoleDamaged, (object[] damageArgs) =>
                 {
@@ -1158,6 +1154,16 @@ namespace GameLib
                     BattleRole healer = effect != null ? effect.Caster : role;
                     GetRecord(records, healer).recoverNum += (int)healArgs[2];
                 });
+            };
+            battle.Attackers.ForEach(follow);
+            battle.Defensers.ForEach(wave => wave.ForEach(follow));
+            battle.Scene.AddEvent(EBattleEvent.AddRole, (object[] args) =>
+            {
+                BattleRole role = args[1] as BattleRole;
+                if (role != null)
+                {
+                    follow(role);
+                }
             });
         }
 

@@ -1,6 +1,7 @@
 // Stand-in of the game's server: reads the Erlang terms of the reply file, written as in Erlang's
-// own syntax: {a, b} a tuple, [a, b] a list, "text" a string, 12 an integer, word an atom, and
-// $key the value that the request holds under key ($now: the server's time in seconds).
+// own syntax: {a, b} a tuple, [a, b] a list, "text" a string, 12 an integer, word an atom,
+// <<0, 2, "ab">> a binary (bytes and the UTF-8 bytes of texts), and $key the value that the
+// request holds under key ($now: the server's time in seconds).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -48,6 +49,10 @@ namespace GameServer
                 throw new FormatException("A term is missing: " + text);
             }
             char c = text[pos];
+            if (c == '<' && pos + 1 < text.Length && text[pos + 1] == '<')
+            {
+                return Binary();
+            }
             if (c == '{' || c == '[')
             {
                 List<ErlType> items = Items(c == '{' ? '}' : ']');
@@ -92,6 +97,38 @@ namespace GameServer
                 return number >= int.MinValue && number <= int.MaxValue ? (ErlType)new ErlInt((int)number) : new ErlLong(number);
             }
             return new ErlAtom(word);
+        }
+
+        /// <summary>A binary: its segments are bytes (0 to 255) and texts (their UTF-8 bytes).</summary>
+        private ErlType Binary()
+        {
+            List<byte> bytes = new List<byte>();
+            pos += 2;
+            SkipBlanks();
+            while (!text.Substring(pos).StartsWith(">>"))
+            {
+                ErlType segment = Term();
+                if (segment is ErlString)
+                {
+                    bytes.AddRange(System.Text.Encoding.UTF8.GetBytes(((ErlString)segment).Value));
+                }
+                else
+                {
+                    bytes.Add(byte.Parse(segment.GetValueString(), CultureInfo.InvariantCulture));
+                }
+                SkipBlanks();
+                if (pos < text.Length && text[pos] == ',')
+                {
+                    pos++;
+                    SkipBlanks();
+                }
+                else if (!text.Substring(pos).StartsWith(">>"))
+                {
+                    throw new FormatException("Expected ',' or '>>' at " + pos + ": " + text);
+                }
+            }
+            pos += 2;
+            return new ErlByteArray(bytes.ToArray());
         }
 
         private List<ErlType> Items(char close)

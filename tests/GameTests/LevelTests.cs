@@ -100,5 +100,40 @@ namespace GameTests
             Assert.DoesNotContain("window open: GameWinWindow", log);
             Assert.Contains("LevelWindow/Top/ChapterTitle: The Border", log.Substring(log.IndexOf("window closed: GameLoseWindow")));
         }
+
+        [Fact]
+        public void ThePlayersRankingsAndALevelsRankingsWithItsFirstsReplay()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/RoleView/head/btn", "PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_RankList",
+                "RankListWindow?", "RankListWindow/Window#/TopPageTagPref/2/UnSelect", "RankListWindow?");
+            Assert.Contains("RankListWindow/Window#/SelfRankInfo: My rank: <color=#73fb3eff>2</color>", log);
+            Assert.Contains("GridViewNode/RankView/0/SecondWriting: Ariadne", log);
+            Assert.Contains("GridViewNode/RankView/1/FifthWriting: 1500", log);
+            Assert.Contains("RankListWindow/Window#/SelfRankInfo: My rank: not ranked", log);
+
+            log = Play(Levels + "301/icon", Detail + "BattleRankBtn", "DuplicateRankWindow?", "DuplicateRankWindow/root/GridView/ScrollList/0/revertBtn", "GameBackWindow?");
+            Assert.Contains("DuplicateRankWindow/root/GridView/ScrollList/0/num: 00:22", log);
+            Assert.Contains("DuplicateRankWindow/root/GridView/ScrollList/1/name: Commander", log);
+            // Only the first has a replay: its battle and commands run again on the battle page.
+            Assert.Contains("window open: TS_BattlePage", log);
+            Assert.Contains("GameBackWindow/Window#/PlayBackRoot/Win/Top/time/text: ", log);
+        }
+
+        [Fact]
+        public void TheBattlePagesButtonsSpeedUpOnlyOnceItIsOpenTurnAutoOnAndSkipToTheEnd()
+        {
+            const string Buttons = "TS_BattlePage/Content/MoveUpNode/roghtAnchorNode/RightUpBtnS/";
+            string log = Play(Levels + "301/icon", Detail + "FightBtn", "LevelFormationView/FightBtn", Buttons + "Accelerate", Buttons + "Automatic",
+                Buttons + "Telescopic", Buttons + "Pass", "GameWinWindow/Window#/WinRoot/btns/tongjiBtn", "BattleReportStatisticsWindow?");
+
+            // The speed-up opens with the Watch Tower cleared (FuncOpenConfig 15).
+            Assert.Contains(Tip + "Clear the Watch Tower to speed battles up.", log);
+            // Skipped, the rest of the battle runs at once to its end: the heroes' damage dealt
+            // and taken, and the enemy's troops lost.
+            Assert.Contains("Start: request /game/match_port/result", log);
+            Assert.Contains("HeroPanel/ScrollList_my/0/left/text/shanghai/text: 2813", log);
+            Assert.Contains("HeroPanel/ScrollList_my/0/right/text/chenshoushanghai/text: 3779", log);
+            Assert.Contains("HeroPanel/ScrollList_my/0/right/text/bingDeath/text: 3", log);
+        }
     }
 }
