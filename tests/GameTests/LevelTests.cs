@@ -135,5 +135,25 @@ namespace GameTests
             Assert.Contains("HeroPanel/ScrollList_my/0/right/text/chenshoushanghai/text: 3779", log);
             Assert.Contains("HeroPanel/ScrollList_my/0/right/text/bingDeath/text: 3", log);
         }
+
+        [Fact]
+        public void TheReportsAreListedOneIsReadThenAllMarkedReadAndDeleted()
+        {
+            const string Mail = "MailView/Window#/Panel/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView?",
+                "MailView/Window#/Scroll/0", "BattleReportWindow?", "BattleReportWindow/Window#/UIFrameRoot/Background/closeBtn/close",
+                Mail + "BtnSelectAll", Mail + "BtnReaded", "MailView?", Mail + "BtnDelet", Mail + "BtnSelectAll", Mail + "BtnDelet", "MailView?");
+
+            Assert.Contains("MailView/Window#/CountBack/Count: 1/2", log);
+            Assert.Contains("Start: request /game/report/get_report_detail", log);
+            Assert.Contains("ThemeRoot/Coord: Gathered at the level 1 <color=#ffa348ff>Timberland</color>", log);
+            Assert.Contains("CollectReport/dwonPanel/content/Scroll View/0/value: 1500", log);
+            Assert.Contains("Start: request /game/report/mark_reads", log);
+            Assert.Contains("MailView/Window#/CountBack/Count: 0/2", log);
+            // Marked read, the selection is let go: nothing to delete until all are selected again.
+            Assert.Contains(Tip + "No mail is selected.", log);
+            Assert.Contains("Start: request /game/report/del_reports", log);
+            Assert.Contains("MailView/Window#/CountBack/Count: 0/0", log);
+        }
     }
 }
