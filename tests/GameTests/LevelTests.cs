@@ -1,0 +1,159 @@
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>
+    /// The PVE levels and their battles as the player goes (the Levels and battle block of
+    /// replies.txt): the main task "The watch tower" leads to the level page.
+    /// </summary>
+    [Collection("Start")]
+    public class LevelTests
+    {
+        private const string ToTheLevels = "TS_MainPage/MainView_HideNode/TS_MainButtomView/TaskHintBar/TaskBtn";
+        private const string Levels = "LevelWindow/fbdi/lastRoot/levelRoot/";
+        private const string Detail = "LevelDetailWindow/root/Window#/";
+        private const string Tip = "Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): ";
+
+        /// <summary>The levels' model of the last run is let go as the game's logout does (Main.ReleaseData).</summary>
+        public LevelTests()
+        {
+            if (GameLib.Main.Inst != null && GameLib.Main.Inst.Game != null)
+            {
+                GameLib.LevelModel.Instance.Dispose();
+            }
+        }
+
+        /// <summary>Logs in as hero, goes to the level page by the main task's Go, then takes the steps.</summary>
+        private static string Play(params string[] steps)
+        {
+            string[] args = new string[steps.Length + 4];
+            args[0] = "hero";
+            args[1] = ToTheLevels;
+            args[2] = "TaskSystemWindow/TaskPanel/TaskShowNode/ScrollList/1";
+            args[3] = "TaskSystemWindow/AwardPanel/awardBtns/GoToBtn";
+            steps.CopyTo(args, 4);
+            string log = StartFixture.Play(args);
+            Assert.True(StartFixture.LastExit == 0, log);
+            return log;
+        }
+
+        [Fact]
+        public void TheLevelPageShowsTheChaptersStarsAndGivesABoxsAward()
+        {
+            string log = Play("LevelWindow?", "LevelWindow/LevelDownBox/BoxRoot/Box2/boxIcon", "GetAwardWindow?",
+                Levels + "303/icon", "LevelWindow/Right/Btn", "LevelWindow?");
+
+            // Chapter 1: the three levels and its 5 stars (3 + 2) against the boxes' 2, 4 and 9.
+            Assert.Contains("LevelWindow/Top/ChapterTitle: The Border", log);
+            Assert.Contains(Levels + "302/back/Text: Old Bridge", log);
+            Assert.Contains("BoxRoot/Box2/Text: 4/4", log);
+            Assert.Contains("BoxRoot/Box3/Text: 5/9", log);
+            Assert.Contains("Start: request /game/duplicate_port/star_award", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Iron", log);
+            // The watch tower is open (the bridge is cleared) but needs lord level 8.
+            Assert.Contains(Tip + "This level opens at lord level 8.", log);
+            Assert.Contains("LevelWindow/Top/ChapterTitle: The River", log);
+        }
+
+        [Fact]
+        public void ALevelWithoutFightsLeftIsResetOnceThenSwept()
+        {
+            string log = Play(Levels + "302/icon", "LevelDetailWindow?", Detail + "ResetBtn", "PopWindow/root/Op/Btn_Sure", "LevelDetailWindow?",
+                Detail + "SweepBtn", "LevelSweepWindow?", "LevelSweepWindow/Window#/Op/BtnSweep", "GetAwardWindow?", "LevelDetailWindow?");
+
+            Assert.Contains("FightNumTips/FightNum: <color=#ff4848ff>0</color>/3", log);
+            // VIP 0 resets a level once a day, for the first of its prices (20 diamonds).
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Reset the level's fights for diamonds? Resets left today: 1/1.", log);
+            Assert.Contains("Start: request /game/duplicate_port/reset_num", log);
+            Assert.Contains("FightNumTips/FightNum: <color=#ffffffff>3</color>/3", log);
+            Assert.Contains("LevelSweepWindow/Window#/Bg/Text: Fights left today: 3.", log);
+            Assert.Contains("Start: request /game/duplicate_port/sweep", log);
+            Assert.Contains(Tip + "Swept 1 times.", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Wood", log);
+            Assert.Contains("FightNumTips/FightNum: <color=#ffffffff>2</color>/3", log);
+            Assert.Contains("CostPve/Title/Num: 6/74", log);
+        }
+
+        [Fact]
+        public void AClearedLevelIsFoughtAgainToItsEndAndWon()
+        {
+            string log = Play(Levels + "301/icon", Detail + "FightBtn", "LevelFormationView?", "LevelFormationView/FightBtn", "TS_BattlePage?",
+                "GameWinWindow?", "GameWinWindow/Window#/WinRoot/btns/exitBtn", "LevelWindow/closeBtn");
+
+            Assert.Contains("Start: request /game/duplicate_port/fight", log);
+            Assert.Contains("TS_BattlePage/Content/MoveUpNode/BattleInfoBar/RightUI/playerName: Bandits", log);
+            // The battle ran to its end on the page and the client won it (the stand-in's win=0 line).
+            Assert.Contains("Start: request /game/match_port/result", log);
+            Assert.Contains("window open: GameWinWindow", log);
+            Assert.Contains("WinRoot/panelAward/grid/item(Clone)/bottonRightTextBG/Text: 200", log);
+            Assert.Contains("window closed: TS_BattlePage", log);
+            Assert.Contains("window closed: LevelWindow", log);
+        }
+
+        [Fact]
+        public void TheBridgesGuardsWinAndTheLoseWindowLeadsBackToTheLevels()
+        {
+            string log = Play(Levels + "302/icon", Detail + "FightBtn", "LevelFormationView/FightBtn", "GameLoseWindow?",
+                "GameLoseWindow/Window#/LoseRoot/btns/exitBtn", "LevelWindow?");
+
+            Assert.Contains("window open: GameLoseWindow", log);
+            Assert.DoesNotContain("window open: GameWinWindow", log);
+            Assert.Contains("LevelWindow/Top/ChapterTitle: The Border", log.Substring(log.IndexOf("window closed: GameLoseWindow")));
+        }
+
+        [Fact]
+        public void ThePlayersRankingsAndALevelsRankingsWithItsFirstsReplay()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/RoleView/head/btn", "PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_RankList",
+                "RankListWindow?", "RankListWindow/Window#/TopPageTagPref/2/UnSelect", "RankListWindow?");
+            Assert.Contains("RankListWindow/Window#/SelfRankInfo: My rank: <color=#73fb3eff>2</color>", log);
+            Assert.Contains("GridViewNode/RankView/0/SecondWriting: Ariadne", log);
+            Assert.Contains("GridViewNode/RankView/1/FifthWriting: 1500", log);
+            Assert.Contains("RankListWindow/Window#/SelfRankInfo: My rank: not ranked", log);
+
+            log = Play(Levels + "301/icon", Detail + "BattleRankBtn", "DuplicateRankWindow?", "DuplicateRankWindow/root/GridView/ScrollList/0/revertBtn", "GameBackWindow?");
+            Assert.Contains("DuplicateRankWindow/root/GridView/ScrollList/0/num: 00:22", log);
+            Assert.Contains("DuplicateRankWindow/root/GridView/ScrollList/1/name: Commander", log);
+            // Only the first has a replay: its battle and commands run again on the battle page.
+            Assert.Contains("window open: TS_BattlePage", log);
+            Assert.Contains("GameBackWindow/Window#/PlayBackRoot/Win/Top/time/text: ", log);
+        }
+
+        [Fact]
+        public void TheBattlePagesButtonsSpeedUpOnlyOnceItIsOpenTurnAutoOnAndSkipToTheEnd()
+        {
+            const string Buttons = "TS_BattlePage/Content/MoveUpNode/roghtAnchorNode/RightUpBtnS/";
+            string log = Play(Levels + "301/icon", Detail + "FightBtn", "LevelFormationView/FightBtn", Buttons + "Accelerate", Buttons + "Automatic",
+                Buttons + "Telescopic", Buttons + "Pass", "GameWinWindow/Window#/WinRoot/btns/tongjiBtn", "BattleReportStatisticsWindow?");
+
+            // The speed-up opens with the Watch Tower cleared (FuncOpenConfig 15).
+            Assert.Contains(Tip + "Clear the Watch Tower to speed battles up.", log);
+            // Skipped, the rest of the battle runs at once to its end: the heroes' damage dealt
+            // and taken, and the enemy's troops lost.
+            Assert.Contains("Start: request /game/match_port/result", log);
+            Assert.Contains("HeroPanel/ScrollList_my/0/left/text/shanghai/text: 2813", log);
+            Assert.Contains("HeroPanel/ScrollList_my/0/right/text/chenshoushanghai/text: 3779", log);
+            Assert.Contains("HeroPanel/ScrollList_my/0/right/text/bingDeath/text: 3", log);
+        }
+
+        [Fact]
+        public void TheReportsAreListedOneIsReadThenAllMarkedReadAndDeleted()
+        {
+            const string Mail = "MailView/Window#/Panel/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView?",
+                "MailView/Window#/Scroll/0", "BattleReportWindow?", "BattleReportWindow/Window#/UIFrameRoot/Background/closeBtn/close",
+                Mail + "BtnSelectAll", Mail + "BtnReaded", "MailView?", Mail + "BtnDelet", Mail + "BtnSelectAll", Mail + "BtnDelet", "MailView?");
+
+            Assert.Contains("MailView/Window#/CountBack/Count: 1/2", log);
+            Assert.Contains("Start: request /game/report/get_report_detail", log);
+            Assert.Contains("ThemeRoot/Coord: Gathered at the level 1 <color=#ffa348ff>Timberland</color>", log);
+            Assert.Contains("CollectReport/dwonPanel/content/Scroll View/0/value: 1500", log);
+            Assert.Contains("Start: request /game/report/mark_reads", log);
+            Assert.Contains("MailView/Window#/CountBack/Count: 0/2", log);
+            // Marked read, the selection is let go: nothing to delete until all are selected again.
+            Assert.Contains(Tip + "No mail is selected.", log);
+            Assert.Contains("Start: request /game/report/del_reports", log);
+            Assert.Contains("MailView/Window#/CountBack/Count: 0/0", log);
+        }
+    }
+}
