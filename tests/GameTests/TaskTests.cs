@@ -55,7 +55,7 @@ namespace GameTests
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("ActivityWindow/root/tabList/ScrollList/0/Name: Daily sign-in", log);
-            Assert.Contains("ActivityWindow/root/tabList/ScrollList/6/Name: Treasure dig", log);
+            Assert.Contains("ActivityWindow/root/tabList/ScrollList/7/Name: Treasure dig", log);
             // Day 3 of the loop: its 200 gold, double from VIP 1.
             Assert.Contains("SignInWindow/Window#/Panel/ScrollList/Panel/2/Double/Text: VIP1 double", log);
             Assert.Contains("Start: request /game/sign_in/sign_in", log);
@@ -66,7 +66,7 @@ namespace GameTests
         public void AGiftCodeIsAskedForThenAWrongOneRefusedThenTheRightOneGivesItsGift()
         {
             const string Code = "GiftCodeActivityWindow";
-            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/1", Code + "/Btn", Code + "/InputField=NOCODE", Code + "/Btn", "PopWindow/root/Op/Btn_Sure", Code + "/InputField=WELCOME", Code + "/Btn", "GetAwardWindow?");
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/2", Code + "/Btn", Code + "/InputField=NOCODE", Code + "/Btn", "PopWindow/root/Op/Btn_Sure", Code + "/InputField=WELCOME", Code + "/Btn", "GetAwardWindow?");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): Please enter a gift code.", log);
@@ -77,19 +77,20 @@ namespace GameTests
         [Fact]
         public void TheRationsOfTheTimeOfDayAreTaken()
         {
-            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/2", "ActivityGetPowerWindow/Window#/GetBtn");
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/3", "ActivityGetPowerWindow/Window#/GetBtn", "PopWindow/root/Op/Btn_Sure");
 
             Assert.Equal(0, StartFixture.LastExit);
+            // The row of the time of day gives 50 stamina: 80 of the cap of 100 let only 20 in, once asked.
+            Assert.Contains("Start: pop-up: PopWindow/root/Lbl_Content: Stamina stops at 100: only what fits is given. Take the rations?", log);
             Assert.Contains("Start: request /game/getpve_port/get_pve", log);
-            // The row of the time of day: 5 action points, and 50 stamina under the cap of 100.
-            Assert.Contains("Lbl_Content(Clone): Rations: 5 action points, stamina 50", log);
+            Assert.Contains("Lbl_Content(Clone): Rations: 5 action points, stamina 20", log);
         }
 
         [Fact]
         public void TheFestivalSignInClaimsTodaysDay()
         {
             const string Rows = "TimeSignInActivityWindow/Window#/Panel/panel/ScrollList/";
-            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/3", "TimeSignInActivityWindow?", Rows + "1/btn", "GetAwardWindow?", "TimeSignInActivityWindow?");
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/4", "TimeSignInActivityWindow?", Rows + "1/btn", "GetAwardWindow?", "TimeSignInActivityWindow?");
 
             Assert.Equal(0, StartFixture.LastExit);
             // Day 1 claimed, day 2 today, day 3 not yet.
@@ -104,8 +105,8 @@ namespace GameTests
         {
             const string One = "OneRechargeActivityWindow/Window#/Panel/ScrollList/";
             const string Daily = "EveryDayRechargeActivityTwoWindow/Window#/Panel/InfoRoot/";
-            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/4", "OneRechargeActivityWindow?", One + "0/btn", "OneRechargeActivityWindow?",
-                "ActivityWindow/root/tabList/ScrollList/5", "EveryDayRechargeActivityTwoWindow?", Daily + "btn", "EveryDayRechargeActivityTwoWindow?");
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/5", "OneRechargeActivityWindow?", One + "0/btn", "OneRechargeActivityWindow?",
+                "ActivityWindow/root/tabList/ScrollList/6", "EveryDayRechargeActivityTwoWindow?", Daily + "btn", "EveryDayRechargeActivityTwoWindow?");
 
             Assert.Equal(0, StartFixture.LastExit);
             // The 60-diamond tier was recharged once of twice: its award is claimed, then it asks for a recharge again.
@@ -124,7 +125,7 @@ namespace GameTests
         {
             const string Dig = "PalaceTreasureActivityWindow/";
             const string Shop = "PalaceTreasureIntegralShopWindow/";
-            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/6", Dig + "RollPanel/DrawTen", Dig + "RollPanel/DrawOne", Dig + "HintWindow/Sure",
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/7", Dig + "RollPanel/DrawTen", Dig + "RollPanel/DrawOne", Dig + "HintWindow/Sure",
                 Dig + "ExchangeWindow/Buy/BuyBtn", Dig + "RollPanel/DrawOne", Dig + "RightPanel/IntegralShop", Shop + "ScrollList/1/BuyBtn", Shop + "BuyWindow/Buy/BuyBtn",
                 Shop + "ScrollList/0/BuyBtn", Shop + "BuyWindow/Buy/BuyBtn", "PalaceTreasureIntegralShopWindow?");
 
