@@ -24,8 +24,13 @@ namespace DG.Tweening
             return t;
         }
 
+        /// <summary>A null tween (none made yet) is let be, as DOTween does.</summary>
         public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween
         {
+            if (t == null)
+            {
+                return t;
+            }
             t.autoKill = autoKillOnCompletion;
             return t;
         }
