@@ -661,7 +661,7 @@ namespace GameLib
                     break;
             }
             //刷新龙刷新
-            Main.Inst.GlobalEvent.DispatchEvent(eNameUI.ShowFormationViewOnRefresh, m_formationData.id);
+            Main.Inst.GlobalEvent.DispatchEvent(eNameUI.ShowFormationViewOnRefresh, (int)m_formationData.id);
             Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RefreshFormationWindow);
         }
 

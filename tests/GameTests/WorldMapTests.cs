@@ -67,6 +67,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void AMonsterIsAttackedTheMarchFightsAndComesHomeWithItsAwards()
+        {
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle/BtnS/3/1", "SelectFormationWindow?",
+                "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", NearBtn, "NearMapWindow/closeBtn/close", "MapViewPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("goToBattle/destinationTitle/back/name: Lv.1 Bandits", log);
+            Assert.Contains("goToBattle/costTitle/desc: Attack points: 1/50", log);
+            Assert.Contains("request /game/fight/marching", log);
+            Assert.Contains("Start: push map_result", log);
+            // Back home with 300 gold, the march queue free again.
+            Assert.Contains("Res2/text_num: <color=#ffffffff>5300</color>", log);
+            Assert.Contains("QuikQueuePanel/0/Desc: 0/2", log);
+        }
+
+        [Fact]
         public void AResourcePointIsLookedAtAndOneAboveThePlayersLevelIsNotGathered()
         {
             string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/PageTagPref/1/UnSelect", "NearMapWindow?", "NearMapWindow/SrollLsit/0/Info/CheckBtn",
