@@ -74,11 +74,30 @@ namespace GameTests
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("goToBattle/destinationTitle/back/name: Lv.1 Bandits", log);
-            Assert.Contains("goToBattle/costTitle/desc: Attack points: 1/50", log);
+            Assert.Contains("goToBattle/costTitle/desc: Orders: 1/50", log);
             Assert.Contains("request /game/fight/marching", log);
             Assert.Contains("Start: push map_result", log);
             // Back home with 300 gold, the march queue free again.
             Assert.Contains("Res2/text_num: <color=#ffffffff>5300</color>", log);
+            Assert.Contains("QuikQueuePanel/0/Desc: 0/2", log);
+        }
+
+        [Fact]
+        public void TheFarmlandIsGatheredAndTheFormationRecalledWithItsFood()
+        {
+            const string W = "WarInfoWindow/Root/";
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/PageTagPref/1/UnSelect", "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle/BtnS/3/1",
+                "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow?",
+                W + "rightContent/BtnGroupPanel/back", "PopWindow/root/Op/Btn_Sure", W + "closeBtn", NearBtn, "NearMapWindow/PageTagPref/0/UnSelect", "NearMapWindow/closeBtn/close", "MapViewPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("ScrollList/0/content/infoPanel/targetpanel/nameLv/targetName: Farmland", log);
+            Assert.Contains("infoPanel/LoadPanle/value: 500", log);
+            Assert.Contains("BtnGroupPanel/back/Text: Recall", log);
+            // The food gathered so far, from the server's count and the time gone by.
+            Assert.Matches("pop-up: PopWindow/root/Lbl_Content: Recall formation 1\\? It has gathered 1[12][0-9] Food\\.", log);
+            Assert.Contains("request /game/fight/collect_recall", log);
+            Assert.Contains("Res3/text_num: <color=#ffffffff>3400</color>", log);
             Assert.Contains("QuikQueuePanel/0/Desc: 0/2", log);
         }
 
