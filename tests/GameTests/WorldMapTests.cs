@@ -116,6 +116,24 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheCityMovesToATappedTileForDiamondsAndNotOntoATileItCannotStandOn()
+        {
+            const string Move = "FunctionCircle/BtnS/2/0", Sure = "MapCityMoveWin/moveNode/SureButton";
+            string log = StartFixture.Play("hero", MapBtn, "Background/@800,360", "FunctionCircle?", Move, "MapCityMoveWin?", Sure, "MapViewPage?",
+                "Background/@900,360", Move, Sure, "MapViewPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("FunctionCircle/InfoPanel/PositionText: <color=#73fb3eff>X:101 Y:101</color>", log);
+            Assert.Contains("MapCityMoveWin/moveNode/SureButton/Text: Move the city", log);
+            Assert.Contains("reply to /game/scene/move_castle", log);
+            Assert.Contains("MapViewPage/MainView_NoHide/top/Pos/InputX/Text: 101", log);
+            // 80 of the 100 diamonds paid; the tile beside the moved city is no place for it.
+            Assert.Contains("Lbl_Content(Clone): The city cannot be built on this tile.", log);
+            Assert.Equal(1, log.Split("request /game/scene/move_castle").Length - 1);
+            Assert.Contains("Res1/text_num: <color=#ffffffff>20</color>", log);
+        }
+
+        [Fact]
         public void FavouritesAreRenamedAndDeletedAndACityIsNotScoutedWithoutAnEagleTower()
         {
             string log = StartFixture.Play("hero", MapBtn, "MapViewPage/MainView_NoHide/top/Pos/favoriteBtn", "FavoriteWindow?",
