@@ -133,6 +133,31 @@ namespace GameTests
             Assert.Contains("Res1/text_num: <color=#ffffffff>20</color>", log);
         }
 
+        private const string Pos = "MapViewPage/MainView_NoHide/top/Pos/";
+
+        [Fact]
+        public void ATownsDefenceIsReadFromItsTile()
+        {
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "Background/@640,360", "FunctionCircle?",
+                "FunctionCircle/BtnS/2/0", "MapTownTeamWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("FunctionCircle/CityInfoPanel/Name: Riverford", log);
+            Assert.Contains("FunctionCircle/BtnS/3/1/Writing: Attack the walls", log);
+            Assert.Contains("reply to /game/point_port/get_town_info", log);
+            Assert.Contains("MapTownTeamWindow/TownInfo/Information/InfluenceText: 1200", log);
+            Assert.Contains("MapTownTeamWindow/TownInfo/Information/DefenceInfo: 3/5", log);
+        }
+
+        [Fact]
+        public void ATownsWallsAreNotAttackedWithoutTheGuildsInfluence()
+        {
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "Background/@640,360", "FunctionCircle/BtnS/3/1");
+
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Your guild needs 800 influence over the towns to attack Riverford.", log);
+            Assert.DoesNotContain("window open: FormationWindow", log);
+        }
+
         [Fact]
         public void FavouritesAreRenamedAndDeletedAndACityIsNotScoutedWithoutAnEagleTower()
         {
