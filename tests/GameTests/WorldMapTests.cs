@@ -159,6 +159,20 @@ namespace GameTests
         }
 
         [Fact]
+        public void AnotherPlayersCityIsAttackedAndTheMarchIsOnItsWay()
+        {
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/PageTagPref/2/UnSelect", "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle/BtnS/3/2",
+                "SelectFormationWindow?", "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow?", "WarInfoWindow/Root/closeBtn", NearBtn, "NearMapWindow/PageTagPref/0/UnSelect");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("goToBattle/destinationTitle/back/name: Lv.6 Baron Wolf's city", log);
+            Assert.Contains("reply to /game/fight/marching_role", log);
+            Assert.Contains("ScrollList/0/content/infoPanel/targetpanel/position/value: 104,98", log);
+            Assert.Contains("BtnGroupPanel/speed/Text: Speed up", log);
+        }
+
+        [Fact]
         public void FavouritesAreRenamedAndDeletedAndACityIsNotScoutedWithoutAnEagleTower()
         {
             string log = StartFixture.Play("hero", MapBtn, "MapViewPage/MainView_NoHide/top/Pos/favoriteBtn", "FavoriteWindow?",
