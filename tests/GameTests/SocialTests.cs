@@ -103,6 +103,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void AHornFromAMailRollsItsLineAcrossTheMainPage()
+        {
+            string log = StartFixture.Play("hero", MailButton, SystemTab, "MailView/Window#/Scroll/0", "ReadMailWindow/Window#/content/Scroll View/Viewport/Content/Panel/btnPanel/BtnGet",
+                "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/bagBtn", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn",
+                "HornWindow/Window#/BtnSend", "HornWindow/Window#/Content/InputField=The capital falls at dawn!", "HornWindow?", "HornWindow/Window#/BtnSend", "TS_MainPage?");
+
+            Assert.Contains("HornWindow/Window#/Txt_Num: Horn:1/2", log);
+            Assert.Contains("HornWindow/Window#/Content/remainCount: 17 words left", log);
+            // The empty line is not sent: one request, for the typed line.
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "request /game/horn_port/send_horn"));
+            Assert.Contains("Lbl_Content(Clone): Sent.", log);
+            Assert.Contains("TS_MainPage/MainGameHornInfo/Info/Mask/Text: <color=#fa4e4e>(Server 2)</color><color=#7fb05e>Commander</color>:The capital falls at dawn!", log);
+            Assert.Contains("BagItemInfoPanel/itemPos/Count/Text: Owned: <color=#7fb05eff>1</color>", log);
+        }
+
+        [Fact]
         public void APrivateLineNeedsAPartner()
         {
             string log = StartFixture.Play("hero", ChatBar, "ChatWindow/root/channels/Private", "ChatWindow?", "ChatWindow/root/inputPanel/InputField=Hi", "ChatWindow/root/inputPanel/SendBtn");
