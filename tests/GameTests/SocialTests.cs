@@ -119,6 +119,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void APlaceNearTheCastleIsSharedToTheWorldNotPrivatelyToNoOne()
+        {
+            const string Share = "BattleReportShareWindow/root/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn", "MapViewPage/MainView_HideNode/UpMoveNode/nearBtn",
+                "NearMapWindow/SrollLsit/1/Info/CollectBtn", Share + "Tab/Btn_Mask_3", Share + "Tab/Toggle_4", Share + "Btn_Share",
+                Share + "Tab/Toggle_1", Share + "InputField=Wolves here", Share + "Btn_Share", "MapViewPage?");
+
+            Assert.Contains("Start: window open: BattleReportShareWindow", log);
+            Assert.Contains("Lbl_Content(Clone): Join a legion to chat with it.", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Choose a player to share with first.", log);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "(?m)request /game/chat\\r?$"));
+            Assert.Contains("Lbl_Content(Clone): The place is shared.", log);
+            Assert.Contains("/content: Wolves here 95,99", log);
+        }
+
+        [Fact]
         public void APrivateLineNeedsAPartner()
         {
             string log = StartFixture.Play("hero", ChatBar, "ChatWindow/root/channels/Private", "ChatWindow?", "ChatWindow/root/inputPanel/InputField=Hi", "ChatWindow/root/inputPanel/SendBtn");
