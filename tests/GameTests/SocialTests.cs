@@ -148,13 +148,14 @@ namespace GameTests
         public void ThePlayerInfoShowsTheLordAndANewName()
         {
             string log = StartFixture.Play("hero", Portrait, "PlayerInfoWindow/Window#/Lord/Info/Txt_Name/Btn_ChangeName",
-                "ChangeNickNameWindow/Confirm/InputField=Perseus", "ChangeNickNameWindow/Confirm/EnsureBtn/Btn", "PlayerInfoWindow?");
+                "ChangeNickNameWindow/Confirm/InputField=Perseus", "ChangeNickNameWindow/Confirm/EnsureBtn/Btn", "PlayerInfoWindow/Window#/Lord/Info/Sld_Exp/Btn_ExpHelp", "PlayerInfoWindow?");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Sld_Exp/Lbl_Lv: Lv.5", log);
             Assert.Contains("PlayerInfoWindow/Window#/Lord/Honour/Text: Knight", log);
             Assert.Contains("PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_Vip/Txt_Vip: VIP 0", log);
             Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Txt_Tili: 80/120", log);
+            Assert.Contains("PlayerInfoWindow/ExpDesc/Bg/Text: Experience comes from battles and quests.", log);
             Assert.Contains("Lbl_Content(Clone): Your name is changed.", log);
             Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Txt_Name: Perseus", log);
         }
