@@ -231,12 +231,14 @@ namespace GameTests
         [Fact]
         public void TheSettingsShowTheTimeTakeAGiftCodeAndShowTheAccount()
         {
-            string log = StartFixture.Play("hero", Portrait, Settings, "MainViewSettingWindow?", "MainViewSettingWindow/root/ButtonRoot/button_GiftExchange",
+            string log = StartFixture.Play("hero", Portrait, Settings, "MainViewSettingWindow?", "MainViewSettingWindow/root/ButtonRoot/button_GameHelp", "MainViewSettingWindow/root/ButtonRoot/button_GiftExchange",
                 "GiftExchangeWindow/root/button_exchange", "GiftExchangeWindow/root/InputField=SPRING", "GiftExchangeWindow/root/button_exchange",
                 "MainViewSettingWindow/root/ButtonRoot/button_AccountManage", "AccountManagementWindow?", "AccountManagementWindow/root/BtnPanel/SwitchBtn", "PlatfromInfoWindow?", "TS_MainPage?");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("MainViewSettingWindow/root/text_resetTimeDayPer: Daily reset at <color=#73fb3eff>00:00</color>", log);
+            // The help is not open in this build: its button says so (no help window opens).
+            Assert.Contains("Lbl_Content(Clone): Not open yet.", log);
             Assert.Contains("Lbl_Content(Clone): " + Lang.get("GiftCodeActivityWindow_1"), log);
             Assert.Contains("ResTitleView/Res4/text_num: <color=#ffffffff>3500</color>", log);
             Assert.Contains("AccountManagementWindow/root/InfoPanel/bindingTips: Bind your account for 200 gems.", log);
