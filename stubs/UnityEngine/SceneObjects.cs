@@ -183,7 +183,8 @@ namespace UnityEngine
         }
 
         /// <summary>On a placeholder, the component asked for and missing: added when it can be (a
-        /// graphic asked for as such is an Image, a renderer a MeshRenderer).</summary>
+        /// graphic asked for as such is an Image, a renderer a MeshRenderer; a text has a font, as a
+        /// prefab's text has: Unity's default one).</summary>
         internal static Component AddStandIn(GameObject go, Type type)
         {
             if (type == typeof(UI.Graphic) || type == typeof(UI.MaskableGraphic))
@@ -198,7 +199,12 @@ namespace UnityEngine
             {
                 return null;
             }
-            return AddComponent(go, type);
+            Component component = AddComponent(go, type);
+            if (component is UI.Text)
+            {
+                ((UI.Text)component).font = new Font { name = "Arial" };
+            }
+            return component;
         }
 
         internal static void CollectComponents(Transform t, Type type, bool includeInactive, List<Component> found, bool firstOnly)

@@ -11,6 +11,7 @@ namespace GameTests
     {
         private const string Bottom = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/";
         private const string ShopBtn = "TS_MainPage/MainView_HideNode/UpMoveNode/LeftTopView/shopBtn";
+        private const string Plot = "Background@zhucheng_scene_Combined(Clone)/devel/";
 
         private static string Play(params string[] steps)
         {
@@ -106,7 +107,8 @@ namespace GameTests
 
             Shows(log,
                 "ShopMallWindow/Window/scrollView/0/State: Left today: 2/2",
-                "ShopMallWindow/Window/scrollView/1/price: #PicIcon/Item/gold_NoBack# 300",
+                // The gold icon's marker gives way to the room the icon takes (four full-width spaces).
+                "ShopMallWindow/Window/scrollView/1/price: \u3000\u3000\u3000\u3000 300",
                 "ShopMallWindow/Window/scrollView/2/Btn/Text: Buy and use",
                 "request /game/shop/buy",
                 "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate");
@@ -189,16 +191,14 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheOresSourceLeadsToTheAltarWhereWoodIsGivenFreeAndStoneWantsDiamonds()
+        public void TheAltarInTheCityGivesWoodFreeAndStoneWantsDiamonds()
         {
-            string log = Play(Bottom + "bagBtn", "BagWindow/RightPageTagPref/2/UnSelect", "BagWindow/ListPanel/ScrollList/Panel/1",
-                "BagWindow/BagItemInfoPanel/BtnGrid/Btn1", "DropSourceWindow?",
-                "DropSourceWindow/Scroll/0", "WorshipWindow/LeftPageTagPref/1/UnSelect", "WorshipWindow?", "WorshipWindow/Info/Btn_Worship",
+            string log = Play(Plot + "10502", "WorshipWindow/LeftPageTagPref/1/UnSelect", "WorshipWindow?", "WorshipWindow/Info/Btn_Worship",
                 "WorshipWindow?", "WorshipWindow/EffectMask", "GetAwardWindow?", "WorshipWindow/LeftPageTagPref/2/UnSelect", "WorshipWindow?",
                 "WorshipWindow/Info/Btn_Worship");
 
             Shows(log,
-                "DropSourceWindow/Scroll/0/Tips: Given at the Altar",
+                "tapped at zhucheng_scene_Combined(Clone)/devel/10502",
                 "WorshipWindow/Info/Times: Offerings left today: 3/3",
                 "WorshipWindow/Desc2/Desc1: Each offering gives <color=#73fb3eff>1000</color>.",
                 "WorshipWindow/Info/Times: Offerings left today: 2/3",
@@ -213,14 +213,12 @@ namespace GameTests
         private const string Draws = "LotteryWindow/Bottom/LotteryBottomView/Info/";
 
         [Fact]
-        public void TheKeysSourceLeadsToTheTavernWhereADiamondDrawGivesAKeyAndTenAreTooDear()
+        public void TheTavernInTheCityGivesAKeyForADiamondDrawAndTenAreTooDear()
         {
-            string log = Play(Bottom + "bagBtn", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn",
-                "LockBoxUseWindow/Confirm/Tip2/JumpBtn/Cost/Jump", "DropSourceWindow?", "DropSourceWindow/Scroll/1", "LotteryWindow?",
-                Draws + "2/Once/Button", "LotteryWindow/Jump", "LotteryAwardWindow?", "LotteryWindow?", Draws + "2/Ten/Button");
+            string log = Play(Plot + "10501", "LotteryWindow?", Draws + "2/Once/Button", "LotteryWindow/Jump", "LotteryAwardWindow?", "LotteryWindow?", Draws + "2/Ten/Button");
 
             Shows(log,
-                "DropSourceWindow/Scroll/1/Tips: Drawn at the Tavern",
+                "window open: LotteryWindow",
                 Draws + "1/text_NextFreeLeftTime/Text: Draws left today: 8/10",
                 Draws + "2/Once/Cost/Cost/Text: 60",
                 Draws + "2/text_NextFreeLeftTime/Text: A sure reward in 10 draws",
@@ -234,6 +232,18 @@ namespace GameTests
             // The key is in the bag, and one draw's 60 diamonds are paid.
             Assert.Equal(1, GameLib.BagManager.Inst.GetItemDataCountBySid(504));
             Assert.Equal(40, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
+        }
+
+        [Fact]
+        public void ALockboxWithoutItsKeyPointsToTheMallAndTheTavern()
+        {
+            string log = Play(Bottom + "bagBtn", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn",
+                "LockBoxUseWindow/Confirm/Tip2/JumpBtn/Cost/Jump", "DropSourceWindow?", "DropSourceWindow/Scroll/1");
+
+            Shows(log,
+                "DropSourceWindow/Scroll/0/Tips: Bought in the Mall",
+                "DropSourceWindow/Scroll/1/Tips: Drawn at the Tavern",
+                "window open: LotteryWindow");
         }
 
         [Fact]
