@@ -213,23 +213,30 @@ namespace GameTests
         private const string Draws = "LotteryWindow/Bottom/LotteryBottomView/Info/";
 
         [Fact]
-        public void TheTavernInTheCityGivesAKeyForADiamondDrawAndTenAreTooDear()
+        public void TheTavernInTheCityGivesAFreeDrawThenAKeyForDiamondsAndTenAreTooDear()
         {
-            string log = Play(Plot + "10501", "LotteryWindow?", Draws + "2/Once/Button", "LotteryWindow/Jump", "LotteryAwardWindow?", "LotteryWindow?", Draws + "2/Ten/Button");
+            // The award window's close button answers once its card is shown (0.4 s): read twice.
+            string log = Play(Plot + "10501", "LotteryWindow?", Draws + "1/Once/Button", "LotteryWindow/Jump", "LotteryAwardWindow?", "LotteryAwardWindow?",
+                "LotteryAwardWindow/Info/Btn_Hide", "LotteryWindow?", Draws + "1/Once/Button",
+                Draws + "2/Once/Button", "LotteryWindow/Jump", "LotteryAwardWindow?", "LotteryWindow?", Draws + "2/Ten/Button");
 
             Shows(log,
-                "window open: LotteryWindow",
                 Draws + "1/text_NextFreeLeftTime/Text: Draws left today: 8/10",
                 Draws + "2/Once/Cost/Cost/Text: 60",
                 Draws + "2/text_NextFreeLeftTime/Text: A sure reward in 10 draws",
                 Draws + "2/Ten/Cost/Text: <color=#ff0000ff>540</color>",
-                "request /game/lucky_draw/execute",
+                "LotteryAwardWindow/Info/CardRoot/Card(Clone)/Root/CommonItem/nameBG/Text: <color=#66e554ff>Wood Crate</color>",
+                Draws + "1/text_NextFreeLeftTime/Text: Draws left today: 7/10",
+                Draws + "1/Once/Cost/CountDown: Free again in 00:",
+                "tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): The free draw is not ready yet.",
                 "LotteryAwardWindow/Info/CardRoot/Card(Clone)/Root/CommonItem/nameBG/Text: <color=#43aaffff>Lockbox Key</color>",
                 Draws + "2/text_NextFreeLeftTime/Text: A sure reward in 9 draws",
                 "pop-up: PopWindow/root/Lbl_Content: Not enough diamonds. Recharge now?");
+            Assert.Equal(2, log.Split("request /game/lucky_draw/execute").Length - 1);
             // The ten-draw's price is only coloured until it is asked for.
             Assert.True(log.IndexOf("Not enough diamonds") > log.IndexOf("2/Ten/Button pressed"));
-            // The key is in the bag, and one draw's 60 diamonds are paid.
+            // The crate and the key are in the bag, and one draw's 60 diamonds are paid.
+            Assert.Equal(4, GameLib.BagManager.Inst.GetItemDataCountBySid(501));
             Assert.Equal(1, GameLib.BagManager.Inst.GetItemDataCountBySid(504));
             Assert.Equal(40, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
         }
@@ -247,15 +254,19 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheLevelFiveBoxIsClaimedAndTheLevelTenBoxOnlyShowsItsAwards()
+        public void TheLevelFiveBoxIsClaimedItsCrateShowsItsInfoAndTheLevelTenBoxOnlyShowsItsAwards()
         {
             const string Box = "TS_MainPage/MainView_HideNode/UpMoveNode/LeftTopView/lvBoxBtn";
-            string log = Play("TS_MainPage?", Box, "GetAwardWindow?", "TS_MainPage?", Box, "CommonAwardCheckWindow?");
+            string log = Play("TS_MainPage?", Box, "GetAwardWindow?", "GetAwardWindow/Content/CommonItem#2", "ItemInfoWindow?", "ItemInfoWindow/root/closeBtn",
+                "TS_MainPage?", Box, "CommonAwardCheckWindow?");
 
             Shows(log,
                 "LeftTopView/lvBoxBtn/Text: Lv.5 box",
                 "request /game/role/box_award",
                 "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate",
+                // The crate's info: its two join the three in the bag.
+                "ItemInfoWindow/root/Panel/Count: Owned: 5",
+                "ItemInfoWindow/root/Panel/Desc: Open it for 500 wood.",
                 "LeftTopView/lvBoxBtn/Text: Lv.10 box",
                 "CommonAwardCheckWindow/Window#/ScrollRect_1/Content/CommonItem/bottonRightTextBG/Text: 50",
                 "CommonAwardCheckWindow/Window#/Info2: Reach lord level 10 to open this box.");
