@@ -184,6 +184,28 @@ namespace GameTests
                 "GroupItem/OpenRoot/state/Text: In use");
         }
 
+        [Fact]
+        public void TheHeroPalaceShowsItsPalacesAGroupIsRenamedAndAThirdGroupNeedsDiamonds()
+        {
+            const string W = "HeroPalaceWindow/Content/";
+            const string N = "HeroPalaceGroupChangeNameWindow/Content/";
+            string log = StartFixture.Play("hero", "Background@zhucheng_scene_Combined(Clone)/devel/10201", "BuildingFunctionCircle/BtnS/2/Btn(Clone)",
+                W + "changeName", N + "Sure", N + "InputField=Spear", N + "Sure", "HeroPalaceWindow?", W + "OpenGroup", "PopWindow/root/Op/Btn_Sure");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The Vanguard (card_hall's first group): Zhao Yun in the attack palace of two open places, Huang Zhong in the defence palace.
+            Shows(log, "Lbl_Content(Clone): Enter the group's name.",
+                "request /game/card_hall_port/update_group_name",
+                "Lbl_Content(Clone): The group is renamed.",
+                "HeroPalaceWindow/Content/GroupName/Text: Spear",
+                "ScrollRoot/0/HeroPalaceItem/Text: Attack",
+                "ScrollRoot/0/HeroPalaceItem/Num: 1/2",
+                "ScrollRoot/1/HeroPalaceItem/Num: 1/1",
+                "pop-up: PopWindow/root/Lbl_Content: Open this group for 500 diamonds?",
+                "Lbl_Content(Clone): Not enough diamonds.");
+            Assert.DoesNotContain("request /game/card_hall_port/unlock_group", log);
+        }
+
         private static void Shows(string log, params string[] texts)
         {
             foreach (string text in texts)
