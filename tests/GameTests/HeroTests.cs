@@ -206,6 +206,30 @@ namespace GameTests
             Assert.DoesNotContain("request /game/card_hall_port/unlock_group", log);
         }
 
+        [Fact]
+        public void APalacePlaceIsOpenedForDiamondsAndThePalaceRisesUntilItsMaterialsRunShort()
+        {
+            const string I = "HeroPalaceInfoWindow/Content/";
+            const string U = "HeroPalaceUpLevelWindow/Content/";
+            string log = StartFixture.Play("hero", "Background@zhucheng_scene_Combined(Clone)/devel/10201", "BuildingFunctionCircle/BtnS/2/Btn(Clone)",
+                "HeroPalaceWindow/Content/ScrollView/ScrollRoot/0/HeroPalaceItem", I + "PosRoot/2/HeroPalaceDropItem/OpenLockCondition/OpenBtn", "PopWindow/root/Op/Btn_Sure",
+                I + "Palace/PalaceUpBtn", U + "Root/Info/Btn", "HeroPalaceUpLevelWindow?", U + "Root/Info/Btn", U + "closeBtn", "HeroPalaceInfoWindow?", I + "Btn_Close", "HeroPalaceWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The attack palace's third place costs 100 diamonds; level 2 costs 10 manuals of 20, level 3 needs 30.
+            Shows(log, "pop-up: PopWindow/root/Lbl_Content: Open this place for 100 diamonds?",
+                "request /game/card_hall_port/unlock_pos",
+                "request /game/card_hall_port/up_level",
+                "ItemGrid/CommonItem(Clone)/bottonRightTextBG/Text: 10/30",
+                "Lbl_Content(Clone): Not enough materials to raise the palace.",
+                "PosRoot/0/HeroPalaceDropItem/RoleInfo/Name: <color=#ffffffff>Zhao Yun</color>",
+                // Zhao Yun's score 88, +20% at level 2.
+                "HeroPalaceInfoWindow/Content/TotalScore/Text: Total score: 106",
+                "Palace/PalaceUpBtn/Text: <color=#ffffffff>Attack+1</color>",
+                "ScrollRoot/0/HeroPalaceItem/Num: 1/3");
+            Assert.Equal(1, Count(log, "request /game/card_hall_port/up_level"));
+        }
+
         private static void Shows(string log, params string[] texts)
         {
             foreach (string text in texts)
