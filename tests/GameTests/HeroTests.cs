@@ -51,14 +51,15 @@ namespace GameTests
         {
             string log = Play(ZhaoYun, Info + "RightPageTagPref/2/UnSelect", Info + "HeroWindow_RiseStar/OpenCondition/ActionBtn",
                 Info + "HeroWindow_RiseStar/OpenCondition/OneKeyActionBtn", "HeroWindow?", Info + "HeroWindow_RiseStar/UpStar/UpStarBtn",
-                "HeroUpStarSuccessWindow?", "key:Escape", "key:Escape");
+                "HeroUpStarSuccessWindow?", "HeroUpStarSuccessWindow/", "HeroWindow?", "key:Escape");
 
             Shows(log, "Stars_1/3/0/Text: Attack<color=#00ff00> +5</color>",
                 "Stars_1/9/0/Text: Attack<color=#00ff00> +5</color>",
                 "request /game/card_port/up_star");
             // Star 1 to 2: the attack growth of RoleConfig (per level, x10000).
             Shows(log, "Root/AttributeGrid/Text(Clone)/Text: 100000.00",
-                "Root/AttributeGrid/Text(Clone)/Text1: 110000.00");
+                "Root/AttributeGrid/Text(Clone)/Text1: 110000.00",
+                "window closed: HeroUpStarSuccessWindow", "Lbl_Content(Clone): Star up!");
         }
 
         [Fact]
@@ -228,6 +229,19 @@ namespace GameTests
                 "Palace/PalaceUpBtn/Text: <color=#ffffffff>Attack+1</color>",
                 "ScrollRoot/0/HeroPalaceItem/Num: 1/3");
             Assert.Equal(1, Count(log, "request /game/card_hall_port/up_level"));
+        }
+
+        [Fact]
+        public void TheDragonWindowShowsTheOwnedDragon()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/MagicDragonBtn", "MagicDragonView?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // get_user's dragon: the Fire Dragon at 300 experience (level 3 of ExperienceConfig 1), star 1.
+            Shows(log, "MagicDragonView/Content/Right/Root/ShowItem/name: Fire Dragon",
+                "MagicDragonView/Content/Right/Root/ShowItem/Lv: Lv.3",
+                "MagicDragonView/Content/Right/Root/powerPanel/fight: 450",
+                "HeroWindow_Biography/RightPanel/Title/Writing: Fire Dragon");
         }
 
         private static void Shows(string log, params string[] texts)
