@@ -186,6 +186,18 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheLevelFormationTakesAHeroPalaceGroup()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/TaskHintBar/TaskBtn", "TaskSystemWindow/TaskPanel/TaskShowNode/ScrollList/1",
+                "TaskSystemWindow/AwardPanel/awardBtns/GoToBtn", "LevelWindow/fbdi/lastRoot/levelRoot/301/icon", "LevelDetailWindow/root/Window#/FightBtn",
+                "LevelFormationView/RightRoot/GroupBtn", "HeroPalaceGroupWindow/Content/scrollView/Panel/GroupItem#2/OpenRoot/use", "LevelFormationView?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            Shows(log, "request /game/garray_port/choose_pve_hall_group", "window closed: HeroPalaceGroupWindow",
+                "LevelFormationView/RightRoot/GroupBtn/Text: Rearguard");
+        }
+
+        [Fact]
         public void TheHeroPalaceShowsItsPalacesAGroupIsRenamedAndAThirdGroupNeedsDiamonds()
         {
             const string W = "HeroPalaceWindow/Content/";
