@@ -152,6 +152,25 @@ namespace GameTests
         }
 
         [Fact]
+        public void BagEquipmentIsResolvedIntoMaterialsAndTheServerRefusesTheIronSword()
+        {
+            const string B = "BagWindow/BagItemInfoPanel/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/bagBtn", "BagWindow/RightPageTagPref/3/UnSelect",
+                B + "BtnGrid/Btn2", "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?", "BagWindow?", B + "BtnGrid/Btn2", "PopWindow/root/Op/Btn_Sure", "PopWindow/root/Op/Btn_Sure");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The Steel Blade goes for 300 iron and 2 copper ore; the Iron Sword is left, then refused.
+            Shows(log, "pop-up: PopWindow/root/Lbl_Content: Resolve this equipment into materials?",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Iron",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Copper Ore",
+                "BagItemInfoPanel/itemPos/nameBG/Text: Iron Sword",
+                "Desc1/PropertyItem(Clone)/left/right: 30",
+                "error reply: equip_cannot_resolve",
+                "Lbl_Content(Clone): The equipment cannot be resolved.");
+            Assert.Equal(2, Count(log, "request /game/equipment/resolve_equip"));
+        }
+
+        [Fact]
         public void TheCityFormationShowsItsHeroesRefusesSoldiersWithoutIdleOnesAndTurnsAutoSupplyOnAndOff()
         {
             const string F = "FormationWindow/FormationView/";
