@@ -49,6 +49,24 @@ namespace GameTests
         }
     
         [Fact]
+        public void TheGuildTownsTasksAreClaimedAndGivenUpToTheDaysLimit()
+        {
+            const string Task = "TaskSystemWindow/";
+            string log = StartFixture.Play("warden", TaskBtn, Task + "RightPageTagPref/2/UnSelect", "TaskSystemWindow?", Task + "AwardPanel/awardBtns/GoToBtn", "GetAwardWindow?",
+                Task + "AwardPanel/awardBtns/GiveUpBtn", "PopWindow/root/Op/Btn_Sure", "TaskSystemWindow?", Task + "AwardPanel/awardBtns/GiveUpBtn");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Stonebridge (402, level 3 at 350 exp) of warden's guild offers its three accepted tasks.
+            Assert.Contains("ScrollList/0/tittleBG/text_taskResourceTitle: Stonebridge (Lv.3 town)", log);
+            Assert.Contains("ScrollList/2/Title/Writing: Hold the fields", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 300", log);
+            // One given up at login and one now: the second of the day's two; a third is refused.
+            Assert.Contains("Lbl_Content(Clone): The task is given up.", log);
+            Assert.DoesNotContain("Clear the roads", log.Substring(log.LastIndexOf("TaskSystemWindow shows")));
+            Assert.Contains("Lbl_Content(Clone): Only 2 town tasks may be given up a day.", log);
+        }
+
+        [Fact]
         public void TheActivityListOpensTheDailySignInAndTodayIsSigned()
         {
             string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow?", "ActivityWindow/root/tabList/ScrollList/0", "SignInWindow?", "SignInWindow/Window#/Panel/ScrollList/Panel/2/BagItem", "GetAwardWindow?");
