@@ -70,12 +70,12 @@ namespace GameLib
             m_Name_Left = tempTranform.Find("Name").GetComponent<AorText>();
             m_Content_Left = tempTranform.Find("Content").GetComponent<AorText>();
             m_Left_Element = m_Content_Left.GetComponent<LayoutElement>();
+            m_RightRoot.SetActive(false);
+            m_LeftRoot.SetActive(false);
         }
         protected override void OnStart()
         {
             base.OnStart();
-            m_RightRoot.SetActive(false);
-            m_LeftRoot.SetActive(false);
             SetBg();
         }
 

@@ -179,6 +179,24 @@ namespace GameTests
             Assert.Contains(Glory + "Middle/Sld_Exp/Exp: 50/500", log);
         }
     
+        [Fact]
+        public void TheFormationsStoryPlaysOnceAndIsSaved()
+        {
+            // scout has not seen the story of level 301's formation (hero has); its bubbles show
+            // as the window's timers let them (the reads wait for them).
+            const string Story = "StoryPlayWindow";
+            string log = StartFixture.Play("scout", TaskBtn, "TaskSystemWindow/TaskPanel/TaskShowNode/ScrollList/1", "TaskSystemWindow/AwardPanel/awardBtns/GoToBtn",
+                "LevelWindow/fbdi/lastRoot/levelRoot/301/icon", "LevelDetailWindow/root/Window#/FightBtn", Story + "?", Story + "?", Story + "?", Story + "/NextBtn", Story + "?", Story + "?",
+                Story + "/NextBtn", "LevelFormationView/closeBtn", "LevelDetailWindow/root/Window#/FightBtn", "LevelFormationView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("StoryTalkItem/LeftRoot/Content: The watch tower is held by bandits, commander.", log);
+            Assert.Contains("StoryTalkItem/RightRoot/Name: Commander", log);
+            // Saved once: the formation opened again plays no story.
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "request /game/drama/set_drama"));
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "window open: StoryPlayWindow"));
+        }
+
         private static string Talk(string side)
         {
             GameObject talk = GameObject.Find(Def.eWindowType.TriggerGuideTalkWindow.ToString());
