@@ -213,12 +213,6 @@ namespace GameTests
             Console.SetOut(server);
             try
             {
-                // A logout (Main.ReleaseData) lets the guide model go; the fixture's end of the last
-                // run does not, so its listeners would stay on the last run's Main.
-                if (GameLib.Main.Inst != null)
-                {
-                    TriggerGuideModel.Instance.Dispose();
-                }
                 StartFixture.BootToLogin();
                 GameLib.Main.Inst.SetIsShowTeach(true);
                 StartFixture.Login("hero");
