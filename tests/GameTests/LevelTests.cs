@@ -14,15 +14,6 @@ namespace GameTests
         private const string Detail = "LevelDetailWindow/root/Window#/";
         private const string Tip = "Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): ";
 
-        /// <summary>The levels' model of the last run is let go as the game's logout does (Main.ReleaseData).</summary>
-        public LevelTests()
-        {
-            if (GameLib.Main.Inst != null && GameLib.Main.Inst.Game != null)
-            {
-                GameLib.LevelModel.Instance.Dispose();
-            }
-        }
-
         /// <summary>Logs in as hero, goes to the level page by the main task's Go, then takes the steps.</summary>
         private static string Play(params string[] steps)
         {
