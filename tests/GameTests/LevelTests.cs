@@ -82,6 +82,28 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheEliteFortNeedsMoreStaminaThanTheLordHas()
+        {
+            string log = Play("LevelWindow/DifficultyLevel/Difficulty", "LevelWindow?", Levels + "311/icon", Detail + "FightBtn");
+
+            Assert.Contains("LevelWindow/Pve/Text: 80/120", log);
+            // A fight there takes 90; the bag and the mall hold nothing that gives stamina.
+            Assert.Contains(Tip + "Not enough stamina for the fight.", log);
+            Assert.DoesNotContain("window open: LevelFormationView", log);
+        }
+
+        [Fact]
+        public void ABattlePausedHidesItsPageAndGoesOnToItsEnd()
+        {
+            string log = Play(Levels + "301/icon", Detail + "FightBtn", "LevelFormationView/FightBtn",
+                "TS_BattlePage/Content/MoveUpNode/roghtAnchorNode/RightUpBtnS/PlayOrPause", "TS_BattlePage?", "PauseWindow/level/btn_continue", "GameWinWindow?");
+
+            Assert.Contains("Start: TS_BattlePage shows:\nStart: PauseWindow: level/btn_continue pressed", log.Replace("\r", ""));
+            Assert.Contains("Start: request /game/match_port/result", log);
+            Assert.Contains("GameWinWindow/Window#/WinRoot/BG/Top/time/text: 00:30", log);
+        }
+
+        [Fact]
         public void TheBridgesGuardsWinAndTheLoseWindowLeadsBackToTheLevels()
         {
             string log = Play(Levels + "302/icon", Detail + "FightBtn", "LevelFormationView/FightBtn", "GameLoseWindow?",
