@@ -37,7 +37,7 @@ namespace GameLib
         private void OnLoadingComplete(params object[] args)
         {
             eSceneType type = (eSceneType)args[0];
-            if (type == eSceneType.PVE || type == eSceneType.Sociaty || type == eSceneType.NONE)
+            if (type == eSceneType.PVE || type == eSceneType.Sociaty || type == eSceneType.BattleReport || type == eSceneType.NONE)
             {
                 // The battle starts only after loading has finished and both completions have
                 // counted, and only for these scene types.

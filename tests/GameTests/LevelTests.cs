@@ -168,5 +168,24 @@ namespace GameTests
             Assert.Contains("Start: request /game/report/del_reports", log);
             Assert.Contains("MailView/Window#/CountBack/Count: 0/0", log);
         }
+
+        [Fact]
+        public void ARallysReportShowsBothSidesAndItsBattleIsReplayedToItsEnd()
+        {
+            const string Rows = "ReadMailForTeamReportWindow/root/content/WinOrFailView/Viewport/content/reportContent/ItemContent/ReportItem(Clone)/Panel/";
+            string log = StartFixture.Play("veteran", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView/Window#/Scroll/0",
+                "ReadMailForTeamReportWindow?", Rows + "upcontent/PlayerbackBtn", "GameBackWindow?", "GameBackWindow/Window#/PlayBackRoot/Win/exit");
+            Assert.True(StartFixture.LastExit == 0, log);
+
+            Assert.Contains("timeAndDescribe/describe: The rally against the dark army at (100, 0)", log);
+            Assert.Contains(Rows + "upcontent/leftpanel/namePanel/name: [Iron Wolves]Commander", log);
+            // 3000 troops less 500 dead and 100 wounded; the dark army lost all its 2000.
+            Assert.Contains(Rows + "upcontent/leftpanel/bingli/Bar/num: 2400/3000", log);
+            Assert.Contains(Rows + "upcontent/rightpanel/bingli/Bar/num: 0/2000", log);
+            // The recorded battle runs on the battle page to its end (won), then back to the report.
+            Assert.Contains("Start: request /game/report/get_playback_detail", log);
+            Assert.Contains("GameBackWindow/Window#/PlayBackRoot/Win/Top/time/text: ", log);
+            Assert.Contains("window open: ReadMailForTeamReportWindow", log.Substring(log.IndexOf("window closed: TS_BattlePage")));
+        }
     }
 }
