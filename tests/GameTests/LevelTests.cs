@@ -14,15 +14,6 @@ namespace GameTests
         private const string Detail = "LevelDetailWindow/root/Window#/";
         private const string Tip = "Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): ";
 
-        /// <summary>The levels' model of the last run is let go as the game's logout does (Main.ReleaseData).</summary>
-        public LevelTests()
-        {
-            if (GameLib.Main.Inst != null && GameLib.Main.Inst.Game != null)
-            {
-                GameLib.LevelModel.Instance.Dispose();
-            }
-        }
-
         /// <summary>Logs in as hero, goes to the level page by the main task's Go, then takes the steps.</summary>
         private static string Play(params string[] steps)
         {
@@ -91,6 +82,28 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheEliteFortNeedsMoreStaminaThanTheLordHas()
+        {
+            string log = Play("LevelWindow/DifficultyLevel/Difficulty", "LevelWindow?", Levels + "311/icon", Detail + "FightBtn");
+
+            Assert.Contains("LevelWindow/Pve/Text: 80/120", log);
+            // A fight there takes 90; the bag and the mall hold nothing that gives stamina.
+            Assert.Contains(Tip + "Not enough stamina for the fight.", log);
+            Assert.DoesNotContain("window open: LevelFormationView", log);
+        }
+
+        [Fact]
+        public void ABattlePausedHidesItsPageAndGoesOnToItsEnd()
+        {
+            string log = Play(Levels + "301/icon", Detail + "FightBtn", "LevelFormationView/FightBtn",
+                "TS_BattlePage/Content/MoveUpNode/roghtAnchorNode/RightUpBtnS/PlayOrPause", "TS_BattlePage?", "PauseWindow/level/btn_continue", "GameWinWindow?");
+
+            Assert.Contains("Start: TS_BattlePage shows:\nStart: PauseWindow: level/btn_continue pressed", log.Replace("\r", ""));
+            Assert.Contains("Start: request /game/match_port/result", log);
+            Assert.Contains("GameWinWindow/Window#/WinRoot/BG/Top/time/text: 00:30", log);
+        }
+
+        [Fact]
         public void TheBridgesGuardsWinAndTheLoseWindowLeadsBackToTheLevels()
         {
             string log = Play(Levels + "302/icon", Detail + "FightBtn", "LevelFormationView/FightBtn", "GameLoseWindow?",
@@ -154,6 +167,25 @@ namespace GameTests
             Assert.Contains(Tip + "No mail is selected.", log);
             Assert.Contains("Start: request /game/report/del_reports", log);
             Assert.Contains("MailView/Window#/CountBack/Count: 0/0", log);
+        }
+
+        [Fact]
+        public void ARallysReportShowsBothSidesAndItsBattleIsReplayedToItsEnd()
+        {
+            const string Rows = "ReadMailForTeamReportWindow/root/content/WinOrFailView/Viewport/content/reportContent/ItemContent/ReportItem(Clone)/Panel/";
+            string log = StartFixture.Play("veteran", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView/Window#/Scroll/0",
+                "ReadMailForTeamReportWindow?", Rows + "upcontent/PlayerbackBtn", "GameBackWindow?", "GameBackWindow/Window#/PlayBackRoot/Win/exit");
+            Assert.True(StartFixture.LastExit == 0, log);
+
+            Assert.Contains("timeAndDescribe/describe: The rally against the dark army at (100, 0)", log);
+            Assert.Contains(Rows + "upcontent/leftpanel/namePanel/name: [Iron Wolves]Commander", log);
+            // 3000 troops less 500 dead and 100 wounded; the dark army lost all its 2000.
+            Assert.Contains(Rows + "upcontent/leftpanel/bingli/Bar/num: 2400/3000", log);
+            Assert.Contains(Rows + "upcontent/rightpanel/bingli/Bar/num: 0/2000", log);
+            // The recorded battle runs on the battle page to its end (won), then back to the report.
+            Assert.Contains("Start: request /game/report/get_playback_detail", log);
+            Assert.Contains("GameBackWindow/Window#/PlayBackRoot/Win/Top/time/text: ", log);
+            Assert.Contains("window open: ReadMailForTeamReportWindow", log.Substring(log.IndexOf("window closed: TS_BattlePage")));
         }
     }
 }
