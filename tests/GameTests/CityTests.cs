@@ -14,20 +14,6 @@ namespace GameTests
         private const string Buttons = "CityQuickQueueWindow/CityQuickQueueBtnS/btns_grid/";
         private const string Tip = "Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): ";
 
-        /// <summary>
-        /// The city's models of the last run are let go as the game's logout does (Main.ReleaseData),
-        /// so that its buildings and queues start afresh on the next login.
-        /// </summary>
-        public CityTests()
-        {
-            if (GameLib.Main.Inst != null && GameLib.Main.Inst.Game != null)
-            {
-                GameLib.MSGQuequeManager.Inst.Dispose();
-                GameLib.BuildingManager.Inst.Dispose();
-                GameLib.TechnologyModel.Instance.Dispose();
-            }
-        }
-
         private static string Play(params string[] steps)
         {
             string[] args = new string[steps.Length + 1];
@@ -187,7 +173,7 @@ namespace GameTests
             Assert.Contains(item + "Txt_Num_WareHorse/value: 3000 kept safe in the warehouse", log);
         }
     
-        [Fact(Skip = "The harvest bubble floats over the city in the UI back layer, outside any window: the host's steps reach it once it takes steps in an object that is not a window (README Jobs, the City rows).")]
+        [Fact]
         public void CollectTheResourcesOfAResourceBuilding()
         {
             string look = "TS_MainPage?";
