@@ -183,5 +183,55 @@ namespace GameTests
             Assert.Contains("request /game/building_port/gain", log);
             Assert.Contains("ResTitleView/Res4/text_num: <color=#ffb56cff>6000</color>", log);
         }
+
+        private const string Plot = "Background@zhucheng_scene_Combined(Clone)/devel/";
+        private const string Circle = "UIBackLayer/BuildingFunctionCircle/BtnS/";
+
+        [Fact]
+        public void UpgradeABuildingFromItsPlot()
+        {
+            const string window = "BuildingUpgradeWindow/";
+            string log = Play(Plot + "10002", "UIBackLayer?", Circle + "2/Btn(Clone)", "BuildingUpgradeWindow?",
+                window + "BtnS/UpgradeBtn/UpgradeBtn", Plot + "20003", Circle + "3/Btn(Clone)", window + "BtnS/UpgradeBtn/UpgradeBtn");
+
+            // The hospital's circle menu, then its upgrade window: level 4 needs the lord's
+            // mansion at level 4 and a free builder, 600 wood and 450 food, 40 minutes or 82 diamonds.
+            Assert.Contains(Circle + "2/Btn(Clone)/Writing: Upgrade", log);
+            Assert.Contains(window + "Description/Name/Writing: Hospital   Lv.3", log);
+            Assert.Contains("ConditionDisplayPanel/ResCostItem(Clone)/Writing: <color=#73fb3eff>Lord's Mansion Lv.4</color>", log);
+            Assert.Contains("ResCostDisplayPanel/ResCostItem(Clone)/Writing: <color=#d58cffff>600</color>", log);
+            Assert.Contains("ResCostDisplayPanel/ResCostItem(Clone)/Writing: <color=#d58cffff>450</color>", log);
+            Assert.Contains(window + "BtnS/ImmediatelyBtn/Cost: <color=#d58cffff>82</color>", log);
+            Assert.Contains(window + "BtnS/UpgradeBtn/Cost: 00:40:00", log);
+            Assert.Contains("request /game/building_port/up\n", log);
+            Assert.Contains(Tip + "The upgrade has started.", log);
+            // The one builder is busy: the farm is not demolished.
+            Assert.Contains("PopWindow/root/Lbl_Content: Reach VIP 2 for one more builder.", log);
+            Assert.DoesNotContain("request /game/building_port/down", log);
+        }
+
+        [Fact]
+        public void DemolishAFarmStopItAndFinishItWithDiamonds()
+        {
+            string farm = Plot + "20003";
+            string log = Play(farm, Circle + "3/Btn(Clone)", "BuildingUpgradeWindow?", "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn",
+                farm, Circle + "3/Btn(Clone)", "PopWindow/root/Op/Btn_Sure", farm, Circle + "3/Btn(Clone)",
+                "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn", farm, "UIBackLayer?", Circle + "2/Btn(Clone)",
+                "PopWindow/root/Op/Btn_Sure", "UIBackLayer?", "TS_MainPage?");
+
+            // The farm's store is collected first (2000 food), then its demolition takes 10 minutes.
+            Assert.Contains("BuildingUpgradeWindow/BtnS/UpgradeBtn/Cost: 00:10:00", log);
+            Assert.Contains("request /game/building_port/gain", log);
+            Assert.Contains(Tip + "Demolition has started.", log);
+            Assert.Contains("ResTitleView/Res3/text_num: <color=#ffb56cff>5000</color>", log);
+            // Stopped, then started again and finished for 23 diamonds: the plot is empty.
+            Assert.Contains("PopWindow/root/Lbl_Content: Stop demolishing the building?", log);
+            Assert.Contains("request /game/building_port/down_cancel", log);
+            Assert.Contains(Circle + "2/Btn(Clone)/UpWriting: 23", log);
+            Assert.Contains("PopWindow/root/Lbl_Content: Spend 23 diamonds to demolish the Lv.2 Farm now?", log);
+            Assert.Contains("request /game/building_port/down_over", log);
+            Assert.Contains(Tip + "Lv.2Farm demolished", log);
+            Assert.Contains("UIBackLayer/20003/NameNode/NameWriting: Empty<color=#00000000>?</color>plot", log);
+        }
     }
 }
