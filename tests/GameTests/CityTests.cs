@@ -187,12 +187,18 @@ namespace GameTests
         private const string Plot = "Background@zhucheng_scene_Combined(Clone)/devel/";
         private const string Circle = "UIBackLayer/BuildingFunctionCircle/BtnS/";
 
+        /// <summary>
+        /// The player looks at the circle menu a tapped plot opens (it grows in over a few frames)
+        /// before pressing one of its buttons.
+        /// </summary>
+        private static readonly string[] Look = { "UIBackLayer?", "UIBackLayer?", "UIBackLayer?" };
+
         [Fact]
         public void UpgradeABuildingFromItsPlot()
         {
             const string window = "BuildingUpgradeWindow/";
-            string log = Play(Plot + "10002", "UIBackLayer?", Circle + "2/Btn(Clone)", "BuildingUpgradeWindow?",
-                window + "BtnS/UpgradeBtn/UpgradeBtn", Plot + "20003", Circle + "3/Btn(Clone)", window + "BtnS/UpgradeBtn/UpgradeBtn");
+            string log = Play(Steps(Plot + "10002", Look, Circle + "2/Btn(Clone)", "BuildingUpgradeWindow?",
+                window + "BtnS/UpgradeBtn/UpgradeBtn", Plot + "20003", Look, Circle + "3/Btn(Clone)", window + "BtnS/UpgradeBtn/UpgradeBtn"));
 
             // The hospital's circle menu, then its upgrade window: level 4 needs the lord's
             // mansion at level 4 and a free builder, 600 wood and 450 food, 40 minutes or 82 diamonds.
@@ -214,10 +220,10 @@ namespace GameTests
         public void DemolishAFarmStopItAndFinishItWithDiamonds()
         {
             string farm = Plot + "20003";
-            string log = Play(farm, Circle + "3/Btn(Clone)", "BuildingUpgradeWindow?", "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn",
-                farm, Circle + "3/Btn(Clone)", "PopWindow/root/Op/Btn_Sure", farm, Circle + "3/Btn(Clone)",
-                "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn", farm, "UIBackLayer?", Circle + "2/Btn(Clone)",
-                "PopWindow/root/Op/Btn_Sure", "UIBackLayer?", "TS_MainPage?");
+            string log = Play(Steps(farm, Look, Circle + "3/Btn(Clone)", "BuildingUpgradeWindow?", "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn",
+                farm, Look, Circle + "3/Btn(Clone)", "PopWindow/root/Op/Btn_Sure", farm, Look, Circle + "3/Btn(Clone)",
+                "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn", farm, Look, Circle + "2/Btn(Clone)",
+                "PopWindow/root/Op/Btn_Sure", "UIBackLayer?", "TS_MainPage?"));
 
             // The farm's store is collected first (2000 food), then its demolition takes 10 minutes.
             Assert.Contains("BuildingUpgradeWindow/BtnS/UpgradeBtn/Cost: 00:10:00", log);
