@@ -51,14 +51,15 @@ namespace GameTests
         {
             string log = Play(ZhaoYun, Info + "RightPageTagPref/2/UnSelect", Info + "HeroWindow_RiseStar/OpenCondition/ActionBtn",
                 Info + "HeroWindow_RiseStar/OpenCondition/OneKeyActionBtn", "HeroWindow?", Info + "HeroWindow_RiseStar/UpStar/UpStarBtn",
-                "HeroUpStarSuccessWindow?", "key:Escape", "key:Escape");
+                "HeroUpStarSuccessWindow?", "HeroUpStarSuccessWindow/", "HeroWindow?", "key:Escape");
 
             Shows(log, "Stars_1/3/0/Text: Attack<color=#00ff00> +5</color>",
                 "Stars_1/9/0/Text: Attack<color=#00ff00> +5</color>",
                 "request /game/card_port/up_star");
             // Star 1 to 2: the attack growth of RoleConfig (per level, x10000).
             Shows(log, "Root/AttributeGrid/Text(Clone)/Text: 100000.00",
-                "Root/AttributeGrid/Text(Clone)/Text1: 110000.00");
+                "Root/AttributeGrid/Text(Clone)/Text1: 110000.00",
+                "window closed: HeroUpStarSuccessWindow", "Lbl_Content(Clone): Star up!");
         }
 
         [Fact]
@@ -151,6 +152,25 @@ namespace GameTests
         }
 
         [Fact]
+        public void BagEquipmentIsResolvedIntoMaterialsAndTheServerRefusesTheIronSword()
+        {
+            const string B = "BagWindow/BagItemInfoPanel/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/bagBtn", "BagWindow/RightPageTagPref/3/UnSelect",
+                B + "BtnGrid/Btn2", "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?", "BagWindow?", B + "BtnGrid/Btn2", "PopWindow/root/Op/Btn_Sure", "PopWindow/root/Op/Btn_Sure");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The Steel Blade goes for 300 iron and 2 copper ore; the Iron Sword is left, then refused.
+            Shows(log, "pop-up: PopWindow/root/Lbl_Content: Resolve this equipment into materials?",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Iron",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Copper Ore",
+                "BagItemInfoPanel/itemPos/nameBG/Text: Iron Sword",
+                "Desc1/PropertyItem(Clone)/left/right: 30",
+                "error reply: equip_cannot_resolve",
+                "Lbl_Content(Clone): The equipment cannot be resolved.");
+            Assert.Equal(2, Count(log, "request /game/equipment/resolve_equip"));
+        }
+
+        [Fact]
         public void TheCityFormationShowsItsHeroesRefusesSoldiersWithoutIdleOnesAndTurnsAutoSupplyOnAndOff()
         {
             const string F = "FormationWindow/FormationView/";
@@ -182,6 +202,77 @@ namespace GameTests
                 "request /game/garray_port/choose_hall_group",
                 "RightBtnRoot/GroupBtn/Text: Vanguard",
                 "GroupItem/OpenRoot/state/Text: In use");
+        }
+
+        [Fact]
+        public void TheLevelFormationTakesAHeroPalaceGroup()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/TaskHintBar/TaskBtn", "TaskSystemWindow/TaskPanel/TaskShowNode/ScrollList/1",
+                "TaskSystemWindow/AwardPanel/awardBtns/GoToBtn", "LevelWindow/fbdi/lastRoot/levelRoot/301/icon", "LevelDetailWindow/root/Window#/FightBtn",
+                "LevelFormationView/RightRoot/GroupBtn", "HeroPalaceGroupWindow/Content/scrollView/Panel/GroupItem#2/OpenRoot/use", "LevelFormationView?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            Shows(log, "request /game/garray_port/choose_pve_hall_group", "window closed: HeroPalaceGroupWindow",
+                "LevelFormationView/RightRoot/GroupBtn/Text: Rearguard");
+        }
+
+        [Fact]
+        public void TheHeroPalaceShowsItsPalacesAGroupIsRenamedAndAThirdGroupNeedsDiamonds()
+        {
+            const string W = "HeroPalaceWindow/Content/";
+            const string N = "HeroPalaceGroupChangeNameWindow/Content/";
+            string log = StartFixture.Play("hero", "Background@zhucheng_scene_Combined(Clone)/devel/10201", "BuildingFunctionCircle/BtnS/2/Btn(Clone)",
+                W + "changeName", N + "Sure", N + "InputField=Spear", N + "Sure", "HeroPalaceWindow?", W + "OpenGroup", "PopWindow/root/Op/Btn_Sure");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The Vanguard (card_hall's first group): Zhao Yun in the attack palace of two open places, Huang Zhong in the defence palace.
+            Shows(log, "Lbl_Content(Clone): Enter the group's name.",
+                "request /game/card_hall_port/update_group_name",
+                "Lbl_Content(Clone): The group is renamed.",
+                "HeroPalaceWindow/Content/GroupName/Text: Spear",
+                "ScrollRoot/0/HeroPalaceItem/Text: Attack",
+                "ScrollRoot/0/HeroPalaceItem/Num: 1/2",
+                "ScrollRoot/1/HeroPalaceItem/Num: 1/1",
+                "pop-up: PopWindow/root/Lbl_Content: Open this group for 500 diamonds?",
+                "Lbl_Content(Clone): Not enough diamonds.");
+            Assert.DoesNotContain("request /game/card_hall_port/unlock_group", log);
+        }
+
+        [Fact]
+        public void APalacePlaceIsOpenedForDiamondsAndThePalaceRisesUntilItsMaterialsRunShort()
+        {
+            const string I = "HeroPalaceInfoWindow/Content/";
+            const string U = "HeroPalaceUpLevelWindow/Content/";
+            string log = StartFixture.Play("hero", "Background@zhucheng_scene_Combined(Clone)/devel/10201", "BuildingFunctionCircle/BtnS/2/Btn(Clone)",
+                "HeroPalaceWindow/Content/ScrollView/ScrollRoot/0/HeroPalaceItem", I + "PosRoot/2/HeroPalaceDropItem/OpenLockCondition/OpenBtn", "PopWindow/root/Op/Btn_Sure",
+                I + "Palace/PalaceUpBtn", U + "Root/Info/Btn", "HeroPalaceUpLevelWindow?", U + "Root/Info/Btn", U + "closeBtn", "HeroPalaceInfoWindow?", I + "Btn_Close", "HeroPalaceWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The attack palace's third place costs 100 diamonds; level 2 costs 10 manuals of 20, level 3 needs 30.
+            Shows(log, "pop-up: PopWindow/root/Lbl_Content: Open this place for 100 diamonds?",
+                "request /game/card_hall_port/unlock_pos",
+                "request /game/card_hall_port/up_level",
+                "ItemGrid/CommonItem(Clone)/bottonRightTextBG/Text: 10/30",
+                "Lbl_Content(Clone): Not enough materials to raise the palace.",
+                "PosRoot/0/HeroPalaceDropItem/RoleInfo/Name: <color=#ffffffff>Zhao Yun</color>",
+                // Zhao Yun's score 88, +20% at level 2.
+                "HeroPalaceInfoWindow/Content/TotalScore/Text: Total score: 106",
+                "Palace/PalaceUpBtn/Text: <color=#ffffffff>Attack+1</color>",
+                "ScrollRoot/0/HeroPalaceItem/Num: 1/3");
+            Assert.Equal(1, Count(log, "request /game/card_hall_port/up_level"));
+        }
+
+        [Fact]
+        public void TheDragonWindowShowsTheOwnedDragon()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/MagicDragonBtn", "MagicDragonView?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // get_user's dragon: the Fire Dragon at 300 experience (level 3 of ExperienceConfig 1), star 1.
+            Shows(log, "MagicDragonView/Content/Right/Root/ShowItem/name: Fire Dragon",
+                "MagicDragonView/Content/Right/Root/ShowItem/Lv: Lv.3",
+                "MagicDragonView/Content/Right/Root/powerPanel/fight: 450",
+                "HeroWindow_Biography/RightPanel/Title/Writing: Fire Dragon");
         }
 
         private static void Shows(string log, params string[] texts)

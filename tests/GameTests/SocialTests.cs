@@ -103,6 +103,38 @@ namespace GameTests
         }
 
         [Fact]
+        public void AHornFromAMailRollsItsLineAcrossTheMainPage()
+        {
+            string log = StartFixture.Play("hero", MailButton, SystemTab, "MailView/Window#/Scroll/0", "ReadMailWindow/Window#/content/Scroll View/Viewport/Content/Panel/btnPanel/BtnGet",
+                "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/bagBtn", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn",
+                "HornWindow/Window#/BtnSend", "HornWindow/Window#/Content/InputField=The capital falls at dawn!", "HornWindow?", "HornWindow/Window#/BtnSend", "TS_MainPage?");
+
+            Assert.Contains("HornWindow/Window#/Txt_Num: Horn:1/2", log);
+            Assert.Contains("HornWindow/Window#/Content/remainCount: 17 words left", log);
+            // The empty line is not sent: one request, for the typed line.
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "request /game/horn_port/send_horn"));
+            Assert.Contains("Lbl_Content(Clone): Sent.", log);
+            Assert.Contains("TS_MainPage/MainGameHornInfo/Info/Mask/Text: <color=#fa4e4e>(Server 2)</color><color=#7fb05e>Commander</color>:The capital falls at dawn!", log);
+            Assert.Contains("BagItemInfoPanel/itemPos/Count/Text: Owned: <color=#7fb05eff>1</color>", log);
+        }
+
+        [Fact]
+        public void APlaceNearTheCastleIsSharedToTheWorldNotPrivatelyToNoOne()
+        {
+            const string Share = "BattleReportShareWindow/root/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn", "MapViewPage/MainView_HideNode/UpMoveNode/nearBtn",
+                "NearMapWindow/SrollLsit/1/Info/CollectBtn", Share + "Tab/Btn_Mask_3", Share + "Tab/Toggle_4", Share + "Btn_Share",
+                Share + "Tab/Toggle_1", Share + "InputField=Wolves here", Share + "Btn_Share", "MapViewPage?");
+
+            Assert.Contains("Start: window open: BattleReportShareWindow", log);
+            Assert.Contains("Lbl_Content(Clone): Join a legion to chat with it.", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Choose a player to share with first.", log);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "(?m)request /game/chat\\r?$"));
+            Assert.Contains("Lbl_Content(Clone): The place is shared.", log);
+            Assert.Contains("/content: Wolves here 95,99", log);
+        }
+
+        [Fact]
         public void APrivateLineNeedsAPartner()
         {
             string log = StartFixture.Play("hero", ChatBar, "ChatWindow/root/channels/Private", "ChatWindow?", "ChatWindow/root/inputPanel/InputField=Hi", "ChatWindow/root/inputPanel/SendBtn");
@@ -116,13 +148,14 @@ namespace GameTests
         public void ThePlayerInfoShowsTheLordAndANewName()
         {
             string log = StartFixture.Play("hero", Portrait, "PlayerInfoWindow/Window#/Lord/Info/Txt_Name/Btn_ChangeName",
-                "ChangeNickNameWindow/Confirm/InputField=Perseus", "ChangeNickNameWindow/Confirm/EnsureBtn/Btn", "PlayerInfoWindow?");
+                "ChangeNickNameWindow/Confirm/InputField=Perseus", "ChangeNickNameWindow/Confirm/EnsureBtn/Btn", "PlayerInfoWindow/Window#/Lord/Info/Sld_Exp/Btn_ExpHelp", "PlayerInfoWindow?");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Sld_Exp/Lbl_Lv: Lv.5", log);
             Assert.Contains("PlayerInfoWindow/Window#/Lord/Honour/Text: Knight", log);
             Assert.Contains("PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_Vip/Txt_Vip: VIP 0", log);
             Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Txt_Tili: 80/120", log);
+            Assert.Contains("PlayerInfoWindow/ExpDesc/Bg/Text: Experience comes from battles and quests.", log);
             Assert.Contains("Lbl_Content(Clone): Your name is changed.", log);
             Assert.Contains("PlayerInfoWindow/Window#/Lord/Info/Txt_Name: Perseus", log);
         }
@@ -198,12 +231,14 @@ namespace GameTests
         [Fact]
         public void TheSettingsShowTheTimeTakeAGiftCodeAndShowTheAccount()
         {
-            string log = StartFixture.Play("hero", Portrait, Settings, "MainViewSettingWindow?", "MainViewSettingWindow/root/ButtonRoot/button_GiftExchange",
+            string log = StartFixture.Play("hero", Portrait, Settings, "MainViewSettingWindow?", "MainViewSettingWindow/root/ButtonRoot/button_GameHelp", "MainViewSettingWindow/root/ButtonRoot/button_GiftExchange",
                 "GiftExchangeWindow/root/button_exchange", "GiftExchangeWindow/root/InputField=SPRING", "GiftExchangeWindow/root/button_exchange",
                 "MainViewSettingWindow/root/ButtonRoot/button_AccountManage", "AccountManagementWindow?", "AccountManagementWindow/root/BtnPanel/SwitchBtn", "PlatfromInfoWindow?", "TS_MainPage?");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("MainViewSettingWindow/root/text_resetTimeDayPer: Daily reset at <color=#73fb3eff>00:00</color>", log);
+            // The help is not open in this build: its button says so (no help window opens).
+            Assert.Contains("Lbl_Content(Clone): Not open yet.", log);
             Assert.Contains("Lbl_Content(Clone): " + Lang.get("GiftCodeActivityWindow_1"), log);
             Assert.Contains("ResTitleView/Res4/text_num: <color=#ffffffff>3500</color>", log);
             Assert.Contains("AccountManagementWindow/root/InfoPanel/bindingTips: Bind your account for 200 gems.", log);
