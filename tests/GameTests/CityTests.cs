@@ -239,5 +239,23 @@ namespace GameTests
             Assert.Contains(Tip + "Lv.2Farm demolished", log);
             Assert.Contains("UIBackLayer/20003/NameNode/NameWriting: Empty<color=#00000000>?</color>plot", log);
         }
+
+        [Fact]
+        public void AHeroIsLinkedToABuilding()
+        {
+            const string select = "BuildingLinkSelectRoleWindow/root/";
+            string log = Play(Steps(Plot + "10006", Look, Circle + "1/Btn(Clone)", "BuildingLinkRoleWindow/ScrollList/0/RoleItem",
+                select + "SureBtn", "BuildingLinkRoleWindow?", "BuildingLinkRoleWindow/ScrollList/1/RoleItem", select + "ScrollView/1",
+                select + "SureBtn"));
+
+            // Huang Zhong, the first hero offered, works in the barracks.
+            Assert.Contains("request /game/castle_port/dispatch", log);
+            Assert.Contains(Tip + "The hero now works in the building.", log);
+            Assert.Contains("BuildingLinkRoleWindow/ScrollList/0/Condition1/Value: Huang Zhong", log);
+            Assert.Contains("BuildingLinkRoleWindow/ScrollList/0/Condition3: Recruiting speed", log);
+            // Picked for the hospital too, he is asked to move first.
+            Assert.Contains("PopWindow/root/Lbl_Content: Huang Zhong works in the Barracks. Move them to the Hospital?", log);
+            Assert.Equal(1, Count(log, "request /game/castle_port/dispatch"));
+        }
     }
 }
