@@ -14,20 +14,6 @@ namespace GameTests
         private const string Buttons = "CityQuickQueueWindow/CityQuickQueueBtnS/btns_grid/";
         private const string Tip = "Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): ";
 
-        /// <summary>
-        /// The city's models of the last run are let go as the game's logout does (Main.ReleaseData),
-        /// so that its buildings and queues start afresh on the next login.
-        /// </summary>
-        public CityTests()
-        {
-            if (GameLib.Main.Inst != null && GameLib.Main.Inst.Game != null)
-            {
-                GameLib.MSGQuequeManager.Inst.Dispose();
-                GameLib.BuildingManager.Inst.Dispose();
-                GameLib.TechnologyModel.Instance.Dispose();
-            }
-        }
-
         private static string Play(params string[] steps)
         {
             string[] args = new string[steps.Length + 1];
@@ -187,7 +173,7 @@ namespace GameTests
             Assert.Contains(item + "Txt_Num_WareHorse/value: 3000 kept safe in the warehouse", log);
         }
     
-        [Fact(Skip = "The harvest bubble floats over the city in the UI back layer, outside any window: the host's steps reach it once it takes steps in an object that is not a window (README Jobs, the City rows).")]
+        [Fact]
         public void CollectTheResourcesOfAResourceBuilding()
         {
             string look = "TS_MainPage?";
@@ -196,6 +182,80 @@ namespace GameTests
             // The sawmills' full store (3000 wood) is collected: the count on the main page rolls up.
             Assert.Contains("request /game/building_port/gain", log);
             Assert.Contains("ResTitleView/Res4/text_num: <color=#ffb56cff>6000</color>", log);
+        }
+
+        private const string Plot = "Background@zhucheng_scene_Combined(Clone)/devel/";
+        private const string Circle = "UIBackLayer/BuildingFunctionCircle/BtnS/";
+
+        /// <summary>
+        /// The player looks at the circle menu a tapped plot opens (it grows in over a few frames)
+        /// before pressing one of its buttons.
+        /// </summary>
+        private static readonly string[] Look = { "UIBackLayer?", "UIBackLayer?", "UIBackLayer?" };
+
+        [Fact]
+        public void UpgradeABuildingFromItsPlot()
+        {
+            const string window = "BuildingUpgradeWindow/";
+            string log = Play(Steps(Plot + "10002", Look, Circle + "2/Btn(Clone)", "BuildingUpgradeWindow?",
+                window + "BtnS/UpgradeBtn/UpgradeBtn", Plot + "20003", Look, Circle + "3/Btn(Clone)", window + "BtnS/UpgradeBtn/UpgradeBtn"));
+
+            // The hospital's circle menu, then its upgrade window: level 4 needs the lord's
+            // mansion at level 4 and a free builder, 600 wood and 450 food, 40 minutes or 82 diamonds.
+            Assert.Contains(Circle + "2/Btn(Clone)/Writing: Upgrade", log);
+            Assert.Contains(window + "Description/Name/Writing: Hospital   Lv.3", log);
+            Assert.Contains("ConditionDisplayPanel/ResCostItem(Clone)/Writing: <color=#73fb3eff>Lord's Mansion Lv.4</color>", log);
+            Assert.Contains("ResCostDisplayPanel/ResCostItem(Clone)/Writing: <color=#d58cffff>600</color>", log);
+            Assert.Contains("ResCostDisplayPanel/ResCostItem(Clone)/Writing: <color=#d58cffff>450</color>", log);
+            Assert.Contains(window + "BtnS/ImmediatelyBtn/Cost: <color=#d58cffff>82</color>", log);
+            Assert.Contains(window + "BtnS/UpgradeBtn/Cost: 00:40:00", log);
+            Assert.Contains("request /game/building_port/up\n", log);
+            Assert.Contains(Tip + "The upgrade has started.", log);
+            // The one builder is busy: the farm is not demolished.
+            Assert.Contains("PopWindow/root/Lbl_Content: Reach VIP 2 for one more builder.", log);
+            Assert.DoesNotContain("request /game/building_port/down", log);
+        }
+
+        [Fact]
+        public void DemolishAFarmStopItAndFinishItWithDiamonds()
+        {
+            string farm = Plot + "20003";
+            string log = Play(Steps(farm, Look, Circle + "3/Btn(Clone)", "BuildingUpgradeWindow?", "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn",
+                farm, Look, Circle + "3/Btn(Clone)", "PopWindow/root/Op/Btn_Sure", farm, Look, Circle + "3/Btn(Clone)",
+                "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn", farm, Look, Circle + "2/Btn(Clone)",
+                "PopWindow/root/Op/Btn_Sure", "UIBackLayer?", "TS_MainPage?"));
+
+            // The farm's store is collected first (2000 food), then its demolition takes 10 minutes.
+            Assert.Contains("BuildingUpgradeWindow/BtnS/UpgradeBtn/Cost: 00:10:00", log);
+            Assert.Contains("request /game/building_port/gain", log);
+            Assert.Contains(Tip + "Demolition has started.", log);
+            Assert.Contains("ResTitleView/Res3/text_num: <color=#ffb56cff>5000</color>", log);
+            // Stopped, then started again and finished for 23 diamonds: the plot is empty.
+            Assert.Contains("PopWindow/root/Lbl_Content: Stop demolishing the building?", log);
+            Assert.Contains("request /game/building_port/down_cancel", log);
+            Assert.Contains(Circle + "2/Btn(Clone)/UpWriting: 23", log);
+            Assert.Contains("PopWindow/root/Lbl_Content: Spend 23 diamonds to demolish the Lv.2 Farm now?", log);
+            Assert.Contains("request /game/building_port/down_over", log);
+            Assert.Contains(Tip + "Lv.2Farm demolished", log);
+            Assert.Contains("UIBackLayer/20003/NameNode/NameWriting: Empty<color=#00000000>?</color>plot", log);
+        }
+
+        [Fact]
+        public void AHeroIsLinkedToABuilding()
+        {
+            const string select = "BuildingLinkSelectRoleWindow/root/";
+            string log = Play(Steps(Plot + "10006", Look, Circle + "1/Btn(Clone)", "BuildingLinkRoleWindow/ScrollList/0/RoleItem",
+                select + "SureBtn", "BuildingLinkRoleWindow?", "BuildingLinkRoleWindow/ScrollList/1/RoleItem", select + "ScrollView/1",
+                select + "SureBtn"));
+
+            // Huang Zhong, the first hero offered, works in the barracks.
+            Assert.Contains("request /game/castle_port/dispatch", log);
+            Assert.Contains(Tip + "The hero now works in the building.", log);
+            Assert.Contains("BuildingLinkRoleWindow/ScrollList/0/Condition1/Value: Huang Zhong", log);
+            Assert.Contains("BuildingLinkRoleWindow/ScrollList/0/Condition3: Recruiting speed", log);
+            // Picked for the hospital too, he is asked to move first.
+            Assert.Contains("PopWindow/root/Lbl_Content: Huang Zhong works in the Barracks. Move them to the Hospital?", log);
+            Assert.Equal(1, Count(log, "request /game/castle_port/dispatch"));
         }
     }
 }
