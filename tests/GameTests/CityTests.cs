@@ -257,5 +257,28 @@ namespace GameTests
             Assert.Contains("PopWindow/root/Lbl_Content: Huang Zhong works in the Barracks. Move them to the Hospital?", log);
             Assert.Equal(1, Count(log, "request /game/castle_port/dispatch"));
         }
+
+        [Fact]
+        public void TheDrillGroundShowsItsSoldiersAndLeadsToTheBarracks()
+        {
+            string log = Play(Steps(Plot + "10003", Look, Circle + "3/Btn(Clone)", "DrillGroundWindow?",
+                "DrillGroundWindow/Window#/infoPanel/InfoGrid/Text1/Text/Btn_GoToBarrack"));
+
+            // The barracks' 600 soldiers a level, the hospital's 2400 wounded; formation 1 holds 200 of its 1300.
+            Assert.Contains("InfoGrid/Text1/Text: <color=#38c78bff>0</color>/600", log);
+            Assert.Contains("InfoGrid/Text2/Text: <color=#38c78bff>0</color>/2400", log);
+            Assert.Contains("Text(Clone)/TextNum: <color=#38c78bff>200</color>/1300", log);
+            Assert.Contains("Start: window open: BarracksWindow", log);
+        }
+
+        [Fact]
+        public void TheWarehouseShowsWhatItKeepsSafe()
+        {
+            string log = Play(Steps(Plot + "10005", Look, Circle + "3/Btn(Clone)", "WarehouseWindow?"));
+
+            // A level 3 warehouse keeps 4000 of each resource safe: all of the 3000 wood.
+            Assert.Contains("Protect/Writing: 4000", log);
+            Assert.Contains("Wood/Num/Text: <color=#73fb3eff>3000</color> + 0", log);
+        }
     }
 }

@@ -20,9 +20,13 @@ namespace GameTests
     [Collection("Start")]
     public class StartTests
     {
+        /// <summary>
+        /// The main page is open and its city loaded (no loading window): a run cut off while the
+        /// city still loads would leave its loading to the next run.
+        /// </summary>
         private static bool MainPageOpen()
         {
-            return ShowWindowManager.Instance.IsWindowExist(Def.eWindowType.TS_MainPage);
+            return StartFixture.IsStarted(Def.eWindowType.TS_MainPage) && UnityEngine.GameObject.Find(Def.eWindowType.LoadingWindow.ToString()) == null;
         }
 
         [Fact]
