@@ -176,6 +176,22 @@ namespace GameTests
             Assert.Contains(Tip + "The guild lacks science points.", log);
         }
         [Fact]
+        public void TheGuildShopSellsACrateOnceADayForGuildCoinsAndListsTheTownGoods()
+        {
+            string shop = "SociatyShopWindow/Window/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnShop", shop + "scrollView/0/Btn", "PopIconWindow/Confirm/Op/Btn_Sure", "GetAwardWindow?",
+                shop + "scrollView/1/Btn", "PopIconWindow/Confirm/Op/Btn_Sure", "SociatyShopWindow?", shop + "PageTagPref/1/UnSelect", "SociatyShopWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate", log);
+            // 100 of the 300 guild coins paid: the Iron Lockbox's 500 are too many.
+            Assert.Contains(Tip + "Guild coin is not enough.", log);
+            Assert.Contains(shop + "scrollView/0/State: Left today: 0/1", log);
+            Assert.Contains("SociatyShopWindow/ShowResItem/text_num: 200", log);
+            Assert.Contains(shop + "Background/Txt_Title: Town goods", log);
+            Assert.Contains(shop + "scrollView/0/infoText: From Stonebridge", log);
+        }
+        [Fact]
         public void TheLeaderFormsAGroupOnlyWithALeaderRenamesItAndDismissesAnother()
         {
             string groups = "SociatySystemView/root/Panel4/ScrollList/";
