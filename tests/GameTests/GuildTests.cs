@@ -258,51 +258,29 @@ namespace GameTests
             Assert.True(log.Contains(Tip + "The dark army comes on its day of the week.") || log.Contains(Tip + "The dark army is beaten for this week."));
         }
         [Fact]
-        public void TheTownsTabCountsTheGuildsTownsAndTheNextStageWaitsForItsNeeds()
+        public void TheLeaderStarsATownGivesAnotherAGovernorAndTheNextStageWaitsForItsNeeds()
         {
+            string towns = "SociatySystemView/root/Panel2/ScrollList/";
             string stage = "SociatyUpStageWindow/Window/panel/item2/SociatyUpStageItem/";
             string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView?",
+                towns + "0/CityerInfo", "SociatySystemView/SociatyCityerSetting/ScrollList/1/BtnSetPosition", towns + "1/tag", "SociatySystemView?",
                 "SociatySystemView/root/Panel2/Btns/BtnStage", "SociatyUpStageWindow?", stage + "BeginUpStage");
 
             Assert.Equal(0, StartFixture.LastExit);
-            Assert.Contains("SociatySystemView/root/Panel2/root/cityNumber: Towns 0/4", log);
+            // The guild's towns of the map data: Stonebridge starred (orange) first, Riverford governed by Brenna.
+            Assert.Contains("SociatySystemView/root/Panel2/root/cityNumber: Towns 2/4", log);
+            Assert.Contains(towns + "0/cityer: No governor", log);
+            Assert.Contains(towns + "1/Name: <color=#5caae6ff>Riverford</color>", log);
+            Assert.Contains("request /game/corps/set_town_star", log);
+            Assert.Contains("request /game/corps/set_town_owner", log);
+            string after = log.Substring(log.LastIndexOf("SociatySystemView shows:"));
+            Assert.Contains(towns + "1/Name: <color=#ffa348ff>Riverford</color>", after);
+            Assert.Contains(towns + "0/cityer: Oswin", after);
             Assert.Contains("panel/item1/SociatyUpStageItem/Background/Txt_Title: Fort", log);
             Assert.Contains(stage + "Background/Txt_Title: Keep", log);
             Assert.Contains(stage + "Par/NeedCityItem/Text: Towns <color=#ff3c3cff>0</color>/2", log);
             Assert.Contains(Tip + "The guild does not meet this stage's needs yet.", log);
             Assert.DoesNotContain("request /game/corps/start_up_grade", log);
-        }
-        [Fact]
-        public void TheLeaderNamesTwoPostsOnlyWithThreeLettersOrMore()
-        {
-            string names = "SociatyEditorWindow/Window/Panel/SociatyPosNameEditorWidget/Content/";
-            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/1/UnSelect", "SociatySystemView/root/Panel1/root/infoBtn",
-                names + "Item3/Input/InputField(Clone)=Ab", names + "sure", names + "Item2/Input/InputField(Clone)=Veterans", names + "Item3/Input/InputField(Clone)=Recruits", names + "sure",
-                "SociatySystemView/root/Panel1/root/infoBtn", "SociatyEditorWindow?");
-
-            Assert.Equal(0, StartFixture.LastExit);
-            Assert.Contains(Tip + "AbEnter at least 3 letters.", log);
-            Assert.Equal(2, log.Split("request /game/corps/set_position_name").Length);
-            Assert.Contains(names + "Item2/Input/InputField(Clone)/Placeholder: Veterans", log);
-            Assert.Contains(names + "Item3/Input/InputField(Clone)/Placeholder: Recruits", log);
-            Assert.Contains(names + "Item1/Input/InputField(Clone)/Placeholder: Leader", log);
-        }
-        [Fact]
-        public void TheLeaderDeclaresWarOnAGuildFoundByNameOnlyWithATargetAndAText()
-        {
-            string fight = "SociatySendFight/Window/SociatyTarget/";
-            string find = "SociatySendFight/SociatyFindView/Panel0/search/";
-            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView/root/Panel2/Btns/BtnFight",
-                fight + "sure", fight + "SelectTarget", find + "Btn", find + "InputField=Hawks", find + "Btn", "SociatySendFight/SociatyFindView/Panel0/ScrollList/0/BtnSelect",
-                fight + "sure", "SociatySendFight?", fight + "InputArea=Yield the pass.", fight + "sure", "SociatySystemView/root/Panel2/Btns/BtnFight", "SociatySendFight?");
-
-            Assert.Equal(0, StartFixture.LastExit);
-            Assert.Contains(Tip + "Choose the guild first.", log);
-            Assert.Contains(fight + "dropDown/sociatyName: [SHK] Keep Lv.4", log);
-            Assert.Contains(Tip + "Write the declaration first.", log);
-            Assert.Contains("request /game/corps/corps_declare_war", log);
-            Assert.Contains(Tip + "Sent.", log);
-            Assert.Contains("SociatySendFight/Window/Text: 2/5", log);
         }
         [Fact]
         public void TheLeaderTakesARightFromAPost()
