@@ -154,6 +154,24 @@ namespace GameTests
             Assert.EndsWith(Tip + "No member needs help now.", log.Substring(0, log.LastIndexOf("Start: window closed: FloatTipWindow")).Trim());
         }
         [Fact]
+        public void AnUpgradeAsksTheGuildForHelpOnceAndTheRequestIsListed()
+        {
+            string buttons = "CityQuickQueueWindow/CityQuickQueueBtnS/btns_grid/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/1",
+                "CityQuickQueueWindow?", "CityQuickQueueWindow?", "CityQuickQueueWindow?", "CityQuickQueueWindow?", "CityQuickQueueWindow?",
+                "CityQuickQueueWindow/CityQuickQueueLeftPanel/3", buttons + "UpgradeBtn/UpgradeBtn", "CityQuickQueueWindow?", buttons + "SociatyHelpOrItemSpeedBtn", "CityQuickQueueWindow?",
+                "CityQuickQueueWindow/closeBtn/close", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnSociatySupport", "SociatySupportWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(buttons + "SociatyHelpOrItemSpeedBtn/Writing: Ask for help", log);
+            Assert.Contains("request /game/corps/request_help", log);
+            Assert.Contains(Tip + "The guild is asked for help.", log);
+            // Asked once, the button offers the speed-up items instead.
+            Assert.Contains(buttons + "SociatyHelpOrItemSpeedBtn/Writing: Use items", log);
+            Assert.Contains("SociatySupportWindow/root/AskInfoPanel1/ScrollRect/1/Desc: Academy(Lv.3)", log);
+            Assert.Contains("SociatySupportWindow/root/AskInfoPanel1/ScrollRect/1/Sld_Progress/SpeedProgress: 0/10", log);
+        }
+        [Fact]
         public void AMemberDonatesUntilNoneAreLeftTakesTheRankAwardAndTheLeaderRaisesAScience()
         {
             string donate = "SociatyContributeWindow/Window#/Panel/";
