@@ -282,6 +282,7 @@ namespace GameTests
             string stage = "SociatyUpStageWindow/Window/panel/item2/SociatyUpStageItem/";
             string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView?",
                 towns + "0/CityerInfo", "SociatySystemView/SociatyCityerSetting/ScrollList/1/BtnSetPosition", towns + "1/tag", "SociatySystemView?",
+                "SociatySystemView/root/Panel2/Btns/BtnAward", "SociatyCityAwardWindow?", "SociatyCityAwardWindow/root/BtnAward", "SociatyCityAwardWindow/root/closeBtn",
                 "SociatySystemView/root/Panel2/Btns/BtnStage", "SociatyUpStageWindow?", stage + "BeginUpStage");
 
             Assert.Equal(0, StartFixture.LastExit);
@@ -294,6 +295,9 @@ namespace GameTests
             string after = log.Substring(log.LastIndexOf("SociatySystemView shows:"));
             Assert.Contains(towns + "1/Name: <color=#ffa348ff>Riverford</color>", after);
             Assert.Contains(towns + "0/cityer: Oswin", after);
+            // The towns' awards: none at their levels, so the award button asks for none.
+            Assert.Contains("SociatyCityAwardWindow/root/content/ScrollList/1/root/cityIcon/name: Riverford", log);
+            Assert.DoesNotContain("request /game/corps/get_town_award", log);
             Assert.Contains("panel/item1/SociatyUpStageItem/Background/Txt_Title: Fort", log);
             Assert.Contains(stage + "Background/Txt_Title: Keep", log);
             Assert.Contains(stage + "Par/NeedCityItem/Text: Towns <color=#ff3c3cff>0</color>/2", log);
