@@ -138,6 +138,20 @@ namespace GameTests
             Assert.Contains("SociatySystemView/root/Panel0/InputBG/InputField: March at dawn.", log);
         }
         [Fact]
+        public void TheLeaderChangesTheGuildsMapColourOnlyWithAColourChosen()
+        {
+            string colours = "ModifSociatyColorWindow/root/Bottom/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn", "MapViewPage/MainView_HideNode/UpMoveNode/RightTopView/miniMapBtn",
+                "DetailMiniMapWindow/modifColor/Btn", colours + "okBtn", colours + "Scroll/1/btn", colours + "okBtn");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Tip + "Choose a colour first.", log);
+            Assert.Contains("request /game/corps/change_map_color", log);
+            Assert.Contains("window closed: ModifSociatyColorWindow", log);
+            // The guild's colour 3 of the login; the second of the three free colours is 4.
+            Assert.Equal(4, SociatySystemModel.Inst.MySociatyData.m_InfluenceColorId);
+        }
+        [Fact]
         public void AMemberHelpsOneRequestThenAllAndTheMainPageHelpButtonFindsNoneLeft()
         {
             string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnSociatySupport", "SociatySupportWindow?",
