@@ -319,6 +319,38 @@ namespace GameTests
             Assert.DoesNotContain("request /game/corps/start_up_grade", log);
         }
         [Fact]
+        public void TheLeaderNamesTwoPostsOnlyWithThreeLettersOrMore()
+        {
+            string names = "SociatyEditorWindow/Window/Panel/SociatyPosNameEditorWidget/Content/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/1/UnSelect", "SociatySystemView/root/Panel1/root/infoBtn",
+                names + "Item3/Input/InputField(Clone)=Ab", names + "sure", names + "Item2/Input/InputField(Clone)=Veterans", names + "Item3/Input/InputField(Clone)=Recruits", names + "sure",
+                "SociatySystemView/root/Panel1/root/infoBtn", "SociatyEditorWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Tip + "AbEnter at least 3 letters.", log);
+            Assert.Equal(2, log.Split("request /game/corps/set_position_name").Length);
+            Assert.Contains(names + "Item2/Input/InputField(Clone)/Placeholder: Veterans", log);
+            Assert.Contains(names + "Item3/Input/InputField(Clone)/Placeholder: Recruits", log);
+            Assert.Contains(names + "Item1/Input/InputField(Clone)/Placeholder: Leader", log);
+        }
+        [Fact]
+        public void TheLeaderDeclaresWarOnAGuildFoundByNameOnlyWithATargetAndAText()
+        {
+            string fight = "SociatySendFight/Window/SociatyTarget/";
+            string find = "SociatySendFight/SociatyFindView/Panel0/search/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView/root/Panel2/Btns/BtnFight",
+                fight + "sure", fight + "SelectTarget", find + "Btn", find + "InputField=Hawks", find + "Btn", "SociatySendFight/SociatyFindView/Panel0/ScrollList/0/BtnSelect",
+                fight + "sure", "SociatySendFight?", fight + "InputArea=Yield the pass.", fight + "sure", "SociatySystemView/root/Panel2/Btns/BtnFight", "SociatySendFight?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Tip + "Choose the guild first.", log);
+            Assert.Contains(fight + "dropDown/sociatyName: [SHK] Keep Lv.4", log);
+            Assert.Contains(Tip + "Write the declaration first.", log);
+            Assert.Contains("request /game/corps/corps_declare_war", log);
+            Assert.Contains(Tip + "Sent.", log);
+            Assert.Contains("SociatySendFight/Window/Text: 2/5", log);
+        }
+        [Fact]
         public void TheLeaderTakesARightFromAPost()
         {
             string rights = "SociatyEditorWindow/Window/Panel/SociatyPermissionsWidget/";
