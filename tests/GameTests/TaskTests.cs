@@ -49,6 +49,24 @@ namespace GameTests
         }
     
         [Fact]
+        public void TheGuildTownsTasksAreClaimedAndGivenUpToTheDaysLimit()
+        {
+            const string Task = "TaskSystemWindow/";
+            string log = StartFixture.Play("warden", TaskBtn, Task + "RightPageTagPref/2/UnSelect", "TaskSystemWindow?", Task + "AwardPanel/awardBtns/GoToBtn", "GetAwardWindow?",
+                Task + "AwardPanel/awardBtns/GiveUpBtn", "PopWindow/root/Op/Btn_Sure", "TaskSystemWindow?", Task + "AwardPanel/awardBtns/GiveUpBtn");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Stonebridge (402, level 3 at 350 exp) of warden's guild offers its three accepted tasks.
+            Assert.Contains("ScrollList/0/tittleBG/text_taskResourceTitle: Stonebridge (Lv.3 town)", log);
+            Assert.Contains("ScrollList/2/Title/Writing: Hold the fields", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 300", log);
+            // One given up at login and one now: the second of the day's two; a third is refused.
+            Assert.Contains("Lbl_Content(Clone): The task is given up.", log);
+            Assert.DoesNotContain("Clear the roads", log.Substring(log.LastIndexOf("TaskSystemWindow shows")));
+            Assert.Contains("Lbl_Content(Clone): Only 2 town tasks may be given up a day.", log);
+        }
+
+        [Fact]
         public void TheActivityListOpensTheDailySignInAndTodayIsSigned()
         {
             string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow?", "ActivityWindow/root/tabList/ScrollList/0", "SignInWindow?", "SignInWindow/Window#/Panel/ScrollList/Panel/2/BagItem", "GetAwardWindow?");
@@ -161,6 +179,24 @@ namespace GameTests
             Assert.Contains(Glory + "Middle/Sld_Exp/Exp: 50/500", log);
         }
     
+        [Fact]
+        public void TheFormationsStoryPlaysOnceAndIsSaved()
+        {
+            // scout has not seen the story of level 301's formation (hero has); its bubbles show
+            // as the window's timers let them (the reads wait for them).
+            const string Story = "StoryPlayWindow";
+            string log = StartFixture.Play("scout", TaskBtn, "TaskSystemWindow/TaskPanel/TaskShowNode/ScrollList/1", "TaskSystemWindow/AwardPanel/awardBtns/GoToBtn",
+                "LevelWindow/fbdi/lastRoot/levelRoot/301/icon", "LevelDetailWindow/root/Window#/FightBtn", Story + "?", Story + "?", Story + "?", Story + "/NextBtn", Story + "?", Story + "?",
+                Story + "/NextBtn", "LevelFormationView/closeBtn", "LevelDetailWindow/root/Window#/FightBtn", "LevelFormationView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("StoryTalkItem/LeftRoot/Content: The watch tower is held by bandits, commander.", log);
+            Assert.Contains("StoryTalkItem/RightRoot/Name: Commander", log);
+            // Saved once: the formation opened again plays no story.
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "request /game/drama/set_drama"));
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "window open: StoryPlayWindow"));
+        }
+
         private static string Talk(string side)
         {
             GameObject talk = GameObject.Find(Def.eWindowType.TriggerGuideTalkWindow.ToString());
@@ -177,12 +213,6 @@ namespace GameTests
             Console.SetOut(server);
             try
             {
-                // A logout (Main.ReleaseData) lets the guide model go; the fixture's end of the last
-                // run does not, so its listeners would stay on the last run's Main.
-                if (GameLib.Main.Inst != null)
-                {
-                    TriggerGuideModel.Instance.Dispose();
-                }
                 StartFixture.BootToLogin();
                 GameLib.Main.Inst.SetIsShowTeach(true);
                 StartFixture.Login("hero");
