@@ -138,6 +138,20 @@ namespace GameTests
             Assert.Contains("SociatySystemView/root/Panel0/InputBG/InputField: March at dawn.", log);
         }
         [Fact]
+        public void TheLeaderChangesTheGuildsMapColourOnlyWithAColourChosen()
+        {
+            string colours = "ModifSociatyColorWindow/root/Bottom/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn", "MapViewPage/MainView_HideNode/UpMoveNode/RightTopView/miniMapBtn",
+                "DetailMiniMapWindow/modifColor/Btn", colours + "okBtn", colours + "Scroll/1/btn", colours + "okBtn");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Tip + "Choose a colour first.", log);
+            Assert.Contains("request /game/corps/change_map_color", log);
+            Assert.Contains("window closed: ModifSociatyColorWindow", log);
+            // The guild's colour 3 of the login; the second of the three free colours is 4.
+            Assert.Equal(4, SociatySystemModel.Inst.MySociatyData.m_InfluenceColorId);
+        }
+        [Fact]
         public void AMemberHelpsOneRequestThenAllAndTheMainPageHelpButtonFindsNoneLeft()
         {
             string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnSociatySupport", "SociatySupportWindow?",
@@ -152,6 +166,24 @@ namespace GameTests
             Assert.Contains(Tip + "You helped every member who asked.", log);
             Assert.Equal(2, log.Split("request /game/corps/help_other").Length - 1);
             Assert.EndsWith(Tip + "No member needs help now.", log.Substring(0, log.LastIndexOf("Start: window closed: FloatTipWindow")).Trim());
+        }
+        [Fact]
+        public void AnUpgradeAsksTheGuildForHelpOnceAndTheRequestIsListed()
+        {
+            string buttons = "CityQuickQueueWindow/CityQuickQueueBtnS/btns_grid/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/1",
+                "CityQuickQueueWindow?", "CityQuickQueueWindow?", "CityQuickQueueWindow?", "CityQuickQueueWindow?", "CityQuickQueueWindow?",
+                "CityQuickQueueWindow/CityQuickQueueLeftPanel/3", buttons + "UpgradeBtn/UpgradeBtn", "CityQuickQueueWindow?", buttons + "SociatyHelpOrItemSpeedBtn", "CityQuickQueueWindow?",
+                "CityQuickQueueWindow/closeBtn/close", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnSociatySupport", "SociatySupportWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(buttons + "SociatyHelpOrItemSpeedBtn/Writing: Ask for help", log);
+            Assert.Contains("request /game/corps/request_help", log);
+            Assert.Contains(Tip + "The guild is asked for help.", log);
+            // Asked once, the button offers the speed-up items instead.
+            Assert.Contains(buttons + "SociatyHelpOrItemSpeedBtn/Writing: Use items", log);
+            Assert.Contains("SociatySupportWindow/root/AskInfoPanel1/ScrollRect/1/Desc: Academy(Lv.3)", log);
+            Assert.Contains("SociatySupportWindow/root/AskInfoPanel1/ScrollRect/1/Sld_Progress/SpeedProgress: 0/10", log);
         }
         [Fact]
         public void AMemberDonatesUntilNoneAreLeftTakesTheRankAwardAndTheLeaderRaisesAScience()
@@ -174,6 +206,22 @@ namespace GameTests
             Assert.Contains("Panel3/ScrollList/0/name: Stout Walls\\nLv.3", log);
             Assert.Contains("Panel3/root/icon/techNumber: 50", log);
             Assert.Contains(Tip + "The guild lacks science points.", log);
+        }
+        [Fact]
+        public void TheGuildShopSellsACrateOnceADayForGuildCoinsAndListsTheTownGoods()
+        {
+            string shop = "SociatyShopWindow/Window/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnShop", shop + "scrollView/0/Btn", "PopIconWindow/Confirm/Op/Btn_Sure", "GetAwardWindow?",
+                shop + "scrollView/1/Btn", "PopIconWindow/Confirm/Op/Btn_Sure", "SociatyShopWindow?", shop + "PageTagPref/1/UnSelect", "SociatyShopWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate", log);
+            // 100 of the 300 guild coins paid: the Iron Lockbox's 500 are too many.
+            Assert.Contains(Tip + "Guild coin is not enough.", log);
+            Assert.Contains(shop + "scrollView/0/State: Left today: 0/1", log);
+            Assert.Contains("SociatyShopWindow/ShowResItem/text_num: 200", log);
+            Assert.Contains(shop + "Background/Txt_Title: Town goods", log);
+            Assert.Contains(shop + "scrollView/0/infoText: From Stonebridge", log);
         }
         [Fact]
         public void TheLeaderFormsAGroupOnlyWithALeaderRenamesItAndDismissesAnother()
@@ -242,19 +290,65 @@ namespace GameTests
             Assert.True(log.Contains(Tip + "The dark army comes on its day of the week.") || log.Contains(Tip + "The dark army is beaten for this week."));
         }
         [Fact]
-        public void TheTownsTabCountsTheGuildsTownsAndTheNextStageWaitsForItsNeeds()
+        public void TheLeaderStarsATownGivesAnotherAGovernorAndTheNextStageWaitsForItsNeeds()
         {
+            string towns = "SociatySystemView/root/Panel2/ScrollList/";
             string stage = "SociatyUpStageWindow/Window/panel/item2/SociatyUpStageItem/";
             string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView?",
+                towns + "0/CityerInfo", "SociatySystemView/SociatyCityerSetting/ScrollList/1/BtnSetPosition", towns + "1/tag", "SociatySystemView?",
+                "SociatySystemView/root/Panel2/Btns/BtnAward", "SociatyCityAwardWindow?", "SociatyCityAwardWindow/root/BtnAward", "SociatyCityAwardWindow/root/closeBtn",
                 "SociatySystemView/root/Panel2/Btns/BtnStage", "SociatyUpStageWindow?", stage + "BeginUpStage");
 
             Assert.Equal(0, StartFixture.LastExit);
-            Assert.Contains("SociatySystemView/root/Panel2/root/cityNumber: Towns 0/4", log);
+            // The guild's towns of the map data: Stonebridge starred (orange) first, Riverford governed by Brenna.
+            Assert.Contains("SociatySystemView/root/Panel2/root/cityNumber: Towns 2/4", log);
+            Assert.Contains(towns + "0/cityer: No governor", log);
+            Assert.Contains(towns + "1/Name: <color=#5caae6ff>Riverford</color>", log);
+            Assert.Contains("request /game/corps/set_town_star", log);
+            Assert.Contains("request /game/corps/set_town_owner", log);
+            string after = log.Substring(log.LastIndexOf("SociatySystemView shows:"));
+            Assert.Contains(towns + "1/Name: <color=#ffa348ff>Riverford</color>", after);
+            Assert.Contains(towns + "0/cityer: Oswin", after);
+            // The towns' awards: none at their levels, so the award button asks for none.
+            Assert.Contains("SociatyCityAwardWindow/root/content/ScrollList/1/root/cityIcon/name: Riverford", log);
+            Assert.DoesNotContain("request /game/corps/get_town_award", log);
             Assert.Contains("panel/item1/SociatyUpStageItem/Background/Txt_Title: Fort", log);
             Assert.Contains(stage + "Background/Txt_Title: Keep", log);
             Assert.Contains(stage + "Par/NeedCityItem/Text: Towns <color=#ff3c3cff>0</color>/2", log);
             Assert.Contains(Tip + "The guild does not meet this stage's needs yet.", log);
             Assert.DoesNotContain("request /game/corps/start_up_grade", log);
+        }
+        [Fact]
+        public void TheLeaderNamesTwoPostsOnlyWithThreeLettersOrMore()
+        {
+            string names = "SociatyEditorWindow/Window/Panel/SociatyPosNameEditorWidget/Content/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/1/UnSelect", "SociatySystemView/root/Panel1/root/infoBtn",
+                names + "Item3/Input/InputField(Clone)=Ab", names + "sure", names + "Item2/Input/InputField(Clone)=Veterans", names + "Item3/Input/InputField(Clone)=Recruits", names + "sure",
+                "SociatySystemView/root/Panel1/root/infoBtn", "SociatyEditorWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Tip + "AbEnter at least 3 letters.", log);
+            Assert.Equal(2, log.Split("request /game/corps/set_position_name").Length);
+            Assert.Contains(names + "Item2/Input/InputField(Clone)/Placeholder: Veterans", log);
+            Assert.Contains(names + "Item3/Input/InputField(Clone)/Placeholder: Recruits", log);
+            Assert.Contains(names + "Item1/Input/InputField(Clone)/Placeholder: Leader", log);
+        }
+        [Fact]
+        public void TheLeaderDeclaresWarOnAGuildFoundByNameOnlyWithATargetAndAText()
+        {
+            string fight = "SociatySendFight/Window/SociatyTarget/";
+            string find = "SociatySendFight/SociatyFindView/Panel0/search/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView/root/Panel2/Btns/BtnFight",
+                fight + "sure", fight + "SelectTarget", find + "Btn", find + "InputField=Hawks", find + "Btn", "SociatySendFight/SociatyFindView/Panel0/ScrollList/0/BtnSelect",
+                fight + "sure", "SociatySendFight?", fight + "InputArea=Yield the pass.", fight + "sure", "SociatySystemView/root/Panel2/Btns/BtnFight", "SociatySendFight?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Tip + "Choose the guild first.", log);
+            Assert.Contains(fight + "dropDown/sociatyName: [SHK] Keep Lv.4", log);
+            Assert.Contains(Tip + "Write the declaration first.", log);
+            Assert.Contains("request /game/corps/corps_declare_war", log);
+            Assert.Contains(Tip + "Sent.", log);
+            Assert.Contains("SociatySendFight/Window/Text: 2/5", log);
         }
         [Fact]
         public void TheLeaderTakesARightFromAPost()
