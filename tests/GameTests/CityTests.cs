@@ -280,5 +280,26 @@ namespace GameTests
             Assert.Contains("Protect/Writing: 4000", log);
             Assert.Contains("Wood/Num/Text: <color=#73fb3eff>3000</color> + 0", log);
         }
+
+        [Fact]
+        public void ExchangeFoodForWoodAndStoneAtTheTradeDock()
+        {
+            const string window = "TradeDockWindow/Window#/";
+            string log = Play(Steps(Plot + "10009", Look, Circle + "3/Btn(Clone)", window + "Panel1/resGrid/resItem(Clone)#1/resImage",
+                window + "Panel2/BtnConvert", window + "Panel2/SlidePanel1/addBtn", window + "Panel2/SlidePanel1/addBtn",
+                window + "Panel2/SlidePanel2/addBtn", "TradeDockWindow?", window + "Panel2/BtnConvert", "TradeDockWindow?"));
+
+            // Nothing chosen yet; then 2 wood and 1 stone for 6 food at the level 2 dock's rate 0.5.
+            Assert.Contains(Tip + "Choose the resources to receive first.", log);
+            Assert.Contains(window + "Panel2/CostInfo/numText: 6 / 3000", log);
+            Assert.Contains(window + "info/info_2/title/Text: 3 / 10K", log);
+            Assert.Contains("request /game/building_port/exchange_resouce", log);
+            Assert.Contains(Tip + "Resources exchanged.", log);
+            // VIP 0 exchanges 3 times a day; one was used before the login, one now.
+            Assert.Contains(window + "info/info_3/title/Text: 2 / 3", log);
+            Assert.Contains(window + "info/info_3/title/Text: 1 / 3", log);
+            Assert.Contains(window + "Panel1/resGrid/resItem(Clone)/Text: 2994", log);
+            Assert.Contains(window + "Panel1/resGrid/resItem(Clone)/Text: 3002", log);
+        }
     }
 }
