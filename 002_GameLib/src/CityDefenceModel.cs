@@ -282,7 +282,6 @@ namespace GameLib
                 return false;
             }
             long before = CityDefenceList.ContainsKey(sid) ? CityDefenceList[sid].Count : 0;
-            Init(new ErlArray(new ErlType[] { arr.Value[1] }));
             MSGQueueItemData old = GetQueueData;
             if (old != null)
             {
@@ -294,6 +293,7 @@ namespace GameLib
                 old.StartTime = start;
                 MSGQuequeManager.Inst.AddToMSGQueue(old);
             }
+            Init(new ErlArray(new ErlType[] { arr.Value[1] }));
             AppMain.Instance.GlobalEvent.DispatchEvent(CityDefenceMakeType.MakeOver, sid, before);
             return true;
         }

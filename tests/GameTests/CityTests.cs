@@ -301,5 +301,28 @@ namespace GameTests
             Assert.Contains(window + "Panel1/resGrid/resItem(Clone)/Text: 2994", log);
             Assert.Contains(window + "Panel1/resGrid/resItem(Clone)/Text: 3002", log);
         }
+
+        [Fact]
+        public void MakeCityDefenceWeaponsAndCancelTheirQueue()
+        {
+            const string window = "CityDefenceWindow/Window#/Info/CityDefenceView_Info/Instrument/";
+            const string list = window + "ListPanel/ScrollList/Panel/Item(Clone)#";
+            string log = Play(Steps(Plot + "10008", Look, Circle + "3/Btn(Clone)", list + "2/ItemPref/Unselect", window + "Free/num_Sld/Btn_Sub",
+                "CityDefenceWindow?", window + "Free/leftBtn/leftBtn", window + "Free/rightBtn/rightBtn", "CityDefenceWindow?",
+                list + "1/ItemPref/Unselect", "CityDefenceWindow?", window + "Upgrading/Sld_Progress/Btn_Cancel/leftBtn", "CityDefenceWindow?"));
+
+            // 19 arrow towers of the 20 a level 5 wall makes at once: 760 wood and 570 gold.
+            Assert.Contains(window + "Free/num_Sld/Num: 19/20", log);
+            Assert.Contains("cost2/ResCostItem(Clone)/Writing: <color=#d58cffff>760</color>", log);
+            Assert.Contains("cost1/ResCostItem(Clone)/Writing: <color=#ff4848ff>Queues busy: 1/1</color>", log);
+            // Made in turn they are refused (the fences' queue is busy), made at once they are kept.
+            Assert.Contains("PopWindow/root/Lbl_Content: The defence queue is busy.", log);
+            Assert.Contains("Attr_1(Clone): Kept: 29 / 250", log);
+            // The fences' queue has made 20 of 30; cancelled, its 20 are kept and the queue is free.
+            Assert.Contains(window + "Upgrading/count: 20/30", log);
+            Assert.Contains("request /game/building_port/city_weapon_cancle", log);
+            Assert.Contains("Attr_1(Clone): Kept: 140 / 500", log);
+            Assert.Contains("cost1/ResCostItem(Clone)/Writing: <color=#d58cffff>Queues busy: 0/1</color>", log);
+        }
     }
 }
