@@ -223,7 +223,7 @@ namespace GameTests
             string log = Play(Steps(farm, Look, Circle + "3/Btn(Clone)", "BuildingUpgradeWindow?", "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn",
                 farm, Look, Circle + "3/Btn(Clone)", "PopWindow/root/Op/Btn_Sure", farm, Look, Circle + "3/Btn(Clone)",
                 "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn", farm, Look, Circle + "2/Btn(Clone)",
-                "PopWindow/root/Op/Btn_Sure", "UIBackLayer?", "TS_MainPage?"));
+                "PopWindow/root/Op/Btn_Sure", "UIBackLayer?", "TS_MainPage?", farm, Look, "UIBackLayer/BuildingBuildCircle/BtnS/3/2", "UIBackLayer?"));
 
             // The farm's store is collected first (2000 food), then its demolition takes 10 minutes.
             Assert.Contains("BuildingUpgradeWindow/BtnS/UpgradeBtn/Cost: 00:10:00", log);
@@ -238,6 +238,9 @@ namespace GameTests
             Assert.Contains("request /game/building_port/down_over", log);
             Assert.Contains(Tip + "Lv.2Farm demolished", log);
             Assert.Contains("UIBackLayer/20003/NameNode/NameWriting: Empty<color=#00000000>?</color>plot", log);
+            // A sawmill is built on it, the third (the first two have plots of their own).
+            Assert.Contains(Tip + "Lv.1Sawmill built", log);
+            Assert.Contains("UIBackLayer/20003/NameNode/NameWriting: Lv.1<color=#00000000>?</color>Sawmill", log);
         }
 
         [Fact]
