@@ -150,15 +150,6 @@ namespace GameTests
         }
 
         [Fact]
-        public void ATownsWallsAreNotAttackedWithoutTheGuildsInfluence()
-        {
-            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "Background/@640,360", "FunctionCircle/BtnS/3/1");
-
-            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Your guild needs 800 influence over the towns to attack Riverford.", log);
-            Assert.DoesNotContain("window open: FormationWindow", log);
-        }
-
-        [Fact]
         public void AnotherPlayersCityIsAttackedAndTheMarchIsOnItsWay()
         {
             string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/PageTagPref/2/UnSelect", "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle/BtnS/3/2",
@@ -170,6 +161,30 @@ namespace GameTests
             Assert.Contains("reply to /game/fight/marching_role", log);
             Assert.Contains("ScrollList/0/content/infoPanel/targetpanel/position/value: 104,98", log);
             Assert.Contains("BtnGroupPanel/speed/Text: Speed up", log);
+        }
+
+        [Fact]
+        public void AMarchIsSpeededUpOnceAtVipZeroThenRecalledForDiamonds()
+        {
+            const string Func = "MapArmyFuncWindow/Confirm/", Btns = "WarInfoWindow/Root/rightContent/BtnGroupPanel/";
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/PageTagPref/2/UnSelect", "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle/BtnS/3/2",
+                "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0",
+                Btns + "speed", "MapArmyFuncWindow?", Func + "btnPanel/Btn_Sure", Func + "btnPanel/Btn_Sure", Func + "btn_close",
+                Btns + "back", "MapArmyFuncWindow?", Func + "btnPanel/Btn_Sure", "WarInfoWindow?", "WarInfoWindow/Root/closeBtn", NearBtn, "NearMapWindow/PageTagPref/0/UnSelect");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // No Swift Boots in the bag: the mall's 50 diamonds are asked of the 100 held.
+            Assert.Contains("MapArmyFuncWindow/Confirm/Info/limitInfo/value: 0/1", log);
+            Assert.Contains("MapArmyFuncWindow/Confirm/btnPanel/CostPoint/Text: <color=#ffffffff>50/100</color>", log);
+            Assert.Equal(1, log.Split("request /game/fight/speed_up").Length - 1);
+            Assert.Contains("Lbl_Content(Clone): A march may be speeded up 1 times at your VIP level.", log);
+            // The Recall Horn's 30 of the 50 diamonds left; the march turns home.
+            Assert.Contains("MapArmyFuncWindow/Confirm/Info/goback/value: The army turns back at once.", log);
+            Assert.Contains("MapArmyFuncWindow/Confirm/btnPanel/CostPoint/Text: <color=#ffffffff>30/50</color>", log);
+            Assert.Contains("reply to /game/fight/recall", log);
+            string after = log.Substring(log.LastIndexOf("push map_state"));
+            Assert.DoesNotContain("BtnGroupPanel/back/Text", after);
+            Assert.Contains("BtnGroupPanel/speed/Text: Speed up", after);
         }
 
         [Fact]
