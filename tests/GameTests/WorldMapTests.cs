@@ -18,7 +18,7 @@ namespace GameTests
         public void TheMapShowsWhatIsNearTheCastleThenTheWorldThenTheCity()
         {
             string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow?", "NearMapWindow/closeBtn/close",
-                "MapViewPage/MainView_HideNode/UpMoveNode/RightTopView/miniMapBtn", "DetailMiniMapWindow/BtnInfo/WorldBtn", "MapWorldWindow?",
+                "MapViewPage/MainView_HideNode/UpMoveNode/RightTopView/miniMapBtn", "DetailMiniMapWindow?", "DetailMiniMapWindow/BtnInfo/WorldBtn", "MapWorldWindow?",
                 "MapWorldWindow/BtnInfo/MainLandBtn", "DetailMiniMapWindow/CloseBtn", CityBtn, "TS_MainPage?");
 
             Assert.Equal(0, StartFixture.LastExit);
@@ -29,6 +29,8 @@ namespace GameTests
             Assert.Contains("NearMapWindow/SrollLsit/1/Info/Name: Wolf Pack", log);
             Assert.Contains("NearMapWindow/SrollLsit/1/Lv/text: 2", log);
             Assert.Contains("Start: reply to /game/point_port/get_map_info", log);
+            // The legend: the tags on the castles (the own, the guild leader's and the members').
+            Assert.Contains("DetailMiniMapWindow/HintPanel/item(Clone)/Writing: Guild leader", log);
             Assert.Contains("MapWorldWindow/Scroll/Content/2/Name: #2 Server 2", log);
             Assert.Contains("Start: window closed: MapViewPage", log);
             Assert.Contains("TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn/Text: World", log);
