@@ -9,6 +9,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using GameLib;
@@ -30,6 +31,9 @@ namespace Start
 
         /// <summary>Seconds a step waits for its window (and the requests before it) at most.</summary>
         private const double StepWaitSeconds = 30;
+
+        /// <summary>Until when (the game's real time) the last wait step holds the next step back.</summary>
+        private static double waitUntil;
 
         /// <summary>Where the host writes its log (the console; a test may read it).</summary>
         public static TextWriter Log = Console.Out;
@@ -79,6 +83,7 @@ namespace Start
             Stopwatch stepClock = Stopwatch.StartNew();
             waiting = 0;
             shownTips.Clear();
+            waitUntil = 0;
             Say("Start: creating the GameObject with Main");
             new GameObject("Main").AddComponent<GameLib.Main>();
             Stopwatch clock = Stopwatch.StartNew();
@@ -125,7 +130,7 @@ namespace Start
                         stepClock.Restart();
                     }
                     // A pop-up shown while a request waits (a lost connection) is for the player to answer.
-                    quiet = (waiting > 0 && !IsStarted(Def.eWindowType.PopWindow.ToString())) || (steps.Count > 0 && !Ready(steps.Peek())) ? 0 : quiet + 1;
+                    quiet = (waiting > 0 && !IsStarted(Def.eWindowType.PopWindow.ToString())) || (steps.Count > 0 && !Ready(steps.Peek())) || Time.realtimeSinceStartup < waitUntil ? 0 : quiet + 1;
                     if (steps.Count > 0 && account == null && !loggingIn && quiet >= QuietFrames)
                     {
                         string step = steps.Dequeue();
@@ -171,13 +176,13 @@ namespace Start
         /// <summary>An argument that is a step, not an account name.</summary>
         private static bool IsStep(string arg)
         {
-            return arg.Contains("/") || arg.EndsWith("?") || arg.StartsWith("key:");
+            return arg.Contains("/") || arg.EndsWith("?") || arg.StartsWith("key:") || arg.StartsWith("wait:");
         }
 
-        /// <summary>The window a step acts in (none for a key).</summary>
+        /// <summary>The window a step acts in (none for a key or a wait).</summary>
         private static string WindowOf(string step)
         {
-            if (step.StartsWith("key:"))
+            if (step.StartsWith("key:") || step.StartsWith("wait:"))
             {
                 return null;
             }
@@ -202,6 +207,19 @@ namespace Start
         /// </summary>
         private static bool Step(string step)
         {
+            double seconds;
+            if (step.StartsWith("wait:"))
+            {
+                if (!double.TryParse(step.Substring(5), NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                {
+                    Say("Start: step " + step + ": not a number of seconds");
+                    return false;
+                }
+                // The player waits: the game's timers run on for that long before the next step.
+                waitUntil = Time.realtimeSinceStartup + seconds;
+                Say("Start: waiting " + step.Substring(5) + " s");
+                return true;
+            }
             if (step.StartsWith("key:"))
             {
                 KeyCode key;

@@ -120,6 +120,20 @@ namespace GameTests
             Assert.Equal(1, StartFixture.LastExit);
             Assert.EndsWith("Start: step TS_MainPage/nothing/here: no nothing/here shown in TS_MainPage", log.Trim());
         }
+
+        [Fact]
+        public void AWaitRunsTheGameOnForItsSecondsAndAWaitWithoutThemEndsTheRun()
+        {
+            StartFixture.Play("hero", "wait:1.5", "TS_MainPage?");
+            float waited = UnityEngine.Time.realtimeSinceStartup;
+            StartFixture.Play("hero", "TS_MainPage?");
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.True(waited - UnityEngine.Time.realtimeSinceStartup >= 1.4f, "the run with the wait took " + waited + " s, the one without " + UnityEngine.Time.realtimeSinceStartup + " s");
+
+            string log = StartFixture.Play("hero", "wait:soon");
+            Assert.Equal(1, StartFixture.LastExit);
+            Assert.EndsWith("Start: step wait:soon: not a number of seconds", log.Trim());
+        }
     
         [Fact]
         public void ALostConnectionGivesTheNetTipAndReconnectsOnceTheServerIsBack()
