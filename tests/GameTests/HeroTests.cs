@@ -275,6 +275,24 @@ namespace GameTests
                 "HeroWindow_Biography/RightPanel/Title/Writing: Fire Dragon");
         }
 
+        private const string DragonBtn = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/MagicDragonBtn";
+        private const string DragonLevel = "MagicDragonDevelopWindow/Root/TabContent/Content/MagicDragonUpLevelContent/rightInfoPanel/";
+
+        [Fact]
+        public void TheDragonGainsExperienceUntilThePoolIsSpent()
+        {
+            // The dragon window ignores presses during its 5.7 s camera intro.
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/Root/cultivateBtn",
+                DragonLevel + "BtnPanl/Btn_OnceRoot/Btn_Once", DragonLevel + "BtnPanl/Btn_FiveTimes", "MagicDragonDevelopWindow?",
+                DragonLevel + "BtnPanl/Btn_OnceRoot/Btn_Once", "DropSourceWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // 300 -> 400 -> 900 experience: level 4 of ExperienceConfig 1 (600..1000); the pool of 600 spent.
+            Shows(log, DragonLevel + "expInfo/lvLabel: Lv.4", DragonLevel + "expInfo/ExpBar/Lbl_Exp: 300/400",
+                "MagicDragonInfoItem/NamePanel/nameBg/lv: Lv.4", "DropSourceWindow/DropItem/Name: Dragon Experience");
+            Assert.Equal(2, Count(log, "request /game/dragon_port/up_exp"));
+        }
+
         private static void Shows(string log, params string[] texts)
         {
             foreach (string text in texts)
