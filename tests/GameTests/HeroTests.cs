@@ -293,6 +293,20 @@ namespace GameTests
             Assert.Equal(2, Count(log, "request /game/dragon_port/up_exp"));
         }
 
+        [Fact]
+        public void TheIceDragonIsOpenedByItsScales()
+        {
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/HeadList/Content/2", "MagicDragonView?",
+                "MagicDragonView/Content/Right/Root/OpenCondition/OpenLockBtn", "MagicDragonView?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // 25 Ice Dragon Scales of the 20 its openCondition asks; once opened the condition is gone.
+            string[] parts = log.Split("deblocking_dragon");
+            Shows(parts[0], "Root/ShowItem/name: Ice Dragon", "Root/OpenCondition/number: <color=#00ff00>25</color>/20");
+            Shows(parts[2], "Root/ShowItem/name: Ice Dragon", "Root/powerPanel/fight: 250");
+            Assert.DoesNotContain("OpenCondition", parts[2]);
+        }
+
         private static void Shows(string log, params string[] texts)
         {
             foreach (string text in texts)
