@@ -172,7 +172,7 @@ namespace GameLib
             townOperationBtn.onClick = new Button.ButtonClickedEvent();
 
             // Only shown for the player's own alliance city and a position other than MEMBER.
-            if (!showcitydata.IsMySociatyData || SociatySystemModel.Inst.MySelf.Position != SociatyPositionType.Normal)
+            if (!showcitydata.IsMySociatyData || SociatySystemModel.Inst.MySelf.Position == SociatyPositionType.Normal)
             {
                 townOperationBtn.gameObject.SetActive(false);
                 return;

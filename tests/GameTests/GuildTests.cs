@@ -351,6 +351,25 @@ namespace GameTests
             Assert.Contains("SociatySendFight/Window/Text: 2/5", log);
         }
         [Fact]
+        public void TheLeaderGivesUpATownOnTheMapAndKeepsItAfterAll()
+        {
+            // Located, Stonebridge's tile is selected only: the first tap drops that, the second opens its menu.
+            string pos = "MapViewPage/MainView_NoHide/top/Pos/", giveUp = "FunctionCircle/CityInfoPanel/GiveUp", tap = "Background/@640,360";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn", pos + "InputX=88", pos + "InputY=92",
+                pos + "locateBtn", "FunctionCircle?", tap, tap, "FunctionCircle?", giveUp, "PopWindow/root/Op/Btn_Sure", "FunctionCircle?", giveUp, "PopWindow/root/Op/Btn_Sure");
+
+            Assert.Contains("request /game/town_port/get_town_info", log);
+            Assert.Contains("FunctionCircle/CityInfoPanel/Info1/Attribution/num: [IWF]Iron Wolves", log);
+            Assert.Contains("FunctionCircle/BtnS/1/1/Writing: Garrison", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Give up this town? The guild loses it in an hour.", log);
+            Assert.Contains("request /game/corps/abandon_town", log);
+            string after = log.Substring(log.IndexOf("push corps_abandoning_town"));
+            Assert.Contains(giveUp + "/Text: Cancel", after);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Keep the town after all?", after);
+            Assert.Contains("request /game/corps/cancel_abandon_town", after);
+            Assert.Contains(Tip + "The town is kept.", after);
+        }
+        [Fact]
         public void TheLeaderTakesARightFromAPost()
         {
             string rights = "SociatyEditorWindow/Window/Panel/SociatyPermissionsWidget/";
