@@ -85,15 +85,15 @@ namespace GameTests
         [Fact]
         public void MaterialsSellForTheirPriceButNotWithoutOne()
         {
-            string log = Play(Bottom + "bagBtn", "BagWindow/RightPageTagPref/2/UnSelect", "BagWindow/ListPanel/ScrollList/Panel/2",
-                "BagWindow/BagItemInfoPanel/BtnGrid/Btn2", "BagWindow/ListPanel/ScrollList/Panel/1", "BagWindow/BagItemInfoPanel/BtnGrid/Btn2",
+            string log = Play(Bottom + "bagBtn", "BagWindow/RightPageTagPref/2/UnSelect", "BagWindow/ListPanel/ScrollList/Panel/3",
+                "BagWindow/BagItemInfoPanel/BtnGrid/Btn2", "BagWindow/ListPanel/ScrollList/Panel/2", "BagWindow/BagItemInfoPanel/BtnGrid/Btn2",
                 "PopIconWindow/Confirm/Buy/Btn_Max", "PopIconWindow/Confirm/Op/Btn_Sure", "GetAwardWindow?", "BagWindow?");
 
             Shows(log,
                 "tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): Old Rope cannot be sold.",
                 "request /game/storage/sell",
                 "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 200");
-            // All five ores are sold: the rope alone is left.
+            // All five ores are sold: the rope stays.
             string bag = log.Substring(log.LastIndexOf("BagWindow shows:"));
             Assert.Contains("BagItemInfoPanel/itemPos/nameBG/Text: Old Rope", bag);
             Assert.DoesNotContain("Copper Ore", bag);
