@@ -217,6 +217,29 @@ namespace GameTests
         }
 
         [Fact]
+        public void SpeedUpAnUpgradeWithItems()
+        {
+            const string window = "QueueSpeedWindow/root/";
+            string log = StartFixture.Play(Steps("loner", Plot + "10002", Look, Circle + "2/Btn(Clone)", "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn",
+                Plot + "10002", Look, Circle + "2/Btn(Clone)", "QueueSpeedWindow?", window + "queueSpeedItemView/2",
+                window + "BtnPanel/useItemBtn/Btn", "QueueSpeedWindow?", window + "BtnPanel/useItemBtn/Btn", "wait:2", "UIBackLayer?"));
+            Assert.True(StartFixture.LastExit == 0, log);
+
+            // The hospital's 40 minutes: the Building Speed-up (30 minutes) is picked first.
+            Assert.Contains(window + "queueSpeedItemView/0/nameBG/Text: 30min Speed up", log);
+            Assert.Contains(window + "queueSpeedItemView/1/nameBG/Text: 5min Speed up", log);
+            Assert.Contains(window + "queueSpeedProgressBar/CountDown: 00:40:00 - <color=#73fb3eff>00:30:00</color>", log);
+            // The guild shop's cell: this player has no guild.
+            Assert.Contains(Tip + "Not in a guild", log);
+            // Ten minutes left take two 5-minute Speed-ups; the upgrade is then over.
+            Assert.Contains(window + "queueSpeedProgressBar/CountDown: 00:10:00", log);
+            Assert.Contains(window + "costSliderPanel/inputField_lv: 2", log);
+            Assert.Equal(2, Count(log, Tip + "The queue is speeded up."));
+            Assert.Contains(Tip + "Lv.4 Hospital upgraded", log);
+            Assert.Contains("UIBackLayer/10002/NameNode/NameWriting: Lv.4<color=#00000000>?</color>Hospital", log);
+        }
+
+        [Fact]
         public void DemolishAFarmStopItAndFinishItWithDiamonds()
         {
             string farm = Plot + "20003";
