@@ -350,5 +350,21 @@ namespace GameTests
             Assert.Contains("Attr_1(Clone): Kept: 140 / 500", log);
             Assert.Contains("cost1/ResCostItem(Clone)/Writing: <color=#d58cffff>Queues busy: 0/1</color>", log);
         }
+
+        [Fact]
+        public void FinishTheDefenceQueueWithDiamonds()
+        {
+            const string window = "CityDefenceWindow/Window#/Info/CityDefenceView_Info/Instrument/";
+            string log = Play(Steps(Plot + "10008", Look, Circle + "3/Btn(Clone)", "CityDefenceWindow?",
+                window + "Upgrading/BtnPanel/Btn_UpgradeImmediate/rightBtn", "PopWindow/root/Op/Btn_Sure", "CityDefenceWindow?"));
+
+            // The fences' queue (20 of 30 made, its last seconds running) is finished for diamonds:
+            // all 30 are kept.
+            Assert.Contains(window + "Upgrading/count: 20/30", log);
+            Assert.Contains(" diamonds to finish the defences?", log);
+            Assert.Contains("request /game/building_port/city_weapon_over", log);
+            Assert.Contains("Attr_1(Clone): Kept: 150 / 500", log);
+            Assert.Contains("cost1/ResCostItem(Clone)/Writing: <color=#d58cffff>Queues busy: 0/1</color>", log);
+        }
     }
 }
