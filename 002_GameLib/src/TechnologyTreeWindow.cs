@@ -285,9 +285,7 @@ namespace GameLib
                 return;
             }
             this.m_objUpgrading.SetActive(true);
-            // Assumes the running upgrade is in TechnoligyList, since the indexer throws
-            // otherwise.
-            TechnologyData kData = TechnologyModel.Instance.TechnoligyList[TechnologyModel.Instance.CurUpgradeTechId];
+            TechnologyData kData = TechnologyModel.Instance.GetTechnologyData(TechnologyModel.Instance.CurUpgradeTechId);
             image_UpgradingIcon.LoadImage(kData.Config.icon);
             this.UpdateUpgradeState();
         }

@@ -359,12 +359,35 @@ namespace GameTests
                 window + "Upgrading/BtnPanel/Btn_UpgradeImmediate/rightBtn", "PopWindow/root/Op/Btn_Sure", "CityDefenceWindow?"));
 
             // The fences' queue (20 of 30 made, its last seconds running) is finished for diamonds:
-            // all 30 are kept.
-            Assert.Contains(window + "Upgrading/count: 20/30", log);
-            Assert.Contains(" diamonds to finish the defences?", log);
-            Assert.Contains("request /game/building_port/city_weapon_over", log);
-            Assert.Contains("Attr_1(Clone): Kept: 150 / 500", log);
-            Assert.Contains("cost1/ResCostItem(Clone)/Writing: <color=#d58cffff>Queues busy: 0/1</color>", log);
+            // all 30 are kept, the queue is free.
+            string[] shown = { window + "Upgrading/count: 20/30", " diamonds to finish the defences?", "request /game/building_port/city_weapon_over",
+                "Attr_1(Clone): Kept: 150 / 500", "cost1/ResCostItem(Clone)/Writing: <color=#d58cffff>Queues busy: 0/1</color>" };
+            foreach (string text in shown)
+            {
+                Assert.Contains(text, log);
+            }
+        }
+
+        [Fact]
+        public void ResearchFromTheTechnologyTree()
+        {
+            const string tree = "TechnologyTreeWindow/ScrollList/Panel/";
+            const string info = "TechnologyTreeWindow/Info/TechnologyTreeWindow_Info/";
+            string log = Play(Steps(Plot + "10007", Look, Circle + "3/Btn(Clone)", "TechnologyTreeWindow?", tree + "3/Grid/Item(Clone)",
+                info + "Free/Btn_Upgrade/Btn_Upgrade", tree + "2/Grid/Item(Clone)", info + "Free/Btn_Upgrade/Btn_Upgrade", "TechnologyTreeWindow?",
+                "wait:2", "TechnologyTreeWindow?"));
+
+            // The resource tree's columns by the academy level they need: Logging at 1, Farming,
+            // Masonry (the academy is at 2).
+            Assert.Contains(tree + "1/Grid/Item(Clone)/slider_bg/text_lv: <color=#ffffffff>1/3</color>", log);
+            Assert.Contains(tree + "3/Grid/Item(Clone)/slider_bg/text_lv: <color=#ff4848ff>0/3</color>", log);
+            Assert.Contains(Tip + "Not open yet.", log);
+            Assert.Equal(1, Count(log, "request /game/building_port/study\n"));
+            // Farming is researched; its next level needs the academy at 3.
+            Assert.Contains("TechnologyTreeWindow/Upgrading/Sld_Progress/Txt_Time: 00:00:00", log);
+            Assert.Contains(Tip + "Farming researched.", log);
+            Assert.Contains(tree + "2/Grid/Item(Clone)/slider_bg/text_lv: <color=#ff4848ff>1/3</color>", log);
+            Assert.Contains(info + "itemPos/text_lv: 1/3", log);
         }
     }
 }
