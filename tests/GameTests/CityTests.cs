@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace GameTests
@@ -141,18 +142,18 @@ namespace GameTests
                 barracks + "After/Btn_UpgradeImmediate/Btn_UpgradeImmediate", "PopWindow/root/Op/Btn_Sure", look,
                 barracks + "End/Btn_Harvest", look, barracks + "Before/rightBtn/rightBtn");
 
-            // The barracks at level 3 recruit 600 soldiers at once, for 1200 food and 600 wood in
-            // 20 minutes.
-            Assert.Contains(barracks + "Before/chooseCount: 600/<color=#d58cffff>600</color>", log);
-            Assert.Contains(barracks + "Before/rightBtn/Cost: 00:20:00", log);
+            // The barracks at level 3 recruit 600 soldiers at once, but the drill ground (600) holds
+            // the 100 wounded: 500, for 1000 food and 500 wood in 16:40.
+            Assert.Contains(barracks + "Before/chooseCount: 500/<color=#d58cffff>500</color>", log);
+            Assert.Contains(barracks + "Before/rightBtn/Cost: 00:16:40", log);
             Assert.Contains("request /game/building_port/barracks\n", log);
             Assert.Contains(Tip + "Recruitment has started.", log);
-            Assert.Contains(barracks + "After/surplusTime: 00:20:00", log);
+            Assert.Contains(barracks + "After/surplusTime: 00:16:40", log);
             // Finished now for diamonds, then the recruits are collected.
             Assert.Contains("request /game/building_port/barracks_over", log);
             Assert.Contains(barracks + "End/Tip: The recruits wait to be collected.", log);
             Assert.Contains("request /game/building_port/get_barracks_over", log);
-            Assert.Contains(Tip + "600 soldiers join the drill ground.", log);
+            Assert.Contains(Tip + "500 soldiers join the drill ground.", log);
             // The drill ground (600 at level 3) is full: no more recruits.
             Assert.Contains(Tip + "The drill ground is full.", log);
             Assert.Equal(1, Count(log, "request /game/building_port/barracks\n"));
@@ -290,9 +291,10 @@ namespace GameTests
             string log = Play(Steps(Plot + "10003", Look, Circle + "3/Btn(Clone)", "DrillGroundWindow?",
                 "DrillGroundWindow/Window#/infoPanel/InfoGrid/Text1/Text/Btn_GoToBarrack"));
 
-            // The barracks' 600 soldiers a level, the hospital's 2400 wounded; formation 1 holds 200 of its 1300.
-            Assert.Contains("InfoGrid/Text1/Text: <color=#38c78bff>0</color>/600", log);
-            Assert.Contains("InfoGrid/Text2/Text: <color=#38c78bff>0</color>/2400", log);
+            // The barracks' 600 soldiers a level (the 100 wounded among them), the hospital's 2400
+            // wounded; formation 1 holds 200 of its 1300.
+            Assert.Contains("InfoGrid/Text1/Text: <color=#38c78bff>100</color>/600", log);
+            Assert.Contains("InfoGrid/Text2/Text: <color=#38c78bff>100</color>/2400", log);
             Assert.Contains("Text(Clone)/TextNum: <color=#38c78bff>200</color>/1300", log);
             Assert.Contains("Start: window open: BarracksWindow", log);
         }
@@ -362,10 +364,7 @@ namespace GameTests
             // all 30 are kept, the queue is free.
             string[] shown = { window + "Upgrading/count: 20/30", " diamonds to finish the defences?", "request /game/building_port/city_weapon_over",
                 "Attr_1(Clone): Kept: 150 / 500", "cost1/ResCostItem(Clone)/Writing: <color=#d58cffff>Queues busy: 0/1</color>" };
-            foreach (string text in shown)
-            {
-                Assert.Contains(text, log);
-            }
+            Array.ForEach(shown, text => Assert.Contains(text, log));
         }
 
         [Fact]
@@ -384,10 +383,25 @@ namespace GameTests
             Assert.Contains(Tip + "Not open yet.", log);
             Assert.Equal(1, Count(log, "request /game/building_port/study\n"));
             // Farming is researched; its next level needs the academy at 3.
-            Assert.Contains("TechnologyTreeWindow/Upgrading/Sld_Progress/Txt_Time: 00:00:00", log);
-            Assert.Contains(Tip + "Farming researched.", log);
-            Assert.Contains(tree + "2/Grid/Item(Clone)/slider_bg/text_lv: <color=#ff4848ff>1/3</color>", log);
-            Assert.Contains(info + "itemPos/text_lv: 1/3", log);
+            string[] shown = { "TechnologyTreeWindow/Upgrading/Sld_Progress/Txt_Time: 00:00:00", Tip + "Farming researched.",
+                tree + "2/Grid/Item(Clone)/slider_bg/text_lv: <color=#ff4848ff>1/3</color>", info + "itemPos/text_lv: 1/3" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+        }
+
+        [Fact]
+        public void TheHospitalHealsTheWounded()
+        {
+            const string window = "InvalidesWindow/Window#/";
+            string log = Play(Steps(Plot + "10002", Look, Circle + "3/Btn(Clone)", "InvalidesWindow?", window + "Before/rightBtn", "InvalidesWindow?",
+                window + "After/Btn_UpgradeImmediate/Btn", "PopWindow/root/Op/Btn_Sure", "InvalidesWindow?", window + "Before/rightBtn"));
+
+            // The 100 wounded take 100 seconds; then they are healed at once for 7 diamonds, and
+            // none are left to heal.
+            string[] shown = { window + "InfoGrid/Text1: Wounded: 100/2400", window + "Before/rightBtn/Cost: 00:01:40", Tip + "Healing has started.",
+                window + "After/Tip: Healing <color=#38c78bff>100</color> soldiers", "Spend <color=#d58cffff>7</color> diamonds to finish the Heal?",
+                Tip + "100 soldiers healed.", window + "InfoGrid/Text1: Wounded: 0/2400", Tip + "No wounded soldiers to heal." };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(1, Count(log, "request /game/building_port/barracks\n"));
         }
     }
 }
