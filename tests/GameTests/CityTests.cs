@@ -403,5 +403,22 @@ namespace GameTests
             Array.ForEach(shown, text => Assert.Contains(text, log));
             Assert.Equal(1, Count(log, "request /game/building_port/barracks\n"));
         }
+
+        [Fact]
+        public void WoodPacksAreUsedFromTheResourceWindow()
+        {
+            const string grid = "ResBuyUseView/root/Res/Scroll/VisableView/Grid/";
+            string log = StartFixture.Play("loner", "TS_MainPage/MainView_HideNode/RoleView/ResTitleNode/ResTitleView/Res4",
+                "ResBuyUseView/root/LeftPageTagPref/2/UnSelect", "ResBuyUseView?", grid + "E_0/root/Btn_Use", "PopIconWindow/Confirm/Buy/Btn_Max",
+                "PopIconWindow/Confirm/Op/Btn_Sure", "ResBuyUseView?", "wait:2", "TS_MainPage?");
+            Assert.True(StartFixture.LastExit == 0, log);
+
+            // The wood tab: the player's two Wood Packs, then the mall's Wood Crate (three held);
+            // both packs used at once give 1000 wood, and the emptied row drops out.
+            string[] shown = { grid + "E_0/root/NamePanel/Txt_Name: Wood Pack", grid + "E_0/root/Btn_Use/Txt_Num: Owned: 2",
+                grid + "D_1/root/NamePanel/Txt_Name: Wood Crate", "PopIconWindow/Confirm/Buy_Sld/Num/Text: 2/<color=#73fb3eff>2</color>",
+                Tip + "Used.", grid + "D_0/root/NamePanel/Txt_Name: Wood Crate", "ResTitleView/Res4/text_num: <color=#ffb56cff>4000</color>" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+        }
     }
 }
