@@ -207,7 +207,9 @@ namespace GameLib
                     Main.Inst.GetManager<BattleManager>().IsPass = true;
                     Main.Inst.GetManager<BattleManager>().paManager.Stop();  //关卡中途退出，以及战斗放弃，销毁时都需要处理
 
-
+                    // The view goes while the battle page is still open (the jump closes it).
+                    this.gameObject.SetActive(false);
+                    ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage).GetComponent<BattleController>().SetActive(true);
                     FunctionGuide.Instance.JumpFunction(() =>
                     {
 
@@ -274,7 +276,6 @@ namespace GameLib
                     // Destroy is deferred to the end of the frame, so the lines after it still
                     // run.
                     GameObject.Destroy(this.gameObject);
-                    ShowWindowManager.Instance.FindWindow(Def.eWindowType.TS_BattlePage).GetComponent<BattleController>().SetActive(true);
                     var manager = AppMain.Instance.GetManager<BattleManager>();
                     manager.Pause = false;
 

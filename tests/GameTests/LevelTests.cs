@@ -104,6 +104,19 @@ namespace GameTests
         }
 
         [Fact]
+        public void ABattleGivenUpFromThePauseGoesBackToTheLevelsAndTimeRunsAgain()
+        {
+            string log = Play(Levels + "301/icon", Detail + "FightBtn", "LevelFormationView/FightBtn",
+                "TS_BattlePage/Content/MoveUpNode/roghtAnchorNode/RightUpBtnS/PlayOrPause", "PauseWindow/level/btn_giveUp", "PopWindow/root/Op/Btn_Sure", "LevelWindow?");
+
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Give up the battle?", log);
+            Assert.DoesNotContain("Start: request /game/match_port/result", log);
+            Assert.Contains("LevelWindow/Top/ChapterTitle: The Border", log.Substring(log.IndexOf("window closed: TS_BattlePage")));
+            // The pause view went while the battle page was open: the time it froze runs again.
+            Assert.Equal(1f, UnityEngine.Time.timeScale);
+        }
+
+        [Fact]
         public void TheBridgesGuardsWinAndTheLoseWindowLeadsBackToTheLevels()
         {
             string log = Play(Levels + "302/icon", Detail + "FightBtn", "LevelFormationView/FightBtn", "GameLoseWindow?",
