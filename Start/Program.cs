@@ -17,6 +17,7 @@ using HonorCore.Net;
 using HonorCore.Net.Erl;
 using HonorFore.App;
 using HonorFore.Game;
+using HonorFore.GUI.AorUI;
 using HonorFore.GUI.AorUI.layout;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -34,6 +35,12 @@ namespace Start
 
         /// <summary>Until when (the game's real time) the last wait step holds the next step back.</summary>
         private static double waitUntil;
+
+        /// <summary>Frames a drag takes from its start to its drop.</summary>
+        private const int DragFrames = 10;
+
+        /// <summary>The player's input for each frame of a drag under way.</summary>
+        private static readonly Queue<Action> dragging = new Queue<Action>();
 
         /// <summary>Where the host writes its log (the console; a test may read it).</summary>
         public static TextWriter Log = Console.Out;
@@ -84,6 +91,7 @@ namespace Start
             waiting = 0;
             shownTips.Clear();
             waitUntil = 0;
+            dragging.Clear();
             Say("Start: creating the GameObject with Main");
             new GameObject("Main").AddComponent<GameLib.Main>();
             Stopwatch clock = Stopwatch.StartNew();
@@ -96,7 +104,7 @@ namespace Start
                 while (!EngineLoop.QuitRequested)
                 {
                     EngineLoop.Frame(input);
-                    input = null;
+                    input = dragging.Count > 0 ? dragging.Dequeue() : null;
                     if (stepFailed)
                     {
                         return 1;
@@ -130,7 +138,7 @@ namespace Start
                         stepClock.Restart();
                     }
                     // A pop-up shown while a request waits (a lost connection) is for the player to answer.
-                    quiet = (waiting > 0 && !IsStarted(Def.eWindowType.PopWindow.ToString())) || (steps.Count > 0 && !Ready(steps.Peek())) || Time.realtimeSinceStartup < waitUntil ? 0 : quiet + 1;
+                    quiet = (waiting > 0 && !IsStarted(Def.eWindowType.PopWindow.ToString())) || (steps.Count > 0 && !Ready(steps.Peek())) || Time.realtimeSinceStartup < waitUntil || dragging.Count > 0 ? 0 : quiet + 1;
                     if (steps.Count > 0 && account == null && !loggingIn && quiet >= QuietFrames)
                     {
                         string step = steps.Dequeue();
@@ -186,7 +194,7 @@ namespace Start
             {
                 return null;
             }
-            int end = step.IndexOfAny(new[] { '/', '?', '@', '=' });
+            int end = step.IndexOfAny(new[] { '/', '?', '@', '=', '>' });
             return end < 0 ? step : step.Substring(0, end);
         }
 
@@ -203,7 +211,7 @@ namespace Start
         /// the window; Window/path=text types the text into the input field at the path;
         /// Window/path presses the button or toggle at the path (Window/ the window itself);
         /// Window/path@x,y taps it at that point of the screen, Window/path@Object/path over that
-        /// object of the scene. False when the path isn't there.
+        /// object of the scene; Window/path>TARGET drags it (see Drag). False when the path isn't there.
         /// </summary>
         private static bool Step(string step)
         {
@@ -243,6 +251,10 @@ namespace Start
                 return true;
             }
             int eq = step.IndexOf('=');
+            if (eq < 0 && step.Contains(">"))
+            {
+                return Drag(step, root, window);
+            }
             int at = eq < 0 ? step.IndexOf('@') : -1;
             int end = eq >= 0 ? eq : at >= 0 ? at : step.Length;
             string path = end > window.Length ? step.Substring(window.Length + 1, end - window.Length - 1) : "";
@@ -348,9 +360,7 @@ namespace Start
                 tap.position = new Vector2(x, y);
                 return true;
             }
-            int slash = where.IndexOf('/');
-            GameObject top = GameObject.Find(slash < 0 ? where : where.Substring(0, slash));
-            Transform touched = top == null ? null : slash < 0 ? top.transform : Child(top.transform, where.Substring(slash + 1));
+            Transform touched = Shown(where);
             Collider collider = touched == null ? null : touched.GetComponent<Collider>();
             if (collider == null)
             {
@@ -358,6 +368,137 @@ namespace Start
             }
             EngineLoop.AimAt(collider);
             return true;
+        }
+
+        /// <summary>The shown object at the path, the first name a root object of the scene or a window.</summary>
+        private static Transform Shown(string path)
+        {
+            int slash = path.IndexOf('/');
+            GameObject top = GameObject.Find(slash < 0 ? path : path.Substring(0, slash));
+            return top == null ? null : slash < 0 ? top.transform : Child(top.transform, path.Substring(slash + 1));
+        }
+
+        /// <summary>
+        /// Drags the object at the path, as a finger does in the frames that follow: it goes down on
+        /// the object, which begins the drag (the drag goes to the object or the parent that takes
+        /// drags), moves to the target and lifts there; the target takes the drop. TARGET is a
+        /// shown object (Window/path: a UI object, or Root/path: an object of the scene, which the
+        /// physics ray then hits all the way), @x,y a point of the screen, or both (Root/path@x,y).
+        /// </summary>
+        private static bool Drag(string step, Transform root, string window)
+        {
+            int to = step.IndexOf('>');
+            string path = to > window.Length ? step.Substring(window.Length + 1, to - window.Length - 1) : "";
+            Transform source = path.Length == 0 ? root : Child(root, path);
+            Transform dragged = source;
+            while (dragged != null && Shown<IDragHandler>(dragged) == null)
+            {
+                dragged = dragged.parent;
+            }
+            if (dragged == null)
+            {
+                Say("Start: step " + step + ": " + (source == null ? "no " + path + " shown in " + window : path + " in " + window + " can't be dragged"));
+                return false;
+            }
+            string target = step.Substring(to + 1);
+            int at = target.IndexOf('@');
+            Transform over = at == 0 ? null : Shown(at < 0 ? target : target.Substring(0, at));
+            PointerEventData finger = new PointerEventData(EventSystem.current);
+            Vector2 start = ScreenPoint(source);
+            Vector2 end = over == null ? start : ScreenPoint(over);
+            if ((at != 0 && over == null) || (at >= 0 && !Aim(target.Substring(at + 1), finger)))
+            {
+                Say("Start: step " + step + ": nothing to drag to at " + target);
+                return false;
+            }
+            end = at >= 0 ? finger.position : end;
+            Collider hit = over == null ? null : over.GetComponent<Collider>();
+            Transform press = source;
+            while (press != null && Shown<IPointerDownHandler>(press) == null)
+            {
+                press = press.parent;
+            }
+            Say("Start: " + window + ": " + path + " dragged to " + target);
+            finger.position = finger.pressPosition = start;
+            finger.pointerEnter = source.gameObject;
+            finger.pointerCurrentRaycast = new RaycastResult { gameObject = source.gameObject };
+            finger.pointerDrag = dragged.gameObject;
+            EngineLoop.AimAt(null);
+            Act(() =>
+            {
+                if (press != null)
+                {
+                    Shown<IPointerDownHandler>(press).OnPointerDown(finger);
+                }
+                IBeginDragHandler begin = Shown<IBeginDragHandler>(dragged);
+                if (begin != null)
+                {
+                    begin.OnBeginDrag(finger);
+                }
+            });
+            for (int i = 1; i <= DragFrames; i++)
+            {
+                float part = (float)i / DragFrames;
+                dragging.Enqueue(() => Act(() =>
+                {
+                    Vector2 last = finger.position;
+                    finger.position = Vector2.Lerp(start, end, part);
+                    finger.delta = finger.position - last;
+                    // Past halfway the finger is over the target, which a ray of the event system hits.
+                    if (part >= 0.5f && over != null)
+                    {
+                        finger.pointerEnter = over.gameObject;
+                        finger.pointerCurrentRaycast = new RaycastResult { gameObject = over.gameObject };
+                    }
+                    EngineLoop.AimAt(hit);
+                    Shown<IDragHandler>(dragged).OnDrag(finger);
+                }));
+            }
+            dragging.Enqueue(() => Act(() =>
+            {
+                EngineLoop.AimAt(hit);
+                if (press != null && Shown<IPointerUpHandler>(press) != null)
+                {
+                    Shown<IPointerUpHandler>(press).OnPointerUp(finger);
+                }
+                Transform drop = over;
+                while (drop != null && Shown<IDropHandler>(drop) == null)
+                {
+                    drop = drop.parent;
+                }
+                if (drop != null)
+                {
+                    Shown<IDropHandler>(drop).OnDrop(finger);
+                }
+                IEndDragHandler done = Shown<IEndDragHandler>(dragged);
+                if (done != null)
+                {
+                    done.OnEndDrag(finger);
+                }
+            }));
+            // The finger is gone: no later ray hits the target.
+            dragging.Enqueue(() => EngineLoop.AimAt(null));
+            return true;
+        }
+
+        /// <summary>Where the object is on the screen: through the UI camera for the UI, the main camera for the scene.</summary>
+        private static Vector2 ScreenPoint(Transform t)
+        {
+            Camera camera = t.gameObject.GetComponentInParent<Canvas>() != null ? AppMain.Instance.GetManager<AorUIManager>().UICamera : Camera.main;
+            return camera == null ? (Vector2)t.position : (Vector2)camera.WorldToScreenPoint(t.position);
+        }
+
+        /// <summary>Runs the player's input; a script's exception is logged and the game goes on, as in Unity.</summary>
+        private static void Act(Action input)
+        {
+            try
+            {
+                input();
+            }
+            catch (Exception e)
+            {
+                UnityEngine.Debug.LogException(e);
+            }
         }
 
         /// <summary>The object's first component of the type, when it has one.</summary>

@@ -136,6 +136,19 @@ namespace GameTests
         }
     
         [Fact]
+        public void ADraggedHeroIsDroppedOnAPalacePlaceAndAButtonCantBeDragged()
+        {
+            string[] palace = { "hero", "Background@zhucheng_scene_Combined(Clone)/devel/10201", "BuildingFunctionCircle/BtnS/2/Btn(Clone)", "HeroPalaceWindow/Content/ScrollView/ScrollRoot/0/HeroPalaceItem" };
+            string log = StartFixture.Play(palace.Concat(new[] { "HeroPalaceInfoWindow/Content/HeadList/ScrollList/Content/1>HeroPalaceInfoWindow/Content/PosRoot/1/HeroPalaceDropItem" }).ToArray());
+            Assert.Contains("Start: HeroPalaceInfoWindow: Content/HeadList/ScrollList/Content/1 dragged to", log);
+            Assert.Contains("Start: request /game/card_hall_port/change_group_card", log);
+
+            log = StartFixture.Play(palace.Concat(new[] { "HeroPalaceInfoWindow/Content/Btn_Close>HeroPalaceInfoWindow/Content/PosRoot/1/HeroPalaceDropItem" }).ToArray());
+            Assert.Equal(1, StartFixture.LastExit);
+            Assert.EndsWith("Start: step HeroPalaceInfoWindow/Content/Btn_Close>HeroPalaceInfoWindow/Content/PosRoot/1/HeroPalaceDropItem: Content/Btn_Close in HeroPalaceInfoWindow can't be dragged", log.Trim());
+        }
+
+        [Fact]
         public void ALostConnectionGivesTheNetTipAndReconnectsOnceTheServerIsBack()
         {
             StartFixture.Play("hero");
