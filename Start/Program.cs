@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using GameLib;
 using HonorCore.Net;
@@ -71,12 +72,16 @@ namespace Start
         }
 
         /// <summary>
-        /// Runs the game with the account and steps of the arguments. With endAfterSteps it
+        /// Runs the game with the account and steps of the arguments (after --teach, when the game
+        /// teaches). With endAfterSteps it
         /// returns once the last step has settled; otherwise it runs until the game quits.
         /// Returns 1 when a step's window or path isn't there.
         /// </summary>
         public static int Play(string[] args, bool endAfterSteps)
         {
+            // --teach first: the game teaches (Main's IsShowTeach, which Unity's scene sets): a role's newbie guide runs.
+            bool teach = args.Length > 0 && args[0] == "--teach";
+            args = teach ? args.Skip(1).ToArray() : args;
             string account = args.Length > 0 && !IsStep(args[0]) ? args[0] : null;
             Queue<string> steps = new Queue<string>(args);
             if (account != null)
@@ -93,7 +98,7 @@ namespace Start
             waitUntil = 0;
             dragging.Clear();
             Say("Start: creating the GameObject with Main");
-            new GameObject("Main").AddComponent<GameLib.Main>();
+            new GameObject("Main").AddComponent<GameLib.Main>().SetIsShowTeach(teach);
             Stopwatch clock = Stopwatch.StartNew();
             double due = 0;
             try

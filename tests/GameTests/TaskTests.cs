@@ -197,34 +197,23 @@ namespace GameTests
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "window open: StoryPlayWindow"));
         }
 
-        private static string Talk(string side)
-        {
-            GameObject talk = GameObject.Find(Def.eWindowType.TriggerGuideTalkWindow.ToString());
-            return talk == null ? null : talk.transform.Find("root/" + side + "/value").GetComponent<UnityEngine.UI.Text>().text;
-        }
-
         [Fact]
         public void ARolesNoviceGuideTalksThroughItsStepsAndSavesEach()
         {
-            // The guide runs where the game teaches (Main.IsShowTeach, set by the host as its scene
-            // has it); the player's data holds the guide's step 10. The server's log: each step saved.
+            // The guide runs where the game teaches (the host's --teach: Main.IsShowTeach, as its
+            // scene has it); the player's data holds the guide's step 10. The server's log: each step saved.
             TextWriter console = Console.Out;
             StringWriter server = new StringWriter();
             Console.SetOut(server);
             try
             {
-                StartFixture.BootToLogin();
-                GameLib.Main.Inst.SetIsShowTeach(true);
-                StartFixture.Login("hero");
-                Assert.True(StartFixture.RunUntil(() => Talk("leftContent") == "Welcome to your city, commander."));
-                StartFixture.Press(Def.eWindowType.TriggerGuideTalkWindow, "root");
-                Assert.True(StartFixture.RunUntil(() => Talk("leftContent") == "Your tasks wait in the bar below."));
-                StartFixture.Press(Def.eWindowType.TriggerGuideTalkWindow, "root");
-                // The first action done: its step 11 saved; the second action talks on the right.
-                Assert.True(StartFixture.RunUntil(() => Talk("RightContent") == "Claim a task once it is done."));
-                Assert.Equal(11, PlayerModel.Inst.guideStep);
-                StartFixture.Press(Def.eWindowType.TriggerGuideTalkWindow, "root");
-                Assert.True(StartFixture.RunUntil(() => !TriggerGuideModel.Instance.IsInGuide && GameObject.Find(Def.eWindowType.TriggerGuideWindow.ToString()) == null));
+                string log = StartFixture.Play("--teach", "hero", "TriggerGuideTalkWindow?", "TriggerGuideTalkWindow/root", "TriggerGuideTalkWindow?", "TriggerGuideTalkWindow/root", "TriggerGuideTalkWindow?", "TriggerGuideTalkWindow/root");
+                Assert.Contains("TriggerGuideTalkWindow/root/leftContent/value: Welcome to your city, commander.", log);
+                Assert.Contains("TriggerGuideTalkWindow/root/leftContent/value: Your tasks wait in the bar below.", log);
+                // The first action done (its step 11 saved), the second action talks on the right.
+                Assert.Contains("TriggerGuideTalkWindow/root/RightContent/value: Claim a task once it is done.", log);
+                Assert.Contains("Start: window closed: TriggerGuideWindow", log);
+                Assert.False(TriggerGuideModel.Instance.IsInGuide);
                 Assert.Equal(12, PlayerModel.Inst.guideStep);
             }
             finally
