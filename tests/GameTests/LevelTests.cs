@@ -128,6 +128,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void AStrategyCardDraggedOntoTheFieldCastsOnlyOnceItIsReady()
+        {
+            const string Card = "TS_BattlePage/Content/MoveDownAnchorNode/MoveDownNode/LeftDown/StrategyGrid/1>Border/skillin";
+            string log = Play(Levels + "302/icon", Detail + "FightBtn", "LevelFormationView/FightBtn", Card, "wait:3",
+                "TS_BattlePage/Content/MoveUpNode/roghtAnchorNode/RightUpBtnS/Automatic", "wait:3", "TS_BattlePage?", Card, "wait:1", "TS_BattlePage?");
+
+            // Both cards of the bridge's fight; the second's drop at the start (before the
+            // strategies wake) and auto fight turned off cast nothing until the second drop.
+            Assert.Contains("LeftDown/StrategyGrid/1/magic/value: 10", log);
+            string before = log.Substring(0, log.LastIndexOf("StrategyGrid/1 dragged to Border/skillin"));
+            Assert.DoesNotContain("TS_BattlePage/MyLoongDamage", before);
+            Assert.Contains("TS_BattlePage/MyLoongDamage/Name: Stone Hail", log);
+            Assert.Contains("TS_BattlePage/MyLoongDamage/damage: 2400", log);
+        }
+
+        [Fact]
         public void ThePlayersRankingsAndALevelsRankingsWithItsFirstsReplay()
         {
             string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/RoleView/head/btn", "PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_RankList",
