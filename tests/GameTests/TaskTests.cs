@@ -67,6 +67,26 @@ namespace GameTests
         }
 
         [Fact]
+        public void AGuildTownsTaskIsTakenOnTheMapOnce()
+        {
+            // reeve's guild holds Stonebridge (88,92), which offers two tasks; the first tap clears the located mark.
+            const string Pos = "MapViewPage/MainView_NoHide/top/Pos/";
+            const string Town = "MapTownTaskWindow/Confirm/";
+            string log = StartFixture.Play("reeve", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn", Pos + "InputX=88", Pos + "InputY=92", Pos + "locateBtn",
+                "FunctionCircle?", "Background/@640,360", "Background/@640,360", "FunctionCircle/BtnS/3/3", Town + "TopPageTagPref/1/UnSelect", Town + "HelpBtn", "MapTownTaskInfoWindow?",
+                "MapTownTaskInfoWindow/Window#/closeBtn", "MapTownTaskWindow?", Town + "Task/TaskList/0/BtnRoot/Btn1/Btn1", "MapTownTaskWindow?", Town + "Task/TaskList/0/BtnRoot/Btn1/Btn1");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("TaskList/1/TaskTitle: Town militia", log);
+            Assert.Contains("Panel/TextPrefab: The guild's towns offer tasks", log);
+            Assert.Contains(Town + "TopPanel1/ListTip: Town tasks taken today: 0/5", log);
+            // Taken: the day's count goes up; pressed again, the task is refused.
+            Assert.Contains("Lbl_Content(Clone): The task is taken: see it in your town tasks.", log);
+            Assert.Contains(Town + "TopPanel1/ListTip: Town tasks taken today: 1/5", log.Substring(log.IndexOf("The task is taken")));
+            Assert.Contains("Lbl_Content(Clone): You have taken this task already.", log);
+        }
+
+        [Fact]
         public void TheActivityListOpensTheDailySignInAndTodayIsSigned()
         {
             string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow?", "ActivityWindow/root/tabList/ScrollList/0", "SignInWindow?", "SignInWindow/Window#/Panel/ScrollList/Panel/2/BagItem", "GetAwardWindow?");
