@@ -58,7 +58,7 @@ namespace GameLib
       base.OnStart();
       // Expects the first start argument to be the activity's short info.
       m_ActivityShortInfo = ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.MapBossRankActivityWindow, null)[0] as ActivityShortInfo;
-      ShowPanel();
+      ActivityModel.Inst.GetActivityDetailInfoByScriptNameFromNet(m_ActivityShortInfo.scriptName, ShowPanel);
       m_btnClose = transform.Find("Window#/closeBtn").GetComponent<AorButton>();
       UIUtils.JustAddOneButtonEvent(m_btnClose, CloseView);
     }

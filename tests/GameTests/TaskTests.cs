@@ -159,6 +159,21 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheGuildsBossHuntRanksTheGuildsByScore()
+        {
+            const string Rank = "MapBossRankActivityWindow/Window#/Panel/panel/";
+            // The list is read first: its ninth tab is placed a frame after the window starts.
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow?", "ActivityWindow/root/tabList/ScrollList/8", "MapBossRankActivityWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("Start: request /game/active_port/get_active_by_mod", log);
+            Assert.Contains(Rank + "ScrollList/0/sociatyName: Grey Owls", log);
+            Assert.Contains(Rank + "ScrollList/1/Score: 5400", log);
+            // The reply's first entry is the player's guild's own place.
+            Assert.Contains(Rank + "Top/myRank: <color=#ffffffff>Your place: </color><color=#89af66ff>2</color>", log);
+        }
+
+        [Fact]
         public void TheTreasureDigBuysATokenDigsAndSpendsItsPoints()
         {
             const string Dig = "PalaceTreasureActivityWindow/";
