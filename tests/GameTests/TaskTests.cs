@@ -166,11 +166,30 @@ namespace GameTests
             string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow?", "ActivityWindow/root/tabList/ScrollList/8", "MapBossRankActivityWindow?");
 
             Assert.Equal(0, StartFixture.LastExit);
-            Assert.Contains("Start: request /game/active_port/get_active_by_mod", log);
-            Assert.Contains(Rank + "ScrollList/0/sociatyName: Grey Owls", log);
+            // The activity's data is fetched before the rank shows.
+            Assert.Contains(Rank + "ScrollList/0/sociatyName: Grey Owls", log.Substring(log.IndexOf("reply to /game/active_port/get_active_by_mod")));
             Assert.Contains(Rank + "ScrollList/1/Score: 5400", log);
             // The reply's first entry is the player's guild's own place.
             Assert.Contains(Rank + "Top/myRank: <color=#ffffffff>Your place: </color><color=#89af66ff>2</color>", log);
+        }
+
+        [Fact]
+        public void TheHuntsBossOnTheMapShowsItsDamageRanksAndLeadsToTheHunt()
+        {
+            // hunter locates the boss at (102,96); the first tap clears the located mark.
+            const string Pos = "MapViewPage/MainView_NoHide/top/Pos/";
+            const string Boss = "MapMonsterBossInfoWindow/Part";
+            string log = StartFixture.Play("hunter", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn", Pos + "InputX=102", Pos + "InputY=96", Pos + "locateBtn",
+                "FunctionCircle?", "Background/@640,360", "Background/@640,360", "FunctionCircle/BtnS/3/1", "FunctionCircle/BtnS/2/0", "MapMonsterBossInfoWindow?", Boss + "1/Timer/Text");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Level 5 is the boss's limit: no attack.
+            Assert.Contains("Lbl_Content(Clone): The boss is for lords below level 5.", log);
+            Assert.Contains(Boss + "1/Num1: Your guild's damage: 20000 (the most: 50000)", log.Substring(log.IndexOf("reply to /game/active_port/get_active_extra")));
+            Assert.Contains(Boss + "2/scrollList/1/nameBG/Text: Food", log);
+            Assert.Contains(Boss + "3/RankList/0/Name: Ariadne", log);
+            // Its time leads to the hunt in the activity list.
+            Assert.Contains("window open: MapBossRankActivityWindow", log);
         }
 
         [Fact]
