@@ -1,7 +1,7 @@
 // Stand-in of the game's server: reads the Erlang terms of the reply file, written as in Erlang's
 // own syntax: {a, b} a tuple, [a, b] a list, "text" a string, 12 an integer, word an atom,
 // <<0, 2, "ab">> a binary (bytes and the UTF-8 bytes of texts), and $key the value that the
-// request holds under key ($now: the server's time in seconds).
+// request holds under key ($now: the server's time in seconds; $now-60: a minute before).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -165,7 +165,17 @@ namespace GameServer
         {
             if (key == "now")
             {
-                return new ErlInt((int)DateTimeOffset.UtcNow.ToUnixTimeSeconds());
+                int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                if (pos + 1 < text.Length && text[pos] == '-' && char.IsDigit(text[pos + 1]))
+                {
+                    int start = ++pos;
+                    while (pos < text.Length && char.IsDigit(text[pos]))
+                    {
+                        pos++;
+                    }
+                    now -= int.Parse(text.Substring(start, pos - start), CultureInfo.InvariantCulture);
+                }
+                return new ErlInt(now);
             }
             ErlType value = request == null ? null : request.GetValue(key);
             if (value == null)

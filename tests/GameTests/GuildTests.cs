@@ -296,7 +296,6 @@ namespace GameTests
             string stage = "SociatyUpStageWindow/Window/panel/item2/SociatyUpStageItem/";
             string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView?",
                 towns + "0/CityerInfo", "SociatySystemView/SociatyCityerSetting/ScrollList/1/BtnSetPosition", towns + "1/tag", "SociatySystemView?",
-                "SociatySystemView/root/Panel2/Btns/BtnAward", "SociatyCityAwardWindow?", "SociatyCityAwardWindow/root/BtnAward", "SociatyCityAwardWindow/root/closeBtn",
                 "SociatySystemView/root/Panel2/Btns/BtnStage", "SociatyUpStageWindow?", stage + "BeginUpStage");
 
             Assert.Equal(0, StartFixture.LastExit);
@@ -309,14 +308,29 @@ namespace GameTests
             string after = log.Substring(log.LastIndexOf("SociatySystemView shows:"));
             Assert.Contains(towns + "1/Name: <color=#ffa348ff>Riverford</color>", after);
             Assert.Contains(towns + "0/cityer: Oswin", after);
-            // The towns' awards: none at their levels, so the award button asks for none.
-            Assert.Contains("SociatyCityAwardWindow/root/content/ScrollList/1/root/cityIcon/name: Riverford", log);
-            Assert.DoesNotContain("request /game/corps/get_town_award", log);
             Assert.Contains("panel/item1/SociatyUpStageItem/Background/Txt_Title: Fort", log);
             Assert.Contains(stage + "Background/Txt_Title: Keep", log);
             Assert.Contains(stage + "Par/NeedCityItem/Text: Towns <color=#ff3c3cff>0</color>/2", log);
             Assert.Contains(Tip + "The guild does not meet this stage's needs yet.", log);
             Assert.DoesNotContain("request /game/corps/start_up_grade", log);
+        }
+        [Fact]
+        public void TheGuildTakesItsTownsAwardsOnceADay()
+        {
+            string award = "SociatyCityAwardWindow/root/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView/root/Panel2/Btns/BtnAward",
+                "SociatyCityAwardWindow?", award + "BtnAward", award + "BtnAward", "SociatyCityAwardWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Stonebridge (starred, Lv.3): 300 gold, 200 stone; Riverford (Lv.2): 200 gold, 100 wood; together 500 gold.
+            Assert.Contains(award + "content/ScrollList/0/root/cityIcon/name: Stonebridge", log);
+            Assert.Contains(award + "content/ScrollList/0/root/ScrollList/1/value: 200", log);
+            Assert.Contains(award + "content/ScrollList/1/root/cityIcon/name: Riverford", log);
+            Assert.Contains(award + "allPanel/ScrollList/0/value: 500", log);
+            Assert.Contains("window open: GetAwardWindow", log);
+            // Taken, the second press asks for nothing.
+            Assert.Equal(2, log.Split("request /game/corps/get_town_award").Length);
+            Assert.False(SociatySystemModel.Inst.IsCanSociatyAward);
         }
         [Fact]
         public void TheLeaderNamesTwoPostsOnlyWithThreeLettersOrMore()
@@ -368,6 +382,19 @@ namespace GameTests
             Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Keep the town after all?", after);
             Assert.Contains("request /game/corps/cancel_abandon_town", after);
             Assert.Contains(Tip + "The town is kept.", after);
+        }
+        [Fact]
+        public void ATownGivenUpIsLostWhenItsHourRunsOut()
+        {
+            // Stonebridge was given up 3596 s ago: its hour is over 4 s after the login.
+            string log = StartFixture.Play("yielder", "wait:5", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            string lost = log.Substring(log.IndexOf("request /game/corps/abandon_town_assist"));
+            Assert.Contains("push corps_abandon_town", lost);
+            Assert.Equal("0", MapTownModel.Instance.TownDataS[402].SociatyUid);
+            Assert.Contains("SociatySystemView/root/Panel2/root/cityNumber: Towns 1/4", lost);
+            Assert.DoesNotContain("Stonebridge", lost);
         }
         [Fact]
         public void TheLeaderTakesARightFromAPost()
