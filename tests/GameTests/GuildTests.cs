@@ -397,6 +397,22 @@ namespace GameTests
             Assert.DoesNotContain("Stonebridge", lost);
         }
         [Fact]
+        public void TheAvalonOnTheMapOffersItsHelpAndItsGuard()
+        {
+            string pos = "MapViewPage/MainView_NoHide/top/Pos/", tap = "Background/@640,360";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn", pos + "InputX=122", pos + "InputY=88",
+                pos + "locateBtn", "FunctionCircle?", tap, tap, "FunctionCircle/BtnS/2/0", "AvalongExplanWindow/root/btn_close", tap, "FunctionCircle?", "FunctionCircle/BtnS/3/1", "AvalongLookWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            foreach (string shown in new[] { "Attribution/num: The crown's seat", "BtnS/2/0/Writing: About", "window closed: AvalongExplanWindow", "BtnS/3/1/Writing: View" })
+            {
+                Assert.Contains(shown, log);
+            }
+            // Its guard asked for first: 4 of its 6 town armies, each of the level's 600.
+            string look = log.Substring(log.LastIndexOf("request /game/point_port/get_town_info"));
+            Assert.Matches("(?s)TownInfo/sociaty/Text: Held by the strongest guild.*TownInfo/garrison/Text: 4/6\\r?\\n.*TownInfo/Npc/Text: 600", look);
+        }
+        [Fact]
         public void TheLeaderTakesARightFromAPost()
         {
             string rights = "SociatyEditorWindow/Window/Panel/SociatyPermissionsWidget/";
