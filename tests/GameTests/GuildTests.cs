@@ -102,7 +102,8 @@ namespace GameTests
                 "SociatySystemView/root/Panel1/PanelRoot/apply/root/ScrollList/0/BtnAgree", "SociatySystemView/root/Panel1/BtnRoot/RecruitingSet",
                 "SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/rightBtn", "SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/rightBtn", "SociatyRecruitWindow?",
                 "SociatyRecruitWindow/Window#/Background/closeBtn",
-                "SociatySystemView/root/Panel1/BtnRoot/invitation", "SociatySystemView/root/Panel1/PanelRoot/invitation/root/ScrollList/1/BtnInvite", "SociatySystemView?");
+                "SociatySystemView/root/Panel1/BtnRoot/invitation", "SociatySystemView/root/Panel1/PanelRoot/invitation/root/ScrollList/1/BtnInvite", "SociatySystemView?",
+                "SociatySystemView/root/Panel1/PanelRoot/invitation/root/ScrollList/0/BtnInvite");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("apply/root/ScrollList/0/name: Wulfric", log);
@@ -114,6 +115,8 @@ namespace GameTests
             Assert.Contains(Tip + "Oswin is in the guild already.", log);
             Assert.Contains("invitation/root/ScrollList/0/name: Godric", log);
             Assert.DoesNotContain("invitation/root/ScrollList/1/name: Oswin", log.Substring(log.LastIndexOf("SociatySystemView shows:")));
+            // Godric, in no guild, is invited.
+            Assert.Contains("request /game/corps/invite", log.Substring(log.LastIndexOf("SociatySystemView shows:")));
         }
         [Fact]
         public void TheLeaderRenamesTheGuildChangesItsCountryAndBannerAndPostsANotice()
@@ -295,7 +298,8 @@ namespace GameTests
             string towns = "SociatySystemView/root/Panel2/ScrollList/";
             string stage = "SociatyUpStageWindow/Window/panel/item2/SociatyUpStageItem/";
             string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView?",
-                towns + "0/CityerInfo", "SociatySystemView/SociatyCityerSetting/ScrollList/1/BtnSetPosition", towns + "1/tag", "SociatySystemView?",
+                towns + "0/CityerInfo", "SociatySystemView/SociatyCityerSetting/ScrollList/1/BtnSetPosition", towns + "1/tag",
+                towns + "1/CityerInfo", "SociatySystemView/SociatyCityerSetting/ScrollList/1/BtnCanclePosition", "SociatySystemView?",
                 "SociatySystemView/root/Panel2/Btns/BtnStage", "SociatyUpStageWindow?", stage + "BeginUpStage");
 
             Assert.Equal(0, StartFixture.LastExit);
@@ -308,11 +312,30 @@ namespace GameTests
             string after = log.Substring(log.LastIndexOf("SociatySystemView shows:"));
             Assert.Contains(towns + "1/Name: <color=#ffa348ff>Riverford</color>", after);
             Assert.Contains(towns + "0/cityer: Oswin", after);
+            // Brenna, Riverford's governor, removed.
+            Assert.Contains("request /game/corps/backout_town_owner", log);
+            Assert.Contains(towns + "1/cityer: No governor", after);
             Assert.Contains("panel/item1/SociatyUpStageItem/Background/Txt_Title: Fort", log);
             Assert.Contains(stage + "Background/Txt_Title: Keep", log);
             Assert.Contains(stage + "Par/NeedCityItem/Text: Towns <color=#ff3c3cff>0</color>/2", log);
             Assert.Contains(Tip + "The guild does not meet this stage's needs yet.", log);
             Assert.DoesNotContain("request /game/corps/start_up_grade", log);
+        }
+        [Fact]
+        public void TheLeaderTakesAMemberFromAGroupAndPutsAnotherIn()
+        {
+            string members = "SociatySystemView/SociatyTeamMemberInfoWidget/Window/", add = "SociatySystemView/SociatyAddMemberWidget/Window/ScrollList/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/4/UnSelect", "SociatySystemView/root/Panel4/ScrollList/0/Info/memberCount/SetBtn",
+                members + "ScrollList/Panel/SociatyTeamMemberInfoItem#2/SetBtn", members + "Grid/Add", add + "2/SetBtn", add + "0/SetBtn", add + "0/SetBtn",
+                "SociatySystemView/SociatyAddMemberWidget/Window/sure", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Oswin taken from Vanguard; of the members in no group, Tamsin chosen (the Commander chosen and dropped).
+            Assert.Contains("request /game/corps/kick_group_member", log);
+            string end = log.Substring(log.LastIndexOf("SociatySystemView shows:"));
+            Assert.Contains(members + "RoleNumber: 2/4", end);
+            Assert.Contains(members + "ScrollList/Panel/SociatyTeamMemberInfoItem/name: Tamsin", end);
+            Assert.Equal(new[] { "1002", "1004" }, SociatySystemModel.Inst.MySociatyData.m_SociatyTeamDataDic[1].MemberDatas);
         }
         [Fact]
         public void TheGuildTakesItsTownsAwardsOnceADay()
