@@ -322,20 +322,22 @@ namespace GameTests
             Assert.DoesNotContain("request /game/corps/start_up_grade", log);
         }
         [Fact]
-        public void TheLeaderTakesAMemberFromAGroupAndPutsAnotherIn()
+        public void TheLeaderTakesAMemberFromAGroupPutsAnotherInAndMakesHerItsLeader()
         {
             string members = "SociatySystemView/SociatyTeamMemberInfoWidget/Window/", add = "SociatySystemView/SociatyAddMemberWidget/Window/ScrollList/";
             string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/4/UnSelect", "SociatySystemView/root/Panel4/ScrollList/0/Info/memberCount/SetBtn",
                 members + "ScrollList/Panel/SociatyTeamMemberInfoItem#2/SetBtn", members + "Grid/Add", add + "2/SetBtn", add + "0/SetBtn", add + "0/SetBtn",
-                "SociatySystemView/SociatyAddMemberWidget/Window/sure", "SociatySystemView?");
+                "SociatySystemView/SociatyAddMemberWidget/Window/sure", members + "closeBtn", "SociatySystemView/root/Panel4/ScrollList/0/Info/name/BtnWriteName",
+                "SociatyTeamCreatWindow/Window/teamerName/SetBtn", "SociatyTeamCreatWindow?", "SociatyTeamCreatWindow/SociatySetTeamerWidget/Window/ScrollList/1/SetBtn",
+                "SociatyTeamCreatWindow/Window/sure", "SociatySystemView?");
 
             Assert.Equal(0, StartFixture.LastExit);
             // Oswin taken from Vanguard; of the members in no group, Tamsin chosen (the Commander chosen and dropped).
             Assert.Contains("request /game/corps/kick_group_member", log);
-            string end = log.Substring(log.LastIndexOf("SociatySystemView shows:"));
-            Assert.Contains(members + "RoleNumber: 2/4", end);
-            Assert.Contains(members + "ScrollList/Panel/SociatyTeamMemberInfoItem/name: Tamsin", end);
             Assert.Equal(new[] { "1002", "1004" }, SociatySystemModel.Inst.MySociatyData.m_SociatyTeamDataDic[1].MemberDatas);
+            Assert.Contains("SociatySetTeamerWidget/Window/ScrollList/1/name: Tamsin", log);
+            Assert.Contains("request /game/corps/appoint_commander", log);
+            Assert.Matches("Panel4/ScrollList/0/Info/TeamerName: Tamsin\\s+SociatySystemView/root/Panel4/ScrollList/0/Info/memberCount: 2/4", log.Substring(log.LastIndexOf("SociatySystemView shows:")));
         }
         [Fact]
         public void TheGuildTakesItsTownsAwardsOnceADay()
