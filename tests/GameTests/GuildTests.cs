@@ -340,6 +340,21 @@ namespace GameTests
             Assert.Matches("Panel4/ScrollList/0/Info/TeamerName: Tamsin\\s+SociatySystemView/root/Panel4/ScrollList/0/Info/memberCount: 2/4", log.Substring(log.LastIndexOf("SociatySystemView shows:")));
         }
         [Fact]
+        public void TheLeaderGivesAGroupTheGuildsTotem()
+        {
+            // The totem's list is shown on the second press (the first hides the placeholder's open list).
+            string drop = "SociatySystemView/SociatyTeamTotemWidget/Window/ScrollList/0/Dropdown";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/4/UnSelect", "SociatySystemView/root/Panel4/ScrollList/0/Info/totem",
+                drop, drop, "SociatySystemView?", drop + "/Template/Viewport/Content/Item(Clone)#1", "SociatySystemView/SociatyTeamTotemWidget/Window/closeBtn", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("SociatyTeamTotemWidget/Window/ScrollList/0/Root/ItemPref/nameBG/Text: Wolf Totem", log);
+            Assert.Contains(drop + "/Template/Viewport/Content/Item(Clone)/ItemLabel: Vanguard", log);
+            Assert.Contains("request /game/corps/on_group_statue", log);
+            Assert.Contains("Panel4/ScrollList/0/Info/totemDes: The group strikes <color=#73fb3eff>5%</color> harder.", log.Substring(log.LastIndexOf("SociatySystemView shows:")));
+            Assert.Equal(3, SociatySystemModel.Inst.MySociatyData.m_SociatyTeamDataDic[1].mTotemID);
+        }
+        [Fact]
         public void TheGuildTakesItsTownsAwardsOnceADay()
         {
             string award = "SociatyCityAwardWindow/root/";
