@@ -102,7 +102,8 @@ namespace GameTests
                 "SociatySystemView/root/Panel1/PanelRoot/apply/root/ScrollList/0/BtnAgree", "SociatySystemView/root/Panel1/BtnRoot/RecruitingSet",
                 "SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/rightBtn", "SociatyRecruitWindow/Window#/Panel/DownRoot/root1_0/rightBtn", "SociatyRecruitWindow?",
                 "SociatyRecruitWindow/Window#/Background/closeBtn",
-                "SociatySystemView/root/Panel1/BtnRoot/invitation", "SociatySystemView/root/Panel1/PanelRoot/invitation/root/ScrollList/1/BtnInvite", "SociatySystemView?");
+                "SociatySystemView/root/Panel1/BtnRoot/invitation", "SociatySystemView/root/Panel1/PanelRoot/invitation/root/ScrollList/1/BtnInvite", "SociatySystemView?",
+                "SociatySystemView/root/Panel1/PanelRoot/invitation/root/ScrollList/0/BtnInvite");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("apply/root/ScrollList/0/name: Wulfric", log);
@@ -114,6 +115,8 @@ namespace GameTests
             Assert.Contains(Tip + "Oswin is in the guild already.", log);
             Assert.Contains("invitation/root/ScrollList/0/name: Godric", log);
             Assert.DoesNotContain("invitation/root/ScrollList/1/name: Oswin", log.Substring(log.LastIndexOf("SociatySystemView shows:")));
+            // Godric, in no guild, is invited.
+            Assert.Contains("request /game/corps/invite", log.Substring(log.LastIndexOf("SociatySystemView shows:")));
         }
         [Fact]
         public void TheLeaderRenamesTheGuildChangesItsCountryAndBannerAndPostsANotice()
@@ -295,8 +298,8 @@ namespace GameTests
             string towns = "SociatySystemView/root/Panel2/ScrollList/";
             string stage = "SociatyUpStageWindow/Window/panel/item2/SociatyUpStageItem/";
             string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView?",
-                towns + "0/CityerInfo", "SociatySystemView/SociatyCityerSetting/ScrollList/1/BtnSetPosition", towns + "1/tag", "SociatySystemView?",
-                "SociatySystemView/root/Panel2/Btns/BtnAward", "SociatyCityAwardWindow?", "SociatyCityAwardWindow/root/BtnAward", "SociatyCityAwardWindow/root/closeBtn",
+                towns + "0/CityerInfo", "SociatySystemView/SociatyCityerSetting/ScrollList/1/BtnSetPosition", towns + "1/tag",
+                towns + "1/CityerInfo", "SociatySystemView/SociatyCityerSetting/ScrollList/1/BtnCanclePosition", "SociatySystemView?",
                 "SociatySystemView/root/Panel2/Btns/BtnStage", "SociatyUpStageWindow?", stage + "BeginUpStage");
 
             Assert.Equal(0, StartFixture.LastExit);
@@ -309,14 +312,65 @@ namespace GameTests
             string after = log.Substring(log.LastIndexOf("SociatySystemView shows:"));
             Assert.Contains(towns + "1/Name: <color=#ffa348ff>Riverford</color>", after);
             Assert.Contains(towns + "0/cityer: Oswin", after);
-            // The towns' awards: none at their levels, so the award button asks for none.
-            Assert.Contains("SociatyCityAwardWindow/root/content/ScrollList/1/root/cityIcon/name: Riverford", log);
-            Assert.DoesNotContain("request /game/corps/get_town_award", log);
+            // Brenna, Riverford's governor, removed.
+            Assert.Contains("request /game/corps/backout_town_owner", log);
+            Assert.Contains(towns + "1/cityer: No governor", after);
             Assert.Contains("panel/item1/SociatyUpStageItem/Background/Txt_Title: Fort", log);
             Assert.Contains(stage + "Background/Txt_Title: Keep", log);
             Assert.Contains(stage + "Par/NeedCityItem/Text: Towns <color=#ff3c3cff>0</color>/2", log);
             Assert.Contains(Tip + "The guild does not meet this stage's needs yet.", log);
             Assert.DoesNotContain("request /game/corps/start_up_grade", log);
+        }
+        [Fact]
+        public void TheLeaderTakesAMemberFromAGroupPutsAnotherInAndMakesHerItsLeader()
+        {
+            string members = "SociatySystemView/SociatyTeamMemberInfoWidget/Window/", add = "SociatySystemView/SociatyAddMemberWidget/Window/ScrollList/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/4/UnSelect", "SociatySystemView/root/Panel4/ScrollList/0/Info/memberCount/SetBtn",
+                members + "ScrollList/Panel/SociatyTeamMemberInfoItem#2/SetBtn", members + "Grid/Add", add + "2/SetBtn", add + "0/SetBtn", add + "0/SetBtn",
+                "SociatySystemView/SociatyAddMemberWidget/Window/sure", members + "closeBtn", "SociatySystemView/root/Panel4/ScrollList/0/Info/name/BtnWriteName",
+                "SociatyTeamCreatWindow/Window/teamerName/SetBtn", "SociatyTeamCreatWindow?", "SociatyTeamCreatWindow/SociatySetTeamerWidget/Window/ScrollList/1/SetBtn",
+                "SociatyTeamCreatWindow/Window/sure", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Oswin taken from Vanguard; of the members in no group, Tamsin chosen (the Commander chosen and dropped).
+            Assert.Contains("request /game/corps/kick_group_member", log);
+            Assert.Equal(new[] { "1002", "1004" }, SociatySystemModel.Inst.MySociatyData.m_SociatyTeamDataDic[1].MemberDatas);
+            Assert.Contains("SociatySetTeamerWidget/Window/ScrollList/1/name: Tamsin", log);
+            Assert.Contains("request /game/corps/appoint_commander", log);
+            Assert.Matches("Panel4/ScrollList/0/Info/TeamerName: Tamsin\\s+SociatySystemView/root/Panel4/ScrollList/0/Info/memberCount: 2/4", log.Substring(log.LastIndexOf("SociatySystemView shows:")));
+        }
+        [Fact]
+        public void TheLeaderGivesAGroupTheGuildsTotem()
+        {
+            // The totem's list is shown on the second press (the first hides the placeholder's open list).
+            string drop = "SociatySystemView/SociatyTeamTotemWidget/Window/ScrollList/0/Dropdown";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/4/UnSelect", "SociatySystemView/root/Panel4/ScrollList/0/Info/totem",
+                drop, drop, "SociatySystemView?", drop + "/Template/Viewport/Content/Item(Clone)#1", "SociatySystemView/SociatyTeamTotemWidget/Window/closeBtn", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("SociatyTeamTotemWidget/Window/ScrollList/0/Root/ItemPref/nameBG/Text: Wolf Totem", log);
+            Assert.Contains(drop + "/Template/Viewport/Content/Item(Clone)/ItemLabel: Vanguard", log);
+            Assert.Contains("request /game/corps/on_group_statue", log);
+            Assert.Contains("Panel4/ScrollList/0/Info/totemDes: The group strikes <color=#73fb3eff>5%</color> harder.", log.Substring(log.LastIndexOf("SociatySystemView shows:")));
+            Assert.Equal(3, SociatySystemModel.Inst.MySociatyData.m_SociatyTeamDataDic[1].mTotemID);
+        }
+        [Fact]
+        public void TheGuildTakesItsTownsAwardsOnceADay()
+        {
+            string award = "SociatyCityAwardWindow/root/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView/root/Panel2/Btns/BtnAward",
+                "SociatyCityAwardWindow?", award + "BtnAward", award + "BtnAward", "SociatyCityAwardWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Stonebridge (starred, Lv.3): 300 gold, 200 stone; Riverford (Lv.2): 200 gold, 100 wood; together 500 gold.
+            Assert.Contains(award + "content/ScrollList/0/root/cityIcon/name: Stonebridge", log);
+            Assert.Contains(award + "content/ScrollList/0/root/ScrollList/1/value: 200", log);
+            Assert.Contains(award + "content/ScrollList/1/root/cityIcon/name: Riverford", log);
+            Assert.Contains(award + "allPanel/ScrollList/0/value: 500", log);
+            Assert.Contains("window open: GetAwardWindow", log);
+            // Taken, the second press asks for nothing.
+            Assert.Equal(2, log.Split("request /game/corps/get_town_award").Length);
+            Assert.False(SociatySystemModel.Inst.IsCanSociatyAward);
         }
         [Fact]
         public void TheLeaderNamesTwoPostsOnlyWithThreeLettersOrMore()
@@ -368,6 +422,35 @@ namespace GameTests
             Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Keep the town after all?", after);
             Assert.Contains("request /game/corps/cancel_abandon_town", after);
             Assert.Contains(Tip + "The town is kept.", after);
+        }
+        [Fact]
+        public void ATownGivenUpIsLostWhenItsHourRunsOut()
+        {
+            // Stonebridge was given up 3596 s ago: its hour is over 4 s after the login.
+            string log = StartFixture.Play("yielder", "wait:5", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            string lost = log.Substring(log.IndexOf("request /game/corps/abandon_town_assist"));
+            Assert.Contains("push corps_abandon_town", lost);
+            Assert.Equal("0", MapTownModel.Instance.TownDataS[402].SociatyUid);
+            Assert.Contains("SociatySystemView/root/Panel2/root/cityNumber: Towns 1/4", lost);
+            Assert.DoesNotContain("Stonebridge", lost);
+        }
+        [Fact]
+        public void TheAvalonOnTheMapOffersItsHelpAndItsGuard()
+        {
+            string pos = "MapViewPage/MainView_NoHide/top/Pos/", tap = "Background/@640,360";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn", pos + "InputX=122", pos + "InputY=88",
+                pos + "locateBtn", "FunctionCircle?", tap, tap, "FunctionCircle/BtnS/2/0", "AvalongExplanWindow/root/btn_close", tap, "FunctionCircle?", "FunctionCircle/BtnS/3/1", "AvalongLookWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            foreach (string shown in new[] { "Attribution/num: The crown's seat", "BtnS/2/0/Writing: About", "window closed: AvalongExplanWindow", "BtnS/3/1/Writing: View" })
+            {
+                Assert.Contains(shown, log);
+            }
+            // Its guard asked for first: 4 of its 6 town armies, each of the level's 600.
+            string look = log.Substring(log.LastIndexOf("request /game/point_port/get_town_info"));
+            Assert.Matches("(?s)TownInfo/sociaty/Text: Held by the strongest guild.*TownInfo/garrison/Text: 4/6\\r?\\n.*TownInfo/Npc/Text: 600", look);
         }
         [Fact]
         public void TheLeaderTakesARightFromAPost()
