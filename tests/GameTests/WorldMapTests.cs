@@ -135,17 +135,37 @@ namespace GameTests
             Assert.Contains("Res1/text_num: <color=#ffffffff>20</color>", log);
         }
 
-        private const string Pos = "MapViewPage/MainView_NoHide/top/Pos/";
+        private const string Pos = "MapViewPage/MainView_NoHide/top/Pos/", Tap = "Background/@640,360";
+
+        [Fact]
+        public void TheGuildsTownIsLevelledUpFromItsStoreAndATownBeyondItsInfluenceIsNotAttacked()
+        {
+            const string Up = "MapTownBuildingInfoWindow/TownUpgradeDetailPanel/";
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=116", Pos + "InputY=96", Pos + "locateBtn", Tap, "FunctionCircle?", "FunctionCircle/BtnS/3/1",
+                "PopWindow/root/Op/Btn_Sure", Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/2/2",
+                "MapTownBuildingInfoWindow?", Up + "Part_BuildingOperation/UpgradeBtn");
+
+            // Ashford asks 3000 influence; the guild's Riverford and Stonebridge give 2700.
+            Assert.Contains("FunctionCircle/CityInfoPanel/Name: Ashford", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Your guild needs 3000 influence over the towns to attack Ashford.", log);
+            // Riverford's 150 exp of the 300 of level 3 cost 75 wood and 75 stone of its store.
+            Assert.Contains(Up + "Part_Exp/textCityLv/Text: Lv.2/Lv.5", log);
+            Assert.Contains(Up + "Part_BuildingOperation/resCostGrid/ResCostItem(Clone)/Writing: <color=#d58cffff>75</color>", log);
+            Assert.Contains("request /game/town_port/up_town_level", log);
+            Assert.Contains("Lbl_Content(Clone): The town is levelled up.", log);
+            Assert.Equal(0, StartFixture.LastExit);
+        }
 
         [Fact]
         public void ATownsDefenceIsReadFromItsTile()
         {
-            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "Background/@640,360", "FunctionCircle?",
-                "FunctionCircle/BtnS/2/0", "MapTownTeamWindow?");
+            // Located, the guild's town is selected only (its buildings asked): the first tap drops that, the second opens its menu.
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/0/0", "MapTownTeamWindow?");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("FunctionCircle/CityInfoPanel/Name: Riverford", log);
-            Assert.Contains("FunctionCircle/BtnS/3/1/Writing: Attack the walls", log);
+            Assert.Contains("FunctionCircle/BtnS/1/1/Writing: Garrison", log);
             Assert.Contains("reply to /game/point_port/get_town_info", log);
             Assert.Contains("MapTownTeamWindow/TownInfo/Information/InfluenceText: 1200", log);
             Assert.Contains("MapTownTeamWindow/TownInfo/Information/DefenceInfo: 3/5", log);
