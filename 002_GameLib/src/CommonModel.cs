@@ -320,7 +320,7 @@ namespace GameLib
             // Team data has no in-team, country or title fields, so it always counts as in a team,
             // with an empty title and no country flag set.
             bool isInTeam = true;
-            data.UpdateData(uid, name, lv, _iVip, isInTeam, icon, headFrame, hierarchyId, _iStrength, unionId, 0, "");
+            data.UpdateData(uid, name, StringUtils.Str2Int(icon), _iVip, isInTeam, unionId.ToString(), "", _iStrength, lv, hierarchyId);
             data.UpdateUnionFlag(_UnionInfo);
             
             return data;

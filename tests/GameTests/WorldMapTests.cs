@@ -246,5 +246,31 @@ namespace GameTests
             // Lady Ash's team asks level 8; the player is level 5.
             Assert.Contains("Lbl_Content(Clone): Your level is below the team's level limit.", log);
         }
+
+        [Fact]
+        public void ATeamIsMadeInvitedAndDisbandedThenAnotherJoinedAndLeft()
+        {
+            const string C = "TeamCreatWindow/root/content/", R = "TeamRoomWindow/root/", Sure = "PopWindow/root/Op/Btn_Sure", Go = "SelectFormationWindow/Window#/Btn_Go";
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle/BtnS/3/2", C + "leftInfo/CreatBtn", Go, Sure,
+                "TeamRoomWindow?", R + "content/leftInfo/InvitationBtn", R + "content/leftInfo/InvitationBtn", R + "downPanel/BtnPanel/DissolveBtn", Sure,
+                NearBtn, "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle/BtnS/3/2", C + "rightInfo/ScrollList/0/root/right/OkBtn", Go, Sure,
+                "TeamRoomWindow?", R + "downPanel/BtnPanel/DissolveBtn", Sure);
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("request /game/concentrate/create", log);
+            Assert.Contains(R + "title/Txt_Title: Team (1/5)", log);
+            Assert.Contains(R + "content/rightInfo/ScrollList/0/Panel/nameAndLv/lv: Lv.5", log);
+            // Invited once; the second press within 8 seconds is refused.
+            Assert.Equal(1, log.Split("request /game/concentrate/send_invite").Length - 1);
+            Assert.Contains("Lbl_Content(Clone): Invite again after 8 seconds.", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Disband the team?", log);
+            // Baron Wolf's team joined: its captain and the player, their power summed.
+            string joined = log.Substring(log.IndexOf("request /game/concentrate/join"));
+            Assert.Contains(R + "title/Txt_Title: Team (2/5)", joined);
+            Assert.Contains(R + "content/rightInfo/ScrollList/1/Panel/nameAndLv/name: Baron Wolf", joined);
+            Assert.Contains(R + "downPanel/power/value: Power: 6400", joined);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Leave the team?", joined);
+            Assert.Contains("Lbl_Content(Clone): You are out of the team.", joined);
+        }
     }
 }
