@@ -157,6 +157,23 @@ namespace GameTests
         }
 
         [Fact]
+        public void AFormationGarrisonsTheGuildsTownAndIsRecalledFromIt()
+        {
+            const string Go = "SelectFormationWindow/Window#/Btn_Go", Sure = "PopWindow/root/Op/Btn_Sure";
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/1/1",
+                Go, Sure, Tap, "FunctionCircle?", "FunctionCircle/BtnS/2/2", "SelectFormationWindow?", Go, Sure, "MapViewPage?");
+
+            Assert.Contains("request /game/fight/marching_town", log);
+            // Garrisoned, the town's menu offers the recall; the formation's place is the town.
+            Assert.Contains("FunctionCircle/BtnS/2/2/Writing: Recall the garrison", log);
+            Assert.Contains("SelectFormationWindow/Window#/InfoRoot/goToBattle/destinationTitle/back/Pos: X:110 Y:104", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Recall the formation from the town?", log);
+            Assert.Contains("request /game/fight/town_recall", log);
+            Assert.Contains("Lbl_Content(Clone): The formation is recalled.", log);
+            Assert.Equal(0, StartFixture.LastExit);
+        }
+
+        [Fact]
         public void ATownsDefenceIsReadFromItsTile()
         {
             // Located, the guild's town is selected only (its buildings asked): the first tap drops that, the second opens its menu.
