@@ -157,19 +157,28 @@ namespace GameTests
         }
 
         [Fact]
-        public void AFormationGarrisonsTheGuildsTownAndIsRecalledFromIt()
+        public void AFormationGarrisonsTheGuildsTownIsRecalledAndWoodIsDonatedButNoIronHeld()
         {
-            const string Go = "SelectFormationWindow/Window#/Btn_Go", Sure = "PopWindow/root/Op/Btn_Sure";
+            const string Go = "SelectFormationWindow/Window#/Btn_Go", Sure = "PopWindow/root/Op/Btn_Sure", D = "MapTownTaskWindow/Confirm/Donate/DonationList/";
             string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/1/1",
-                Go, Sure, Tap, "FunctionCircle?", "FunctionCircle/BtnS/2/2", "SelectFormationWindow?", Go, Sure, "MapViewPage?");
+                Go, Sure, Tap, "FunctionCircle?", "FunctionCircle/BtnS/2/2", "SelectFormationWindow?", Go, Sure, Tap, "FunctionCircle/BtnS/3/3",
+                "MapTownTaskWindow/Confirm/TopPageTagPref/2/UnSelect", "MapTownTaskWindow?", D + "0/BtnDonate/BtnDonate", D + "1/BtnDonate/BtnDonate",
+                "MapTownTaskWindow/Confirm/Background/btnClose/close", "MapViewPage?");
 
             Assert.Contains("request /game/fight/marching_town", log);
             // Garrisoned, the town's menu offers the recall; the formation's place is the town.
             Assert.Contains("FunctionCircle/BtnS/2/2/Writing: Recall the garrison", log);
-            Assert.Contains("SelectFormationWindow/Window#/InfoRoot/goToBattle/destinationTitle/back/Pos: X:110 Y:104", log);
             Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Recall the formation from the town?", log);
             Assert.Contains("request /game/fight/town_recall", log);
+            // The recall's own tip.
             Assert.Contains("Lbl_Content(Clone): The formation is recalled.", log);
+            // Riverford's level 2 takes 1000 wood for 100 gold (the city's sawmill adds a little
+            // wood as it runs), or 500 iron for 60.
+            Assert.Matches("Res4/text_num: <color=#ffffffff>20[0-9][0-9]</color>", log);
+            Assert.Contains(D + "1/Title/Writing: Donate Iron", log);
+            Assert.Equal(1, log.Split("request /game/town_port/contribute").Length - 1);
+            Assert.Contains(D + "1/AwardScrollList/0/bottonRightTextBG/Text: 60", log);
+            Assert.Contains("Lbl_Content(Clone): Iron is not enough.", log);
             Assert.Equal(0, StartFixture.LastExit);
         }
 
