@@ -307,6 +307,57 @@ namespace GameTests
             Assert.DoesNotContain("OpenCondition", parts[2]);
         }
 
+        private const string DragonTabs = "MagicDragonDevelopWindow/Root/TabContent/";
+
+        [Fact]
+        public void TheDragonsStarRisesForItsScalesThenTheNextStarSendsThePlayerToTheirSources()
+        {
+            const string B = DragonTabs + "Content/MagicDragonUpStarContent/rightInfoPanel/BtnPanl/";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/Root/cultivateBtn", DragonTabs + "TabBtnPanel/1/UnSelect",
+                "MagicDragonDevelopWindow?", B + "Btn_UpStar", "MagicDragonDevelopWindow?", B + "Btn_UpStar", "DropSourceWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Star 2 costs 10 of the 25 scales (the reply's 15 left, counted once); star 3 needs 20.
+            Shows(log, "talentInfo/title: Star 2 talent", "costPoint/CostItem/Bar/Lbl_Exp: 25/10", "request /game/dragon_port/up_star",
+                "MagicDragonInfoItem/power/Text: 550", "costPoint/CostItem/Bar/Lbl_Exp: 15/20",
+                "DropSourceWindow/DropItem/Name: Fire Dragon Scale", "DropSourceWindow/DropItem/Number: Owned: 15");
+            Assert.Equal(1, Count(log, "request /game/dragon_port/up_star"));
+        }
+
+        [Fact]
+        public void AnIceDragonSkillRisesALevelWhileItsSecondWaitsForTheDragonsLevel()
+        {
+            const string S = DragonTabs + "Content/MagicDragonSkillContent/rightInfoPanel/";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/HeadList/Content/2",
+                "MagicDragonView/Content/Right/Root/OpenCondition/OpenLockBtn", "MagicDragonView/Content/Right/Root/cultivateBtn", DragonTabs + "TabBtnPanel/2/UnSelect",
+                S + "SkillItemPanel/point/skillItem#2", "MagicDragonDevelopWindow?", S + "SkillItemPanel/point/skillItem#1", S + "upgradePanel/Btn_OnceRoot/Btn_Once",
+                "MagicDragonSkillWindow?", "MagicDragonSkillWindow/mask", "MagicDragonDevelopWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Ice Wall opens at dragon level 3; Frost Breath's 150 experience is level 2 (ExperienceConfig 2).
+            Shows(log, "topInfo/nameAndType/name: Ice Wall", "limit/lockTips: The skill opens at dragon level 3.",
+                "request /game/dragon_port/skill_up", "MagicDragonSkillWindow/Root/content/Icon/SkillName: Frost Breath",
+                "LevelPanel/old: Lv.1", "LevelPanel/new: Lv.2", "upgradePanel/ExpBar/Lbl_Exp: 50/200",
+                "Btn_OnceRoot/CostRoot/SkillCostItem/Text: <color=#7fb05eff>23</color>/4");
+        }
+
+        [Fact]
+        public void DragonSoulsAreExchangedForTheScalesTheNextStarNeeds()
+        {
+            const string B = DragonTabs + "Content/MagicDragonUpStarContent/rightInfoPanel/BtnPanl/";
+            const string X = "MagicDragonExchangeWindow/Confirm/";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/Root/cultivateBtn", DragonTabs + "TabBtnPanel/1/UnSelect",
+                B + "Btn_UpStar", B + "Btn_ExchangeRoot/Btn_Exchange", "MagicDragonExchangeWindow?", X + "Btn_Sure", X + "Buy_Sld/Btn_Max",
+                "MagicDragonExchangeWindow?", X + "Btn_Sure", "MagicDragonDevelopWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Ten souls a scale (GlobalConfig 95): the 60 souls make 6, the 15 scales left become 21.
+            Shows(log, "leftPoint/BagItem/nameBG/Text: Dragon Soul", "Lbl_Tip: The next star needs 20 Fire Dragon Scale.",
+                "Lbl_Content(Clone): Choose how many to exchange.", "leftPoint/num: 0", "rightPoint/num: 6",
+                "request /game/dragon_port/debris_change", "Lbl_Content(Clone): Exchanged.", "costPoint/CostItem/Bar/Lbl_Exp: 21/20");
+            Assert.Equal(1, Count(log, "request /game/dragon_port/debris_change"));
+        }
+
         private static void Shows(string log, params string[] texts)
         {
             foreach (string text in texts)
