@@ -263,6 +263,25 @@ namespace GameTests
         }
 
         [Fact]
+        public void APalacePlaceTakesADraggedHeroRefusesOneAlreadyInThePalaceAndAHeroIsDraggedOff()
+        {
+            const string I = "HeroPalaceInfoWindow/Content/";
+            string log = StartFixture.Play("hero", "Background@zhucheng_scene_Combined(Clone)/devel/10201", "BuildingFunctionCircle/BtnS/2/Btn(Clone)",
+                "HeroPalaceWindow/Content/ScrollView/ScrollRoot/0/HeroPalaceItem", I + "HeadList/ScrollList/Content/1>" + I + "PosRoot/1/HeroPalaceDropItem",
+                "HeroPalaceInfoWindow?", I + "HeadList/ScrollList/Content/1>" + I + "PosRoot/1/HeroPalaceDropItem",
+                I + "PosRoot/0/HeroPalaceDropItem>" + I + "HeadList/dorpRect", "HeroPalaceInfoWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Huang Zhong (score 200) joins Zhao Yun (88) in the attack palace (+10%); Zhao Yun, already
+            // there, is not taken twice; then he is dragged off.
+            string[] parts = log.Split("HeroPalaceInfoWindow shows:");
+            Shows(parts[1], "PosRoot/1/HeroPalaceDropItem/RoleInfo/Name: <color=#ffffffff>Huang Zhong</color>", "TotalScore/Text: Total score: 317");
+            Shows(parts[2], "TotalScore/Text: Total score: 220");
+            Assert.DoesNotContain("Zhao Yun", parts[2]);
+            Assert.Equal(2, Count(log, "request /game/card_hall_port/change_group_card"));
+        }
+
+        [Fact]
         public void TheDragonWindowShowsTheOwnedDragon()
         {
             string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/MagicDragonBtn", "MagicDragonView?");
