@@ -104,6 +104,19 @@ namespace GameTests
         }
 
         [Fact]
+        public void ABattleGivenUpFromThePauseGoesBackToTheLevelsAndTimeRunsAgain()
+        {
+            string log = Play(Levels + "301/icon", Detail + "FightBtn", "LevelFormationView/FightBtn",
+                "TS_BattlePage/Content/MoveUpNode/roghtAnchorNode/RightUpBtnS/PlayOrPause", "PauseWindow/level/btn_giveUp", "PopWindow/root/Op/Btn_Sure", "LevelWindow?");
+
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Give up the battle?", log);
+            Assert.DoesNotContain("Start: request /game/match_port/result", log);
+            Assert.Contains("LevelWindow/Top/ChapterTitle: The Border", log.Substring(log.IndexOf("window closed: TS_BattlePage")));
+            // The pause view went while the battle page was open: the time it froze runs again.
+            Assert.Equal(1f, UnityEngine.Time.timeScale);
+        }
+
+        [Fact]
         public void TheBridgesGuardsWinAndTheLoseWindowLeadsBackToTheLevels()
         {
             string log = Play(Levels + "302/icon", Detail + "FightBtn", "LevelFormationView/FightBtn", "GameLoseWindow?",
@@ -112,6 +125,22 @@ namespace GameTests
             Assert.Contains("window open: GameLoseWindow", log);
             Assert.DoesNotContain("window open: GameWinWindow", log);
             Assert.Contains("LevelWindow/Top/ChapterTitle: The Border", log.Substring(log.IndexOf("window closed: GameLoseWindow")));
+        }
+
+        [Fact]
+        public void AStrategyCardDraggedOntoTheFieldCastsOnlyOnceItIsReady()
+        {
+            const string Card = "TS_BattlePage/Content/MoveDownAnchorNode/MoveDownNode/LeftDown/StrategyGrid/1>Border/skillin";
+            string log = Play(Levels + "302/icon", Detail + "FightBtn", "LevelFormationView/FightBtn", Card, "wait:3",
+                "TS_BattlePage/Content/MoveUpNode/roghtAnchorNode/RightUpBtnS/Automatic", "wait:3", "TS_BattlePage?", Card, "wait:1", "TS_BattlePage?");
+
+            // Both cards of the bridge's fight; the second's drop at the start (before the
+            // strategies wake) and auto fight turned off cast nothing until the second drop.
+            Assert.Contains("LeftDown/StrategyGrid/1/magic/value: 10", log);
+            string before = log.Substring(0, log.LastIndexOf("StrategyGrid/1 dragged to Border/skillin"));
+            Assert.DoesNotContain("TS_BattlePage/MyLoongDamage", before);
+            Assert.Contains("TS_BattlePage/MyLoongDamage/Name: Stone Hail", log);
+            Assert.Contains("TS_BattlePage/MyLoongDamage/damage: 2400", log);
         }
 
         [Fact]
