@@ -282,6 +282,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void AFormationWithoutADragonMayNotGarrisonTheCityTheFirstDoesAndIsCalledOff()
+        {
+            const string G = "CityDefenceWindow/Window#/Info/CityDefenceView_Info/Garrison/";
+            string log = StartFixture.Play("hero", "Background@zhucheng_scene_Combined(Clone)/devel/10008", "UIBackLayer?", "UIBackLayer?", "UIBackLayer?",
+                "UIBackLayer/BuildingFunctionCircle/BtnS/3/Btn(Clone)", "CityDefenceWindow/Window#/RightPageTagPref/1/UnSelect", G + "Team/Panel/Grid/2/btn",
+                G + "Op/Self/Btn_Garrison", G + "Team/Panel/Grid/1/btn", G + "Op/Self/Btn_Garrison", "CityDefenceWindow?", G + "Op/Self/Btn_Cancel");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Formation 2 has no dragon; formation 1 (Zhao Yun, 200 soldiers, the Fire Dragon) garrisons.
+            Shows(log, "Lbl_Content(Clone): The formation needs a dragon.", "request /game/garrison_port/up_garray",
+                "Lbl_Content(Clone): The formation garrisons the city.", "Garrison/FightValue/value: 200",
+                "request /game/garrison_port/down_garray", "Lbl_Content(Clone): The garrison is called off.");
+            Assert.Equal(1, Count(log, "request /game/garrison_port/up_garray"));
+        }
+
+        [Fact]
         public void TheDragonWindowShowsTheOwnedDragon()
         {
             string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/MagicDragonBtn", "MagicDragonView?");
