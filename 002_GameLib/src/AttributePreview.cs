@@ -35,7 +35,7 @@ namespace GameLib
         protected override void OnStart()
         {
             base.OnStart();
-            var passData =  SGGame.Instance.GetPassData("AttributePreview");
+            var passData = ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.AttributePreview);
             // passData layout is [content text, MagicDragonCrestData, optional bool that shows the
             // tips].
             string content = passData[0].ToString();

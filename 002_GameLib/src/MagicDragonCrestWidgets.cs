@@ -99,8 +99,11 @@ namespace GameLib
             for (int i = 0; i < 5; i++)
             {
                 GameObject child = mGrid.Find(i.ToString()).gameObject;
-                ChangeCrestItem item = new ChangeCrestItem(child, this);
-                mChangeCrestItemList.Add(item);
+                // A slot's item (and its lock listener) is made once; later refreshes reuse it.
+                if (mChangeCrestItemList.Count <= i)
+                {
+                    mChangeCrestItemList.Add(new ChangeCrestItem(child, this));
+                }
 
                 MagicDragonCrestData crestData1 = null;
                 if (data.newAttributeList.Count > 0)

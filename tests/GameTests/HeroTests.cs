@@ -393,6 +393,25 @@ namespace GameTests
             Assert.Equal(1, Count(log, "request /game/dragon_port/debris_change"));
         }
 
+        [Fact]
+        public void TheDragonsFreeBadgeRollIsKeptThenTheNextCostsALockNeedsAHigherVipAndTheBadgesArePreviewed()
+        {
+            const string W = DragonTabs + "Content/MagicDragonCrestWidgets/Content/";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/Root/cultivateBtn", DragonTabs + "TabBtnPanel/3/UnSelect",
+                W + "freeBtn", W + "CrestChange/1/NewItem/wenzhangItem", "AttributePreview?", "AttributePreview/mask", W + "Btns/sureBtn",
+                "MagicDragonDevelopWindow?", W + "CrestChange/0/Lock/btn", W + "recommendBtn", "MagicDragonCrestPreview?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The second new badge: Badge of Scales (MagicDragonCrestConfig 202, defence 15); a roll then costs
+            // 5 souls or 50 diamonds (GlobalConfig 79, 80); VIP 0 locks none.
+            Shows(log, "request /game/dragon_port/reform_badge", "AttributePreview/name: <color=#43aaffff>Badge of Scales</color>",
+                "AttributePreview/Background/Des: Defence+15", "request /game/dragon_port/replace",
+                "cost/CostItem/ItemPref/count: Owned: <color=#00ff00>60</color>", "cost/diamond/Cost: 50",
+                "Lbl_Content(Clone): Your VIP level locks no more badges.",
+                "Panel/0/name: <color=#43aaffff>Badge of Scales</color>", "Panel/1/name: <color=#66e554ff>Badge of Claws</color>");
+            Assert.DoesNotContain("Exception", log);
+        }
+
         private static void Shows(string log, params string[] texts)
         {
             foreach (string text in texts)
