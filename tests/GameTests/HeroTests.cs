@@ -263,6 +263,41 @@ namespace GameTests
         }
 
         [Fact]
+        public void APalacePlaceTakesADraggedHeroRefusesOneAlreadyInThePalaceAndAHeroIsDraggedOff()
+        {
+            const string I = "HeroPalaceInfoWindow/Content/";
+            string log = StartFixture.Play("hero", "Background@zhucheng_scene_Combined(Clone)/devel/10201", "BuildingFunctionCircle/BtnS/2/Btn(Clone)",
+                "HeroPalaceWindow/Content/ScrollView/ScrollRoot/0/HeroPalaceItem", I + "HeadList/ScrollList/Content/1>" + I + "PosRoot/1/HeroPalaceDropItem",
+                "HeroPalaceInfoWindow?", I + "HeadList/ScrollList/Content/1>" + I + "PosRoot/1/HeroPalaceDropItem",
+                I + "PosRoot/0/HeroPalaceDropItem>" + I + "HeadList/dorpRect", "HeroPalaceInfoWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Huang Zhong (score 200) joins Zhao Yun (88) in the attack palace (+10%); Zhao Yun, already
+            // there, is not taken twice; then he is dragged off.
+            string[] parts = log.Split("HeroPalaceInfoWindow shows:");
+            Shows(parts[1], "PosRoot/1/HeroPalaceDropItem/RoleInfo/Name: <color=#ffffffff>Huang Zhong</color>", "TotalScore/Text: Total score: 317");
+            Shows(parts[2], "TotalScore/Text: Total score: 220");
+            Assert.DoesNotContain("Zhao Yun", parts[2]);
+            Assert.Equal(2, Count(log, "request /game/card_hall_port/change_group_card"));
+        }
+
+        [Fact]
+        public void AFormationWithoutADragonMayNotGarrisonTheCityTheFirstDoesAndIsCalledOff()
+        {
+            const string G = "CityDefenceWindow/Window#/Info/CityDefenceView_Info/Garrison/";
+            string log = StartFixture.Play("hero", "Background@zhucheng_scene_Combined(Clone)/devel/10008", "UIBackLayer?", "UIBackLayer?", "UIBackLayer?",
+                "UIBackLayer/BuildingFunctionCircle/BtnS/3/Btn(Clone)", "CityDefenceWindow/Window#/RightPageTagPref/1/UnSelect", G + "Team/Panel/Grid/2/btn",
+                G + "Op/Self/Btn_Garrison", G + "Team/Panel/Grid/1/btn", G + "Op/Self/Btn_Garrison", "CityDefenceWindow?", G + "Op/Self/Btn_Cancel");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Formation 2 has no dragon; formation 1 (Zhao Yun, 200 soldiers, the Fire Dragon) garrisons.
+            Shows(log, "Lbl_Content(Clone): The formation needs a dragon.", "request /game/garrison_port/up_garray",
+                "Lbl_Content(Clone): The formation garrisons the city.", "Garrison/FightValue/value: 200",
+                "request /game/garrison_port/down_garray", "Lbl_Content(Clone): The garrison is called off.");
+            Assert.Equal(1, Count(log, "request /game/garrison_port/up_garray"));
+        }
+
+        [Fact]
         public void TheDragonWindowShowsTheOwnedDragon()
         {
             string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/MagicDragonBtn", "MagicDragonView?");
@@ -305,6 +340,76 @@ namespace GameTests
             Shows(parts[0], "Root/ShowItem/name: Ice Dragon", "Root/OpenCondition/number: <color=#00ff00>25</color>/20");
             Shows(parts[2], "Root/ShowItem/name: Ice Dragon", "Root/powerPanel/fight: 250");
             Assert.DoesNotContain("OpenCondition", parts[2]);
+        }
+
+        private const string DragonTabs = "MagicDragonDevelopWindow/Root/TabContent/";
+
+        [Fact]
+        public void TheDragonsStarRisesForItsScalesThenTheNextStarSendsThePlayerToTheirSources()
+        {
+            const string B = DragonTabs + "Content/MagicDragonUpStarContent/rightInfoPanel/BtnPanl/";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/Root/cultivateBtn", DragonTabs + "TabBtnPanel/1/UnSelect",
+                "MagicDragonDevelopWindow?", B + "Btn_UpStar", "MagicDragonDevelopWindow?", B + "Btn_UpStar", "DropSourceWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Star 2 costs 10 of the 25 scales (the reply's 15 left, counted once); star 3 needs 20.
+            Shows(log, "talentInfo/title: Star 2 talent", "costPoint/CostItem/Bar/Lbl_Exp: 25/10", "request /game/dragon_port/up_star",
+                "MagicDragonInfoItem/power/Text: 550", "costPoint/CostItem/Bar/Lbl_Exp: 15/20",
+                "DropSourceWindow/DropItem/Name: Fire Dragon Scale", "DropSourceWindow/DropItem/Number: Owned: 15");
+            Assert.Equal(1, Count(log, "request /game/dragon_port/up_star"));
+        }
+
+        [Fact]
+        public void AnIceDragonSkillRisesALevelWhileItsSecondWaitsForTheDragonsLevel()
+        {
+            const string S = DragonTabs + "Content/MagicDragonSkillContent/rightInfoPanel/";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/HeadList/Content/2",
+                "MagicDragonView/Content/Right/Root/OpenCondition/OpenLockBtn", "MagicDragonView/Content/Right/Root/cultivateBtn", DragonTabs + "TabBtnPanel/2/UnSelect",
+                S + "SkillItemPanel/point/skillItem#2", "MagicDragonDevelopWindow?", S + "SkillItemPanel/point/skillItem#1", S + "upgradePanel/Btn_OnceRoot/Btn_Once",
+                "MagicDragonSkillWindow?", "MagicDragonSkillWindow/mask", "MagicDragonDevelopWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Ice Wall opens at dragon level 3; Frost Breath's 150 experience is level 2 (ExperienceConfig 2).
+            Shows(log, "topInfo/nameAndType/name: Ice Wall", "limit/lockTips: The skill opens at dragon level 3.",
+                "request /game/dragon_port/skill_up", "MagicDragonSkillWindow/Root/content/Icon/SkillName: Frost Breath",
+                "LevelPanel/old: Lv.1", "LevelPanel/new: Lv.2", "upgradePanel/ExpBar/Lbl_Exp: 50/200",
+                "Btn_OnceRoot/CostRoot/SkillCostItem/Text: <color=#7fb05eff>23</color>/4");
+        }
+
+        [Fact]
+        public void DragonSoulsAreExchangedForTheScalesTheNextStarNeeds()
+        {
+            const string B = DragonTabs + "Content/MagicDragonUpStarContent/rightInfoPanel/BtnPanl/";
+            const string X = "MagicDragonExchangeWindow/Confirm/";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/Root/cultivateBtn", DragonTabs + "TabBtnPanel/1/UnSelect",
+                B + "Btn_UpStar", B + "Btn_ExchangeRoot/Btn_Exchange", "MagicDragonExchangeWindow?", X + "Btn_Sure", X + "Buy_Sld/Btn_Max",
+                "MagicDragonExchangeWindow?", X + "Btn_Sure", "MagicDragonDevelopWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Ten souls a scale (GlobalConfig 95): the 60 souls make 6, the 15 scales left become 21.
+            Shows(log, "leftPoint/BagItem/nameBG/Text: Dragon Soul", "Lbl_Tip: The next star needs 20 Fire Dragon Scale.",
+                "Lbl_Content(Clone): Choose how many to exchange.", "leftPoint/num: 0", "rightPoint/num: 6",
+                "request /game/dragon_port/debris_change", "Lbl_Content(Clone): Exchanged.", "costPoint/CostItem/Bar/Lbl_Exp: 21/20");
+            Assert.Equal(1, Count(log, "request /game/dragon_port/debris_change"));
+        }
+
+        [Fact]
+        public void TheDragonsFreeBadgeRollIsKeptThenTheNextCostsALockNeedsAHigherVipAndTheBadgesArePreviewed()
+        {
+            const string W = DragonTabs + "Content/MagicDragonCrestWidgets/Content/";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/Root/cultivateBtn", DragonTabs + "TabBtnPanel/3/UnSelect",
+                W + "freeBtn", W + "CrestChange/1/NewItem/wenzhangItem", "AttributePreview?", "AttributePreview/mask", W + "Btns/sureBtn",
+                "MagicDragonDevelopWindow?", W + "CrestChange/0/Lock/btn", W + "recommendBtn", "MagicDragonCrestPreview?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The second new badge: Badge of Scales (MagicDragonCrestConfig 202, defence 15); a roll then costs
+            // 5 souls or 50 diamonds (GlobalConfig 79, 80); VIP 0 locks none.
+            Shows(log, "request /game/dragon_port/reform_badge", "AttributePreview/name: <color=#43aaffff>Badge of Scales</color>",
+                "AttributePreview/Background/Des: Defence+15", "request /game/dragon_port/replace",
+                "cost/CostItem/ItemPref/count: Owned: <color=#00ff00>60</color>", "cost/diamond/Cost: 50",
+                "Lbl_Content(Clone): Your VIP level locks no more badges.",
+                "Panel/0/name: <color=#43aaffff>Badge of Scales</color>", "Panel/1/name: <color=#66e554ff>Badge of Claws</color>");
+            Assert.DoesNotContain("Exception", log);
         }
 
         private static void Shows(string log, params string[] texts)
