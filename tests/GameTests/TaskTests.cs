@@ -276,5 +276,31 @@ namespace GameTests
             }
             Assert.Equal(2, server.ToString().Split("GameServer: /game/drama/set_newbie_guide -> ok").Length - 1);
         }
+
+        [Fact]
+        public void TheGuildListsTriggerGuideTalksOnceAndIsSaved()
+        {
+            // mentor has ended the novice guide and has no guild: the guild button opens the guild
+            // list, whose guide (5400) talks; the list opened again shows no guide.
+            const string GuildBtn = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/guildBtn";
+            TextWriter console = Console.Out;
+            StringWriter server = new StringWriter();
+            Console.SetOut(server);
+            try
+            {
+                string log = StartFixture.Play("--teach", "mentor", GuildBtn, "TriggerGuideTalkWindow?", "TriggerGuideTalkWindow/root", "TriggerGuideTalkWindow?", "TriggerGuideTalkWindow/root",
+                    "key:Escape", GuildBtn, "JoinSociatyWindow?");
+                Assert.Contains("TriggerGuideTalkWindow/root/leftContent/value: Guilds stand together, commander.", log);
+                Assert.Contains("TriggerGuideTalkWindow/root/leftContent/value: Join one to share its help.", log);
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "window open: TriggerGuideWindow"));
+                Assert.Contains("JoinSociatyWindow/Panel0/ScrollList/2/name: [RFX]Red Foxes", log.Substring(log.LastIndexOf("window open: JoinSociatyWindow")));
+                Assert.True(TriggerGuideModel.Instance.IsDidGuideById(5400));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("GameServer: /game/drama/set_guide -> ok", server.ToString());
+        }
     }
 }
