@@ -317,9 +317,26 @@ namespace GameTests
             Assert.Contains(towns + "1/cityer: No governor", after);
             Assert.Contains("panel/item1/SociatyUpStageItem/Background/Txt_Title: Fort", log);
             Assert.Contains(stage + "Background/Txt_Title: Keep", log);
-            Assert.Contains(stage + "Par/NeedCityItem/Text: Towns <color=#ff3c3cff>0</color>/2", log);
+            Assert.Contains(stage + "Par/CurCityItem/Text: <color=#ff3c3cff>FortLv.4</color>", log);
+            Assert.Contains(stage + "Par/NeedCityItem/Text: Towns <color=#00ff00>2</color>/2", log);
             Assert.Contains(Tip + "The guild does not meet this stage's needs yet.", log);
             Assert.DoesNotContain("request /game/corps/start_up_grade", log);
+        }
+        [Fact]
+        public void AGuildOfLevelFourWithTwoTownsStartsTheKeepAndIsSetAMonsterToBeat()
+        {
+            string stage = "SociatyUpStageWindow/Window/panel/item2/SociatyUpStageItem/";
+            string log = StartFixture.Play("keeper", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect",
+                "SociatySystemView/root/Panel2/Btns/BtnStage", "SociatyUpStageWindow?", stage + "BeginUpStage", "SociatyUpStageWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(stage + "Par/CurCityItem/Text: <color=#00ff00>FortLv.4</color>", log);
+            Assert.Contains("request /game/corps/start_up_grade", log);
+            Assert.DoesNotContain(Tip, log);
+            // The card shows the target the server set: the Wolf Pack at (110,96).
+            string after = log.Substring(log.LastIndexOf("SociatyUpStageWindow shows:"));
+            Assert.Contains(stage + "Target/TargetText/Target: Beat the Wolf Pack", after);
+            Assert.Contains(stage + "Target/TargetText/PosBtn/Text: 110,96", after);
         }
         [Fact]
         public void TheLeaderTakesAMemberFromAGroupPutsAnotherInAndMakesHerItsLeader()
