@@ -216,5 +216,26 @@ namespace GameTests
             Assert.Contains("GameBackWindow/Window#/PlayBackRoot/Win/Top/time/text: ", log);
             Assert.Contains("window open: ReadMailForTeamReportWindow", log.Substring(log.IndexOf("window closed: TS_BattlePage")));
         }
+
+        [Fact]
+        public void TheGuidePausesTheBattleWhenItsStrategyIsReadyTalksThenTheBattleGoesOn()
+        {
+            // pupil's novice guide (step 300) waits for the bridge's Stone Hail, ready once auto fight is off.
+            const string Clock = "BattleInfoBar/MiddleDisk/Ui/Text: ";
+            string log = StartFixture.Play("--teach", "pupil", "Background@zhucheng_scene_Combined(Clone)/devel/10301", Levels + "302/icon", Detail + "FightBtn",
+                "LevelFormationView/FightBtn", "wait:3", "TS_BattlePage/Content/MoveUpNode/roghtAnchorNode/RightUpBtnS/Automatic", "TriggerGuideTalkWindow?",
+                "TS_BattlePage?", "wait:2", "TS_BattlePage?", "TriggerGuideTalkWindow/root", "TriggerGuideTalkWindow?", "TriggerGuideTalkWindow/root", "GameLoseWindow?");
+            Assert.True(StartFixture.LastExit == 0, log);
+
+            Assert.Contains("TriggerGuideTalkWindow/root/leftContent/value: Your strategy is ready, commander.", log);
+            Assert.Contains("TriggerGuideTalkWindow/root/leftContent/value: Drag its card onto the field.", log);
+            // Paused while the guide talks: its clock stands still.
+            string[] clocks = log.Split(Clock);
+            Assert.Equal(3, clocks.Length);
+            Assert.Equal(clocks[1].Substring(0, 5), clocks[2].Substring(0, 5));
+            Assert.Contains("window closed: TriggerGuideWindow", log);
+            Assert.Contains("window open: GameLoseWindow", log.Substring(log.IndexOf("window closed: TriggerGuideWindow")));
+            Assert.Equal(301, GameLib.PlayerModel.Inst.guideStep);
+        }
     }
 }
