@@ -420,5 +420,21 @@ namespace GameTests
                 Tip + "Used.", grid + "D_0/root/NamePanel/Txt_Name: Wood Crate", "ResTitleView/Res4/text_num: <color=#ffb56cff>4000</color>" };
             Array.ForEach(shown, text => Assert.Contains(text, log));
         }
+
+        [Fact]
+        public void ASoldierLevelsUpInTheHerosSoldierTabUntilTheGoldRunsShort()
+        {
+            const string panel = "HeroWindow/MoveRoot/HeroWindow_Info/HeroWindow_Soldier/content/UpStarPanel/";
+            string log = Play("TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/heroBtn", "HeroView/ListPanelForHero/ScrollList/Panel/1/Btn",
+                "HeroWindow/MoveRoot/HeroWindow_Info/RightPageTagPref/4/UnSelect", panel + "btnPanel/Btn_LevelUp", "SoldierSuccessShowWindow?",
+                "SoldierSuccessShowWindow/mask", "HeroWindow?", panel + "btnPanel/Btn_LevelUp", "key:Escape");
+
+            // Zhao Yun's Spearmen from star 1 (1000 gold, 2 of the 3 Wood Crates) to star 2, whose
+            // 9000 gold the player hasn't: the client refuses without a request.
+            string[] shown = { "Army/title/value: Soldiers strengthened!", "rightItem/SoldierItem/nameBG/NameText: Spearmen",
+                panel + "CostPanel/SoldierCostItem/valuePanel/value: 9000", "<color=#ff4848ff>3</color><color=#b4b8daff>/1</color>", Tip + "Gold is not enough." };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(1, Count(log, "request /game/soldiers/levelup"));
+        }
     }
 }
