@@ -135,17 +135,63 @@ namespace GameTests
             Assert.Contains("Res1/text_num: <color=#ffffffff>20</color>", log);
         }
 
-        private const string Pos = "MapViewPage/MainView_NoHide/top/Pos/";
+        private const string Pos = "MapViewPage/MainView_NoHide/top/Pos/", Tap = "Background/@640,360";
+
+        [Fact]
+        public void TheGuildsTownIsLevelledUpFromItsStoreAndATownBeyondItsInfluenceIsNotAttacked()
+        {
+            const string Up = "MapTownBuildingInfoWindow/TownUpgradeDetailPanel/";
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=116", Pos + "InputY=96", Pos + "locateBtn", Tap, "FunctionCircle?", "FunctionCircle/BtnS/3/1",
+                "PopWindow/root/Op/Btn_Sure", Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/2/2",
+                "MapTownBuildingInfoWindow?", Up + "Part_BuildingOperation/UpgradeBtn");
+
+            // Ashford asks 3000 influence; the guild's Riverford and Stonebridge give 2700.
+            Assert.Contains("FunctionCircle/CityInfoPanel/Name: Ashford", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Your guild needs 3000 influence over the towns to attack Ashford.", log);
+            // Riverford's 150 exp of the 300 of level 3 cost 75 wood and 75 stone of its store.
+            Assert.Contains(Up + "Part_Exp/textCityLv/Text: Lv.2/Lv.5", log);
+            Assert.Contains(Up + "Part_BuildingOperation/resCostGrid/ResCostItem(Clone)/Writing: <color=#d58cffff>75</color>", log);
+            Assert.Contains("request /game/town_port/up_town_level", log);
+            Assert.Contains("Lbl_Content(Clone): The town is levelled up.", log);
+            Assert.Equal(0, StartFixture.LastExit);
+        }
+
+        [Fact]
+        public void AFormationGarrisonsTheGuildsTownIsRecalledAndWoodIsDonatedButNoIronHeld()
+        {
+            const string Go = "SelectFormationWindow/Window#/Btn_Go", Sure = "PopWindow/root/Op/Btn_Sure", D = "MapTownTaskWindow/Confirm/Donate/DonationList/";
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/1/1",
+                Go, Sure, Tap, "FunctionCircle?", "FunctionCircle/BtnS/2/2", "SelectFormationWindow?", Go, Sure, Tap, "FunctionCircle/BtnS/3/3",
+                "MapTownTaskWindow/Confirm/TopPageTagPref/2/UnSelect", "MapTownTaskWindow?", D + "0/BtnDonate/BtnDonate", D + "1/BtnDonate/BtnDonate",
+                "MapTownTaskWindow/Confirm/Background/btnClose/close", "MapViewPage?");
+
+            Assert.Contains("request /game/fight/marching_town", log);
+            // Garrisoned, the town's menu offers the recall; the formation's place is the town.
+            Assert.Contains("FunctionCircle/BtnS/2/2/Writing: Recall the garrison", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Recall the formation from the town?", log);
+            Assert.Contains("request /game/fight/town_recall", log);
+            // The recall's own tip.
+            Assert.Contains("Lbl_Content(Clone): The formation is recalled.", log);
+            // Riverford's level 2 takes 1000 wood for 100 gold (the city's sawmill adds a little
+            // wood as it runs), or 500 iron for 60.
+            Assert.Matches("Res4/text_num: <color=#ffffffff>20[0-9][0-9]</color>", log);
+            Assert.Contains(D + "1/Title/Writing: Donate Iron", log);
+            Assert.Equal(1, log.Split("request /game/town_port/contribute").Length - 1);
+            Assert.Contains(D + "1/AwardScrollList/0/bottonRightTextBG/Text: 60", log);
+            Assert.Contains("Lbl_Content(Clone): Iron is not enough.", log);
+            Assert.Equal(0, StartFixture.LastExit);
+        }
 
         [Fact]
         public void ATownsDefenceIsReadFromItsTile()
         {
-            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "Background/@640,360", "FunctionCircle?",
-                "FunctionCircle/BtnS/2/0", "MapTownTeamWindow?");
+            // Located, the guild's town is selected only (its buildings asked): the first tap drops that, the second opens its menu.
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/0/0", "MapTownTeamWindow?");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("FunctionCircle/CityInfoPanel/Name: Riverford", log);
-            Assert.Contains("FunctionCircle/BtnS/3/1/Writing: Attack the walls", log);
+            Assert.Contains("FunctionCircle/BtnS/1/1/Writing: Garrison", log);
             Assert.Contains("reply to /game/point_port/get_town_info", log);
             Assert.Contains("MapTownTeamWindow/TownInfo/Information/InfluenceText: 1200", log);
             Assert.Contains("MapTownTeamWindow/TownInfo/Information/DefenceInfo: 3/5", log);
@@ -225,6 +271,32 @@ namespace GameTests
             Assert.Contains("ScrollList/1/root/left/P1/NamePanel/value/PeoplePanel/value: 2/5", log);
             // Lady Ash's team asks level 8; the player is level 5.
             Assert.Contains("Lbl_Content(Clone): Your level is below the team's level limit.", log);
+        }
+
+        [Fact]
+        public void ATeamIsMadeInvitedAndDisbandedThenAnotherJoinedAndLeft()
+        {
+            const string C = "TeamCreatWindow/root/content/", R = "TeamRoomWindow/root/", Sure = "PopWindow/root/Op/Btn_Sure", Go = "SelectFormationWindow/Window#/Btn_Go";
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle/BtnS/3/2", C + "leftInfo/CreatBtn", Go, Sure,
+                "TeamRoomWindow?", R + "content/leftInfo/InvitationBtn", R + "content/leftInfo/InvitationBtn", R + "downPanel/BtnPanel/DissolveBtn", Sure,
+                NearBtn, "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle/BtnS/3/2", C + "rightInfo/ScrollList/0/root/right/OkBtn", Go, Sure,
+                "TeamRoomWindow?", R + "downPanel/BtnPanel/DissolveBtn", Sure);
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("request /game/concentrate/create", log);
+            Assert.Contains(R + "title/Txt_Title: Team (1/5)", log);
+            Assert.Contains(R + "content/rightInfo/ScrollList/0/Panel/nameAndLv/lv: Lv.5", log);
+            // Invited once; the second press within 8 seconds is refused.
+            Assert.Equal(1, log.Split("request /game/concentrate/send_invite").Length - 1);
+            Assert.Contains("Lbl_Content(Clone): Invite again after 8 seconds.", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Disband the team?", log);
+            // Baron Wolf's team joined: its captain and the player, their power summed.
+            string joined = log.Substring(log.IndexOf("request /game/concentrate/join"));
+            Assert.Contains(R + "title/Txt_Title: Team (2/5)", joined);
+            Assert.Contains(R + "content/rightInfo/ScrollList/1/Panel/nameAndLv/name: Baron Wolf", joined);
+            Assert.Contains(R + "downPanel/power/value: Power: 6400", joined);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Leave the team?", joined);
+            Assert.Contains("Lbl_Content(Clone): You are out of the team.", joined);
         }
     }
 }
