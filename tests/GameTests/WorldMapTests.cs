@@ -157,6 +157,21 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheTownsHorseYardMakesWarHorsesFromItsStoredWood()
+        {
+            const string W = "MapTownBuildingInfoWindow/", Op = W + "CityDefenceDetailPanel/Part_BuildingOperation/";
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap,
+                "FunctionCircle/BtnS/2/2", W + "AllBuildingsTag/1/UnSelect", "MapTownBuildingInfoWindow?", Op + "UpgradeBtn");
+
+            // Ten horses of level 2 at 20 wood and 60 seconds each.
+            Assert.Contains(Op + "resCostGrid/ResCostItem(Clone)/Writing: <color=#d58cffff>200</color>", log);
+            Assert.Contains(Op + "text_costTime: 00:10:00", log);
+            Assert.Contains(Op + "productSliderContainer/productSlider/count: 10/10", log);
+            Assert.Contains("reply to /game/map_build_port/product_goods", log);
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
         public void AFormationGarrisonsTheGuildsTownIsRecalledAndWoodIsDonatedButNoIronHeld()
         {
             const string Go = "SelectFormationWindow/Window#/Btn_Go", Sure = "PopWindow/root/Op/Btn_Sure", D = "MapTownTaskWindow/Confirm/Donate/DonationList/";
