@@ -412,6 +412,24 @@ namespace GameTests
             Assert.DoesNotContain("Exception", log);
         }
 
+        [Fact]
+        public void TheDragonNestsCrystalHatchesAndIsTakenOutTheFrostCrystalRefused()
+        {
+            const string W = "MagicDragonCrystalWindow/root/";
+            string log = StartFixture.Play("hero", "Background@zhucheng_scene_Combined(Clone)/devel/10202", "BuildingFunctionCircle/BtnS/3/Btn(Clone)",
+                W + "CrystalPanel/1", "PopWindow/root/Op/Btn_Sure", W + "CrystalPanel/0", "MagicDragonCrystalWindow?", "wait:3",
+                "MagicDragonCrystalWindow?", W + "CountdownPanel/crystalItem", "GetAwardWindow?", "MagicDragonCrystalWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The Fire Crystal (CrystalConfig 201) hatches in 2 seconds; the Frost Crystal needs a higher nest.
+            Shows(log, "CountdownPanel/Text: Choose a crystal to hatch.", "error reply: crystal_nest_level",
+                "Lbl_Content: The dragon nest is too low to hatch this crystal.", "timeText: 00:00:0",
+                "CountdownPanel/Text: The crystal has hatched: take it out.", "request /game/dragon_port/get_crystal_award",
+                "nameBG/Text: Fire Dragon Scale");
+            Assert.Equal(2, Count(log, "request /game/dragon_port/set_dragon_crystal"));
+            Assert.DoesNotContain("Exception", log);
+        }
+
         private static void Shows(string log, params string[] texts)
         {
             foreach (string text in texts)
