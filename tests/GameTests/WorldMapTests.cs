@@ -298,5 +298,23 @@ namespace GameTests
             Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Leave the team?", joined);
             Assert.Contains("Lbl_Content(Clone): You are out of the team.", joined);
         }
+    
+
+        [Fact]
+        public void TheDragonsHoleGivesTheFirstFloorsPassAwardAndRefusesALockedFloor()
+        {
+            const string V = "ChallengeMagicDragonHoleView/root/mChallengeRoot/";
+            string log = StartFixture.Play("hero", "Background@zhucheng_scene_Combined(Clone)/devel/10202", "BuildingFunctionCircle/BtnS/2/Btn(Clone)",
+                "ChallengeMagicDragonHoleView?", V + "left/scrollRect/0/ItemPref", "GetAwardWindow?", V + "left/scrollRect/1/SelectBtn", V + "right/CreateBtn");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Floor 2 opens at lord level 10 (MapDragonHoleConfig); the commander is 5.
+            Assert.Contains("scrollRect/1/nameBg/name: 2. floor", log);
+            Assert.Contains("left/everyDay: Challenges today: 3/3", log);
+            Assert.Contains("request /game/cave/get_pass_award", log);
+            Assert.Contains("CommonItem/nameBG/Text: Fire Dragon Scale", log);
+            Assert.Contains("Lbl_Content(Clone): Pass the floor before it first.", log);
+            Assert.DoesNotContain("Exception", log);
+        }
     }
 }
