@@ -436,5 +436,51 @@ namespace GameTests
             Array.ForEach(shown, text => Assert.Contains(text, log));
             Assert.Equal(1, Count(log, "request /game/soldiers/levelup"));
         }
+
+        // Soldier windows
+
+        private const string Troop = "HeroWindow/MoveRoot/HeroWindow_Info/HeroWindow_Soldier/content/UpStarPanel/";
+
+        /// <summary>
+        /// Plays as "drillmaster" (its heroes' troops carry attributes: the City block's soldier
+        /// windows) from the main page to a hero's soldier tab, then the given steps.
+        /// </summary>
+        private static string PlaySoldierTab(string hero, params string[] steps)
+        {
+            string log = StartFixture.Play(Steps("drillmaster", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/heroBtn",
+                "HeroView/ListPanelForHero/ScrollList/Panel/" + hero + "/Btn", "HeroWindow/MoveRoot/HeroWindow_Info/RightPageTagPref/4/UnSelect", steps));
+            Assert.True(StartFixture.LastExit == 0, log);
+            return log;
+        }
+
+        [Fact]
+        public void TheSoldierTabsHelpAndDetailShowTheTroopFromTheTables()
+        {
+            string log = PlaySoldierTab("1", Troop + "titleContent/Btn_Help", "SoldierHelpWindow?", "SoldierHelpWindow/mask",
+                Troop + "AttrShowContent/Btn_detail", "SoldierDetailAttributeWindow?");
+
+            // The help text (Soldier_13) split into its title and numbered tips; Zhao Yun's Pikemen
+            // at star 2: attack 100+20+20, defence 80+15+15.
+            string[] shown = { "Content/titleContent: About soldiers", "minContent(Clone)/Text: 1.A hero leads one troop",
+                "minContent(Clone)/Text: 3.Arms counter one another", "SoldierDetailAttributeWindow/Army/title: Pikemen",
+                "describe: Foot soldiers with long pikes", "Content/AttributeItem(Clone)/value: 140", "Content/AttributeItem(Clone)/value: 110" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+        }
+
+        [Fact]
+        public void EachAwakeningPathIsComparedWithTheTroopItReplaces()
+        {
+            string log = PlaySoldierTab("0", Troop + "infoContent/SoldierItem#1/Btn", Troop + "DescribePanel/Btn_detail", "SoldierComparisonWindow?",
+                "SoldierComparisonWindow/mask", Troop + "infoContent/SoldierItem#2/Btn", "HeroWindow?", Troop + "DescribePanel/Btn_detail", "SoldierComparisonWindow?");
+
+            // Huang Zhong's Bowmen at star 3 (attack 190, defence 80) against the chosen path at
+            // star 0: first Longbowmen (260, 70), then, the choice switched, Crossbowmen (180, 130).
+            string[] shown = { "upPanel/leftPoint/SoldierItem/nameBG/NameText: Bowmen", "downPanel/leftPoint/AttributeItem(Clone)/value: 190",
+                "downPanel/leftPoint/AttributeItem(Clone)/value: 80", "upPanel/rightPoint/SoldierItem/nameBG/NameText: Longbowmen",
+                "downPanel/rightPoint/AttributeItem(Clone)/value: 260", "describeText: Crossbows behind shields",
+                "upPanel/rightPoint/SoldierItem/nameBG/NameText: Crossbowmen", "downPanel/rightPoint/AttributeItem(Clone)/value: 130" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(2, Count(log, "window open: SoldierComparisonWindow"));
+        }
     }
 }
