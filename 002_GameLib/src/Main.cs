@@ -1219,6 +1219,7 @@ namespace GameLib
 			// data.
 			Main.Inst.GlobalEvent.DispatchEvent(eNameUI.OnUserLoginOut, new object[0]);
 			MagicDragonHoleModel.Inst.Dispose();
+			TeamMangement.Instance.Dispose();
 			GameNetBase.Dispose();
 			GameNetBase.isCounectEd = false;
 			GameNetBase.isLogin = false;

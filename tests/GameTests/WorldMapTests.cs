@@ -331,5 +331,48 @@ namespace GameTests
             Assert.Contains("Lbl_Content(Clone): Pass the floor before it first.", log);
             Assert.DoesNotContain("Exception", log);
         }
+
+        // Teams
+
+        [Fact]
+        public void TheTeamsInviteesJoinOneIsKickedAndTheRestMarchTogether()
+        {
+            const string R = "TeamRoomWindow/root/";
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle/BtnS/3/2", "TeamCreatWindow/root/content/leftInfo/CreatBtn",
+                "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", R + "downPanel/BtnPanel/WarBtn", R + "content/leftInfo/InvitationBtn", "TeamRoomWindow?",
+                R + "content/rightInfo/ScrollList/0/RemoveBtn", "PopWindow/root/Op/Btn_Sure", "TeamRoomWindow?", R + "downPanel/BtnPanel/WarBtn",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Alone, the leader may not march (TeamSampleConfig: two members at least).
+            Assert.Contains("Lbl_Content(Clone): The team marches with 2 members at least.", log);
+            // The invitees come with the server's push; Oswin is kicked.
+            string before = log.Substring(log.IndexOf("push concentrate_team_info"), log.IndexOf("request /game/concentrate/kick") - log.IndexOf("push concentrate_team_info"));
+            Assert.Contains(R + "title/Txt_Title: Team (3/5)", before);
+            Assert.Contains(R + "content/rightInfo/ScrollList/0/Panel/nameAndLv/name: Oswin", before);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Kick Oswin out of the team?", before);
+            string after = log.Substring(log.IndexOf("reply to /game/concentrate/kick"));
+            Assert.Contains(R + "title/Txt_Title: Team (2/5)", after);
+            Assert.Contains(R + "content/rightInfo/ScrollList/0/Panel/nameAndLv/name: Brenna", after);
+            Assert.Contains(R + "downPanel/power/value: Power: 2000", after);
+            Assert.DoesNotContain("Oswin", after);
+            // The team marches: the room closes and the march heads for the Wolf Pack.
+            Assert.Contains("window closed: TeamRoomWindow", after);
+            Assert.Contains("push map_state", after);
+            Assert.Contains("targetpanel/nameLv/targetName: Destination", after);
+            Assert.Contains("targetpanel/position/value: 95,99", after);
+        }
+
+        [Fact]
+        public void ATeammateKickedByTheLeaderIsOutOfTheTeamAndItsRoom()
+        {
+            string log = StartFixture.Play("outcast", MapBtn, NearBtn, "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle/BtnS/3/2",
+                "TeamCreatWindow/root/content/rightInfo/ScrollList/0/root/right/OkBtn", "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            string kicked = log.Substring(log.IndexOf("push concentrate_team_kick"));
+            Assert.Contains("Lbl_Content(Clone): The team leader put you out of the team.", kicked);
+            Assert.Contains("window closed: TeamRoomWindow", kicked);
+        }
     }
 }
