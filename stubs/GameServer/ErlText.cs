@@ -1,7 +1,7 @@
 // Stand-in of the game's server: reads the Erlang terms of the reply file, written as in Erlang's
 // own syntax: {a, b} a tuple, [a, b] a list, "text" a string, 12 an integer, word an atom,
 // <<0, 2, "ab">> a binary (bytes and the UTF-8 bytes of texts), and $key the value that the
-// request holds under key ($now: the server's time in seconds; $now-60: a minute before).
+// request holds under key ($now: the server's time in seconds; $now-60: a minute before, $now+60: a minute after).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -166,14 +166,15 @@ namespace GameServer
             if (key == "now")
             {
                 int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-                if (pos + 1 < text.Length && text[pos] == '-' && char.IsDigit(text[pos + 1]))
+                if (pos + 1 < text.Length && (text[pos] == '-' || text[pos] == '+') && char.IsDigit(text[pos + 1]))
                 {
+                    int sign = text[pos] == '-' ? -1 : 1;
                     int start = ++pos;
                     while (pos < text.Length && char.IsDigit(text[pos]))
                     {
                         pos++;
                     }
-                    now -= int.Parse(text.Substring(start, pos - start), CultureInfo.InvariantCulture);
+                    now += sign * int.Parse(text.Substring(start, pos - start), CultureInfo.InvariantCulture);
                 }
                 return new ErlInt(now);
             }

@@ -436,5 +436,46 @@ namespace GameTests
             Array.ForEach(shown, text => Assert.Contains(text, log));
             Assert.Equal(1, Count(log, "request /game/soldiers/levelup"));
         }
+
+        // Buffs and the military queue
+
+        [Fact]
+        public void BuffsAreBoughtAndUsedInTheMallAndCountedOnTheMainPage()
+        {
+            const string goods = "ShopMallWindow/Window/scrollView/";
+            string log = StartFixture.Play("loner", "TS_MainPage?", "TS_MainPage/MainView_HideNode/UpMoveNode/LeftTopView/shopBtn", "ShopMallWindow?",
+                goods + "1/Btn", "PopWindow/root/Op/Btn_Sure", goods + "2/Btn", "wait:2", "ShopMallWindow?", goods + "2/Btn",
+                "ShopMallWindow/Window/Background/closeBtn/close", "TS_MainPage?");
+            Assert.True(StartFixture.LastExit == 0, log);
+
+            // The buffs' tab: the War Banner bought and used, the loner's Harvest Horn used from
+            // the bag; each runs its time. The Horn, gone from the bag, costs 150 of the 100
+            // diamonds: refused. Both buffs count on the main page.
+            string[] shown = { "shopBtn/Text: Buffs 0/3", goods + "2/Btn/Text: Use", "Spend 50 Diamonds to buy and use <color=#43aaffff>War Banner</color>?",
+                Tip + "Bought.", Tip + "Harvest Horn is in effect.", goods + "1/Txt_Time: 00:59:5", goods + "2/Txt_Time: 07:59:5",
+                "Not enough diamonds. Recharge now?", "shopBtn/Text: Buffs 2/3" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(1, Count(log, "request /game/shop/buy_use"));
+        }
+
+        [Fact]
+        public void TrainingIsSpeededUpWithItemsFromTheMilitaryQueue()
+        {
+            const string barracks = "MilitaryQuickQueueWindow/root/MilitaryQuickQueueRightPanel/BarrackPanel/Window#/";
+            const string speed = "QueueSpeedWindow/root/";
+            string log = StartFixture.Play("loner", QuickQueue + "3", barracks + "Before/rightBtn/rightBtn", barracks + "After/Btn_UpgradeItemSpeed",
+                "QueueSpeedWindow?", speed + "queueSpeedItemView/2", speed + "BtnPanel/useItemBtn/Btn", "QueueSpeedWindow?",
+                speed + "BtnPanel/useItemBtn/Btn", "wait:1", "MilitaryQuickQueueWindow?");
+            Assert.True(StartFixture.LastExit == 0, log);
+
+            // The 16:40 training: the Training Speed-up and the 5-minute Speed-ups offered; the
+            // guild shop's cell refused without a guild; ten minutes off, then two 5-minute
+            // Speed-ups end it.
+            string[] shown = { speed + "queueSpeedItemView/0/nameBG/Text: 10min Speed up", speed + "queueSpeedItemView/1/nameBG/Text: 5min Speed up",
+                "CountDown: 00:16:", Tip + "Not in a guild", "CountDown: 00:06:", "costSliderPanel/inputField_lv: 2",
+                Tip + "The queue is speeded up.", barracks + "End/Tip: The recruits wait to be collected." };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(2, Count(log, "request /game/building_port/reduce_queue_time"));
+        }
     }
 }
