@@ -436,5 +436,43 @@ namespace GameTests
             Array.ForEach(shown, text => Assert.Contains(text, log));
             Assert.Equal(1, Count(log, "request /game/soldiers/levelup"));
         }
+
+        [Fact]
+        public void ASoldierAtItsMaxStarAwakensIntoTheChosenTroop()
+        {
+            const string panel = "HeroWindow/MoveRoot/HeroWindow_Info/HeroWindow_Soldier/content/UpStarPanel/";
+            string log = Play("TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/heroBtn", "HeroView/ListPanelForHero/ScrollList/Panel/0/Btn",
+                "HeroWindow/MoveRoot/HeroWindow_Info/RightPageTagPref/4/UnSelect", "HeroWindow?", panel + "btnPanel/Btn_AwakeRoot/Btn_Awake",
+                panel + "infoContent/SoldierItem#2/Btn", panel + "btnPanel/Btn_AwakeRoot/Btn_Awake", "PopWindow/root/Op/Btn_Sure", "SoldierSuccessShowWindow?", "SoldierSuccessShowWindow/mask", "HeroWindow?");
+
+            // Huang Zhong's Archers (SoldierConfig 104, at their max star) may become Longbowmen or
+            // Crossbowmen for 2000 gold and 5 of the 20 Training Manuals; no choice, no request.
+            string[] shown = { panel + "CostPanel/SoldierCostItem/valuePanel/value: 2000", "<color=#b4b8daff>5</color><color=#b4b8daff>/20</color>",
+                Tip + "Choose a troop first.",
+                "Lbl_Content: Awaken into the <color=#ff9d2dff>Crossbow</color> troop?", "rightItem/SoldierItem/nameBG/NameText: Crossbowmen",
+                "Army/title/value: Soldiers awakened!", panel + "CostPanel/SoldierCostItem/valuePanel/value: 3000" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.True(log.IndexOf(Tip + "Choose a troop first.") < log.IndexOf("request /game/soldiers/awaken"));
+            Assert.Equal(1, Count(log, "request /game/soldiers/awaken"));
+        }
+
+        [Fact]
+        public void ASoldierChangesTypeForDiamondsAndCannotChangeBackWithoutThem()
+        {
+            const string exchange = "HeroWindow/MoveRoot/HeroWindow_Info/HeroWindow_Soldier/content/UpStarPanel/btnPanel/Btn_ExchangeRoot/Btn_Exchange";
+            string log = Play("TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/heroBtn", "HeroView/ListPanelForHero/ScrollList/Panel/1/Btn",
+                "HeroWindow/MoveRoot/HeroWindow_Info/RightPageTagPref/4/UnSelect", exchange, "SoldierUpShowWindow?", "SoldierUpShowWindow/Btn_Ok/Btn_Ok",
+                "SoldierSuccessShowWindow?", "SoldierSuccessShowWindow/mask", "HeroWindow?", exchange, "SoldierUpShowWindow?", "SoldierUpShowWindow/Btn_Ok/Btn_Ok",
+                "PopWindow/root/Op/Btn_Cancel");
+
+            // Zhao Yun's Spearmen become Halberdiers for 80 of the 100 diamonds; changing back costs
+            // 80 again, more than the 20 left: the client asks for a recharge instead.
+            string[] shown = { "RightitemPoint/SoldierItem/nameBG/NameText: Halberdiers", "SoldierUpShowWindow/Btn_Ok/cost: <color=#ffffffff>80</color>",
+                "Army/title/value: Soldiers changed!", "showRoot/2/text_num: <color=#ffffffff>20</color>",
+                "infoContent/SoldierItem/nameBG/NameText: Halberdiers", "RightitemPoint/SoldierItem/nameBG/NameText: Spearmen",
+                "SoldierUpShowWindow/Btn_Ok/cost: <color=#ff0000ff>80</color>", "pop-up: PopWindow/root/Lbl_Content: Not enough diamonds. Recharge now?" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(1, Count(log, "request /game/soldiers/change"));
+        }
     }
 }
