@@ -554,12 +554,12 @@ namespace GameTests
 
             // Huang Zhong's Bowmen at star 3 (attack 190, defence 80) against the chosen path at
             // star 0: first Longbowmen (260, 70), then, the choice switched, Crossbowmen (180, 130).
-            string[] shown = { "upPanel/leftPoint/SoldierItem/nameBG/NameText: Bowmen", "downPanel/leftPoint/AttributeItem(Clone)/value: 190",
-                "downPanel/leftPoint/AttributeItem(Clone)/value: 80", "upPanel/rightPoint/SoldierItem/nameBG/NameText: Longbowmen",
-                "downPanel/rightPoint/AttributeItem(Clone)/value: 260", "describeText: Crossbows behind shields",
-                "upPanel/rightPoint/SoldierItem/nameBG/NameText: Crossbowmen", "downPanel/rightPoint/AttributeItem(Clone)/value: 130" };
+            const string right = "SoldierComparisonWindow/Army/content/upPanel/rightPoint/SoldierItem/nameBG/NameText: ";
+            string[] shown = { "upPanel/leftPoint/SoldierItem/nameBG/NameText: Bowmen", "leftPoint/AttributeItem(Clone)/value: 190",
+                "leftPoint/AttributeItem(Clone)/value: 80", "rightPoint/AttributeItem(Clone)/value: 260", "describeText: Crossbows behind shields",
+                "rightPoint/AttributeItem(Clone)/value: 130" };
             Array.ForEach(shown, text => Assert.Contains(text, log));
-            Assert.Equal(2, Count(log, "window open: SoldierComparisonWindow"));
+            Assert.True(log.IndexOf(right + "Longbowmen") >= 0 && log.IndexOf(right + "Longbowmen") < log.IndexOf(right + "Crossbowmen"), log);
         }
     }
 }
