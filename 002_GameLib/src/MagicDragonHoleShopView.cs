@@ -206,7 +206,7 @@ namespace GameLib
             }
             // The timer re-arms itself every second, including after a refresh. Only RemoveTimer
             // in RefreshItem stops the chain.
-            TimerManager.AddTimer(1f, TimeDown);
+            TimerManager.AddTimer(1f, TimeDown, true);
         }
 
         protected override void OnDestroy()

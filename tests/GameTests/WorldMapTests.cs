@@ -331,5 +331,81 @@ namespace GameTests
             Assert.Contains("Lbl_Content(Clone): Pass the floor before it first.", log);
             Assert.DoesNotContain("Exception", log);
         }
+
+        // The dragon's hole and its cave teams
+        private const string Nest = "Background@zhucheng_scene_Combined(Clone)/devel/10202", Hole = "BuildingFunctionCircle/BtnS/2/Btn(Clone)";
+        private const string Hv = "ChallengeMagicDragonHoleView/root/", Room = "TeamRoomWindow/root/";
+        private const string Go = "FormationWindow/SelectFormationWindow/Window#/Btn_Go", Sure = "PopWindow/root/Op/Btn_Sure";
+
+        [Fact]
+        public void TheDragonsHoleShowsItsRankAFloorsTierAwardsAndSellsForCrystals()
+        {
+            const string Shop = Hv + "mShopWindowRoot/MagicDragonHoleShopView/Window/";
+            string log = StartFixture.Play("hero", Nest, Hole, Hv + "mChallengeRoot/left/scrollRect/0/CheckBtn", "MagicDragonTierInfoView?",
+                "MagicDragonTierInfoView/Bg/btn_close", Hv + "RightPageTagPref/1/UnSelect", "ChallengeMagicDragonHoleView?", Hv + "RightPageTagPref/2/UnSelect",
+                Shop + "scrollView/0/Btn", "PopIconWindow/Confirm/Op/Btn_Sure", Shop + "scrollView/1/Btn", "PopIconWindow/Confirm/Op/Btn_Sure", "ChallengeMagicDragonHoleView?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            Assert.Contains("MagicDragonTierInfoView/Bg/Top/Text: 1. floor", log);
+            Assert.Contains("Bg/scrollRect/4/Desc: 5 stars", log);
+            Assert.Contains("Bg/enemyDesc/Text: Infantry and archers hold the first floor.", log);
+            // The rank (type 8): the player unranked, his highest floor 1 (get_extra_user's cave).
+            Assert.Contains("Bottom/scrollRect/0/name: Ariadne", log);
+            Assert.Contains("Bottom/scrollRect/0/trie: 2", log);
+            Assert.Contains("mRanking/Num: Not ranked", log);
+            Assert.Contains("MagicDragonHoleRankView/Bg/tire/Num: 1", log);
+            // 120 crystals: a scale for 30 bought, ten for 200 refused.
+            Assert.Contains("request /game/shop/buy", log);
+            Assert.Contains("window open: GetAwardWindow", log);
+            Assert.Contains("Lbl_Content(Clone): Dragon crystals is not enough.", log);
+            Assert.Contains("ShowResItem/text_num: 90", log);
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
+        public void ACaveTeamKicksAPushedJoinerIsRefusedToMarchAloneAndMarchesWithAnInvitedOne()
+        {
+            string log = StartFixture.Play("hero", Nest, Hole, Hv + "mChallengeRoot/left/Background", Sure, Hv + "mChallengeRoot/right/CreateBtn", Go, Sure,
+                "TeamRoomWindow?", Room + "content/rightInfo/ScrollList/1/RemoveBtn", Sure, Room + "downPanel/BtnPanel/WarBtn",
+                Room + "content/leftInfo/InvitationBtn", "TeamRoomWindow?", Room + "downPanel/BtnPanel/WarBtn");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Auto use on: the team is made without asking about it again.
+            Assert.Contains("request /game/cave/set_auto_use", log);
+            Assert.DoesNotContain("You can turn it on later.", log);
+            Assert.Contains("push cave_team_info", log);
+            Assert.Contains(Room + "title/Txt_Title: Team (2/3)", log);
+            Assert.Contains("ScrollList/1/Panel/nameAndLv/name: Brenna", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Remove Brenna from the team?", log);
+            Assert.Contains("Lbl_Content(Clone): The team needs 2 members to set out.", log);
+            string invited = log.Substring(log.IndexOf("request /game/cave_port/send_invite"));
+            Assert.Contains("ScrollList/1/Panel/nameAndLv/name: Oswin", invited);
+            Assert.Contains(Room + "downPanel/power/value: Power: 3800", invited);
+            Assert.Contains("request /game/cave_port/fight", invited);
+            Assert.Contains("Lbl_Content(Clone): The team sets out for floor 1.", invited);
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
+        public void TheOwnCaveTeamIsListedFirstInTheHoleAndDisbanded()
+        {
+            string log = StartFixture.Play("hero", Nest, Hole, Hv + "mChallengeRoot/right/CreateBtn", "PopWindow/root/Op/Btn_Cancel", Go, Sure,
+                Room + "closeBtn", "ChallengeMagicDragonHoleView?", Hv + "mChallengeRoot/right/scrollRect/0/GoBtn", Room + "downPanel/BtnPanel/DissolveBtn", Sure,
+                "ChallengeMagicDragonHoleView?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            Assert.Contains("You can turn it on later.", log);
+            string listed = log.Substring(log.IndexOf("TeamRoomWindow: root/closeBtn pressed"));
+            Assert.Contains("right/scrollRect/0/TeamName: Commander", listed);
+            Assert.Contains("right/scrollRect/0/TeamInfo: 2/3", listed);
+            Assert.Contains("right/scrollRect/1/TeamName: Ariadne", listed);
+            Assert.Contains("request /game/cave_port/get_cave_team", listed);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Disband the team?", listed);
+            string disbanded = listed.Substring(listed.IndexOf("request /game/cave_port/quit"));
+            Assert.Contains("Lbl_Content(Clone): The team is disbanded.", disbanded);
+            Assert.Contains("right/scrollRect/0/TeamName: Ariadne", disbanded);
+            Assert.DoesNotContain("scrollRect/1/TeamName", disbanded);
+            Assert.DoesNotContain("Exception", log);
+        }
     }
 }
