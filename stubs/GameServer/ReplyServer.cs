@@ -2,7 +2,7 @@
 // listens on 127.0.0.1 at the port that settings.txt gives, reads the client's ErlKVMessage
 // requests and answers each path from the reply file (replies.txt). A path it holds no reply for
 // gets the error string "no_reply". It pushes only what a push line of the file names, after the
-// reply to a request of that line's path. A line may answer only the connection that logged in
+// reply to a request of that line's path (a prepush line: before it). A line may answer only the connection that logged in
 // with one account.
 using System;
 using System.Collections.Generic;
@@ -56,7 +56,8 @@ namespace GameServer
         /// Reply file lines: PATH[?KEY=VALUE] TAB ok|error TAB TERM. A line with ?KEY=VALUE answers
         /// only requests whose KEY holds VALUE and goes before the plain line of the same path.
         /// PATH[?KEY=VALUE] TAB push NAME TAB TERM: after the reply to such a request, the server
-        /// pushes the message NAME with TERM as its msg (each fitting push line, in file order).
+        /// pushes the message NAME with TERM as its msg (each fitting push line, in file order);
+        /// prepush NAME: the same, before the reply (data the handler of the reply looks up).
         /// PATH[?KEY=VALUE] TAB key NAME TAB TERM: the reply to such a request also holds TERM under
         /// NAME (each fitting key line, in file order), for handlers that read keys besides msg.
         /// PATH@ACCOUNT (also PATH@ACCOUNT?KEY=VALUE) answers only on a connection whose last
@@ -91,7 +92,7 @@ namespace GameServer
                     reply.Account = reply.Path.Substring(at + 1);
                     reply.Path = reply.Path.Substring(0, at);
                 }
-                (reply.Kind.StartsWith("push ") ? pushes : reply.Kind.StartsWith("key ") ? keys : replies).Add(reply);
+                (reply.Kind.StartsWith("push ") || reply.Kind.StartsWith("prepush ") ? pushes : reply.Kind.StartsWith("key ") ? keys : replies).Add(reply);
             }
             listener = new TcpListener(IPAddress.Loopback, port);
         }
@@ -142,6 +143,17 @@ namespace GameServer
             }
         }
 
+        private static void Push(NetworkStream stream, ErlKVMessage request, List<Reply> lines)
+        {
+            foreach (Reply push in lines)
+            {
+                ErlKVMessage message = new ErlKVMessage(push.Kind.Substring(push.Kind.IndexOf(' ') + 1));
+                message.AddValue("msg", ErlText.Parse(push.Term, request));
+                Console.WriteLine("GameServer: push " + message.Cmd);
+                ErlFrame.Write(stream, ErlFrame.Push, 0, message);
+            }
+        }
+
         private void Serve(TcpClient client)
         {
             try
@@ -159,15 +171,11 @@ namespace GameServer
                     }
                     ErlKVMessage answer = new ErlKVMessage(request.Cmd);
                     string answerKind = Answer(request, answer, account);
+                    List<Reply> fitting = pushes.FindAll(p => p.Fits(request, account));
+                    Push(stream, request, fitting.FindAll(p => p.Kind.StartsWith("prepush ")));
                     Console.WriteLine("GameServer: " + request.Cmd + " -> " + answerKind);
                     ErlFrame.Write(stream, answerKind, id, answer);
-                    foreach (Reply push in pushes.FindAll(p => p.Fits(request, account)))
-                    {
-                        ErlKVMessage message = new ErlKVMessage(push.Kind.Substring(5));
-                        message.AddValue("msg", ErlText.Parse(push.Term, request));
-                        Console.WriteLine("GameServer: push " + message.Cmd);
-                        ErlFrame.Write(stream, ErlFrame.Push, 0, message);
-                    }
+                    Push(stream, request, fitting.FindAll(p => p.Kind.StartsWith("push ")));
                 }
             }
             catch (IOException)
