@@ -2,8 +2,8 @@
 // listens on 127.0.0.1 at the port that settings.txt gives, reads the client's ErlKVMessage
 // requests and answers each path from the reply file (replies.txt). A path it holds no reply for
 // gets the error string "no_reply". It pushes only what a push line of the file names, after the
-// reply to a request of that line's path (a prepush line: before it). A line may answer only the connection that logged in
-// with one account.
+// reply to a request of that line's path (a prepush line: before it). A line may answer only the
+// connection that logged in with one account.
 using System;
 using System.Collections.Generic;
 using System.IO;
