@@ -669,7 +669,7 @@ namespace GameLib
             Color32 nameColor = Color.white;
             // The health bar text and values are set only for buildings whose parent town is not
             // 5x5.
-            bool isMapTown5x5 = TileMapData.IsMapTown5x5(_data.ParenTileTownData.spriteId);
+            bool isMapTown5x5 = _data.ParenTileTownData != null && TileMapData.IsMapTown5x5(_data.ParenTileTownData.spriteId);
             //只有四象城没事血条
             if (!isMapTown5x5)
             {
@@ -681,7 +681,7 @@ namespace GameLib
                     GameUtils.NumToFormatString(curhp), GameUtils.NumToFormatString(maxHp));
             }
             mLvText.text = _data.Lv.ToString();
-            if (_data.ParenTileTownData.interiorDefenceData.IsOccupy)
+            if (_data.ParenTileTownData != null && _data.ParenTileTownData.interiorDefenceData.IsOccupy)
             {
                 nameText.text = Lang.get("Common_Replace_1",
                     _data.ParenTileTownData.interiorDefenceData.armGroupSimpleName, _data.Config.name);

@@ -331,5 +331,68 @@ namespace GameTests
             Assert.Contains("Lbl_Content(Clone): Pass the floor before it first.", log);
             Assert.DoesNotContain("Exception", log);
         }
+
+        // Map buildings
+
+        [Fact]
+        public void ASiegeCampTakesWoodForItsNextLevelUntilItsUpgradeStartsButNoStoneThePlayerLacks()
+        {
+            const string U = "MapBuildingUpgradeView/", I = U + "Part2/Grid/resSliderItem(Clone)/InputField";
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=104", Pos + "InputY=100", Pos + "locateBtn", "FunctionCircle?", Tap, Tap,
+                "FunctionCircle/BtnS/2/1", "MapBuildingUpgradeView?", U + "Part2/SureBtn", I + "=1000", U + "Part2/Grid/resSliderItem(Clone)#2/InputField=500",
+                U + "Part2/SureBtn", "MapBuildingUpgradeView?", I + "=5000", U + "Part2/SureBtn");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Level 2 of 3: its health now and next, and the 2000 wood and 1000 stone of level 3.
+            Assert.Contains(U + "Part1/AttrInfo/Panel/AttriGrid/Attr0/aValue: Health <color=#b3f170ff>12000</color>", log);
+            Assert.Contains(U + "Part1/AttrInfo/AName/Text: Siege camp <color=#b3f170ff>Lv.3</color>", log);
+            Assert.Contains(U + "Part2/Slider/Text: 0/3000", log);
+            Assert.Contains(U + "Part2/TimeCost/Value: 00:20:00", log);
+            Assert.Contains("Lbl_Content(Clone): Choose what to donate first.", log);
+            // The player holds no stone; the wood typed is donated, then the rest of the 3000
+            // (5000 typed, 2000 left) starts the upgrade.
+            Assert.Contains("resSliderItem(Clone)#2/InputField typed: 0", log);
+            Assert.Contains(U + "Part2/Slider/Text: 1000/3000", log);
+            Assert.Contains("InputField typed: 2000", log);
+            Assert.Equal(2, log.Split("request /game/map_build_port/uplevel_donate").Length - 1);
+            Assert.Contains("Lbl_Content(Clone): The donations are complete: the building is being upgraded.", log);
+            Assert.Contains("window closed: MapBuildingUpgradeView", log);
+        }
+
+        [Fact]
+        public void ASiegeCampIsDestroyedAndNoLongerTakesDonations()
+        {
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=96", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/3/2", "PopWindow/root/Op/Btn_Sure", Tap, "FunctionCircle?", "FunctionCircle/BtnS/3/1", "MapBuildingUpgradeView/Part2/SureBtn");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("FunctionCircle/BtnS/3/2/Writing: Destroy", log);
+            // Level 3's destroying time (MapBuildingConfig destoryTimeCost).
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Destroy the building? It takes 1h 0min 0s.", log);
+            Assert.Contains("request /game/map_build_port/destroy", log);
+            // Destroying, its menu has no Destroy and its level takes no donations.
+            string after = log.Substring(log.IndexOf("push mapinfo_change"));
+            Assert.Contains("FunctionCircle/BtnS/3/1/Writing: Upgrade", after);
+            Assert.DoesNotContain("Writing: Destroy", after);
+            Assert.Contains("Lbl_Content(Clone): The building is being destroyed.", after);
+        }
+
+        [Fact]
+        public void TheTownsBowyerMakesTheBowsItStillHasRoomFor()
+        {
+            const string W = "MapTownBuildingInfoWindow/CityDefenceDetailPanel/", Op = W + "Part_BuildingOperation/";
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap,
+                "FunctionCircle/BtnS/2/2", "MapTownBuildingInfoWindow/AllBuildingsTag/1/UnSelect", W + "PageTag/1/UnSelect", "MapTownBuildingInfoWindow?", Op + "UpgradeBtn");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("TownBuildingPreviewPanel/text_title: Bowyer", log);
+            // Level 2's attack; the town keeps 6 of the 10 bows it may hold: 4 made for 80 wood.
+            Assert.Contains("showAttributeItem(Clone)/text_CurValue: 40", log);
+            Assert.Contains(Op + "productSliderContainer/productSlider/count: 4/4", log);
+            Assert.Contains(Op + "resCostGrid/ResCostItem(Clone)/Writing: <color=#d58cffff>80</color>", log);
+            Assert.Contains(Op + "text_costTime: 00:04:00", log);
+            Assert.Contains("reply to /game/map_build_port/product_goods", log);
+            Assert.DoesNotContain("Exception", log);
+        }
     }
 }
