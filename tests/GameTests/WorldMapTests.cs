@@ -450,5 +450,24 @@ namespace GameTests
             Assert.DoesNotContain("scrollRect/1/TeamName", disbanded);
             Assert.DoesNotContain("Exception", log);
         }
+
+        [Fact]
+        public void AnotherPlayersCaveTeamIsJoinedFromTheHolesListAFloorAboveTheLordsLevelRefused()
+        {
+            const string Teams = Hv + "mChallengeRoot/right/scrollRect/0/GoBtn";
+            string log = StartFixture.Play("hero", Nest, Hole, Hv + "mChallengeRoot/left/scrollRect/1/SelectBtn", Teams,
+                Hv + "mChallengeRoot/left/scrollRect/0/SelectBtn", Teams, Go, Sure, "TeamRoomWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            Assert.Contains("Lbl_Content(Clone): Pass the floor before it first.", log);
+            // The team is pushed before the join's reply, whose handler looks it up.
+            string joined = log.Substring(log.IndexOf("push cave_team_info"));
+            Assert.True(joined.IndexOf("reply to /game/cave_port/join") > 0, log);
+            Assert.Contains(Room + "title/Txt_Title: Team (2/3)", joined);
+            int ariadne = joined.IndexOf("ScrollList/0/Panel/nameAndLv/name: Ariadne");
+            Assert.True(ariadne > 0 && joined.IndexOf("ScrollList/1/Panel/nameAndLv/name: Commander") > ariadne, log);
+            Assert.Contains(Room + "downPanel/BtnPanel/DissolveBtn: Leave", joined);
+            Assert.DoesNotContain("Exception", log);
+        }
     }
 }
