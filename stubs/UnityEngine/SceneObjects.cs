@@ -343,14 +343,18 @@ namespace UnityEngine
             s_PendingDestroys.Add(new PendingDestroy { Target = obj, Time = UnityEngine.Time.time + Math.Max(0f, t) });
         }
 
-        /// <summary>Destroys what Destroy asked for and is due (the end of the frame).</summary>
+        /// <summary>Destroys what Destroy asked for and is due (the end of the frame), also what an
+        /// OnDestroy asks for meanwhile, so that nothing destroyed this frame sees the next.</summary>
         internal static void ProcessDestroys()
         {
-            List<PendingDestroy> due = s_PendingDestroys.FindAll(p => p.Time <= UnityEngine.Time.time);
-            s_PendingDestroys.RemoveAll(p => p.Time <= UnityEngine.Time.time);
-            foreach (PendingDestroy pending in due)
+            List<PendingDestroy> due;
+            while ((due = s_PendingDestroys.FindAll(p => p.Time <= UnityEngine.Time.time)).Count > 0)
             {
-                DestroyNow(pending.Target);
+                s_PendingDestroys.RemoveAll(p => p.Time <= UnityEngine.Time.time);
+                foreach (PendingDestroy pending in due)
+                {
+                    DestroyNow(pending.Target);
+                }
             }
         }
 

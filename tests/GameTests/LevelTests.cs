@@ -114,6 +114,8 @@ namespace GameTests
             Assert.Contains("LevelWindow/Top/ChapterTitle: The Border", log.Substring(log.IndexOf("window closed: TS_BattlePage")));
             // The pause view went while the battle page was open: the time it froze runs again.
             Assert.Equal(1f, UnityEngine.Time.timeScale);
+            // The battle's roles, destroyed with it by the pop-up's end, see no frame after it.
+            Assert.DoesNotContain("Exception", log);
         }
 
         [Fact]
