@@ -141,8 +141,9 @@ namespace GameTests
         public void TheGuildsTownIsLevelledUpFromItsStoreAndATownBeyondItsInfluenceIsNotAttacked()
         {
             const string Up = "MapTownBuildingInfoWindow/TownUpgradeDetailPanel/";
-            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=116", Pos + "InputY=96", Pos + "locateBtn", Tap, "FunctionCircle?", "FunctionCircle/BtnS/3/1",
-                "PopWindow/root/Op/Btn_Sure", Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/2/2",
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=116", Pos + "InputY=96", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/3/1", "PopWindow/root/Op/Btn_Sure", Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap,
+                "FunctionCircle/BtnS/2/2",
                 "MapTownBuildingInfoWindow?", Up + "Part_BuildingOperation/UpgradeBtn");
 
             // Ashford asks 3000 influence; the guild's Riverford and Stonebridge give 2700.
