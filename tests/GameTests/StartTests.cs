@@ -200,7 +200,7 @@ namespace GameTests
         public void EscapeClosesTheTopWindowThenAsksBeforeQuitting()
         {
             string log = StartFixture.Play("TS_LoginPage/root/SeverSelector", "key:Escape", "TS_LoginPage/root/InputID=hero", "TS_LoginPage/root/StartGameBtn",
-                "key:Escape", "PopWindow/root/Op/Btn_Cancel", "key:Escape", "PopWindow/root/Op/Btn_Sure");
+                "TS_MainPage?", "key:Escape", "PopWindow/root/Op/Btn_Cancel", "key:Escape", "PopWindow/root/Op/Btn_Sure");
 
             Assert.Contains("Start: key Escape pressed\nStart: window closed: ServerListWindow", log.Replace("\r", ""));
             Assert.Equal(2, log.Split("pop-up: PopWindow/root/Lbl_Content: " + Lang.get("Common_exitGame")).Length - 1);
