@@ -405,6 +405,24 @@ namespace GameTests
         }
 
         [Fact]
+        public void AHealIsStoppedAndItsFoodComesBack()
+        {
+            const string window = "InvalidesWindow/Window#/";
+            string log = Play(Steps(Plot + "10002", Look, Circle + "3/Btn(Clone)", window + "Before/rightBtn", window + "After/Btn_Cancel",
+                "PopWindow/root/Op/Btn_Cancel", "InvalidesWindow?", window + "After/Btn_Cancel", "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?",
+                "InvalidesWindow?", "wait:2", "TS_MainPage?"));
+
+            // Kept on the first asking, the heal runs on; stopped, its 100 food comes back and the
+            // 100 wounded may be healed again.
+            string[] shown = { "Lbl_Content: Stop healing? The resources come back.", window + "After/Tip: Healing <color=#38c78bff>100</color> soldiers",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Food", "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 100",
+                window + "Before/SumNum: 100/100", "ResTitleView/Res3/text_num: <color=#ffffffff>3000</color>" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(1, Count(log, "request /game/building_port/queue_cancel"));
+            Assert.True(log.IndexOf(window + "After/Tip") < log.IndexOf("request /game/building_port/queue_cancel"), log);
+        }
+
+        [Fact]
         public void WoodPacksAreUsedFromTheResourceWindow()
         {
             const string grid = "ResBuyUseView/root/Res/Scroll/VisableView/Grid/";
