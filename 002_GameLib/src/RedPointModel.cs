@@ -401,7 +401,11 @@ namespace GameLib
         public int CheckBuildingBubbleTechnology() { return Bubble(BuildingSID.TechnologyAcademy, IsIdle(MSGQueueType.Technology), BuildingBubbleState.Idle); }
         public int CheckBuildingBubbleDefensiveWall() { return Bubble(BuildingSID.DefensiveWall, IsIdle(MSGQueueType.DefensiveWall), BuildingBubbleState.Idle); }
         public int CheckBuildingBubbleDrillGround() { return Bubble(BuildingSID.DrillGround, CheckHasFormationToOperate(), BuildingBubbleState.CanGoFormation); }
-        public int CheckBuildingBubbleWarHall() { return Bubble(BuildingSID.WarHall, CheckQuickQueueMilitary(), BuildingBubbleState.CanGoFormation); }
+        /// <summary>
+        /// 3 while the hall holds deposited soldiers: the collect bubble that
+        /// RedPointPref.CheckBuildingBubble_WarHall shows (0 none).
+        /// </summary>
+        public int CheckBuildingBubbleWarHall() { return BuildingManager.Inst.GetBuildingLv(BuildingSID.WarHall) > 0 && WarHallModel.Inst.Data.SolderDepostiNum > 0 ? 3 : 0; }
         public int CheckBuildingBubbleLordMansion() { return Bubble(BuildingSID.LordMansion, CheckPlayerInfoTip(), BuildingBubbleState.GetAward); }
         public int CheckBuildingBubbleMarket() { return Bubble(BuildingSID.MarketPlace, CheckTroopAwardRedPoint(), BuildingBubbleState.GetAward); }
         public int CheckBuildingBubbleWareHouse() { return Bubble(BuildingSID.WareHouse, CheckTempQueue_Building(), BuildingBubbleState.Idle); }

@@ -423,6 +423,28 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheWarHallsSoldiersAreCollectedAndItsTeamHallListsTheTeams()
+        {
+            const string bubble = "UIBackLayer/10004/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint";
+            const string hall = "TeamHallWindow/root/content/";
+            string log = StartFixture.Play(Steps("steward", bubble, "UIBackLayer?", bubble, Plot + "10004", Look, Circle + "3/Btn(Clone)", "TeamHallWindow?",
+                hall + "rightInfo/ScrollList/1/root/right/OkBtn"));
+            Assert.True(StartFixture.LastExit == 0, log);
+
+            // 300 of the 500 deposited fill the drill ground (300 of 600); the other 200 find no
+            // room. The hall lists two wolf packs and the teams at the first; Lady Ash's asks
+            // level 8 of the level 5 lord.
+            string[] shown = { Tip + "<color=#73fb3eff>300</color> soldiers join the drill ground; <color=#73fb3eff>600</color> more may be collected today.",
+                bubble + "/Writing: \\nCollect 200", Tip + "The drill ground has no room for the hall's soldiers.",
+                hall + "leftInfo/ScrollList/0/root/targetInfo/position/value: X:95 Y:99", hall + "leftInfo/ScrollList/1/root/targetInfo/position/value: X:96 Y:104",
+                hall + "rightInfo/ScrollList/0/root/left/P1/NamePanel/value: Baron Wolf's team",
+                hall + "rightInfo/ScrollList/1/root/left/P2/LvPanel/value: Lv.<color=#ff3c3cff>8</color>+", Tip + "Your level is below the team's level limit." };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(1, Count(log, "request /game/building_port/war_hill_receive"));
+            Assert.Equal(0, Count(log, "request /game/concentrate/join"));
+        }
+
+        [Fact]
         public void WoodPacksAreUsedFromTheResourceWindow()
         {
             const string grid = "ResBuyUseView/root/Res/Scroll/VisableView/Grid/";
