@@ -272,5 +272,28 @@ namespace GameTests
                 "CommonAwardCheckWindow/Window#/Info2: Reach lord level 10 to open this box.");
             Assert.Equal(1, log.Split("request /game/role/box_award").Length - 1);
         }
+
+        [Fact]
+        public void EquipmentIsMadeFromItsShardsAndShortShardsMakeNothing()
+        {
+            const string Info = "BagWindow/BagItemInfoPanel/";
+            string log = StartFixture.Play("smith", Bottom + "bagBtn", "BagWindow/RightPageTagPref/1/UnSelect", "BagWindow/ListPanel/ScrollList/Panel/2", "BagWindow?",
+                Info + "BtnGrid/Btn2", "GetAwardWindow?", "BagWindow/ListPanel/ScrollList/Panel/3", "BagWindow?", Info + "BtnGrid/Btn2",
+                "BagWindow/RightPageTagPref/3/UnSelect", "BagWindow?");
+            Assert.Equal(0, StartFixture.LastExit);
+
+            // 20 of the 25 Steel Blade Shards make a Steel Blade (the bag held one); the 4 Leather
+            // Armour Shards are short of 10: their Make button is greyed and sends nothing.
+            Shows(log,
+                Info + "itemPos/nameBG/Text: Steel Blade Shard",
+                Info + "itemPos/Count/Text: Owned: <color=#7fb05eff>25</color>/20",
+                Info + "BtnGrid/Btn2/Text: Make",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Steel Blade",
+                "BagWindow/ListPanel/ScrollList/Panel/2/bottonRightTextBG/Text: 5",
+                Info + "itemPos/Count/Text: Owned: <color=#7fb05eff>4</color>/10",
+                Info + "itemPos/Count/Text: Owned: <color=#7fb05eff>2</color>");
+            Assert.Equal(1, log.Split("request /game/exchange_port/exchange").Length - 1);
+            Assert.Equal(4, GameLib.BagManager.Inst.GetItemDataCountBySid(2430));
+        }
     }
 }
