@@ -405,6 +405,46 @@ namespace GameTests
         }
 
         [Fact]
+        public void AHealIsStoppedAndItsFoodComesBack()
+        {
+            const string window = "InvalidesWindow/Window#/";
+            string log = Play(Steps(Plot + "10002", Look, Circle + "3/Btn(Clone)", window + "Before/rightBtn", window + "After/Btn_Cancel",
+                "PopWindow/root/Op/Btn_Cancel", "InvalidesWindow?", window + "After/Btn_Cancel", "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?",
+                "InvalidesWindow?", "wait:2", "TS_MainPage?"));
+
+            // Kept on the first asking, the heal runs on; stopped, its 100 food comes back and the
+            // 100 wounded may be healed again.
+            string[] shown = { "Lbl_Content: Stop healing? The resources come back.", window + "After/Tip: Healing <color=#38c78bff>100</color> soldiers",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Food", "GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 100",
+                window + "Before/SumNum: 100/100", "ResTitleView/Res3/text_num: <color=#ffffffff>3000</color>" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(1, Count(log, "request /game/building_port/queue_cancel"));
+            Assert.True(log.IndexOf(window + "After/Tip") < log.IndexOf("request /game/building_port/queue_cancel"), log);
+        }
+
+        [Fact]
+        public void TheWarHallsSoldiersAreCollectedAndItsTeamHallListsTheTeams()
+        {
+            const string bubble = "UIBackLayer/10004/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint";
+            const string hall = "TeamHallWindow/root/content/";
+            string log = StartFixture.Play(Steps("steward", bubble, "UIBackLayer?", bubble, Plot + "10004", Look, Circle + "3/Btn(Clone)", "TeamHallWindow?",
+                hall + "rightInfo/ScrollList/1/root/right/OkBtn"));
+            Assert.True(StartFixture.LastExit == 0, log);
+
+            // 300 of the 500 deposited fill the drill ground (300 of 600); the other 200 find no
+            // room. The hall lists two wolf packs and the teams at the first; Lady Ash's asks
+            // level 8 of the level 5 lord.
+            string[] shown = { Tip + "<color=#73fb3eff>300</color> soldiers join the drill ground; <color=#73fb3eff>600</color> more may be collected today.",
+                bubble + "/Writing: \\nCollect 200", Tip + "The drill ground has no room for the hall's soldiers.",
+                hall + "leftInfo/ScrollList/0/root/targetInfo/position/value: X:95 Y:99", hall + "leftInfo/ScrollList/1/root/targetInfo/position/value: X:96 Y:104",
+                hall + "rightInfo/ScrollList/0/root/left/P1/NamePanel/value: Baron Wolf's team",
+                hall + "rightInfo/ScrollList/1/root/left/P2/LvPanel/value: Lv.<color=#ff3c3cff>8</color>+", Tip + "Your level is below the team's level limit." };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(1, Count(log, "request /game/building_port/war_hill_receive"));
+            Assert.Equal(0, Count(log, "request /game/concentrate/join"));
+        }
+
+        [Fact]
         public void WoodPacksAreUsedFromTheResourceWindow()
         {
             const string grid = "ResBuyUseView/root/Res/Scroll/VisableView/Grid/";
