@@ -430,6 +430,129 @@ namespace GameTests
             Assert.DoesNotContain("Exception", log);
         }
 
+        private const string Tavern = "Background@zhucheng_scene_Combined(Clone)/devel/10501";
+        private const string Draws = "LotteryWindow/Bottom/LotteryBottomView/Info/";
+
+        [Fact]
+        public void ADrawnHerosSummonWindowComesBeforeTheCardAfterItAndAnOwnedHeroComesAsPieces()
+        {
+            // summoner's free draw gives Ma Chao and a Wood Crate; its diamond draw gives Zhao Yun, owned.
+            string log = StartFixture.Play("summoner", Tavern, Draws + "1/Once/Button", "LotteryWindow/Jump", "HeroSummonWindow?",
+                "HeroSummonWindow/Window#/HeroDesc/Close", "wait:1", "LotteryAwardWindow?", "LotteryAwardWindow/Info/Btn_Hide",
+                Draws + "2/Once/Button", "LotteryWindow/Jump", "wait:1", "LotteryAwardWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            Shows(log, "HeroSummonWindow/Window#/HeroDesc/Name: Ma Chao",
+                "HeroDesc/SkillGrid/SkillItem(Clone)/root/name/text: Charge", "HeroDesc/SkillGrid/SkillItem(Clone)/root/name/text: Fury",
+                "CommonItem/nameBG/Text: <color=#ffffffff>Ma Chao</color>", "CommonItem/nameBG/Text: <color=#66e554ff>Wood Crate</color>",
+                "ChangeTips: <color=#cd61ffff>Zhao Yun</color> is yours already: it comes as <color=#cd61ffff>Zhao Yun Piece</color> ×10.");
+            // The award window closes only once the summon has called it back.
+            Assert.True(log.IndexOf("window closed: HeroSummonWindow") < log.IndexOf("window closed: LotteryAwardWindow"));
+            Assert.NotNull(GameLib.BagManager.Inst.GetRoleDataByUid("5003"));
+            Assert.Equal(50, GameLib.BagManager.Inst.GetItemDataCountBySid(221));
+        }
+
+        [Fact]
+        public void TheTavernsAwardPoolListsEachDrawsItems()
+        {
+            string log = StartFixture.Play("hero", Tavern, Draws + "2/button_AwardPoolPreview", "LotteryAwardPoolPreviewView?",
+                "LotteryAwardPoolPreviewView/root/RightPageTagPref/1/UnSelect", "LotteryAwardPoolPreviewView?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // LotteryConfig previewID: the gold draw's two items, then the diamond draw's four.
+            string[] parts = log.Split("LotteryAwardPoolPreviewView shows:");
+            Shows(parts[1], "scrollList/0/nameBG/Text: Wood Crate", "scrollList/1/nameBG/Text: Lockbox Key");
+            Shows(parts[2], "scrollList/1/nameBG/Text: Iron Lockbox", "scrollList/3/nameBG/Text: Ma Chao Piece");
+        }
+
+        [Fact]
+        public void AQualityCellIsLitFromItsWindowALitOneIsRefusedAndTheStepWaitsForItsCells()
+        {
+            const string R = Info + "HeroWindow_RiseStage/";
+            const string A = "ActiveStageCellWindow/Window#/Confirm/";
+            string log = Play(ZhaoYun, Info + "RightPageTagPref/3/UnSelect", R + "StageCellRoot/Grid/Child1/StageCellPrefab(Clone)", "ActiveStageCellWindow?",
+                A + "Op/Btn_Sure", R + "StageCellRoot/Grid/Child0/StageCellPrefab(Clone)", "ActiveStageCellWindow?", A + "Op/Btn_Sure",
+                "ActiveStageCellWindow/Window#/closeBtn", R + "buttom/RiseStageRoot/StageCellPrefab(Clone)", "RiseStageWindow?",
+                "RiseStageWindow/Window#/Confirm/Op/Btn_Sure", "key:Escape");
+
+            // The Drill (RiseStageCellConfig 252) costs 10 of the 20 manuals and 100 gold; the Sharpen is lit.
+            Shows(log, A + "TitleInfo/nameBg/name: Drill", A + "Grid/Item(Clone)/num: 20/10", A + "Grid/Item(Clone)/name: Gold",
+                "Lbl_Content(Clone): Defence<color=#00ff00> +5</color>",
+                A + "TitleInfo/nameBg/name: Sharpen", A + "Grid/Item(Clone)/num: 10/10", A + "Op/Btn_Sure/Text: Lit",
+                "Lbl_Content(Clone): This cell is lit already.",
+                "RiseStageWindow/Window#/Confirm/TitleInfo/desc: Green", "RiseStageWindow/Window#/Confirm/money/Text: 500",
+                "Lbl_Content(Clone): Not enough materials.");
+            Assert.Equal(1, Count(log, "request /game/card_port/active_quality_grid"));
+            Assert.DoesNotContain("request /game/card_port/up_quality", log);
+        }
+
+        [Fact]
+        public void TheDragonsCommentsAreListedAndOneSentBelowStarTwoIsRefused()
+        {
+            const string C = "MagicDragonChatWidgets/";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/Root/commentsBtn", "MagicDragonChatWidgets?",
+                C + "Common/Text/InputField=Hello", C + "Common/Text/Btn_Send", C + "Background/Close");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The window makes up 50 comments with random likes; the Fire Dragon is at star 1.
+            Shows(log, C + "Content/ScrollView/0/Name: ", C + "Content/ScrollView/7/supportBtn/Text: ",
+                C + "Common/Text/InputField/Placeholder: Raise the dragon to star 2 to comment.",
+                "Lbl_Content(Clone): Raise the dragon to star 2 to comment.", "window closed: MagicDragonChatWidgets");
+        }
+
+        [Fact]
+        public void TheDragonsRageAndRecoveryAreShownByTheirSources()
+        {
+            const string P = "MagicDragonDevelopWindow/Root/MagicDragonInfoItem/magicInfoPanel/";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/Root/cultivateBtn", P + "magicValue/Button",
+                "MagicDragonInfoView?", "MagicDragonInfoView/mask", P + "magicRecovery/Button", "MagicDragonInfoView?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Level 3 of the Fire Dragon (MagicDragonAllAttributeConfig 303) gives rage 50 and recovery 3; no badges.
+            string[] parts = log.Split("MagicDragonInfoView shows:");
+            Shows(parts[1], "title/value: Rage: where it comes from", "info/item/value: 50", "info/item (2)/value: 0", "info/item (3)/value: 50");
+            Shows(parts[2], "title/value: Rage recovery: where it comes from", "info/item/value: 3", "info/item (3)/value: 3");
+        }
+
+        [Fact]
+        public void ADragonsInfoOpensFromTheFormationsDragonListAndFromItsPlacedDragon()
+        {
+            const string L = "FormationWindow/FormationView/Bottom/HeroList/MoveNode/";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/HeadList/Content/2",
+                "MagicDragonView/Content/Right/Root/OpenCondition/OpenLockBtn", "key:Escape",
+                "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/formationBtn", L + "btn/SelectHero", L + "iconRoot/Content/0/Btn",
+                "MagicDragonInfoShowWindow?", "MagicDragonInfoShowWindow/root/Army/content/closeBtn", "UIBackLayerB/16", "MagicDragonInfoShowWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The list holds only the dragons of no formation: the Ice Dragon, just opened; the Fire
+            // Dragon stands in formation 1. Its talent is read at its level (the first-star effect at 1).
+            string[] parts = log.Split("MagicDragonInfoShowWindow shows:");
+            Shows(parts[1], "content/title/Text: Ice Dragon", "talentName: Warm Scales",
+                "SkillShowItem(Clone)/root/name/text: Frost Breath", "SkillShowItem(Clone)/root/name/text: Ice Wall");
+            Shows(parts[2], "content/title/Text: Fire Dragon", "nameBg/lv: Lv.3", "magicValue/value: <color=#66e554ff>50</color>",
+                "talentName: Burning Scales", "SkillShowItem(Clone)/root/name/text: Fire Rain");
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
+        public void OneKeySoldiersFillTheFormationFromTheIdleSoldiersThenNoneAreLeft()
+        {
+            const string M = "MilitaryQuickQueueWindow/root/MilitaryQuickQueueRightPanel/BarrackPanel/Window#/";
+            const string OneKey = "FormationWindow/FormationView/RightBottomRoot/BtnOneKeyAllocate";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/3", "MilitaryQuickQueueWindow?",
+                M + "Before/rightBtn/rightBtn", "MilitaryQuickQueueWindow?", M + "After/Btn_UpgradeImmediate/Btn_UpgradeImmediate", "PopWindow/root/Op/Btn_Sure",
+                "MilitaryQuickQueueWindow?", M + "End/Btn_Harvest", "key:Escape",
+                "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/formationBtn", OneKey, "wait:2", OneKey);
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The barracks' 500 recruits go to Zhao Yun (200 to 700), who is still short of his most.
+            Shows(log, "Lbl_Content(Clone): 500 soldiers join the drill ground.",
+                "Lbl_Content(Clone): The formation's soldiers are filled.",
+                "Lbl_Content(Clone): <color=#cd61ffff>Zhao Yun</color>'s soldiers <color=#90d564ff>+500</color>, now 700");
+            Assert.True(log.LastIndexOf("There are no idle soldiers in the drill ground.") > log.LastIndexOf(OneKey.Substring(16) + " pressed"));
+            Assert.Equal(1, Count(log, "request /game/garray_port/set_soldiers_one_key"));
+        }
+
         private static void Shows(string log, params string[] texts)
         {
             foreach (string text in texts)
