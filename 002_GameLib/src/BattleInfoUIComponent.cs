@@ -128,6 +128,10 @@ namespace GameLib
             RightJian = transform.Find("RightUI/jian").gameObject;
             LeftJian1 = transform.Find("LeftUI/jian (1)").gameObject;
             RightJian1 = transform.Find("RightUI/jian (1)").gameObject;
+            LeftProgressBar = transform.Find("LeftProgressBar").gameObject;
+            RightProgressBar = transform.Find("RightProgressBar").gameObject;
+            MiddleDiskModel = transform.Find("MiddleDisk/battleui_shizi").gameObject;
+            MiddleDisk_UI = transform.Find("MiddleDisk/Ui").gameObject;
 
 
             bluePo = transform.Find("LeftUI/po").GetComponent<RectTransform>();
@@ -356,19 +360,10 @@ namespace GameLib
 
         public static readonly long shiziAudio = 104;
         /// <summary>
-        /// Plays the intro disk with its sound. ReplaceUI swaps in the final UI after 1.8 s. The
-        /// objects are looked up only on first use.
+        /// Plays the intro disk with its sound. ReplaceUI swaps in the final UI after 1.8 s.
         /// </summary>
         public void TweenOnStart()
         {
-            if (MiddleDiskModel == null || LeftProgressBar == null || RightProgressBar == null)
-            {
-                LeftProgressBar = transform.Find("LeftProgressBar").gameObject;
-                RightProgressBar = transform.Find("RightProgressBar").gameObject;
-
-                MiddleDiskModel = transform.Find("MiddleDisk/battleui_shizi").gameObject;
-                MiddleDisk_UI = transform.Find("MiddleDisk/Ui").gameObject;
-            }
             MiddleDiskModel.SetActive(true);
             GameAudioManager.Inst.PlayAudioByID(shiziAudio);
 
@@ -404,8 +399,7 @@ namespace GameLib
 
         /// <summary>
         /// Brings the overlay back to its pre-intro state: empty bars, hidden markers, names scaled
-        /// to zero, and intro objects off. It depends on TweenOnStart having already looked up the
-        /// intro objects.
+        /// to zero, and intro objects off.
         /// </summary>
         public void Reset()
         {

@@ -164,20 +164,44 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheBattlePagesButtonsSpeedUpOnlyOnceItIsOpenTurnAutoOnAndSkipToTheEnd()
+        public void TheBattlePagesButtonsSpeedUpOnlyOnceItIsOpenTurnAutoOffWhileItRunsAndSkipToTheEnd()
         {
             const string Buttons = "TS_BattlePage/Content/MoveUpNode/roghtAnchorNode/RightUpBtnS/";
-            string log = Play(Levels + "301/icon", Detail + "FightBtn", "LevelFormationView/FightBtn", Buttons + "Accelerate", Buttons + "Automatic",
-                Buttons + "Telescopic", Buttons + "Pass", "GameWinWindow/Window#/WinRoot/btns/tongjiBtn", "BattleReportStatisticsWindow?");
+            string log = Play(Levels + "301/icon", Detail + "FightBtn", "LevelFormationView/FightBtn", Buttons + "Accelerate", "wait:4", Buttons + "Automatic",
+                "wait:2", "TS_BattlePage?", Buttons + "Pass", "GameWinWindow/Window#/WinRoot/btns/tongjiBtn", "BattleReportStatisticsWindow?");
 
             // The speed-up opens with the Watch Tower cleared (FuncOpenConfig 15).
             Assert.Contains(Tip + "Clear the Watch Tower to speed battles up.", log);
+            // The level's fight begins on auto; turned off while it runs, the strategy (Fire Rain,
+            // cast by itself on auto by then) is not cast.
+            Assert.DoesNotContain("TS_BattlePage/MyLoongDamage", log);
             // Skipped, the rest of the battle runs at once to its end: the heroes' damage dealt
-            // and taken, and the enemy's troops lost.
+            // and taken, and the enemy's troops lost (on auto throughout: 2813, 3779 and 3).
             Assert.Contains("Start: request /game/match_port/result", log);
-            Assert.Contains("HeroPanel/ScrollList_my/0/left/text/shanghai/text: 2813", log);
-            Assert.Contains("HeroPanel/ScrollList_my/0/right/text/chenshoushanghai/text: 3779", log);
+            Assert.Contains("HeroPanel/ScrollList_my/0/left/text/shanghai/text: 4805", log);
+            Assert.Contains("HeroPanel/ScrollList_my/0/right/text/chenshoushanghai/text: 4219", log);
             Assert.Contains("HeroPanel/ScrollList_my/0/right/text/bingDeath/text: 3", log);
+        }
+
+        [Fact]
+        public void ABattleRestartedFromThePauseAsSoonAsItShowsRunsToItsEndAndARestartWithoutStaminaIsRefused()
+        {
+            const string Pause = "TS_BattlePage/Content/MoveUpNode/roghtAnchorNode/RightUpBtnS/PlayOrPause";
+            string log = StartFixture.Play("weary", ToTheLevels, "TaskSystemWindow/TaskPanel/TaskShowNode/ScrollList/1", "TaskSystemWindow/AwardPanel/awardBtns/GoToBtn",
+                "LevelWindow?", Levels + "301/icon", Detail + "FightBtn", "LevelFormationView/FightBtn", Pause, "PauseWindow/level/btn_again", "TS_BattlePage?",
+                Pause, "PauseWindow/level/btn_again", "PauseWindow/level/btn_continue", "GameWinWindow?", "GameWinWindow/Window#/WinRoot/btns/exitBtn", "LevelWindow?");
+            Assert.True(StartFixture.LastExit == 0, log);
+
+            // Restarted before the battle's bars played their intro: the second fight (6 of the 12
+            // stamina) runs on the page to its end.
+            Assert.Contains("LevelWindow/Pve/Text: 12/120", log);
+            Assert.Equal(2, log.Split("Start: request /game/duplicate_port/fight").Length - 1);
+            Assert.Contains("TS_BattlePage/Content/MoveUpNode/BattleInfoBar/RightUI/playerName: Bandits", log);
+            Assert.Contains(Tip + "Not enough stamina for the fight.", log);
+            Assert.Contains("Start: request /game/match_port/result", log);
+            Assert.Contains("window open: GameWinWindow", log);
+            Assert.Contains("LevelWindow/Pve/Text: 0/120", log);
+            Assert.DoesNotContain("Exception", log);
         }
 
         [Fact]
