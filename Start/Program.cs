@@ -119,6 +119,13 @@ namespace Start
                         listening = true;
                         Listen(true);
                     }
+                    // The game's logout (Main.ReleaseData) drops the requests still waiting and clears
+                    // the app-wide events, Start's among them.
+                    if (listening && !AppMain.Instance.GlobalEvent.ContainsEvent(GameEvent.SG_OnUIOpened, OnOpened))
+                    {
+                        waiting = 0;
+                        ListenApp();
+                    }
                     if (account != null && LoginController.isThisOpen)
                     {
                         string name = account;
@@ -566,9 +573,7 @@ namespace Start
         {
             if (on)
             {
-                AppMain.Instance.GlobalEvent.AddEvent(GameEvent.SG_OnUIOpened, OnOpened);
-                AppMain.Instance.GlobalEvent.AddEvent(GameEvent.SG_OnUIClosed, OnClosed);
-                AppMain.Instance.GlobalEvent.AddEvent(eNetEvent.NET_RECEIVE, OnPush);
+                ListenApp();
                 ConnectManager.Instance().gameEvent.AddEvent(eNetEvent.Access, OnAccess);
                 ConnectManager.Instance().gameEvent.AddEvent(eNetEvent.Receive, OnReceive);
                 ConnectManager.Instance().gameEvent.AddEvent(eNetEvent.ReceiveErrorMsg, OnErrorReply);
@@ -579,6 +584,14 @@ namespace Start
             ConnectManager.Instance().gameEvent.RemoveEvent(eNetEvent.Receive, OnReceive);
             ConnectManager.Instance().gameEvent.RemoveEvent(eNetEvent.ReceiveErrorMsg, OnErrorReply);
             ConnectManager.Instance().gameEvent.RemoveEvent(eNetEvent.OnDisconnected, OnDisconnected);
+        }
+
+        /// <summary>Logs the windows that open and close and the pushes (the app-wide events).</summary>
+        private static void ListenApp()
+        {
+            AppMain.Instance.GlobalEvent.AddEvent(GameEvent.SG_OnUIOpened, OnOpened);
+            AppMain.Instance.GlobalEvent.AddEvent(GameEvent.SG_OnUIClosed, OnClosed);
+            AppMain.Instance.GlobalEvent.AddEvent(eNetEvent.NET_RECEIVE, OnPush);
         }
 
         private static void OnOpened(object[] e)

@@ -108,6 +108,8 @@ namespace GameTests
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("TS_MainPage/MainView_HideNode/RoleView/head/lv: Lv.5", log);
+            // Res1 the diamonds (rmb), Res2 the gold (money), Res4 the wood.
+            Assert.Contains("ResTitleView/Res1/text_num: <color=#ffffffff>100</color>", log);
             Assert.Contains("ResTitleView/Res2/text_num: <color=#ffffffff>5000</color>", log);
             Assert.Contains("ResTitleView/Res4/text_num: <color=#ffffffff>3000</color>", log);
         }
@@ -215,6 +217,39 @@ namespace GameTests
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): " + Lang.get("Notice_Maintenance"), log);
             Assert.Contains("Start: window closed: ServerNoticeWindow", log);
+        }
+    
+        [Fact]
+        public void ALostConnectionAnsweredWithCancelLeadsBackToTheLoginPage()
+        {
+            const string Guild = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/guildBtn";
+            // The server goes once the mail window's reports are answered: the guild's request
+            // after it finds the server gone.
+            EventCallBack onReply = e =>
+            {
+                if (((ErlKVMessage)e[0]).Cmd == "/game/report/get_reports")
+                {
+                    StartFixture.StopServer();
+                }
+            };
+            ConnectManager.Instance().gameEvent.AddEvent(eNetEvent.Receive, onReply);
+            try
+            {
+                string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/Button", "key:Escape", Guild,
+                    "PopWindow/root/Op/Btn_Cancel", "TS_LoginPage?");
+
+                // Cancel logs out (Main.ReleaseGame): the unanswered request is dropped, and the
+                // login page is read.
+                Assert.True(StartFixture.LastExit == 0, log);
+                Assert.Contains("pop-up: PopWindow/root/Lbl_Content: " + Lang.get("Common_Net_Tips3"), log);
+                Assert.Contains("TS_LoginPage/root/SeverSelector/LeftRegionNameWriting: Server 2", log.Substring(log.IndexOf("Btn_Cancel pressed")));
+                Assert.False(GameNetBase.isLogin);
+            }
+            finally
+            {
+                ConnectManager.Instance().gameEvent.RemoveEvent(eNetEvent.Receive, onReply);
+                StartFixture.StartServer();
+            }
         }
     }
 }
