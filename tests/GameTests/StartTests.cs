@@ -216,5 +216,37 @@ namespace GameTests
             Assert.Contains("Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): " + Lang.get("Notice_Maintenance"), log);
             Assert.Contains("Start: window closed: ServerNoticeWindow", log);
         }
+
+        [Fact]
+        public void ALevelAwardBelowTheRolesLevelPopsUpItsAwardsAtLogin()
+        {
+            string log = StartFixture.Play("climber", "UserLvUpWindow?", "wait:2", "UserLvUpWindow/", "TS_MainPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Awarded last at level 4, the level 5 role asks for its awards once the main page is up.
+            Assert.Contains("Start: request /game/role/get_level_award", log);
+            Assert.Contains("UserLvUpWindow/Bg/LvShowNode/oldLv: 4", log);
+            Assert.Contains("UserLvUpWindow/Bg/LvShowNode/nowLv: 5", log);
+            Assert.Contains("UserLvUpWindow/Bg/AwardPanel/Content/0/nameBG/Text: Gold", log);
+            Assert.Contains("UserLvUpWindow/Bg/AwardPanel/Content/1/bottonRightTextBG/Text: 800", log);
+            // Tapped after its two seconds, it closes; the awards are the player's.
+            Assert.Contains("Start: window closed: UserLvUpWindow", log);
+            Assert.Contains("ResTitleView/Res4/text_num: <color=#ffffffff>3800</color>", log);
+        }
+
+        [Fact]
+        public void ARolePastTheGuideGetsItsVipPointsOfTheDaysInARow()
+        {
+            string log = StartFixture.Play("veteran", "VIPAutoAddExpWindow?", "VIPAutoAddExpWindow/root/Background/Close");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Day 2 gives 20 points, day 3 30 (AutoAddExpConfig).
+            Assert.Contains("Start: request /game/vip/get_vip_count", log);
+            Assert.Contains("VIPAutoAddExpWindow/root/Content/Text1: " + Lang.get("Vip_Tip19", 20), log);
+            Assert.Contains("VIPAutoAddExpWindow/root/Content/Text2: " + Lang.get("Vip_Tip20", 2), log);
+            Assert.Contains("VIPAutoAddExpWindow/root/Content/Text3: " + Lang.get("Vip_Tip21", 30), log);
+            Assert.Contains("Start: window closed: VIPAutoAddExpWindow", log);
+            Assert.Equal(20, PlayerModel.Inst.VipExp);
+        }
     }
 }
