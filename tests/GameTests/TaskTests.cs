@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using GameLib;
 using UnityEngine;
 using Xunit;
@@ -93,7 +94,9 @@ namespace GameTests
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("ActivityWindow/root/tabList/ScrollList/0/Name: Daily sign-in", log);
-            Assert.Contains("ActivityWindow/root/tabList/ScrollList/7/Name: Treasure dig", log);
+            Assert.Contains("ActivityWindow/root/tabList/ScrollList/6/Name: Treasure dig", log);
+            // The guild's Dark Army (ActivityConfig visible 0) is left off the list.
+            Assert.DoesNotContain("Name: Dark Army", log);
             // Day 3 of the loop: its 200 gold, double from VIP 1.
             Assert.Contains("SignInWindow/Window#/Panel/ScrollList/Panel/2/Double/Text: VIP1 double", log);
             Assert.Contains("Start: request /game/sign_in/sign_in", log);
@@ -104,7 +107,7 @@ namespace GameTests
         public void AGiftCodeIsAskedForThenAWrongOneRefusedThenTheRightOneGivesItsGift()
         {
             const string Code = "GiftCodeActivityWindow";
-            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/2", Code + "/Btn", Code + "/InputField=NOCODE", Code + "/Btn", "PopWindow/root/Op/Btn_Sure", Code + "/InputField=WELCOME", Code + "/Btn", "GetAwardWindow?");
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/1", Code + "/Btn", Code + "/InputField=NOCODE", Code + "/Btn", "PopWindow/root/Op/Btn_Sure", Code + "/InputField=WELCOME", Code + "/Btn", "GetAwardWindow?");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): Please enter a gift code.", log);
@@ -115,7 +118,7 @@ namespace GameTests
         [Fact]
         public void TheRationsOfTheTimeOfDayAreTaken()
         {
-            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/3", "ActivityGetPowerWindow/Window#/GetBtn", "PopWindow/root/Op/Btn_Sure");
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/2", "ActivityGetPowerWindow/Window#/GetBtn", "PopWindow/root/Op/Btn_Sure");
 
             Assert.Equal(0, StartFixture.LastExit);
             // The row of the time of day gives 50 stamina: 80 of the cap of 100 let only 20 in, once asked.
@@ -128,7 +131,7 @@ namespace GameTests
         public void TheFestivalSignInClaimsTodaysDay()
         {
             const string Rows = "TimeSignInActivityWindow/Window#/Panel/panel/ScrollList/";
-            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/4", "TimeSignInActivityWindow?", Rows + "1/btn", "GetAwardWindow?", "TimeSignInActivityWindow?");
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/3", "TimeSignInActivityWindow?", Rows + "1/btn", "GetAwardWindow?", "TimeSignInActivityWindow?");
 
             Assert.Equal(0, StartFixture.LastExit);
             // Day 1 claimed, day 2 today, day 3 not yet.
@@ -143,8 +146,8 @@ namespace GameTests
         {
             const string One = "OneRechargeActivityWindow/Window#/Panel/ScrollList/";
             const string Daily = "EveryDayRechargeActivityTwoWindow/Window#/Panel/InfoRoot/";
-            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/5", "OneRechargeActivityWindow?", One + "0/btn", "OneRechargeActivityWindow?",
-                "ActivityWindow/root/tabList/ScrollList/6", "EveryDayRechargeActivityTwoWindow?", Daily + "btn", "EveryDayRechargeActivityTwoWindow?");
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/4", "OneRechargeActivityWindow?", One + "0/btn", "OneRechargeActivityWindow?",
+                "ActivityWindow/root/tabList/ScrollList/5", "EveryDayRechargeActivityTwoWindow?", Daily + "btn", "EveryDayRechargeActivityTwoWindow?");
 
             Assert.Equal(0, StartFixture.LastExit);
             // The 60-diamond tier was recharged once of twice: its award is claimed, then it asks for a recharge again.
@@ -163,7 +166,7 @@ namespace GameTests
         {
             const string Rank = "MapBossRankActivityWindow/Window#/Panel/panel/";
             // The list is read first: its ninth tab is placed a frame after the window starts.
-            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow?", "ActivityWindow/root/tabList/ScrollList/8", "MapBossRankActivityWindow?");
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow?", "ActivityWindow/root/tabList/ScrollList/7", "MapBossRankActivityWindow?");
 
             Assert.Equal(0, StartFixture.LastExit);
             // The activity's data is fetched before the rank shows.
@@ -197,7 +200,7 @@ namespace GameTests
         {
             const string Dig = "PalaceTreasureActivityWindow/";
             const string Shop = "PalaceTreasureIntegralShopWindow/";
-            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/7", Dig + "RollPanel/DrawTen", Dig + "RollPanel/DrawOne", Dig + "HintWindow/Sure",
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow/root/tabList/ScrollList/6", Dig + "RollPanel/DrawTen", Dig + "RollPanel/DrawOne", Dig + "HintWindow/Sure",
                 Dig + "ExchangeWindow/Buy/BuyBtn", Dig + "RollPanel/DrawOne", Dig + "RightPanel/IntegralShop", Shop + "ScrollList/1/BuyBtn", Shop + "BuyWindow/Buy/BuyBtn",
                 Shop + "ScrollList/0/BuyBtn", Shop + "BuyWindow/Buy/BuyBtn", "PalaceTreasureIntegralShopWindow?");
 
@@ -301,6 +304,65 @@ namespace GameTests
                 Console.SetOut(console);
             }
             Assert.Contains("GameServer: /game/drama/set_guide -> ok", server.ToString());
+        }
+
+        [Fact]
+        public void TheVipGiftsSellTheReachedLevelsGiftAndSendTheOthersToRecharge()
+        {
+            const string Gifts = "VipGiftView/Window#/Panel/DataList/";
+            string log = StartFixture.Play("hero", ActivityBtn, "ActivityWindow?", "ActivityWindow/root/tabList/ScrollList/8", "VipGiftView?", Gifts + "0/SureBtn", "GetAwardWindow?",
+                "VipGiftView?", Gifts + "0/SureBtn", "VIPView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Gifts + "0/Title/Text: VIP 0 gift", log);
+            Assert.Contains(Gifts + "0/SureBtn/Cost/now: 10Diamonds", log);
+            Assert.Contains(Gifts + "1/SureBtn/Text: " + Lang.get("Common_Recharge"), log);
+            Assert.Contains("Start: request /game/shop/buy_use", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate", log);
+            // Bought, the VIP 0 gift goes last; VIP 1's is above the player's level: the recharge page.
+            string after = log.Substring(log.IndexOf("reply to /game/shop/buy_use"));
+            Assert.Contains(Gifts + "2/Title/Text: VIP 0 gift", after);
+            Assert.Contains("VIPView/root/TopBounding/Description/RechargeWriting: 100 diamonds", log);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "request /game/shop/buy_use"));
+        }
+
+        [Fact]
+        public void KnightGlorysPostsListAroundThePlayersPost()
+        {
+            const string Posts = "Official2rdWindow/root/ScrollView/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/RoleView/head/btn", "PlayerInfoWindow/Window#/Lord/Honour/Btn_Honour",
+                "KnightGloryWindow/Content/LeftDown/Button", "Official2rdWindow?", Posts + "2/Attribute/AwardBtn", "CommonAwardCheckWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Posts + "0/PosTittle: Squire", log);
+            // The player is a Knight; the Baron is the next post, with its 2000 salary.
+            Assert.Contains(Posts + "1/Hit/Text: " + Lang.get("Common_Current"), log);
+            Assert.Contains(Posts + "2/PosTittle: Baron", log);
+            Assert.Contains(Posts + "2/Down/Grid/CommonItem/bottonRightTextBG/Text: 2000", log);
+            Assert.Contains("CommonAwardCheckWindow/Window#/ScrollRect_1/Content/CommonItem/bottonRightTextBG/Text: 5000", log);
+        }
+
+        [Fact]
+        public void AGuildTownsPatrolIsSentUntilTheDaysPatrolsAreUsed()
+        {
+            const string Pos = "MapViewPage/MainView_NoHide/top/Pos/";
+            const string Town = "MapTownTaskWindow/Confirm/";
+            string[] open = { "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn", Pos + "InputX=88", Pos + "InputY=92", Pos + "locateBtn",
+                "FunctionCircle?", "Background/@640,360", "Background/@640,360", "FunctionCircle/BtnS/3/3", "MapTownTaskWindow?", Town + "Patrol/PartolBtn" };
+            string log = StartFixture.Play(new[] { "reeve" }.Concat(open).Concat(new[] { "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", "MapViewPage?" }).ToArray());
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Town + "Patrol/PartolBtn/number: Patrols left today: 2/2", log);
+            Assert.Contains(Town + "TopPanel2/ListTip: Armies on patrol: 0/5", log);
+            Assert.Contains("Start: request /game/look_march", log);
+            Assert.Contains("Start: window closed: MapTownTaskWindow", log);
+            Assert.Contains("QuikQueuePanel/0/Desc: 1/2", log.Substring(log.IndexOf("reply to /game/look_march")));
+
+            // warden has used both of today's patrols: refused before a formation is chosen.
+            log = StartFixture.Play(new[] { "warden" }.Concat(open).ToArray());
+            Assert.Contains(Town + "Patrol/PartolBtn/number: Patrols left today: 0/2", log);
+            Assert.Contains("Lbl_Content(Clone): " + Lang.get("MapTownTeamPatrol_Desc_4"), log);
+            Assert.DoesNotContain("window open: FormationWindow", log);
         }
     }
 }
