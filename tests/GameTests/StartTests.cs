@@ -237,7 +237,7 @@ namespace GameTests
         [Fact]
         public void ARolePastTheGuideGetsItsVipPointsOfTheDaysInARow()
         {
-            string log = StartFixture.Play("veteran", "VIPAutoAddExpWindow?", "VIPAutoAddExpWindow/root/Background/Close");
+            string log = StartFixture.Play("regular", "VIPAutoAddExpWindow?", "VIPAutoAddExpWindow/root/Background/Close");
 
             Assert.Equal(0, StartFixture.LastExit);
             // Day 2 gives 20 points, day 3 30 (AutoAddExpConfig).
