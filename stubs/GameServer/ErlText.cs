@@ -1,7 +1,8 @@
 // Stand-in of the game's server: reads the Erlang terms of the reply file, written as in Erlang's
 // own syntax: {a, b} a tuple, [a, b] a list, "text" a string, 12 an integer, word an atom,
 // <<0, 2, "ab">> a binary (bytes and the UTF-8 bytes of texts), and $key the value that the
-// request holds under key ($now: the server's time in seconds; $now-60: a minute before, $now+60: a minute after).
+// request holds under key ($now: the server's time in seconds; $now-60: a minute before, $now+60: a minute after;
+// $now_day6: noon of the next Saturday, or today's when it is one, as $now_dayD for the days 0 Sunday to 6).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -163,9 +164,16 @@ namespace GameServer
 
         private ErlType Variable(string key)
         {
-            if (key == "now")
+            if (key == "now" || key.StartsWith("now_day"))
             {
                 int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                if (key != "now")
+                {
+                    // $now_dayN: noon of the next day of the week N (0 Sunday to 6 Saturday; today's when it is one).
+                    DateTime today = DateTimeOffset.FromUnixTimeSeconds(now).LocalDateTime.Date;
+                    int days = (int.Parse(key.Substring(7), CultureInfo.InvariantCulture) - (int)today.DayOfWeek + 7) % 7;
+                    now = (int)new DateTimeOffset(DateTime.SpecifyKind(today.AddDays(days).AddHours(12), DateTimeKind.Local)).ToUnixTimeSeconds();
+                }
                 if (pos + 1 < text.Length && (text[pos] == '-' || text[pos] == '+') && char.IsDigit(text[pos + 1]))
                 {
                     int sign = text[pos] == '-' ? -1 : 1;
