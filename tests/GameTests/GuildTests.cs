@@ -1,3 +1,4 @@
+using System.Linq;
 using GameLib;
 using Xunit;
 
@@ -482,6 +483,58 @@ namespace GameTests
             Assert.Contains("request /game/corps/set_power", log);
             Assert.False(SociatySystemModel.Inst.MySociatyData.StatusCheck(SociatyPositionType.Vice_President1, SociatyPermissionsType.Set_Recruiting));
             Assert.True(SociatySystemModel.Inst.MySociatyData.StatusCheck(SociatyPositionType.Vice_President1, SociatyPermissionsType.SociatyTec));
+        }
+
+        [Fact]
+        public void ARoleWithoutAGuildAppliesToAGuildFoundByNameAndCancels()
+        {
+            string join = "JoinSociatyWindow/Panel0/";
+            string log = StartFixture.Play("loner", GuildBtn, "JoinSociatyWindow?", join + "ScrollList/1/BtnApply", join + "search/Btn", join + "search/InputField=Foxes", join + "search/Btn",
+                "JoinSociatyWindow?", join + "ScrollList/0/BtnCancleApply", join + "ScrollList/0/BtnApply", join + "ScrollList/0/BtnCancleApply");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(join + "ScrollList/2/name: [RFX]Red Foxes", log);
+            Assert.Contains(Tip + "Only lords of level 10 or higher may join.", log);
+            // Found by name, the guild already asked shows its cancel button; each answer swaps the buttons.
+            string found = log.Substring(log.IndexOf("request /game/corps/search_by_name"));
+            Assert.Contains(join + "ScrollList/0/name: [RFX]Red Foxes", found);
+            Assert.DoesNotContain(join + "ScrollList/1/", found);
+            Assert.Matches("(?s)ScrollList/0/BtnCancleApply pressed.*request /game/corps/cancel_request.*ScrollList/0/BtnApply pressed.*request /game/corps/request\\r?\\n"
+                + ".*ScrollList/0/BtnCancleApply pressed.*request /game/corps/cancel_request", found);
+        }
+
+        [Fact]
+        public void AnotherGuildsInfoOpensFromTheRankingButNotTheOwnGuilds()
+        {
+            string rank = "SociatyRankWindow/root/Panel/ScrollList/", info = "ArmyGroupInfoWindow/root/InfoRoot/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnRank", rank + "2", rank + "1", "ArmyGroupInfoWindow?",
+                "ArmyGroupInfoWindow/root/CloseBtn", rank + "0", "ArmyGroupInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(log, "request /game/corps/get_other").Count);
+            Assert.Matches("(?s)" + info + "SociatyName/Text: Silver Hawks.*PresidentName/Text: Ariadne.*SociatyRank/Text: 2.*SociatyMemberCount/Text: 18/35", log);
+            Assert.Contains("window closed: ArmyGroupInfoWindow", log);
+            Assert.Matches("(?s)" + info + "SociatyName/Text: Grey Owls.*PresidentName/Text: Hild.*SociatyMemberCount/Text: 40/40.*NoticePanel/Content: Full for now.", log);
+        }
+
+        [Fact]
+        public void TheDarkArmyIsCalledOnItsDayByAnOfficerNotByAMember()
+        {
+            string[] toTheArmy = { GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnSociatyActivity", "SociatyActivityWindow/root/scrollList/0", "DarkSoulAttackWindow?", "DarkSoulAttackWindow/root/btn_Goto" };
+            string log = StartFixture.Play(new[] { "caller" }.Concat(toTheArmy).Concat(new[] { "MapCityMoveWin?", "MapCityMoveWin/moveNode/SureButton",
+                "Background/@640,360", "FunctionCircle/BtnS/2/0", "SociatyActivityDescriptionWindow?" }).ToArray());
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("DarkSoulAttackWindow/root/text_leftTime: Call it today; ends in ", log);
+            Assert.Contains("MapCityMoveWin/moveNode/SureButton/Text: Call the army", log);
+            Assert.Matches("(?s)request /game/corps/start_dark_army.*window closed: MapCityMoveWin.*push mapinfo_change", log);
+            // The army the server put at the called point: viewed, it counts down the hour of the reply.
+            Assert.Contains("FunctionCircle: BtnS/2/0 pressed", log);
+            Assert.Contains("SociatyActivityDescriptionWindow/root/leftTimeText: On the march; leaves in ", log);
+
+            log = StartFixture.Play(new[] { "recruit" }.Concat(toTheArmy).ToArray());
+            Assert.Contains(Tip + "Only the guild's officers may call the army.", log);
+            Assert.DoesNotContain("MapCityMoveWin", log);
         }
     }
 }

@@ -271,5 +271,43 @@ namespace GameTests
                 PlayerPrefsManager.Instance.SetMusic(1);
             }
         }
+
+        [Fact]
+        public void APatrolReportIsSharedToTheWorldNotPrivatelyToNoOne()
+        {
+            const string Share = "BattleReportShareWindow/root/";
+            string log = StartFixture.Play("scout", MailButton, "MailView?", "MailView/Window#/Scroll/1", "BattleReportWindow?",
+                "BattleReportWindow/Window#/Panel/LookForReport/upPanel/BtnGrid/BtnShare", Share + "Tab/Toggle_4", Share + "Btn_Share", "PopWindow/root/Op/Btn_Sure",
+                Share + "Tab/Toggle_1", Share + "InputField=Stonebridge is quiet", Share + "Btn_Share", "TS_MainPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("MailView/Window#/Scroll/0/Root/Content/Text: Patrol: Lv.2 Town", log);
+            Assert.Contains("MailView/Window#/Scroll/1/Root/Content/Text: Patrol: Lv.1 Town", log);
+            Assert.Contains("LookForReport/ThemeRoot/Coord: The patrol of Lv.1 Town <color=#ffa348ff>Stonebridge</color> <a href=(88,92)>", log);
+            Assert.Contains("ResourcePrefab(Clone)/Value: 300", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Choose a player to share with first.", log);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "(?m)request /game/chat\\r?$"));
+            Assert.Contains("Lbl_Content(Clone): The report is shared.", log);
+            // The report's head is taken off the line the server sends back.
+            Assert.Contains(ChatPreview + "msg2/content: Stonebridge is quiet", log);
+        }
+
+        [Fact]
+        public void TheRankListsGuildsTabRanksTheGuildsByLevelAndPowerAndOpensOne()
+        {
+            const string Rank = "RankListWindow/Window#/";
+            string log = StartFixture.Play("hero", Portrait, "PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_RankList", Rank + "RightPageTagPref/1/UnSelect", "RankListWindow?",
+                Rank + "TopPageTagPref/1/UnSelect", "RankListWindow?", Rank + "GridViewNode/RankView/1/BG", "ArmyGroupInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Rank + "TopPageTagPref/0/Select/Text: Level", log);
+            Assert.Matches("SelfRankInfo: Guilds ?rank: <color=#73fb3eff>3</color>", log);
+            Assert.Matches("(?s)RankView/0/SecondWriting: Grey Owls.*RankView/0/FifthWriting: 5\\r?\\n.*RankView/1/SecondWriting: Silver Hawks.*RankView/1/FifthWriting: 4\\r?\\n", log);
+            Assert.Contains(Rank + "GridViewNode/RankView/1/FifthWriting: 61000", log);
+            Assert.Contains("ArmyGroupInfoWindow/root/InfoRoot/SociatyName/Text: Silver Hawks", log);
+
+            log = StartFixture.Play("loner", Portrait, "PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_RankList", Rank + "RightPageTagPref/1/UnSelect", "RankListWindow?");
+            Assert.Matches("SelfRankInfo: Guilds ?rank: Not in a guild", log);
+        }
     }
 }
