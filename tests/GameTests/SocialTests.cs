@@ -309,5 +309,25 @@ namespace GameTests
             log = StartFixture.Play("loner", Portrait, "PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_RankList", Rank + "RightPageTagPref/1/UnSelect", "RankListWindow?");
             Assert.Matches("SelfRankInfo: Guilds ?rank: Not in a guild", log);
         }
+
+        [Fact]
+        public void AReportsStatisticsReRunItsBattle()
+        {
+            const string Report = "ReadMailForTeamReportWindow/root/content/WinOrFailView/Viewport/content/";
+            const string Heroes = "BattleReportStatisticsWindow/Window#/HeroPanel/ScrollList_my/";
+            string log = StartFixture.Play("scout", MailButton, "MailView?", "MailView/Window#/Scroll/2", "ReadMailForTeamReportWindow?",
+                Report + "winOrFail/timeAndDescribe/btnPanel/statisticalBtn", "BattleReportStatisticsWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("MailView/Window#/Scroll/2/Root/Content/Text: Monster fight, Lv.1", log);
+            Assert.Contains(Report + "winOrFail/timeAndDescribe/describe: You beat the Lv.1 <color=#ffa348ff>Bandits</color> at ", log);
+            Assert.Contains(Report + "reportContent/ItemContent/ReportItem(Clone)/Panel/upcontent/rightpanel/bingli/Bar/num: 0/2700", log);
+            Assert.Contains("request /game/report/get_playback_detail", log);
+            // Each hero's figures come from the recorded battle run again, both sides.
+            Assert.Contains(Heroes + "0/left/text/shanghai/text: 2813", log);
+            Assert.Contains(Heroes + "1/left/text/shanghai/text: 1764", log);
+            Assert.Contains(Heroes + "0/right/text/chenshoushanghai/text: 3779", log);
+            Assert.Contains("BattleReportStatisticsWindow/Window#/Background/bg_name2/Name: Bandits", log);
+        }
     }
 }
