@@ -301,13 +301,13 @@ namespace GameTests
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains(Rank + "TopPageTagPref/0/Select/Text: Level", log);
-            Assert.Matches("SelfRankInfo: Guilds ?rank: <color=#73fb3eff>3</color>", log);
+            Assert.Contains("SelfRankInfo: Guilds rank: <color=#73fb3eff>3</color>", log);
             Assert.Matches("(?s)RankView/0/SecondWriting: Grey Owls.*RankView/0/FifthWriting: 5\\r?\\n.*RankView/1/SecondWriting: Silver Hawks.*RankView/1/FifthWriting: 4\\r?\\n", log);
             Assert.Contains(Rank + "GridViewNode/RankView/1/FifthWriting: 61000", log);
             Assert.Contains("ArmyGroupInfoWindow/root/InfoRoot/SociatyName/Text: Silver Hawks", log);
 
             log = StartFixture.Play("loner", Portrait, "PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_RankList", Rank + "RightPageTagPref/1/UnSelect", "RankListWindow?");
-            Assert.Matches("SelfRankInfo: Guilds ?rank: Not in a guild", log);
+            Assert.Contains("SelfRankInfo: Guilds rank: Not in a guild", log);
         }
 
         [Fact]
