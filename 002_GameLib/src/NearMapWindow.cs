@@ -250,6 +250,8 @@ namespace GameLib
             }
             for (int i = 0; i < allSearchTypeScrollList.Items.Count; i++)
             {
+                // The list builds its pool a row a frame: a slot not built yet is null.
+                if (allSearchTypeScrollList.Items[i] == null) continue;
                 var selectBtn = allSearchTypeScrollList.Items[i].transform.Find("select");
                 selectBtn.gameObject.SetActive(allSearchTypeScrollList.Items[i].transform.Equals(trans));
             }
