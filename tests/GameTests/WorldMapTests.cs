@@ -533,5 +533,63 @@ namespace GameTests
             Assert.Contains("reply to /game/map_build_port/product_goods", log);
             Assert.DoesNotContain("Exception", log);
         }
+
+        // The near list's tabs; a march's troops and a rally's members
+
+        [Fact]
+        public void TheNearListsTabsSwitchTheirListsAndTheirSearchTypes()
+        {
+            const string Tab = "NearMapWindow/PageTagPref/";
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, Tab + "1/UnSelect", "NearMapWindow?", Tab + "2/UnSelect", "NearMapWindow?", Tab + "0/UnSelect", "NearMapWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.DoesNotContain("Exception", log);
+            int res = log.IndexOf("PageTagPref/1/UnSelect pressed"), cities = log.IndexOf("PageTagPref/2/UnSelect pressed"), monsters = log.IndexOf("PageTagPref/0/UnSelect pressed");
+            // The resource tab searches farmland and timberland, the cities' tab has no search.
+            Assert.Contains("NearMapWindow/SearchPart/SrollLsit/0/text_name: Farmland", log.Substring(res, cities - res));
+            Assert.Contains("NearMapWindow/SearchPart/SrollLsit/1/text_name: Timberland", log.Substring(res, cities - res));
+            Assert.DoesNotContain("Bandits", log.Substring(res, cities - res));
+            Assert.Contains("NearMapWindow/SrollLsit/0/Info/Name: Baron Wolf", log.Substring(cities, monsters - cities));
+            Assert.DoesNotContain("SearchPart", log.Substring(cities, monsters - cities));
+            Assert.Contains("NearMapWindow/SearchPart/SrollLsit/0/text_name: Bandits", log.Substring(monsters));
+            Assert.Contains("NearMapWindow/SrollLsit/1/Info/Name: Wolf Pack", log.Substring(monsters));
+        }
+
+        [Fact]
+        public void AMarchLocatedFromTheWarInfoWindowShowsItsFormationsTroops()
+        {
+            string log = StartFixture.Play("marshal", MapBtn, NearBtn, "NearMapWindow/PageTagPref/2/UnSelect", "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle/BtnS/3/2",
+                "SelectFormationWindow/Window#/Btn_Go", "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow/Root/rightContent/BtnGroupPanel/goto",
+                "FunctionCircle?", "FunctionCircle/BtnS/1/0", "CheckFormationWindow?", NearBtn, "NearMapWindow/PageTagPref/0/UnSelect");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // The march's menu: its owner asked of the server, its target, its three actions.
+            Assert.Contains("FunctionCircle/MarchInfoPanel/Txt_groupName: Guild: Iron Wolves", log);
+            Assert.Contains("FunctionCircle/InfoPanel/PositionText: Target: <color=#73fb3eff>X:104 Y:98</color>", log);
+            Assert.Contains("FunctionCircle/BtnS/1/0/Writing: Troops", log);
+            Assert.Contains("window open: CheckFormationWindow", log);
+            Assert.Contains("CheckFormationWindow/Title/Text: Formation 1 (2/2)", log);
+            Assert.Contains("CheckFormationWindow/Army/temp(Clone)/roleInfo/Level/Text: Lv.3", log);
+            Assert.Contains("CheckFormationWindow/Army/temp(Clone)/roleInfo/Level/Text: Lv.8", log);
+            Assert.Contains("CheckFormationWindow/FightValue/value: Power: 1997", log);
+        }
+
+        [Fact]
+        public void ARallyFightingShowsItsMembersAndNoSecondSpeedUpAtVipZero()
+        {
+            const string R = "TeamRoomWindow/root/";
+            string log = StartFixture.Play("rallier", MapBtn, NearBtn, "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle/BtnS/3/2", "TeamCreatWindow/root/content/leftInfo/CreatBtn",
+                "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", R + "content/leftInfo/InvitationBtn", "TeamRoomWindow?", R + "downPanel/BtnPanel/WarBtn",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow/Root/rightContent/BtnGroupPanel/goto", "FunctionCircle?",
+                "FunctionCircle/BtnS/3/1", "FunctionCircle/BtnS/2/0", "TeamInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("FunctionCircle/TeamInfoPanel/root/NamePanel/Txt_name_self: Commander's team", log);
+            // The team's one speed-up is used: VIP 0 allows no second.
+            Assert.Contains("Lbl_Content(Clone): A march may be speeded up 1 times at your VIP level.", log);
+            Assert.Contains("TeamInfoWindow/root/title/value: Commander's team", log);
+            Assert.Contains("TeamInfoWindow/root/content/ScrollList/1/name: 2.Brenna", log);
+            Assert.Contains("TeamInfoWindow/root/content/ScrollList/2/power/value: 300", log);
+        }
     }
 }
