@@ -591,5 +591,29 @@ namespace GameTests
             Assert.Contains("TeamInfoWindow/root/content/ScrollList/1/name: 2.Brenna", log);
             Assert.Contains("TeamInfoWindow/root/content/ScrollList/2/power/value: 300", log);
         }
+
+        [Fact]
+        public void AnOpenTileIsAddedToTheFavouritesAndAPointAlreadyThereIsNot()
+        {
+            const string C = "CollectWindow/Confirm/";
+            string log = StartFixture.Play("hero", MapBtn, "Background/@800,360", "FunctionCircle?", "FunctionCircle/InfoPanel/Collect", "CollectWindow?", C + "NameInput=Wolf watch",
+                C + "Panel/Btn2", C + "Btn_Sure", Pos + "favoriteBtn", "FavoriteWindow/LeftPageTagPref/2/UnSelect", "FavoriteWindow?", "FavoriteWindow/closeBtn/close",
+                NearBtn, "NearMapWindow/PageTagPref/2/UnSelect", "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle?", "FunctionCircle/InfoPanel/Collect", C + "Btn_Sure",
+                NearBtn, "NearMapWindow/PageTagPref/0/UnSelect");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(C + "NameInput/Text: Open land", log);
+            Assert.Contains(C + "Panel/Btn3/Text: Enemies", log);
+            Assert.Contains("request /game/point_port/set_collect_point", log);
+            Assert.Contains("Lbl_Content(Clone): The point is saved.", log);
+            // The friends' tab holds the new point only.
+            string friends = log.Substring(log.IndexOf("LeftPageTagPref/2/UnSelect pressed"));
+            Assert.Contains("FavoriteWindow/ListPanel/ScrollList/0/InputField: Wolf watch", friends);
+            Assert.Contains("FavoriteWindow/ListPanel/ScrollList/0/PosBtn/Text: X:101 Y:101", friends);
+            Assert.DoesNotContain("ScrollList/1/", friends.Substring(0, friends.IndexOf("closeBtn")));
+            // Baron Wolf's city is among the enemies already: no second request.
+            Assert.Contains("Lbl_Content(Clone): The point is among your enemies already.", log);
+            Assert.Equal(1, log.Split("request /game/point_port/set_collect_point").Length - 1);
+        }
     }
 }
