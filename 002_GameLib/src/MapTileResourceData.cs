@@ -126,7 +126,8 @@ namespace GameLib
 					MileTileAttr mileTileAttr = new MileTileAttr ();
 					mileTileAttr.source = value ;
 					mileTileAttr.AddConstant = temp.Key;
-					mileTileAttr.AddPercent = temp.Value;
+					// The model gives the percent in ten-thousandths; AddPercent is a fraction.
+					mileTileAttr.AddPercent = temp.Value / 10000;
 					tmpList.Add (mileTileAttr);
 				}
 			}

@@ -615,5 +615,24 @@ namespace GameTests
             Assert.Contains("Lbl_Content(Clone): The point is among your enemies already.", log);
             Assert.Equal(1, log.Split("request /game/point_port/set_collect_point").Length - 1);
         }
+
+        [Fact]
+        public void AResourcePointsGatheringBonusesAreListedByTheirSources()
+        {
+            const string T = "CommonPopTipWindow/Panel/BG/";
+            string log = StartFixture.Play("marshal", MapBtn, NearBtn, "NearMapWindow/PageTagPref/1/UnSelect", "NearMapWindow/SrollLsit/0/Info/CheckBtn", "MapResouresInfoWindow?",
+                "MapResouresInfoWindow/Confirm/attrBtn", "CommonPopTipWindow?", "MapResouresInfoWindow/Confirm/btn_close", "NearMapWindow/SrollLsit/1/Info/Btn_Goto",
+                "FunctionCircle?", "FunctionCircle/BtnS/3/1", NearBtn, "NearMapWindow/PageTagPref/0/UnSelect");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // The standard's 50 and the Frost Keep's 10 % on the farmland's 600 food an hour.
+            Assert.Contains("MapResouresInfoWindow/Confirm/Panel/Output: Gathering: 　　　　600(+<color=#73fb3e>115</color>)", log);
+            Assert.Contains(T + "Title: Gathering bonuses", log);
+            Assert.Contains(T + "Info/Desc(Clone)/Left: Buffs", log);
+            Assert.Contains(T + "Info/Desc(Clone)/Right: <color=#73fb3e>(+50)</color>", log);
+            Assert.Contains(T + "Info/Desc(Clone)/Left: City skin", log);
+            Assert.Contains(T + "Info/Desc(Clone)/Right: <color=#73fb3e>(+10%)</color>", log);
+            Assert.Contains("Lbl_Content(Clone): Gathering here needs level 6.", log);
+        }
     }
 }
