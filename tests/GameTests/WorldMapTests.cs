@@ -634,5 +634,23 @@ namespace GameTests
             Assert.Contains(T + "Info/Desc(Clone)/Right: <color=#73fb3e>(+10%)</color>", log);
             Assert.Contains("Lbl_Content(Clone): Gathering here needs level 6.", log);
         }
+
+        [Fact]
+        public void TheHuntBossesRankAwardsAreListedByPlace()
+        {
+            const string A = "MapMonsterBossRankAwardWindow/AwardList/";
+            string log = StartFixture.Play("hunter", MapBtn, Pos + "InputX=102", Pos + "InputY=96", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/3/1",
+                "FunctionCircle/BtnS/2/0", "MapMonsterBossInfoWindow/Part3/ShowAwardBtn", "MapMonsterBossRankAwardWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("Lbl_Content(Clone): The boss is for lords below level 5.", log);
+            // First place, second and third, fourth to tenth (MapMonsterConfig 808's RankAward).
+            Assert.Contains(A + "0/Panel/ItemGrid/0/nameBG/Text: Diamonds", log);
+            Assert.Contains(A + "0/Panel/ItemGrid/1/bottonRightTextBG/Text: 3000", log);
+            Assert.Contains(A + "1/Panel/ItemGrid/0/bottonRightTextBG/Text: 50", log);
+            Assert.Contains(A + "2/RankText: 4-10", log);
+            Assert.Contains(A + "2/Panel/ItemGrid/0/nameBG/Text: Wood", log);
+            Assert.DoesNotContain(A + "2/Panel/ItemGrid/1/", log);
+        }
     }
 }
