@@ -652,5 +652,23 @@ namespace GameTests
             Assert.Contains(A + "2/Panel/ItemGrid/0/nameBG/Text: Wood", log);
             Assert.DoesNotContain(A + "2/Panel/ItemGrid/1/", log);
         }
+
+        [Fact]
+        public void ATownWonByTheGuildShowsItsEffectAndJoinsTheGuildsTowns()
+        {
+            const string G = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/guildBtn", T = "SociatySystemView/root/Panel2/";
+            string log = StartFixture.Play("victor", MapBtn, Pos + "InputX=116", Pos + "InputY=96", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/3/1", "PopWindow/root/Op/Btn_Sure", CityBtn, "MapViewPage?", CityBtn, "TownChangeEffectWindow?", "wait:3", G,
+                "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Your guild needs 3000 influence over the towns to attack Ashford.", log);
+            string won = log.Substring(log.IndexOf("push town_owner"));
+            Assert.Contains("window open: TownChangeEffectWindow", won);
+            Assert.Contains("window closed: TownChangeEffectWindow", won);
+            Assert.Contains(T + "ScrollList/1/Name: <color=#5caae6ff>Ashford</color>", won);
+            Assert.Contains(T + "ScrollList/1/Pos: <a href=(116,96)><color=#73fb3eff>(116,96)</color></a>", won);
+            Assert.Contains(T + "root/cityNumber: Towns 3/4", won);
+        }
     }
 }
