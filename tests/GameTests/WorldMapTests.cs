@@ -670,5 +670,27 @@ namespace GameTests
             Assert.Contains(T + "ScrollList/1/Pos: <a href=(116,96)><color=#73fb3eff>(116,96)</color></a>", won);
             Assert.Contains(T + "root/cityNumber: Towns 3/4", won);
         }
+
+        [Fact]
+        public void TheCityMovedByAGuildAndByAPlayerIsToldAndTheRevengeNeedsATrackersMap()
+        {
+            const string E = "CityExlieWindow/Panel/";
+            string log = StartFixture.Play("exile", "CityExlieWindow?", E + "Btn1", MapBtn, "CityExlieWindow?", E + "Btn2", "PopWindow/root/Op/Btn_Sure", "ShopMallWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // At login the castle's data tells of the Silver Hawks' move.
+            Assert.Contains(E + "Tip/name: A guild", log);
+            Assert.Contains(E + "Tip/tip: Silver Hawks took the land of your city and moved it here.", log);
+            Assert.Contains(E + "Tip/name/pos: (X:100 Y:100)", log);
+            // On the map the server moves it again: Baron Wolf's doing.
+            string moved = log.Substring(log.IndexOf("push random_move_castle"));
+            Assert.Contains(E + "Tip/name: Baron Wolf", moved);
+            Assert.Contains(E + "Tip/name/pos: (X:101 Y:101)", moved);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Baron Wolf is gone from here. Use a Tracker's Map to find them?", moved);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Tip: Tracker's Map held: 0", moved);
+            Assert.Contains("Lbl_Content(Clone): You have no Tracker's Map: buy one in the mall.", moved);
+            Assert.Contains("window open: ShopMallWindow", moved);
+            Assert.DoesNotContain("/game/report/revenge", log);
+        }
     }
 }
