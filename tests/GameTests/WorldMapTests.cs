@@ -692,5 +692,26 @@ namespace GameTests
             Assert.Contains("window open: ShopMallWindow", moved);
             Assert.DoesNotContain("/game/report/revenge", log);
         }
+
+        [Fact]
+        public void ACityIsScoutedFromTheEagleTowerForGoldAndNoSecondScoutWhileTheFirstIsOut()
+        {
+            const string Goto = "NearMapWindow/SrollLsit/0/Info/Btn_Goto";
+            string log = StartFixture.Play("marshal", MapBtn, NearBtn, "NearMapWindow/PageTagPref/2/UnSelect", Goto, "FunctionCircle?", "FunctionCircle/BtnS/2/1",
+                "MapLookBridInfoWindow?", "MapLookBridInfoWindow/Confirm/Btn_Sure", NearBtn, Goto, "FunctionCircle?", "FunctionCircle/BtnS/2/1", NearBtn,
+                "NearMapWindow/PageTagPref/0/UnSelect", "NearMapWindow/closeBtn/close", "MapViewPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // The level 1 tower's scout costs 200 gold (EagleTowerConfig).
+            Assert.Contains("MapLookBridInfoWindow/Confirm/Lbl_Tip: Send a scout to Baron Wolf's city at (104,98)?", log);
+            Assert.Contains("MapLookBridInfoWindow/Confirm/Btn_Sure/Cost/Text: 200", log);
+            Assert.Contains("request /game/report/spy_report", log);
+            Assert.Contains("Lbl_Content(Clone): The scout sets out.", log);
+            Assert.Contains("Res2/text_num: <color=#ffffffff>4800</color>", log);
+            // The tower sends one scout at a time: the one out is the server's map_state.
+            string again = log.Substring(log.IndexOf("push map_state"));
+            Assert.Contains("Lbl_Content(Clone): All your scouts are out: wait for one to return.", again);
+            Assert.Equal(1, log.Split("request /game/report/spy_report").Length - 1);
+        }
     }
 }
