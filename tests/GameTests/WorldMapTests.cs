@@ -713,5 +713,20 @@ namespace GameTests
             Assert.Contains("Lbl_Content(Clone): All your scouts are out: wait for one to return.", again);
             Assert.Equal(1, log.Split("request /game/report/spy_report").Length - 1);
         }
+
+        [Fact]
+        public void ATownsArrowTowerIsCheckedButNotAttackedWithoutTheInfluence()
+        {
+            string log = StartFixture.Play("castellan", MapBtn, Pos + "InputX=118", Pos + "InputY=96", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/2/0", "PopWindow/root/Op/Btn_Sure", "FunctionCircle/BtnS/3/1", "CheckBuildingInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Ashford's tower (point_move's map_build), at its town's level.
+            Assert.Contains("FunctionCircle/ProgressInfoPanel/ProgressValue: Health: 2000/2000", log);
+            Assert.Contains("FunctionCircle/BtnS/2/0/Writing: Attack", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Your guild needs 3000 influence over the towns to attack Ashford.", log);
+            Assert.Contains("window open: CheckBuildingInfoWindow", log);
+            Assert.Contains("CheckBuildingInfoWindow/root/Info/infoTextContent/text1: <color=#ffffffff>Arrow tower1 Lv.1</color>", log);
+        }
     }
 }
