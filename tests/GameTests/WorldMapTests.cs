@@ -728,5 +728,60 @@ namespace GameTests
             Assert.Contains("window open: CheckBuildingInfoWindow", log);
             Assert.Contains("CheckBuildingInfoWindow/root/Info/infoTextContent/text1: <color=#ffffffff>Arrow tower1 Lv.1</color>", log);
         }
+
+        // A town's menu: troops carried, a fight out of the town, a patrol (the account castellan)
+
+        [Fact]
+        public void TroopsAreCarriedToTheGuildsTownAndNoMoreOnceTheDaysAreUsed()
+        {
+            string log = StartFixture.Play("castellan", MapBtn, Pos + "InputX=88", Pos + "InputY=92", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/4/4",
+                "SelectFormationWindow?", "SelectFormationWindow/Window#/Btn_Go", "MapViewPage?", Tap, "FunctionCircle?", "FunctionCircle/BtnS/4/4",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("FunctionCircle/BtnS/4/4/Writing: Transport troops", log);
+            // 100 of the war hall's 1000 a day are left (900 carried) of the 300 idle soldiers.
+            Assert.Contains("SelectFormationWindow/Window#/InfoRoot/TranportSolder/Slider/chooseCount: 100/100", log);
+            Assert.Contains("request /game/building_port/war_hill_transport", log);
+            Assert.Contains("Lbl_Content(Clone): No troops may be carried any more today.", log);
+            Assert.Equal(1, log.Split("request /game/building_port/war_hill_transport").Length - 1);
+            Assert.Contains("ScrollList/1/content/infoPanel/targetpanel/position/value: 88,92", log);
+            Assert.Contains("ScrollList/0/content/infoPanel/targetpanel/nameLv/targetName: Town-Riverford", log);
+        }
+
+        [Fact]
+        public void AGarrisonFightsOutOfItsTownAgainstTheInnerWalls()
+        {
+            string log = StartFixture.Play("castellan", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/1/1", "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", "PopWindow?", "PopWindow/root/Op/Btn_Sure",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Riverford's inner walls are the Silver Hawks', the outer the guild's: formation 1
+            // garrisons it.
+            Assert.Contains("FunctionCircle/CityInfoPanel/Info1/Attribution/num: [SH]Silver Hawks", log);
+            Assert.Contains("FunctionCircle/BtnS/1/1/Writing: Attack the inner walls", log);
+            Assert.Contains("FunctionCircle/BtnS/3/3/Writing: Recall the garrison", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Formation 1 garrisons Riverford: fight out of the town against its inner walls?", log);
+            Assert.Contains("request /game/fight/town_fight", log);
+            Assert.DoesNotContain("request /game/fight/marching_town", log);
+            string after = log.Substring(log.IndexOf("push map_state"));
+            Assert.Contains("ScrollList/0/content/infoPanel/targetpanel/position/value: 110,104", after);
+            Assert.Contains("BtnGroupPanel/back/Text: Recall", after);
+        }
+
+        [Fact]
+        public void APatrolSetsOutFromTheGuildTownsTasks()
+        {
+            string log = StartFixture.Play("castellan", MapBtn, Pos + "InputX=88", Pos + "InputY=92", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/3/3",
+                "MapTownTaskWindow?", "MapTownTaskWindow/Confirm/Patrol/PartolBtn", "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("MapTownTaskWindow/Confirm/Patrol/PartolBtn/number: Patrols left today: 1/2", log);
+            Assert.Contains("request /game/look_march", log);
+            Assert.Contains("window closed: MapTownTaskWindow", log);
+            Assert.Contains("ScrollList/1/content/infoPanel/targetpanel/position/value: 88,92", log.Substring(log.IndexOf("push map_state")));
+        }
     }
 }
