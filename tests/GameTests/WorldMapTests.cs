@@ -39,7 +39,8 @@ namespace GameTests
         [Fact]
         public void TheResourcesComeFromTheTileDataAndASearchWithoutMatchSaysSo()
         {
-            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/PageTagPref/1/UnSelect", "NearMapWindow?",
+            // The search button shows once the tab's search types are listed (a row a frame).
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/PageTagPref/1/UnSelect", "NearMapWindow?", "wait:2",
                 "NearMapWindow/SearchPart/lvSelectContainer/add", "NearMapWindow/SearchPart/button_search", "NearMapWindow/PageTagPref/0/UnSelect");
 
             Assert.Contains("NearMapWindow/SrollLsit/0/Info/Name: Farmland", log);
