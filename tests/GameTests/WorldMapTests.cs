@@ -784,5 +784,19 @@ namespace GameTests
             Assert.Contains("window closed: MapTownTaskWindow", log);
             Assert.Contains("ScrollList/1/content/infoPanel/targetpanel/position/value: 88,92", log.Substring(log.IndexOf("push map_state")));
         }
+
+        [Fact]
+        public void AGuildMembersCityIsHelpedInItsDefence()
+        {
+            string log = StartFixture.Play("castellan", MapBtn, Pos + "InputX=101", Pos + "InputY=101", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/2/1", "SelectFormationWindow?", "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("FunctionCircle/BtnS/2/1/Writing: Help defend", log);
+            Assert.Contains("SelectFormationWindow/Window#/InfoRoot/goToBattle/destinationTitle/back/name: Lv.12 Brenna's city", log);
+            Assert.Contains("request /game/garrison_port/dispatch", log);
+            Assert.Contains("ScrollList/1/content/infoPanel/targetpanel/position/value: 101,101", log.Substring(log.IndexOf("push map_state")));
+        }
     }
 }
