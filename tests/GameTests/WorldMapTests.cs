@@ -5,7 +5,9 @@ namespace GameTests
     /// <summary>
     /// The world map (issue 15), played as a player does against the game-server stand-in: the
     /// castle of "hero" stands at (100,100), with two monsters, two resource points of the map's
-    /// tile data, another player's city and a town near it.
+    /// tile data, another player's city and a town near it. Issue 25's cases play accounts of their
+    /// own (hero's data but for what their case needs; see replies.txt): marshal, rallier, victor,
+    /// exile and castellan.
     /// </summary>
     [Collection("Start")]
     public class WorldMapTests
