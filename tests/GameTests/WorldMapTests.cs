@@ -5,7 +5,9 @@ namespace GameTests
     /// <summary>
     /// The world map (issue 15), played as a player does against the game-server stand-in: the
     /// castle of "hero" stands at (100,100), with two monsters, two resource points of the map's
-    /// tile data, another player's city and a town near it.
+    /// tile data, another player's city and a town near it. Issue 25's cases play accounts of their
+    /// own (hero's data but for what their case needs; see replies.txt): marshal, rallier, victor,
+    /// exile and castellan.
     /// </summary>
     [Collection("Start")]
     public class WorldMapTests
@@ -39,7 +41,8 @@ namespace GameTests
         [Fact]
         public void TheResourcesComeFromTheTileDataAndASearchWithoutMatchSaysSo()
         {
-            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/PageTagPref/1/UnSelect", "NearMapWindow?",
+            // The search button shows once the tab's search types are listed (a row a frame).
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, "NearMapWindow/PageTagPref/1/UnSelect", "NearMapWindow?", "wait:2",
                 "NearMapWindow/SearchPart/lvSelectContainer/add", "NearMapWindow/SearchPart/button_search", "NearMapWindow/PageTagPref/0/UnSelect");
 
             Assert.Contains("NearMapWindow/SrollLsit/0/Info/Name: Farmland", log);
@@ -532,6 +535,271 @@ namespace GameTests
             Assert.Contains(Op + "text_costTime: 00:04:00", log);
             Assert.Contains("reply to /game/map_build_port/product_goods", log);
             Assert.DoesNotContain("Exception", log);
+        }
+
+        // The near list's tabs; a march's troops and a rally's members
+
+        [Fact]
+        public void TheNearListsTabsSwitchTheirListsAndTheirSearchTypes()
+        {
+            const string Tab = "NearMapWindow/PageTagPref/";
+            string log = StartFixture.Play("hero", MapBtn, NearBtn, Tab + "1/UnSelect", "NearMapWindow?", Tab + "2/UnSelect", "NearMapWindow?", Tab + "0/UnSelect", "NearMapWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.DoesNotContain("Exception", log);
+            int res = log.IndexOf("PageTagPref/1/UnSelect pressed"), cities = log.IndexOf("PageTagPref/2/UnSelect pressed"), monsters = log.IndexOf("PageTagPref/0/UnSelect pressed");
+            // The resource tab searches farmland and timberland, the cities' tab has no search.
+            Assert.Contains("NearMapWindow/SearchPart/SrollLsit/0/text_name: Farmland", log.Substring(res, cities - res));
+            Assert.Contains("NearMapWindow/SearchPart/SrollLsit/1/text_name: Timberland", log.Substring(res, cities - res));
+            Assert.DoesNotContain("Bandits", log.Substring(res, cities - res));
+            Assert.Contains("NearMapWindow/SrollLsit/0/Info/Name: Baron Wolf", log.Substring(cities, monsters - cities));
+            Assert.DoesNotContain("SearchPart", log.Substring(cities, monsters - cities));
+            Assert.Contains("NearMapWindow/SearchPart/SrollLsit/0/text_name: Bandits", log.Substring(monsters));
+            Assert.Contains("NearMapWindow/SrollLsit/1/Info/Name: Wolf Pack", log.Substring(monsters));
+        }
+
+        [Fact]
+        public void AMarchLocatedFromTheWarInfoWindowShowsItsFormationsTroops()
+        {
+            string log = StartFixture.Play("marshal", MapBtn, NearBtn, "NearMapWindow/PageTagPref/2/UnSelect", "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle/BtnS/3/2",
+                "SelectFormationWindow/Window#/Btn_Go", "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow/Root/rightContent/BtnGroupPanel/goto",
+                "FunctionCircle?", "FunctionCircle/BtnS/1/0", "CheckFormationWindow?", NearBtn, "NearMapWindow/PageTagPref/0/UnSelect");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // The march's menu: its owner asked of the server, its target, its three actions.
+            Assert.Contains("FunctionCircle/MarchInfoPanel/Txt_groupName: Guild: Iron Wolves", log);
+            Assert.Contains("FunctionCircle/InfoPanel/PositionText: Target: <color=#73fb3eff>X:104 Y:98</color>", log);
+            Assert.Contains("FunctionCircle/BtnS/1/0/Writing: Troops", log);
+            Assert.Contains("window open: CheckFormationWindow", log);
+            Assert.Contains("CheckFormationWindow/Title/Text: Formation 1 (2/2)", log);
+            Assert.Contains("CheckFormationWindow/Army/temp(Clone)/roleInfo/Level/Text: Lv.3", log);
+            Assert.Contains("CheckFormationWindow/Army/temp(Clone)/roleInfo/Level/Text: Lv.8", log);
+            Assert.Contains("CheckFormationWindow/FightValue/value: Power: 1997", log);
+        }
+
+        [Fact]
+        public void ARallyFightingShowsItsMembersAndNoSecondSpeedUpAtVipZero()
+        {
+            const string R = "TeamRoomWindow/root/";
+            string log = StartFixture.Play("rallier", MapBtn, NearBtn, "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle/BtnS/3/2", "TeamCreatWindow/root/content/leftInfo/CreatBtn",
+                "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", R + "content/leftInfo/InvitationBtn", "TeamRoomWindow?", R + "downPanel/BtnPanel/WarBtn",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow/Root/rightContent/BtnGroupPanel/goto", "FunctionCircle?",
+                "FunctionCircle/BtnS/3/1", "FunctionCircle/BtnS/2/0", "TeamInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("FunctionCircle/TeamInfoPanel/root/NamePanel/Txt_name_self: Commander's team", log);
+            // The team's one speed-up is used: VIP 0 allows no second.
+            Assert.Contains("Lbl_Content(Clone): A march may be speeded up 1 times at your VIP level.", log);
+            Assert.Contains("TeamInfoWindow/root/title/value: Commander's team", log);
+            Assert.Contains("TeamInfoWindow/root/content/ScrollList/1/name: 2.Brenna", log);
+            Assert.Contains("TeamInfoWindow/root/content/ScrollList/2/power/value: 300", log);
+        }
+
+        [Fact]
+        public void AnOpenTileIsAddedToTheFavouritesAndAPointAlreadyThereIsNot()
+        {
+            const string C = "CollectWindow/Confirm/";
+            string log = StartFixture.Play("hero", MapBtn, "Background/@800,360", "FunctionCircle?", "FunctionCircle/InfoPanel/Collect", "CollectWindow?", C + "NameInput=Wolf watch",
+                C + "Panel/Btn2", C + "Btn_Sure", Pos + "favoriteBtn", "FavoriteWindow/LeftPageTagPref/2/UnSelect", "FavoriteWindow?", "FavoriteWindow/closeBtn/close",
+                NearBtn, "NearMapWindow/PageTagPref/2/UnSelect", "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle?", "FunctionCircle/InfoPanel/Collect", C + "Btn_Sure",
+                NearBtn, "NearMapWindow/PageTagPref/0/UnSelect");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(C + "NameInput/Text: Open land", log);
+            Assert.Contains(C + "Panel/Btn3/Text: Enemies", log);
+            Assert.Contains("request /game/point_port/set_collect_point", log);
+            Assert.Contains("Lbl_Content(Clone): The point is saved.", log);
+            // The friends' tab holds the new point only.
+            string friends = log.Substring(log.IndexOf("LeftPageTagPref/2/UnSelect pressed"));
+            Assert.Contains("FavoriteWindow/ListPanel/ScrollList/0/InputField: Wolf watch", friends);
+            Assert.Contains("FavoriteWindow/ListPanel/ScrollList/0/PosBtn/Text: X:101 Y:101", friends);
+            Assert.DoesNotContain("ScrollList/1/", friends.Substring(0, friends.IndexOf("closeBtn")));
+            // Baron Wolf's city is among the enemies already: no second request.
+            Assert.Contains("Lbl_Content(Clone): The point is among your enemies already.", log);
+            Assert.Equal(1, log.Split("request /game/point_port/set_collect_point").Length - 1);
+        }
+
+        [Fact]
+        public void AResourcePointsGatheringBonusesAreListedByTheirSources()
+        {
+            const string T = "CommonPopTipWindow/Panel/BG/";
+            string log = StartFixture.Play("marshal", MapBtn, NearBtn, "NearMapWindow/PageTagPref/1/UnSelect", "NearMapWindow/SrollLsit/0/Info/CheckBtn", "MapResouresInfoWindow?",
+                "MapResouresInfoWindow/Confirm/attrBtn", "CommonPopTipWindow?", "MapResouresInfoWindow/Confirm/btn_close", "NearMapWindow/SrollLsit/1/Info/Btn_Goto",
+                "FunctionCircle?", "FunctionCircle/BtnS/3/1", NearBtn, "NearMapWindow/PageTagPref/0/UnSelect");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // The standard's 50 and the Frost Keep's 10 % on the farmland's 600 food an hour.
+            Assert.Contains("MapResouresInfoWindow/Confirm/Panel/Output: Gathering: 　　　　600(+<color=#73fb3e>115</color>)", log);
+            Assert.Contains(T + "Title: Gathering bonuses", log);
+            Assert.Contains(T + "Info/Desc(Clone)/Left: Buffs", log);
+            Assert.Contains(T + "Info/Desc(Clone)/Right: <color=#73fb3e>(+50)</color>", log);
+            Assert.Contains(T + "Info/Desc(Clone)/Left: City skin", log);
+            Assert.Contains(T + "Info/Desc(Clone)/Right: <color=#73fb3e>(+10%)</color>", log);
+            Assert.Contains("Lbl_Content(Clone): Gathering here needs level 6.", log);
+        }
+
+        [Fact]
+        public void TheHuntBossesRankAwardsAreListedByPlace()
+        {
+            const string A = "MapMonsterBossRankAwardWindow/AwardList/";
+            string log = StartFixture.Play("hunter", MapBtn, Pos + "InputX=102", Pos + "InputY=96", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/3/1",
+                "FunctionCircle/BtnS/2/0", "MapMonsterBossInfoWindow/Part3/ShowAwardBtn", "MapMonsterBossRankAwardWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("Lbl_Content(Clone): The boss is for lords below level 5.", log);
+            // First place, second and third, fourth to tenth (MapMonsterConfig 808's RankAward).
+            Assert.Contains(A + "0/Panel/ItemGrid/0/nameBG/Text: Diamonds", log);
+            Assert.Contains(A + "0/Panel/ItemGrid/1/bottonRightTextBG/Text: 3000", log);
+            Assert.Contains(A + "1/Panel/ItemGrid/0/bottonRightTextBG/Text: 50", log);
+            Assert.Contains(A + "2/RankText: 4-10", log);
+            Assert.Contains(A + "2/Panel/ItemGrid/0/nameBG/Text: Wood", log);
+            Assert.DoesNotContain(A + "2/Panel/ItemGrid/1/", log);
+        }
+
+        [Fact]
+        public void ATownWonByTheGuildShowsItsEffectAndJoinsTheGuildsTowns()
+        {
+            const string G = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/guildBtn", T = "SociatySystemView/root/Panel2/";
+            string log = StartFixture.Play("victor", MapBtn, Pos + "InputX=116", Pos + "InputY=96", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/3/1", "PopWindow/root/Op/Btn_Sure", CityBtn, "MapViewPage?", CityBtn, "TownChangeEffectWindow?", "wait:3", G,
+                "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Your guild needs 3000 influence over the towns to attack Ashford.", log);
+            string won = log.Substring(log.IndexOf("push town_owner"));
+            Assert.Contains("window open: TownChangeEffectWindow", won);
+            Assert.Contains("window closed: TownChangeEffectWindow", won);
+            Assert.Contains(T + "ScrollList/1/Name: <color=#5caae6ff>Ashford</color>", won);
+            Assert.Contains(T + "ScrollList/1/Pos: <a href=(116,96)><color=#73fb3eff>(116,96)</color></a>", won);
+            Assert.Contains(T + "root/cityNumber: Towns 3/4", won);
+        }
+
+        [Fact]
+        public void TheCityMovedByAGuildAndByAPlayerIsToldAndTheRevengeNeedsATrackersMap()
+        {
+            const string E = "CityExlieWindow/Panel/";
+            string log = StartFixture.Play("exile", "CityExlieWindow?", E + "Btn1", MapBtn, "CityExlieWindow?", E + "Btn2", "PopWindow/root/Op/Btn_Sure", "ShopMallWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // At login the castle's data tells of the Silver Hawks' move.
+            Assert.Contains(E + "Tip/name: A guild", log);
+            Assert.Contains(E + "Tip/tip: Silver Hawks took the land of your city and moved it here.", log);
+            Assert.Contains(E + "Tip/name/pos: (X:100 Y:100)", log);
+            // On the map the server moves it again: Baron Wolf's doing.
+            string moved = log.Substring(log.IndexOf("push random_move_castle"));
+            Assert.Contains(E + "Tip/name: Baron Wolf", moved);
+            Assert.Contains(E + "Tip/name/pos: (X:101 Y:101)", moved);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Baron Wolf is gone from here. Use a Tracker's Map to find them?", moved);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Tip: Tracker's Map held: 0", moved);
+            Assert.Contains("Lbl_Content(Clone): You have no Tracker's Map: buy one in the mall.", moved);
+            Assert.Contains("window open: ShopMallWindow", moved);
+            Assert.DoesNotContain("/game/report/revenge", log);
+        }
+
+        [Fact]
+        public void ACityIsScoutedFromTheEagleTowerForGoldAndNoSecondScoutWhileTheFirstIsOut()
+        {
+            const string Goto = "NearMapWindow/SrollLsit/0/Info/Btn_Goto";
+            string log = StartFixture.Play("marshal", MapBtn, NearBtn, "NearMapWindow/PageTagPref/2/UnSelect", Goto, "FunctionCircle?", "FunctionCircle/BtnS/2/1",
+                "MapLookBridInfoWindow?", "MapLookBridInfoWindow/Confirm/Btn_Sure", NearBtn, Goto, "FunctionCircle?", "FunctionCircle/BtnS/2/1", NearBtn,
+                "NearMapWindow/PageTagPref/0/UnSelect", "NearMapWindow/closeBtn/close", "MapViewPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // The level 1 tower's scout costs 200 gold (EagleTowerConfig).
+            Assert.Contains("MapLookBridInfoWindow/Confirm/Lbl_Tip: Send a scout to Baron Wolf's city at (104,98)?", log);
+            Assert.Contains("MapLookBridInfoWindow/Confirm/Btn_Sure/Cost/Text: 200", log);
+            Assert.Contains("request /game/report/spy_report", log);
+            Assert.Contains("Lbl_Content(Clone): The scout sets out.", log);
+            Assert.Contains("Res2/text_num: <color=#ffffffff>4800</color>", log);
+            // The tower sends one scout at a time: the one out is the server's map_state.
+            string again = log.Substring(log.IndexOf("push map_state"));
+            Assert.Contains("Lbl_Content(Clone): All your scouts are out: wait for one to return.", again);
+            Assert.Equal(1, log.Split("request /game/report/spy_report").Length - 1);
+        }
+
+        [Fact]
+        public void ATownsArrowTowerIsCheckedButNotAttackedWithoutTheInfluence()
+        {
+            string log = StartFixture.Play("castellan", MapBtn, Pos + "InputX=118", Pos + "InputY=96", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/2/0", "PopWindow/root/Op/Btn_Sure", "FunctionCircle/BtnS/3/1", "CheckBuildingInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Ashford's tower (point_move's map_build), at its town's level.
+            Assert.Contains("FunctionCircle/ProgressInfoPanel/ProgressValue: Health: 2000/2000", log);
+            Assert.Contains("FunctionCircle/BtnS/2/0/Writing: Attack", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Your guild needs 3000 influence over the towns to attack Ashford.", log);
+            Assert.Contains("window open: CheckBuildingInfoWindow", log);
+            Assert.Contains("CheckBuildingInfoWindow/root/Info/infoTextContent/text1: <color=#ffffffff>Arrow tower1 Lv.1</color>", log);
+            Assert.Contains("text2: <color=#ffffffff>Health: <color=#d58cffff>2000</color>/<color=#d58cffff>2000</color></color>", log);
+        }
+
+        // A town's menu: troops carried, a fight out of the town, a patrol (the account castellan)
+
+        [Fact]
+        public void TroopsAreCarriedToTheGuildsTownAndNoMoreOnceTheDaysAreUsed()
+        {
+            string log = StartFixture.Play("castellan", MapBtn, Pos + "InputX=88", Pos + "InputY=92", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/4/4",
+                "SelectFormationWindow?", "SelectFormationWindow/Window#/Btn_Go", "MapViewPage?", Tap, "FunctionCircle?", "FunctionCircle/BtnS/4/4",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("FunctionCircle/BtnS/4/4/Writing: Transport troops", log);
+            // 100 of the war hall's 1000 a day are left (900 carried) of the 300 idle soldiers.
+            Assert.Contains("SelectFormationWindow/Window#/InfoRoot/TranportSolder/Slider/chooseCount: 100/100", log);
+            Assert.Contains("request /game/building_port/war_hill_transport", log);
+            Assert.Contains("Lbl_Content(Clone): No troops may be carried any more today.", log);
+            Assert.Equal(1, log.Split("request /game/building_port/war_hill_transport").Length - 1);
+            Assert.Contains("ScrollList/1/content/infoPanel/targetpanel/position/value: 88,92", log);
+            Assert.Contains("ScrollList/0/content/infoPanel/targetpanel/nameLv/targetName: Town-Riverford", log);
+        }
+
+        [Fact]
+        public void AGarrisonFightsOutOfItsTownAgainstTheInnerWalls()
+        {
+            string log = StartFixture.Play("castellan", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/1/1", "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", "PopWindow?", "PopWindow/root/Op/Btn_Sure",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Riverford's inner walls are the Silver Hawks', the outer the guild's: formation 1
+            // garrisons it.
+            Assert.Contains("FunctionCircle/CityInfoPanel/Info1/Attribution/num: [SH]Silver Hawks", log);
+            Assert.Contains("FunctionCircle/BtnS/1/1/Writing: Attack the inner walls", log);
+            Assert.Contains("FunctionCircle/BtnS/3/3/Writing: Recall the garrison", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Formation 1 garrisons Riverford: fight out of the town against its inner walls?", log);
+            Assert.Contains("request /game/fight/town_fight", log);
+            Assert.DoesNotContain("request /game/fight/marching_town", log);
+            string after = log.Substring(log.IndexOf("push map_state"));
+            Assert.Contains("ScrollList/0/content/infoPanel/targetpanel/position/value: 110,104", after);
+            Assert.Contains("BtnGroupPanel/back/Text: Recall", after);
+        }
+
+        [Fact]
+        public void APatrolSetsOutFromTheGuildTownsTasks()
+        {
+            string log = StartFixture.Play("castellan", MapBtn, Pos + "InputX=88", Pos + "InputY=92", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/3/3",
+                "MapTownTaskWindow?", "MapTownTaskWindow/Confirm/Patrol/PartolBtn", "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("MapTownTaskWindow/Confirm/Patrol/PartolBtn/number: Patrols left today: 1/2", log);
+            Assert.Contains("request /game/look_march", log);
+            Assert.Contains("window closed: MapTownTaskWindow", log);
+            Assert.Contains("ScrollList/1/content/infoPanel/targetpanel/position/value: 88,92", log.Substring(log.IndexOf("push map_state")));
+        }
+
+        [Fact]
+        public void AGuildMembersCityIsHelpedInItsDefence()
+        {
+            string log = StartFixture.Play("castellan", MapBtn, Pos + "InputX=101", Pos + "InputY=101", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/2/1", "SelectFormationWindow?", "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("FunctionCircle/BtnS/2/1/Writing: Help defend", log);
+            Assert.Contains("SelectFormationWindow/Window#/InfoRoot/goToBattle/destinationTitle/back/name: Lv.12 Brenna's city", log);
+            Assert.Contains("request /game/garrison_port/dispatch", log);
+            Assert.Contains("ScrollList/1/content/infoPanel/targetpanel/position/value: 101,101", log.Substring(log.IndexOf("push map_state")));
         }
     }
 }
