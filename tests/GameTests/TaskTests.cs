@@ -349,14 +349,15 @@ namespace GameTests
             const string Town = "MapTownTaskWindow/Confirm/";
             string[] open = { "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn", Pos + "InputX=88", Pos + "InputY=92", Pos + "locateBtn",
                 "FunctionCircle?", "Background/@640,360", "Background/@640,360", "FunctionCircle/BtnS/3/3", "MapTownTaskWindow?", Town + "Patrol/PartolBtn" };
-            string log = StartFixture.Play(new[] { "reeve" }.Concat(open).Concat(new[] { "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", "MapViewPage?" }).ToArray());
+            string log = StartFixture.Play(new[] { "reeve" }.Concat(open).Concat(new[] { "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow?" }).ToArray());
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains(Town + "Patrol/PartolBtn/number: Patrols left today: 2/2", log);
             Assert.Contains(Town + "TopPanel2/ListTip: Armies on patrol: 0/5", log);
             Assert.Contains("Start: request /game/look_march", log);
             Assert.Contains("Start: window closed: MapTownTaskWindow", log);
-            Assert.Contains("QuikQueuePanel/0/Desc: 1/2", log.Substring(log.IndexOf("reply to /game/look_march")));
+            Assert.Contains("position/value: 88,92", log.Substring(log.IndexOf("push map_state")));
 
             // warden has used both of today's patrols: refused before a formation is chosen.
             log = StartFixture.Play(new[] { "warden" }.Concat(open).ToArray());

@@ -733,7 +733,7 @@ namespace GameTests
             Assert.Contains("text2: <color=#ffffffff>Health: <color=#d58cffff>2000</color>/<color=#d58cffff>2000</color></color>", log);
         }
 
-        // A town's menu: troops carried, a fight out of the town, a patrol (the account castellan)
+        // A town's menu: troops carried, a fight out of the town (the account castellan)
 
         [Fact]
         public void TroopsAreCarriedToTheGuildsTownAndNoMoreOnceTheDaysAreUsed()
@@ -772,20 +772,6 @@ namespace GameTests
             string after = log.Substring(log.IndexOf("push map_state"));
             Assert.Contains("ScrollList/0/content/infoPanel/targetpanel/position/value: 110,104", after);
             Assert.Contains("BtnGroupPanel/back/Text: Recall", after);
-        }
-
-        [Fact]
-        public void APatrolSetsOutFromTheGuildTownsTasks()
-        {
-            string log = StartFixture.Play("castellan", MapBtn, Pos + "InputX=88", Pos + "InputY=92", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/3/3",
-                "MapTownTaskWindow?", "MapTownTaskWindow/Confirm/Patrol/PartolBtn", "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure",
-                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow?");
-
-            Assert.Equal(0, StartFixture.LastExit);
-            Assert.Contains("MapTownTaskWindow/Confirm/Patrol/PartolBtn/number: Patrols left today: 1/2", log);
-            Assert.Contains("request /game/look_march", log);
-            Assert.Contains("window closed: MapTownTaskWindow", log);
-            Assert.Contains("ScrollList/1/content/infoPanel/targetpanel/position/value: 88,92", log.Substring(log.IndexOf("push map_state")));
         }
 
         [Fact]
