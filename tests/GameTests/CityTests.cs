@@ -151,7 +151,7 @@ namespace GameTests
             Assert.Contains(barracks + "After/surplusTime: 00:16:40", log);
             // Finished now for diamonds, then the recruits are collected.
             Assert.Contains("request /game/building_port/barracks_over", log);
-            Assert.Contains(barracks + "End/Tip: The recruits wait to be collected.", log);
+            Assert.Contains(barracks + "End/Tip: 500 recruits wait to be collected.", log);
             Assert.Contains("request /game/building_port/get_barracks_over", log);
             Assert.Contains(Tip + "500 soldiers join the drill ground.", log);
             // The drill ground (600 at level 3) is full: no more recruits.
@@ -513,7 +513,7 @@ namespace GameTests
             // Speed-ups end it.
             string[] shown = { speed + "queueSpeedItemView/0/nameBG/Text: 10min Speed up", speed + "queueSpeedItemView/1/nameBG/Text: 5min Speed up",
                 "CountDown: 00:16:", Tip + "Not in a guild", "CountDown: 00:06:", "costSliderPanel/inputField_lv: 2",
-                Tip + "The queue is speeded up.", barracks + "End/Tip: The recruits wait to be collected." };
+                Tip + "The queue is speeded up.", barracks + "End/Tip: 500 recruits wait to be collected." };
             Array.ForEach(shown, text => Assert.Contains(text, log));
             Assert.Equal(2, Count(log, "request /game/building_port/reduce_queue_time"));
         }
