@@ -487,7 +487,7 @@ namespace GameLib
 					currBuildingData.currDonateValue = StringUtils.Str2Int(erl.GetValueString());
 
 					RefreshInfoPanelPart3();
-					PopViewManager.Instance.ShowFloatView(Lang.get("Map_TownDonate_Tip4"), 0.5f, 0);
+					PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Donate_Tip"), 0.5f, 0);
 				});
 			});
 

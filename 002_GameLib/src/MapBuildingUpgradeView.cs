@@ -95,7 +95,7 @@ public class MapBuildingUpgradeView : HonorFore.GUI.AorUI.layout.AorWindowBase
 
         mapBuildingData = _args[0] as MapTileBuildingData;
 
-        title.text = mapBuildingData.Name + Lang.get("Common_Upgrade");
+        title.text = mapBuildingData.Name + " " + Lang.get("Common_Upgrade");
 
 
         // One slider row is cloned per cost entry, in config order; donateResType, silderNode,
@@ -393,7 +393,7 @@ public class MapBuildingUpgradeView : HonorFore.GUI.AorUI.layout.AorWindowBase
                         return;
                     }
 
-                    PopViewManager.Instance.ShowFloatView(Lang.get("Map_TownDonate_Tip4"), 0.5f, 0f);
+                    PopViewManager.Instance.ShowFloatView(Lang.get("MapBuilding_Donate_Tip"), 0.5f, 0f);
 
                     RefreshView();
 

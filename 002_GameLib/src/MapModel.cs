@@ -1459,7 +1459,7 @@ namespace GameLib
 				if(_ArmyData.State != FormationState.Mapcity_Defense
                    && _ArmyData.State != FormationState.Patrol
                    ){
-					PopViewManager.Instance.ShowFloatView("Map_Recall_Tip_7",0.5f);
+					PopViewManager.Instance.ShowFloatView(Lang.get("Map_Recall_Tip_7"),0.5f);
 					return;
 				}
 				MapResourseConfig resconfig = TileMapData.GetResConfig((int)_ArmyData.endPosInfo);
@@ -1469,7 +1469,7 @@ namespace GameLib
 
 					if(_ArmyData.State != FormationState.Mapcity_Defense
                        && _ArmyData.State != FormationState.Patrol){
-						PopViewManager.Instance.ShowFloatView("Map_Recall_Tip_7",0.5f);
+						PopViewManager.Instance.ShowFloatView(Lang.get("Map_Recall_Tip_7"),0.5f);
 						return;
 					}
 

@@ -1003,8 +1003,7 @@ namespace GameLib
                 case PlayerMapFunc.ChengChiZhaohui://城池招回
                     if (!TownHaveMyDefencer())
                     {
-                        // This passes the raw key, not Lang.get text.
-                        PopViewManager.Instance.ShowFloatView("Map_Recall_Tip_8", 0.5f);
+                        PopViewManager.Instance.ShowFloatView(Lang.get("Map_Recall_Tip_8"), 0.5f);
                         break;
                     }
                     MapFuncMenuManage func = MapFuncMenuManage.Inst;
