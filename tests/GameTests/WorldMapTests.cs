@@ -491,6 +491,10 @@ namespace GameTests
             Assert.Contains(U + "Part2/Slider/Text: 0/3000", log);
             Assert.Contains(U + "Part2/TimeCost/Value: 00:20:00", log);
             Assert.Contains("Lbl_Content(Clone): Choose what to donate first.", log);
+            Assert.Contains(U + "Bg/Txt_Title: Siege camp Upgrade", log);
+            // The camp gives nothing back for a part donation: not the town's "The town gives:".
+            Assert.Contains("Lbl_Content(Clone): Donated.", log);
+            Assert.DoesNotContain("The town gives", log);
             // The player holds no stone; the wood typed is donated, then the rest of the 3000
             // (5000 typed, 2000 left) starts the upgrade.
             Assert.Contains("resSliderItem(Clone)#2/InputField typed: 0", log);
@@ -502,12 +506,15 @@ namespace GameTests
         }
 
         [Fact]
-        public void ASiegeCampIsDestroyedAndNoLongerTakesDonations()
+        public void ASiegeCampAtItsTopLevelIsNotUpgradedAndDestroyedNoLongerTakesDonations()
         {
+            const string U = "MapBuildingUpgradeView/";
             string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=96", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
-                "FunctionCircle/BtnS/3/2", "PopWindow/root/Op/Btn_Sure", Tap, "FunctionCircle?", "FunctionCircle/BtnS/3/1", "MapBuildingUpgradeView/Part2/SureBtn");
+                "FunctionCircle/BtnS/2/1", "MapBuildingUpgradeView?", U + "Part2/SureBtn", U + "Bg/closeBg/btn_close", Tap, "FunctionCircle/BtnS/3/2", "PopWindow/root/Op/Btn_Sure", Tap, "FunctionCircle?", "FunctionCircle/BtnS/3/1", "MapBuildingUpgradeView/Part2/SureBtn");
 
             Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("Lbl_Content(Clone): The building is at its top level.", log);
+            Assert.Equal(0, log.Split("request /game/map_build_port/uplevel_donate").Length - 1);
             Assert.Contains("FunctionCircle/BtnS/3/2/Writing: Destroy", log);
             // Level 3's destroying time (MapBuildingConfig destoryTimeCost).
             Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Destroy the building? It takes 1h 0min 0s.", log);
@@ -602,6 +609,7 @@ namespace GameTests
             string log = StartFixture.Play("hero", MapBtn, "Background/@800,360", "FunctionCircle?", "FunctionCircle/InfoPanel/Collect", "CollectWindow?", C + "NameInput=Wolf watch",
                 C + "Panel/Btn2", C + "Btn_Sure", Pos + "favoriteBtn", "FavoriteWindow/LeftPageTagPref/2/UnSelect", "FavoriteWindow?", "FavoriteWindow/closeBtn/close",
                 NearBtn, "NearMapWindow/PageTagPref/2/UnSelect", "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle?", "FunctionCircle/InfoPanel/Collect", C + "Btn_Sure",
+                NearBtn, "NearMapWindow/PageTagPref/1/UnSelect", "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle/InfoPanel/Collect", C + "Btn_Sure",
                 NearBtn, "NearMapWindow/PageTagPref/0/UnSelect");
 
             Assert.Equal(0, StartFixture.LastExit);
@@ -616,6 +624,8 @@ namespace GameTests
             Assert.DoesNotContain("ScrollList/1/", friends.Substring(0, friends.IndexOf("closeBtn")));
             // Baron Wolf's city is among the enemies already: no second request.
             Assert.Contains("Lbl_Content(Clone): The point is among your enemies already.", log);
+            // The Farmland saved before is among the resource points.
+            Assert.Contains("Lbl_Content(Clone): The point is among your resource points already.", log);
             Assert.Equal(1, log.Split("request /game/point_port/set_collect_point").Length - 1);
         }
 
