@@ -74,7 +74,7 @@ using HonorFore.App;
 
         private void SetTalent() {
 
-            MagicDragonTalentEffectConfig tanlentConfig = m_Data.GetTalent(m_Data.lv);
+            MagicDragonTalentEffectConfig tanlentConfig = m_Data.GetTalent(m_Data.star);
             m_TanlentName.text = tanlentConfig.name;
             m_StarPanel.InitStar(tanlentConfig.openStar, tanlentConfig.openStar);
             // The talent item is created once and reused; later refreshes only re-initialize it.

@@ -63,8 +63,8 @@ namespace GameLib
         private void InitItem(MagicDragonTalentEffectConfig config)
         {
             // Read before the branch but only used once the item exists; the first load shows the
-            // passed config, later refreshes show the talent at the dragon's current level.
-            MagicDragonTalentEffectConfig curConfig = m_Data.GetTalent(m_Data.lv);
+            // passed config, later refreshes show the talent at the dragon's current star.
+            MagicDragonTalentEffectConfig curConfig = m_Data.GetTalent(m_Data.star);
             if (m_Item == null)
             {
                 // Loads asynchronously; m_Item stays null until the callback runs, so a second

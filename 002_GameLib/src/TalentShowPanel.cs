@@ -56,8 +56,8 @@ namespace GameLib
         private void RefreshUI()
         {
             // Read but not used; the list below comes from the star config's talent group, not the
-            // current level.
-            MagicDragonTalentEffectConfig curConfig = m_Data.GetTalent(m_Data.lv);
+            // current star.
+            MagicDragonTalentEffectConfig curConfig = m_Data.GetTalent(m_Data.star);
             m_Title.text = Lang.get("MagicDragon_Tab_57");
             MagicDragonTalentBaseConfig baseConfig = ConfigManager.Instance.GetConfigFromDic<MagicDragonTalentBaseConfig>(m_Data.StarCongfig.TalentSid);
             long[] ids = baseConfig.talenEffectIDs;

@@ -525,12 +525,13 @@ namespace GameTests
 
             Assert.True(StartFixture.LastExit == 0, log);
             // The list holds only the dragons of no formation: the Ice Dragon, just opened; the Fire
-            // Dragon stands in formation 1. Its talent is read at its level (the first-star effect at 1).
+            // Dragon stands in formation 1. A talent is its star's: both stand at star 1 (the Fire
+            // Dragon at level 3 has not reached Burning Scales' star 2).
             string[] parts = log.Split("MagicDragonInfoShowWindow shows:");
             Shows(parts[1], "content/title/Text: Ice Dragon", "talentName: Warm Scales",
                 "SkillShowItem(Clone)/root/name/text: Frost Breath", "SkillShowItem(Clone)/root/name/text: Ice Wall");
             Shows(parts[2], "content/title/Text: Fire Dragon", "nameBg/lv: Lv.3", "magicValue/value: <color=#66e554ff>50</color>",
-                "talentName: Burning Scales", "SkillShowItem(Clone)/root/name/text: Fire Rain");
+                "talentName: Warm Scales", "SkillShowItem(Clone)/root/name/text: Fire Rain");
             Assert.DoesNotContain("Exception", log);
         }
 
