@@ -239,6 +239,28 @@ namespace GameTests
         }
 
         [Fact]
+        public void AThirdPalaceGroupIsOpenedForDiamondsThenEveryGroupIsOpen()
+        {
+            const string W = "HeroPalaceWindow/Content/";
+            string log = StartFixture.Play("wealthy", "Background@zhucheng_scene_Combined(Clone)/devel/10201", "BuildingFunctionCircle/BtnS/2/Btn(Clone)",
+                W + "OpenGroup", "PopWindow/root/Op/Btn_Sure", "HeroPalaceWindow?", W + "OpenGroup", W + "GroupName/Image", "HeroPalaceGroupWindow?", "TS_MainPage?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // wealthy's 600 diamonds pay the Reserve's 500 (HeroPalaceGroupConfig 3); the window shows the new group, empty.
+            Shows(log, "pop-up: PopWindow/root/Lbl_Content: Open this group for 500 diamonds?",
+                "Lbl_Content(Clone): The group is open.",
+                "HeroPalaceWindow/Content/GroupName/Text: Reserve",
+                "ScrollRoot/0/HeroPalaceItem/Num: 0/2",
+                "Lbl_Content(Clone): Every group is open.",
+                "GroupItem/OpenRoot/name: Vanguard",
+                "GroupItem/OpenRoot/name: Rearguard",
+                "GroupItem/OpenRoot/name: Reserve",
+                "Res1/text_num: <color=#ffffffff>100</color>");
+            // The three groups of the table are open: the second press sends nothing.
+            Assert.Equal(1, Count(log, "request /game/card_hall_port/unlock_group"));
+        }
+
+        [Fact]
         public void APalacePlaceIsOpenedForDiamondsAndThePalaceRisesUntilItsMaterialsRunShort()
         {
             const string I = "HeroPalaceInfoWindow/Content/";

@@ -343,6 +343,26 @@ namespace GameTests
         }
 
         [Fact]
+        public void KnightGlorysNewPostPaysItsFirstAwardOnceThenShowsTheNextPosts()
+        {
+            const string Award = "KnightGloryWindow/Content/Middle/AwardBtn";
+            string log = StartFixture.Play("promoted", "TS_MainPage/MainView_HideNode/RoleView/head/btn", "PlayerInfoWindow/Window#/Lord/Honour/Btn_Honour", "KnightGloryWindow?",
+                Award, "GetAwardWindow?", "KnightGloryWindow?", Award, "CommonAwardCheckWindow?", "wait:3", "TS_MainPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // promoted is a Knight paid only the Squire's award: the Knight's 2000 wood and 1000 gold.
+            Assert.Contains(Award + "/Text: Knight", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Wood", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/nameBG/Text: Gold", log);
+            Assert.Contains("Res2/text_num: <color=#ffffffff>6000</color>", log);
+            Assert.Contains("Res4/text_num: <color=#ffb56cff>5000</color>", log);
+            // Paid, the button shows the Baron's award and sends nothing more.
+            Assert.Contains(Award + "/Text: Baron", log);
+            Assert.Contains("CommonAwardCheckWindow/Window#/ScrollRect_1/Content/CommonItem/bottonRightTextBG/Text: 5000", log);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "request /game/official/get_first_award"));
+        }
+
+        [Fact]
         public void AGuildTownsPatrolIsSentUntilTheDaysPatrolsAreUsed()
         {
             const string Pos = "MapViewPage/MainView_NoHide/top/Pos/";
