@@ -217,6 +217,10 @@ namespace GameLib
             ErlArray baseInfo = entry.Value[0] as ErlArray;
             ActivityDataBase data = CreateData(baseInfo.Value[4].GetValueString());
             data.ParseBaseInfo(baseInfo);
+            foreach (ActivityDataBase old in m_Activities.FindAll(a => a.sid == data.sid))
+            {
+                old.Dispose();
+            }
             m_Activities.RemoveAll(a => a.sid == data.sid);
             m_Activities.Add(data);
             data.InitActivityInfo(entry.Value[1] as ErlArray);

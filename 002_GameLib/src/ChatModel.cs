@@ -259,16 +259,17 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Opens a report shared in chat.
+        /// Opens a report shared in chat. The server answers the report of another role with
+        /// {the report as its owner's list holds it, its body}: its kind and title pick the
+        /// window's panel.
         /// </summary>
         public void ShowBattleReport(string roleUid, long reportUid)
         {
-            GameNetBase.getNet<BattleReportNet>().GetReportDetail(roleUid, reportUid.ToString(), body =>
+            GameNetBase.getNet<BattleReportNet>().GetReportDetail(roleUid, reportUid.ToString(), reply =>
             {
                 MailData mail = new MailData();
-                mail.Uid = reportUid;
-                mail.MailType = MailType.BattleReport;
-                mail.Attachment = body;
+                mail.ParseData(reply.Value[0] as ErlArray);
+                mail.Attachment = reply.Value[1];
                 ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportWindow.ToString(), false, null, HonorFore.Asset.ELoadType.Default, mail);
             });
         }

@@ -290,8 +290,8 @@ namespace GameTests
             Assert.Contains("DarkSoulAttackWindow/root/scrollList/0/text3: 2400", log);
             Assert.Contains("DarkSoulAttackWindow/root/myRank/text_myRanking: My place: 2", log);
             Assert.Contains("DarkSoulAttackWindow/root/myRank/text_myScore: Damage: 1800", log);
-            // Not the army's day (Saturday) it has not come yet; on its day it is beaten already.
-            Assert.True(log.Contains(Tip + "The dark army comes on its day of the week.") || log.Contains(Tip + "The dark army is beaten for this week."));
+            // Not the army's day (Saturday) it has not come yet; on its day it is over already.
+            Assert.True(log.Contains(Tip + "The dark army comes on its day of the week.") || log.Contains(Tip + "This week's dark army is over."));
         }
         [Fact]
         public void TheLeaderStarsATownGivesAnotherAGovernorAndTheNextStageWaitsForItsNeeds()
@@ -522,19 +522,54 @@ namespace GameTests
         {
             string[] toTheArmy = { GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnSociatyActivity", "SociatyActivityWindow/root/scrollList/0", "DarkSoulAttackWindow?", "DarkSoulAttackWindow/root/btn_Goto" };
             string log = StartFixture.Play(new[] { "caller" }.Concat(toTheArmy).Concat(new[] { "MapCityMoveWin?", "MapCityMoveWin/moveNode/SureButton",
-                "Background/@640,360", "FunctionCircle/BtnS/2/0", "SociatyActivityDescriptionWindow?" }).ToArray());
+                "Background/@640,360", "FunctionCircle?", "FunctionCircle/BtnS/2/0", "SociatyActivityDescriptionWindow?" }).ToArray());
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("DarkSoulAttackWindow/root/text_leftTime: Call it today; ends in ", log);
             Assert.Contains("MapCityMoveWin/moveNode/SureButton/Text: Call the army", log);
             Assert.Matches("(?s)request /game/corps/start_dark_army.*window closed: MapCityMoveWin.*push mapinfo_change", log);
             // The army the server put at the called point: viewed, it counts down the hour of the reply.
+            Assert.Contains("FunctionCircle/BtnS/2/0/Writing: View", log);
             Assert.Contains("FunctionCircle: BtnS/2/0 pressed", log);
             Assert.Contains("SociatyActivityDescriptionWindow/root/leftTimeText: On the march; leaves in ", log);
 
             log = StartFixture.Play(new[] { "recruit" }.Concat(toTheArmy).ToArray());
             Assert.Contains(Tip + "Only the guild's officers may call the army.", log);
             Assert.DoesNotContain("MapCityMoveWin", log);
+        }
+
+        [Fact]
+        public void TheCalledDarkArmyRunsAwayWhenItsHourIsOver()
+        {
+            // "runaway" logs in on the army's day; the army its guild called has ten seconds left.
+            string log = StartFixture.Play("runaway", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnSociatyActivity", "SociatyActivityWindow?",
+                "SociatyActivityWindow/root/scrollList/0", "DarkSoulAttackWindow?", "wait:12", "DarkSoulAttackWindow?", "DarkSoulAttackWindow/root/btn_Goto");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("SociatyActivityWindow/root/scrollList/0/leftTime: On the march; leaves in ", log);
+            // One request: the army's data the guild's base replaced no longer hears the queue.
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(log, "request /game/corps/over_dark_army"));
+            string gone = log.Substring(log.IndexOf("request /game/corps/over_dark_army"));
+            Assert.Contains("DarkSoulAttackWindow/root/text_leftTime: Gone; back in ", gone);
+            Assert.Contains("DarkSoulAttackWindow/root/scrollList/0/text2: Brenna", gone);
+            Assert.Contains(Tip + "This week's dark army is over.", gone);
+        }
+
+        [Fact]
+        public void AGuildWithoutItsTownsDropsAStageWhenItsCountdownEnds()
+        {
+            const string Stage = "SociatyUpStageWindow/Window/";
+            string log = StartFixture.Play("demoted", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView/root/Panel2/Btns/BtnStage",
+                "SociatyUpStageWindow?", "wait:12", "SociatyUpStageWindow?", Stage + "panel/item2/SociatyUpStageItem/BeginUpStage");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Stage + "panel1/item0/SociatyUpStageItem/DownStageCD: The guild drops to this stage in 00:00:", log);
+            Assert.Contains(Stage + "panel1/item1/SociatyUpStageItem/Background/Txt_Title: Fort", log);
+            string dropped = log.Substring(log.IndexOf("request /game/corps/set_grade"));
+            Assert.Contains("push send_corps_set_grade", dropped);
+            Assert.Contains(Stage + "panel/item1/SociatyUpStageItem/Background/Txt_Title: Camp", dropped);
+            Assert.Contains(Stage + "panel/item2/SociatyUpStageItem/Par/NeedCityItem/Text: Towns <color=#ff3c3cff>0</color>/1", dropped);
+            Assert.Contains(Tip + "The guild does not meet this stage's needs yet.", dropped);
         }
     }
 }

@@ -329,5 +329,24 @@ namespace GameTests
             Assert.Contains(Heroes + "0/right/text/chenshoushanghai/text: 3779", log);
             Assert.Contains("BattleReportStatisticsWindow/Window#/Background/bg_name2/Name: Bandits", log);
         }
+
+        [Fact]
+        public void AReportSharedInChatOpensFromItsLineButNotOnceItsOwnerDeletedIt()
+        {
+            const string Line = "ChatWindow/root/content/ScrollList/{0}/otherPanel/infoPanel/content/originalPanel/value";
+            const string Report = "BattleReportWindow/Window#/Panel/LookForReport/";
+            string log = StartFixture.Play("reader", ChatBar, "ChatWindow?", string.Format(Line, 1), "PopWindow/root/Op/Btn_Sure", string.Format(Line, 0), "BattleReportWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(string.Format(Line, 0) + ": Riverford is quiet", log);
+            Assert.Contains(string.Format(Line, 1) + ": Stonebridge too", log);
+            Assert.Contains("error reply: report_not_exist", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: The report is no longer kept.", log);
+            // The report's kind and title come with it: the patrol panel shows its town and awards.
+            string report = log.Substring(log.LastIndexOf("request /game/report/get_report_detail"));
+            Assert.Contains(Report + "ThemeRoot/Coord: The patrol of Lv.2 Town <color=#ffa348ff>Riverford</color>", report);
+            Assert.Contains(Report + "AwardScroll/ResourcePanel/ResourceGrid/ResourcePrefab(Clone)/Value: 500", report);
+            Assert.Contains(Report + "AwardScroll/ResourcePanel/ResourceGrid/ResourcePrefab(Clone)/Value: 300", report);
+        }
     }
 }
