@@ -259,12 +259,19 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Opens a report shared in chat. The server answers the report of another role with
+        /// Opens a report shared in chat. The player's own report is read from the mailbox's
+        /// list, as the mailbox reads it. The server answers the report of another role with
         /// {the report as its owner's list holds it, its body}: its kind and title pick the
         /// window's panel.
         /// </summary>
         public void ShowBattleReport(string roleUid, long reportUid)
         {
+            MailData own = roleUid == PlayerModel.Inst.Uid ? MailModel.Instance.BattleReportList.Find(v => v.Uid == reportUid) : null;
+            if (own != null)
+            {
+                MailModel.Instance.Read(own, () => ShowWindowManager.Instance.OpenUI(Def.eWindowType.BattleReportWindow.ToString(), false, null, HonorFore.Asset.ELoadType.Default, own));
+                return;
+            }
             GameNetBase.getNet<BattleReportNet>().GetReportDetail(roleUid, reportUid.ToString(), reply =>
             {
                 MailData mail = new MailData();
