@@ -1901,7 +1901,7 @@ namespace GameLib
 
                 if (callBack != null)
                 {
-                    callBack(eventDataList, playernearState, earsList,earcostList);
+                    callBack(eventDataList, playernearState, earcostList, earsList);
                 }
             }, NetDef.SendType.NORMAL);
         }

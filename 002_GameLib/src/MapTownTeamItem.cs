@@ -78,6 +78,7 @@ namespace GameLib
                         patrolData.nowGetAwardList = awardList;
 
                         MapCityDefenceInfoModel.Inst.showData = cityData;
+                        MapCityDefenceInfoModel.Inst.nowShowMapArmyData = mUserData;
                         Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapTownView);
                         MapCityDefenceInfoModel.Inst.ShowVisitRecallView(formationList, mUserData.armySid);
 
@@ -122,9 +123,7 @@ namespace GameLib
             });
             mNameText.text = mUserData.userName;
             mMailitartText.text = mUserData.fightValue;
-            // The head button is disabled both here and in SetNull, so HeadOnClick cannot fire
-            // from this item as written.
-            mSelectFormationBtn.enabled = false;
+            mSelectFormationBtn.enabled = true;
         }
 
         /// <summary>
