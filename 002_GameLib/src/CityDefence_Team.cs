@@ -321,9 +321,7 @@ namespace GameLib
 
             if (FormationManager.Instance.FriendFormationDic == null)
             {
-                // The ternary leaves m_nCurTeamIndex unchanged in every case, so the previously
-                // selected team stays selected across refreshes.
-                m_nCurTeamIndex = m_nCurTeamIndex == 0 ? 0 : m_nCurTeamIndex;
+                m_nCurTeamIndex = m_bInit ? 0 : m_nCurTeamIndex;
                 //刷新UI
                 OnBtnTeamClick(m_nCurTeamIndex);
                 m_bInit = false;
@@ -351,7 +349,7 @@ namespace GameLib
                 m_kTeamList[i].Init(null);
             }
 
-            m_nCurTeamIndex = m_nCurTeamIndex == 0 ? 0 : m_nCurTeamIndex;
+            m_nCurTeamIndex = m_bInit ? 0 : m_nCurTeamIndex;
             //刷新UI
             OnBtnTeamClick(m_nCurTeamIndex);
             m_bInit = false;
