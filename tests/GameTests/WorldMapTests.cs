@@ -16,6 +16,105 @@ namespace GameTests
         private const string CityBtn = "MapViewPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn";
         private const string NearBtn = "MapViewPage/MainView_HideNode/UpMoveNode/nearBtn";
 
+        // Issue 31, items 1-4: accounts of their own (hero's data but for what their case needs; see
+        // replies.txt): spymaster, guardian, stronghold and patroller.
+
+        [Fact]
+        public void AScoutReportShowsTheEnemysDefencesItsHeroAndDragonAndAHigherEagleTowerHidesThem()
+        {
+            const string R = "BattleReportWindow/Window#/Panel/InvestigationReport/";
+            string log = StartFixture.Play("spymaster", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView/Window#/Scroll/0",
+                "BattleReportWindow?", R + "DefenceTeam/FormationGrid/0/MailRoleItem(Clone)/RoleRoot/RoleItemBase", "CommonHeroPreView?", "CommonHeroPreView/root/closeBtn/close",
+                R + "DefenceTeam/FormationGrid/16/MailDragonItem(Clone)/RoleRoot/RoleItemBase", "MagicDragonInfoShowWindow?", "MagicDragonInfoShowWindow/root/Army/content/closeBtn",
+                "BattleReportWindow/Window#/UIFrameRoot/Background/closeBtn/close", "MailView/Window#/Scroll/1", "BattleReportWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            string baron = log.Substring(0, log.IndexOf("MailView: Window#/Scroll/1 pressed"));
+            Assert.Contains("Coord: Scouted <color=#ffa348ff>Baron Wolf</color>'s city at <a href=(104,98)>", baron);
+            Assert.Contains(R + "cityWall/root/CityDefenceItem(Clone)/Text: 20", baron);
+            Assert.Contains(R + "GarrisonTeam/Title: Allies' garrison (none)", baron);
+            Assert.Contains(R + "DefenceTeam/FormationGrid/1/MailRoleItem(Clone)/Image/lv: Lv.6", baron);
+            Assert.Contains(R + "DefenceTeam/FormationGrid/16/MailDragonItem(Clone)/Fight: 450", baron);
+            Assert.Contains("request /game/card_port/get_card_detail", baron);
+            Assert.Contains("CommonHeroPreView/root/Background/Txt_Title: <color=#ffffffff>Zhao Yun</color>", baron);
+            Assert.Contains("CommonHeroPreView/root/Content/left/Info/lv: Lv.8", baron);
+            Assert.Contains("MagicDragonInfoShowWindow/root/Army/content/title/Text: Fire Dragon", baron);
+            // Lady Ash's eagle tower is higher than the scout's: the report hides what it saw.
+            string ash = log.Substring(log.IndexOf("MailView: Window#/Scroll/1 pressed"));
+            Assert.Contains(R + "DefenceTeam/Title: Defending formation (hidden: their eagle tower is higher than yours)", ash);
+            Assert.DoesNotContain("MailRoleItem", ash);
+        }
+
+        [Fact]
+        public void HelpDefenceArmiesAreRecalledFromTheHelpedCitysMenuAndFromTheWarInfoWindow()
+        {
+            string log = StartFixture.Play("guardian", MapBtn, Pos + "InputX=101", Pos + "InputY=101", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/2/1", "UIBackLayerB?", "FormationWindow/SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", "UIBackLayerB?", "FormationWindow/closeBtn",
+                "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0", "WarInfoWindow/Root/leftContent/ScrollList/1", "WarInfoWindow?",
+                "WarInfoWindow/Root/rightContent/BtnGroupPanel/back", "PopWindow/root/Op/Btn_Sure", "WarInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("FunctionCircle/BtnS/2/1/Writing: Recall the help", log);
+            string menu = log.Substring(0, log.IndexOf("request /game/garrison_port/recall_dispatch"));
+            Assert.Contains("UIBackLayerB/FormationItem/Text: Formation 1", menu);
+            Assert.Contains("UIBackLayerB/FormationItem/Text: Formation 2", menu);
+            Assert.Contains("UIBackLayerB/FormationItem/FormationState/stateText: Helping an ally defend", menu);
+            string recalled = log.Substring(log.IndexOf("request /game/garrison_port/recall_dispatch"));
+            Assert.Contains("tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): The formation is recalled.", recalled);
+            Assert.DoesNotContain("FormationItem/Text: Formation 1", recalled);
+            Assert.Contains("WarInfoWindow/Root/leftContent/ScrollList/1/content/infoPanel/targetpanel/nameLv/targetName: Brenna", recalled);
+            string back = log.Substring(log.IndexOf("request /game/fight/occ_recall"));
+            Assert.Contains("The formation is recalled.", back);
+            Assert.Contains("WarInfoWindow/Root/leftContent/ScrollList/1/content/infoPanel/timePanel/Slider/TimeValue: 00:04:", back);
+        }
+
+        [Fact]
+        public void AlliesGarrisonsAreShownSwappedAndSentHomeThenTheirTabIsRefused()
+        {
+            const string T = "CityDefenceWindow/Window#/Info/CityDefenceView_Info/Team/", Grid = T + "Team/Panel/Grid/TeamItem(Clone)", Back = T + "Op/Friend/Btn_Back", Tab = "CityDefenceWindow/Window#/RightPageTagPref/";
+            string log = StartFixture.Play("stronghold", "Background@zhucheng_scene_Combined(Clone)/devel/10008", "UIBackLayer?", "UIBackLayer?", "UIBackLayer?",
+                "UIBackLayer/BuildingFunctionCircle/BtnS/3/Btn(Clone)", Tab + "2/UnSelect", "CityDefenceWindow?", Grid + "#2", "CityDefenceWindow?", Grid + "#1>" + Grid + "#2", "CityDefenceWindow?",
+                Back, "PopWindow/root/Op/Btn_Sure", "CityDefenceWindow?", Back, "PopWindow/root/Op/Btn_Sure", Tab + "0/UnSelect", Tab + "2/UnSelect");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("CityDefenceWindow/Window#/title/value: Allies' garrisons", log);
+            Assert.Contains(T + "maigcDragonItem/roleInfo/Level/Text: Lv.4", log);
+            Assert.Contains(T + "Army/temp(Clone)/roleInfo/Level/Text: Lv.10", log);
+            Assert.Contains(T + "FightValue/value: 1400", log);
+            Assert.Contains(T + "FightValue/value: 300", log);
+            string swapped = log.Substring(log.IndexOf("request /game/garrison_port/change_pos"));
+            Assert.Contains("The garrisons have changed places.", swapped);
+            Assert.Matches("Grid/TeamItem\\(Clone\\)/root/Panel/Text: Oswin\n.*Grid/TeamItem\\(Clone\\)/root/Panel/Text: Brenna", swapped);
+            // Brenna's team, chosen, is sent home: Oswin's, first again, is shown and sent home after it.
+            string home = swapped.Substring(swapped.IndexOf("request /game/garrison_port/repatriate"));
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Send this ally's formation home?", swapped);
+            Assert.Contains(T + "Army/temp(Clone)/roleInfo/Level/Text: Lv.6", home);
+            Assert.Equal(2, home.Split("The ally's formation is sent home.").Length - 1);
+            Assert.Contains("tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): No ally garrisons your city.", home);
+        }
+
+        [Fact]
+        public void APatrolAsksForItsEventsAndItsHeadShowsItsAwardsSoFar()
+        {
+            const string W = "MapTownTeamWindow/";
+            string log = StartFixture.Play("patroller", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/0/0",
+                W + "TopPageTagPref/2/UnSelect", W + "TopPageTagPref/1/UnSelect", "MapTownTeamWindow?", W + "Panel/ScrollRect/1/head", "FormationWindow?", "UIBackLayerB?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("request /game/look_event", log);
+            Assert.Contains("tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): No army garrisons this town.", log);
+            Assert.Contains(W + "PatrolInfo/Num: 3/4", log);
+            Assert.Contains(W + "Panel/ScrollRect/0/info/name: Brenna", log);
+            Assert.Contains(W + "Panel/ScrollRect/1/info/mailitary: 1020", log);
+            Assert.Contains(W + "Panel/ScrollRect/2/info/mailitary: 977", log);
+            string head = log.Substring(log.IndexOf("Panel/ScrollRect/1/head pressed"));
+            Assert.Contains("request /game/look_info", head);
+            Assert.Contains("FormationWindow/SelectFormationWindow/Window#/InfoRoot/Desc1: Hero experience gathered so far: 450", head);
+            Assert.Contains("UIBackLayerB/FormationItem/FormationState/stateText: On patrol", head);
+            // Zhao Yun's soldiers left, as the patrol's events answered.
+            Assert.Contains("UIBackLayerB/0/info/Soldier/Num: 180/1300", head);
+        }
+
         [Fact]
         public void TheMapShowsWhatIsNearTheCastleThenTheWorldThenTheCity()
         {
