@@ -787,5 +787,41 @@ namespace GameTests
             Assert.Contains("request /game/garrison_port/dispatch", log);
             Assert.Contains("ScrollList/1/content/infoPanel/targetpanel/position/value: 101,101", log.Substring(log.IndexOf("push map_state")));
         }
+
+        // Issue 31, items 5-8: revenge with a Tracker's Map, a town's arrow towers, a march that
+        // arrives and comes home, the transport panel (the accounts avenger, ...)
+
+        [Fact]
+        public void TheRevengeWithATrackersMapGoesWhereTheAttackerStandsNow()
+        {
+            const string E = "CityExlieWindow/Panel/";
+            string log = StartFixture.Play("avenger", E + "Btn1", MapBtn, "CityExlieWindow?", E + "Btn2", "PopWindow/root/Op/Btn_Sure", "MapViewPage?", Tap, "FunctionCircle?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Tip: Tracker's Map held: 1", log);
+            string found = log.Substring(log.IndexOf("reply to /game/report/revenge"));
+            // Baron Wolf's city stands at (104,98): the map goes there, and its menu offers the attack.
+            Assert.Contains(Pos + "InputX: 104", found);
+            Assert.Contains(Pos + "InputY: 98", found);
+            Assert.Contains("FunctionCircle/BtnS/3/2/Writing: Attack", found);
+            Assert.Contains("FunctionCircle/InfoPanel/PositionText: <color=#73fb3eff>X:104 Y:98</color>", found);
+            Assert.DoesNotContain("You have no Tracker's Map", log);
+        }
+
+        [Fact]
+        public void TheFormationPickerShowsItsTransportPanelOnlyOnATransport()
+        {
+            string log = StartFixture.Play("castellan", MapBtn, Pos + "InputX=101", Pos + "InputY=101", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/2/1",
+                "SelectFormationWindow?", "FormationWindow/closeBtn", Pos + "InputX=88", Pos + "InputY=92", Pos + "locateBtn", "FunctionCircle?", Tap, Tap,
+                "FunctionCircle/BtnS/4/4", "SelectFormationWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            int closed = log.IndexOf("window closed: FormationWindow");
+            string help = log.Substring(0, closed), transport = log.Substring(closed);
+            Assert.Contains("destinationTitle/back/name: Lv.12 Brenna's city", help);
+            Assert.DoesNotContain("TranportSolder", help);
+            Assert.Contains("destinationTitle/back/name: Lv.3 Stonebridge", transport);
+            Assert.Contains("SelectFormationWindow/Window#/InfoRoot/TranportSolder/Slider/chooseCount: 100/100", transport);
+        }
     }
 }
