@@ -789,7 +789,9 @@ namespace GameTests
         }
 
         // Issue 31, items 5-8: revenge with a Tracker's Map, a town's arrow towers, a march that
-        // arrives and comes home, the transport panel (the accounts avenger, ...)
+        // arrives and comes home, the transport panel (the accounts avenger, raider, ...)
+
+        private const string Queue = "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0";
 
         [Fact]
         public void TheRevengeWithATrackersMapGoesWhereTheAttackerStandsNow()
@@ -822,6 +824,47 @@ namespace GameTests
             Assert.DoesNotContain("TranportSolder", help);
             Assert.Contains("destinationTitle/back/name: Lv.3 Stonebridge", transport);
             Assert.Contains("SelectFormationWindow/Window#/InfoRoot/TranportSolder/Slider/chooseCount: 100/100", transport);
+        }
+
+        [Fact]
+        public void AMarchReachesBaronWolfsCityFightsAndComesHomeOnItsTimer()
+        {
+            const string War = "WarInfoWindow/Root/leftContent/ScrollList/0/content/infoPanel/";
+            string log = StartFixture.Play("raider", MapBtn, NearBtn, "NearMapWindow/PageTagPref/2/UnSelect", "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle/BtnS/3/2",
+                "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", Queue, "WarInfoWindow?", "wait:6", "WarInfoWindow?", "wait:6", "WarInfoWindow?",
+                "WarInfoWindow/Root/closeBtn", NearBtn, "NearMapWindow/PageTagPref/0/UnSelect", "NearMapWindow/closeBtn/close", "MapViewPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Out: Baron Wolf's city in seconds; there (fight/arrive): the fight, then the way home.
+            int there = log.IndexOf("request /game/fight/arrive"), home = log.LastIndexOf("request /game/fight/arrive");
+            Assert.True(there > 0 && home > there);
+            Assert.Contains(War + "targetpanel/position/value: 104,98", log.Substring(0, there));
+            Assert.Contains(War + "timePanel/Slider/TimeValue: 00:00:0", log.Substring(0, there));
+            string back = log.Substring(there, home - there);
+            Assert.Contains("Lbl_Content(Clone): Your attack won.", back);
+            Assert.Contains(War + "targetpanel/position/value: 100,100", back);
+            Assert.Contains("ForcePanel/value: 170", back);
+            // Home (fight/arrive at the castle): the loot, and no march left.
+            string after = log.Substring(home);
+            Assert.Contains("push map_goback", after);
+            Assert.DoesNotContain(War + "targetpanel", after);
+            Assert.Contains("Res2/text_num: <color=#ffffffff>5400</color>", after);
+        }
+
+        [Fact]
+        public void AGarrisonRecalledFromItsTownReportsItsWayHomeWithGoback()
+        {
+            string log = StartFixture.Play("raider", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/1/1",
+                "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", Tap, "FunctionCircle?", "FunctionCircle/BtnS/2/2", "SelectFormationWindow/Window#/Btn_Go",
+                "PopWindow/root/Op/Btn_Sure", Queue, "WarInfoWindow?", "wait:6", "WarInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            int home = log.IndexOf("request /game/fight/goback");
+            Assert.True(home > 0);
+            Assert.Contains("targetpanel/position/value: 100,100", log.Substring(0, home));
+            Assert.DoesNotContain("request /game/fight/arrive", log);
+            Assert.Contains("push map_goback", log.Substring(home));
+            Assert.DoesNotContain("targetpanel", log.Substring(home));
         }
     }
 }
