@@ -252,9 +252,9 @@ namespace GameLib
                 RedPointPref redPointPref = UIUtils.GetChild<RedPointPref>(obj, "RedPointPref");
                 redPointPref?.Init(RedPointType.TownTypeBuildingState, CurTileTownData, GetTownBuildingType(infoPagePanel.TagType));
             }
-            // This runs once for each tag that gets initialised, so the same handler can be
-            // registered more than once; OnDestroy removes it.
-            HonorFore.App.AppMain.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, OnBuildingStateOver);
+            // This runs once for each tag that gets initialised: the handler is registered once
+            // (unique), so a timer's end is handled once; OnDestroy removes it.
+            HonorFore.App.AppMain.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, OnBuildingStateOver, false, true);
         }
         private void OnTownLvUp(params object[] args)
         {

@@ -789,7 +789,7 @@ namespace GameTests
         }
 
         // Issue 31, items 5-8: revenge with a Tracker's Map, a town's arrow towers, a march that
-        // arrives and comes home, the transport panel (the accounts avenger, raider, ...)
+        // arrives and comes home, the transport panel (the accounts avenger, raider, mason, breeder)
 
         private const string Queue = "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0";
 
@@ -865,6 +865,50 @@ namespace GameTests
             Assert.DoesNotContain("request /game/fight/arrive", log);
             Assert.Contains("push map_goback", log.Substring(home));
             Assert.DoesNotContain("targetpanel", log.Substring(home));
+        }
+
+        private const string TownWin = "MapTownBuildingInfoWindow", Towers = TownWin + "/BowTowerDetailPanel/";
+
+        [Fact]
+        public void ATownsArrowTowerIsRebuiltAndStoppedAnotherRepairedAndNoSecondWorkWhileOneRuns()
+        {
+            const string Op = Towers + "Part_BuildingOperation/UpgradeBtn";
+            string log = StartFixture.Play("mason", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/2/2",
+                TownWin + "/AllBuildingsTag/2/UnSelect", TownWin + "?", Op, TownWin + "?", Towers + "Part_BuildingState/CancleBtn", "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?",
+                Towers + "PageTag/1/UnSelect", TownWin + "?", Op, TownWin + "?", Towers + "PageTag/0/UnSelect", Op);
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Towers + "PageTag/3/UnSelect/Text: Arrow tower4", log);
+            // Tower 1 is destroyed: rebuilt for the town's 300 wood and 200 stone, then stopped for half of it.
+            Assert.Contains("UpgradeBtn/Desc: Rebuild", log);
+            Assert.Contains("resCostGrid/ResCostItem(Clone)/Writing: <color=#d58cffff>300</color>", log);
+            Assert.Contains("text_CurValue: 1.2 shots a second", log);
+            Assert.Contains(Towers + "Part_BuildingState/StateDescText: Rebuilding", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Stop the rebuilding? Half of its cost comes back to the town.", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 150", log);
+            // Tower 2 has lost 1000 of its 2500: repaired in 24 seconds.
+            Assert.Contains("text_CurValue: 1500/2500", log);
+            Assert.Contains(Towers + "Part_BuildingOperation/text_costTime: 00:00:24", log);
+            Assert.Contains(Towers + "Part_BuildingState/StateDescText: Repairing", log);
+            // While it is repaired, tower 1 is not rebuilt.
+            Assert.Contains("Lbl_Content(Clone): The Arrow towers' builders are at work: wait for the work under way to end.", log);
+            Assert.Equal(3, log.Split("request /game/map_build_port/handle_town_build").Length - 1);
+        }
+
+        [Fact]
+        public void ATownsHorseYardReportsAHorseMadeWhileItsWindowIsOpen()
+        {
+            string log = StartFixture.Play("breeder", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/2/2",
+                TownWin + "/AllBuildingsTag/1/UnSelect", TownWin + "?", "wait:6", TownWin + "?", TownWin + "/closeBtn/close");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(TownWin + "/CityDefenceDetailPanel/Part_BuildingState/StateDescText: Making", log);
+            Assert.Contains(TownWin + "/CityDefenceDetailPanel/Part_BuildingState/text_curProductNum: 2/2", log);
+            // The horse's end is reported once (the window listens once), then the town is reloaded.
+            int made = log.IndexOf("request /game/map_build_port/product_goods_finish"), answered = log.IndexOf("reply to /game/map_build_port/product_goods_finish");
+            Assert.True(made > 0 && answered > made);
+            Assert.DoesNotContain("request /game/map_build_port/product_goods_finish", log.Substring(made + 1, answered - made - 1));
+            Assert.Contains("request /game/town_port/get_town_info", log.Substring(made));
         }
     }
 }
