@@ -896,5 +896,128 @@ namespace GameTests
             Assert.Contains("request /game/garrison_port/dispatch", log);
             Assert.Contains("ScrollList/1/content/infoPanel/targetpanel/position/value: 101,101", log.Substring(log.IndexOf("push map_state")));
         }
+
+        // Issue 31, items 5-8: revenge with a Tracker's Map, a town's arrow towers, a march that
+        // arrives and comes home, the transport panel (the accounts avenger, raider, mason, breeder)
+
+        private const string Queue = "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0";
+
+        [Fact]
+        public void TheRevengeWithATrackersMapGoesWhereTheAttackerStandsNow()
+        {
+            const string E = "CityExlieWindow/Panel/";
+            string log = StartFixture.Play("avenger", E + "Btn1", MapBtn, "CityExlieWindow?", E + "Btn2", "PopWindow/root/Op/Btn_Sure", "MapViewPage?", Tap, "FunctionCircle?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Tip: Tracker's Map held: 1", log);
+            string found = log.Substring(log.IndexOf("reply to /game/report/revenge"));
+            // Baron Wolf's city stands at (104,98): the map goes there, and its menu offers the attack.
+            Assert.Contains(Pos + "InputX: 104", found);
+            Assert.Contains(Pos + "InputY: 98", found);
+            Assert.Contains("FunctionCircle/BtnS/3/2/Writing: Attack", found);
+            Assert.Contains("FunctionCircle/InfoPanel/PositionText: <color=#73fb3eff>X:104 Y:98</color>", found);
+            Assert.DoesNotContain("You have no Tracker's Map", log);
+        }
+
+        [Fact]
+        public void TheFormationPickerShowsItsTransportPanelOnlyOnATransport()
+        {
+            string log = StartFixture.Play("castellan", MapBtn, Pos + "InputX=101", Pos + "InputY=101", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/2/1",
+                "SelectFormationWindow?", "FormationWindow/closeBtn", Pos + "InputX=88", Pos + "InputY=92", Pos + "locateBtn", "FunctionCircle?", Tap, Tap,
+                "FunctionCircle/BtnS/4/4", "SelectFormationWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            int closed = log.IndexOf("window closed: FormationWindow");
+            string help = log.Substring(0, closed), transport = log.Substring(closed);
+            Assert.Contains("destinationTitle/back/name: Lv.12 Brenna's city", help);
+            Assert.DoesNotContain("TranportSolder", help);
+            Assert.Contains("destinationTitle/back/name: Lv.3 Stonebridge", transport);
+            Assert.Contains("SelectFormationWindow/Window#/InfoRoot/TranportSolder/Slider/chooseCount: 100/100", transport);
+        }
+
+        [Fact]
+        public void AMarchReachesBaronWolfsCityFightsAndComesHomeOnItsTimer()
+        {
+            const string War = "WarInfoWindow/Root/leftContent/ScrollList/0/content/infoPanel/";
+            string log = StartFixture.Play("raider", MapBtn, NearBtn, "NearMapWindow/PageTagPref/2/UnSelect", "NearMapWindow/SrollLsit/0/Info/Btn_Goto", "FunctionCircle/BtnS/3/2",
+                "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", Queue, "WarInfoWindow?", "wait:6", "WarInfoWindow?", "wait:6", "WarInfoWindow?",
+                "WarInfoWindow/Root/closeBtn", NearBtn, "NearMapWindow/PageTagPref/0/UnSelect", "NearMapWindow/closeBtn/close", "MapViewPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Out: Baron Wolf's city in seconds; there (fight/arrive): the fight, then the way home.
+            int there = log.IndexOf("request /game/fight/arrive"), home = log.LastIndexOf("request /game/fight/arrive");
+            Assert.True(there > 0 && home > there);
+            Assert.Contains(War + "targetpanel/position/value: 104,98", log.Substring(0, there));
+            Assert.Contains(War + "timePanel/Slider/TimeValue: 00:00:0", log.Substring(0, there));
+            string back = log.Substring(there, home - there);
+            Assert.Contains("Lbl_Content(Clone): Your attack won.", back);
+            Assert.Contains(War + "targetpanel/position/value: 100,100", back);
+            Assert.Contains("ForcePanel/value: 170", back);
+            // Home (fight/arrive at the castle): the loot, and no march left.
+            string after = log.Substring(home);
+            Assert.Contains("push map_goback", after);
+            Assert.DoesNotContain(War + "targetpanel", after);
+            Assert.Contains("Res2/text_num: <color=#ffffffff>5400</color>", after);
+        }
+
+        [Fact]
+        public void AGarrisonRecalledFromItsTownReportsItsWayHomeWithGoback()
+        {
+            string log = StartFixture.Play("raider", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/1/1",
+                "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", Tap, "FunctionCircle?", "FunctionCircle/BtnS/2/2", "SelectFormationWindow/Window#/Btn_Go",
+                "PopWindow/root/Op/Btn_Sure", Queue, "WarInfoWindow?", "wait:6", "WarInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            int home = log.IndexOf("request /game/fight/goback");
+            Assert.True(home > 0);
+            Assert.Contains("targetpanel/position/value: 100,100", log.Substring(0, home));
+            Assert.DoesNotContain("request /game/fight/arrive", log);
+            Assert.Contains("push map_goback", log.Substring(home));
+            Assert.DoesNotContain("targetpanel", log.Substring(home));
+        }
+
+        private const string TownWin = "MapTownBuildingInfoWindow", Towers = TownWin + "/BowTowerDetailPanel/";
+
+        [Fact]
+        public void ATownsArrowTowerIsRebuiltAndStoppedAnotherRepairedAndNoSecondWorkWhileOneRuns()
+        {
+            const string Op = Towers + "Part_BuildingOperation/UpgradeBtn";
+            string log = StartFixture.Play("mason", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/2/2",
+                TownWin + "/AllBuildingsTag/2/UnSelect", TownWin + "?", Op, TownWin + "?", Towers + "Part_BuildingState/CancleBtn", "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?",
+                Towers + "PageTag/1/UnSelect", TownWin + "?", Op, TownWin + "?", Towers + "PageTag/0/UnSelect", Op);
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(Towers + "PageTag/3/UnSelect/Text: Arrow tower4", log);
+            // Tower 1 is destroyed: rebuilt for the town's 300 wood and 200 stone, then stopped for half of it.
+            Assert.Contains("UpgradeBtn/Desc: Rebuild", log);
+            Assert.Contains("resCostGrid/ResCostItem(Clone)/Writing: <color=#d58cffff>300</color>", log);
+            Assert.Contains("text_CurValue: 1.2 shots a second", log);
+            Assert.Contains(Towers + "Part_BuildingState/StateDescText: Rebuilding", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Stop the rebuilding? Half of its cost comes back to the town.", log);
+            Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 150", log);
+            // Tower 2 has lost 1000 of its 2500: repaired in 24 seconds.
+            Assert.Contains("text_CurValue: 1500/2500", log);
+            Assert.Contains(Towers + "Part_BuildingOperation/text_costTime: 00:00:24", log);
+            Assert.Contains(Towers + "Part_BuildingState/StateDescText: Repairing", log);
+            // While it is repaired, tower 1 is not rebuilt.
+            Assert.Contains("Lbl_Content(Clone): The Arrow towers' builders are at work: wait for the work under way to end.", log);
+            Assert.Equal(3, log.Split("request /game/map_build_port/handle_town_build").Length - 1);
+        }
+
+        [Fact]
+        public void ATownsHorseYardReportsAHorseMadeWhileItsWindowIsOpen()
+        {
+            string log = StartFixture.Play("breeder", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/2/2",
+                TownWin + "/AllBuildingsTag/1/UnSelect", TownWin + "?", "wait:6", TownWin + "?", TownWin + "/closeBtn/close");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(TownWin + "/CityDefenceDetailPanel/Part_BuildingState/StateDescText: Making", log);
+            Assert.Contains(TownWin + "/CityDefenceDetailPanel/Part_BuildingState/text_curProductNum: 2/2", log);
+            // The horse's end is reported once (the window listens once), then the town is reloaded.
+            int made = log.IndexOf("request /game/map_build_port/product_goods_finish"), answered = log.IndexOf("reply to /game/map_build_port/product_goods_finish");
+            Assert.True(made > 0 && answered > made);
+            Assert.DoesNotContain("request /game/map_build_port/product_goods_finish", log.Substring(made + 1, answered - made - 1));
+            Assert.Contains("request /game/town_port/get_town_info", log.Substring(made));
+        }
     }
 }
