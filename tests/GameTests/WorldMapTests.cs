@@ -993,7 +993,7 @@ namespace GameTests
             Assert.Contains("resCostGrid/ResCostItem(Clone)/Writing: <color=#d58cffff>300</color>", log);
             Assert.Contains("text_CurValue: 1.2 shots a second", log);
             Assert.Contains(Towers + "Part_BuildingState/StateDescText: Rebuilding", log);
-            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Stop the rebuilding? Half of its cost comes back to the town.", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Stop the work? Half of its cost comes back to the town.", log);
             Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 150", log);
             // Tower 2 has lost 1000 of its 2500: repaired in 24 seconds.
             Assert.Contains("text_CurValue: 1500/2500", log);
