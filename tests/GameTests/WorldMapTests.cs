@@ -906,7 +906,7 @@ namespace GameTests
         public void TheRevengeWithATrackersMapGoesWhereTheAttackerStandsNow()
         {
             const string E = "CityExlieWindow/Panel/";
-            string log = StartFixture.Play("avenger", E + "Btn1", MapBtn, "CityExlieWindow?", E + "Btn2", "PopWindow/root/Op/Btn_Sure", "MapViewPage?", Tap, "FunctionCircle?");
+            string log = StartFixture.Play("avenger", E + "Btn1", MapBtn, "CityExlieWindow?", E + "Btn2", "PopWindow/root/Op/Btn_Sure", "MapViewPage?", "FunctionCircle?", Tap, Tap, "FunctionCircle?");
 
             Assert.Equal(0, StartFixture.LastExit);
             Assert.Contains("pop-up: PopWindow/root/Lbl_Tip: Tracker's Map held: 1", log);
