@@ -101,6 +101,7 @@ namespace GameLib
             cacheLv = Lv;
             Exp = StringUtils.Str2Long(array.Value[3].GetValueString());
             VipLv = StringUtils.Str2Int(array.Value[4].GetValueString());
+            MSGQuequeManager.Inst.VipCanFreeSpeedTime = VIPModel.Inst.GetCurrentBaseConfig().FreeSpeedTime;
             VipExp = StringUtils.Str2Long(array.Value[5].GetValueString());
             IconId = StringUtils.Str2Int(array.Value[6].GetValueString());
             Country = StringUtils.Str2Int(array.Value[7].GetValueString());

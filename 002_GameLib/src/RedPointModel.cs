@@ -382,36 +382,72 @@ namespace GameLib
         #endregion
 
         #region 建筑气泡
+        // The codes RedPointPref.CheckBuildingBubble_* switch on: 0 none, 1 an upgrade or demolition
+        // within the free speed-up time, 2 a harvest, 3 busy (or the hall's soldiers, the dock's
+        // award boxes, a free offering or draw), 4 recruits to collect or wounded to heal, 6 idle,
+        // 7 guild help to ask.
+
         /// <summary>
-        /// A building's bubble: the reason as a BuildingBubbleState number, 0 for none.
+        /// A built building's bubble for a condition: the code, 0 for none.
         /// </summary>
-        private int Bubble(BuildingSID sid, bool condition, BuildingBubbleState state)
+        private int Bubble(BuildingSID sid, bool condition, int code)
         {
-            return condition && BuildingManager.Inst.GetBuildingLv(sid) > 0 ? (int)state : 0;
+            return condition && BuildingManager.Inst.GetBuildingLv(sid) > 0 ? code : 0;
         }
 
-        private bool IsIdle(MSGQueueType type)
+        /// <summary>
+        /// A built building's bubble: 1 while its upgrade or demolition is within the free speed-up
+        /// time (RedPointPref.OnFreeSpeedQueue finishes it), else 7 while the guild may be asked to
+        /// help it, else the code of its own state.
+        /// </summary>
+        private int QueueBubble(BuildingSID sid, int state)
         {
-            return MSGQuequeManager.Inst.GetMSGQueueListByType(type).Count == 0;
+            MSGQueueItemData queue = MSGQuequeManager.Inst.GetMSGQueue((long)sid, new List<MSGQueueType> { MSGQueueType.BuildingUpgrade, MSGQueueType.BuildingDismantle });
+            if (queue != null && queue.LeftTime <= MSGQuequeManager.Inst.VipCanFreeSpeedTime)
+            {
+                return Bubble(sid, true, 1);
+            }
+            bool help = BuildingManager.Inst.IsCanAskSociatyHelpBuildingFunction(sid, BuildingSpeedOnType.BuildingUpgrade) || BuildingManager.Inst.IsCanAskSociatyHelpBuildingFunction(sid, BuildingSpeedOnType.BuildingFunction);
+            return Bubble(sid, true, help ? 7 : state);
         }
 
-        public int CheckBuildingBubbleAltar() { return Bubble(BuildingSID.Altar, GetWorshipFreeTime(WorshipResType.Forage) > 0, BuildingBubbleState.CanFreeFete); }
-        public int CheckBuildingBubbleBarrack() { return Bubble(BuildingSID.Barrack, IsIdle(MSGQueueType.Barrack), BuildingBubbleState.CanRecruit); }
-        public int CheckBuildingBubbleInvalides() { return Bubble(BuildingSID.Invalides, IsIdle(MSGQueueType.Invalides) && InvalidesModel.Inst.Data.NowWoundedCount > 0, BuildingBubbleState.CanTreat); }
-        public int CheckBuildingBubbleTechnology() { return Bubble(BuildingSID.TechnologyAcademy, IsIdle(MSGQueueType.Technology), BuildingBubbleState.Idle); }
-        public int CheckBuildingBubbleDefensiveWall() { return Bubble(BuildingSID.DefensiveWall, IsIdle(MSGQueueType.DefensiveWall), BuildingBubbleState.Idle); }
-        public int CheckBuildingBubbleDrillGround() { return Bubble(BuildingSID.DrillGround, CheckHasFormationToOperate(), BuildingBubbleState.CanGoFormation); }
         /// <summary>
-        /// 3 while the hall holds deposited soldiers: the collect bubble that
-        /// RedPointPref.CheckBuildingBubble_WarHall shows (0 none).
+        /// A function queue of the type: 6 while none runs (idle), 3 while one does.
         /// </summary>
-        public int CheckBuildingBubbleWarHall() { return BuildingManager.Inst.GetBuildingLv(BuildingSID.WarHall) > 0 && WarHallModel.Inst.Data.SolderDepostiNum > 0 ? 3 : 0; }
-        public int CheckBuildingBubbleLordMansion() { return Bubble(BuildingSID.LordMansion, CheckPlayerInfoTip(), BuildingBubbleState.GetAward); }
-        public int CheckBuildingBubbleMarket() { return Bubble(BuildingSID.MarketPlace, CheckTroopAwardRedPoint(), BuildingBubbleState.GetAward); }
-        public int CheckBuildingBubbleWareHouse() { return Bubble(BuildingSID.WareHouse, CheckTempQueue_Building(), BuildingBubbleState.Idle); }
-        public int CheckBuildingBubbleWineShop() { return Bubble(BuildingSID.Lottery, LotteryModel.Instance.GetFreeTime(LotteryType.Hero_CoinLottery) > 0, BuildingBubbleState.CanFreeLottery); }
-        public int CheckBuildingBubbleEagTower() { return Bubble(BuildingSID.EagleTower, CityEarlyWarningModel.Inst.OtherServerArmyDic.Count > 0, BuildingBubbleState.Receive); }
-        public int CheckBuildingBubble_TradeDock() { return Bubble(BuildingSID.TradeDock, TradeDockModel.Inst.Data.ConvertTimes > 0, BuildingBubbleState.GetOnlineAward); }
+        private int IdleOrBusy(MSGQueueType type)
+        {
+            return MSGQuequeManager.Inst.GetMSGQueueListByType(type).Count == 0 ? 6 : 3;
+        }
+
+        public int CheckBuildingBubbleAltar() { return Bubble(BuildingSID.Altar, GetWorshipFreeTime(WorshipResType.Forage) > 0, 3); }
+        /// <summary>
+        /// 3 while recruiting, 4 while recruits wait to be collected, 6 idle.
+        /// </summary>
+        public int CheckBuildingBubbleBarrack()
+        {
+            BarrackRecruitType type = BarracksModel.Inst.RecruitType;
+            return QueueBubble(BuildingSID.Barrack, type == BarrackRecruitType.InRecruit ? 3 : type == BarrackRecruitType.WaitHavest ? 4 : 6);
+        }
+        /// <summary>
+        /// 3 while healing, 4 while wounded wait to be healed.
+        /// </summary>
+        public int CheckBuildingBubbleInvalides() { return QueueBubble(BuildingSID.Invalides, InvalidesModel.Inst.IsTreatment ? 3 : InvalidesModel.Inst.Data.NowWoundedCount > 0 ? 4 : 0); }
+        public int CheckBuildingBubbleTechnology() { return QueueBubble(BuildingSID.TechnologyAcademy, IdleOrBusy(MSGQueueType.Technology)); }
+        public int CheckBuildingBubbleDefensiveWall() { return QueueBubble(BuildingSID.DefensiveWall, IdleOrBusy(MSGQueueType.DefensiveWall)); }
+        public int CheckBuildingBubbleDrillGround() { return QueueBubble(BuildingSID.DrillGround, 0); }
+        /// <summary>
+        /// 3 while the hall holds deposited soldiers: the collect bubble.
+        /// </summary>
+        public int CheckBuildingBubbleWarHall() { return QueueBubble(BuildingSID.WarHall, WarHallModel.Inst.Data.SolderDepostiNum > 0 ? 3 : 0); }
+        public int CheckBuildingBubbleLordMansion() { return QueueBubble(BuildingSID.LordMansion, 0); }
+        public int CheckBuildingBubbleMarket() { return Bubble(BuildingSID.MarketPlace, CheckTroopAwardRedPoint(), (int)BuildingBubbleState.GetAward); }
+        public int CheckBuildingBubbleWareHouse() { return QueueBubble(BuildingSID.WareHouse, 0); }
+        public int CheckBuildingBubbleWineShop() { return Bubble(BuildingSID.Lottery, LotteryModel.Instance.GetFreeTime(LotteryType.Hero_CoinLottery) > 0, 3); }
+        public int CheckBuildingBubbleEagTower() { return QueueBubble(BuildingSID.EagleTower, 0); }
+        /// <summary>
+        /// 3 while award boxes wait at the dock.
+        /// </summary>
+        public int CheckBuildingBubble_TradeDock() { return QueueBubble(BuildingSID.TradeDock, TradeDockModel.Inst.Data.CurAwardBoxNum > 0 ? 3 : 0); }
 
         /// <summary>
         /// A resource building shows its harvest bubble this long after its output started.
@@ -419,13 +455,12 @@ namespace GameLib
         private const int HARVEST_SHOW_TIME = 3000;
 
         /// <summary>
-        /// A resource building whose store is full enough to harvest: 2, the harvest bubble that
-        /// RedPointPref.CheckBuildingBubble_Resource shows (0 none).
+        /// A resource building whose store is full enough to harvest: 2, the harvest bubble.
         /// </summary>
         public int CheckBuildingBubbleResource(BuildingSID sid)
         {
             BuildingItemData data = BuildingManager.Inst.GetMatchBuildingModel(sid);
-            return data != null && HonorCore.Time.TimeKit.GetSecondTime() - data.OutputStartTime >= HARVEST_SHOW_TIME ? 2 : 0;
+            return data == null ? 0 : QueueBubble(sid, HonorCore.Time.TimeKit.GetSecondTime() - data.OutputStartTime >= HARVEST_SHOW_TIME ? 2 : 0);
         }
 
         /// <summary>Nonzero when an activity has something to collect.</summary>

@@ -56,23 +56,23 @@ namespace GameTests
         [Fact]
         public void BuildOnAnEmptyPlotAndUpgradeABuilding()
         {
-            string log = Play(Steps(QuickQueue + "1", "CityQuickQueueWindow?", Buttons + "UpgradeBtn/UpgradeBtn",
-                Buttons + "AccelerateBtn/AccelerateBtn", "PopWindow/root/Op/Btn_Sure", LookAtTheList,
-                Buildings + "3", Buttons + "UpgradeBtn/UpgradeBtn", "CityQuickQueueWindow?", "TS_MainPage?"));
+            string log = Play(Steps(QuickQueue + "1", "CityQuickQueueWindow?", Buttons + "UpgradeBtn/UpgradeBtn", LookAtTheList,
+                Buildings + "3", Buttons + "UpgradeBtn/UpgradeBtn", "CityQuickQueueWindow?", Buttons + "AccelerateBtn/AccelerateBtn",
+                "PopWindow/root/Op/Btn_Sure", "wait:2", "TS_MainPage?"));
 
-            // The plot's sawmill (level 0) is built in two minutes, then finished with 7 diamonds.
+            // The plot's sawmill (level 0) takes two minutes, within VIP 0's free five: built at once.
             Assert.Contains(Buildings + "0/CurLV: Lv.0<color=#73fb3eff> can be built</color>", log);
+            Assert.Contains(Buttons + "UpgradeBtn/UpgradeBtn/Writing: Free", log);
             Assert.Contains(Buttons + "UpgradeBtn/Cost: 00:02:00", log);
-            Assert.Contains(Tip + "Construction has started.", log);
-            Assert.Contains("PopWindow/root/Lbl_Content: Spend 7 diamonds to finish the Upgrade?", log);
-            Assert.Contains("request /game/building_port/up_over", log);
             Assert.Contains(Tip + "Lv.1 Sawmill built", log);
-            Assert.Contains("ResTitleView/Res1/text_num: <color=#ffffffff>93</color>", log);
-            // The academy's level 3 takes half an hour in the one builder's queue.
+            // The academy's level 3 takes half an hour in the one builder's queue; its last 25
+            // minutes are paid with 52 of the 100 diamonds.
             Assert.Contains(Tip + "The upgrade has started.", log);
             Assert.Contains(Buildings + "0/Progress/Label: 00:30:00", log);
-            Assert.Contains("CityQuickQueueQueuePanel/Content/QueueItemPref(Clone)/Writing: 00:30:00", log);
-            Assert.Contains("LeftView/QuikQueuePanel/1/Desc: 1/1", log);
+            Assert.Contains("PopWindow/root/Lbl_Content: Spend 52 diamonds to finish the Upgrade?", log);
+            Assert.Equal(2, Count(log, "request /game/building_port/up_over"));
+            Assert.Contains(Tip + "Lv.3 Academy upgraded", log);
+            Assert.Contains("ResTitleView/Res1/text_num: <color=#ffffffff>48</color>", log);
         }
 
         [Fact]
@@ -202,13 +202,14 @@ namespace GameTests
                 window + "BtnS/UpgradeBtn/UpgradeBtn", Plot + "20003", Look, Circle + "3/Btn(Clone)", window + "BtnS/UpgradeBtn/UpgradeBtn"));
 
             // The hospital's circle menu, then its upgrade window: level 4 needs the lord's
-            // mansion at level 4 and a free builder, 600 wood and 450 food, 40 minutes or 82 diamonds.
+            // mansion at level 4 and a free builder, 600 wood and 450 food, 40 minutes or 72 diamonds
+            // (the last 5 are free).
             Assert.Contains(Circle + "2/Btn(Clone)/Writing: Upgrade", log);
             Assert.Contains(window + "Description/Name/Writing: Hospital   Lv.3", log);
             Assert.Contains("ConditionDisplayPanel/ResCostItem(Clone)/Writing: <color=#73fb3eff>Lord's Mansion Lv.4</color>", log);
             Assert.Contains("ResCostDisplayPanel/ResCostItem(Clone)/Writing: <color=#d58cffff>600</color>", log);
             Assert.Contains("ResCostDisplayPanel/ResCostItem(Clone)/Writing: <color=#d58cffff>450</color>", log);
-            Assert.Contains(window + "BtnS/ImmediatelyBtn/Cost: <color=#d58cffff>82</color>", log);
+            Assert.Contains(window + "BtnS/ImmediatelyBtn/Cost: <color=#d58cffff>72</color>", log);
             Assert.Contains(window + "BtnS/UpgradeBtn/Cost: 00:40:00", log);
             Assert.Contains("request /game/building_port/up\n", log);
             Assert.Contains(Tip + "The upgrade has started.", log);
@@ -223,7 +224,8 @@ namespace GameTests
             const string window = "QueueSpeedWindow/root/";
             string log = StartFixture.Play(Steps("loner", Plot + "10002", Look, Circle + "2/Btn(Clone)", "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn",
                 Plot + "10002", Look, Circle + "2/Btn(Clone)", "QueueSpeedWindow?", window + "queueSpeedItemView/2",
-                window + "BtnPanel/useItemBtn/Btn", "QueueSpeedWindow?", window + "BtnPanel/useItemBtn/Btn", "wait:2", "UIBackLayer?"));
+                window + "BtnPanel/useItemBtn/Btn", "QueueSpeedWindow?", window + "BtnPanel/useItemBtn/Btn", "QueueSpeedWindow?",
+                window + "BtnPanel/freeItemBtn/Btn", "wait:2", "UIBackLayer?"));
             Assert.True(StartFixture.LastExit == 0, log);
 
             // The hospital's 40 minutes: the Building Speed-up (30 minutes) is picked first.
@@ -232,10 +234,11 @@ namespace GameTests
             Assert.Contains(window + "queueSpeedProgressBar/CountDown: 00:40:00 - <color=#73fb3eff>00:30:00</color>", log);
             // The guild shop's cell: this player has no guild.
             Assert.Contains(Tip + "Not in a guild", log);
-            // Ten minutes left take two 5-minute Speed-ups; the upgrade is then over.
+            // Of the ten minutes left one 5-minute Speed-up is taken, the last five are free.
             Assert.Contains(window + "queueSpeedProgressBar/CountDown: 00:10:00", log);
-            Assert.Contains(window + "costSliderPanel/inputField_lv: 2", log);
+            Assert.Contains(window + "costSliderPanel/inputField_lv: 1", log);
             Assert.Equal(2, Count(log, Tip + "The queue is speeded up."));
+            Assert.Contains(window + "queueSpeedProgressBar/CountDown: 00:05:00", log);
             Assert.Contains(Tip + "Lv.4 Hospital upgraded", log);
             Assert.Contains("UIBackLayer/10002/NameNode/NameWriting: Lv.4<color=#00000000>?</color>Hospital", log);
         }
@@ -442,6 +445,93 @@ namespace GameTests
             Array.ForEach(shown, text => Assert.Contains(text, log));
             Assert.Equal(1, Count(log, "request /game/building_port/war_hill_receive"));
             Assert.Equal(0, Count(log, "request /game/concentrate/join"));
+        }
+
+        // Building bubbles
+
+        /// <summary>
+        /// The bubble over a plot's building (its RedPointPref): tapped, it does what the code
+        /// RedPointModel gives it asks for.
+        /// </summary>
+        private static string Bubble(string plot)
+        {
+            return "UIBackLayer/" + plot + "/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint";
+        }
+
+        /// <summary>
+        /// Plays as "returner", back in its city after some hours (the City block's building
+        /// bubbles): recruits done, an upgrade in its last minutes, two award boxes at the dock.
+        /// </summary>
+        private static string PlayReturner(params string[] steps)
+        {
+            string log = StartFixture.Play(Steps("returner", steps));
+            Assert.True(StartFixture.LastExit == 0, log);
+            return log;
+        }
+
+        [Fact]
+        public void TheBarracksRecruitsAreCollectedFromItsBubble()
+        {
+            string log = PlayReturner(Bubble("10006"), Bubble("10006"), "BarracksWindow?", "BarracksWindow/Window#/Before/rightBtn/rightBtn");
+
+            // The 500 recruits done while away are collected; the idle barracks' bubble then opens
+            // the barracks, whose recruits the full drill ground refuses.
+            string[] shown = { Tip + "500 soldiers join the drill ground.", "Start: window open: BarracksWindow",
+                "soldierNum/text_soldierNum: <color=#d58cffff>600</color>/600", Tip + "The drill ground is full." };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(1, Count(log, "request /game/building_port/get_barracks_over"));
+            Assert.Equal(0, Count(log, "request /game/building_port/barracks\n"));
+        }
+
+        [Fact]
+        public void AQueuesLastMinutesAreFinishedFreeFromItsBubble()
+        {
+            string log = PlayReturner("UIBackLayer?", Bubble("10005"), "wait:2", "UIBackLayer?");
+
+            // The warehouse's last 4 minutes are within VIP 0's free 5: finished at once.
+            string[] shown = { "UIBackLayer/10005/ActiveNode/BuildingUpgradeBar/CountDown/Writing: 00:04:00", "request /game/building_port/up_over",
+                Tip + "Lv.4 Warehouse upgraded", "UIBackLayer/10005/NameNode/NameWriting: Lv.4<color=#00000000>?</color>Warehouse" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+        }
+
+        [Fact]
+        public void TheGuildIsAskedForHelpFromABubble()
+        {
+            string log = Play(Steps(Plot + "10007", Look, Circle + "2/Btn(Clone)", "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn",
+                "BuildingUpgradeWindow/CloseBtn", Bubble("10007")));
+
+            // The academy's upgrade (30 minutes) asks the guild for help from its bubble.
+            Assert.Contains(Tip + "The upgrade has started.", log);
+            Assert.Equal(1, Count(log, "request /game/corps/request_help"));
+            Assert.Contains(Tip + "The guild is asked for help.", log);
+        }
+
+        [Fact]
+        public void AnIdleBuildingsBubbleOpensItsWindow()
+        {
+            const string tree = "TechnologyTreeWindow/ScrollList/Panel/";
+            string log = Play(Bubble("10007"), "TechnologyTreeWindow?", tree + "3/Grid/Item(Clone)",
+                "TechnologyTreeWindow/Info/TechnologyTreeWindow_Info/Free/Btn_Upgrade/Btn_Upgrade");
+
+            // The idle academy's bubble opens its tree; Masonry needs the academy at level 3.
+            string[] shown = { "Start: window open: TechnologyTreeWindow", tree + "1/Grid/Item(Clone)/slider_bg/text_lv: <color=#ffffffff>1/3</color>",
+                tree + "3/Grid/Item(Clone)/slider_bg/text_lv: <color=#ff4848ff>0/3</color>", Tip + "Not open yet." };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(0, Count(log, "request /game/building_port/study"));
+        }
+
+        [Fact]
+        public void TheTradeDocksAwardBoxesAreTakenFromItsBubble()
+        {
+            string log = PlayReturner("UIBackLayer?", Bubble("10009") + "(Clone)", "GetAwardWindow?", "wait:2", "TS_MainPage?");
+
+            // Two boxes wait (the bubble and its copy), the third ripens; taken, they give 500 wood
+            // and 500 food.
+            string[] shown = { "UIBackLayer/10009/ActiveNode/BuildingUpgradeBar_1/CountDown/Writing: 02:56:", "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood",
+                "GetAwardWindow/Content/CommonItem/nameBG/Text: Food", "ResTitleView/Res4/text_num: <color=#ffffffff>3500</color>",
+                "ResTitleView/Res3/text_num: <color=#ffffffff>3500</color>" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(1, Count(log, "request /game/online_award/award"));
         }
 
         [Fact]
