@@ -322,7 +322,8 @@ namespace GameTests
         [Fact]
         public void TheDragonWindowShowsTheOwnedDragon()
         {
-            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/MagicDragonBtn", "MagicDragonView?");
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/MagicDragonBtn", "MagicDragonView?",
+                "wait:6", "MagicDragonView/Title/Attribute/Btn", "MagicDragonView?");
 
             Assert.True(StartFixture.LastExit == 0, log);
             // get_user's dragon: the Fire Dragon at 300 experience (level 3 of ExperienceConfig 1), star 1.
@@ -330,6 +331,22 @@ namespace GameTests
                 "MagicDragonView/Content/Right/Root/ShowItem/Lv: Lv.3",
                 "MagicDragonView/Content/Right/Root/powerPanel/fight: 450",
                 "HeroWindow_Biography/RightPanel/Title/Writing: Fire Dragon");
+            // The attributes panel: each attribute of GlobalConfig 78 by its sources, then the total.
+            const string Item = "MagicDragonView/Content/Right/GlobalPanel/GlobalAttributeInfo/grid/AttTittleItem(Clone)/";
+            Shows(log, Item + "Tittle: Attack", Item + "Text: The defence all your dragons give", Item + "Tittle: Health",
+                Item + "Content/attItem(Clone): Level and stars", Item + "Content/attItem(Clone): Badges and talents", Item + "end: Total");
+        }
+
+        [Fact]
+        public void TheCityFormationShowsOrHidesTheOtherFormationsHeroes()
+        {
+            const string Tip = "Start: tip: FloatTipWindow/Content/Item(Clone)/Item/Grid/Lbl_Content(Clone): ";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/formationBtn",
+                "FormationWindow/FormationView/RightRoot/ShowHero/btn", "FormationWindow/FormationView/RightRoot/ShowHero/btn");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            Assert.Contains(Tip + "Heroes of the other formations are shown.", log);
+            Assert.Contains(Tip + "Heroes of the other formations are hidden.", log);
         }
 
         private const string DragonBtn = "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/MagicDragonBtn";

@@ -149,8 +149,10 @@ namespace GameTests
         public void ThePlayersRankingsAndALevelsRankingsWithItsFirstsReplay()
         {
             string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/RoleView/head/btn", "PlayerInfoWindow/Window#/Lord/BtnPanel/Btn_RankList",
-                "RankListWindow?", "RankListWindow/Window#/TopPageTagPref/2/UnSelect", "RankListWindow?");
+                "RankListWindow?", "RankListWindow/Window#/TopPageTagPref/2/UnSelect", "RankListWindow?", "RankListWindow/Window#/GridViewNode/InfoBtn", "RankListWindow?");
             Assert.Contains("RankListWindow/Window#/SelfRankInfo: My rank: <color=#73fb3eff>2</color>", log);
+            // The help of the chosen list (RankHelpInfo_ and its RankPersonalReferType).
+            Assert.Contains("RankListWindow/HelpDesc/View/Content: Ranks the players by the soldiers they own.", log);
             Assert.Contains("GridViewNode/RankView/0/SecondWriting: Ariadne", log);
             Assert.Contains("GridViewNode/RankView/1/FifthWriting: 1500", log);
             Assert.Contains("RankListWindow/Window#/SelfRankInfo: My rank: not ranked", log);
