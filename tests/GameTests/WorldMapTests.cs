@@ -983,7 +983,7 @@ namespace GameTests
         {
             const string Op = Towers + "Part_BuildingOperation/UpgradeBtn";
             string log = StartFixture.Play("mason", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/2/2",
-                TownWin + "/AllBuildingsTag/2/UnSelect", TownWin + "?", Op, TownWin + "?", Towers + "Part_BuildingState/CancleBtn", "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?",
+                TownWin + "/AllBuildingsTag/2/UnSelect", TownWin + "?", Op, TownWin + "?", Towers + "Part_BuildingState/CancleBtn", "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?", TownWin + "?",
                 Towers + "PageTag/1/UnSelect", TownWin + "?", Op, TownWin + "?", Towers + "PageTag/0/UnSelect", Op);
 
             Assert.Equal(0, StartFixture.LastExit);
@@ -995,6 +995,8 @@ namespace GameTests
             Assert.Contains(Towers + "Part_BuildingState/StateDescText: Rebuilding", log);
             Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Stop the work? Half of its cost comes back to the town.", log);
             Assert.Contains("GetAwardWindow/Content/CommonItem/bottonRightTextBG/Text: 150", log);
+            string stopped = log.Substring(log.IndexOf("GetAwardWindow shows:"));
+            Assert.Contains("UpgradeBtn/Desc: Rebuild", stopped.Substring(0, stopped.IndexOf("PageTag/1/UnSelect pressed")));
             // Tower 2 has lost 1000 of its 2500: repaired in 24 seconds.
             Assert.Contains("text_CurValue: 1500/2500", log);
             Assert.Contains(Towers + "Part_BuildingOperation/text_costTime: 00:00:24", log);
