@@ -605,5 +605,25 @@ namespace GameTests
         {
             return log.Split(text).Length - 1;
         }
+
+        [Fact]
+        public void AScoutedHerosPreviewShowsItsPowerAndSkillsAtAStarItsOwnerReached()
+        {
+            const string S = "CommonHeroPreView/root/Content/right/SkillRoot/SkillGrid/SkillItem(Clone)";
+            string log = StartFixture.Play("spymaster", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView/Window#/Scroll/0",
+                "BattleReportWindow/Window#/Panel/InvestigationReport/DefenceTeam/FormationGrid/1/MailRoleItem(Clone)/RoleRoot/RoleItemBase", "CommonHeroPreView?",
+                S, "CommonHeroPreView?", "CommonHeroPreView/root/EquipMask", S + "#2", "CommonHeroPreView?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // get_card_detail's Huang Zhong: 1800 experience (Lv.6), stage 2, star 0 (RoleConfig's
+            // originalStar 1), no cell lit: RiseStarConfig 4210; skills 203 and 204 at level 1.
+            string[] parts = log.Split("CommonHeroPreView shows:");
+            Shows(parts[1], "Txt_Title: <color=#ffffffff>Huang Zhong+1</color>", "Info/lv: Lv.6", "power/Lbl_Value: 764",
+                "SkillItem(Clone)/root/lvBG/lv: Lv.1");
+            Shows(parts[2], "SkillDes/Name: Piercing Arrow", "SkillDes/Lv: Lv.1");
+            Shows(parts[3], "SkillDes/Name: Eagle Eye", "SkillDes/Lv: Lv.1");
+            Assert.DoesNotContain("RiseStarConfig", log);
+            Assert.DoesNotContain("Exception", log);
+        }
     }
 }
