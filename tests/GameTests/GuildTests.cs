@@ -571,5 +571,26 @@ namespace GameTests
             Assert.Contains(Stage + "panel/item2/SociatyUpStageItem/Par/NeedCityItem/Text: Towns <color=#ff3c3cff>0</color>/1", dropped);
             Assert.Contains(Tip + "The guild does not meet this stage's needs yet.", dropped);
         }
+
+        [Fact]
+        public void TheCalledDarkArmyBeatenWhileItsHourRunsShowsBeaten()
+        {
+            // "slayer" logs in on the army's day, the army its guild called an hour on the map; the
+            // server clears the army's tile while its window is open.
+            string log = StartFixture.Play("slayer", GuildBtn, "SociatySystemView/root/Panel0/Btns/BtnSociatyActivity", "SociatyActivityWindow?",
+                "SociatyActivityWindow/root/scrollList/0", "DarkSoulAttackWindow?", "DarkSoulAttackWindow/root/btn_Goto");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("SociatyActivityWindow/root/scrollList/0/leftTime: On the march; leaves in ", log);
+            string beaten = log.Substring(log.IndexOf("window open: DarkSoulAttackWindow"));
+            Assert.Contains("push mapinfo_change", beaten);
+            beaten = beaten.Substring(beaten.IndexOf("push mapinfo_change"));
+            // ActivityModel_23 counts to the army's next day; the Goto button (greyed) gives the week's tip.
+            Assert.Contains("DarkSoulAttackWindow/root/text_leftTime: Beaten; back in 6d ", beaten);
+            Assert.Contains("DarkSoulAttackWindow/root/btn_Goto/text_desc: Call the army", beaten);
+            Assert.Contains("DarkSoulAttackWindow/root/scrollList/0/text2: Brenna", beaten);
+            Assert.DoesNotContain("over_dark_army", log);
+            Assert.Contains(Tip + "This week's dark army is over.", beaten);
+        }
     }
 }
