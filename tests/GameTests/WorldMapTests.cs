@@ -1019,5 +1019,38 @@ namespace GameTests
             Assert.DoesNotContain("request /game/map_build_port/product_goods_finish", log.Substring(made + 1, answered - made - 1));
             Assert.Contains("request /game/town_port/get_town_info", log.Substring(made));
         }
+
+        // Issue 36, item 1: a guild siege camp garrisoned and recalled (hero; the camp at (104,100))
+
+        [Fact]
+        public void ASiegeCampIsGarrisonedAndItsFormationRecalledFromTheWarInfoWindow()
+        {
+            const string War = "WarInfoWindow/Root/leftContent/ScrollList/0/content/infoPanel/";
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=104", Pos + "InputY=100", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle?",
+                "FunctionCircle/BtnS/1/0", "SelectFormationWindow?", "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", Queue, "WarInfoWindow?",
+                "WarInfoWindow/Root/rightContent/BtnGroupPanel/back", "PopWindow/root/Op/Btn_Sure", "WarInfoWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("FunctionCircle/BtnS/1/0/Writing: Garrison the building", log);
+            Assert.Contains("destinationTitle/back/name: Lv.2 Siege camp", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: The formation is not full. Fight anyway?", log);
+            // The formation garrisons the camp (state 24): the camp's name and place, the guild, no time.
+            int march = log.IndexOf("request /game/fight/marching"), recall = log.IndexOf("request /game/fight/occ_recall");
+            Assert.True(march > 0 && recall > march);
+            string there = log.Substring(march, recall - march);
+            Assert.Contains("push map_state", there);
+            Assert.Contains(War + "targetpanel/nameLv/targetName: Siege camp", there);
+            Assert.Contains(War + "targetpanel/position/value: 104,100", there);
+            Assert.Contains(War + "junTuanPanel/value: IWF", there);
+            Assert.DoesNotContain(War + "timePanel", there);
+            Assert.Contains("WarInfoWindow/Root/rightContent/BtnGroupPanel/back/Text: Recall", there);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Recall the formation", there);
+            // Recalled: on its way home to the castle, the 300 seconds of the recall's push.
+            string back = log.Substring(recall);
+            Assert.Contains("push map_state", back);
+            Assert.Contains("Lbl_Content(Clone): The formation is recalled.", back);
+            Assert.Contains(War + "targetpanel/position/value: 100,100", back);
+            Assert.Contains(War + "timePanel/Slider/TimeValue: 00:04:", back);
+        }
     }
 }
