@@ -66,6 +66,8 @@ namespace GameTests
             string back = log.Substring(log.IndexOf("request /game/fight/occ_recall"));
             Assert.Contains("The formation is recalled.", back);
             Assert.Contains("WarInfoWindow/Root/leftContent/ScrollList/1/content/infoPanel/timePanel/Slider/TimeValue: 00:04:", back);
+            // On its way home the army heads for the castle at (100,100).
+            Assert.Contains("WarInfoWindow/Root/leftContent/ScrollList/1/content/infoPanel/targetpanel/position/value: 100,100", back);
         }
 
         [Fact]
@@ -286,7 +288,7 @@ namespace GameTests
             Assert.Contains("request /game/fight/marching_town", log);
             // Garrisoned, the town's menu offers the recall; the formation's place is the town.
             Assert.Contains("FunctionCircle/BtnS/2/2/Writing: Recall the garrison", log);
-            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Recall the formation from the town?", log);
+            Assert.Contains("pop-up: PopWindow/root/Lbl_Content: Recall the formation?", log);
             Assert.Contains("request /game/fight/town_recall", log);
             // The recall's own tip.
             Assert.Contains("Lbl_Content(Clone): The formation is recalled.", log);
