@@ -311,6 +311,7 @@ namespace GameLib
                         BagManager.Inst.RemoveItemData(costList, true);
                         PopViewManager.Instance.ShowFloatView(Lang.get("Tips_StartSummon"), 0.5f, 0f);
                         Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RefreshSoliderNum);
+                        Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_Barrack);
                     });
                     return;
                 }

@@ -342,6 +342,7 @@ namespace GameLib
                         BagManager.Inst.RemoveItemData(costList);
                         PopViewManager.Instance.ShowFloatView(Lang.get("Tips_StartSummon"));
                         Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RefreshSoliderNum);
+                        Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_Barrack);
                     });
             }
 			else

@@ -207,6 +207,7 @@ namespace GameLib
                     }
                 }
                 Main.Inst.GlobalEvent.DispatchEvent(eName.WineShopFreeEvent);
+                Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_WineShop);
             }
 
 
@@ -229,6 +230,7 @@ namespace GameLib
                 if (m_nNextTime == 0)
                 {
                     Main.Inst.GlobalEvent.DispatchEvent(eName.WineShopFreeEvent);
+                    Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_WineShop);
                 }
             }
         }

@@ -119,6 +119,7 @@ namespace GameLib
             // This is registered in Init rather than OnStart, because the handler reads
             // mMajorItemData and needs the data to be set.
             AppMain.Instance.GlobalEvent.AddEvent(eNameUI.CancelBuild, CancleBuildingBubbleEvent);
+            AppMain.Instance.GlobalEvent.AddEvent(eName.ReachVipCanFreeSpeedTime, ReachVipCanFreeSpeedTimeEvent);
         }
 
         /// <summary>
@@ -157,6 +158,18 @@ namespace GameLib
             if (CastELEMENTID == mMajorItemData.BuildingAreaItemData.BuildingAreaSID)
             {
                 mBuildingBubble.Init(RedPointType.None);
+            }
+        }
+
+        /// <summary>
+        /// A queue of this building (its SID) reaching the free speed-up time during play: the
+        /// bubble is worked out again and shows its free finish.
+        /// </summary>
+        private void ReachVipCanFreeSpeedTimeEvent(params object[] _Args)
+        {
+            if (long.Parse(_Args[1].ToString()) == mBuildingItemData.SID)
+            {
+                mBuildingBubble.ForceUpdateData();
             }
         }
 
@@ -791,6 +804,7 @@ namespace GameLib
             TimerManager.RemoveTimer(UpgradeOnTimer_1);
             TimerManager.RemoveTimer(OnShowHarvest);
             AppMain.Instance.GlobalEvent.RemoveEvent(eNameUI.CancelBuild, CancleBuildingBubbleEvent);
+            AppMain.Instance.GlobalEvent.RemoveEvent(eName.ReachVipCanFreeSpeedTime, ReachVipCanFreeSpeedTimeEvent);
             AppMain.Instance.GlobalEvent.RemoveEvent(eName.ShowBuildingName, ShowBuildingName);
             base.OnDestroy();
 

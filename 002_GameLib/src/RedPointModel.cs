@@ -442,7 +442,10 @@ namespace GameLib
         public int CheckBuildingBubbleLordMansion() { return QueueBubble(BuildingSID.LordMansion, 0); }
         public int CheckBuildingBubbleMarket() { return Bubble(BuildingSID.MarketPlace, CheckTroopAwardRedPoint(), (int)BuildingBubbleState.GetAward); }
         public int CheckBuildingBubbleWareHouse() { return QueueBubble(BuildingSID.WareHouse, 0); }
-        public int CheckBuildingBubbleWineShop() { return Bubble(BuildingSID.Lottery, LotteryModel.Instance.GetFreeTime(LotteryType.Hero_CoinLottery) > 0, 3); }
+        /// <summary>
+        /// 3 while the free draw is ready: free draws left and no cooldown, as the tavern reads it.
+        /// </summary>
+        public int CheckBuildingBubbleWineShop() { return Bubble(BuildingSID.Lottery, LotteryModel.Instance.GetData(LotteryType.Hero_CoinLottery)?.IsFreeState() == true, 3); }
         public int CheckBuildingBubbleEagTower() { return QueueBubble(BuildingSID.EagleTower, 0); }
         /// <summary>
         /// 3 while award boxes wait at the dock.

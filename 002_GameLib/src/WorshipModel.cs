@@ -147,6 +147,9 @@ namespace GameLib
                 if (isFree)
                 {
                     mFreeTimes[type] = GetFreeTime(type) - 1;
+                    // The altar's bubble and the tabs' red points read the free offerings left.
+                    Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_Altar);
+                    Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.WorshipFree_ByType);
                 }
                 else
                 {

@@ -495,6 +495,48 @@ namespace GameTests
         }
 
         [Fact]
+        public void AQueueReachingItsFreeMinutesInPlayIsFinishedFromItsBubble()
+        {
+            string[] waits = new string[12];
+            Array.Fill(waits, "wait:25");
+            string log = Play(Steps(Plot + "20003", Look, Circle + "3/Btn(Clone)", "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn", waits, "wait:10",
+                "UIBackLayer?", Bubble("20003"), "wait:2", "UIBackLayer?"));
+
+            // The farm's 10-minute demolition reaches VIP 0's free 5 minutes while the city is
+            // open: the plot's bubble shows, and pressed, finishes it.
+            string[] shown = { Tip + "Demolition has started.", "UIBackLayer/20003/ActiveNode/BuildingUpgradeBar/CountDown/Writing: 00:04:",
+                "request /game/building_port/down_over", Tip + "Lv.2Farm demolished", "UIBackLayer/20003/NameNode/NameWriting: Empty<color=#00000000>?</color>plot" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+        }
+
+        [Fact]
+        public void ATimedRecruitTurnsTheBarracksBubbleToRecruiting()
+        {
+            string log = Play(Bubble("10006"), "BarracksWindow/Window#/Before/rightBtn/rightBtn", "BarracksWindow/Window#/closeBtn/close",
+                Bubble("10006") + "/BarrackRecruiting", "BarracksWindow?");
+
+            // The idle bubble opens the barracks; the timed recruit started, the bubble reads
+            // recruiting and opens the barracks at its queue.
+            string[] shown = { Tip + "Recruitment has started.", "BarracksWindow/Window#/After/Tip: Recruiting <color=#73fb3eff>500</color> soldiers" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(2, Count(log, "Start: window open: BarracksWindow"));
+        }
+
+        [Fact]
+        public void TheTavernsBubbleGoesWithItsFreeDraw()
+        {
+            const string draw = "LotteryWindow/Bottom/LotteryBottomView/Info/1/";
+            string log = Play(Bubble("10501"), draw + "Once/Button", "LotteryWindow/Jump", "LotteryAwardWindow?", "LotteryAwardWindow?",
+                "LotteryAwardWindow/Info/Btn_Hide", "LotteryWindow?", "LotteryWindow/ViewTop/closeBtn", "UIBackLayer?");
+
+            // The free draw's bubble opens the tavern; drawn, the next free one is 10 minutes
+            // (the table's cd) away, and the tavern's bubble is gone.
+            Assert.Contains("Start: window open: LotteryWindow", log);
+            Assert.Matches(draw + @"Once/Cost/CountDown: Free again in 00:(10:00|09:5\d)", log);
+            Assert.False(UnityEngine.GameObject.Find("UIBackLayer").transform.Find("10501/ActiveNode/BuildingFunctionHint/Tip").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void TheGuildIsAskedForHelpFromABubble()
         {
             string log = Play(Steps(Plot + "10007", Look, Circle + "2/Btn(Clone)", "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn",
