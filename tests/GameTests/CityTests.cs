@@ -234,11 +234,12 @@ namespace GameTests
             Assert.Contains(window + "queueSpeedProgressBar/CountDown: 00:40:00 - <color=#73fb3eff>00:30:00</color>", log);
             // The guild shop's cell: this player has no guild.
             Assert.Contains(Tip + "Not in a guild", log);
-            // Of the ten minutes left one 5-minute Speed-up is taken, the last five are free.
-            Assert.Contains(window + "queueSpeedProgressBar/CountDown: 00:10:00", log);
+            // Of the ten minutes left one 5-minute Speed-up is taken, the last five are free (a
+            // reading may come a second late: 00:09:59, 00:04:59).
+            Assert.Matches(window + @"queueSpeedProgressBar/CountDown: 00:(10:00|09:59)", log);
             Assert.Contains(window + "costSliderPanel/inputField_lv: 1", log);
             Assert.Equal(2, Count(log, Tip + "The queue is speeded up."));
-            Assert.Contains(window + "queueSpeedProgressBar/CountDown: 00:05:00", log);
+            Assert.Matches(window + @"queueSpeedProgressBar/CountDown: 00:0(5:00|4:59)", log);
             Assert.Contains(Tip + "Lv.4 Hospital upgraded", log);
             Assert.Contains("UIBackLayer/10002/NameNode/NameWriting: Lv.4<color=#00000000>?</color>Hospital", log);
         }
