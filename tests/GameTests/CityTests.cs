@@ -234,11 +234,12 @@ namespace GameTests
             Assert.Contains(window + "queueSpeedProgressBar/CountDown: 00:40:00 - <color=#73fb3eff>00:30:00</color>", log);
             // The guild shop's cell: this player has no guild.
             Assert.Contains(Tip + "Not in a guild", log);
-            // Of the ten minutes left one 5-minute Speed-up is taken, the last five are free.
-            Assert.Contains(window + "queueSpeedProgressBar/CountDown: 00:10:00", log);
+            // Of the ten minutes left one 5-minute Speed-up is taken, the last five are free (a
+            // reading may come a second late: 00:09:59, 00:04:59).
+            Assert.Matches(window + @"queueSpeedProgressBar/CountDown: 00:(10:00|09:59)", log);
             Assert.Contains(window + "costSliderPanel/inputField_lv: 1", log);
             Assert.Equal(2, Count(log, Tip + "The queue is speeded up."));
-            Assert.Contains(window + "queueSpeedProgressBar/CountDown: 00:05:00", log);
+            Assert.Matches(window + @"queueSpeedProgressBar/CountDown: 00:0(5:00|4:59)", log);
             Assert.Contains(Tip + "Lv.4 Hospital upgraded", log);
             Assert.Contains("UIBackLayer/10002/NameNode/NameWriting: Lv.4<color=#00000000>?</color>Hospital", log);
         }
@@ -492,6 +493,48 @@ namespace GameTests
             string[] shown = { "UIBackLayer/10005/ActiveNode/BuildingUpgradeBar/CountDown/Writing: 00:04:00", "request /game/building_port/up_over",
                 Tip + "Lv.4 Warehouse upgraded", "UIBackLayer/10005/NameNode/NameWriting: Lv.4<color=#00000000>?</color>Warehouse" };
             Array.ForEach(shown, text => Assert.Contains(text, log));
+        }
+
+        [Fact]
+        public void AQueueReachingItsFreeMinutesInPlayIsFinishedFromItsBubble()
+        {
+            string[] waits = new string[12];
+            Array.Fill(waits, "wait:25");
+            string log = Play(Steps(Plot + "20003", Look, Circle + "3/Btn(Clone)", "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn", waits, "wait:10",
+                "UIBackLayer?", Bubble("20003"), "wait:2", "UIBackLayer?"));
+
+            // The farm's 10-minute demolition reaches VIP 0's free 5 minutes while the city is
+            // open: the plot's bubble shows, and pressed, finishes it.
+            string[] shown = { Tip + "Demolition has started.", "UIBackLayer/20003/ActiveNode/BuildingUpgradeBar/CountDown/Writing: 00:04:",
+                "request /game/building_port/down_over", Tip + "Lv.2Farm demolished", "UIBackLayer/20003/NameNode/NameWriting: Empty<color=#00000000>?</color>plot" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+        }
+
+        [Fact]
+        public void ATimedRecruitTurnsTheBarracksBubbleToRecruiting()
+        {
+            string log = Play(Bubble("10006"), "BarracksWindow/Window#/Before/rightBtn/rightBtn", "BarracksWindow/Window#/closeBtn/close",
+                Bubble("10006") + "/BarrackRecruiting", "BarracksWindow?");
+
+            // The idle bubble opens the barracks; the timed recruit started, the bubble reads
+            // recruiting and opens the barracks at its queue.
+            string[] shown = { Tip + "Recruitment has started.", "BarracksWindow/Window#/After/Tip: Recruiting <color=#73fb3eff>500</color> soldiers" };
+            Array.ForEach(shown, text => Assert.Contains(text, log));
+            Assert.Equal(2, Count(log, "Start: window open: BarracksWindow"));
+        }
+
+        [Fact]
+        public void TheTavernsBubbleGoesWithItsFreeDraw()
+        {
+            const string draw = "LotteryWindow/Bottom/LotteryBottomView/Info/1/";
+            string log = Play(Bubble("10501"), draw + "Once/Button", "LotteryWindow/Jump", "LotteryAwardWindow?", "LotteryAwardWindow?",
+                "LotteryAwardWindow/Info/Btn_Hide", "LotteryWindow?", "LotteryWindow/ViewTop/closeBtn", "UIBackLayer?");
+
+            // The free draw's bubble opens the tavern; drawn, the next free one is 10 minutes
+            // (the table's cd) away, and the tavern's bubble is gone.
+            Assert.Contains("Start: window open: LotteryWindow", log);
+            Assert.Matches(draw + @"Once/Cost/CountDown: Free again in 00:(10:00|09:5\d)", log);
+            Assert.False(UnityEngine.GameObject.Find("UIBackLayer").transform.Find("10501/ActiveNode/BuildingFunctionHint/Tip").gameObject.activeSelf);
         }
 
         [Fact]
