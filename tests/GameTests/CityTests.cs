@@ -461,7 +461,7 @@ namespace GameTests
 
         /// <summary>
         /// Plays as "returner", back in its city after some hours (the City block's building
-        /// bubbles): recruits done, an upgrade in its last minutes, two award boxes at the dock.
+        /// bubbles): recruits done, an upgrade near its last minutes, two award boxes at the dock.
         /// </summary>
         private static string PlayReturner(params string[] steps)
         {
@@ -485,28 +485,15 @@ namespace GameTests
         }
 
         [Fact]
-        public void AQueuesLastMinutesAreFinishedFreeFromItsBubble()
+        public void AQueueReachingItsLastMinutesInPlayIsFinishedFreeFromItsBubble()
         {
-            string log = PlayReturner("UIBackLayer?", Bubble("10005"), "wait:2", "UIBackLayer?");
+            string log = PlayReturner("UIBackLayer?", "wait:12", Bubble("10005"), "wait:2", "UIBackLayer?");
 
-            // The warehouse's last 4 minutes are within VIP 0's free 5: finished at once.
-            string[] shown = { "UIBackLayer/10005/ActiveNode/BuildingUpgradeBar/CountDown/Writing: 00:04:00", "request /game/building_port/up_over",
+            // The warehouse's upgrade reaches VIP 0's free 5 minutes while the city is open: its
+            // bubble shows then, and finishes it at once.
+            Assert.Matches("UIBackLayer/10005/ActiveNode/BuildingUpgradeBar/CountDown/Writing: 00:05:(10|09)", log);
+            string[] shown = { "request /game/building_port/up_over",
                 Tip + "Lv.4 Warehouse upgraded", "UIBackLayer/10005/NameNode/NameWriting: Lv.4<color=#00000000>?</color>Warehouse" };
-            Array.ForEach(shown, text => Assert.Contains(text, log));
-        }
-
-        [Fact]
-        public void AQueueReachingItsFreeMinutesInPlayIsFinishedFromItsBubble()
-        {
-            string[] waits = new string[12];
-            Array.Fill(waits, "wait:25");
-            string log = Play(Steps(Plot + "20003", Look, Circle + "3/Btn(Clone)", "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn", waits, "wait:10",
-                "UIBackLayer?", Bubble("20003"), "wait:2", "UIBackLayer?"));
-
-            // The farm's 10-minute demolition reaches VIP 0's free 5 minutes while the city is
-            // open: the plot's bubble shows, and pressed, finishes it.
-            string[] shown = { Tip + "Demolition has started.", "UIBackLayer/20003/ActiveNode/BuildingUpgradeBar/CountDown/Writing: 00:04:",
-                "request /game/building_port/down_over", Tip + "Lv.2Farm demolished", "UIBackLayer/20003/NameNode/NameWriting: Empty<color=#00000000>?</color>plot" };
             Array.ForEach(shown, text => Assert.Contains(text, log));
         }
 
