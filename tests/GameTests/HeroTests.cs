@@ -554,6 +554,19 @@ namespace GameTests
         }
 
         [Fact]
+        public void TheDragonsBiographyOpensFromItsInfo()
+        {
+            const string W = "MagicDragonInfoShowWindow/root/";
+            string log = StartFixture.Play("hero", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/formationBtn", "UIBackLayerB/16",
+                "MagicDragonInfoShowWindow?", W + "Army/content/MagicDragonInfoItem/liezhuanBtn", "MagicDragonInfoShowWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The Fire Dragon's history: MagicDragonConfig 7001's language key MagicDragon_History_7001.
+            Shows(log, W + "LiZhuanPanel/content/name/text: Fire Dragon",
+                W + "LiZhuanPanel/content/describe/ScrollList/Viewport/Content/text: Born in the heart of a volcano, the Fire Dragon slept under the ash");
+        }
+
+        [Fact]
         public void ADragonsInfoOpensFromTheFormationsDragonListAndFromItsPlacedDragon()
         {
             const string L = "FormationWindow/FormationView/Bottom/HeroList/MoveNode/";
