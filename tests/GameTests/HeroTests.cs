@@ -330,11 +330,21 @@ namespace GameTests
             Shows(log, "MagicDragonView/Content/Right/Root/ShowItem/name: Fire Dragon",
                 "MagicDragonView/Content/Right/Root/ShowItem/Lv: Lv.3",
                 "MagicDragonView/Content/Right/Root/powerPanel/fight: 450",
-                "HeroWindow_Biography/RightPanel/Title/Writing: Fire Dragon");
-            // The attributes panel: each attribute of GlobalConfig 78 by its sources, then the total.
+                "HeroWindow_Biography/RightPanel/Title/Writing: Fire Dragon",
+                "HeroWindow_Biography/RightPanel/VerticalPanel/Content/Descr: Born in the heart of a volcano");
+            // Attack, defence and health (GlobalConfig 78): level 3's (MagicDragonAllAttributeConfig 303
+            // dragonAtt) 30, 15, 300 and star 1's (401 globalAttribute) 20, 10, 200; no badge or talent gives any.
+            const string Title = "MagicDragonView/Title/Attribute/Grid/attribute(Clone)/num: ";
+            Assert.Contains(Title + "50\n  " + Title + "25\n  " + Title + "500\n", log);
+            // The attributes panel: each attribute by its sources, then the total.
             const string Item = "MagicDragonView/Content/Right/GlobalPanel/GlobalAttributeInfo/grid/AttTittleItem(Clone)/";
-            Shows(log, Item + "Tittle: Attack", Item + "Text: The defence all your dragons give", Item + "Tittle: Health",
-                Item + "Content/attItem(Clone): Level and stars", Item + "Content/attItem(Clone): Badges and talents", Item + "end: Total");
+            foreach (string[] a in new[] { new[] { "Attack", "attack", "50" }, new[] { "Defence", "defence", "25" }, new[] { "Health", "health", "500" } })
+            {
+                // Level and stars, badges and talents, the total.
+                Assert.Contains(Item + "Tittle: " + a[0] + "\n  " + Item + "Text: The " + a[1] + " all your dragons give\n  " + Item + "Content/attItem(Clone): "
+                    + a[2] + "\n  " + Item + "Content/attItem(Clone): 0\n  " + Item + "end: " + a[2] + "\n", log);
+            }
+            Shows(log, Item + "Content/attItem(Clone): Level and stars", Item + "Content/attItem(Clone): Badges and talents", Item + "end: Total");
         }
 
         [Fact]
@@ -395,6 +405,11 @@ namespace GameTests
             Shows(log, "talentInfo/title: Star 2 talent", "costPoint/CostItem/Bar/Lbl_Exp: 25/10", "request /game/dragon_port/up_star",
                 "MagicDragonInfoItem/power/Text: 550", "costPoint/CostItem/Bar/Lbl_Exp: 15/20",
                 "DropSourceWindow/DropItem/Name: Fire Dragon Scale", "DropSourceWindow/DropItem/Number: Owned: 15");
+            // The star's attack, defence and health, each with the next star's (MagicDragonAllAttributeConfig 401-403).
+            const string A = "AttributeInfo/leftpoint/StarAttrItem(Clone)/";
+            string[] parts = log.Split("request /game/dragon_port/up_star");
+            Shows(parts[0], A + "value: 20\n", A + "addvalue: 40\n", A + "value: 10\n", A + "addvalue: 20\n", A + "value: 200\n", A + "addvalue: 400\n");
+            Shows(parts[1], A + "value: 40\n", A + "addvalue: 60\n", A + "value: 20\n", A + "addvalue: 30\n", A + "value: 400\n", A + "addvalue: 600\n");
             Assert.Equal(1, Count(log, "request /game/dragon_port/up_star"));
         }
 

@@ -680,7 +680,8 @@ namespace GameTests
             Assert.Contains("CheckFormationWindow/Title/Text: Formation 1 (2/2)", log);
             Assert.Contains("CheckFormationWindow/Army/temp(Clone)/roleInfo/Level/Text: Lv.3", log);
             Assert.Contains("CheckFormationWindow/Army/temp(Clone)/roleInfo/Level/Text: Lv.8", log);
-            Assert.Contains("CheckFormationWindow/FightValue/value: Power: 1997", log);
+            // The heroes' power counts the Fire Dragon's attributes (level 3 and star 1: attack 50, defence 25, health 500).
+            Assert.Contains("CheckFormationWindow/FightValue/value: Power: 2200", log);
         }
 
         [Fact]
