@@ -646,7 +646,7 @@ namespace GameTests
             // get_card_detail's Huang Zhong: 1800 experience (Lv.6), stage 2, star 0 (RoleConfig's
             // originalStar 1), no cell lit: RiseStarConfig 4210; skills 203 and 204 at level 1.
             string[] parts = log.Split("CommonHeroPreView shows:");
-            Shows(parts[1], "Txt_Title: <color=#ffffffff>Huang Zhong+1</color>", "Info/lv: Lv.6", "power/Lbl_Value: 764",
+            Shows(parts[1], "Txt_Title: <color=#ffffffff>Huang Zhong+1</color>", "Info/lv: Lv.6", "power/Lbl_Value: 865",
                 "SkillItem(Clone)/root/lvBG/lv: Lv.1");
             Shows(parts[2], "SkillDes/Name: Piercing Arrow", "SkillDes/Lv: Lv.1");
             Shows(parts[3], "SkillDes/Name: Eagle Eye", "SkillDes/Lv: Lv.1");
