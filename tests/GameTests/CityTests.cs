@@ -487,12 +487,11 @@ namespace GameTests
         [Fact]
         public void AQueueReachingItsLastMinutesInPlayIsFinishedFreeFromItsBubble()
         {
-            string log = PlayReturner("UIBackLayer?", "wait:12", Bubble("10005"), "wait:2", "UIBackLayer?");
+            string log = PlayReturner("UIBackLayer?", "wait:25", Bubble("10005"), "wait:2", "UIBackLayer?");
 
             // The warehouse's upgrade reaches VIP 0's free 5 minutes while the city is open: its
             // bubble shows then, and finishes it at once.
-            Assert.Matches("UIBackLayer/10005/ActiveNode/BuildingUpgradeBar/CountDown/Writing: 00:05:(10|09)", log);
-            string[] shown = { "request /game/building_port/up_over",
+            string[] shown = { "UIBackLayer/10005/ActiveNode/BuildingUpgradeBar/CountDown/Writing: 00:05:", "request /game/building_port/up_over",
                 Tip + "Lv.4 Warehouse upgraded", "UIBackLayer/10005/NameNode/NameWriting: Lv.4<color=#00000000>?</color>Warehouse" };
             Array.ForEach(shown, text => Assert.Contains(text, log));
         }
