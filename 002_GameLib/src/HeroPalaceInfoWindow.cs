@@ -408,7 +408,7 @@ namespace GameLib
             mIcon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_"+addtype, (AorImage img) => {
                 img.SetNativeSize();
             });
-            mText.text = "+" + sorce + ac;
+            mText.text = "+" + Math.Round(sorce, 2) + ac;
         }
 
         public void SetShow(bool isShow) {

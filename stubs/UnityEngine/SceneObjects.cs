@@ -145,13 +145,35 @@ namespace UnityEngine
                     AddComponent(go, require.m_Type0);
                 }
             }
-            Component component = (Component)Activator.CreateInstance(type, true);
+            Component component = NewComponent(type);
             Attach(go, component);
             MonoBehaviour behaviour = component as MonoBehaviour;
             if (behaviour != null)
             {
                 SyncBehaviour(behaviour);
             }
+            return component;
+        }
+
+        /// <summary>
+        /// A new component of the type as Unity makes one: by its parameterless constructor, or,
+        /// for a class with only constructors that take parameters, without calling them (its Awake
+        /// finds its fields); the classes below it that have one still set the object up.
+        /// </summary>
+        private static Component NewComponent(Type type)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            if (type.GetConstructor(flags, null, Type.EmptyTypes, null) != null)
+            {
+                return (Component)Activator.CreateInstance(type, true);
+            }
+            Component component = (Component)RuntimeHelpers.GetUninitializedObject(type);
+            Type baseType = type.BaseType;
+            while (baseType.GetConstructor(flags, null, Type.EmptyTypes, null) == null)
+            {
+                baseType = baseType.BaseType;
+            }
+            baseType.GetConstructor(flags, null, Type.EmptyTypes, null).Invoke(component, null);
             return component;
         }
 
@@ -532,7 +554,7 @@ namespace UnityEngine
             {
                 if (!(component is Transform))
                 {
-                    Component copy = (Component)Activator.CreateInstance(component.GetType(), true);
+                    Component copy = NewComponent(component.GetType());
                     Attach(to, copy);
                     map[component] = copy;
                 }

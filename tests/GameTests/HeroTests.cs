@@ -277,8 +277,8 @@ namespace GameTests
                 "ItemGrid/CommonItem(Clone)/bottonRightTextBG/Text: 10/30",
                 "Lbl_Content(Clone): Not enough materials to raise the palace.",
                 "PosRoot/0/HeroPalaceDropItem/RoleInfo/Name: <color=#ffffffff>Zhao Yun</color>",
-                // Zhao Yun's score 88, +20% at level 2.
-                "HeroPalaceInfoWindow/Content/TotalScore/Text: Total score: 106",
+                // Zhao Yun's score 88, +20% at level 2; 0.05% attack a point.
+                "HeroPalaceInfoWindow/Content/TotalScore/Text: Total score: 106", "Info/grid/AttItem(Clone)/TempText: +5.3%",
                 "Palace/PalaceUpBtn/Text: <color=#ffffffff>Attack+1</color>",
                 "ScrollRoot/0/HeroPalaceItem/Num: 1/3");
             Assert.Equal(1, Count(log, "request /game/card_hall_port/up_level"));
@@ -652,6 +652,33 @@ namespace GameTests
             Shows(parts[3], "SkillDes/Name: Eagle Eye", "SkillDes/Lv: Lv.1");
             Assert.DoesNotContain("RiseStarConfig", log);
             Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
+        public void TheQualityTabsInfoListsTheStagesAttributesAndTheNextStages()
+        {
+            const string W = "HeroWindow/UpStageAttributeWidgets/back/";
+            string log = Play("HeroView/ListPanelForHero/ScrollList/Panel/0/Btn", Info + "RightPageTagPref/3/UnSelect", Info + "HeroWindow_RiseStage/buttom/InfoBtn",
+                "HeroWindow?", "key:Escape");
+
+            // Huang Zhong's stage 2 (RiseStageConfig 422: attack 40, health 400) and stage 3 (423: 60, 600).
+            Shows(log, W + "Content/Head1/RoleItem/name: Huang Zhong", W + "Grid/Item(Clone)/Text: 40.00", W + "Grid/Item(Clone)/Text: 400.00",
+                W + "Grid1/Text1(Clone): 60.00", W + "Grid1/Text1(Clone): 600.00");
+        }
+
+        [Fact]
+        public void ASummonedHeroLightsItsFirstStarCellAndTheQualityCellsItAskedFor()
+        {
+            const string MaChao = "HeroView/ListPanelForHero/ScrollList/Panel/2/Btn";
+            string log = Play(MaChao, MaChao, Info + "RightPageTagPref/2/UnSelect", Info + "HeroWindow_RiseStar/OpenCondition/ActionBtn", "HeroWindow?",
+                Info + "RightPageTagPref/3/UnSelect", Info + "HeroWindow_RiseStage/buttom/OneKeyRiseStageCellBtn",
+                Info + "HeroWindow_RiseStage/StageCellRoot/Grid/Child1/StageCellPrefab(Clone)", "ActiveStageCellWindow?", "ActiveStageCellWindow/Window#/closeBtn", "key:Escape");
+
+            // Ma Chao's 5 pieces light his first cell (RiseStarConfig 3111: attack +5), not the second.
+            Shows(log, "Lbl_AttrNum: <color=#00ff00>+5</color>", "Stars_1/0/0/Text: Attack<color=#00ff00> +5</color>", "Stars_1/1/0/Text: Defence +3",
+                "OpenCondition/number: <color=#ff0000ff>0</color>/5");
+            // The 20 manuals light his cells 263 (Sharpen) and 264 (Drill): the Drill is lit.
+            Shows(log, "TitleInfo/nameBg/name: Drill", "Op/Btn_Sure/Text: Lit");
         }
     }
 }
