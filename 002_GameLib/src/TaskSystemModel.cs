@@ -345,7 +345,7 @@ namespace GameLib
             TimerManager.AddTimer(2.0f, () =>
            {
                GameNetBase.getNet<TaskSystemNet>().OnGetTaskList();
-           });
+           }, true);
         }
         /// <summary>
         /// 集中刷新所有任务

@@ -720,5 +720,18 @@ namespace GameTests
             Array.ForEach(shown, text => Assert.Contains(text, log));
             Assert.True(log.IndexOf(right + "Longbowmen") >= 0 && log.IndexOf(right + "Longbowmen") < log.IndexOf(right + "Crossbowmen"), log);
         }
+
+        [Fact]
+        public void TheAltarsBubbleAtLoginGoesWithTheFreeFoodOffering()
+        {
+            string log = Play(Bubble("10502"), "WorshipWindow?", "WorshipWindow/Info/Btn_Worship", "WorshipWindow/EffectMask", "GetAwardWindow?",
+                "WorshipWindow?", "WorshipWindow/Background/closeBtn/close", "UIBackLayer?");
+
+            // The login's offerings (get_data's fete) hold a free food one: its bubble opens the
+            // altar; offered, 2 of the 3 a day (VIP 0) are left and the altar's bubble is gone.
+            Assert.Contains("Start: window open: WorshipWindow", log);
+            Assert.Contains("WorshipWindow/Info/Times: Offerings left today: 2/3", log);
+            Assert.False(UnityEngine.GameObject.Find("UIBackLayer").transform.Find("10502/ActiveNode/BuildingFunctionHint/Tip").gameObject.activeSelf);
+        }
     }
 }

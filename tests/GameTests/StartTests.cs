@@ -283,5 +283,21 @@ namespace GameTests
             Assert.Contains("Start: window closed: VIPAutoAddExpWindow", log);
             Assert.Equal(20, PlayerModel.Inst.VipExp);
         }
+
+        [Fact]
+        public void MidnightTurnsTheDayForARolePlayingPastIt()
+        {
+            string log = StartFixture.Play("nightowl", "Background@zhucheng_scene_Combined(Clone)/devel/10301", "LevelWindow/fbdi/lastRoot/levelRoot/302/icon",
+                "LevelDetailWindow?", "wait:25", "LevelDetailWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // Logged in at 23:59:35 with level 302's 3 fights of the day spent; at midnight they
+            // come back and the new day's draws are asked for (answered: no pop-up).
+            int midnight = log.IndexOf("Start: waiting 25 s");
+            Assert.Contains("FightNum: <color=#ff4848ff>0</color>/3", log.Substring(0, midnight));
+            Assert.Contains("Start: request /game/lucky_draw/get_info", log.Substring(midnight));
+            Assert.Contains("FightNum: <color=#ffffffff>3</color>/3", log.Substring(midnight));
+            Assert.DoesNotContain("pop-up", log);
+        }
     }
 }
