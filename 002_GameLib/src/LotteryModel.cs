@@ -154,7 +154,7 @@ namespace GameLib
         /// </summary>
         private void OnRecieveAcrossDay(params object[] objs)
         {
-            Log.Info("获取跨天抽卡数据");
+            Log.Error("获取跨天抽卡数据");
             SendGetLotteryInfo();
         }
 
