@@ -11,7 +11,7 @@ namespace GameLib
     /// <summary>
     /// City defences (fences, towers ...): how many of each the player has and the one making
     /// queue (a DefensiveWall entry of MSGQuequeManager, its SID the defence being made, its Arg
-    /// {count at start, count when done}). A defence's level is the wall's level. The server
+    /// {count left, whole count}). A defence's level is the wall's level. The server
     /// sends [[[Num, Type], ...] or an error, time or null]; Type is the CityDefenceConfig id.
     /// </summary>
     public class CityDefenceModel : ModelBase
@@ -248,7 +248,7 @@ namespace GameLib
             }
             GameNetBase.getNet<BuildingNet>().MakeDefence((int)sid, num, type, (ErlArray arr) =>
             {
-                if (OnMakeReply(arr, sid) && callBack != null)
+                if (OnMakeReply(arr, sid, type == 0 ? num : 0) && callBack != null)
                 {
                     callBack();
                 }
@@ -272,10 +272,10 @@ namespace GameLib
 
         /// <summary>
         /// A reply [result code, [[Num, Type], ...] or an error, start time or null]: code 0 is
-        /// success; the counts are taken, and a start time puts the making into the queue, no
-        /// start time takes it out.
+        /// success; the counts are taken, and a start time puts the making into the queue (num
+        /// made in turn on an idle wall starts one), no start time takes it out.
         /// </summary>
-        private bool OnMakeReply(ErlArray arr, long sid)
+        private bool OnMakeReply(ErlArray arr, long sid, int num = 0)
         {
             if (arr == null || arr.Value.Length < 2 || arr.Value[0].GetValueString() != "0")
             {
@@ -288,6 +288,11 @@ namespace GameLib
                 MSGQuequeManager.Inst.RemoveFromMSGQueue(old);
             }
             int start = arr.Value.Length > 2 ? StringUtils.Str2Int(arr.Value[2].GetValueString()) : 0;
+            if (start > 0 && old == null && num > 0)
+            {
+                // As the login's queue is read (MSGQuequeManager.ReadCityDefenceQueue): none of num made yet.
+                old = new MSGQueueItemData { QueueType = MSGQueueType.DefensiveWall, SID = sid, NeedTime = GetUpgradeNeedTime(sid, num), Arg = new object[] { num, num } };
+            }
             if (start > 0 && old != null)
             {
                 old.StartTime = start;
@@ -295,6 +300,7 @@ namespace GameLib
             }
             Init(new ErlArray(new ErlType[] { arr.Value[1] }));
             AppMain.Instance.GlobalEvent.DispatchEvent(CityDefenceMakeType.MakeOver, sid, before);
+            AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_DefensiveWall);
             return true;
         }
 

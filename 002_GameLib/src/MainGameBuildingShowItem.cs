@@ -120,6 +120,7 @@ namespace GameLib
             // mMajorItemData and needs the data to be set.
             AppMain.Instance.GlobalEvent.AddEvent(eNameUI.CancelBuild, CancleBuildingBubbleEvent);
             AppMain.Instance.GlobalEvent.AddEvent(eName.ReachVipCanFreeSpeedTime, ReachVipCanFreeSpeedTimeEvent);
+            AppMain.Instance.GlobalEvent.AddEvent(eName.SelfAskSoiciayHelpDataChange, SelfAskSoiciayHelpDataChangeEvent);
         }
 
         /// <summary>
@@ -168,6 +169,18 @@ namespace GameLib
         private void ReachVipCanFreeSpeedTimeEvent(params object[] _Args)
         {
             if (long.Parse(_Args[1].ToString()) == mBuildingItemData.SID)
+            {
+                mBuildingBubble.ForceUpdateData();
+            }
+        }
+
+        /// <summary>
+        /// The guild's help asked for this building changed (asked, or its queue gone; its
+        /// upgrade: {1, SID}, its function's queue: {SID, queue}): the bubble is worked out again.
+        /// </summary>
+        private void SelfAskSoiciayHelpDataChangeEvent(params object[] _Args)
+        {
+            if (long.Parse(_Args[0].ToString()) == mBuildingItemData.SID || long.Parse(_Args[1].ToString()) == mBuildingItemData.SID)
             {
                 mBuildingBubble.ForceUpdateData();
             }
@@ -805,6 +818,7 @@ namespace GameLib
             TimerManager.RemoveTimer(OnShowHarvest);
             AppMain.Instance.GlobalEvent.RemoveEvent(eNameUI.CancelBuild, CancleBuildingBubbleEvent);
             AppMain.Instance.GlobalEvent.RemoveEvent(eName.ReachVipCanFreeSpeedTime, ReachVipCanFreeSpeedTimeEvent);
+            AppMain.Instance.GlobalEvent.RemoveEvent(eName.SelfAskSoiciayHelpDataChange, SelfAskSoiciayHelpDataChangeEvent);
             AppMain.Instance.GlobalEvent.RemoveEvent(eName.ShowBuildingName, ShowBuildingName);
             base.OnDestroy();
 

@@ -720,5 +720,47 @@ namespace GameTests
             Array.ForEach(shown, text => Assert.Contains(text, log));
             Assert.True(log.IndexOf(right + "Longbowmen") >= 0 && log.IndexOf(right + "Longbowmen") < log.IndexOf(right + "Crossbowmen"), log);
         }
+
+        // A guild's help received; defences made from an idle wall
+
+        /// <summary>
+        /// The sprite a building's bubble shows (GameUtils.GetBuildingBubbleIconNameBy: bubble_ and
+        /// its BuildingBubbleState) once the run has ended.
+        /// </summary>
+        private static string BubbleIcon(string plot)
+        {
+            return UnityEngine.GameObject.Find("UIBackLayer").transform.Find(plot + "/ActiveNode/BuildingFunctionHint/Tip/BuildingFunctionHint/InnerIcon")
+                .GetComponent<HonorFore.App.AorImage>().sprite.name;
+        }
+
+        [Fact]
+        public void TheGuildsHelpIsCountedAndShortensTheAskedQueue()
+        {
+            string log = Play(Steps(Plot + "10007", Look, Circle + "2/Btn(Clone)", "BuildingUpgradeWindow/BtnS/UpgradeBtn/UpgradeBtn",
+                "BuildingUpgradeWindow/CloseBtn", Bubble("10007"), "wait:2", "UIBackLayer?", Bubble("10007"), "key:Escape",
+                "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/node/guildBtn", "SociatySystemView/root/Panel0/Btns/BtnSociatySupport", "SociatySupportWindow?"));
+
+            // Brenna's help (complete_help) takes 30% (GlobalConfig 51) off the academy's 30 minutes
+            // and is counted; asked, the bubble turns idle and opens the academy's tree.
+            Assert.Matches(@"10007/ActiveNode/BuildingUpgradeBar/CountDown/Writing: 00:2(1:00|0:5\d)", log);
+            Assert.Contains("SociatySupportWindow/root/AskInfoPanel1/ScrollRect/1/Sld_Progress/SpeedProgress: 1/10", log);
+            Assert.Contains("Start: window open: TechnologyTreeWindow", log);
+            Assert.Equal(1, Count(log, "request /game/corps/request_help"));
+        }
+
+        [Fact]
+        public void DefencesAreMadeOnAnIdleWallAndItsBubbleFollows()
+        {
+            const string window = "CityDefenceWindow/Window#/Info/CityDefenceView_Info/Instrument/";
+            string log = Play(Bubble("10008"), "CityDefenceWindow?", window + "Upgrading/Sld_Progress/Btn_Cancel/leftBtn", "CityDefenceWindow?",
+                window + "Free/leftBtn/leftBtn", "CityDefenceWindow?", "CityDefenceWindow/Window#/closeBtn", "UIBackLayer?", Bubble("10008"), "CityDefenceWindow?");
+
+            // The fences' queue cancelled, the 50 fences a level 5 wall makes at once are made in
+            // turn: the wall's queue, none of them made yet, and its bubble busy again.
+            Assert.Contains("cost1/ResCostItem(Clone)/Writing: <color=#d58cffff>Queues busy: 0/1</color>", log);
+            Assert.Equal(0, Count(log, "error reply"));
+            Assert.Equal(2, Count(log, window + "Upgrading/count: 0/50"));
+            Assert.Equal("bubble_InDefensiveWall", BubbleIcon("10008"));
+        }
     }
 }

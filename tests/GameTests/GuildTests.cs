@@ -187,7 +187,7 @@ namespace GameTests
             // Asked once, the button offers the speed-up items instead.
             Assert.Contains(buttons + "SociatyHelpOrItemSpeedBtn/Writing: Use items", log);
             Assert.Contains("SociatySupportWindow/root/AskInfoPanel1/ScrollRect/1/Desc: Academy(Lv.3)", log);
-            Assert.Contains("SociatySupportWindow/root/AskInfoPanel1/ScrollRect/1/Sld_Progress/SpeedProgress: 0/10", log);
+            Assert.Contains("SociatySupportWindow/root/AskInfoPanel1/ScrollRect/1/Sld_Progress/SpeedProgress: 1/10", log);
         }
         [Fact]
         public void AMemberDonatesUntilNoneAreLeftTakesTheRankAwardAndTheLeaderRaisesAScience()
