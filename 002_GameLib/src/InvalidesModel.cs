@@ -99,10 +99,11 @@ namespace GameLib
 
 		public void TreatOver(int num)
 		{
-			// Treated troops go back to the idle pool and are taken off the wounded count. The
-			// resource refresh then pulls the server's values.
+			// Treated troops go back to the idle pool and are taken off the wounded count, which
+			// the hospital's bubble reads. The resource refresh then pulls the server's values.
 			DrillGroundModel.Inst.Data.IdleSoldierCount += num;
 			Data.UseWoundeCount(num);
+			AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_Invalides);
 			PopViewManager.Instance.ShowFloatView(Lang.get("Invalides_Finish", num));
 			GameNetBase.getNet<UserInfoNet>().GetUserResInfoWithGM(false);
 		}

@@ -267,6 +267,7 @@ namespace GameLib
                         // Resources are removed locally only after the server accepts.
                         BagManager.Inst.RemoveItemData(costList);
                         PopViewManager.Instance.ShowFloatView(Lang.get("Tips_StartCure"), 0.5f);
+                        AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_Invalides);
                         #endregion
                     });
                 }

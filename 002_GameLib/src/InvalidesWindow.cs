@@ -310,6 +310,7 @@ namespace GameLib
 					// Resources are removed only after the server accepts the start.
 					BagManager.Inst.RemoveItemData(costList);
 					PopViewManager.Instance.ShowFloatView(Lang.get("Tips_StartCure"));
+					AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_Invalides);
 				});
 			}
 			else

@@ -373,6 +373,7 @@ namespace GameLib
                 CurUpgradeTechId = techSid;
                 UpgradeSumNeedTime = endTime - startTime;
                 AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.TechnologyView_Upgrade, techSid);
+                AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_Technology);
             });
         }
 
@@ -422,6 +423,7 @@ namespace GameLib
                 CurUpgradeTechId = 0;
                 UpgradeSumNeedTime = 0;
                 AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.TechnologyView_Upgrade, 0L);
+                AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_Technology);
             });
         }
 
@@ -487,6 +489,7 @@ namespace GameLib
             data.UpLevel();
             PopViewManager.Instance.ShowFloatView(Lang.get("MSGQueue_SDKPUSHTip6_2", data.Config.name));
             AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.TechnologyView_Upgrade, sid);
+            AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_Technology);
         }
 
         private void OnQueueTimerOver(params object[] args)

@@ -179,6 +179,7 @@ namespace GameLib
                 int curAwardBoxNum = StringUtils.Str2Int(arr2.Value[0].GetValueString());              
                 long curAwardBoxTime = StringUtils.Str2Long(arr2.Value[1].GetValueString());
                 this.Data.InitTradeDockData(curAwardBoxNum, curAwardBoxTime);
+                Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_TradeDock);
                 
                 // Only queues a new timer when none exists, so a timer already running is not
                 // duplicated.

@@ -555,12 +555,13 @@ namespace GameTests
             string log = PlayReturner("UIBackLayer?", Bubble("10009") + "(Clone)", "GetAwardWindow?", "wait:2", "TS_MainPage?");
 
             // Two boxes wait (the bubble and its copy), the third ripens; taken, they give 500 wood
-            // and 500 food.
+            // and 500 food, and the dock's bubble is gone.
             string[] shown = { "UIBackLayer/10009/ActiveNode/BuildingUpgradeBar_1/CountDown/Writing: 02:56:", "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood",
                 "GetAwardWindow/Content/CommonItem/nameBG/Text: Food", "ResTitleView/Res4/text_num: <color=#ffffffff>3500</color>",
                 "ResTitleView/Res3/text_num: <color=#ffffffff>3500</color>" };
             Array.ForEach(shown, text => Assert.Contains(text, log));
             Assert.Equal(1, Count(log, "request /game/online_award/award"));
+            Assert.False(Shown("10009"));
         }
 
         [Fact]
@@ -719,6 +720,47 @@ namespace GameTests
                 "rightPoint/AttributeItem(Clone)/value: 130" };
             Array.ForEach(shown, text => Assert.Contains(text, log));
             Assert.True(log.IndexOf(right + "Longbowmen") >= 0 && log.IndexOf(right + "Longbowmen") < log.IndexOf(right + "Crossbowmen"), log);
+        }
+
+        /// <summary>
+        /// Whether the plot's bubble shows (its Tip), or the child of the bubble at the path.
+        /// </summary>
+        private static bool Shown(string plot, string child = "")
+        {
+            return UnityEngine.GameObject.Find("UIBackLayer").transform.Find(plot + "/ActiveNode/BuildingFunctionHint/Tip" + child).gameObject.activeInHierarchy;
+        }
+
+        [Fact]
+        public void AHealTurnsTheHospitalsBubbleToHealingAndItsFinishRemovesIt()
+        {
+            const string window = "InvalidesWindow/Window#/";
+            string log = Play(Steps(Plot + "10002", Look, Circle + "3/Btn(Clone)", window + "Before/rightBtn", window + "Background/closeBtn/close",
+                Bubble("10002") + "/InvalidesTreating", "InvalidesWindow?", window + "After/Btn_UpgradeImmediate/Btn", "PopWindow/root/Op/Btn_Sure",
+                window + "Background/closeBtn/close", "UIBackLayer?"));
+
+            // The heal started, the bubble reads healing and opens the hospital at its heal; the
+            // 100 wounded healed at once, none are left and the bubble is gone.
+            Assert.Contains(window + "After/Tip: Healing <color=#38c78bff>100</color> soldiers", log);
+            Assert.Contains(Tip + "100 soldiers healed.", log);
+            Assert.Equal(2, Count(log, "Start: window open: InvalidesWindow"));
+            Assert.False(Shown("10002"));
+        }
+
+        [Fact]
+        public void ATimedResearchTurnsTheAcademysBubbleToResearchingUntilItIsFinished()
+        {
+            const string tree = "TechnologyTreeWindow/", info = tree + "Info/TechnologyTreeWindow_Info/";
+            string log = StartFixture.Play("scholar", Bubble("10007"), tree + "ScrollList/Panel/2/Grid/Item(Clone)", info + "Free/Btn_Upgrade/Btn_Upgrade",
+                tree + "closeBtn/close", Bubble("10007") + "/TechnologyUpgrading", "TechnologyTreeWindow?", info + "Upgrade/Btn_UpgradeImmediate/Btn_UpgradeImmediate",
+                "PopWindow/root/Op/Btn_Sure", tree + "closeBtn/close", "UIBackLayer?");
+            Assert.True(StartFixture.LastExit == 0, log);
+
+            // Farming's research takes scholar's 10 minutes: the bubble reads researching and
+            // opens the tree at it; finished with diamonds, the bubble is idle again.
+            Assert.Matches(tree + @"Upgrading/Sld_Progress/Txt_Time: 00:(10:00|09:59)", log);
+            Assert.Contains(info + "Background/Txt_Title: Farming", log);
+            Assert.Contains(Tip + "Farming researched.", log);
+            Assert.True(Shown("10007") && !Shown("10007", "/BuildingFunctionHint/TechnologyUpgrading"), log);
         }
     }
 }
