@@ -653,5 +653,19 @@ namespace GameTests
             Assert.DoesNotContain("RiseStarConfig", log);
             Assert.DoesNotContain("Exception", log);
         }
+
+        [Fact]
+        public void AStarRaisedKeepsWhatTheStarsBelowGaveSoTheHerosPowerRises()
+        {
+            string log = Play(ZhaoYun, Info + "RightPageTagPref/2/UnSelect", Info + "HeroWindow_RiseStar/OpenCondition/OneKeyActionBtn",
+                Info + "RightPageTagPref/0/UnSelect", "HeroWindow?", Info + "RightPageTagPref/2/UnSelect", Info + "HeroWindow_RiseStar/UpStar/UpStarBtn",
+                "HeroUpStarSuccessWindow/", Info + "RightPageTagPref/0/UnSelect", "HeroWindow?", "key:Escape");
+
+            // Star 1 with its ten cells lit (RiseStarConfig 21110: attack 20, defence 9, health 150), then star 2 with
+            // none (2120: what star 1 gave); star 2's growth adds 2 attack and 20 health at level 3.
+            string[] parts = log.Split("request /game/card_port/up_star");
+            Shows(parts[0], "Fight/FightText: 700", "Grid_Attr/AttItem(Clone)/Value: 240\n");
+            Shows(parts[1], "Fight/FightText: 704", "Grid_Attr/AttItem(Clone)/Value: 242\n");
+        }
     }
 }

@@ -682,8 +682,9 @@ namespace GameTests
             Assert.Contains("CheckFormationWindow/Title/Text: Formation 1 (2/2)", log);
             Assert.Contains("CheckFormationWindow/Army/temp(Clone)/roleInfo/Level/Text: Lv.3", log);
             Assert.Contains("CheckFormationWindow/Army/temp(Clone)/roleInfo/Level/Text: Lv.8", log);
-            // The heroes' power counts the Fire Dragon's attributes (level 3 and star 1: attack 50, defence 25, health 500).
-            Assert.Contains("CheckFormationWindow/FightValue/value: Power: 2200", log);
+            // The heroes' power counts the Fire Dragon's attributes (level 3 and star 1: attack 50, defence 25, health 500)
+            // and Huang Zhong's star 2 what star 1 gave (RiseStarConfig 4220: attack 20, defence 9, health 150).
+            Assert.Contains("CheckFormationWindow/FightValue/value: Power: 2239", log);
         }
 
         [Fact]
