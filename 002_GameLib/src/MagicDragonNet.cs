@@ -151,7 +151,7 @@ namespace GameLib
             }
 
             // Fired once after all dragons are added, not per dragon.
-            Main.Inst.GlobalEvent.DispatchEvent(eName.OnPropUpdate, RoleData.PropModelType.MagicDragon);
+            Main.Inst.GlobalEvent.DispatchEvent(eName.OnUpdateProp, RoleData.PropModelType.MagicDragon);
         }
 
         public void SendOpenLockMagicDragion(long id, CallBack<MagicDragonData> call)
@@ -181,7 +181,7 @@ namespace GameLib
             MagicDragonModel.Instance.AddMagicDragonData(magicData);
 
             AppMain.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
-            Main.Inst.GlobalEvent.DispatchEvent(eName.OnPropUpdate, RoleData.PropModelType.MagicDragon);
+            Main.Inst.GlobalEvent.DispatchEvent(eName.OnUpdateProp, RoleData.PropModelType.MagicDragon);
 
             if (call != null)
             {

@@ -206,6 +206,8 @@ namespace GameLib
             m_FiveTimesBtn.transform.parent.gameObject.SetActive(!isMaxlv);
 
             MagicDragonDevelopWindow.View.RefreshUI(m_Data);
+            // The heroes take the dragon's new level, as they take a dragon unlocked.
+            Main.Inst.GlobalEvent.DispatchEvent(eName.OnUpdateProp, RoleData.PropModelType.MagicDragon);
 
             // A level change can affect both the level-up and the skill-up red points.
             Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.MagicDragonUpLevel);

@@ -397,6 +397,8 @@ namespace GameLib
             RefreshUI();
             // The parent window is refreshed with the same refetched data.
             MagicDragonDevelopWindow.View.RefreshUI(m_Data);
+            // The heroes take the dragon's new star, as they take a dragon unlocked.
+            Main.Inst.GlobalEvent.DispatchEvent(eName.OnUpdateProp, RoleData.PropModelType.MagicDragon);
 
             Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.MagicDragonUpStar);
         }

@@ -184,6 +184,14 @@ namespace GameLib
             {
                 mShowItem.gameObject.SetActive(true);
             }
+            // Back from the develop window, the dragon's level, star and power are read again,
+            // as OnEnable reads them.
+            else if (winName == Def.eWindowType.MagicDragonDevelopWindow.ToString())
+            {
+                InitInfo(MagicDragonModel.Instance.GetCurDragonData().mBaseConfig, true, false);
+                InitGlobalAttribute();
+                mHeadList.RefreshAllShowItem();
+            }
         }
         //背景建模
         void InitBackGroundModel(CallBack callBack)

@@ -667,5 +667,24 @@ namespace GameTests
             Shows(parts[0], "Fight/FightText: 700", "Grid_Attr/AttItem(Clone)/Value: 240\n");
             Shows(parts[1], "Fight/FightText: 704", "Grid_Attr/AttItem(Clone)/Value: 242\n");
         }
+
+        [Fact]
+        public void TheDragonsLevelAndStarReachTheHeroesTheMainPageAndTheDragonWindow()
+        {
+            const string B = DragonTabs + "Content/MagicDragonUp";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/Root/cultivateBtn",
+                B + "LevelContent/rightInfoPanel/BtnPanl/Btn_FiveTimes", "wait:2", "TS_MainPage?", DragonTabs + "TabBtnPanel/1/UnSelect",
+                B + "StarContent/rightInfoPanel/BtnPanl/Btn_UpStar", "key:Escape", "MagicDragonView?", "key:Escape", "wait:2", "TS_MainPage?", HeroBtn, ZhaoYun, "HeroWindow?", "key:Escape");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The main page's power (2239 at login) with level 4 (MagicDragonAllAttributeConfig 304), then star 2 (402).
+            string[] parts = log.Split("TS_MainPage shows:");
+            Shows(parts[1], "RoleView/Text: 2380\n");
+            Shows(parts[2], "RoleView/Text: 2562\n");
+            // Back in the dragon window: level 4's attack 40, defence 20, health 400 and star 2's 40, 20, 400; Zhao Yun 672 at login.
+            const string T = "MagicDragonView/Title/Attribute/Grid/attribute(Clone)/num: ";
+            Shows(log.Split("MagicDragonView shows:")[1], "ShowItem/Lv: Lv.4", "powerPanel/fight: 650", T + "80\n", T + "40\n", T + "800\n",
+                "Fight/FightText: 733");
+        }
     }
 }
