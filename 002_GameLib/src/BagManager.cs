@@ -289,6 +289,9 @@ namespace GameLib
 			var bagType = itemData.GetBagType;
 
 			GetBag(bagType).AddItemData(itemData, isNew);
+			// A hero added in play (a summon) takes its first full update, which overwrites
+			// the base estimate of RoleData's constructor.
+			(itemData as RoleData)?.OnUpdateProp();
 			Main.Inst.GlobalEvent.DispatchEvent(eName.OnBagItemAdd, itemData);
 		}
 

@@ -686,5 +686,17 @@ namespace GameTests
             Shows(log.Split("MagicDragonView shows:")[1], "ShowItem/Lv: Lv.4", "powerPanel/fight: 650", T + "80\n", T + "40\n", T + "800\n",
                 "Fight/FightText: 733");
         }
+
+        [Fact]
+        public void AHeroSummonedInPlayCountsItsStageStarAndTheDragons()
+        {
+            const string Ma = "HeroView/ListPanelForHero/ScrollList/Panel/2/Btn";
+            string log = Play(Ma, "GetAwardWindow?", Ma, "HeroWindow?", "key:Escape");
+
+            // Ma Chao at level 1: RoleConfig 203's attack 130, health 2800, defence 18, stage 1's 20 and 200 (RiseStageConfig
+            // 311), star 1 with no cell lit (3110) nothing, the Fire Dragon's 50, 500, 25; not the table's base (319).
+            Shows(log.Split("HeroWindow shows:")[1], "name: <color=#ffffffff>Ma Chao</color>", "Lbl_Level: Lv.1",
+                "AttItem(Clone)/Value: 200\n", "AttItem(Clone)/Value: 3.50k\n", "AttItem(Clone)/Value: 43\n", "Fight/FightText: 612");
+        }
     }
 }
