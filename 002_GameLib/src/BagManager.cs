@@ -44,8 +44,8 @@ namespace GameLib
 
 			if (null != AppMain.Instance)
 			{
-				// Every new instance registers these handlers again, including the one Dispose
-				// creates.
+				// Every new instance registers these handlers on the GlobalEvent of its session:
+				// after Dispose the next one is made at its first use.
 				AppMain.Instance.GlobalEvent.AddEvent(eName.AddAttrUpdate, UpdateAllHeroAttr);
 				AppMain.Instance.GlobalEvent.AddEvent(eName.OnUpdateProp, UpdateAllHeroAttributeByType);
 			}
@@ -72,15 +72,16 @@ namespace GameLib
         /// </summary>
         public override void Dispose()
         {
-            // Clears the current bags, then replaces the static instance with a fresh one.
-            // References still held to the old instance keep pointing at the emptied bags.
+            // Clears the current bags and the static instance: the next use makes a fresh one,
+            // whose handlers join the next session's GlobalEvent (the logout clears the events
+            // after this). References still held to the old instance keep pointing at the emptied bags.
             base.Dispose();
 
             for (int i = 0; i < _bags.Length; i++)
             {
 				_bags[i].Clear();
             }
-            Inst = new BagManager();
+            _inst = null;
         }
 		/// <summary>
 		/// 通过Sid获取物品
@@ -1637,6 +1638,17 @@ namespace GameLib
 		}
 
 		//单例
-		public static BagManager Inst = new BagManager();
+		private static BagManager _inst;
+		public static BagManager Inst
+		{
+			get
+			{
+				if (_inst == null)
+				{
+					_inst = new BagManager();
+				}
+				return _inst;
+			}
+		}
 	}
 }
