@@ -680,5 +680,50 @@ namespace GameTests
             // The 20 manuals light his cells 263 (Sharpen) and 264 (Drill): the Drill is lit.
             Shows(log, "TitleInfo/nameBg/name: Drill", "Op/Btn_Sure/Text: Lit");
         }
+
+        [Fact]
+        public void AStarRaisedKeepsWhatTheStarsBelowGaveSoTheHerosPowerRises()
+        {
+            string log = Play(ZhaoYun, Info + "RightPageTagPref/2/UnSelect", Info + "HeroWindow_RiseStar/OpenCondition/OneKeyActionBtn",
+                Info + "RightPageTagPref/0/UnSelect", "HeroWindow?", Info + "RightPageTagPref/2/UnSelect", Info + "HeroWindow_RiseStar/UpStar/UpStarBtn",
+                "HeroUpStarSuccessWindow/", Info + "RightPageTagPref/0/UnSelect", "HeroWindow?", "key:Escape");
+
+            // Star 1 with its ten cells lit (RiseStarConfig 21110: attack 20, defence 9, health 150), then star 2 with
+            // none (2120: what star 1 gave); star 2's growth adds 2 attack and 20 health at level 3.
+            string[] parts = log.Split("request /game/card_port/up_star");
+            Shows(parts[0], "Fight/FightText: 700", "Grid_Attr/AttItem(Clone)/Value: 240\n");
+            Shows(parts[1], "Fight/FightText: 704", "Grid_Attr/AttItem(Clone)/Value: 242\n");
+        }
+
+        [Fact]
+        public void TheDragonsLevelAndStarReachTheHeroesTheMainPageAndTheDragonWindow()
+        {
+            const string B = DragonTabs + "Content/MagicDragonUp";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/Root/cultivateBtn",
+                B + "LevelContent/rightInfoPanel/BtnPanl/Btn_FiveTimes", "wait:2", "TS_MainPage?", DragonTabs + "TabBtnPanel/1/UnSelect",
+                B + "StarContent/rightInfoPanel/BtnPanl/Btn_UpStar", "key:Escape", "MagicDragonView?", "key:Escape", "wait:2", "TS_MainPage?", HeroBtn, ZhaoYun, "HeroWindow?", "key:Escape");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // The main page's power (2239 at login) with level 4 (MagicDragonAllAttributeConfig 304), then star 2 (402).
+            string[] parts = log.Split("TS_MainPage shows:");
+            Shows(parts[1], "RoleView/Text: 2380\n");
+            Shows(parts[2], "RoleView/Text: 2562\n");
+            // Back in the dragon window: level 4's attack 40, defence 20, health 400 and star 2's 40, 20, 400; Zhao Yun 672 at login.
+            const string T = "MagicDragonView/Title/Attribute/Grid/attribute(Clone)/num: ";
+            Shows(log.Split("MagicDragonView shows:")[1], "ShowItem/Lv: Lv.4", "powerPanel/fight: 650", T + "80\n", T + "40\n", T + "800\n",
+                "Fight/FightText: 733");
+        }
+
+        [Fact]
+        public void AHeroSummonedInPlayCountsItsStageStarAndTheDragons()
+        {
+            const string Ma = "HeroView/ListPanelForHero/ScrollList/Panel/2/Btn";
+            string log = Play(Ma, "GetAwardWindow?", Ma, "HeroWindow?", "key:Escape");
+
+            // Ma Chao at level 1: RoleConfig 203's attack 130, health 2800, defence 18, stage 1's 20 and 200 (RiseStageConfig
+            // 311), star 1 with no cell lit (3110) nothing, the Fire Dragon's 50, 500, 25; not the table's base (319).
+            Shows(log.Split("HeroWindow shows:")[1], "name: <color=#ffffffff>Ma Chao</color>", "Lbl_Level: Lv.1",
+                "AttItem(Clone)/Value: 200\n", "AttItem(Clone)/Value: 3.50k\n", "AttItem(Clone)/Value: 43\n", "Fight/FightText: 612");
+        }
     }
 }
