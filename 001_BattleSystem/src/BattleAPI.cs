@@ -641,8 +641,8 @@ namespace BattleSystem
             att.realMaxHp = ((FightRoleData)roleData).maxHp;
             #endregion
 
-            // May come back null together with a null points config. Every later use of points
-            // assumes that a row was found.
+            // May come back null together with a null points config. The spawn position below then
+            // falls back to the center itself.
             TroopHps = GetTroopCount(roleConfig.tcid,
                 ((FightRoleData)roleData).troopCount,
                 out points);
@@ -723,7 +723,7 @@ namespace BattleSystem
 
             // Camp 0 uses its own side's formation slot 0, and every other camp uses the enemy
             // slot 0.
-            r.position = center + (((FightRoleData)roleData).camp == 0
+            r.position = points == null ? center : center + (((FightRoleData)roleData).camp == 0
                 ? points.GetMyPos(0)
                 : points.GetEnemyPos(0));
             r.Camp = ((FightRoleData)roleData).camp;
