@@ -284,7 +284,7 @@ namespace BattleSystem
                     long cid = long.Parse(tempChanges[3]);
                     int ctype = int.Parse(tempChanges[4]);
 
-                    Config inAttriConfig = mainConfig.GetConfigByIdandType(cid, ctype);
+                    Config inAttriConfig = GetOwnHolder(mainConfig, mainConfig.GetConfigByIdandType(cid, ctype));
 
                     string fieldName = tempChanges[5];
 
@@ -346,7 +346,7 @@ namespace BattleSystem
                 {
                     // The owner of the effect list is found by id alone, whatever its type. It
                     // must not be null once a matching effect is found.
-                    Config skillConfig = mainConfig.ConfigRef.Find(c => c.id == sid);
+                    Config skillConfig = GetOwnHolder(mainConfig, mainConfig.ConfigRef.Find(c => c.id == sid));
 
                     // The scan runs from the end, and every ConfigRef entry matching
                     // TargetEffectId gets its own modified deep copy.
@@ -479,7 +479,7 @@ namespace BattleSystem
                 string fieldName = tempChanges[1];
 
                 // If no referenced config has that id, mainConfig itself is the holder.
-                Config inAttriConfig = mainConfig.ConfigRef.Find(c => c.id == sid) ?? mainConfig;
+                Config inAttriConfig = GetOwnHolder(mainConfig, mainConfig.ConfigRef.Find(c => c.id == sid) ?? mainConfig);
 
                 var index = mainConfig.ConfigRef.Count - 1;
                 while (index > -1)
@@ -571,6 +571,107 @@ namespace BattleSystem
             }
 
             return newop;
+        }
+
+        /// <summary>
+        /// Puts a private copy of a referenced skill or effect holder into mainConfig's ConfigRef
+        /// and BattleSkills and returns it. Every referenced skill or effect that holds it in a
+        /// field gets its own copy too, pointing at the new one, so the behaviour built from
+        /// mainConfig reaches it. Any other holder, or null, is returned as it is.
+        /// </summary>
+        private static Config GetOwnHolder(BattleBehaviorConfig mainConfig, Config holder)
+        {
+            Config copy;
+            if (holder is BattleSkillConfig)
+            {
+                copy = ConfigUtils.DeepCopy<BattleSkillConfig>((BattleSkillConfig) holder);
+            }
+            else if (holder is BattleEffectConfig)
+            {
+                copy = ConfigUtils.DeepCopy<BattleEffectConfig>((BattleEffectConfig) holder);
+            }
+            else
+            {
+                return holder;
+            }
+
+            for (int i = 0; i < mainConfig.ConfigRef.Count; i++)
+            {
+                if (ReferenceEquals(mainConfig.ConfigRef[i], holder))
+                {
+                    mainConfig.ConfigRef[i] = copy;
+                }
+            }
+
+            for (int i = 0; i < mainConfig.BattleSkills.Count; i++)
+            {
+                if (ReferenceEquals(mainConfig.BattleSkills[i], holder))
+                {
+                    mainConfig.BattleSkills[i] = (BattleSkillConfig) copy;
+                }
+            }
+
+            for (int i = 0; i < mainConfig.ConfigRef.Count; i++)
+            {
+                Config parent = mainConfig.ConfigRef[i];
+                if (ReferenceEquals(parent, copy) || !ReplaceHeld(parent, holder, null))
+                {
+                    continue;
+                }
+
+                ReplaceHeld(GetOwnHolder(mainConfig, parent), holder, copy);
+            }
+
+            return copy;
+        }
+
+        /// <summary>
+        /// Whether a public field of parent holds held, directly or in a list or array. With a
+        /// replacement given, those places get the replacement instead; parent is then a fresh
+        /// copy, which may hold its own copy of held, so a config of held's type and id counts too.
+        /// </summary>
+        private static bool ReplaceHeld(Config parent, Config held, Config replacement)
+        {
+            bool found = false;
+            foreach (var field in parent.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public))
+            {
+                object value = field.GetValue(parent);
+                if (IsHeld(value, held, replacement))
+                {
+                    found = true;
+                    if (replacement != null)
+                    {
+                        ConfigUtils.SetConfigValue(parent, field.Name, replacement);
+                    }
+                }
+                else if (value is System.Collections.IList)
+                {
+                    var list = (System.Collections.IList) value;
+                    for (int j = 0; j < list.Count; j++)
+                    {
+                        if (IsHeld(list[j], held, replacement))
+                        {
+                            found = true;
+                            if (replacement != null)
+                            {
+                                list[j] = replacement;
+                            }
+                        }
+                    }
+                }
+            }
+
+            return found;
+        }
+
+        private static bool IsHeld(object value, Config held, Config replacement)
+        {
+            if (ReferenceEquals(value, held))
+            {
+                return true;
+            }
+
+            return replacement != null && value != null && value.GetType() == held.GetType() && ((Config) value).id == held.id;
         }
 
         public List<Config> ConfigRef
