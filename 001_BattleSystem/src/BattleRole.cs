@@ -241,8 +241,8 @@ namespace BattleSystem
 
 		/// <summary>
 		/// Only chiefs regenerate rage. The timer gains 1/30 s per tick and fires once it exceeds
-		/// rageReplySpeed. It resets to one tick, not to 0, so with the 0.05 default rage
-		/// regenerates every second tick.
+		/// rageReplySpeed. It resets to 0, so with the 0.05 default rage regenerates every second
+		/// tick.
 		/// </summary>
 		private void _UpdateRage()
 		{
@@ -251,7 +251,7 @@ namespace BattleSystem
 			rageReplySpeedTimePass += 0.03333333333333333;
 			if (!(rageReplySpeedTimePass > rageReplySpeed))
 				return;
-			rageReplySpeedTimePass = 0.03333333333333333;
+			rageReplySpeedTimePass = 0;
 			if(StatusCheckMore(NORAGE))
 				return;
 			Data.ReplyRage(0);
