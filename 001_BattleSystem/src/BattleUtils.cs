@@ -985,9 +985,9 @@ namespace BattleSystem
                         {
                             var preHp = target.Data[ERoleProperty.Hp];
                             target.Data.SetBaseProperty(ERoleProperty.Hp, Math.Min(target.Data[ERoleProperty.Hp] + health, target.Data[ERoleProperty.MaxHp]));
-                            // preHp minus the new HP is zero or negative here, so the healed
-                            // amount reported with the event is not a positive number.
-                            target.DispatchEvent(EBattleRoleEvent.RoleHealed, target, null, (int)(preHp - target.Data[ERoleProperty.Hp]), false);
+                            // The new HP minus preHp is the amount actually healed, which is
+                            // reported with the event.
+                            target.DispatchEvent(EBattleRoleEvent.RoleHealed, target, null, (int)(target.Data[ERoleProperty.Hp] - preHp), false);
                         }
                     }
                 }
