@@ -156,12 +156,16 @@ namespace BattleSystem
                 // into the next frame.
                 foreach (BattleRole role in targetCache)
                 {
+                    if (maxHitCount != 0 && hitCount >= maxHitCount)
+                    {
+                        break;
+                    }
                     // Hits are keyed by role UUID, so one target counts only once over the
                     // bullet's life.
                     if (!hitChecker.Contains(role.UUID))
                     {
-                        // A single frame may hit more targets than maxHitCount allows; the limit
-                        // is applied on the next update.
+                        // Hits within a single frame stop once maxHitCount is reached; the bullet
+                        // ends on the next update.
                         hitCount++;
                         hitChecker.Add(role.UUID);
                         OnBulletHit(role);
