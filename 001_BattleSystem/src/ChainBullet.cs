@@ -81,8 +81,11 @@ namespace BattleSystem
 
                 Vector2d dir = _startPos - position;
                 Double distance = position.Distance(_startPos);
-                dir /= distance;
-                Direction = dir;
+                if (distance > 0)
+                {
+                    dir /= distance;
+                    Direction = dir;
+                }
                 // The final return frame bumps the count past maxHitCount instead of moving, which
                 // ends the bullet below.
                 if (distance < speed * FrameTime)
@@ -98,7 +101,10 @@ namespace BattleSystem
             {
                 Vector2d normalizedDirection = _lockedTarget.position - position;
                 Double distanceToTarget = position.Distance(_lockedTarget.position);
-                normalizedDirection /= distanceToTarget;
+                if (distanceToTarget > 0)
+                {
+                    normalizedDirection /= distanceToTarget;
+                }
                 if (normalizedDirection != Vector2d.Zero)
                 {
                     Direction = normalizedDirection;
