@@ -95,7 +95,8 @@ namespace BattleSystem
         public override void OnStart(BattleRole target)
         {
             base.OnStart(target);
-            addEffects(target, CheckStatusMask(isCheckCatser ? Caster : target));
+            _isActive = CheckStatusMask(isCheckCatser ? Caster : target);
+            addEffects(target, _isActive);
         }
 
         void addEffects(BattleRole target, bool _isActive)
@@ -157,8 +158,8 @@ namespace BattleSystem
                 bool newcheck = CheckStatusMask(isCheckCatser ? Caster : target);
 
                 // Re-applies only when the outcome changes, so effects are not stacked on every
-                // tick. The _isActive field starts false and OnStart does not set it, so the first
-                // flip to true clears and re-rolls the effects that OnStart already added.
+                // tick. OnStart records the initial outcome in _isActive, so the effects it added
+                // are kept until the outcome actually flips.
                 if (newcheck != _isActive)
                 {
                     _isActive = newcheck;
