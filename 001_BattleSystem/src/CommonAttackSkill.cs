@@ -52,11 +52,11 @@ namespace BattleSystem {
                 // Frames of flight time at 30 per second: distance / (flySpeed / 30). Example:
                 // distance 10 at speed 60 gives 10 / 2 = 5 frames. If flySpeed is 0 the division
                 // gives infinity before the cast to int.
+                var bulletTarget = mTarget;
                 caster.battle.Trigger.WaitForTrigger((int)(distance / (1d / 30d * flySpeed)), () => {
-                    // Reads the mTarget field when the delay ends, not the target captured at
-                    // launch, so a later RunEvent on this skill changes whom an earlier bullet
-                    // hits.
-                    DamageAciton(caster, mTarget, processData, 0d);
+                    // Uses the target captured at launch, so a later RunEvent on this skill does
+                    // not change whom an earlier bullet hits.
+                    DamageAciton(caster, bulletTarget, processData, 0d);
                 });
             } else {
                 DamageAciton (caster, mTarget, processData, 0);
