@@ -82,7 +82,7 @@ namespace BattleSystem
             }
 
             uint result = 0;
-            var damage = BattleUtils.CorrectionDamage(Caster, target, _damageResult,
+            var damage = BattleUtils.CorrectionDamage(Attacker, target, _damageResult,
                 critStatus, critRate, dodgeStatus, ref result);
             var d = BattleUtils.ApplyShield(target, damage);
 
