@@ -52,9 +52,9 @@ namespace BattleSystem
             // Truncated to a whole number before crit correction.
             _healResult = (int)BattleUtils.CalculateHeal(Caster, target, healType, skillProperties, skillFactors, fixedHeal);
             uint critState = 0u;
-            // Only critState is read back here; the returned value is not stored, so crit only
-            // sets the flag sent with the event.
-            BattleUtils.CorrectionDamage_Crit(Caster, _healResult, critStatus, critRate, ref critState);
+            // The crit-corrected value replaces the heal, and critState sets the flag sent with
+            // the event.
+            _healResult = BattleUtils.CorrectionDamage_Crit(Caster, _healResult, critStatus, critRate, ref critState);
             isCrit = (critState & (uint)ECritState.Crit) != 0;
         }
 
