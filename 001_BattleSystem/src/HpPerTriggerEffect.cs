@@ -82,6 +82,7 @@ namespace BattleSystem
         public override void OnEnd(BattleRole target)
         {
             base.OnEnd(target);
+            self.RemoveEvent(EBattleRoleEvent.RoleDamaged, RoleDamaged);
             // When overBack is false the bonuses stay after the effect ends.
             if (overBack)
             {
