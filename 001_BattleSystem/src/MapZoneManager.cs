@@ -179,13 +179,12 @@ namespace BattleSystem
 			if (_zones==null)
 				return;
 			
-			// The cell is found from the current position, not mZoneX and mZoneY, so a role that
-			// moved without Update is looked for in the wrong cell.
-			var p = (int)(node.mZonePosition.x/_unitWidth);
+			// The cell is found from mZoneX and mZoneY, the cell the role was last placed in.
+			var p = node.mZoneX;
 			if (p<0)return;
 			if (p>=_zones.Length)return ;
 			
-			var q = (int)(node.mZonePosition.y/_unitHeight);
+			var q = node.mZoneY;
 			if (q<0)return;
 			if (q>=_zones[0].Length)return;
 			
