@@ -178,19 +178,19 @@ namespace BattleSystem
                 // Team and enemy variants compare the casting camp with the target's camp; plain
                 // CastStrategy applies on every cast.
                 case EActionEvent.TeamCastStrategy:
-                    if (_target.Camp == camp)
-                        AddEffect(_target, args);
+                    if (_target.Camp != camp) return;
+                    AddEffect(_target, args);
                     break;
                 case EActionEvent.EnemyCastStrategy:
-                    if (_target.Camp != camp)
-                        AddEffect(_target, args);
+                    if (_target.Camp == camp) return;
+                    AddEffect(_target, args);
                     break;
                 default:
                     AddEffect(_target, args);
                     break;
             }
-            // The count rises after every cast that passes the probability roll, even when the
-            // camp filter applied nothing.
+            // The count rises only after a cast that passes the probability roll and the camp
+            // filter.
             int curLimit = this.nowTimes;
             nowTimes = curLimit+1;
         }
@@ -220,22 +220,22 @@ namespace BattleSystem
             {
                 case EActionEvent.TeamMemberDead:
                     // The owner's own death never applies effects for any death condition.
-                    if (_target == dead) break;
-                    if (_target.Camp != dead.Camp) break;
+                    if (_target == dead) return;
+                    if (_target.Camp != dead.Camp) return;
                     AddEffect(_target, args);
                     break;
                 case EActionEvent.EnemyTeamMemberDead:
-                    if (_target == dead) break;
-                    if (_target.Camp == dead.Camp) break;
+                    if (_target == dead) return;
+                    if (_target.Camp == dead.Camp) return;
                     AddEffect(_target, args);
                     break;
                 case EActionEvent.RoleDead:
-                    if (_target == dead) break;
+                    if (_target == dead) return;
                     AddEffect(_target, args);
                     break;
             }
-            // As with strategy casts, the count rises even when the camp filter or a self death
-            // skipped the effects.
+            // As with strategy casts, the count rises only when the camp filter and the self
+            // death check let the effects apply.
             var curlimit = nowTimes;
             nowTimes = curlimit+1;
         }
