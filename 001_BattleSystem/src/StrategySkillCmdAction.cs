@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using HonorCore.Mathlib;
 
 namespace BattleSystem
@@ -22,18 +23,18 @@ public class StrategySkillCmdAction : BattleCmdAction
     {
         // Fields are joined with '+' in the order index, x, y; BytesRead must split them the same
         // way.
-        string sendString=_index.ToString()+"+"+circle_x.ToString()+"+"+circle_y.ToString();
+        string sendString=_index.ToString(CultureInfo.InvariantCulture)+"+"+circle_x.ToString(CultureInfo.InvariantCulture)+"+"+circle_y.ToString(CultureInfo.InvariantCulture);
         return sendString;
     }
 
     protected override void BytesRead(string data)
     {
         var dataList = data.Split('+');
-        _index = int.Parse(dataList[0]);
-        // Parsing follows the current culture, as ToString does, so both ends need matching number
-        // formats.
-        circle_x = double.Parse(dataList[1]);
-        circle_y = double.Parse(dataList[2]);
+        _index = int.Parse(dataList[0], CultureInfo.InvariantCulture);
+        // Parsing uses the invariant culture, as ToString does, so both ends share one number
+        // format.
+        circle_x = double.Parse(dataList[1], CultureInfo.InvariantCulture);
+        circle_y = double.Parse(dataList[2], CultureInfo.InvariantCulture);
     }
 
     public override bool OnAction(Battle battle)
