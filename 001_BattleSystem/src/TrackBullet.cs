@@ -54,9 +54,9 @@ namespace BattleSystem
         {
             base.OnDummyRoleStart();
 
-            // _startPos has not been set yet at this point, so a null target uses its previous or
-            // default value.
-            _targetPos = LockedTarget == null ? _startPos : LockedTarget.position;
+            // _startPos has not been set yet at this point, so a null target uses the current
+            // position.
+            _targetPos = LockedTarget == null ? position : LockedTarget.position;
 
             // A speed above 99 counts as instant: the bullet snaps onto the target and hits on its
             // first tick.
@@ -91,10 +91,13 @@ namespace BattleSystem
 
             Vector2d moveDir = _targetPos - position;
             double distance = position.Distance(_targetPos);
-            // A zero distance makes this a division by zero.
-            moveDir /= distance;
+            // A zero distance skips the division and keeps the previous direction.
+            if (distance > 0)
+            {
+                moveDir /= distance;
 
-            Direction = moveDir;
+                Direction = moveDir;
+            }
 
             bool alive;
             // The bullet arrives when the remaining distance is less than one tick's travel. It
@@ -144,6 +147,7 @@ namespace BattleSystem
 
                     foreach (BattleRole role in targets)
                     {
+                        if (maxHitCount != 0 && hitCount >= maxHitCount) break;
                         // hitChecker makes each role count as hit at most once per bullet.
                         if (hitChecker.Contains(role.UUID)) continue;
 
