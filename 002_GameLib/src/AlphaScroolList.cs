@@ -451,9 +451,9 @@ namespace GameLib
             {
                 InitItemFinish();
             }
-            SelectItem(jumpIndex);
             InInit = false;
             isInitEnd = true;
+            SelectItem(jumpIndex);
         }
 
         private void SetItem(int tampIndex, int _index1,string prefPath)
@@ -642,7 +642,7 @@ namespace GameLib
                 }
                 if (View.horizontal)
                 {
-                    View.horizontalNormalizedPosition = 1;
+                    View.horizontalNormalizedPosition = 0;
                 }
             }
             RefreshAllShowItem();
@@ -819,6 +819,10 @@ namespace GameLib
         {
             for (int i = 0; i < Items.Count; i++)
             {
+                if (Items[i] == null)
+                {
+                    continue;
+                }
                 // Convert.ToInt32 throws if a slot name is not a number.
                 int itemIndex = Convert.ToInt32(Items[i].gameObject.name);
                 if (itemIndex == _index)
@@ -838,6 +842,10 @@ namespace GameLib
             float preInde = NowShowCenterFloatIndex();
             for (int i = 0; i < Items.Count; i++)
             {
+                if (Items[i] == null)
+                {
+                    continue;
+                }
                 int itemIndex = Convert.ToInt32(Items[i].gameObject.name);
                 if (View.horizontal)
                 {
