@@ -52,8 +52,8 @@ namespace GameLib
         public Material Material;
 
         private float _animTimePassed = 0;
-        private int _currentFrameIndex = 0;
-        private int _currentFaceIndex = 0;
+        private int _currentFrameIndex = -1;
+        private int _currentFaceIndex = -1;
         public float InitialAngle = 0f;
         private Camera _camera= null;
                                                      
