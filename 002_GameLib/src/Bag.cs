@@ -97,8 +97,9 @@ namespace GameLib {
                             }
                             else {
                                 num -= list[i].count;
-                                // Removing while moving forward skips the next element.
+                                // Step back after removing so the next element is still visited.
                                 list.Remove(list[i]);
+                                i--;
                             }
                         }
                     }
