@@ -37,8 +37,8 @@ namespace GameLib
 
         /// <summary>
         /// Children from the given index onward are destroyed, so index 1 keeps the first child as
-        /// the section title. Destroy is deferred, so the destroyed children still count until the
-        /// end of the frame.
+        /// the section title. Destroy is deferred, so the children are also hidden at once to keep
+        /// them out of the layout.
         /// </summary>
         void ClearChildByIndex(Transform root, int index)
         {
@@ -46,6 +46,7 @@ namespace GameLib
             for (int i = index; i < count; i++)
             {
                 Transform child = root.GetChild(i);
+                child.gameObject.SetActive(false);
                 GameObject.Destroy(child.gameObject);
             }
         }
@@ -92,14 +93,15 @@ namespace GameLib
             for (int i = 0; i < gNotIntensifyAttrs.Count; i++)
             {
                 KeyValuePair<string, string> pair = gNotIntensifyAttrs[i];
-                // Unlike the upgrade attributes above, this key is passed to the format without
-                // going through Lang.get first.
-                InitItem(mDesc1, mAttrItem).Init(Lang.get("Common_Desc_one", pair.Key), pair.Value);
+                // Like the upgrade attributes above, this key goes through Lang.get before it is
+                // passed to the format.
+                InitItem(mDesc1, mAttrItem).Init(Lang.get("Common_Desc_one", Lang.get(pair.Key)), pair.Value);
             }
 
             // The grid is laid out now so that the size of section 1 is current before section 2
             // is placed below it.
             SetGridVeritcal(mDesc1);
+            LayoutRebuilder.ForceRebuildLayoutImmediate(mDesc1);
 
             mDesc2Title.text = Lang.get("BagItemInfoPanel_8");
             // Section 2 is placed 5 units below the bottom of section 1. For example, a section 1
