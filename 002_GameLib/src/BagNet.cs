@@ -17,6 +17,7 @@ namespace GameLib
         private CallBack m_callback;
         private CallBack<object> m_ObjCallback;
         private CallBack m_callBack2;
+        private CallBack<object> m_oneBagCallback;
 
         /// <summary>
         /// 获得单个背包的信息
@@ -25,9 +26,8 @@ namespace GameLib
         {
             ErlKVMessage sendMessage = new ErlKVMessage("/game/storage/get_storage");
             sendMessage.AddValue("storage_type", new ErlString(_bagtype));
-            // Stored in a field that SellBagPropInfo also writes, so a sell issued before this
-            // reply arrives redirects the reply to the sell callback.
-            m_ObjCallback = _callback;
+            // Stored in its own field, separate from the sell callbacks.
+            m_oneBagCallback = _callback;
             Access(sendMessage, OnGetOneBagInfoCallBack);
         }
 
@@ -39,9 +39,9 @@ namespace GameLib
             }
             var _erlMassge = _ReturnMessage as ErlKVMessage;
 
-            if (m_ObjCallback != null)
+            if (m_oneBagCallback != null)
             {
-                m_ObjCallback(_erlMassge);
+                m_oneBagCallback(_erlMassge);
             }
         }
 
@@ -148,7 +148,7 @@ namespace GameLib
                 case ItemChildType.barracks_goods:
                     // 空闲兵营增加数量
                     int addSoldierNum = int.Parse(useResultErl.Value[1].GetValueString());
-                    DrillGroundModel.Inst.Data.IdleSoldierCount = addSoldierNum;
+                    DrillGroundModel.Inst.Data.IdleSoldierCount += addSoldierNum;
                     Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RefreshSoliderNum);
                     break;
                 case ItemChildType.buff_goods:
