@@ -344,11 +344,10 @@ namespace GameLib
 
                             break;
                         case ItemChildType.activity_prop:
-                            btn.gameObject.SetActive(true);
-                            // When the item cannot be sold, the button is made visible but keeps
-                            // whatever label and handler it had before.
+                            // When the item cannot be sold, the button stays hidden.
                             if (_data.CanSell)//活动道具可出售则设置出售按钮
                             {
+                                btn.gameObject.SetActive(true);
                                 SetBtn(btn, Lang.get("Common_Sell"), () => SellPropClick());
                             }
                             break;
@@ -443,10 +442,11 @@ namespace GameLib
             }
             else
             {
+                ItemData sellData = nowShowInfoData;
                 // The count picker runs from 1 up to the full stack count.
                 PopViewManager.Instance.ShowUsePopView(nowShowInfoData, nowShowInfoData.count, 1, Lang.get("Common_CanUseNum", nowShowInfoData.count),true, Lang.get("Common_Sell"), delegate(int count, object[] args)
                 {
-                    GameNetBase.getNet<BagNet>().SellBagPropInfo(nowShowInfoData.sid, count, delegate(object obj)
+                    GameNetBase.getNet<BagNet>().SellBagPropInfo(sellData.sid, count, delegate(object obj)
                     {
                         List<AwardData> awardList = obj as List<AwardData>;
                         if (awardList != null && awardList.Count > 0)
@@ -455,7 +455,7 @@ namespace GameLib
                         }
                         // The local bag is only updated inside the server reply, so a failed sale
                         // leaves the item count unchanged.
-                        BagManager.Inst.RemoveItemData(nowShowInfoData, count);
+                        BagManager.Inst.RemoveItemData(sellData, count);
                         nowDataList = BagViewModel.Inst.SetListSize(BagViewModel.Inst.NowBagScreenList, 250);
                         if (NowListSelectItem == null && BagViewModel.Inst.SelectIndex > 0)
                         {
@@ -473,14 +473,15 @@ namespace GameLib
         }
         private void ResolveClick()
         {
+            ItemData resolveData = nowShowInfoData;
             CallBack _call = delegate
             {
                 // The uid is turned into a string by concatenating it with an empty string.
-                GameNetBase.getNet<EquipmentNet>().ResolveEquip(nowShowInfoData.uid+"", delegate(ErlArray erlArray)
+                GameNetBase.getNet<EquipmentNet>().ResolveEquip(resolveData.uid+"", delegate(ErlArray erlArray)
                 {
                     GameAudioManager.Inst.PlayAudioByID(10009);
                     List<AwardData> list_item = PlayerModel.Inst.ParseAward(erlArray, 2);
-                    BagManager.Inst.RemoveItemData(nowShowInfoData, 1);
+                    BagManager.Inst.RemoveItemData(resolveData, 1);
                     GetAwardManager.Instance.ShowGetAwardWindow(list_item, AwardCloseType.AutoClose);
                     RefreshListPanel();
                     for (int i = 0; i < m_kRedPointList.Count; ++i)
