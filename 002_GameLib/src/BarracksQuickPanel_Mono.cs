@@ -432,6 +432,10 @@ namespace GameLib
             {
                 if (this.m_barrackCostList.Count <= i)
                 {
+                    if (this.m_ObjCostFab == null)
+                    {
+                        break;
+                    }
                     GameObject costItem = UIUtils.AddChild(this.m_ObjCostFab, this.resCostGrid);
                     this.m_barrackCostList.Add(costItem.GetComponent<ResCostItem>());
                 }
