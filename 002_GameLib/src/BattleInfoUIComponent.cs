@@ -499,8 +499,11 @@ namespace GameLib
             if (EmenyTeam.Count == 0)
             {
                 m_enemyBlood.fillAmount = 0;
-                blueBloodMaskRect.localScale = new Vector3(-bloodMasMaxValue, 1, blueBloodMaskRect.localScale.z);
-                redBloodMaskRect.localScale = new Vector3(bloodMasMaxValue, 1, redBloodMaskRect.localScale.z);
+                if (blueBloodMaskRect != null && redBloodMaskRect != null)
+                {
+                    blueBloodMaskRect.localScale = new Vector3(-bloodMasMaxValue, 1, blueBloodMaskRect.localScale.z);
+                    redBloodMaskRect.localScale = new Vector3(bloodMasMaxValue, 1, redBloodMaskRect.localScale.z);
+                }
 
                 return;
             }
