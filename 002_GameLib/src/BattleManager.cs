@@ -551,8 +551,8 @@ namespace GameLib
 
             // Only the first attacker stratagem that can be shown in the UI, scanning from the end
             // of the list, gets its UI effect and model preloaded.
-            int battleMax = Battle.attackerStratagemsCaster.Infos.Length;
-            for (int k = Battle.attackerStratagemsCaster.Infos.Length - 1; k > -1; k--)
+            int battleMax = Battle.attackerStratagemsCaster?.Infos?.Length ?? 0;
+            for (int k = battleMax - 1; k > -1; k--)
             {
                 var config = ConfigManager.Instance.GetConfigFromDic<MagicDragonSkillConfig>(Battle.attackerStratagemsCaster.Infos[k].behaviorid);
                 if (config.canUiShow)
@@ -832,7 +832,7 @@ namespace GameLib
             }
 
             // The scene is removed before the pools are reset and audio is released.
-            // StopAllCoroutines also cancels pending time-scale restores.
+            // StopAllCoroutines also cancels pending time-scale restores, so normal speed is set again after it.
             AppMain.Instance.GetManager<HonorFore.Scene.SceneManager>().RemoveScene(currentScene);
             battleEffectSpawnPool.Reset();
             battleRoleSpawnPool.Reset();
@@ -849,6 +849,7 @@ namespace GameLib
             }
             mStorys.Clear();
             StopAllCoroutines();
+            Time.timeScale = 1f;
             // The debug command is cleared so the next CreateBattle returns to auto-fight.
             SGGame.battleDebugCmd = null;
         }
