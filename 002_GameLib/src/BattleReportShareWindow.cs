@@ -263,10 +263,14 @@ namespace GameLib
 				return;
 			}
 
-            // Only the Localization path falls back to m_lastTargetUid. A battle report sent
-            // privately with an empty target is passed on as an empty uid.
+            // Both share paths fall back to m_lastTargetUid when a private share has no current
+            // target.
             if (m_ShareType == ShareType.BattleReport)
             {
+                if (m_nTargetUid == "" && m_lastTargetUid != "" && m_nChannel == ChatChannel.Private)
+                {
+                    m_nTargetUid = m_lastTargetUid;
+                }
 			    ChatModel.Instance.ShareBattleReport(m_nMailData, m_inputContent.text, m_nChannel, m_nTargetUid);
             }
             else if(m_ShareType == ShareType.Localization)
