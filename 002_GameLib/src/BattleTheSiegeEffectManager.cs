@@ -22,7 +22,7 @@ namespace GameLib{
 		public float maxCreateTime;
 
 		//弹道生成点
-		private readonly float m_createYOffset = Screen.height * 0.4f;
+		private float m_createYOffset;
 		private readonly float m_createXPos = -100;
 
 		private Transform m_EffectTran;
@@ -50,6 +50,11 @@ namespace GameLib{
 		private int lastTriggerParcentage = -1;
 		System.Collections.Generic.List<TriggerPoint> triggerPointList;
 		private System.Collections.Generic.List<BattleTheSiegePointConfig> wallList;
+
+		private void Awake()
+		{
+			m_createYOffset = Screen.height * 0.4f;
+		}
 
 		public static BattleTheSiegeEffectManager CreateBattleManager()
 		{
@@ -312,16 +317,13 @@ namespace GameLib{
 			{
 				triggerPointList.Sort((a, b) =>
 				{
-					if (a.percentage > b.percentage)
-						return 1;
-					else
-						return 0;
+					return b.percentage.CompareTo(a.percentage);
 				});
 			}
 
 		}
 
-		void OnDestory()
+		void OnDestroy()
 		{
 			Stop();
 			isCheck = false;
