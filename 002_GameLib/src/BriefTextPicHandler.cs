@@ -249,7 +249,7 @@ namespace GameLib
 
                 // Existing child components are reused while enough are present, and new
                 // GameObjects are created only past that count.
-                if (i + 1 > imageListCount)
+                if ((isImage ? imageNum : rawimageNum) > imageListCount)
                 {
                     GameObject go = new GameObject();
                     go.name = ResSpriteName;
