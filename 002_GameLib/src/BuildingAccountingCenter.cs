@@ -9,7 +9,8 @@ namespace GameLib
         public static void DeductGoldIngot(long _BuildingSID, bool _IsInUpgrade, MSGQueueType queueType)
         {
             PlayerModel.Inst.UseCoinResource(ResType.Res_Rmb, GetUpgradeNeedGoldIngot(_BuildingSID, _IsInUpgrade, queueType));
-            DeductUpgradeResourceCost(_BuildingSID, true);
+            if (!_IsInUpgrade && queueType == MSGQueueType.BuildingUpgrade)
+                DeductUpgradeResourceCost(_BuildingSID, true);
         }
 
         /// <summary>
