@@ -1404,8 +1404,8 @@ namespace GameLib
         }
 
         /// <summary>
-        /// This has a side effect. A plot with a single non-fixed build type whose building is not
-        /// eligible gets the first buildable SID written into it and is marked IsFake, so it can
+        /// This has a side effect. An empty or fake plot with a single non-fixed build type that is
+        /// not eligible gets the first buildable SID written into it and is marked IsFake, so it can
         /// appear as a building to build. FinishUpgrade and StartUpgradeOrDirectlyFinish clear
         /// IsFake once the building really exists.
         /// </summary>
@@ -1417,7 +1417,7 @@ namespace GameLib
                 {
                     ret.Add(value);
                 }
-                else if (value.BaseConfig.BuildType.Length == 1)
+                else if ((value.BaseConfig.BuildType.Length == 1) && ((value.BuildingItemData.SID == -1L) || value.BuildingItemData.IsFake))
                 {
                     int hasBuildCount;
                     if (value.BaseConfig.BuildType[0] != -1)
@@ -1825,7 +1825,7 @@ namespace GameLib
                 {
                     _CallBack();
                 }
-                if (!isShowNotice)
+                if (!isShowNotice && (_UpgradeType != BuildingOperatorType.DirectlyFinish))
                 {
                     BuildingAccountingCenter.DeductUpgradeResourceCost(_BuildingSID, false);
                 }
