@@ -445,7 +445,7 @@ namespace GameLib
                 mUpgradeData.NeedTime = 0;
                 return;
             }
-            int _Num = 0;
+            int _Num = BuildingAccountingCenter.GetUpgradeNeedGoldIngot(mBuildingItemData.SID, true, mShowType == BuildingOperationType.Upgrade ? MSGQueueType.BuildingUpgrade : MSGQueueType.BuildingDismantle);
             if (PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, _Num) == false)
             {
                 return;
@@ -796,6 +796,7 @@ namespace GameLib
         {
             mBuildingName.text = mBuildingItemData.GetName() + "   " + Lang.get("Common_Level_4", mBuildingItemData.LV);
             mBuildingNextLV.text = Lang.get("Common_Level_4", mBuildingItemData.LV);
+            ClearChildren(mPromotePanel);
             ClearChildren(mResCostDisplayPanel);
             ClearChildren(mConditionDisplayPanelContent);
             mUpgradeBar.gameObject.SetActive(false);
@@ -1184,7 +1185,7 @@ namespace GameLib
             AppMain.Instance.GlobalEvent.RemoveEvent(eName.RefreshBuildingUpgrade, this.RefreshCurViewEvent);
             AppMain.Instance.GlobalEvent.RemoveEvent(eNameUI.CheckBuildingBuild, this.CheckBuildingBuild);
             Main.Inst.GlobalEvent.RemoveEvent(eName.ReachVipCanFreeSpeedTime, this.RefreshViewEvent);
-            Main.Inst.GlobalEvent.RemoveEvent(MSGQueueState.QueueChange, this.RefreshView_PreDiction);
+            AppMain.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueChange, this.RefreshView_PreDiction);
             TimerManager.RemoveTimer(OnTimer);
         }
 
