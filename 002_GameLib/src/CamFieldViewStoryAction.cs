@@ -27,9 +27,10 @@ namespace GameLib
                     if (GotoLength >= Sample.Delay)
                     {
                         float runtime = GotoLength - Sample.Delay;
-                        // This tween's duration is runtime, not Sample.Time, so seeking to runtime
-                        // lands on its end.
-                        TargetCam.DOFieldOfView(Sample.To, runtime).OnComplete(actionCompleteCallBack).Goto(runtime,IsPlay);
+                        // This tween's duration is Sample.Time, so seeking to runtime
+                        // lands at the matching point along it.
+                        TargetCam.fieldOfView = Sample.From;
+                        TargetCam.DOFieldOfView(Sample.To, Sample.Time).OnComplete(actionCompleteCallBack).Goto(runtime,IsPlay);
                     }
                     else
                     {
