@@ -25,11 +25,11 @@ namespace GameLib
                     float speed = sub / Sample.Time;
                     float ftemp = 0.0f;
                     TargetCam.transform.RotateAround(target,Vector3.up,Sample.From);
-                    // The tweened float is a clock only; each update rotates by speed *
-                    // Time.deltaTime, so the total angle follows frame time, not the tween value.
+                    // The tweened float is a clock only; each update rotates by speed times the
+                    // change in the tween value, so the total angle reaches speed * Time.
                     DOTween.To(() => { return ftemp; }, (float p) => {
+                        TargetCam.transform.RotateAround(target,Vector3.up,speed*(p-ftemp));
                         ftemp = p;
-                        TargetCam.transform.RotateAround(target,Vector3.up,speed*Time.deltaTime);
                     }, Sample.Time, Sample.Time).OnComplete(actionCompleteCallBack).Complete(true);
                 }
                 else
@@ -42,9 +42,9 @@ namespace GameLib
                         float ftemp = 0.0f;
                         TargetCam.transform.RotateAround(target,Vector3.up,Sample.From);
                         DOTween.To(() => { return ftemp; }, (float p) => {
+                            TargetCam.transform.RotateAround(target,Vector3.up,speed*(p-ftemp));
                             ftemp = p;
-                            TargetCam.transform.RotateAround(target,Vector3.up,speed*Time.deltaTime);
-                        }, Sample.Time,Sample.Time).OnComplete(actionCompleteCallBack).Goto(GotoLength - Sample.Delay,IsPlay);
+                        }, Sample.Time,Sample.Time).SetEase(Ease.Linear).OnComplete(actionCompleteCallBack).Goto(GotoLength - Sample.Delay,IsPlay);
                     }
                     else
                     {
