@@ -171,6 +171,7 @@ namespace GameLib
             HonorFore.App.AppMain.Instance.GlobalEvent.RemoveEvent(eNameUI.ChatplayerStart, ShowAudioPlayerEffect);
             HonorFore.App.AppMain.Instance.GlobalEvent.RemoveEvent(eNameUI.ChatplayerEnd, StopAudioPlayerEffect);
 
+            m_IsJump = false;
             m_SystemPanel.SetActive(m_Data.IsGM);
             m_OtherPanel.SetActive(m_Data.IsOther);
             m_MyPanel.SetActive(m_Data.IsMe);
@@ -356,9 +357,8 @@ namespace GameLib
                 {
                     if (ChatModel.Instance.OnClickSpecFuntion(item.Value))
                     {
-                        // Once a link has been handled, the flag is never cleared, so later
-                        // content clicks on this row do nothing, even after the row is given new
-                        // data.
+                        // Once a link has been handled, the flag makes the content click from the
+                        // same tap do nothing; that click or new data clears it again.
                         m_IsJump = true;
                         return;
                     }
@@ -377,7 +377,11 @@ namespace GameLib
         /// </summary>
         private void OnContentClick()
         {
-            if (m_IsJump) return;
+            if (m_IsJump)
+            {
+                m_IsJump = false;
+                return;
+            }
 
             if (m_Data.Type == ChatMsgType.Audio)
             {
