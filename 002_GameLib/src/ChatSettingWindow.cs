@@ -214,15 +214,16 @@ namespace GameLib
 
         void OnUnclockBtn()
         {
-            ResSkinModel.Inst.UnclockSkin(currItem.showData, (succ) => {
+            ResSkinData unlockData = currItem.showData;
+            ResSkinModel.Inst.UnclockSkin(unlockData, (succ) => {
                 if (!succ)
                 {
                     return;
                 }
                 // The unlocked flag is set locally after the server reports success, so the item
                 // and button update without a refetch.
-                currItem.showData.SetClockTagForServer(true);
-                currItem.RefreshItem();
+                unlockData.SetClockTagForServer(true);
+                RefreshCurrentView();
                 RefreshBtn();
             });
         }
