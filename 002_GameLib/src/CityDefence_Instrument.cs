@@ -181,7 +181,7 @@ namespace GameLib
             float x = (float)m / (float)sumStar;
             // When no time has elapsed on the current unit, the info panel is redrawn from the
             // selected entry so its counts follow the finished units.
-            if (m == 0)
+            if (m == 0 && m_kModel.CityDefenceList.ContainsKey(m_nSelectId))
             {
                 m_kInfo.UpdateData(m_kModel.CityDefenceList[m_nSelectId]);
             }
@@ -267,12 +267,16 @@ namespace GameLib
             long sid = 0;
             sid = m_nDataList[index].id;
 
-            // Only types that have player data are refreshed here. Any other item keeps whatever
-            // it last showed.
+            // Types with player data are refreshed from that data. Any other item is filled from
+            // its config.
             if (m_kModel.CityDefenceList.ContainsKey(sid))
             {
                 CityDefenceData data = m_kModel.CityDefenceList[sid];
                 pref.UpdateData(data, sid == m_nSelectId);
+            }
+            else
+            {
+                pref.UpdateData(m_nDataList[index], sid == m_nSelectId);
             }
         }
 
@@ -473,6 +477,7 @@ namespace GameLib
             if (data == null)
             {
                 mText.text = "0/0";
+                mBuildingNumber = 0;
 
                 mSlider.interactable = false;
                 mAddBtn.interactable = false;
