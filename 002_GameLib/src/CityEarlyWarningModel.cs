@@ -58,7 +58,7 @@ namespace GameLib
 		}
 
 		/// <summary>
-		/// Only reacts to OtherArmyState queue changes; a call with no arguments, as from
+		/// Only reacts to OtherServerOtherArmyState queue changes; a call with no arguments, as from
 		/// HandlerOtherServer, always rebuilds.
 		/// </summary>
 		public void UpdateOtherNeedDic(params object[] _Args)
@@ -66,14 +66,13 @@ namespace GameLib
 			if (_Args != null && _Args.Length > 0)
 			{
 				MSGQueueType _Type = (MSGQueueType)_Args [0];
-				if (MSGQueueType.OtherArmyState != _Type)
+				if (MSGQueueType.OtherServerOtherArmyState != _Type)
 				{
 					return;
 				}
 			}
 			Dictionary<MapArmyData, OtherPlayerInfoData> _dic = new Dictionary<MapArmyData, OtherPlayerInfoData>();
-			// Reads the other-server queue although the filter above checks OtherArmyState, so
-			// other-server changes are rebuilt only through this event type.
+			// Reads the other-server queue, matching the queue type checked by the filter above.
 			List<MSGQueueItemData> _resultList = MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.OtherServerOtherArmyState);
 			for (int i = 0; i < _resultList.Count; i++)
 			{
