@@ -253,9 +253,10 @@ namespace GameLib
                 return;
             }
             QuickSortBuildings();
+            var _LastSelected = mBuildingItemAreaData;
             ResetSelectedBuildingData();
 
-            JumpItemCallBack(mBuildingItemAreaData.BuildingItemData.SID, null);
+            JumpItemCallBack((_LastSelected ?? mBuildingItemAreaData).BuildingItemData.SID, null);
 
             RefreshView();
         }
@@ -1120,8 +1121,9 @@ namespace GameLib
         {
             base.OnDestroy();
             AppMain.Instance.GlobalEvent.RemoveEvent(BuildingStateChange.NormalUpgradeTimeOver, OnRefreshView);
-            AppMain.Instance.GlobalEvent.RemoveEvent(eName.OnResUpdate, RefreshRightPanel);
+            Main.Inst.GlobalEvent.RemoveEvent(eName.OnResUpdate, RefreshRightPanel);
             Main.Inst.GlobalEvent.RemoveEvent(eName.ReachVipCanFreeSpeedTime, RefreshRightPanel);
+            Main.Inst.GlobalEvent.RemoveEvent(eName.VipLVChange, RefreshQueueContent);
             Main.Inst.GlobalEvent.RemoveEvent(eNameUI.DismantleBuilded, DismantleBuilded);
 
             AppMain.Instance.GlobalEvent.RemoveEvent(QueueChangeEnum.Add, RefreshDataEvent);
