@@ -40,7 +40,7 @@ namespace GameLib
         private bool isAlreadyReceived; //奖励是否已领取，目前只用在活动奖励中
         private GameObject receivedIcon;
 
-        List<ItemData> _dataList;
+        List<ItemData> _dataList = new List<ItemData>();
         private ModelView modelView;
         private RoleModelRenderView view;           //这个是Role的rencder View
         private Transform mRotate;
@@ -55,8 +55,8 @@ namespace GameLib
             //添加从外界传过来的鲜活信息
             if (_aorWindowBase.StartArgs != null && _aorWindowBase.StartArgs.Length != 0)
             {
-                // Nothing assigns _dataList outside this block, so opening without args makes the
-                // Count check below throw.
+                // Nothing assigns _dataList outside this block, so opening without args leaves the
+                // list empty.
                 _dataList = (List<ItemData>)_aorWindowBase.StartArgs[0];        //奖励列表
                 checkType = (CheckType)_aorWindowBase.StartArgs[1];             //奖励类型
                 info = (string)_aorWindowBase.StartArgs[2];                     //副本中，这个信息传过来字段等于null
