@@ -209,7 +209,7 @@ namespace GameLib
             for (int i = 0; i < roledata.mSkillDatas.Length; i++)
             {
                 int index = i;
-                bool isOpen = roledata.mSkillDatas[index].Lv <= 0;
+                bool isOpen = roledata.mSkillDatas[index].Lv > 0;
 
                 // Skill items are appended to mSkillRoot with nothing cleared first, so InitInfo
                 // adds duplicates if it runs twice.
