@@ -369,8 +369,8 @@ namespace GameLib
             // The old timer is removed first so that calling this again does not fire OnAcrossDay
             // twice.
             TimerManager.RemoveTimer(InitAcrossDayTimer);
-            // Seconds until 00:00:01 of the next day. The timer is then re-armed through the
-            // repeat flag, and each firing also re-schedules the local pushes.
+            // Seconds until 00:00 of the next day. Each firing re-arms the timer with a fresh
+            // gap to the next midnight, and also re-schedules the local pushes.
             int nextTime = TimeUtils.GetSecondsToSpecDay(0, 0, 1);
             TimerManager.AddTimer(nextTime, InitAcrossDayTimer, true, false);
         }
@@ -379,6 +379,7 @@ namespace GameLib
         {
             AppMain.Instance.GlobalEvent.DispatchEvent(eName.OnAcrossDay);
 
+            InitAcrossDayEvent();
             InitAcrossDayLocalPush();
         }
 
