@@ -222,6 +222,7 @@ namespace GameLib
             isMoving = false;
             heroIsMoving = false;
             oldIsMoving = false;
+            isPausing = true;
         }
 
         public void ReleaseAudio()
