@@ -204,6 +204,7 @@ namespace GameLib
 		private Vector2 RandCallPos(MapTileView mapTileView)
 		{
 			var newPos = MapModel.Instance.myCityMapPos;
+			var mirrored = false;
 			for (int i = 1; i <= 5; i++)
 			{
 				var vector1 = new Vector2(i, 0);
@@ -237,10 +238,13 @@ namespace GameLib
 					return posV3;
 				}
 
-				// After ring 5 fails, i becomes -5, so the loop continues with i from -4 to 5 and
-				// also probes tiles on the negative side.
-				if (i == 5)
+				// The first time ring 5 fails, i becomes -5, so the loop runs once more with i from
+				// -4 to 5 and also probes tiles on the negative side.
+				if (i == 5 && !mirrored)
+				{
+					mirrored = true;
 					i = -i;
+				}
 			}
 			// No free tile found: the city position itself is returned.
 			return newPos;
