@@ -83,7 +83,10 @@ namespace GameLib
 			// Starts a new fade on every update while the flag is set, so the flag needs clearing
 			// once the fade has begun.
 			if(IsFadeOut)
+			{
+				IsFadeOut = false;
 				PlayFadeOut (null);
+			}
 		}
 	}
 }
@@ -114,9 +117,11 @@ namespace GameLib
 		}
 		protected override void OnUpdate ()
 		{
-			// cam is only set when the graphics manager and main camera existed at awake;
-			// otherwise this line reaches a null camera.
-			if(transform.parent != null)
+			// cam is looked up again until the graphics manager and main camera exist; the offset
+			// is skipped while it is null.
+			if(cam == null)
+				OnAwake ();
+			if(transform.parent != null && cam != null)
 			{
 				var dir = (cam.transform.position - transform.parent.position).normalized * Distance;
 				transform.position = transform.parent.position + dir;
@@ -525,19 +530,8 @@ namespace GameLib
 			// From login there is no running game to release, so the success handler is added only
 			// in game.
 			if(!isFromLogin)
-				HonorFore.App.AppMain.Instance.GlobalEvent.AddEvent(eName.StartNewGameSuccess, (arg) => HonorFore.App.AppMain.Instance.ReleaseGame());
-			HonorFore.App.AppMain.Instance.GlobalEvent.AddEvent(eName.StartNewGameFaild, (arg) => {
-				if(arg.Length > 0 && arg[0] is string)
-				{
-					string msg = (string)arg[0];
-					if(Lang.IsExistLanguagePackageKey(msg))
-						PopViewManager.Instance.ShowFloatView(Lang.get(msg),0.5f, 0f, false);
-					else if(Lang.IsExistLanguageKey(msg))
-						PopViewManager.Instance.ShowFloatView(Lang.getLang(msg),0.5f, 0f, false);
-					else
-						PopViewManager.Instance.ShowFloatView(msg,0.5f, 0f, false);
-				}
-			});
+				HonorFore.App.AppMain.Instance.GlobalEvent.AddEvent(eName.StartNewGameSuccess, OnStartNewGameSuccess);
+			HonorFore.App.AppMain.Instance.GlobalEvent.AddEvent(eName.StartNewGameFaild, OnStartNewGameFaild);
 
 			HonorFore.App.AppMain.Instance.GlobalEvent.AddEvent (AccountBindingEnum.swicth_account_success, LoginController.OnSwicthSuccess);
 			HonorFore.App.AppMain.Instance.GlobalEvent.AddEvent (AccountBindingEnum.swicth_account_failed, LoginController.OnSwitchFailed);
@@ -546,11 +540,31 @@ namespace GameLib
 		{
 			base.OnDestroy ();
 			m_View = null;
-			HonorFore.App.AppMain.Instance.GlobalEvent.RemoveEvent (eName.StartNewGameSuccess);
-			HonorFore.App.AppMain.Instance.GlobalEvent.RemoveEvent (eName.StartNewGameFaild);
+			if(!isFromLogin)
+				HonorFore.App.AppMain.Instance.GlobalEvent.RemoveEvent (eName.StartNewGameSuccess, OnStartNewGameSuccess);
+			HonorFore.App.AppMain.Instance.GlobalEvent.RemoveEvent (eName.StartNewGameFaild, OnStartNewGameFaild);
 			
 			HonorFore.App.AppMain.Instance.GlobalEvent.RemoveEvent (AccountBindingEnum.swicth_account_success, LoginController.OnSwicthSuccess);
 			HonorFore.App.AppMain.Instance.GlobalEvent.RemoveEvent (AccountBindingEnum.swicth_account_failed, LoginController.OnSwitchFailed);
+		}
+
+		void OnStartNewGameSuccess(params object[] arg)
+		{
+			HonorFore.App.AppMain.Instance.ReleaseGame();
+		}
+
+		void OnStartNewGameFaild(params object[] arg)
+		{
+			if(arg.Length > 0 && arg[0] is string)
+			{
+				string msg = (string)arg[0];
+				if(Lang.IsExistLanguagePackageKey(msg))
+					PopViewManager.Instance.ShowFloatView(Lang.get(msg),0.5f, 0f, false);
+				else if(Lang.IsExistLanguageKey(msg))
+					PopViewManager.Instance.ShowFloatView(Lang.getLang(msg),0.5f, 0f, false);
+				else
+					PopViewManager.Instance.ShowFloatView(msg,0.5f, 0f, false);
+			}
 		}
 
 		void RefreshUI()
