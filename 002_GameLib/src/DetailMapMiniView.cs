@@ -1440,6 +1440,8 @@ namespace GameLib
             {
                 CacheResObj(resPath, type, () =>
                 {
+                    if (resSpawnPool == null)
+                        return;
                     call.Invoke(resSpawnPool.Spawn(resPath).gameObject);
                 }, maxPrefab);
             }
