@@ -84,8 +84,9 @@ namespace GameLib
             itemScrollList.StartUpdataDragInfo(m_nDropList.Count, (_transform, index) =>
             {
                 DropSourceItem item = _transform.gameObject.GetComponent<DropSourceItem>();
-                m_kItemList.Add(item);
-                m_kItemList[index].UpdateData(m_nDropList[index], this);
+                if (!m_kItemList.Contains(item))
+                    m_kItemList.Add(item);
+                item.UpdateData(m_nDropList[index], this);
             });
         }
         /// <summary>
