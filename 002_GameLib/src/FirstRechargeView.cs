@@ -119,13 +119,14 @@ namespace GameLib
                 if (itemData != null)
                 {
                     // Slots are reused across refreshes, and one is added only when needed. Slots
-                    // beyond this config's item count keep their previous content.
+                    // beyond this config's item count are hidden.
                     if (m_kItemList.Count <= roleCount)
                     {
                         GameObject obj = UIUtils.AddChild(m_objItemPref, m_objGrid.transform);
                         ItemPref pref = obj.GetComponent<ItemPref>();
                         m_kItemList.Add(pref);
                     }
+                    m_kItemList[roleCount].gameObject.SetActive(true);
                     if (roleConfig != null)
                     {
                         m_kItemList[roleCount].SetData(itemData, false, false);
@@ -145,6 +146,10 @@ namespace GameLib
                     m_kItemList[roleCount].SetCount(count.ToString());
                     roleCount++;
                 }
+            }
+            for (int j = roleCount; j < m_kItemList.Count; j++)
+            {
+                m_kItemList[j].gameObject.SetActive(false);
             }
             // The config matching GetAwardSid shows the greyed claimed button and hides the other
             // two.
