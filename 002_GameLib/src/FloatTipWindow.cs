@@ -214,10 +214,10 @@ namespace GameLib
                 List<string> contentList = m_kInfo.m_strContents;
                 m_nOffset = (Vector2)m_kInfo.m_nOffset;
 
-                // With no lines the grid never repositions, so this tip never animates or finishes
-                // on its own.
+                // With no lines the grid never repositions, so this tip finishes at once.
                 if (contentList.Count == 0)
                 {
+                    ShowFinish();
                     return;
                 }
                 m_kTransItem.localPosition = new Vector3(m_nOffset.x, m_nOffset.y, 0);
@@ -244,7 +244,7 @@ namespace GameLib
             {
                 List<ItemData> itemList = m_kInfo.m_ItemList;
                 m_nOffset = (Vector2)m_kInfo.m_nOffset;
-                if (itemList == null) return;
+                if (itemList == null) { ShowFinish(); return; }
                 m_kTransItem.localPosition = new Vector3(m_nOffset.x, m_nOffset.y, 0);
                 BottomTransform = m_kTransItem.Find("Bottom/Top_1");
 
@@ -266,7 +266,7 @@ namespace GameLib
             private void UpdateAttr()
             {
                 List<FloatAttrInfo> attrList = m_kInfo.m_AttrList;
-                if (attrList == null) return;
+                if (attrList == null) { ShowFinish(); return; }
                 m_nOffset = (Vector2)m_kInfo.m_nOffset;
                 m_kTransItem.localPosition = new Vector3(m_nOffset.x, m_nOffset.y, 0);
                 BottomTransform = m_kTransItem.Find("Bottom/Top_1");
