@@ -149,7 +149,15 @@ namespace GameLib
                 if (audioKuangcheSource != null && curKuangchaMusicID == musicId)
                 {
                     if (!audioKuangcheSource.isPlaying)
+                    {
                         audioKuangcheSource.Play();
+                        TimerManager.AddTimer(audioKuangcheSource.clip.length, () =>
+                            {
+                                if (this == null || audioKuangcheSource == null)
+                                    return;
+                                isPlayingKuangcheMusic = false;
+                            });
+                    }
                     if (audioManager.SoundVolume > 0.001f)
                         audioKuangcheSource.volume = volume;
                 }
