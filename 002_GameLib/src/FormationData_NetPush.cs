@@ -217,12 +217,12 @@ namespace GameLib
                 PositionDataArray[j] = new PositionData() { State = PlayerModel.Inst.Lv < configData.PositionLv[j] ? -1 : 0, Index = j };
             }
 
-            // When updateArmament is false the dragon field is not read and index stays where it
-            // is, so the skips below land one element earlier.
+            // The dragon field is stepped past whether or not updateArmament reads it.
             if (updateArmament)
             {
-                this.mMagicDragonID = StringUtils.Str2Int(array.Value[index++].GetValueString());
+                this.mMagicDragonID = StringUtils.Str2Int(array.Value[index].GetValueString());
             }
+            index++;
             index++;
 
             //右下角容纳士兵信息不需要更新
@@ -231,8 +231,7 @@ namespace GameLib
             // Group id is read at fixed element 5, independent of index.
             mGroupID = StringUtils.ToLong(array.Value[5].GetValueString());
 
-            // The auto-supply flag is read at the running index, so its position depends on
-            // updateArmament.
+            // The auto-supply flag is read at the running index.
             if (updateAutoSupply)
             {
                 IsAutoSupply = (StringUtils.Str2Int(array.Value[index++].GetValueString()) == 1);
