@@ -696,7 +696,7 @@ namespace GameLib
         public bool IsExistFriendTeam(int teamIndex)
         {
             int index = teamIndex - FormationDic.Count - 1;
-            if (m_FriendFormationDic.Count > teamIndex) return true;
+            if (m_FriendFormationDic.Count > index) return true;
             return false;
         }
 
@@ -712,6 +712,7 @@ namespace GameLib
                 for (int i = 0; i < m_FriendFormationDic.Count; i++)
                 {
                     OtherFormationData curFriendData = m_FriendFormationDic[i];
+                    bNew = false;
                     for (int openedPairIndex = 0; openedPairIndex < openedPairList.Count; openedPairIndex++)
                     {
                         if (openedPairList[openedPairIndex].Key == curFriendData.RoleUid)
