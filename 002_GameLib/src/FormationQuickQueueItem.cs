@@ -89,8 +89,8 @@ namespace GameLib
                 case FormationState.March:
                 case FormationState.March_GoBack:
                     // Every non-idle state except Garrison reads mMapArmyData. Without a queue
-                    // entry the formation is shown as idle instead.
-                    if (mMSGQueueItemData == null)
+                    // entry or its army data the formation is shown as idle instead.
+                    if (mMSGQueueItemData == null || mMapArmyData == null)
                     {
                         SetIdleState();
                         return;
@@ -121,7 +121,7 @@ namespace GameLib
                     break;
 
                 case FormationState.HelpDefense:
-                    if (mMSGQueueItemData == null)
+                    if (mMSGQueueItemData == null || mMapArmyData == null)
                     {
                         SetIdleState();
                         return;
@@ -141,7 +141,7 @@ namespace GameLib
                     mInfoDescr2.gameObject.AddComponent<CanvasGroup>().blocksRaycasts = false;
                     break;
                 case FormationState.Mapcity_Defense:
-                    if (mMSGQueueItemData == null)
+                    if (mMSGQueueItemData == null || mMapArmyData == null)
                     {
                         SetIdleState();
                         return;
@@ -175,7 +175,7 @@ namespace GameLib
                     break;
 
                 case FormationState.Collect:
-                    if (mMSGQueueItemData == null)
+                    if (mMSGQueueItemData == null || mMapArmyData == null)
                     {
                         SetIdleState();
                         return;
@@ -200,7 +200,7 @@ namespace GameLib
                     break;
 
                 case FormationState.Patrol:
-                    if (mMSGQueueItemData == null)
+                    if (mMSGQueueItemData == null || mMapArmyData == null)
                     {
                         SetIdleState();
                         return;
@@ -213,7 +213,7 @@ namespace GameLib
                     mInfoDescr3.text = "";
                     break;
                 case FormationState.MapBuidingDefense:
-                    if (mMSGQueueItemData == null)
+                    if (mMSGQueueItemData == null || mMapArmyData == null)
                     {
                         SetIdleState();
                         return;
