@@ -413,15 +413,19 @@ namespace GameLib
                     int tampIndex = _Index + i - offest;
                     int _index1 = tampIndex % loopcount;
                     SetItem(tampIndex, _index1, prefPath);
-                    // Single fades each new cell in over one second, one cell per frame. Line
+                    // Single fades each new cell in over one second, one cell per frame; a cell
+                    // still loading from a prefab path is not faded. Line
                     // yields a frame after the last cell of each row (tampIndex % wcount == wcount
                     // - 1).
                     switch (ItemLoadType)
                     {
                         case ScrollItemLoadType.Single:
-                            CanvasGroup cg = Items[_index1].GetComponent<CanvasGroup>();
-                            cg.alpha = 0;
-                            cg.DOFade(1, 1);
+                            CanvasGroup cg = Items[_index1] != null ? Items[_index1].GetComponent<CanvasGroup>() : null;
+                            if (cg != null)
+                            {
+                                cg.alpha = 0;
+                                cg.DOFade(1, 1);
+                            }
                             yield return null;
                             break;
                         case ScrollItemLoadType.Line:
@@ -762,6 +766,7 @@ namespace GameLib
         {
             for (int j = 0; j < Items.Count; j++)
             {
+                if (Items[j] == null) { continue; }
                 int index = Convert.ToInt32(Items[j].gameObject.name);
                 SetItemPosition(Items[j].transform, index);
 
