@@ -205,6 +205,7 @@ namespace GameLib
             UIUtils.JustAddOneButtonEvent(mSwitchHeroBtn, SelectHeroBtnOnClick);
             UIUtils.JustAddOneButtonEvent(mSwitchDragonBtn, SelectHeroBtnOnClick);
             if (initEvent) return;
+            initEvent = true;
             Main.Inst.GlobalEvent.AddEvent(eName.OnBagItemDelOutBagList, OnBagItemDelHandle);
             Main.Inst.GlobalEvent.AddEvent(eName.RoleFightingUpdate, OnRoleFightingUpdate);
             Main.Inst.GlobalEvent.AddEvent(eNameUI.FormationHeroRefresh, RefreshView);
