@@ -47,6 +47,7 @@ namespace GameLib
         private int configMaxCount;
         private LoopTipType currentPlayType;
         private Transform m_Transform;
+        private Coroutine playTipCoroutine;
 
         public override void OnAwake()
         {
@@ -62,8 +63,7 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Appends matching configs to the existing list without clearing it, so calling this twice
-        /// for the same type adds those entries again.
+        /// Rebuilds the list from the matching configs, dropping entries from any earlier call.
         /// </summary>
         public void InitTipConfig(LoopTipType type)
         {
@@ -71,6 +71,11 @@ namespace GameLib
             if (tipConfigList == null)
             {
                 tipConfigList = new List<FormationTipConfig>();
+            }
+            tipConfigList.Clear();
+            if (playingConfigDic != null)
+            {
+                playingConfigDic.Clear();
             }
             long[] array = ConfigManager.Instance.GetConfigSidDic<FormationTipConfig>();
             for (int i = 0; i < array.Length; i++)
@@ -84,10 +89,12 @@ namespace GameLib
             configMaxCount = tipConfigList.Count;
             labelState = TipLabelState.Start;
 
-            // StopCoroutine with a fresh iterator does not match the running one, so any earlier
-            // loop is not stopped by this call.
-            StopCoroutine(StartPlayTip());
-            StartCoroutine(StartPlayTip());
+            // Any earlier loop is stopped through its handle before a new one starts.
+            if (playTipCoroutine != null)
+            {
+                StopCoroutine(playTipCoroutine);
+            }
+            playTipCoroutine = StartCoroutine(StartPlayTip());
         }
 
         void OnDestroy()
