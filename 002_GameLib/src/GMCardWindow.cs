@@ -363,7 +363,7 @@ namespace GameLib
                 for (int i = 0; i < mAllEquipData.Count; i++)
                 {
                     EquipData equip = mAllEquipData[i] as EquipData;
-                    if (equip.baseConfig.equipPart == (int)mSelectEquipPart)
+                    if (equip.baseConfig.equipPart == (int)mEquipPart)
                     {
                         // 背包中同类型品阶装备不为空且 品质较高，或者同品质但强化更高
                         if (equip.quality > data.quality)
