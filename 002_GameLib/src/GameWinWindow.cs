@@ -32,8 +32,8 @@ namespace GameLib
         AorWindowBase _aorWindowBase;
 
         /// <summary>
-        /// Static, so a null first start argument keeps the result from the previous window instead
-        /// of clearing it.
+        /// Static, and reset from the first start argument each time the window opens, so a null
+        /// argument clears it.
         /// </summary>
         static ErlArray _resultInfo = null;
 
@@ -70,6 +70,10 @@ namespace GameLib
             if (_aorWindowBase.StartArgs[0] != null)
             {
                 _resultInfo = _aorWindowBase.StartArgs[0] as ErlArray;
+            }
+            else
+            {
+                _resultInfo = null;
             }
 
             _myRoleList = _aorWindowBase.StartArgs[1] as Dictionary<long, bool>;
@@ -460,10 +464,10 @@ namespace GameLib
             int tempLv = _roleData.Lv;
             _roleData.Exp += _exp;
             int count = _roleData.Lv - tempLv;
-            // Here the config is looked up by level itself, while ShowWinData looks it up through
-            // the levels array.
-            RoleExpConfig currentLvConfig = ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>(_roleData.Lv);
-            RoleExpConfig lastLvConfig = ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>((_roleData.Lv - 1));
+            // The config is looked up through the levels array, as in ShowWinData.
+            long[] levels = ConfigManager.Instance.GetConfigSidDic<RoleExpConfig>();
+            RoleExpConfig currentLvConfig = ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>(levels[_roleData.Lv]);
+            RoleExpConfig lastLvConfig = ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>(levels[_roleData.Lv - 1]);
             long totalExp = currentLvConfig.Exp - lastLvConfig.Exp;
             long hasExp = _roleData.Exp - lastLvConfig.Exp;
             long remainExp = currentLvConfig.Exp - _roleData.Exp;
