@@ -433,6 +433,15 @@ namespace GameLib
                 m_Hand = null;
                 IsCanNext = false;
             }
+            if (m_CloneAb != null)
+            {
+                GameObject.Destroy(m_CloneAb);
+                m_CloneAb = null;
+            }
+            if (m_TargetGroup != null)
+            {
+                m_TargetGroup.alpha = 1.0f;
+            }
             if (TriggerGuideWindow.Instance != null)
             {
                 TriggerGuideWindow.Instance.HideVirtualBtn();
