@@ -92,7 +92,7 @@ namespace GameLib
                 MapModel.Instance.UpdateTileDataMap(MapTileData.Create(630, 420, 254, 35011));
                 tileView.UpdateTileData(254, 630, 420, true);
             }
-            else if (_index == 3)
+            else if (_index == 2)
             {
                 MapModel.Instance.UpdateTileDataMap(MapTileData.Create(630, 420, 100, 550160));
                 tileView.UpdateTileData(100, 630, 420, true);
