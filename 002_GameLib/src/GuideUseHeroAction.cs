@@ -43,7 +43,7 @@ namespace GameLib
 
             // Nothing is set up until the view has a selected item; Execute keeps returning true
             // so it is polled again.
-            if (m_View != null && m_View.GetSelectItem() != null)
+            if (m_View != null && m_HeroItem == null && m_View.GetSelectItem() != null)
             {
 
                 SetMask();
@@ -173,6 +173,16 @@ namespace GameLib
             this.IsCanNext = true;
             SetIndex();
             SetWait(false);
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            if (m_Tweener != null)
+            {
+                m_Tweener.Kill(false);
+            }
+            m_Tweener = null;
         }
     }
 
