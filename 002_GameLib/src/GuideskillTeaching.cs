@@ -112,7 +112,8 @@ namespace GameLib
                 RectTransform tran = m_EffectObj.transform.parent as RectTransform;
                 pos = m_AorUI.UICamera.ScreenToWorldPoint(new Vector3(pos.x, pos.y, -m_AorUI.CanvasPlaneDistance));
                 tran = m_EffectObj.transform as RectTransform;
-                // Loops forever; it stops only through Pause in OnDraging or Kill in OnSkillEnd.
+                // Loops forever; it stops only through Pause in OnDraging or Kill in OnSkillEnd or
+                // Dispose.
                 m_Tweener = DOTween.To(() =>
                 {
                     return tran.position;
@@ -178,6 +179,11 @@ namespace GameLib
             {
                 GameObject.Destroy(m_EffectObj);
             }
+            if (m_Tweener != null)
+            {
+              m_Tweener.Kill();
+            }
+            m_Tweener = null;
         }
     }
     #endregion
