@@ -87,14 +87,12 @@ public class HelpWindow:AorWindowBase {
     //筛选出应该展示的说明（IsShow=1）
     void ChangeConfig(List<HelpConfig> mHelpConfigs, int index)
     {
-        if (mHelpConfigs[index].IsShow == "1")
-            mCurrentHelpConfig = mHelpConfigs[index];
-        else
+        for (int i = 0; i < mHelpConfigs.Count; i++)
         {
-            ChangeConfig(mHelpConfigs, index + 1);
-            for (int i = index; i < mHelpConfigs.Count - 1; i++)
+            if (mHelpConfigs[i].IsShow == "1" && index-- == 0)
             {
-                mHelpConfigs[i] = mHelpConfigs[i + 1];
+                mCurrentHelpConfig = mHelpConfigs[i];
+                return;
             }
         }
     }
