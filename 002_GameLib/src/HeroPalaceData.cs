@@ -103,8 +103,8 @@ namespace GameLib
             float addValue = AddSorce(Level);
             sorce = Mathf.RoundToInt(sorce * (1 + addValue / 100));
             // Each sorce row is an inclusive [min, max] range paired by index with an attribute
-            // id. If several ranges match, the last one wins; if none match, the tier from an
-            // earlier call is kept.
+            // id. If several ranges match, the last one wins; if none match, no tier applies.
+            mAttributeConfig = null;
             for (int j = 0; j < mBaseConfig.sorce.Length; j++)
             {
                 int[] a = mBaseConfig.sorce[j];
