@@ -254,6 +254,7 @@ namespace GameLib
             if (mDropItems.Count == 0) {
                 for (int i = 0; i < mPosRoot.childCount; i++) {
                     Transform root = mPosRoot.Find(i.ToString());
+                    int slot = i;
                     // The load callback may run later, so mDropItems fills asynchronously and its
                     // order follows completion, not slot index.
                     ResourceTool.CreatObj("TSUprefabs/HeroPalaceInfoWindow/Item/HeroPalaceDropItem", (GameObject obj) => {
@@ -261,10 +262,10 @@ namespace GameLib
                         var item = obj.GetComponent<HeroPalaceDropItem>();
                         RoleData roleData = null;
                         // A slot value of 0 or less means empty and leaves roleData null.
-                        if (mData.mRoleArr[i] > 0) {
-                            roleData = BagManager.Inst.GetRoleDataByUid(mData.mRoleArr[i].ToString());
+                        if (mData.mRoleArr[slot] > 0) {
+                            roleData = BagManager.Inst.GetRoleDataByUid(mData.mRoleArr[slot].ToString());
                         }
-                        item.InitData(i, mData, roleData);
+                        item.InitData(slot, mData, roleData);
                         item.SetDropHeroPalace(mDropHeroPalace);
                         mDropItems.Add(item);
                     });
@@ -303,6 +304,9 @@ namespace GameLib
             var id = (string)arg[0];
             var index =(int)arg[1];
             if (mData.mRoleArr.Contains(StringUtils.ToLong(id))) {
+                var oldIndex = Array.IndexOf(mData.mRoleArr, StringUtils.ToLong(id));
+                mData.mRoleArr[oldIndex] = 0;
+                mDropItems[oldIndex].InitData(oldIndex, mData, (RoleData)null);
                 var id2 = mData.mRoleArr[index];
                 Main.Inst.GlobalEvent.DispatchEvent(eNameUI.HeroPalaceItemDropDown, id2.ToString());
                 mData.mRoleArr[index] = StringUtils.ToLong(id);
