@@ -124,8 +124,8 @@ namespace GameLib
             mTime = time;
             maxCount = n;
             isLeft = false;
-            // tempCount is never reset here, so it carries over from earlier moves, including
-            // LeftMove's final 0.
+            // tempCount is not reset here, so it carries over from earlier moves; every finished
+            // move, left or right, leaves it at 0.
             mCurrentNum++;
             tempCount++;
             isMove = true;
@@ -138,6 +138,7 @@ namespace GameLib
                 }
                 else
                 {
+                    tempCount = 0;
                     isMove = false;
                 }
             }));
@@ -175,14 +176,15 @@ namespace GameLib
                 // slot, so the group needs at least ten heroes.
                 for (int i = 0; i < 10; i++)
                 {
+                    int slot = i;
                     ResourceTool.CreatObj("TSUprefabs/HeroPalaceWindow/Item/HeroPalaceItem", (go) =>
                     {
-                        // The lambda captures the loop variable i itself, not a copy. If the load
-                        // finishes after the loop has ended, i is 10 here.
-                        Transform root = mScrollRoot.Find(i.ToString());
+                        // The lambda captures a per-iteration copy of the loop variable, so the
+                        // slot stays correct even if the load finishes after the loop has ended.
+                        Transform root = mScrollRoot.Find(slot.ToString());
                         go.transform.SetParent(root, false);
                         HeroPalaceItem palaceItem = go.GetComponent<HeroPalaceItem>();
-                        InitItem(go.transform, i);
+                        InitItem(go.transform, slot);
                         // Items are added in the order their loads finish, and RefreshView uses
                         // that list position as the data index.
                         mItemList.Add(go.transform);
