@@ -222,7 +222,7 @@ namespace GameLib
                 init = (bool)args[0];
             }
 
-            long lastExp = this.lastExp;
+            long lastExp = 0;
             long curExp = m_RoleData.Exp;
             int curLv = m_RoleData.Lv;
             // upLv is taken against lastLv, which upExp records before the new experience is
