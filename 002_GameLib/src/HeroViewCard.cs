@@ -130,7 +130,11 @@ namespace GameLib
         public void LeftMove()
         {
             AppMain.Instance.GetManager<GraphicsManager>().DoKillCameraShake();
-            DOTween.Kill(this);
+            mRole.transform.DOKill(true);
+            if (roleCamera != null)
+            {
+                roleCamera.transform.DOKill(true);
+            }
             mRole.transform.LookAt(HeroWindow.View.mCamera.transform);
             HeroWindow.View.IsShowOtherPanel(true);
 
@@ -153,7 +157,11 @@ namespace GameLib
         public void RightMove()
         {
             AppMain.Instance.GetManager<GraphicsManager>().DoKillCameraShake();
-            DOTween.Kill(this);
+            mRole.transform.DOKill(true);
+            if (roleCamera != null)
+            {
+                roleCamera.transform.DOKill(true);
+            }
             isInLeft = false;
             HeroWindow.View.IsShowInfoPanel(true);
             // Mirror of LeftMove: the info panel shows at once and the other panel hides only
@@ -431,11 +439,12 @@ namespace GameLib
                     return;
                 }
 
-                // A later request may have changed the config's model path; a stale result is
+                // A later request may have changed the current config's model path; a stale result is
                 // destroyed so only the newest model stays.
-                if (this == null || _rolemodelPath != roleConfig.GetModel("ui"))
+                bool stale = m_roleConfig != null && _rolemodelPath != m_roleConfig.GetModel("ui");
+                if (this == null || stale)
                 {
-                    if (callBack != null)
+                    if (callBack != null && !stale)
                     {
                         callBack();
                     }
