@@ -164,7 +164,7 @@ namespace GameLib
             mMask.gameObject.SetActive(false);
             mAttInfoRoot.gameObject.SetActive(true);
             // Y scale starts at 0 so the tween below grows the panel open from collapsed.
-            mAttInfoRoot.localScale = new Vector3(mAttInfoRoot.localScale.x, 0, 0);
+            mAttInfoRoot.localScale = new Vector3(mAttInfoRoot.localScale.x, 0, mAttInfoRoot.localScale.z);
             mAttInfoRoot.DOScaleY(1, 0.2f);
         }
 
