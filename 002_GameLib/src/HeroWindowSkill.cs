@@ -92,7 +92,7 @@ namespace GameLib
 
             // upLevelCost is indexed by current level minus one, so a skill at level 1 pays entry
             // 0.
-            if (coinCount < mSkillData.baseData.upLevelCost[mSkillData.Lv - 1])
+            if (mSkillData.Lv > 0 && coinCount < mSkillData.baseData.upLevelCost[mSkillData.Lv - 1])
             {
                 PopViewManager.Instance.ShowFloatView(Lang.get("Tips_CoinNotEnough"));
                 return;
