@@ -396,7 +396,8 @@ namespace GameLib
             if (data1 != null)
             {
                 // The first time, the item is created asynchronously. This path applies the data,
-                // the star state and the click handler, but not the selection.
+                // the star state and the click handler, and selects it when it is the only path in
+                // selectable mode.
                 if (m_LeftItem == null)
                 {
                     CreatSoldierItem(m_InfoContent, (item) =>
@@ -412,6 +413,10 @@ namespace GameLib
                             item.HideStar();
                         }
                         m_LeftItem.SetBtnClickEvent(clickCall);
+                        if (isSelect && data2 == null)
+                        {
+                            SelectSoldierEvent(item);
+                        }
                     });
                 }
                 else
@@ -491,7 +496,7 @@ namespace GameLib
                 {
                     m_RightItem.gameObject.SetActive(false);
                 }
-                if (isSelect)
+                if (isSelect && m_LeftItem != null)
                 {
                     m_LeftItem.IsSelect = true;
                     m_ChooseItem = m_LeftItem;
@@ -585,6 +590,7 @@ namespace GameLib
                     }
                     return;
                 }
+                attrObj.SetActive(true);
                 attrObj.transform.SetParent(m_CostPanel,false);
                 attrObj.transform.localScale = Vector3.one;
                 // The awaken item cost is also read as an item and amount pair. It needs at least
