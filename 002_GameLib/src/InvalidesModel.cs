@@ -18,17 +18,9 @@ namespace GameLib
 				if (instance == null)
 				{
 					instance = new InvalidesModel();
-					// Registered once, when the singleton is created. When a timed treatment ends,
-					// the server is asked to finish it as a normal completion.
-					AppMain.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, (objs) =>
-					{
-						var type = (MSGQueueType) objs[0];
-						if (type == MSGQueueType.Invalides)
-						{
-							//到点主动加入
-							instance.Over(null, BuildingOperatorType.NormalUpgrade);
-						}
-					});
+					// Registered when the singleton is created and removed by Dispose. When a timed
+					// treatment ends, the server is asked to finish it as a normal completion.
+					AppMain.Instance.GlobalEvent.AddEvent(MSGQueueState.QueueTimerOver, instance.OnQueueTimerOver);
 				}
 				return instance;
 			}
@@ -198,9 +190,20 @@ namespace GameLib
 			});
 		}
 
+		private void OnQueueTimerOver(params object[] objs)
+		{
+			var type = (MSGQueueType) objs[0];
+			if (type == MSGQueueType.Invalides)
+			{
+				//到点主动加入
+				Over(null, BuildingOperatorType.NormalUpgrade);
+			}
+		}
+
 		public override void Dispose()
 		{
 			base.Dispose();
+			AppMain.Instance.GlobalEvent.RemoveEvent(MSGQueueState.QueueTimerOver, OnQueueTimerOver);
 			// Clears the singleton so the next Inst access builds a fresh model and registers its
 			// own timer handler.
 			instance = null;
