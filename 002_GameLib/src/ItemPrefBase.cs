@@ -103,8 +103,9 @@ namespace GameLib
         public void SetItemGray(bool gray)
         {
             m_icon.SetGray(gray);
-            // Throws when the prefab has no quality background, unlike SetQuality, which skips it.
-            mQualityBgImage.SetGray(gray);
+            // Skips the quality background when the prefab has none, like SetQuality.
+            if (mQualityBgImage != null)
+                mQualityBgImage.SetGray(gray);
         }
 
         /// <summary>
