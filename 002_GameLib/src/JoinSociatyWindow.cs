@@ -379,6 +379,7 @@ namespace GameLib
             // window.
             _closeBtn.JustAddOneButtonEvent(_JoinBtn);
             _currentIndex = 1;
+            _isClickedSearchBtn = false;
             _UpdateTimer();
             //面板
             _objJoinPanel.gameObject.SetActive(false);
