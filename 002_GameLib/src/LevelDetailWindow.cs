@@ -283,7 +283,7 @@ namespace GameLib
                 // every reset beyond the table repeats the final price. For example, with three
                 // prices and five resets used, cost[2] is shown. The value is only read when the
                 // table is non-empty.
-                _resetTimes = Mathf.Clamp(_resetTimes, 0, LevelModel.Instance.CurrentLevelItemData.config.cost.Length - 1);
+                _resetTimes = Mathf.Clamp(_resetTimes, 0, LevelModel.Instance.CurrentLevelItemData.config.cost == null ? 0 : LevelModel.Instance.CurrentLevelItemData.config.cost.Length - 1);
                 _img.LoadImage("Atlas/Common/RGB/Common_RGB", GameUtils.GetResSpriteNameByType_2(ResType.Res_Rmb), (_image) =>
                 {
                     //设置大小
