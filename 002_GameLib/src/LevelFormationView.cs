@@ -156,6 +156,10 @@ namespace GameLib
         void SwitchView()
         {
             RectTransform rect = m_Transform.GetComponent<RectTransform>();
+            if (m_BottomMoveRoot == null)
+            {
+                return;
+            }
             switch (m_ShowView)
             {
                 case ShowFormationViewType.User:
