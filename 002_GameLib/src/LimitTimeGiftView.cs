@@ -445,7 +445,7 @@ namespace GameLib
             m_nAllDatas = LimitTimeGiftModel.Instance.GetCurNeedShowDatas();
             m_nCurIndex = m_nAllDatas.IndexOf(m_nCurData);
 
-            m_nCurIndex --;
+            m_nCurIndex = Math.Max(m_nCurIndex - 1, 0);
             RefreshAll();
         }
         private void OnBtnRightClick()
