@@ -110,18 +110,18 @@ namespace GameLib
                 mNeenMoney = StringUtils.Str2Int(erlPriceList.Value[index++].GetValueString());
                 index = 2;
                 ErlArray erlAward = erlActiveData.Value[index++] as ErlArray;
-                // These awards are always replaced below by the obtained awards in slot 1.
+                // These are the next item's awards; the obtained awards in slot 1 are kept apart.
                 m_AwardDataList = PlayerModel.Inst.ParseAward(erlAward, 1);
                 mMaxBuyNum = StringUtils.Str2Int(erlActiveData.Value[index++].GetValueString());
                 mAlreadyBuyNum = StringUtils.Str2Int(erlActiveData.Value[index++].GetValueString());
                 mEntryTitleNum = erlActiveData.Value[index++].GetValueString();
                 mEntryDescNum = erlActiveData.Value[index++].GetValueString();
             }
-            // Slot 1 is parsed whatever the state, replaces the award list, and is shown in an
+            // Slot 1 is parsed whatever the state and is shown in an
             // auto-closing window.
             ErlArray _erlAward = _erl.Value[1] as ErlArray;
-            m_AwardDataList = PlayerModel.Inst.ParseAward(_erlAward, 2);
-            GetAwardManager.Instance.ShowGetAwardWindow(m_AwardDataList, AwardCloseType.AutoClose);
+            List<AwardData> obtainedAwards = PlayerModel.Inst.ParseAward(_erlAward, 2);
+            GetAwardManager.Instance.ShowGetAwardWindow(obtainedAwards, AwardCloseType.AutoClose);
         }
     }
 }
