@@ -113,6 +113,15 @@ namespace GameLib
             else
             {
                 m_txtBuyNum.fontSize = 40;
+
+                RefreshPanel();
+                TimerManager.AddTimer(1f, OnTimer);
+
+                Main.Inst.GlobalEvent.AddEvent(eName.BuyLimitTimeHelpGiftSucceed, RefreshPanel);
+                AppMain.Instance.GlobalEvent.AddEvent(eSDKEvent.pay_success, ChenkGouMaiSuccesed);
+                AppMain.Instance.GlobalEvent.AddEvent(eSDKEvent.pay_failed, ChenkGouMaiField);
+
+                Main.Inst.GlobalEvent.AddEvent(eName.RechargeCDFinish, OnReceiveColdDownFinish);
             }
         }
 
