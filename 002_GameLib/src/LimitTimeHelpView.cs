@@ -307,11 +307,11 @@ namespace GameLib
         void OnBtnLeftClick()
         {
             // The list is reloaded and the current pack is found again by reference, because its
-            // position may have moved. If the pack is gone, IndexOf gives -1, and stepping from
-            // there is then clamped only by RefreshInfo.
+            // position may have moved. If the pack is gone, IndexOf gives -1, and the step left
+            // is kept at 0 or above.
             m_nAllDatas = LimitTimeGiftModel.Instance.GetCurNeedShowDatas();
             m_nCurIndex = m_nAllDatas.IndexOf(m_nCurData);
-            m_nCurIndex--;
+            m_nCurIndex = Math.Max(0, m_nCurIndex - 1);
             RefreshAll();
         }
 
