@@ -489,6 +489,12 @@ namespace GameLib
         void DestroyLine(params object[] args)
         {
             MapMarchData _data = args[0] as MapMarchData;
+            if (m_callBackList.Exists(v => v.data.Equals(_data)))
+            {
+                var pending = m_callBackList.Find(v => v.data.Equals(_data));
+                HonorCore.Time.TimerManager.RemoveTimer(pending.callBack);
+                m_callBackList.Remove(pending);
+            }
             for (int i = 0; i < m_MarchDataList.Count; i++)
             {
                 if (m_MarchDataList[i]._MapArmyData.Equals(_data))
