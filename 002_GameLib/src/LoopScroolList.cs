@@ -599,6 +599,7 @@ namespace GameLib
 						tampIndex = DataCount - Mathf.Abs(tampIndex) % DataCount;
 					}
 					UpItem(Items[_index1].transform, Mathf.Abs(tampIndex) % DataCount);
+					asyncHandle.Finish();
 				}
 			}
 			else//Old对象直接赋数据
@@ -610,6 +611,7 @@ namespace GameLib
 					tampIndex = DataCount - Mathf.Abs(tampIndex) % DataCount;
 				}
 				UpItem(Items[_index1].transform, Mathf.Abs(tampIndex) % DataCount);
+				asyncHandle.Finish();
 			}
 		}
 
