@@ -116,13 +116,14 @@ namespace GameLib
             }
 
             /// <summary>
-            /// Sets only the quality and the button; the item view is not filled for equipment.
+            /// Sets the item, the quality, the item view and the button for equipment.
             /// </summary>
             private void UpdateData(EquipData equipData)
             {
                 this.mData = equipData;
                 EquipConfig baseConfig = equipData.baseConfig;
-                this.m_nItem = null;
+                this.m_nItem = equipData.baseData;
+                this.mItemPre.SetData(equipData, true, false);
                 this.m_nRole = null;
                 this.m_nQuality = baseConfig.quality;
                 this.m_btnInfo.gameObject.SetActive(false);
@@ -431,8 +432,11 @@ namespace GameLib
                 {
                     GameAudioManager.Inst.PlayAudioByID(10001L, false, null);
                 }
-                // Together with the Show call inside ShowFlyAniation, the card's Show runs twice
-                // here, so ShowFinish can count this card twice.
+                // A hero card is already shown and advanced by the summon window's callback.
+                if (this.m_kCardList[this.m_nShowIndex].m_nRole != null)
+                {
+                    return;
+                }
                 this.m_kCardList[this.m_nShowIndex].Show(m_nShowIndex,this.AwardData.Count,ShowFinish);
                 this.ShowFlyAniation();
                 return;
@@ -481,9 +485,8 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Kills pending tweens and places every card at its slot at once. It calls Show for each
-        /// card and also calls ShowFinish itself, so the finish count can reach the award total
-        /// before the effects load.
+        /// Kills pending tweens and places every card at its slot at once. It calls Show only for
+        /// cards not yet shown, so each card reports finished once.
         /// </summary>
         private void ShowResult()
         {
@@ -498,10 +501,12 @@ namespace GameLib
             }
             for (int j = 0; j < this.m_kCardList.Count; j++)
             {
-                this.m_kCardList[j].Show(j, this.AwardData.Count, ShowFinish);//'展示card卡动画'
+                if (j > this.m_nShowIndex)
+                {
+                    this.m_kCardList[j].Show(j, this.AwardData.Count, ShowFinish);//'展示card卡动画'
+                }
                 this.m_kCardList[j].m_rectItem.localPosition = this.m_nFlyPos[j];//'card最终落地位置'
             }
-            this.ShowFinish();
         }
 
         private void ShowFinish()
