@@ -219,15 +219,15 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Recomputes the countdown from the stored end time. The event fires only when the result
-        /// is exactly zero; a tick that lands past zero skips the event.
+        /// Recomputes the countdown from the stored end time. The event fires once when the result
+        /// reaches zero or below.
         /// </summary>
         public void UpdateFreeTime()
         {
             if (m_nNextTime > 0)
             {
                 m_nNextTime = (int)(mNextFreeTime - TimeKit.GetSecondTime());
-                if (m_nNextTime == 0)
+                if (m_nNextTime <= 0)
                 {
                     Main.Inst.GlobalEvent.DispatchEvent(eName.WineShopFreeEvent);
                     Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_WineShop);
@@ -246,6 +246,10 @@ namespace GameLib
 
         public List<long> GetAwardPoolItemIds()
         {
+            if (m_Type == LotteryType.TimeLimitLottery)
+            {
+                return new List<long>();
+            }
             return m_BaseData.previewID.ToList();
         }
 
