@@ -324,6 +324,11 @@ namespace GameLib
                         // award-list event arrives and goes straight to ShowViewResult.
                         if (!bSucceed)
                         {
+                            m_rectTop.DOAnchorPosY(m_nTop_y_1, m_nDuration).OnComplete(() =>
+                            {
+                                m_bIsShowAnimation = false;
+                                m_objMask.SetActive(false);
+                            });
                             if (null != m_kHero)
                             {
                                 m_kHero.ShowWgt();
