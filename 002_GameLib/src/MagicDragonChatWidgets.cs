@@ -132,9 +132,8 @@ namespace GameLib
             if (index > 3)
                 index = 4;
             list.Insert(index, data);
-            // Refreshes only the existing item count. The scroll list was started with the count
-            // from OnStart, so the newly added row may not get a slot.
-            scrollList.RefreshAllShowItem();
+            // Restarts the scroll list with the new count so the added row gets a slot.
+            InitChatItem(list);
 
         }
         void CloseClick()
