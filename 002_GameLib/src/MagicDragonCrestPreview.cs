@@ -25,6 +25,9 @@ namespace GameLib
         AorRawImage mBackground;
         List<MagicDragonCrestConfig> mPreviewConfigs = new List<MagicDragonCrestConfig>();
         private MagicDragonConfig magicDragonConfig;
+        // Latest crest and click bound to each row whose widget is still loading.
+        private Dictionary<Transform, KeyValuePair<MagicDragonCrestData, UnityEngine.Events.UnityAction>> mPendingBinds =
+            new Dictionary<Transform, KeyValuePair<MagicDragonCrestData, UnityEngine.Events.UnityAction>>();
 
         public override void OnAwake()
         {
@@ -92,8 +95,13 @@ namespace GameLib
             // window has closed.
             if (mItem.childCount == 0)
             {
+                bool loading = mPendingBinds.ContainsKey(mItem);
+                mPendingBinds[mItem] = new KeyValuePair<MagicDragonCrestData, UnityEngine.Events.UnityAction>(data, call);
+                if (!loading)
                 ResourceTool.CreatObj(CONST_WENZHANG_ITEM_PATH, (obj) =>
                 {
+                    var bind = mPendingBinds[mItem];
+                    mPendingBinds.Remove(mItem);
                     if (obj == null)
                         return;
                     // If the window was destroyed during loading, the new object is discarded
@@ -105,8 +113,8 @@ namespace GameLib
                     }
                     obj.transform.SetParent(mItem, false);
                     mWenzhangItem = obj.GetComponent<WenzhangItem>();
-                    mWenzhangItem.Data = data;
-                    mWenzhangItem.SetLookClick(call);
+                    mWenzhangItem.Data = bind.Key;
+                    mWenzhangItem.SetLookClick(bind.Value);
 
 
                 });
