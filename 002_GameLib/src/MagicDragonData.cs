@@ -277,8 +277,11 @@ namespace GameLib
                 lockIndex.Add(lockCrestData);
             }
 
-            // Unlike the list-based constructor, this one never sums crestFight, so crest power
-            // stays 0 until ReplaceCrest runs.
+            // Like the list-based constructor, this one sums crestFight from the current crests.
+            for (int i = 0; i < mCrestDatas.Count; i++)
+            {
+                crestFight += mCrestDatas[i].CrestFight;
+            }
             state = StringUtils.Str2Int(infoData.Value[7].GetValueString());
         }
 
