@@ -67,14 +67,15 @@ namespace GameLib
             Init();          
         }
         /// <summary>
-        /// Setting the data rebuilds the skill list and the detail panel at once, so m_ChooseData
-        /// must already be set by then, or RefreshSkillShow throws.
+        /// Setting the data rebuilds the skill list and the detail panel at once; if no skill is
+        /// chosen yet, the skill at m_ChooseIndex is chosen first.
         /// </summary>
         public MagicDragonData Data
         {
             set
             {
                 m_Data = value;
+                if (m_ChooseData == null) m_ChooseData = m_Data.SkillList[m_ChooseIndex];
                 RefreshUI();
             }
         }
