@@ -274,7 +274,7 @@ namespace GameLib
           
                 lv = Mathf.Clamp(lv, 0, ConfigData.SkillParameter.Length - 1);
 
-                string[] pre = ConfigData.SkillParameter[lv - 1];
+                string[] pre = ConfigData.SkillParameter[Mathf.Max(lv - 1, 0)];
                 string[] next = ConfigData.SkillParameter[lv];
                
                 string str = "";
