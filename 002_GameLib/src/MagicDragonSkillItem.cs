@@ -53,8 +53,11 @@ namespace GameLib
             // still null, so the load callback sets the data itself.
             InitItem();
 
-            m_ItemBase.SetData(m_Data.ConfigData.SkillQuality, m_Data.ConfigData.SkillIconPath, null);
-            m_ItemBase.SetSkillBg();
+            if (m_ItemBase != null)
+            {
+                m_ItemBase.SetData(m_Data.ConfigData.SkillQuality, m_Data.ConfigData.SkillIconPath, null);
+                m_ItemBase.SetSkillBg();
+            }
             m_LvLabel.text = m_Data.IsUnlock ? Lang.get("MagicDragon_Tab_10" , m_Data.GetLv()) : "";
             m_LockMask.SetActive(!m_Data.IsUnlock);
             m_Arrow.SetActive(m_Data.IsUp);
