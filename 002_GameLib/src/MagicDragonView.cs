@@ -526,8 +526,8 @@ namespace GameLib
             if (model.BaseDatas.ContainsKey(dragonConfig.id))
             {
                 data = model.BaseDatas[dragonConfig.id];
-                // Locked dragons keep the star value of the previously shown dragon, since star is
-                // only assigned for owned ones.
+                // Owned dragons take their stored star value; locked ones are reset to 0 in the
+                // branch below.
                 star = model.BaseDatas[dragonConfig.id].star;
                 mNameText.text = selecDragonConfig.name;
                 mLvText.text = Lang.get("Common_Level_4", model.BaseDatas[dragonConfig.id].lv);
@@ -540,6 +540,7 @@ namespace GameLib
             }
             else
             {
+                star = 0;
                 openConditionRoot.gameObject.SetActive(true);
                 mGrid.gameObject.SetActive(false);
                 mCultivateBtn.gameObject.SetActive(false);
