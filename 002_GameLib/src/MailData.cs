@@ -1529,7 +1529,7 @@ namespace GameLib
                         }
                         else if (2 == this.m_nullType)//2被征召
                         {
-                            result = Lang.get("MailData_Qs_54", m_defenserInfo.Name, "@");
+                            result = Lang.get("MailData_Qs_54", m_cityOwnerInfo.Name, "@");
 
                         }
                         else if (3 == this.m_nullType)//3 魔兽出击
@@ -1555,7 +1555,7 @@ namespace GameLib
                         }
                         else if (7 == this.m_nullType)//7 被占领(掠夺)
                         {
-                            result = Lang.get("MailData_Qs_59", m_defenserInfo.CityLv, m_defenserInfo.CityTypeName, m_defenserInfo.CityName, "@");
+                            result = Lang.get("MailData_Qs_59", m_cityOwnerInfo.CityLv, m_cityOwnerInfo.CityTypeName, m_cityOwnerInfo.CityName, "@");
 
                         }
                         else if (8 == this.m_nullType)//8 自由魔兽城池征召
@@ -1666,11 +1666,13 @@ namespace GameLib
                     else
                     {
 
-                        // emsc is not null-checked here, unlike in GetReviewItemFormat.
+                        // A missing config row is logged, as in GetReviewItemFormat.
                         long Sid = StringUtils.Str2Long(arrayContent.Value[0].GetValueString());
                         MailSourceConfig emsc = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<MailSourceConfig>(Sid, null);
                         // The config row's format receives Content elements 1 onward. For example,
                         // {sid, "a", "b"} gives {0}="a" and {1}="b".
+                        if (emsc != null)
+                        {
                         int count = arrayContent.Value.Length - 1;
                         object[] arr = new object[count];
                         for (int i = 0; i < count; i++)
@@ -1678,6 +1680,11 @@ namespace GameLib
                             arr[i] = arrayContent.Value[i + 1].GetValueString();
                         }
                         result = String.Format(emsc.Content, arr);
+                        }
+                        else
+                        {
+                            HonorCore.Log.Error("Can not find the MailSourceConfig with id " + Sid);
+                        }
                     }
 
                 }
