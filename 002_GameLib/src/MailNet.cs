@@ -68,9 +68,17 @@ namespace GameLib
                 ErlKVMessage recvMsg = obj as ErlKVMessage;
 
                 // A string payload is how the server answers with no mail or an error. Returning
-                // here skips the trimming and the callback, so the caller is never notified.
+                // here skips the trimming, but the caller is still notified.
                 if (recvMsg.GetValue("msg") is ErlString)
                 {
+                    if (callback != null)
+                    {
+                        callback();
+
+                        MailModel.Instance.NeedRequesMail = false;
+
+                        MailModel.Instance.GetAllUnreadOrUnattachCount();
+                    }
                     return;
                 }
 
