@@ -533,9 +533,9 @@ namespace GameLib
 
         public bool IsFullResourceBuilding()
         {
-            // Full is reported at half of the empty-to-full time. With 3600 s, that is 1800 s
-            // after OutputStartTime, so it always triggers after the half threshold.
-            return TimeKit.GetSecondTime() - mBuildingItemData.OutputStartTime >= mBuildingItemData.GetNullToFullOutputTime() * 0.5f;
+            // Full is reported once the whole empty-to-full time has passed. With 3600 s, that is
+            // 3600 s after OutputStartTime, so it always triggers after the half threshold.
+            return TimeKit.GetSecondTime() - mBuildingItemData.OutputStartTime >= mBuildingItemData.GetNullToFullOutputTime();
         }
 
         void OnShowHarvest()
