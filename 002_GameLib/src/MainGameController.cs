@@ -147,14 +147,14 @@ namespace GameLib
                 Transform resTranNode = rTran.Find("ResTitleNode");
                 ResourceTool.CreatObj("CommRes/Common/ResTitleView", (obj) =>
                 {
-                    // This guard checks the outer role view object, not the inner title object. On
-                    // this path only the role view is destroyed.
-                    if (this == null || go == null)
+                    // This guard checks the inner title object. On this path only the title object
+                    // is destroyed.
+                    if (this == null || obj == null)
                     {
                         roleViewHandle.Finish();
-                        if (go != null)
+                        if (obj != null)
                         {
-                            GameObject.Destroy(go);
+                            GameObject.Destroy(obj);
                         }
                         return;
                     }
@@ -286,6 +286,7 @@ namespace GameLib
                     {
                         mBuildAreaList.Add(resourceType, new MajorBuildAreaItemData());
                         mBuildAreaList[resourceType].BuildAreaPosTran = mSceneRoot.Find(resourceType.ToString());
+                        mBuildAreaList[resourceType].BuildingAreaSIDList.Add(m_RenderBulding.BuildingAreaSID);
                     }
                 }
                 m_RenderBulding.BuildingParentShowModel = m_RenderBulding.BuildingPosReferCollider;
@@ -981,6 +982,7 @@ namespace GameLib
                 {
                     if (obj == null)
                     {
+                        InitSceneFinish();
                         return;
                     }
                     if (this == null)
