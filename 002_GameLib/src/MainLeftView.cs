@@ -67,7 +67,7 @@ namespace GameLib
                 // -411 is the shown X and -848 is the hidden X. Both tweens last 0.6 seconds.
                 mRectTransform.DOAnchorPosX(-411f, 0.6f).OnComplete(() =>
                 {
-                    mIsShow = !mIsShow;
+                    mIsShow = true;
                     mPanelHideBtn.gameObject.SetActive(true);
                 });
 
