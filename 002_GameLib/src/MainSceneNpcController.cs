@@ -312,10 +312,10 @@ namespace GameLib
         /// <param name="trans"></param>
         public void InitDrillGroundSolder(Transform trans)
         {
-            // Clearing allows a repeated Init, but objDic is not cleared here, so a second call
-            // adds duplicate keys and Add throws.
+            // Clearing allows a repeated Init without duplicate keys.
             transList.Clear();
             infoDic.Clear();
+            objDic.Clear();
             drillGroundTrans = trans;
             // There are exactly four formation anchors, point_0 to point_3.
             for (int i = 0; i < 4; i++)
