@@ -140,15 +140,15 @@ namespace GameLib
 
         private void OnRecieveUnionUpdate(params object[] args)
         {
-            // Position 2 holds Private in channelState, not Union, so this refreshes or hints on
-            // the private page.
+            // Position 1 holds Union in channelState, so this refreshes or hints on the union
+            // page.
             if(SociatySystemModel.Inst.MySociatyData.Uid != "0")
             {
-                m_ChannelList[2].UpdateData();
+                m_ChannelList[1].UpdateData();
             }
             else
             {
-                m_ChannelList[2].UpdateTip(Lang.get("Tips_HaveNotJoinUnion"));
+                m_ChannelList[1].UpdateTip(Lang.get("Tips_HaveNotJoinUnion"));
             }
         }
 
