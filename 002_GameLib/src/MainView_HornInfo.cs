@@ -31,6 +31,7 @@ namespace GameLib
             base.OnDestroy();
             TimerManager.RemoveTimer(new Action(this.StarAnimation));
             TimerManager.RemoveTimer(new Action(this.ParseNextMsg));
+            TimerManager.RemoveTimer(new Action(this.ParseNextMsgIfIdle));
             AppMain.Instance.GlobalEvent.RemoveEvent(eName.Horn_Update2, new EventCallBack(this.OnReceiveHornInfoUpdate2));
             AppMain.Instance.GlobalEvent.RemoveEvent(eName.Horn_Update, new EventCallBack(this.OnReceiveHornInfoUpdate));
         }
@@ -50,8 +51,17 @@ namespace GameLib
             }
             else
             {
-                // While a message is playing, the next one is parsed 0.4 s later.
-                TimerManager.AddTimer(0.4f, new Action(this.ParseNextMsg), true, false);
+                // While a message is playing, the queue is checked again 0.4 s later and the next one
+                // is parsed only if nothing is playing by then.
+                TimerManager.AddTimer(0.4f, new Action(this.ParseNextMsgIfIdle), true, false);
+            }
+        }
+
+        private void ParseNextMsgIfIdle()
+        {
+            if (!this.m_bIsPlaying)
+            {
+                this.ParseNextMsg();
             }
         }
 
