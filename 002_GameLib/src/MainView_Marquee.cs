@@ -71,8 +71,7 @@ namespace GameLib
 				return;
 			}
             
-			// Empty content leaves m_bIsPlaying false, so nothing plays until the next update
-			// event.
+			// Empty content is finished at once so the next queued message is fetched.
 			if (!string.IsNullOrEmpty(m_MarqueeInfo.m_Content))
 			{
 				m_bIsPlaying = true;
@@ -94,6 +93,10 @@ namespace GameLib
 						FinishMarquee();
 					});
 				});
+			}
+			else
+			{
+				FinishMarquee();
 			}
 		}
 
