@@ -403,10 +403,8 @@ namespace GameLib
         }
         public override int GetHashCode()
         {
-            // Built from the positions only, not from the fields Equals compares. Changing
-            // startPos or endPos while the army sits in a hash set or dictionary key would make it
-            // unfindable.
-            return startPos.GetHashCode() + endPos.GetHashCode();
+            // Built from the owner uid and sid, which Equals always compares.
+            return (userUid == null ? 0 : userUid.GetHashCode()) ^ armySid.GetHashCode();
         }
 
         /// <summary>
@@ -1140,7 +1138,7 @@ namespace GameLib
                             VipConfig _VipConfig = ConfigManager.Instance.GetConfigFromDic<VipConfig>(PlayerModel.Inst.VipLv);
 
                             // A VIP limit of 0 or less means no limit here. The second check,
-                            // inside the callback, has no such exception.
+                            // inside the callback, follows the same rule.
                             if (_VipConfig.ArmySpeedTime > 0 &&
                                 UseSpeedItemCount >= _VipConfig.ArmySpeedTime)
                             {
@@ -1158,7 +1156,8 @@ namespace GameLib
                                 {
                                     // Checked again because UseSpeedItemCount may have risen while
                                     // the window was open.
-                                    if (UseSpeedItemCount >= _VipConfig.ArmySpeedTime)
+                                    if (_VipConfig.ArmySpeedTime > 0 &&
+                                        UseSpeedItemCount >= _VipConfig.ArmySpeedTime)
                                     {
                                         PopViewManager.Instance.ShowFloatView(
                                             Lang.get("Vip_Speed_Item_Limit", _VipConfig.ArmySpeedTime));
