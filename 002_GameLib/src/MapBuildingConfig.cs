@@ -423,8 +423,8 @@ namespace GameLib
 
         public int GetUpgradeCostTime(int lv, TileDataType tileDataType = TileDataType.none)
         {
-            // The level is clamped here, and GetValue shifts it by the default level again.
-            lv = Mathf.Clamp(lv - GetDefaultLv(tileDataType), 0, UpgradeTimeCost.Length - 1);
+            // The level is clamped here to the levels the table covers, and GetValue shifts it by the default level.
+            lv = Mathf.Clamp(lv, GetDefaultLv(tileDataType), GetDefaultLv(tileDataType) + UpgradeTimeCost.Length - 1);
             return GetTownBuildingAttr(lv, MapBuildingAttributeType.UpgradeTimeCost, tileDataType);
         }
         /// 字段数据配置 End
