@@ -102,6 +102,16 @@ public class MapBuildingUpgradeView : HonorFore.GUI.AorUI.layout.AorWindowBase
         // silders, numInputs, showTexts and icons share that index.
         long[] cost = mapBuildingData.Config.GetRepairCostDicId(mapBuildingData.TownTileDataType);
         donateResType.Clear();
+        foreach (var oldNode in silderNode)
+        {
+            oldNode.gameObject.SetActive(false);
+            UObject.Destroy(oldNode.gameObject);
+        }
+        silderNode.Clear();
+        silders.Clear();
+        numInputs.Clear();
+        showTexts.Clear();
+        icons.Clear();
         for (int i = 0; i < cost.Length; i ++)
         {
             donateResType.Add((ResType)cost[i]);
@@ -453,6 +463,6 @@ public class MapBuildingUpgradeView : HonorFore.GUI.AorUI.layout.AorWindowBase
     {
         base.OnDestroy();
 
-        GameLib.Main.Inst.GlobalEvent.AddEvent(eNameUI.OnMapPointUpdate, OnMapTileUpdata);
+        GameLib.Main.Inst.GlobalEvent.RemoveEvent(eNameUI.OnMapPointUpdate, OnMapTileUpdata);
     }
 }
