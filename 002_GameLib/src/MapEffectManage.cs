@@ -351,6 +351,7 @@ namespace GameLib
                     // No shield is placed on a player city while the tile shows in UI zoom.
                     if (liveTile == null || (liveTile._showType == TileMapZoomType.UIShow && TileMapData.IsPlayerCity((int)liveTile.spriteId)))
                     {
+                        ProtectDir.Remove(key);
                         return;
                     }
                     GameObject item = ProtectList[0];
@@ -385,7 +386,7 @@ namespace GameLib
                         Destroy(res);
                         return;
                     }
-                    if (mapView.IsCameraInter(_data.u, _data.v))
+                    if (!mapView.IsCameraInter(_data.u, _data.v))
                     {
                         ProtectDir.Remove(key);
                         Destroy(res);
@@ -727,9 +728,10 @@ namespace GameLib
                 }              
                 else
                 {
-                    // The old skin goes back to the pool and its key is removed before a
+                    // The old skin goes back to the pool and its entry is reset to null before a
                     // replacement is chosen.
                     ClearCitySkinEffect(_data.GetPosInt);
+                    citySkinDir[key] = null;
                 }
                  // Pooled skins are matched by name, which holds the skin config id, so only an
                  // object from the same skin config is reused.
@@ -876,6 +878,11 @@ namespace GameLib
                 if (monsterPool.Count > 0)                         //判断预存池是否有可用的怪物
                 {
                     TileDataInfo liveTile = mapView.GetLiveTile(u, v, true);
+                    if (liveTile == null)
+                    {
+                        monsterDir.Remove(key);
+                        return;
+                    }
                     GameObject item = monsterPool[0];
                     monsterPool.RemoveAt(0);
 
@@ -1091,8 +1098,15 @@ namespace GameLib
             for (int i = 0; i < monsterDir.Count; i++)
             {
                 int key = ListKeys[i];
+                if (monsterDir[key] == null)
+                {
+                    continue;
+                }
                 SpriteRenderer spriteRenderer = monsterDir[key].transform.Find("Root").GetComponent<SpriteRenderer>();
-                spriteRenderer.color = _color;
+                if (spriteRenderer != null)
+                {
+                    spriteRenderer.color = _color;
+                }
 
             }
         }
@@ -1359,6 +1373,7 @@ namespace GameLib
             {
                 if (null == res)
                 {
+                    FightEffectDic[effect].Remove(_key);
                     return;
                 }
 
@@ -1375,12 +1390,14 @@ namespace GameLib
                 }
                 if (mapView.IsOutArea(u, v))
                 {
+                    FightEffectDic[effect].Remove(_key);
                     Destroy(res);
                     return;
                 }
                 TileDataInfo liveTile = mapView.GetLiveTile(u, v);
                 if (liveTile == null)
                 {
+                    FightEffectDic[effect].Remove(_key);
                     Destroy(res);
                     return;
                 }
@@ -1435,6 +1452,7 @@ namespace GameLib
             {
                 if (null == res)
                 {
+                    FightEffectDic[CityFightEffectPath].Remove(_key);
                     return;
                 }
 
@@ -1451,12 +1469,14 @@ namespace GameLib
                 }
                 if (mapView.IsOutArea(u, v))
                 {
+                    FightEffectDic[CityFightEffectPath].Remove(_key);
                     Destroy(res);
                     return;
                 }
                 TileDataInfo liveTile = mapView.GetLiveTile(u, v);
                 if (liveTile == null)
                 {
+                    FightEffectDic[CityFightEffectPath].Remove(_key);
                     Destroy(res);
                     return;
                 }
@@ -1502,6 +1522,7 @@ namespace GameLib
                 {
                     // A failed load releases the asset path.
                     ResourceTool.ReleaseObj(MonsterFightEffectPath);
+                    FightEffectDic[MonsterFightEffectPath].Remove(_key);
                     return;
                 }
                 if (this == null)
@@ -1516,12 +1537,14 @@ namespace GameLib
                 }
                 if (mapView.IsOutArea(u, v))
                 {
+                    FightEffectDic[MonsterFightEffectPath].Remove(_key);
                     Destroy(res);
                     return;
                 }
                 TileDataInfo liveTile = mapView.GetLiveTile(u, v);
                 if (liveTile == null)
                 {
+                    FightEffectDic[MonsterFightEffectPath].Remove(_key);
                     Destroy(res);
                     return;
                 }
@@ -2484,6 +2507,10 @@ namespace GameLib
         {
             mapTileAreaGroup.gameObject.SetActive(true);
             List<int> keys = new List<int>(mapBuildingAreaParent.Keys);
+            for (int i = 0; i < keys.Count; i++)
+            {
+                mapBuildingAreaParent[keys[i]].SetActive(true);
+            }
             ClearMapBuildingAreaWithTileData(_data);
             ClearAllArmamentAtkPoint();
         }
