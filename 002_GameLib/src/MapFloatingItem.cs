@@ -675,6 +675,7 @@ namespace GameLib
             {
                 int maxHp = _data.GetCurMaxHP();
                 int curhp = _data.GetCurrentHP();
+                slider.gameObject.SetActive(true);
                 slider.maxValue = maxHp;
                 slider.value = curhp;
                 slider.transform.Find("SliderText").GetComponent<Text>().text = string.Format("{0}/{1}",
@@ -784,6 +785,7 @@ namespace GameLib
                 {
                     string time1 = TimeUtils.GetTimeChineseDescWithDay(pastTime, false, true, 2, true);
                     mSliderText.text = time1;
+                    slider.maxValue = 1;
                     slider.value = (perTime - difTime) / (float)perTime;
                     TimerManager.AddTimer(1, OnAvalongStateTimer, true);
                 }
