@@ -63,6 +63,7 @@ namespace GameLib
                 _nameSelf.text = userData.Name;
 
                 // 查看对方
+                _btnLook.onClick.RemoveAllListeners();
                 _btnLook.onClick.AddListener(() =>
                 {
                     CommonModel.Inst.SendFindUserDataAndShowView(userData);
@@ -81,10 +82,12 @@ namespace GameLib
             // 行军军队起始目标位置
             _startPos.text = Lang.get("Common_PositionShow", data.startPos.x, data.startPos.y);
             _targetPos.text = Lang.get("Common_PositionShow", data.endPos.x, data.endPos.y);
+            _btnStartPos.onClick.RemoveAllListeners();
             _btnStartPos.onClick.AddListener(() =>
             {
                 FunctionGuide.Instance.GuideMapView_Pos((int)data.startPos.x, (int)data.startPos.y, null, MapJumpType.JustShowSelect);
             });
+            _btnTargetPos.onClick.RemoveAllListeners();
             _btnTargetPos.onClick.AddListener(() =>
             {
                 FunctionGuide.Instance.GuideMapView_Pos((int)data.endPos.x, (int)data.endPos.y, null, MapJumpType.JustShowSelect);
