@@ -785,7 +785,7 @@ namespace GameLib
 			Vector2 _dataUV = new Vector2 (data.u,data.v);
 			_dataUV.y += 0.63f;
 
-			Vector2 viewCenter = new Vector2 (Screen.width/2f,Screen.height/2f);
+			Vector2 viewCenter = new Vector2 (mapTileView.logicIndexU,mapTileView.logicIndexV);
 			int dis = Mathf.CeilToInt (Vector2.Distance (_dataUV, viewCenter));
 			return dis;
 		}
