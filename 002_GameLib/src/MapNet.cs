@@ -1721,10 +1721,14 @@ namespace GameLib
                 }
             }
             // The interior fightArmyInfo list is created above, but the outer list is the one
-            // assigned or cleared. Clear throws if the outer list was never set.
+            // assigned or cleared. The outer list is created here when it was never set.
             if (tempDataList.Count > 0)
             {
                 mapCityData.externalDefenceData.fightArmyInfo = tempDataList; //NPC小人
+            }
+            else if (mapCityData.externalDefenceData.fightArmyInfo == null)
+            {
+                mapCityData.externalDefenceData.fightArmyInfo = new List<MapArmyData>();
             }
             else
             {
