@@ -547,9 +547,10 @@ namespace GameLib
             {
                 return 0;
             }
-            MapBuildingState curState = GetCurBuildingState();
             // While upgrading, the server-given duration takes precedence over the configuration.
-            if (curState == MapBuildingState.Upgrading)
+            // The server state is read here, not GetCurBuildingState, which calls back into this
+            // method through GetCurrentHP once the timer has run out.
+            if (this.BuildingServceState == MapBuildingState.Upgrading)
             {
                 return BuildingStateNeedTime;
             }
