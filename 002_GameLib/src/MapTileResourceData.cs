@@ -248,9 +248,11 @@ namespace GameLib
 		{
 			List<PlayerMapFunc> listFunc = new List<PlayerMapFunc> ();
 			listFunc.Add (PlayerMapFunc.ChaKan);
-			// armyData is dereferenced without a check, so this menu assumes the tile has been
-			// occupied through HandleServceData. Friendly armies get only the view entry.
-			if (armyData.IsMineArmy) {
+			// An empty tile offers the attack/collect entry. Friendly armies get only the view
+			// entry.
+			if (armyData == null) {
+				listFunc.Add (PlayerMapFunc.GongDaZiYuan);
+			} else if (armyData.IsMineArmy) {
 				listFunc.Add (PlayerMapFunc.CaiJiZhaoHui);
 			} else if (!armyData.IsFriendArmy) {
 				listFunc.Add (PlayerMapFunc.ZhengCha);
