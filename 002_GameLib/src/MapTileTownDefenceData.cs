@@ -53,11 +53,13 @@ namespace GameLib
             }
             set
             {
-                // Fires the change event before the new value is stored, and only when the value
+                // Fires the change event after the new value is stored, and only when the value
                 // actually differs.
                 if (nowWallHp != value)
+                {
+                    nowWallHp = value;
                     Main.Inst.GlobalEvent.DispatchEvent(eNameUI.OnMapCityWallHpChange, mCityData);
-                nowWallHp = value;
+                }
             }
         }
 
