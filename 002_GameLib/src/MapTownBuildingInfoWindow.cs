@@ -184,9 +184,8 @@ namespace GameLib
             {
                 // Panels sit at the list index equal to their TownBuildingTagType value, so the
                 // index is cast straight to the tag type. Storage has no panel (its slot is null),
-                // so asking for Storage leaves CurSelectTagType at its previous value rather than
-                // selecting Storage.
-                if (allInfoPagePanels[i]?.TagType == tagType)
+                // so the slot index is compared rather than the panel's tag type.
+                if ((TownBuildingTagType)i == tagType)
                     CurSelectTagType = (TownBuildingTagType)i;
             }
             _targetIndex = buildingIndex;
