@@ -398,7 +398,10 @@ namespace GameLib
                 long _mapAreaId = MapModel.Instance.GetAreaForUV(_pos[0], _pos[1]).id;
             }
 
-            SociatySystemModel.Inst.MySociatyData.RemoveFightingCityData(citysid);
+            if (SociatySystemModel.Inst.MySociatyData != null)
+            {
+                SociatySystemModel.Inst.MySociatyData.RemoveFightingCityData(citysid);
+            }
 
             // When the alliance is unchanged, nothing is added, removed or dispatched.
             if (oldArmyGropSid == ArmyGropUid.ToString())
