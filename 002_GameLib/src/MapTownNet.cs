@@ -149,9 +149,8 @@ namespace GameLib
                     return;
                 }
                 ErlKVMessage erlMessage = obj as ErlKVMessage;
-                // The doc says an ErlInt may come back, but only an array gets through; otherwise
-                // the callback gets null.
-                var msg = erlMessage.GetValue("msg") as ErlArray;
+                // An ErlInt or an ErlArray may come back; the value is passed on as it is.
+                var msg = erlMessage.GetValue("msg");
                 if (_CallBack != null)
                 {
                     _CallBack(msg);
