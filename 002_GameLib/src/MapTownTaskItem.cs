@@ -188,10 +188,10 @@ namespace GameLib
                                 {
                                     MapTownTaskModel.Inst.AbandonTownTask(showdata.SID, showdata.TownSid, () =>
                                     {
-                                        // The list is refreshed with one fewer entry; when that
-                                        // leaves zero entries no refresh is made.
+                                        // The list is refreshed with one fewer entry, also when
+                                        // that leaves zero entries.
                                         int Count = scrollList.DataCount - 1;
-                                        if (Count > 0)
+                                        if (Count >= 0)
                                         {
                                             scrollList.RefreshAllShowItem(Count);
                                         }
