@@ -171,11 +171,16 @@ public class MapTownTaskModel : ModelBase
 
         var townDatas =  SociatySystemModel.Inst.MySociatyData.m_OccupatedCitySidList;
         List<TownTaskData> townTaskDatas = new List<TownTaskData>();
+        int remaining = townDatas.Count;
+        if (remaining == 0)
+        {
+            if (onComplete != null)
+                onComplete(townTaskDatas);
+            return;
+        }
 
         for (int i = 0; i < townDatas.Count; i++)
         {
-            // Copy the loop variable so each closure keeps its own index.
-            int index = i;
             GetTownTaskListFromServer(townDatas[i].SID,(tasks)=>
                 {
                     for (int j = 0; j < tasks.Count; j++)
@@ -185,7 +190,7 @@ public class MapTownTaskModel : ModelBase
                             townTaskDatas.Add(tasks[j]);
                         }
                     }
-                    if(index == townDatas.Count-1)
+                    if(--remaining == 0)
                     {
                         if (onComplete != null)
                             onComplete(townTaskDatas);
