@@ -338,6 +338,7 @@ namespace GameLib
 									                                                          info.FightValue.ToString();
 								                                                          armydata.userName =
 									                                                          info.PlayerName;
+								                                                          if (this == null) return;
 								                                                          RefreshView();
 							                                                          });
 						}
