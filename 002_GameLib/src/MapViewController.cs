@@ -82,9 +82,9 @@ namespace GameLib
             else
             {
                 // When the map is not open yet, the action waits for the map loading screen to
-                // close, which _OnMapInitComplete signals, so it runs against a ready mapView.
+                // close, which _OnMapInitComplete signals, so it runs once against a ready mapView.
                 if (action != null)
-                    Main.Inst.GlobalEvent.AddEvent(eNameUI.SetLoadingMapClose, (object[] c) => { action(); });
+                    Main.Inst.GlobalEvent.AddEvent(eNameUI.SetLoadingMapClose, (object[] c) => { action(); }, true);
                 FunctionGuide.Instance.JumpFunction(null, SceneType.MapView);
             }
         }
@@ -2036,8 +2036,8 @@ namespace GameLib
             _lastInfoPos = -1;
             //清除主城守护数据
             List<MSGQueueItemData> _mqList = MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.Protect);
-            // Loops that stop at i > 0 never look at index 0.
-            for (int i = _mqList.Count - 1; i > 0; i--)
+            // Both loops below walk every entry from the end down to index 0.
+            for (int i = _mqList.Count - 1; i >= 0; i--)
             {
                 // Only the player's own protection entries are kept.
                 if (_mqList[i].SID.ToString() != PlayerModel.Inst.Uid)
@@ -2045,7 +2045,7 @@ namespace GameLib
             }
             //清除行军变化数据
             _mqList = MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.OtherArmyState);
-            for (int i = _mqList.Count - 1; i > 0; i--)
+            for (int i = _mqList.Count - 1; i >= 0; i--)
             {
                 MapArmyData data = _mqList[i].Arg as MapArmyData;
                 // Only army changes aimed at the player or the player's resources are kept.
@@ -2059,7 +2059,8 @@ namespace GameLib
             // The line manager is disposed after base.OnDestroy. The update coroutine checks for
             // null, so it stops calling it.
             base.OnDestroy();
-            _lineManager.Dispose();
+            if (_lineManager != null)
+                _lineManager.Dispose();
             _lineManager = null;
 
             if (_cloudAndBirdRoot)
