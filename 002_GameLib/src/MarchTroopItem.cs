@@ -897,7 +897,7 @@ namespace GameLib
             mPlayState = MapLinePlayerState.Move;
             for (int i = 0; i < m_SoldierPlayList.Count; i++)
             {
-                Transform target = mAttackFormtaionTran[i].transform;
+                Transform target = mFormtaionTran[i].transform;
                 MarchRoleItem _roleItem = m_SoldierPlayList[i];
                 Transform _transform = _roleItem.transform;
                 float dis = Vector3.Distance(_transform.localPosition, target.localPosition);
@@ -1054,6 +1054,7 @@ namespace GameLib
 
                     // The first load adds a looping AudioSource to this object and stores it in
                     // the channel's field, so later calls reuse it.
+                    audioSource = isAudio ? CurArmyAudioSource : CurArmyMusicSource;
                     if (audioSource == null)
                     {
                         audioSource = gameObject.AddComponent<AudioSource>();
