@@ -525,27 +525,28 @@ namespace GameLib{
         /// <param name="_point">_point.</param>
         public bool IsPolygonInter(Vector2 _point)
         {
+            bool _hasPos = false;
+            bool _hasNeg = false;
             for (int i = 0; i < vectorList.Count - 1; i++)
             {
                 Vector2 _pos1 = vectorList[i];
                 Vector2 _pos2 = vectorList[i + 1];
                 TwoDimensionLine _line = new TwoDimensionLine();
                 _line.TwoPointInit(_pos1, _pos2);
-                // Edges with K of 0, which covers both horizontal and vertical edges, are skipped
-                // and do not constrain the point.
-                if (_line.K > 0)
+                // Every edge must see the point on the same side; a point exactly on an edge line
+                // does not constrain it.
+                float _side = _line.A * _point.x + _line.B * _point.y + _line.C;
+                if (_side > 0)
                 {
-                    if (_line.IsToLineTop(_point))
-                    {
-                        return false;
-                    }
+                    _hasPos = true;
                 }
-                else if (_line.K < 0)
+                else if (_side < 0)
                 {
-                    if (!_line.IsToLineTop(_point))
-                    {
-                        return false;
-                    }
+                    _hasNeg = true;
+                }
+                if (_hasPos && _hasNeg)
+                {
+                    return false;
                 }
             }
             return true;
