@@ -238,12 +238,9 @@ namespace GameLib
                 // Clip info is read right after Play, so it can still describe the clip that was
                 // playing before the switch.
                 AnimatorClipInfo[] acinfo = modelAnimator.GetCurrentAnimatorClipInfo(0);
-                if (acinfo == null || acinfo.Length == 0)
-                {
-                    return;
-                }
                 // This sets wrapMode on the shared clip asset, affecting every user of that clip.
-                acinfo[0].clip.wrapMode = wrap;
+                if (acinfo != null && acinfo.Length > 0)
+                    acinfo[0].clip.wrapMode = wrap;
                 nowState.aniName = aniName;
                 nowState.wrap = wrap;
                 nowState.speed = speed;
@@ -293,11 +290,8 @@ namespace GameLib
                 }
 
                 AnimatorClipInfo[] acinfo = modelAnimator.GetCurrentAnimatorClipInfo(0);
-                if (acinfo == null || acinfo.Length == 0)
-                {
-                    return;
-                }
-                acinfo[0].clip.wrapMode = wrap;
+                if (acinfo != null && acinfo.Length > 0)
+                    acinfo[0].clip.wrapMode = wrap;
                 nowState.aniName = aniName;
                 nowState.wrap = wrap;
                 nowState.speed = speed;
