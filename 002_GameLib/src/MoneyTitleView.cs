@@ -76,16 +76,15 @@ namespace GameLib
         // 瑶光枢体力变化
         private void OnUpdatePVEAndPVP(params object[] args)
         {
-            // Find returns null if the Res_Pvp or Res_Pve child is missing, and GetChild(0) then
-            // throws before the null check below, so both children must exist before this event
-            // fires.
-            var trans = transform.Find("Res_Pvp").GetChild(0);
+            // Only a shown type has a counter under its child, so a type that is not shown is
+            // skipped.
+            var trans = showList.Contains(ResType.Res_Pvp) ? transform.Find("Res_Pvp").GetChild(0) : null;
             if (trans != null)
             {
                 AorText mValue = trans.Find("Value").GetComponent<AorText>();
                 mValue.text = PlayerModel.Inst.GetCoinCount(ResType.Res_Pvp) + "/" + PlayerModel.Inst.GetMaxPvpPoint();
             }
-            var trans1 = transform.Find("Res_Pve").GetChild(0);
+            var trans1 = showList.Contains(ResType.Res_Pve) ? transform.Find("Res_Pve").GetChild(0) : null;
             if (trans1 != null)
             {
                 AorText mValue = trans1.Find("Value").GetComponent<AorText>();
