@@ -160,6 +160,14 @@ namespace GameLib
         }
 
         /// <summary>
+        /// 判断两线段所在直线是否平行（含共线）
+        /// </summary>
+        bool IsParallel(Vector2 a, Vector2 b, Vector2 c, Vector2 d)
+        {
+            return (b.x - a.x) * (d.y - c.y) - (b.y - a.y) * (d.x - c.x) == 0;
+        }
+
+        /// <summary>
         /// 中点分割法算法实现
         /// </summary>
         public void MidpointSubdivisionAlgorithm()
@@ -220,8 +228,8 @@ namespace GameLib
                 // Both ends outside: the segment is tested against the window's two diagonals. Any
                 // crossing point found is inside the window and serves as the inner seed for
                 // searching toward both ends.
-                bool leftline_judge = JudgeLineToLine(out1, out2, p1_left, p2_right);
-                bool rightline_judege = JudgeLineToLine(out1, out2, p2_left, p1_right);
+                bool leftline_judge = JudgeLineToLine(out1, out2, p1_left, p2_right) && !IsParallel(out1, out2, p1_left, p2_right);
+                bool rightline_judege = JudgeLineToLine(out1, out2, p2_left, p1_right) && !IsParallel(out1, out2, p2_left, p1_right);
 
                 if (leftline_judge || rightline_judege)
                 {
