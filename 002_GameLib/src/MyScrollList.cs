@@ -284,10 +284,9 @@ namespace GameLib
             {
                 return;
             }
-            // Only the first loopcount items (or fewer, if there is less data) are built on the
-            // first pass, so FirstInitItemFinish fires once that many asynchronously loaded items
-            // have arrived.
-            m_targetCount = Mathf.Min(datacount, loopcount);
+            // All loopcount pool slots are built on the first pass, including hidden ones, so
+            // FirstInitItemFinish fires once that many asynchronously loaded items have arrived.
+            m_targetCount = loopcount;
             m_currentCount = 0;
             Grid.enabled = false;
             DataCount = datacount;
@@ -402,7 +401,10 @@ namespace GameLib
                 int _index1 = tampIndex % loopcount;
                 SetItem(tampIndex, _index1, prefPath);
 
-                SortItemSiblingIndex(tampIndex);
+                if (Items[_index1] != null)
+                {
+                    SortItemSiblingIndex(tampIndex);
+                }
 
                 // Single yields after every item. Line yields after the last item of each row. All
                 // never yields, so the whole pool is built in one frame.
@@ -480,6 +482,7 @@ namespace GameLib
                         }
                         //setModelPos
                         SetItemPosition(Items[_index1].transform, tampIndex);
+                        SortItemSiblingIndex(tampIndex);
 
                         m_currentCount++;
                         if (m_currentCount == m_targetCount && FirstInitItemFinish != null)
@@ -569,6 +572,7 @@ namespace GameLib
             if (moveDis == 0 || moveTime < 0)
             {
                 dTime = 0;
+                realTime = 0;
                 return;
             }
             if (realTime > 0)
@@ -714,7 +718,8 @@ namespace GameLib
         {
             Grid.enabled = false;
             this.jumpIndex = jumpIndex;
-            StartCoroutine(InitItemGameObjectList());
+            StopCoroutine("InitItemGameObjectList");
+            StartCoroutine("InitItemGameObjectList");
             if (offectTime == 0)
             {
                 return;
