@@ -130,8 +130,8 @@ namespace GameLib
             {
                 if (localCacheDatas.ContainsKey(mapInfoType))
                 {
-                    // The resource entry is dropped first so that the later Add in the reply does
-                    // not find the key already present.
+                    // The resource entry is dropped first so that a stale list is not kept while
+                    // fresh data is gathered.
                     localCacheDatas.Remove(mapInfoType);
                 }
 
@@ -154,7 +154,7 @@ namespace GameLib
                     {
                         // The list is rebuilt from the map view when the reply arrives rather than
                         // taken from resDatas.
-                        localCacheDatas.Add(MapInfoType.resource, GetInfoListByType(_mapView, type == 1 ? NearResSize : SearchResSize, MapInfoType.resource));
+                        localCacheDatas[MapInfoType.resource] = GetInfoListByType(_mapView, type == 1 ? NearResSize : SearchResSize, MapInfoType.resource);
                         if (_callback != null)
                         {
                             _callback.Invoke();
@@ -166,6 +166,7 @@ namespace GameLib
                 }
                 else
                 {
+                    localCacheDatas[MapInfoType.resource] = mapTileDatas;
                     if (_callback != null)
                     {
                         _callback.Invoke();
