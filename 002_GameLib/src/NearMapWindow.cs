@@ -162,8 +162,9 @@ namespace GameLib
 
         void OnTagTypeChange(int index, GameObject nobj, GameObject oldobj)
         {
+            if (curTypeIndex != index)
+                curDetailTypeIndex = 0;
             curTypeIndex = index;
-            curDetailTypeIndex = 0;
             if (curSeletedType != MapModel.Instance.GetSameMapInfoType(MapInfoType.role_show))
             {
                searchPart.gameObject.SetActive(true);
