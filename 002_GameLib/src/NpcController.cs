@@ -16,6 +16,7 @@ namespace GameLib
     public class NpcController : MonoBehaviour
     {
         private Dictionary<int, NpcAnimSprite> npcs = new Dictionary<int, NpcAnimSprite>();
+        private HashSet<int> loadingIds = new HashSet<int>();
         private GameObject npcRoot;
         private void Awake()
         {
@@ -82,15 +83,17 @@ namespace GameLib
         private void LoadNPC(NpcConfig conf)
         {
             // Ids already created are skipped so refreshing after each upgrade only adds new NPCs.
-            // The id is recorded only when loading finishes, so two refreshes before that could
-            // both load the same NPC.
-            if (npcs.ContainsKey((int)conf.id))
+            // Ids still loading are also skipped, so two refreshes before loading finishes load
+            // the NPC once.
+            if (npcs.ContainsKey((int)conf.id) || loadingIds.Contains((int)conf.id))
                 return;
             // Stops any new load once the controller's root object is gone.
             if (npcRoot == null)
                 return;
+            loadingIds.Add((int)conf.id);
             ResourceTool.CreatObj("Role/Role2D/NPC/" + conf.models, (GameObject obj) =>
             {
+                loadingIds.Remove((int)conf.id);
                 obj.name = conf.id.ToString();
                 obj.transform.SetParent(npcRoot.transform);
                 obj.transform.SetLayer(npcRoot.layer);
