@@ -30,6 +30,7 @@ namespace GameLib {
         private Color orange = new Color(240 / 255.0f, 123 / 255.0f, 52 / 255.0f);
         private Color purple = new Color(185 / 255.0f, 189 / 255.0f, 226 / 255.0f);
         private OfficialConfig curConfig;
+        private int mAwardLoadVersion;
 
         public override void OnAwake() {
             base.OnAwake();
@@ -94,6 +95,7 @@ namespace GameLib {
         {
             
             UIUtils.ClearChildren(root);
+            int loadVersion = ++mAwardLoadVersion;
             
             for (int i = 0; i < resultItemDataS.Count; i++)
             {
@@ -102,6 +104,7 @@ namespace GameLib {
                 int tempIndex = i;
                 ItemPref.LoadPref((GameObject go) =>
                 {
+                    if (loadVersion != mAwardLoadVersion) { GameObject.Destroy(go); return; }
                     ItemPref itemScript = go.GetComponent<ItemPref>();
                     go.transform.localScale = Vector3.one * 0.9f;
                     itemScript.SetData(resultItemDataS[tempIndex]);
