@@ -153,6 +153,7 @@ namespace GameLib
             m_nLv = StringUtils.Str2Int(data.Value[cindex++].GetValueString());
             m_nFightValue = StringUtils.Str2Int(data.Value[cindex++].GetValueString());
             ErlArray roleArray = data.Value[cindex++] as ErlArray;
+            m_nRoleList.Clear();
             for (int i = 0; i < roleArray.Value.Length;i++)
             {
                 ErlArray roleInfo = roleArray.Value[i] as ErlArray;
@@ -162,8 +163,8 @@ namespace GameLib
                 int roleId = StringUtils.Str2Int(roleInfo.Value[1].GetValueString());
                 RoleSimpleData roleData = new RoleSimpleData(roleId, null, 1, -1);
                 roleData.InitOtherRoleData(roleInfo);
-                // A repeated slot index overwrites the earlier hero. Slots from an earlier call
-                // that the new data lacks are not removed.
+                // A repeated slot index overwrites the earlier hero. The list is cleared first, so
+                // slots from an earlier call that the new data lacks do not remain.
                 m_nRoleList[roleIndex] = roleData;
             }
             // The dragon sid and level follow the hero list, so every field before them must be
