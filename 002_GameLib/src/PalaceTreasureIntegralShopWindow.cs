@@ -216,6 +216,8 @@ namespace GameLib
 
 				tempData.HasBuyCount += mBuyWindowNowCount;
 
+				mBuyWindowNowCount = Math.Max(1, Math.Min(mBuyWindowNowCount, mBuyWindowNowData.CanBuyCount));
+				RefreshAddSubBtnInteractable();
 				RefreshBuyWindow();
 				mScrollList.RefreshAllShowItem();
 
