@@ -225,7 +225,7 @@ namespace GameLib
                             return;
                         }
 
-                        if (LevelModel.Instance.CurrentLevelItemData != null)
+                        if (!SGGame.isBattleReport && LevelModel.Instance.CurrentLevelItemData != null)
                         {
                             FunctionGuide.Instance.GuideFightFB(LevelModel.Instance.CurrentLevelItemData.config.id);
                         }
