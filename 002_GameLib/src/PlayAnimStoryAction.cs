@@ -59,7 +59,7 @@ namespace GameLib
                             // When the timeline is paused nothing is scheduled, so completion
                             // waits for a later Excute.
                             if(IsPlay)
-                                StoryPlayerCtrl.Instance.StartCoroutine(UIUtils.DelayRun(() => { actionCompleteCallBack(); }, runtime));
+                                StoryPlayerCtrl.Instance.StartCoroutine(UIUtils.DelayRun(() => { actionCompleteCallBack(); }, cmx.Time - runtime));
                         }
                         IsGoto = false;
                     }
