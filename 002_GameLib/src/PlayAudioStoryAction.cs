@@ -19,6 +19,7 @@ namespace GameLib
         public override void Excute()
         {
             base.Excute();
+            float delay = sample.Delay;
             if (IsGoto)
             {
                 IsGoto = false;
@@ -27,8 +28,9 @@ namespace GameLib
                 if (GotoLength >= Length)
                 {
                     actionCompleteCallBack();
+                    return;
                 }
-                return;
+                delay = Length - GotoLength;
             }
             StoryPlayerCtrl.Instance.StartCoroutine(UIUtils.DelayRun(()=> {
                 // StopOrPlay of 0 stops the sound; any other value plays it.
@@ -41,7 +43,7 @@ namespace GameLib
                     StoryPlayerCtrl.Instance.PlayAudio(sample.AudioId);
                 }
                 actionCompleteCallBack();
-            },sample.Delay));
+            },delay));
 
         }
 
