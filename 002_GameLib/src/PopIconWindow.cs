@@ -484,8 +484,8 @@ namespace GameLib
                     //计算最大购买值
                     long totalRes = PlayerModel.Inst.GetCoinCount(m_curInfo.m_nCostType);
                     // Same derivation as the slider path: the cap is how many whole units the
-                    // current balance buys, so a zero cost throws here too.
-                    m_curInfo.m_nMaxNum = (int)(totalRes / m_curInfo.m_nCostNum);
+                    // current balance buys, and a zero cost leaves it at int.MaxValue.
+                    m_curInfo.m_nMaxNum = m_curInfo.m_nCostNum != 0 ? (int)(totalRes / m_curInfo.m_nCostNum) : int.MaxValue;
                     m_sldNum.maxValue = m_curInfo.m_nMaxNum;
                 }
                 else
@@ -517,9 +517,9 @@ namespace GameLib
                     //计算最大购买值
                     long totalRes = PlayerModel.Inst.GetCoinCount(m_curInfo.m_nCostType);
                     // Unlimited mode derives the cap from the balance: 1000 coins at cost 30 gives
-                    // 33. A cost of zero throws DivideByZeroException here, and a balance beyond
+                    // 33. A cost of zero leaves the cap at int.MaxValue, and a balance beyond
                     // int range wraps on the cast.
-                    m_curInfo.m_nMaxNum = (int)(totalRes / m_curInfo.m_nCostNum);
+                    m_curInfo.m_nMaxNum = m_curInfo.m_nCostNum != 0 ? (int)(totalRes / m_curInfo.m_nCostNum) : int.MaxValue;
                 }
                 m_sldNum.minValue = 0;
                 m_sldNum.maxValue = m_curInfo.m_nMaxNum;
