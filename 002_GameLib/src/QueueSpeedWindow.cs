@@ -228,6 +228,7 @@ namespace GameLib
                 return;
             }
             RefreshItemListData();
+            if (mAllItemDatas.Count <= 0) return;
             // The quantity is reset to the default each time the queue data changes.
             UpdateCostNum(GetDefaultSelectNum());
         }
