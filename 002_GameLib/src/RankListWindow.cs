@@ -174,20 +174,25 @@ namespace GameLib {
 			{
 				//计算初断页签再调用对应的区分排名类型
 				int serverType = 0;
+				string item_path = "";
 				switch(this.mSelectRankType)
 				{
 				case RankType.Personal:
 
 					serverType = GameUtils.RankTypeSConvertToServerType(this.mSelectRankType, this.mSelectPersonalReferType);
+					item_path = "TSUprefabs/RankListWindow/PersonalItemPref";
 					break;
 				case RankType.ArmyGroup:
 					serverType = GameUtils.RankTypeSConvertToServerType(this.mSelectRankType, this.mSelectArmyGroupReferType);
+					item_path = "TSUprefabs/RankListWindow/SociatyItemPref";
 					break;
 				}
 				// The scroll happens only when the reply has rows, so an empty reply leaves the
 				// view where it is.
 				RankModel.Inst.GetRankListData (serverType, (listCount + 1), 300, (List<RankData> getRankData) => {
 					if (getRankData.Count > 0) {
+						this.mCurRankData.AddRange (getRankData);
+						this.mRankList.StartUpdataDragInfo (this.mCurRankData.Count, RefreshItem, item_path, 0);
 						//设置list的SetItemsShow的开始显示的index为自己要显示的位置
 						//排名 -1 = list的第几项
 						this.mRankList.ResetItemListShow (this.mSelfData.CurrentRanking - 1, 0f, 0f);
