@@ -64,6 +64,7 @@ namespace GameLib
             // The refresh times must be loaded before NatureRefreshRankModel schedules anything,
             // because it reads the sorted list.
             GetOfflineTaskRefreshTiming();
+            NatureRefreshRankModel();
 
         }
 
@@ -102,6 +103,8 @@ namespace GameLib
             {
                 return;
             }
+            // The timer that called this run is removed first, so each run arms exactly one.
+            TimerManager.RemoveTimer(NatureRefreshRankModel);
             var currentTime = TimeUtils.GetCurrentDaySecondS();
             for (int i = 0; i < RankRefreshTimingS.Count; i++)
             {
@@ -384,9 +387,9 @@ namespace GameLib
 
                 if (_StartIndex == 1)//如果开始请求的标志位是1--则在队列里面新增一个数据
                 {
-                    // A start of 1 only happens when the type is not cached yet, so Add cannot hit
-                    // a duplicate key here.
-                    mRankListData.Add(_Type, getRankData);
+                    // A start of 1 only happens when the type is not cached yet. Two such requests
+                    // may overlap, so the later reply replaces the first page.
+                    mRankListData[_Type] = getRankData;
                 }
                 else//当开始请求的标志位不是1的时候----则在队列尾添加数据---队列尾指的是mRankListData[_Type]
                 {
@@ -738,6 +741,7 @@ namespace GameLib
         public void ParseAtkCityAwardMailRankData(int type, ErlList _datas)
         {
             List<RankData> rankDatas = new List<RankData>();
+            bool hasSelf = false;
             for (int i = 0; i < _datas.Value.Length; i++)
             {
                 ErlArray _data = _datas.Value[i] as ErlArray;
@@ -752,11 +756,16 @@ namespace GameLib
 
                 rankDatas.Add(temData);
                 // When the player's own uid matches, that row is also inserted at index 0, so it
-                // appears both there and at its rank. Otherwise index 0 holds rank 1.
+                // appears both there and at its rank. Otherwise index 0 holds a null placeholder.
                 if (temData.UID == StringUtils.Str2Long(PlayerModel.Inst.Uid))
                 {
                     rankDatas.Insert(0, temData);
+                    hasSelf = true;
                 }
+            }
+            if (!hasSelf)
+            {
+                rankDatas.Insert(0, null);
             }
             if (mRankListData.ContainsKey(type))
             {
@@ -774,6 +783,7 @@ namespace GameLib
         public void ParseAtkCityAwardMailRankData(int type, ErlArray _datas)
         {
             List<RankData> rankDatas = new List<RankData>();
+            bool hasSelf = false;
             for (int i = 0; i < _datas.Value.Length; i++)
             {
                 var _data = _datas.Value[i] as ErlArray;
@@ -789,7 +799,12 @@ namespace GameLib
                 if (temData.UID == StringUtils.Str2Long(PlayerModel.Inst.Uid))
                 {
                     rankDatas.Insert(0, temData);
+                    hasSelf = true;
                 }
+            }
+            if (!hasSelf)
+            {
+                rankDatas.Insert(0, null);
             }
             if (mRankListData.ContainsKey(type))
             {
