@@ -133,9 +133,9 @@ namespace GameLib
                 var param = ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.ResBuyUseView);
                 if (param != null)
                 {
-                    // The start argument is a ResType; an unknown type gives -1, which is clamped
-                    // to 0.
-                    nShowViewType = m_nShowType.IndexOf((ResType)param[0]);
+                    // The start argument is a ResType, offset by the overview tag; an unknown type
+                    // gives 0.
+                    nShowViewType = m_nShowType.IndexOf((ResType)param[0]) + 1;
                 }
 
                 if (nShowViewType < 0)
@@ -206,7 +206,7 @@ namespace GameLib
 
         /// <summary>
         /// The parameter is a ResType, turned into a position in m_nShowType and clicked as a tag.
-        /// This position is not offset by the overview tag, unlike m_nNowShowType.
+        /// This position is offset by the overview tag, like m_nNowShowType.
         /// </summary>
         private void OnUpdateView(object[] param)
         {
@@ -214,7 +214,7 @@ namespace GameLib
             int nShowViewType = 0;
             if(param != null && param.Length > 0)
             {
-                nShowViewType = m_nShowType.IndexOf((ResType)param[0]);
+                nShowViewType = m_nShowType.IndexOf((ResType)param[0]) + 1;
             }
 
             if(nShowViewType < 0 )
@@ -365,6 +365,7 @@ namespace GameLib
         {
             var ResBuffGoodList = ShopModel.Instance.GetGoodsList(Def.ShopType.Mall, ShopGoodsType.Buff);
             List<ItemConfig> ResBuffDataList = new List<ItemConfig>();
+            List<int> ResBuffTypeIndexList = new List<int>();
             for (int index= 0; index < m_nShowType.Count; index++)
             {
                 int type = (int)m_nShowType[index];
@@ -376,6 +377,7 @@ namespace GameLib
                         if(itemConfig.useResult[0][0] == type.ToString())
                         {
                             ResBuffDataList.Add(itemConfig);
+                            ResBuffTypeIndexList.Add(index);
                         }
                     }
                 }
@@ -387,22 +389,21 @@ namespace GameLib
             var buffList = MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.Buff);
 
 
-            // The index i here covers matched boost configs, not resource types, and is used to
-            // index m_nShowType and m_bSpeedUp; this lines up only when each type has exactly one
-            // boost config, in the same order.
+            // The index i here covers matched boost configs; each config's resource position in
+            // m_nShowType is kept alongside it, and a type is sped up if any of its boosts is active.
+            for (int i = 0; i < m_bSpeedUp.Count; i++)
+            {
+                m_bSpeedUp[i] = false;
+            }
             for (int i = 0; i < ResBuffDataList.Count; i++)
             {
                 var data = GetItemByBuffId(ResBuffDataList[i].buffId, buffList);
-                if(data == null)
+                int typeIndex = ResBuffTypeIndexList[i];
+                if(data != null)
                 {
-                    m_stuffIcon[m_nShowType[i]].SetActive(false);
-                    m_bSpeedUp[i] = false;
+                    m_bSpeedUp[typeIndex] = true;
                 }
-                else
-                {
-                    m_stuffIcon[m_nShowType[i]].SetActive(true);
-                    m_bSpeedUp[i] = true;
-                }
+                m_stuffIcon[m_nShowType[typeIndex]].SetActive(m_bSpeedUp[typeIndex]);
             }
 
 
