@@ -101,8 +101,7 @@ namespace GameLib
         }
         /// <summary>
         /// Same as the other overload, but the goto button runs the caller's callback instead of
-        /// guiding to the building. This overload does not check whether the building model is
-        /// null.
+        /// guiding to the building. A missing building model is logged and the method returns.
         /// </summary>
         public void InitUpgradeData(MSGQueueItemData _UpgradeData, UnityEngine.Events.UnityAction _BtnCallBack)
         {
@@ -112,6 +111,11 @@ namespace GameLib
             mIconRawImage.gameObject.SetActive(false);
 
             BuildingItemData buildingItemData = BuildingManager.Inst.GetMatchBuildingModel(mUpgradeData.SID);
+            if (buildingItemData == null)
+            {
+                HonorCore.Log.Error(GetType().Name, "InitUpgradeData buildingItemData is null,id=" + mUpgradeData.SID);
+                return;
+            }
 
             bool isInUpgrade = buildingItemData.IsInUpgrade();
             if (isInUpgrade)
@@ -181,6 +185,9 @@ namespace GameLib
             mIconRawImage.LoadImage(mItemData.baseData.alphaIcon);
             mIconRawImage.transform.localScale = new Vector3(0.67f, 0.67f);
 
+            // The amount is purple when the player has enough and red when short.
+            mDisplayWriting.text = ColorTools.HandlerTextAddColor(BagManager.Inst.CheckItemCountEoungh(mItemData, false) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed, GameUtils.NumToFormatString(mItemData.count));
+
             if (mBuyBtn == null)
             {
                 return;
@@ -188,9 +195,6 @@ namespace GameLib
             // The buy button shows only when the caller allows it and the bag does not already
             // hold enough of the item.
             mBuyBtn.gameObject.SetActive(isShowBuyBtn && !BagManager.Inst.CheckItemCountEoungh(mItemData, false));//~前置判断isShowBuyBtn<20240213 추가>
-
-            // The amount is purple when the player has enough and red when short.
-            mDisplayWriting.text = ColorTools.HandlerTextAddColor(BagManager.Inst.CheckItemCountEoungh(mItemData, false) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed, GameUtils.NumToFormatString(mItemData.count));
             mBuyBtn.onClick.AddListener(() => { ShopMallModel.Inst.OpenPanel(Def.ShopType.Mall); });
         }
         /// <summary>
