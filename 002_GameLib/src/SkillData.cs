@@ -36,8 +36,8 @@ public class SkillData {
     }
     public int GetCurCost{
     	get{
-    		// upLevelCost is indexed by level minus 1; at level 0 this reads index -1 and throws.
-    		return baseData.upLevelCost[Lv-1];
+    		// upLevelCost is indexed by level minus 1; level 0 has no entry and costs 0.
+    		return Lv > 0 ? baseData.upLevelCost[Lv-1] : 0;
     	}
     }
     public static int MAXLV = 14;
