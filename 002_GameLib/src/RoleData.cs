@@ -1194,8 +1194,8 @@ namespace GameLib
                     return false;
                 }
                 long money = PlayerModel.Inst.GetCoinCount(ResType.Res_Money);
-                // Upgrade cost is indexed by current level minus one.
-                if (money < mSkillDatas[i].baseData.upLevelCost[mSkillDatas[i].Lv - 1])
+                // Upgrade cost is indexed by current level minus one; level 0 has no entry.
+                if (mSkillDatas[i].Lv > 0 && money < mSkillDatas[i].baseData.upLevelCost[mSkillDatas[i].Lv - 1])
                 {
                     return false;
                 }
