@@ -23,23 +23,9 @@ namespace GameLib
                 if (instance == null)
                 {
                     // The listener is registered only when the singleton is first created. Dispose
-                    // clears the instance, so the next access registers the listener again.
+                    // removes it and clears the instance, so the next access registers it again.
                     instance = new BarracksModel();
-                    AppMain.Instance.GlobalEvent.AddEvent((Enum)MSGQueueState.QueueTimerOver, (EventCallBack)((object[] arr) =>
-                    {
-                        MSGQueueType queueType = (MSGQueueType)arr[0];
-                        // When the barrack queue timer ends, the server is told the recruit has
-                        // finished, with flag 0, which does not spend currency the way the
-                        // speed-up path's flag 1 does.
-                        if (queueType == MSGQueueType.Barrack)
-                        {
-                            GameNetBase.getNet<BuildingNet>().BarrackRecruitFinish(32401, 0, (CallBack<int,int>)((int num, int _CostRmb) =>
-                            {
-                                AppMain.Instance.GlobalEvent.DispatchEvent((Enum)eNameUI.Barracks_Update);
-                                Main.Inst.GlobalEvent.DispatchEvent((Enum)eNameUI.RedPoint_Update, RedPointType.BuildingBubble_Barrack);
-                            }));
-                        }
-                    }));
+                    AppMain.Instance.GlobalEvent.AddEvent((Enum)MSGQueueState.QueueTimerOver, (EventCallBack)instance.OnQueueTimerOver);
                 }
                 return instance;
             }
@@ -248,9 +234,26 @@ namespace GameLib
             }
         }
 
+        private void OnQueueTimerOver(params object[] arr)
+        {
+            MSGQueueType queueType = (MSGQueueType)arr[0];
+            // When the barrack queue timer ends, the server is told the recruit has
+            // finished, with flag 0, which does not spend currency the way the
+            // speed-up path's flag 1 does.
+            if (queueType == MSGQueueType.Barrack)
+            {
+                GameNetBase.getNet<BuildingNet>().BarrackRecruitFinish(32401, 0, (CallBack<int,int>)((int num, int _CostRmb) =>
+                {
+                    AppMain.Instance.GlobalEvent.DispatchEvent((Enum)eNameUI.Barracks_Update);
+                    Main.Inst.GlobalEvent.DispatchEvent((Enum)eNameUI.RedPoint_Update, RedPointType.BuildingBubble_Barrack);
+                }));
+            }
+        }
+
         public override void Dispose()
         {
             base.Dispose();
+            AppMain.Instance.GlobalEvent.RemoveEvent((Enum)MSGQueueState.QueueTimerOver, OnQueueTimerOver);
             instance = null;
         }
     }
