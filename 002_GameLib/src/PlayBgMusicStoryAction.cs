@@ -19,6 +19,7 @@ namespace GameLib
         public override void Excute()
         {
             base.Excute();
+            float delay = sample.Delay;
             if (IsGoto)
             {
                 IsGoto = false;
@@ -27,13 +28,14 @@ namespace GameLib
                 if (GotoLength >= Length)
                 {
                     actionCompleteCallBack();
+                    return;
                 }
-                return;
+                delay = Length - GotoLength;
             }
             StoryPlayerCtrl.Instance.StartCoroutine(UIUtils.DelayRun(()=> {
                 StoryPlayerCtrl.Instance.PlayBgMusic(sample.AudioId);
                 actionCompleteCallBack();
-            },sample.Delay));
+            },delay));
         }
 
         protected override void SetStoryCameraState()
