@@ -331,5 +331,47 @@ namespace GameTests
             // 1002's troop table head varies with its level: at level 2 it is 12, which has no rows.
             Assert.Equal(0, BattleAPI.GetTroopCount(1002, 2, 5000));
         }
+
+        [Fact]
+        public void CommanderWithATroopCountOutsideTheTableFightsAlone()
+        {
+            BattleFixture.Load();
+            var data = new BattleData();
+            data.Init(BattleFixture.Message(42, false,
+                new[] { BattleFixture.Fighter(1001, 11, 0, 20000, 3000, 120) },
+                new[] { BattleFixture.Fighter(1002, 0, 0, 1500, 2000, 60) }));
+            SLGBattle b = BattleFixture.Create(data);
+            BattleRole hero = Assert.Single(b.Attackers);
+            Assert.Null(hero.mTroops);
+            BattleFixture.Run(b);
+            Assert.True(b.IsEnd);
+        }
+
+        [Fact]
+        public void ChiefRageRegeneratesEverySecondFrame()
+        {
+            SLGBattle b = BattleFixture.Create(BattleFixture.Data(manual: true));
+            BattleRole hero = b.AttackerChiefs[0];
+            b.Start();
+            b.Update();
+            double rage = hero.Data[ERoleProperty.Rage];
+            for (int i = 0; i < 30; i++) b.Update();
+            Assert.Equal(rage + 15, hero.Data[ERoleProperty.Rage], 6);   // anger speed 1, once every second frame
+        }
+
+        [Fact]
+        public void ABuffChangingASkillsEffectChangesOnlyItsOwnCopy()
+        {
+            BattleFixture.Load();
+            ConfigManager.Instance.ImportStrInfo<BattleEffectConfig, EffectPropertyChangeEffectConfig>(
+                "id\teffectType\tskillIdAndPro\tTargetEffectId\troleType\tisAdd\tEffectProperties\tChangeValues\tOperators\n" +
+                "9901\tAttack\t3001+2+damageConfig\t5001\tChief\tfalse\tFixedDamage\t100\tAdd\n");
+            BattleBehaviorConfig attack = ConfigManager.Instance.GetConfigFromDic<BattleBehaviorConfig>(2001, null);
+            BattleBehaviorConfig.BehaviorConfigChange(ConfigManager.Instance.GetConfigFromDic<BattleEffectConfig>(9901, null),
+                EBattleRoleType.Chief, EBehaviorType.Attack, ref attack);
+            Assert.Equal(100, ((DamageEffectConfig)((CommonAttackSkillConfig)attack.BattleSkills[0]).damageConfig).FixedDamage);
+            BattleBehaviorConfig shared = ConfigManager.Instance.GetConfigFromDic<BattleBehaviorConfig>(2001, null);
+            Assert.Equal(0, ((DamageEffectConfig)((CommonAttackSkillConfig)shared.BattleSkills[0]).damageConfig).FixedDamage);
+        }
     }
 }

@@ -817,5 +817,20 @@ namespace GameTests
             Assert.Contains(Tip + "Farming researched.", log);
             Assert.True(Shown("10007") && !Shown("10007", "/BuildingFunctionHint/TechnologyUpgrading"), log);
         }
+
+        [Fact]
+        public void AnUpgradeFinishedWithDiamondsKeepsItsBuildingSelected()
+        {
+            string log = Play(Steps(QuickQueue + "1", "CityQuickQueueWindow?", Buttons + "UpgradeBtn/UpgradeBtn", LookAtTheList,
+                Buildings + "3", Buttons + "UpgradeBtn/UpgradeBtn", "CityQuickQueueWindow?", Buttons + "AccelerateBtn/AccelerateBtn",
+                "PopWindow/root/Op/Btn_Sure", "wait:2", "CityQuickQueueWindow?"));
+
+            // The academy, finished at level 3, stays selected: its level 4 opens two research
+            // levels and asks for the Lord's Mansion at level 4.
+            Assert.Contains(Tip + "Lv.3 Academy upgraded", log);
+            string after = log.Substring(log.LastIndexOf("CityQuickQueueWindow shows:"));
+            Assert.Contains("TopPanel/ScrollRect/Content/InfoItemPref_nor(Clone)/LeftWriting: Research levels open", after);
+            Assert.Contains("ResCostItem(Clone)/Writing: <color=#73fb3eff>Lord's Mansion Lv.4</color>", after);
+        }
     }
 }

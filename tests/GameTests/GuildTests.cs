@@ -592,5 +592,18 @@ namespace GameTests
             Assert.DoesNotContain("over_dark_army", log);
             Assert.Contains(Tip + "This week's dark army is over.", beaten);
         }
+
+        [Fact]
+        public void BackFromTheInvitationsAfterASearchTheJoinPanelListsTheRecommendedGuilds()
+        {
+            string log = StartFixture.Play("loner", GuildBtn, "JoinSociatyWindow/Panel0/search/Btn", "JoinSociatyWindow/Panel0/search/InputField=Hawks",
+                "JoinSociatyWindow/Panel0/search/Btn", "JoinSociatyWindow?", "JoinSociatyWindow/Panel0/Grid/CheckInvatationBtn", "JoinSociatyWindow?",
+                "JoinSociatyWindow/Background/closeBtn/close", "JoinSociatyWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            string back = log.Substring(log.IndexOf("JoinSociatyWindow/Panel1/ScrollList/1/name: Grey Owls"));
+            Assert.Contains("request /game/corps/get_recommends", back);
+            Assert.Contains("JoinSociatyWindow/Panel0/ScrollList/2/name: [RFX]Red Foxes", back);
+        }
     }
 }

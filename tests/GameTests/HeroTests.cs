@@ -1,3 +1,4 @@
+using HonorCore.Net.Erl;
 using Xunit;
 
 namespace GameTests
@@ -724,6 +725,36 @@ namespace GameTests
             // 311), star 1 with no cell lit (3110) nothing, the Fire Dragon's 50, 500, 25; not the table's base (319).
             Shows(log.Split("HeroWindow shows:")[1], "name: <color=#ffffffff>Ma Chao</color>", "Lbl_Level: Lv.1",
                 "AttItem(Clone)/Value: 200\n", "AttItem(Clone)/Value: 3.50k\n", "AttItem(Clone)/Value: 43\n", "Fight/FightText: 612");
+        }
+
+        [Fact]
+        public void AScoutedHerosPreviewShowsItsLearnedSkillsUnlocked()
+        {
+            string log = StartFixture.Play("spymaster", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/ChatView/Button", "MailView/Window#/Scroll/0",
+                "BattleReportWindow/Window#/Panel/InvestigationReport/DefenceTeam/FormationGrid/1/MailRoleItem(Clone)/RoleRoot/RoleItemBase", "CommonHeroPreView?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // Huang Zhong's skills 203 and 204 are at level 1: learned, so neither shows its lock.
+            UnityEngine.Transform grid = UnityEngine.GameObject.Find("CommonHeroPreView").transform.Find("root/Content/right/SkillRoot/SkillGrid");
+            Assert.Equal(2, grid.childCount);
+            for (int i = 0; i < grid.childCount; i++)
+            {
+                Assert.False(grid.GetChild(i).Find("root/Lock").gameObject.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void ADragonReadFromTheServerCountsItsBadgesPower()
+        {
+            string log = StartFixture.Play("hero", "TS_MainPage?");
+            Assert.True(StartFixture.LastExit == 0, log);
+
+            // get_user's Fire Dragon (power 450) wearing the Badge of Claws (MagicDragonCrestConfig 201, fight 20).
+            ErlType[] none = new ErlType[0];
+            var badge = new ErlArray(new ErlType[] { new ErlInt(201), new ErlList(new ErlType[] { new ErlInt(201) }) });
+            var dragon = new GameLib.MagicDragonData(new ErlArray(new ErlType[] { new ErlInt(7001), new ErlInt(300), new ErlInt(1),
+                new ErlArray(new ErlType[] { new ErlInt(0) }), new ErlArray(new ErlType[] { badge }), new ErlArray(none), new ErlArray(none), new ErlInt(1) }));
+            Assert.Equal(470, dragon.Fight);
         }
     }
 }

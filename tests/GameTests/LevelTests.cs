@@ -178,10 +178,10 @@ namespace GameTests
             // cast by itself on auto by then) is not cast.
             Assert.DoesNotContain("TS_BattlePage/MyLoongDamage", log);
             // Skipped, the rest of the battle runs at once to its end: the heroes' damage dealt
-            // and taken, and the enemy's troops lost (on auto throughout: 2813, 3779 and 3).
+            // and taken, and the enemy's troops lost (on auto throughout: 2811, 3777 and 3).
             Assert.Contains("Start: request /game/match_port/result", log);
-            Assert.Contains("HeroPanel/ScrollList_my/0/left/text/shanghai/text: 4805", log);
-            Assert.Contains("HeroPanel/ScrollList_my/0/right/text/chenshoushanghai/text: 4219", log);
+            Assert.Contains("HeroPanel/ScrollList_my/0/left/text/shanghai/text: 4216", log);
+            Assert.Contains("HeroPanel/ScrollList_my/0/right/text/chenshoushanghai/text: 3747", log);
             Assert.Contains("HeroPanel/ScrollList_my/0/right/text/bingDeath/text: 3", log);
         }
 

@@ -295,5 +295,18 @@ namespace GameTests
             Assert.Equal(1, log.Split("request /game/exchange_port/exchange").Length - 1);
             Assert.Equal(4, GameLib.BagManager.Inst.GetItemDataCountBySid(2430));
         }
+
+        [Fact]
+        public void TakingMoreCratesThanTheFirstStackHoldsTakesTheRestFromTheNextStack()
+        {
+            Play("TS_MainPage?");
+            // Two stacks of Wood Crates, 3 and 4: taking 5 empties the first and leaves 2.
+            GameLib.Bag bag = new GameLib.Bag(GameLib.ItemBagType.goods, 10);
+            bag.AddItemData(GameLib.ItemData.GetNewItemData(501, null, 3), false, false);
+            bag.AddItemData(GameLib.ItemData.GetNewItemData(501, null, 4), false, false);
+            bag.RemoveItemData(GameLib.ItemData.GetNewItemData(501, null, 5), 5);
+            Assert.Single(bag.GetAllList);
+            Assert.Equal(2, bag.GetAllList[0].count);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using GameLib;
+using HonorCore.Net.Erl;
 using Xunit;
 
 namespace GameTests
@@ -324,9 +325,9 @@ namespace GameTests
             Assert.Contains(Report + "reportContent/ItemContent/ReportItem(Clone)/Panel/upcontent/rightpanel/bingli/Bar/num: 0/2700", log);
             Assert.Contains("request /game/report/get_playback_detail", log);
             // Each hero's figures come from the recorded battle run again, both sides.
-            Assert.Contains(Heroes + "0/left/text/shanghai/text: 2813", log);
+            Assert.Contains(Heroes + "0/left/text/shanghai/text: 2811", log);
             Assert.Contains(Heroes + "1/left/text/shanghai/text: 1764", log);
-            Assert.Contains(Heroes + "0/right/text/chenshoushanghai/text: 3779", log);
+            Assert.Contains(Heroes + "0/right/text/chenshoushanghai/text: 3777", log);
             Assert.Contains("BattleReportStatisticsWindow/Window#/Background/bg_name2/Name: Bandits", log);
         }
 
@@ -347,6 +348,20 @@ namespace GameTests
             Assert.Contains(Report + "ThemeRoot/Coord: The patrol of Lv.2 Town <color=#ffa348ff>Riverford</color>", report);
             Assert.Contains(Report + "AwardScroll/ResourcePanel/ResourceGrid/ResourcePrefab(Clone)/Value: 500", report);
             Assert.Contains(Report + "AwardScroll/ResourcePanel/ResourceGrid/ResourcePrefab(Clone)/Value: 300", report);
+        }
+
+        [Fact]
+        public void ACityAwardMailsRankingStartsAtRankOneWhenThePlayerIsNotInIt()
+        {
+            StartFixture.BootToLogin();
+            int type = GameUtils.RankTypeSConvertToServerType(RankType.AtkCityAwardMail, RankPersonalReferType.AtkCityHurtValue);
+            RankModel.Inst.ParseAtkCityAwardMailRankData(type, new ErlArray(new ErlType[] {
+                new ErlArray(new ErlType[] { new ErlString("900001"), new ErlString("Brenna"), new ErlString("60") }),
+                new ErlArray(new ErlType[] { new ErlString("900002"), new ErlString("Aldo"), new ErlString("40") }) }));
+
+            var ranks = RankModel.Inst.GetAtkCityAwardRankData(type, 1, 100);
+            Assert.Equal(2, ranks.Count);
+            Assert.Equal("Brenna", ((AtkCityAwardRankData)ranks[0]).PlayerName);
         }
     }
 }

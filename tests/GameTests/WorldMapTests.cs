@@ -1058,5 +1058,32 @@ namespace GameTests
             Assert.Contains(War + "targetpanel/position/value: 100,100", back);
             Assert.Contains(War + "timePanel/Slider/TimeValue: 00:04:", back);
         }
+
+        // Issue 43: a resource tile that no army holds offers the attack/collect entry.
+
+        [Fact]
+        public void AResourceTileWithoutAnArmyOffersItsAttackEntry()
+        {
+            var funcs = new GameLib.MapTileResourceData().GetTileFuncList(0, 0);
+
+            Assert.Equal(new[] { GameLib.PlayerMapFunc.ChaKan, GameLib.PlayerMapFunc.GongDaZiYuan }, funcs);
+        }
+
+        // Issue 43: a diamond's own centre lies inside it, in either winding order.
+
+        [Fact]
+        public void ADiamondHoldsItsCentreInEitherWindingOrder()
+        {
+            var diamond = new UnityEngine.GameObject("diamond").transform;
+            foreach (var corner in new[] { new UnityEngine.Vector3(0, 1, 0), new UnityEngine.Vector3(1, 0, 0), new UnityEngine.Vector3(0, -1, 0), new UnityEngine.Vector3(-1, 0, 0) })
+            {
+                var child = new UnityEngine.GameObject("corner").transform;
+                child.SetParent(diamond);
+                child.localPosition = corner;
+            }
+
+            Assert.True(new GameLib.Polygon(diamond, UnityEngine.Vector3.zero, true).IsPolygonInter(UnityEngine.Vector2.zero));
+            Assert.True(new GameLib.Polygon(diamond, UnityEngine.Vector3.zero, false).IsPolygonInter(UnityEngine.Vector2.zero));
+        }
     }
 }
