@@ -231,6 +231,8 @@ namespace GameLib
                 {
                     // Local state changes only after the server confirms.
                     mineSkinDic[_data.SkinType] = _data;
+                    if (skinType == ResSkinType.MapCity)
+                        Main.Inst.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate, AddAttrSource.ResSkin, false);
                     if (_callback != null)
                         _callback();
                 });
