@@ -285,8 +285,8 @@ namespace GameLib
                     }
                 }
             }
-            // This ignores entries not shown here, and calls made before any slot exists.
-            if (showResList.IndexOf(index) == -1 || oldResNumber.Count == 0) return;
+            // This ignores entries not shown here, and calls made before this entry's slot exists.
+            if (showResList.IndexOf(index) == -1 || !oldResNumber.ContainsKey(index)) return;
             // The value is set at once when unchanged or hidden. Otherwise the text pops to 1.25
             // scale and then rolls.
             if (num == oldResNumber[index] || !gameObject.activeInHierarchy)
@@ -326,7 +326,7 @@ namespace GameLib
                 {
                     target.transform.DOScale(1.25f, 0.2f).OnComplete(() =>
                     {
-                        if (target.gameObject.activeInHierarchy)
+                        if (target.gameObject.activeInHierarchy && index is ResType)
                         {
                             // DoTextRolling casts its argument to ResType, so it only works for
                             // ResType entries.
@@ -334,6 +334,12 @@ namespace GameLib
                         }
                         else
                         {
+                            if (index is long)
+                            {
+                                long itemNum = BagManager.Inst.GetItemDataCountBySid((long)index);
+                                target.text = ColorTools.HandlerTextAddColor(mNormalColor, GameUtils.NumToFormatString(itemNum));
+                                oldResNumber[index] = itemNum;
+                            }
                             target.transform.localScale = Vector3.one;
                         }
                     });
@@ -387,6 +393,10 @@ namespace GameLib
 
         private void SuffUpIconTimeOut(long key)
         {
+            if (this == null)
+            {
+                return;
+            }
             // The expiry call passes Res_Rmb, which has no marker, so OnResUpdate's fallback
             // refreshes every marker.
             ShowStuffUpIcon(ResType.Res_Rmb);
