@@ -32,23 +32,23 @@ namespace GameLib
                 if (entry.Value.Length > 4)
                 {
                     // The count comes from the last field or fields and UseUpNum from the earlier
-                    // ones. GetNewItemData can return null, and in that case setting UseUpNum
-                    // throws before the null check below is reached.
+                    // ones. GetNewItemData can return null, and in that case UseUpNum
+                    // is not set and the entry is skipped by the null check below.
                     data = ItemData.GetNewItemData(GameUtils.GetResourceSid(entry.Value[0].GetValueString()), "",
                         StringUtils.Str2Int(entry.Value[3].GetValueString()) + StringUtils.Str2Int(entry.Value[4].GetValueString()));
-                    data.UseUpNum = StringUtils.Str2Int(entry.Value[1].GetValueString()) + StringUtils.Str2Int(entry.Value[2].GetValueString());
+                    if (null != data) data.UseUpNum = StringUtils.Str2Int(entry.Value[1].GetValueString()) + StringUtils.Str2Int(entry.Value[2].GetValueString());
                 }
                 else if(entry.Value.Length > 3)//{_item,100030000,0,1}
                 {
                     data = ItemData.GetNewItemData(StringUtils.Str2Long(entry.Value[1].GetValueString()), "",
                         StringUtils.Str2Int(entry.Value[3].GetValueString()));
-                    data.UseUpNum = StringUtils.Str2Int(entry.Value[2].GetValueString());
+                    if (null != data) data.UseUpNum = StringUtils.Str2Int(entry.Value[2].GetValueString());
                 }
                 else
                 {
                     data = ItemData.GetNewItemData(GameUtils.GetResourceSid(entry.Value[0].GetValueString()), "",
                         StringUtils.Str2Int(entry.Value[2].GetValueString()));
-                    data.UseUpNum = StringUtils.Str2Int(entry.Value[1].GetValueString());
+                    if (null != data) data.UseUpNum = StringUtils.Str2Int(entry.Value[1].GetValueString());
                 }
 
                 if (null != data)
@@ -87,19 +87,19 @@ namespace GameLib
                         StringUtils.Str2Int(entry.Value[3].GetValueString()) + StringUtils.Str2Int(entry.Value[4].GetValueString()));
                     // The constructor count from [3]+[4] is immediately overwritten here by
                     // [1]+[2].
-                    data.count = StringUtils.Str2Int(entry.Value[1].GetValueString()) + StringUtils.Str2Int(entry.Value[2].GetValueString());
+                    if (null != data) data.count = StringUtils.Str2Int(entry.Value[1].GetValueString()) + StringUtils.Str2Int(entry.Value[2].GetValueString());
                 }
                 else if (entry.Value.Length > 3)//{_item,100030000,0,1}
                 {
                     data = ItemData.GetNewItemData(StringUtils.Str2Long(entry.Value[1].GetValueString()), "",
                         StringUtils.Str2Int(entry.Value[3].GetValueString()));
-                    data.count = StringUtils.Str2Int(entry.Value[2].GetValueString());
+                    if (null != data) data.count = StringUtils.Str2Int(entry.Value[2].GetValueString());
                 }
                 else
                 {
                     data = ItemData.GetNewItemData(GameUtils.GetResourceSid(entry.Value[0].GetValueString()), "",
                         StringUtils.Str2Int(entry.Value[2].GetValueString()));
-                    data.count = StringUtils.Str2Int(entry.Value[1].GetValueString());
+                    if (null != data) data.count = StringUtils.Str2Int(entry.Value[1].GetValueString());
                 }
 
                 if (null != data)
