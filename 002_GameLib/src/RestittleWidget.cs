@@ -145,9 +145,12 @@ namespace GameLib
             //按钮
             var btn = resItem.Find("Button").GetComponent<AorButton>();
             btn.gameObject.SetActive(true);
-            // This cast runs for every entry, including long item ids; an unboxing cast of a boxed
-            // long to the enum throws, so a long entry fails here.
-            if ((ResType) showResList[index] == ResType.Res_Rmb)
+            // A long item id gets no handler; the enum casts below run only for ResType entries,
+            // as an unboxing cast of a boxed long to the enum throws.
+            if (showResList[index] is long)
+            {
+            }
+            else if ((ResType) showResList[index] == ResType.Res_Rmb)
                 btn.onClick.AddListener(() =>
             {
                 if (Main.Inst.IsOpenRecharge(true))
@@ -242,7 +245,7 @@ namespace GameLib
 
             // This check comes after the boost icon refresh, so that refresh runs even for types
             // this bar does not show.
-            if (showResList.IndexOf(type) == -1)
+            if (showResList.IndexOf(type) == -1 || !oldResNumber.ContainsKey(type))
                 return;
             // An unchanged count, or a hidden bar, is written straight away without animation; the
             // baseline is updated and the scale is reset.
@@ -335,6 +338,13 @@ namespace GameLib
             return null;
         }
 
+        private long GetShownCount(object type)
+        {
+            if (type is long)
+                return BagManager.Inst.GetItemDataCountBySid((long)type);
+            return PlayerModel.Inst.GetCoinCount((ResType)type);
+        }
+
         /// <summary>
         /// 文本计数滚动
         /// </summary>
@@ -342,17 +352,16 @@ namespace GameLib
         /// <returns></returns>
         private IEnumerator DoTextRolling(object[] args)
         {
-            // Unboxing to ResType means the rolling count only supports enum entries, and the
-            // count is read from PlayerModel.
-            ResType type = (ResType)args[0];
+            // The entry may be a long item id or a ResType; the count is read to match.
+            object type = args[0];
             float time = Time.realtimeSinceStartup;
             // 动画时间
             const float DOTWEEN_TIME = 0.8f;
             var oldV = oldResNumber[type];
-            long nowV = PlayerModel.Inst.GetCoinCount(type);
+            long nowV = GetShownCount(type);
             while (true)
             {
-                long currValue = PlayerModel.Inst.GetCoinCount(type);
+                long currValue = GetShownCount(type);
                 // When the count changes during the roll, the target moves and the clock restarts,
                 // so each new change gets its own 0.8 s.
                 if (nowV != currValue)
