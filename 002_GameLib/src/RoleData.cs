@@ -1463,7 +1463,7 @@ namespace GameLib
             // coefficients. For example, with a para1 of 1000 and hit, dodge, crit and tenacity
             // totalling 200, the factor gains 0.2. The para values are parsed as ints from the
             // global table.
-            double fight = total * ( 1 + (Hit + Dodge + Crit + Tenacity) / para1 + (PugongReduction + PugongRate + SkillReduction + SkillRate) / para2) + (CritRate + CritRateDefence) / para3;
+            double fight = total * ( 1 + (Hit + Dodge + Crit + Tenacity) / para1 + (PugongReduction + PugongRate + SkillReduction + SkillRate) / para2 + (CritRate + CritRateDefence) / para3);
             m_fighting = Mathf.RoundToInt((float)fight);
 
             AppMain.Instance.GlobalEvent.DispatchEvent(eName.RoleFightingUpdate, m_fighting, uid);
@@ -2049,7 +2049,7 @@ namespace GameLib
             {
                 PropType type = PropType.CritRate;
                 //固定值
-                double fixValue = GetFixedPropValue(type) * (1 + GetAllPercentValue(type));
+                double fixValue = GetFixedPropValue(type);
                 //百分比
                 double value = 0;
                 value = fixValue * (1 + GetAllPercentValue(type) + GetAddBattlePercentValue(type));
@@ -2065,7 +2065,7 @@ namespace GameLib
             {
                 PropType type = PropType.CritRateDefence;
                 //固定值
-                double fixValue = GetFixedPropValue(type)* (1 + GetAllPercentValue(type)) ;
+                double fixValue = GetFixedPropValue(type);
                 //百分比
                 double value = 0;
                 value = fixValue * (1 + GetAllPercentValue(type) + GetAddBattlePercentValue(type));
