@@ -20,6 +20,8 @@ namespace GameLib {
             get { return mRoleConfig; }
         }
 
+        int mLoadSerial;
+
         Transform _ModelRoot;
         public Transform ModelRoot
         {
@@ -53,6 +55,7 @@ namespace GameLib {
             // The old model is cleared at once, but the new one arrives asynchronously, so the
             // root stays empty until it has loaded.
             UIUtils.ClearChildren(_ModelRoot);
+            int loadSerial = ++mLoadSerial;
             var res = roleConfig.GetModel("uishow");
             ResourceTool.CreatObj(res, (obj) =>
             {
@@ -60,10 +63,10 @@ namespace GameLib {
                 {
                     return;
                 }
-                // A Unity null check catches a camera destroyed during loading; the loaded object
-                // is destroyed, but the callback still fires. A failed load returns without
-                // calling it.
-                if (this == null)
+                // A Unity null check catches a camera destroyed during loading, and the serial a
+                // load that a later InitRole superseded; the loaded object is destroyed, but the
+                // callback still fires. A failed load returns without calling it.
+                if (this == null || loadSerial != mLoadSerial)
                 {
                     if (null != callBack)
                     {
@@ -116,9 +119,9 @@ namespace GameLib {
                 m_Animation.Play("show");
                 showLen = m_Animation.GetClip("show").length;
             }
-            // The clip length is truncated to whole units, so a 1.8 show clip waits 1; with no
+            // The wait matches the full show clip length; with no
             // show clip the wait is 0.
-            TimerManager.AddTimer((int)showLen, PlayAnimation_2);
+            TimerManager.AddTimer(showLen, PlayAnimation_2);
         }
 
         void PlayAnimation_2()
