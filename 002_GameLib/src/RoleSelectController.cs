@@ -45,6 +45,8 @@ namespace GameLib {
 
         private bool isExchange=true;
 
+        private bool mRoleCreated = false;
+
 
         /// <summary>
         /// isExchange false picks the first config, true the second. It starts true, but OnStart
@@ -168,6 +170,10 @@ namespace GameLib {
             // The button is locked and re-enabled after 3 seconds by timer, whatever the server
             // reply; this limits repeat create requests.
             m_btnSure.interactable = false;
+            if (mRoleCreated) {
+                LoginInGame();
+                return;
+            }
             TimerManager.AddTimer(3, DelaySetSureBtnInterable, true, false);
 
             SDKHandler.inst.SendBIStep(eBIStep.EnterCreateRoleOnSure_sendCreate);
@@ -185,10 +191,12 @@ namespace GameLib {
                     SDKHandler.inst.SendBIStep(eBIStep.EnterCreateRoleOnSure_sendCreateFailed);
                 }
 
-                // On success the re-enable timer is removed and the button stays locked for the
-                // rest of the flow; on failure the timer later unlocks it.
+                // On success the re-enable timer is removed and the button stays locked unless the
+                // country request fails, which unlocks it for a press that asks for the country
+                // again; on failure the timer later unlocks it.
                 if (state) {
                     TimerManager.RemoveTimer(DelaySetSureBtnInterable);
+                    mRoleCreated = true;
                     m_btnSure.interactable = false;
                     LoginInGame();
                 }
@@ -220,6 +228,7 @@ namespace GameLib {
                     else
                     {
                         SDKHandler.inst.SendBIStep(eBIStep.EnterContryChooseSelectFailed);
+                        DelaySetSureBtnInterable();
                     }
 
                     if (state) {
