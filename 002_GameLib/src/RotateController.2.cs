@@ -49,6 +49,10 @@ namespace GameLib
                 m_AorUIEventListener.onEventClick.RemoveAllListeners();
                 m_AorUIEventListener.onEventClick.AddListener(_OnEventClick);
             }
+            else if (null != m_AorUIEventListener)
+            {
+                m_AorUIEventListener.onEventDrag.RemoveAllListeners();
+            }
         }
 
         public void ResetQuaternion()
