@@ -601,10 +601,9 @@ namespace GameLib
                          }));
                     }
                     // When the opener supplied a refresh hook, it refreshes first and then calls
-                    // RefreshView itself. Note that it is passed m_currentFormationIndex, which at
-                    // this point is still the old index and not i.
+                    // RefreshView itself. It is passed the new index i.
                     if (m_OnRefreshCall != null)
-                        m_OnRefreshCall(m_currentFormationIndex, RefreshView);
+                        m_OnRefreshCall(i, RefreshView);
                     else
                         RefreshView(i);
                 });
