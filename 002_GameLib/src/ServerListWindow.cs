@@ -122,6 +122,11 @@ namespace GameLib
             // belongs to another item and is visible.
             bool isFoucuMe = _Index == current_SelectedIndex || (mSelectEffect.parent != _Transform && mSelectEffect.gameObject.activeSelf);
             mSelectEffect.gameObject.SetActive(isFoucuMe);
+            if (_Index == current_SelectedIndex && mSelectEffect.parent != _Transform)
+            {
+                mSelectEffect.SetParent(_Transform);
+                mSelectEffect.localPosition = Vector3.zero;
+            }
             if (mDefaultChoose == null)
             {
                 mDefaultChoose = tempComponent;
