@@ -125,9 +125,12 @@ namespace GameLib
                 // The server-wide list may name goods with no purchase entry yet, so the entry is
                 // created first and both the cap and the count bought are kept on it.
                 goodsBoughtDic[id].times_Service_Limit = StringUtils.Str2Int(tempArray.Value[1].GetValueString()); //限购总次数
-                // Copies the server-wide cap onto the goods entry as well; this indexer throws if
-                // the id is not in the goods on sale parsed above.
-                itemDic[id].times_Service_Limit = goodsBoughtDic[id].times_Service_Limit;
+                // Copies the server-wide cap onto the goods entry as well when the id is among
+                // the goods on sale parsed above.
+                if (itemDic.ContainsKey(id))
+                {
+                    itemDic[id].times_Service_Limit = goodsBoughtDic[id].times_Service_Limit;
+                }
                 goodsBoughtDic[id].timesDic[ShopBoughtGoodsData.BuyTimesType.service] = StringUtils.Str2Int(tempArray.Value[2].GetValueString());  //已经购买次数
             }
             BoughtGoodsList = new List<ShopBoughtGoodsData>(goodsBoughtDic.Values);
