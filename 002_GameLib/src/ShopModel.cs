@@ -304,7 +304,7 @@ namespace GameLib
                 }
             }
 
-            _ret = _ret.OrderByDescending(d => d.GoodsConfig.useResult[0][1]).ToList();
+            _ret = _ret.OrderByDescending(d => d.GoodsConfig.useResult[0].Length > 1 ? StringUtils.Str2Int(d.GoodsConfig.useResult[0][1]) : 0).ToList();
             return _ret;
         }
 
