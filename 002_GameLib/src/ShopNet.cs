@@ -43,8 +43,7 @@ namespace GameLib
         }
 
         /// <summary>
-        /// The reverse of GetServerTypeWithShopType, except that "cave" is not handled and falls
-        /// through to ShopType.end.
+        /// The reverse of GetServerTypeWithShopType; unknown keys fall through to ShopType.end.
         /// </summary>
         private Def.ShopType GetShopTypeWithServerType(string _typeStr)
         {
@@ -62,6 +61,9 @@ namespace GameLib
                     break;
                 case "vip":
                     _type = ShopType.VIP;
+                    break;
+                case "cave":
+                    _type = ShopType.MagicDragonHole;
                     break;
                 case "half_price":
                     _type = ShopType.HalfPrice;
