@@ -594,12 +594,12 @@ namespace GameLib
             UIUtils.ClearChildren(mModelUIRoot);
             for (int i = 0; i < FormationData.formationHeroMaxCount; i++)
             {
+				int slot = i;
 				ResourceTool.CreatObj("TSUprefabs/FormationView/ShowFormationHeroItem", (obj) => {
 					GameObject resObj = obj;
-					// The loop variable i is shared by every callback in this for loop. The value
-					// copied here is what i holds when the load completes, not the i of the
-					// request that started it.
-					int index = i;
+					// slot is copied per iteration, so each callback uses the i of the request
+					// that started it.
+					int index = slot;
 					resObj.transform.SetAsLastSibling();
 					resObj.transform.localScale = Vector3.one;
 					resObj.transform.localPosition = Vector3.zero;
