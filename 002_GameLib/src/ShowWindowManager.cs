@@ -725,6 +725,7 @@ namespace GameLib
                             AppMain.Instance.GlobalEvent.DispatchEvent(GameEvent.SG_OnUIOpened, go.name, go);
                         }
 
+                        _openningList.Remove(_config.ParentComponent);
                         isInOpenWindow = false;
                         return;
                     }
@@ -790,8 +791,8 @@ namespace GameLib
                     if (null != back)
                     {
                         back();
-                        isInOpenWindow = false;
                     }
+                    isInOpenWindow = false;
 
 
                     // Light settings are applied after the windows above have been closed.
@@ -806,6 +807,7 @@ namespace GameLib
                     // The target is in _windowDic, but its stage has no stack, so nothing is
                     // closed.
                     HonorCore.Log.Debug("日志 -> Can not find " + info.Parent.ToString() + " in m_StageAndWindowDic. Tip: " + type.ToString());
+                    isInOpenWindow = false;
                 }
             }
             else
@@ -1155,7 +1157,7 @@ namespace GameLib
                         windowCount--;
                     }
                 }
-                result = this._currentStage == Def.eWindowType.TS_MainPage && !MainSceneView.IsInCameraMove &&
+                result = this._currentStage == Def.eWindowType.TS_MainPage && windowCount <= 1 && !MainSceneView.IsInCameraMove &&
                          MainGameController.IsSceneLoadFinish;
             }
             return result;
