@@ -101,9 +101,8 @@ namespace GameLib
                 {
                     data.Signed = false;
                 }
-                // Compares the raw day count with the config id. After the first loop these
-                // differ, so TodaySignInData keeps its earlier value or stays null.
-                if(SignInDay == data.mSignInConfig.id)
+                // Compares today's slot in the loop with the config id.
+                if(Index == data.mSignInConfig.id)
                 {
                     TodaySignInData = data;
                 }
