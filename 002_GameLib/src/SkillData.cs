@@ -72,7 +72,8 @@ public class SkillData {
             }
             str = string.Format(baseData.desc, tempStrings);
         }
-        string.Format(baseData.desc, baseData.ParameterArray[curLv - 1]);
+        if (baseData.ParameterArray.Length > 0)
+            string.Format(baseData.desc, baseData.ParameterArray[curLv - 1]);
         return str;
     }
 }
