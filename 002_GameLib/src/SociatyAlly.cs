@@ -165,9 +165,9 @@ namespace GameLib
             ConnectManager.Instance().gameEvent.RemoveEvent(eNetEvent.ReconnectedSucess, OnReconnect);
             Main.Inst.GlobalEvent.RemoveEvent(eName.SociatyAllyAgree, BroadcastSociatyAllyAgree);
             Main.Inst.GlobalEvent.RemoveEvent(eName.SociatyAllyInvite, BroadcastSociatyAllyInvite);
-            // This removes from Main.Inst.GlobalEvent, but the handler was added to
-            // HonorFore.App.AppMain.Instance.GlobalEvent in OnStart.
-            Main.Inst.GlobalEvent.RemoveEvent(eName.SociatyAllyRelieve, RefreshPanel);
+            // This removes from HonorFore.App.AppMain.Instance.GlobalEvent, where the handler was
+            // added in OnStart.
+            HonorFore.App.AppMain.Instance.GlobalEvent.RemoveEvent(eName.SociatyAllyRelieve, RefreshPanel);
         }
 
         #region 解除同盟
