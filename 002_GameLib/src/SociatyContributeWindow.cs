@@ -253,7 +253,7 @@ namespace GameLib
               return;
             }
           }
-          if (!_canDonate)
+          if (SociatySystemModel.Inst.CurrLeftDonateNum() <= 0)
           {
             var resName = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(configArr[mIndex].ResId).name + Lang.get("SociatyContributeWindow_2");   //今日捐赠次数已满
             PopViewManager.Instance.ShowFloatView(Lang.get("Tips_SociatyDonate3", resName));

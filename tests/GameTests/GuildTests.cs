@@ -199,7 +199,7 @@ namespace GameTests
                 "SociatySystemView/root/RightPageTagPref/3/UnSelect", "SociatySystemView/root/Panel3/ScrollList/0/btn", "SociatySystemView/root/Panel3/ScrollList/1/btn", "SociatySystemView?");
 
             Assert.Equal(0, StartFixture.LastExit);
-            Assert.Equal(2, log.Split("request /game/corps/donate").Length - 1);
+            Assert.Equal(1, log.Split("request /game/corps/donate").Length - 1);
             Assert.Contains(Tip + "Thank you for your donation!", log);
             Assert.Contains(Tip + "Wood donations: none left today.", log);
             Assert.Contains(donate + "numText: <color=#ff3c3cff>0</color>/5", log);
