@@ -38,6 +38,7 @@ namespace GameLib
             _SureBtn = wind.Find("SureBtn").GetComponent<AorButton>();
             UIUtils.JustAddOneButtonEvent(_SureBtn, _SureBtnOnClick);
 
+            mSelectID = SociatySystemModel.Inst.MySociatyData.Country;
             // Builds the list once on open, scrolled to the first entry.
             RefreshView();
         }
@@ -68,7 +69,7 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Last country picked in the list. It stays 0 until an item reports a selection, and 0 is
+        /// Last country picked in the list. It starts as the current guild country, which is
         /// what gets applied if the player confirms at once.
         /// </summary>
         long mSelectID;
