@@ -215,8 +215,8 @@ namespace GameLib
                     _iconInfo.bg = (int)selectID;
                     SociatyData.SetFlag(_currentSociatyFlag, _iconInfo, true, true);
                 };
-                // Rows are reused while scrolling; GameUtils.AddComponent is used here, while the
-                // emblem list adds a new FlagEditItem on each fill.
+                // Rows are reused while scrolling; GameUtils.AddComponent is used here and in the
+                // emblem list.
                 GameUtils.AddComponent<FlagEditItem>(item.gameObject).InitData(_array1[_index], FlagType.Bg, bgSelectIndex, call);
             });
             // Scrolls to the selected shape by using its config id as a list index, which holds
@@ -236,7 +236,7 @@ namespace GameLib
                     _iconInfo.logo = (int)selectID;
                     SociatyData.SetFlag(_currentSociatyFlag, _iconInfo, true, true);
                 };
-                item.gameObject.AddComponent<FlagEditItem>().InitData(_array2[_index], FlagType.Logo, logoSelectIndex, call);
+                GameUtils.AddComponent<FlagEditItem>(item.gameObject).InitData(_array2[_index], FlagType.Logo, logoSelectIndex, call);
             });
             logoScrollList.ResetItemListShow((int)logoSelectIndex);
         }
