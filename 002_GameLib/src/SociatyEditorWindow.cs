@@ -20,6 +20,9 @@ namespace GameLib
         private PageTagManager mPageTagManager;
         private SociatyPosNameEditorWidget mNameEditorWidget;
         private SociatyPermissionsWidget mPermissionsWidget;
+        private int mCurTab = -1;
+        private bool mNameEditorLoading;
+        private bool mPermissionsLoading;
         /// <summary>
         /// Tab captions are left empty; the tabs are told apart by their icon names, one per tab in
         /// the same order as the selected list.
@@ -80,20 +83,26 @@ namespace GameLib
         private void PosNameEditorClick()
         {
             mTittle.text = Lang.get("SociatySystemTips2");
+            mCurTab = 0;
             if (mPermissionsWidget != null)
             {
                 mPermissionsWidget.gameObject.SetActive(false);
             }
             if (mNameEditorWidget ==null)
             {
-                // Loading is asynchronous, so the field stays null until it finishes. Switching
-                // tabs before then can create a second copy, and the other tab's widget is not
-                // hidden.
-                ResourceTool.CreatObj("TSUprefabs/SociatySystemView/SociatyPosNameEditorWidget", view =>
+                // Loading is asynchronous, so the field stays null until it finishes. The load is
+                // started once, and the widget is shown only if its tab is still current.
+                if (!mNameEditorLoading)
                 {
-                    view.transform.SetParent(mPanel, false);
-                    mNameEditorWidget = view.GetComponent<SociatyPosNameEditorWidget>();
-                });
+                    mNameEditorLoading = true;
+                    ResourceTool.CreatObj("TSUprefabs/SociatySystemView/SociatyPosNameEditorWidget", view =>
+                    {
+                        view.transform.SetParent(mPanel, false);
+                        mNameEditorWidget = view.GetComponent<SociatyPosNameEditorWidget>();
+                        mNameEditorLoading = false;
+                        mNameEditorWidget.gameObject.SetActive(mCurTab == 0);
+                    });
+                }
             }
             else
             {
@@ -104,17 +113,24 @@ namespace GameLib
         private void PermissionsEditorClick()
         {
             mTittle.text = Lang.get("SociatySystemTips1");
+            mCurTab = 1;
             if (mNameEditorWidget != null)
             {
                 mNameEditorWidget.gameObject.SetActive(false);
             }
             if (mPermissionsWidget == null)
             {
-                ResourceTool.CreatObj("TSUprefabs/SociatySystemView/SociatyPermissionsWidget", view =>
+                if (!mPermissionsLoading)
                 {
-                    view.transform.SetParent(mPanel, false);
-                    mPermissionsWidget = view.GetComponent<SociatyPermissionsWidget>();
-                });
+                    mPermissionsLoading = true;
+                    ResourceTool.CreatObj("TSUprefabs/SociatySystemView/SociatyPermissionsWidget", view =>
+                    {
+                        view.transform.SetParent(mPanel, false);
+                        mPermissionsWidget = view.GetComponent<SociatyPermissionsWidget>();
+                        mPermissionsLoading = false;
+                        mPermissionsWidget.gameObject.SetActive(mCurTab == 1);
+                    });
+                }
             }
             else
             {
