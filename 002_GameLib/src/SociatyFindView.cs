@@ -98,12 +98,13 @@ namespace GameLib
             GameNetBase.getNet<SociatySystemNet>().Search(sociatysNameText.text.ToString(), erlArray =>
             {
                 // The old results are cleared before the empty check. If nothing is found the list
-                // is emptied, but the scroll view is not redrawn.
+                // is emptied and the scroll view is redrawn.
                 SociatyRecommendList.Clear();
                 var length = erlArray.Value.Length;
                 if (length.Equals(0))
                 {
                     PopViewManager.Instance.ShowFloatView(Lang.get("JoinSociatyWindow_5"), 0.5f, 0);
+                    RefreshListPanel();
                     return;
                 }
 
