@@ -90,10 +90,9 @@ namespace GameLib
                     sociatyLevelData2.config = configFromDic2;
                     for (int l = 0; l < list.Count; l++)
                     {
-                        // A level from the record replaces the fresh entry only when it is
-                        // complete; incomplete server progress is dropped and the level starts at
-                        // zero.
-                        if (num4.Equals(list[l].config.id) && list[l].CurrentProgress >= list[l].AllProgress)
+                        // A level from the record replaces the fresh entry, keeping the server's
+                        // progress.
+                        if (num4.Equals(list[l].config.id))
                         {
                             sociatyLevelData2 = null;
                             sociatyLevelData2 = list[l];
