@@ -83,6 +83,7 @@ namespace GameLib
         {
             // The flag is set only as a side effect of ContributionLv, which both getters read
             // first.
+            int contributionLv = this.ContributionLv;
             if (!this.isMaxContirbution)
             {
                 return this.CurContributionLvExp + "/" + this.CurContributionLvMaxExp;
