@@ -23,6 +23,7 @@ namespace GameLib
         private int m_applySet;
         private int m_needPlayerLevel;
         private int m_oldNeedPlayerLevel;
+        private bool m_conditionLoaded;
 
         private Transform m_Transform;
 
@@ -62,6 +63,7 @@ namespace GameLib
                     m_needPlayerLevel = StringUtils.Str2Int(erlArray.Value[2].GetValueString());
                     // Copy of the level as loaded from the server.
                     m_oldNeedPlayerLevel = m_needPlayerLevel;
+                    m_conditionLoaded = true;
 
                     Init();
                     // Close is added only after the reply arrives and runs after SureClick;
@@ -72,7 +74,7 @@ namespace GameLib
             mWriteBtn.onClick.AddListener(WriteClick);
             mSendBtn.onClick.AddListener(SendClick);
 
-            // Closing sends the conditions, so leaving the window always saves them.
+            // Closing sends the conditions once they have loaded, so leaving the window saves them.
             m_close.onClick.AddListener(SureClick);
             mInputField.text = SociatySystemModel.Inst.MySociatyData.publicNotice;
             // The notice is read-only until the write button is pressed.
@@ -224,6 +226,11 @@ namespace GameLib
         /// </summary>
         void SureClick()
         {
+            if (!m_conditionLoaded)
+            {
+                Close();
+                return;
+            }
             // The second argument, the auto-approval value, is always sent as 1, whatever
             // m_applySet was loaded as.
             GameNetBase.getNet<SociatySystemNet>().SetCondition(m_needApply, 1,
