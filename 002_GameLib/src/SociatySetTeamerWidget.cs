@@ -172,9 +172,12 @@ namespace GameLib
                 for (int i = 0; i < teamData.MemberDatas.Count; i++)
                 {
                     // When editing a team, its members are looked up by uid; GetMemberByUid may
-                    // return null and that entry is added as it is.
+                    // return null and that entry is skipped.
                     SociatyMemberData teamer = SociatySystemModel.Inst.MySociatyData.GetMemberByUid(teamData.MemberDatas[i]);
-                    memberDatas.Add(teamer);
+                    if (teamer != null)
+                    {
+                        memberDatas.Add(teamer);
+                    }
                 }
             }
             else
