@@ -92,7 +92,7 @@ namespace GameLib
                     Main.Inst.GlobalEvent.DispatchEvent((System.Enum)eNameUI.SociatySupportDataChanged);
                     PopViewManager.Instance.ShowFloatView(Lang.get("SociatySupport_Tip3"), 0.5f, 0, false);
                     //发送网络协议.  
-                    GameNetBase.getNet<SociatySystemNet>().SetOherSociatyHelp(mCurData.SID.ToString(), ()=> { });
+                    GameNetBase.getNet<SociatySystemNet>().SetOherSociatyHelp(_Data.SID.ToString(), ()=> { });
                 });
 
         }
