@@ -359,7 +359,7 @@ namespace GameLib
             {
                 // Apply alerts are shown only to positions that hold the ApplyJoin permission.
                 // Other members get false at once, even with the pending flag set.
-                if (MySociatyData.StatusCheck(MySelf.Position, SociatyPermissionsType.ApplyJoin))
+                if (MySelf != null && MySociatyData.StatusCheck(MySelf.Position, SociatyPermissionsType.ApplyJoin))
                 {
                     if (m_bShowRedPoint)
                     {
@@ -458,7 +458,7 @@ namespace GameLib
                     // sociatyLv as a pair of stage and level. All four checks must pass, and the
                     // player's position must hold the SociatyUpStage permission.
                     needShowRedDot = occupyCityNum >= nextStaeData.ouccpyCityNum[1] && MySociatyData.CurSociatyStage >= nextStaeData.sociatyLv[0] && (MySociatyData.Level >= nextStaeData.sociatyLv[1])
-                        && MySociatyData.StatusCheck(MySelf.Position, SociatyPermissionsType.SociatyUpStage);
+                        && MySelf != null && MySociatyData.StatusCheck(MySelf.Position, SociatyPermissionsType.SociatyUpStage);
                 }
                 // The red dot stays lit while monsterID is positive or a stage-down timer is
                 // running, even when the next-stage conditions are not met.
