@@ -415,8 +415,9 @@ namespace GameLib
             if (sociatyActivtyBtn != null)
             {
                
-                // AddListener is used here without clearing first, so each rebuild of the panel
-                // adds another open handler to this button.
+                // Listeners are cleared before AddListener, so each rebuild of the panel
+                // keeps a single open handler on this button.
+                sociatyActivtyBtn.onClick.RemoveAllListeners();
                 sociatyActivtyBtn.onClick.AddListener(() =>
                 {
                     ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyActivityWindow,  ELoadType.Default);
@@ -1342,12 +1343,13 @@ namespace GameLib
 
             AorButton btnAward = panel.Find("Btns/BtnAward").GetComponent<AorButton>();
             btnAward.gameObject.SetActive((SociatySystemModel.Inst.MySociatyData.m_OccupatedCitySidList != null && SociatySystemModel.Inst.MySociatyData.m_OccupatedCitySidList.Count > 0));
-            // AddListener is not cleared first, so each InitPanel2 call adds another award
+            // Listeners are cleared first, so each InitPanel2 call keeps a single award
             // handler.
+            btnAward.onClick.RemoveAllListeners();
             btnAward.onClick.AddListener(SociatyAwardEvent);
 
 
-            m_SociatyCityDataList = SociatySystemModel.Inst.MySociatyData.m_OccupatedCitySidList;
+            m_SociatyCityDataList = SociatySystemModel.Inst.MySociatyData.m_OccupatedCitySidList ?? new List<SociatyCityData>();
 
             // SetStar must run before the ordering below, because IsStar is its first key.
             foreach (var item in m_SociatyCityDataList)
