@@ -92,11 +92,11 @@ namespace GameLib
             mSure.onClick.AddListener(SureClick);
             mCreat.onClick.AddListener(CreatClick);
 
-            // Only the president sees the leader picker, create and save buttons; the edit flow
-            // re-enables save in ChangeTeamName regardless of position.
+            // Only the president sees the leader picker and create button; save stays hidden until
+            // the edit flow enables it in ChangeTeamName regardless of position.
             mSetTeamer.gameObject.SetActive(SociatySystemModel.Inst.MySelf.Position==SociatyPositionType.President);
             mCreat.gameObject.SetActive(SociatySystemModel.Inst.MySelf.Position == SociatyPositionType.President);
-            mSure.gameObject.SetActive(SociatySystemModel.Inst.MySelf.Position == SociatyPositionType.President);
+            mSure.gameObject.SetActive(false);
             // Rejects any keystroke that would push the weighted input length past 10, so typing
             // stops at the cap instead of being trimmed later.
             mInputField.onValidateInput = _OnValidateInput;
