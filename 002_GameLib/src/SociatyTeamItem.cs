@@ -113,11 +113,11 @@ namespace GameLib
             // new one loads.
             mTotemIcon.texture = null;
             // A team with neither name nor leader counts as an empty slot and shows only the
-            // create button.
+            // create button, and only to the president.
             if (string.IsNullOrEmpty(teamData.TeamName) && string.IsNullOrEmpty(teamData.TeamerName))
             {
                 mInfoRoot.gameObject.SetActive(false);
-                mCreatBtn.gameObject.SetActive(true);
+                mCreatBtn.gameObject.SetActive(isBoss);
             }
             else
             {
