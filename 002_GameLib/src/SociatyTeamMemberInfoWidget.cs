@@ -157,13 +157,14 @@ namespace GameLib
             UIUtils.ClearChildren(mPanel);
             for (int i = 0; i < memberDatas.Count; i++)
             {
-                // Rows are created through a callback, and the index is read inside it; rows
+                // Rows are created through a callback, and the member is captured before it; rows
                 // appear in grid order of when they are parented, not by index.
+                SociatyMemberData memberData = memberDatas[i];
                 ResourceTool.CreatObj(itemPath, tra =>
                 {
                     tra.transform.SetParent(mGroup.transform, false);
                     SociatyTeamMemberInfoItem item = tra.GetComponent<SociatyTeamMemberInfoItem>();
-                    item.InitData(memberDatas[i], this);
+                    item.InitData(memberData, this);
                 });
             }
 
@@ -181,10 +182,11 @@ namespace GameLib
             memberDatas.Clear();
             for (int i = 0; i < mTeamData.MemberDatas.Count; i++)
             {
-                // Member UIDs are resolved one by one; an entry is added even if the lookup gives
-                // nothing.
+                // Member UIDs are resolved one by one; an entry the lookup gives nothing for is
+                // skipped.
                 SociatyMemberData mem = SociatySystemModel.Inst.MySociatyData.GetMemberByUid(mTeamData.MemberDatas[i]);
-                memberDatas.Add(mem);
+                if (mem != null)
+                    memberDatas.Add(mem);
             }
             SelectUpToDown();
             InitItem();
@@ -200,7 +202,8 @@ namespace GameLib
             for (int i = 0; i < mTeamData.MemberDatas.Count; i++)
             {
                 SociatyMemberData mem = SociatySystemModel.Inst.MySociatyData.GetMemberByUid(mTeamData.MemberDatas[i]);
-                memberDatas.Add(mem);
+                if (mem != null)
+                    memberDatas.Add(mem);
             }
             mTittle.text = Lang.get("Guild_name27", teamData.TeamName);
             SelectUpToDown();
