@@ -111,6 +111,8 @@ namespace GameLib
                 panel1.gameObject.SetActive(false);
                 if (SociatySystemModel.Inst.MySociatyData.downStageTime > 0)
                 {
+                    mPanel1Arrow.gameObject.SetActive(true);
+                    mItemRoot2.gameObject.SetActive(true);
                     InitSociatyUpStageItem(mItemRoot1, SociatySystemModel.Inst.MySociatyData.CurSociatyStage - 1 , false, true);
                     InitSociatyUpStageItem(mItemRoot2, SociatySystemModel.Inst.MySociatyData.CurSociatyStage,false,false);
                 }else
@@ -136,6 +138,8 @@ namespace GameLib
                 {
                     panel.gameObject.SetActive(true);
                     panel1.gameObject.SetActive(false);
+                    mPanel1Arrow.gameObject.SetActive(true);
+                    mItemRoot2.gameObject.SetActive(true);
                     InitSociatyUpStageItem(mItemRoot1, SociatySystemModel.Inst.MySociatyData.CurSociatyStage, false, false);
                     InitSociatyUpStageItem(mItemRoot2, SociatySystemModel.Inst.MySociatyData.CurSociatyStage + 1, true, false);
 
