@@ -68,7 +68,7 @@ namespace GameLib
             // callback runs. The object is then destroyed here so it does not leak.
             HonorFore.Asset.ResourceTool.CreatObj("Effect/uiEffect/UI_shengjichenggong_effect/HeroUpStageSuccessShowWindow", delegate (GameObject effect)
             {
-                if (this.gameObject == null || effect == null)
+                if (this == null || effect == null)
                 {
                     if (effect != null)
                         Destroy(effect);
