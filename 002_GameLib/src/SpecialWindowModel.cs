@@ -333,12 +333,12 @@ namespace GameLib
         #region VIP升级
         public bool IsCanShowVipLVUpWindow()
         {
-            return true;
+            return !PlayerModel.Inst.isCanShowVIPAddWindow;
         }
         public void TryShowVipLVUpWindow()
         {
-            // When the VIP-exp popup is pending, nothing opens here and IsInSpecialWindow stays
-            // set.
+            // While the VIP-exp popup is pending, IsCanShowVipLVUpWindow holds this one back, so
+            // it opens after that popup.
             if (!PlayerModel.Inst.isCanShowVIPAddWindow)
             {
                 CallBack _action = () =>
@@ -553,7 +553,7 @@ namespace GameLib
             else
             {
                 // The guide did not start. It stays pending and the next popup is tried now.
-                this.SpecialWindowFinishCallBack();
+                this.FinishSkippingWindow(SpecialWindowType.WarHallGuide);
             }
         }
         bool IsCanShowDragonCrystalGuide()
@@ -574,7 +574,7 @@ namespace GameLib
             }
             else
             {
-                this.SpecialWindowFinishCallBack();
+                this.FinishSkippingWindow(SpecialWindowType.DragonCrystalGuide);
             }
         }
 
@@ -596,7 +596,7 @@ namespace GameLib
             }
             else
             {
-                this.SpecialWindowFinishCallBack();
+                this.FinishSkippingWindow(SpecialWindowType.MonsterGuide);
             }
         }
 
@@ -628,8 +628,17 @@ namespace GameLib
             }
             else
             {
-                this.SpecialWindowFinishCallBack();
+                this.FinishSkippingWindow(SpecialWindowType.EquipGudie);
             }
+        }
+        // Runs the next pass without picking the given entry again, then restores its pending flag.
+        private void FinishSkippingWindow(SpecialWindowType _WindowType)
+        {
+            SpecialWindowInfo info = mNeedTriggerWindowInfos.Find(x => x.WindowType == _WindowType);
+            bool needShow = info.IsNeedShow;
+            info.IsNeedShow = false;
+            this.SpecialWindowFinishCallBack();
+            info.IsNeedShow = needShow;
         }
         #endregion
 
