@@ -279,11 +279,15 @@ namespace GameLib
 
         /// <summary>
         /// Recursion advances only from the OpenUI callback, so a stage that never calls back
-        /// stalls the whole switch. The list must not be empty, because index 0 is read without a
-        /// check.
+        /// stalls the whole switch. An empty list goes straight to the closes.
         /// </summary>
         private void _OpenStage(int index, CallBack callBack, ELoadType loadType)
         {
+            if (_openStageList.Count == 0)
+            {
+                _CloseStage(0, callBack);
+                return;
+            }
             // currentStage ends up as the last stage opened.
             currentStage = _openStageList[index];
             _openStageList[index].OpenUI(() =>
