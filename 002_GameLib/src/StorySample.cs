@@ -518,8 +518,8 @@ namespace GameLib
         /// <returns></returns>
         public override string Serialize()
         {
-            // Wrap is not written here, so reading the output back gives Loop again.
-            return base.Serialize() + "|" + AnimaClip + "|" + Time;
+            // Wrap is written last, matching the optional field SurplusParse reads.
+            return base.Serialize() + "|" + AnimaClip + "|" + Time + "|" + (int)Wrap;
         }
 
     }
