@@ -238,6 +238,12 @@ namespace GameLib
             // This cancels a pending ContentShow, so a bubble hidden during the delay never starts
             // typing.
             TimerManager.RemoveTimer(new Action(ContentShow));
+            if (m_Printing != null)
+            {
+                m_Printing.Kill();
+                m_Printing = null;
+            }
+            m_IsPrinying = false;
         }
 
         /// <summary>
