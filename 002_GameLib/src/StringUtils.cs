@@ -142,9 +142,8 @@ namespace GameLib
                 Log.Error("Error: Str2Float@ string is null..." + str);
                 return 0f;
             }
-            // Parsing is culture-sensitive: under a culture with a comma decimal separator "1.5"
-            // will not parse as 1.5.
-            return System.Convert.ToSingle(str);
+            // Parsing uses the invariant culture, so "1.5" parses as 1.5 under any device culture.
+            return System.Convert.ToSingle(str, System.Globalization.CultureInfo.InvariantCulture);
         }
         public static double Str2Double(this string str)
         {
@@ -153,7 +152,7 @@ namespace GameLib
                 Log.Error("Error: Str2Float@ string is null..." + str);
                 return 0.0;
             }
-            return System.Convert.ToDouble(str);
+            return System.Convert.ToDouble(str, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public static bool Str2Bool(this string str)
