@@ -117,8 +117,8 @@ namespace GameLib
 						{
 							onEventCallback(new CallbackEventInfo(obj, "MoveWithSpline_runTime"));
 						}
-						// A pre-existing component is left in place, and then _isMoveSpline is not
-						// reset here, so further calls are ignored.
+						// A pre-existing component is left in place.
+						this._isMoveSpline = false;
 						if (!hasSA)
 						{
 							// DestroyImmediate is used in the editor, where deferred Destroy may
