@@ -38,6 +38,7 @@ namespace GameLib
         {
             base.OnAwake();
             mTran = transform;
+            mIsShow = gameObject.activeSelf;
             mDescription = mTran.Find("Description").GetComponent<Text>();
             mGoToBtn = mTran.Find("GotoBtn").GetComponent<AorButton>();
             mGetAwardIcon = mGoToBtn.transform.Find("GetAwardIcon").gameObject;
