@@ -115,8 +115,8 @@ namespace GameLib
 
         private void RefreshOfflineShow()
         {
-            // Without an active offline countdown nothing here is reset, so the progress text and
-            // description keep whatever state they already have.
+            // Without an active offline countdown the progress text is shown and the speed-up
+            // button is hidden; the description keeps whatever state it already has.
             if (mItemData.IsInOfflinne())
             {
                 StartOfflineCountDown();
@@ -153,6 +153,12 @@ namespace GameLib
                         PopViewManager.Instance.ShowFloatView(mItemData.BaseData.TaskName + Lang.get("TaskGoTo_Tip6"), 0.5f, 0.0f);
                     }));
                 });
+            }
+            else
+            {
+                mTaskProgress.gameObject.SetActive(true);
+                mStartOrSpeedBtn.gameObject.SetActive(false);
+                mStartOrSpeedBtn.onClick.RemoveAllListeners();
             }
         }
 
@@ -301,7 +307,7 @@ namespace GameLib
         {
             get
             {
-                // The config is loaded once and cached; while ConfigSID is 0, meaning Step has
+                // The config is loaded once and cached until Step is set; while ConfigSID is 0, meaning Step has
                 // never set it, this returns null.
                 if (null == mBaseData && ConfigSID != 0)
                 {
@@ -321,6 +327,7 @@ namespace GameLib
             set
             {
                 mStep = value;
+                mBaseData = null;
                 if (HonorCore.Config.ConfigManager.Instance.Contains<TaskSystemConfig>(SID))
                 {
                     TaskSystemConfig config = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<TaskSystemConfig>(SID);
