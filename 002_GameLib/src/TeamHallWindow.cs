@@ -126,9 +126,12 @@ namespace GameLib
                 }
                 if (arr != null && arr.Value.Length != 0)
                 {
-                    // On an empty reply m_TargetList keeps the list OnEvent just cleared, so the
-                    // view shows no targets.
+                    // An empty reply empties m_TargetList, so the view shows no targets.
                     m_TargetList = MapNet.HandleMapInfo(arr);
+                }
+                else if (m_TargetList != null)
+                {
+                    m_TargetList.Clear();
                 }
                 RefreshTarget();
             });
@@ -190,7 +193,8 @@ namespace GameLib
             }
 
             TeamSampleConfig config = data.TeamConfig;
-            GameNetBase.getNet<TeamNet>().GetPointTeamInfo(config.TeamType, m_MapTileUid, arr => {
+            string tileUid = m_MapTileUid;
+            GameNetBase.getNet<TeamNet>().GetPointTeamInfo(config.TeamType, tileUid, arr => {
                 if (this == null || this.gameObject == null)
                 {
                     return;
@@ -218,8 +222,8 @@ namespace GameLib
                 // empty results are never cached.
                 if(infoList.Count > 0){
                     infoList.Sort(new TeamInfoSort());
-                    m_InfoList.Add(m_MapTileUid, infoList);
-                    RefreshTeam();
+                    m_InfoList[tileUid] = infoList;
+                    if (tileUid == m_MapTileUid) RefreshTeam();
                 }
                 else
                 {
@@ -251,8 +255,10 @@ namespace GameLib
         {
             // Remembers the last drawn row as the restore position for the next redraw.
             m_InfoIndex = index;
+            List<TeamInfo> infos;
+            if (!m_InfoList.TryGetValue(m_MapTileUid, out infos)) return;
             m_TempTeamItem = tran.GetComponent<TeamItem>();
-            m_TempTeamItem.Info = m_InfoList[m_MapTileUid][index];
+            m_TempTeamItem.Info = infos[index];
             m_TempTeamItem.m_JoinCallBack = JoinEvent;
         }
 
