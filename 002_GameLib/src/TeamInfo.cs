@@ -228,7 +228,7 @@ namespace GameLib
             {
                 // A team with no members counts as the local player's own, so a new team can be
                 // set up before any teammate data exists.
-                return PlayerModel.Inst.Uid == CaptainUID || m_TeammateInfo == null || m_TeammateInfo.Values.Count == 0;
+                return m_TeammateInfo == null || m_TeammateInfo.Values.Count == 0 || PlayerModel.Inst.Uid == CaptainUID;
             }
         }
 
