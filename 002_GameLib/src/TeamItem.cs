@@ -94,8 +94,11 @@ namespace GameLib
             }
             if ((args[0] as string) == m_Info.TeamUID)
             {
-                // Always uses the normal layout, even when this row holds siege info.
-                RefreshUI();
+                // Uses the same layout choice as the setter, by the runtime type of the info.
+                if (m_Info is SiegeTeamInfo)
+                    RefreshUIForUnion();
+                else
+                    RefreshUI();
             }
         }
 
