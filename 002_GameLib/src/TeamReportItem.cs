@@ -368,7 +368,7 @@ namespace GameLib
                 {
                     // The prefab arrives asynchronously, so this item may already be destroyed;
                     // the loaded object is then discarded instead of leaked.
-                    if (gameObject == null || obj == null)
+                    if (this == null || obj == null)
                     {
                         if( obj != null)
                         {
