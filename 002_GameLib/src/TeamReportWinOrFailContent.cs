@@ -361,16 +361,16 @@ namespace GameLib
                 m_ZiYuanLabel.text = Lang.get("BattleReportView_13");
                 for (int i = 0; i < ZiYuna.Count; i++)
                 {
-                    // The lambda captures the loop variable i. The prefab may load asynchronously,
-                    // and then the callback runs after the loop has finished, when i equals Count.
-                    // Only a cached prefab makes the callback run synchronously.
+                    // The lambda captures a per-iteration copy of i, so the callback may run after
+                    // the loop has finished and still read the right entry.
+                    int index = i;
                     GetZiYuanItemPrefabe(obj =>
                     {
                         obj = UIUtils.AddChild(obj);
                         obj.transform.SetParent(m_ZiYuanPanel, false);
                         obj.SetActive(true);
                         TeamZiYuanItem item = obj.GetComponent<TeamZiYuanItem>();
-                        item.Item = ZiYuna[i];
+                        item.Item = ZiYuna[index];
                     });
                 }
             }
@@ -392,15 +392,16 @@ namespace GameLib
                 m_ZhanLiPingLabel.text = Lang.get("BattleReportView_15");
                 for (int i = 0; i < Zhanliping.Count; i++)
                 {
-                    // Same captured-index rule as the resource loop. The callback must run
-                    // synchronously for Zhanliping[i] to be in range.
+                    // Same captured-index rule as the resource loop. The per-iteration copy keeps
+                    // Zhanliping[index] in range.
+                    int index = i;
                     GetZhanLiPingItemPrefabe(obj =>
                     {
                         obj = UIUtils.AddChild(obj);
                         obj.transform.SetParent(m_ZhanLiPingPanel, false);
                         obj.SetActive(true);
                         TeamZiYuanItem item = obj.GetComponent<TeamZiYuanItem>();
-                        item.Item = Zhanliping[i];
+                        item.Item = Zhanliping[index];
                     });
                 }
             }
@@ -431,13 +432,14 @@ namespace GameLib
                             m_ReportPanel.gameObject.SetActive(true);
                             for (int i = 0; i < p.Count; i++)
                             {
+                                int index = i;
                                 GetReportItemPrefabe(obj =>
                                 {
                                     obj = UIUtils.AddChild(obj);
                                     obj.transform.SetParent(m_ReportPanel, false);
                                     obj.SetActive(true);
                                     TeamReportItem OnceItem = obj.GetComponent<TeamReportItem>();
-                                    OnceItem.Init(m_Data, p[i]);
+                                    OnceItem.Init(m_Data, p[index]);
                                 });
                             }
                         }
@@ -484,13 +486,14 @@ namespace GameLib
                                 }
 
                                 //待增加的战报hang
+                                int index = i;
                                 GetReportItemPrefabe(obj =>
                                 {
                                     obj = UIUtils.AddChild(obj);
                                     obj.transform.SetParent(m_ReportPanel, false);
                                     obj.SetActive(true);
                                     TeamReportItem MultiyItem = obj.GetComponent<TeamReportItem>();
-                                    MultiyItem.Init(m_Data, p[i]);
+                                    MultiyItem.Init(m_Data, p[index]);
                                 });
                             }
                         }
@@ -618,7 +621,7 @@ namespace GameLib
                 AorLoadObj(path, obj =>
                 {
                     //做一个判断吧，界面已经不存在的话直接返回了
-                    if (gameObject == null || obj == null)
+                    if (this == null || obj == null)
                     {
                         if (obj != null) GameObject.Destroy(obj);
                         return;
