@@ -249,7 +249,7 @@ namespace GameLib
                 // The team is re-read before the state check; a state other than gathering closes
                 // the window rather than showing stale controls.
                 m_Info = TeamMangement.Instance.GetTeamByTeamUID(m_TeamUID);
-                if (m_Info.State != TeamState.JiJieZhong)
+                if (m_Info == null || m_Info.State != TeamState.JiJieZhong)
                 {
                     CloseWindow();
                     return;
