@@ -143,26 +143,31 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Re-sorts after a server upgrade event and resets the selection to the first entry in the
-        /// new order.
+        /// Re-sorts after a server upgrade event and keeps the current selection, falling back to
+        /// the first entry in the new order when it is no longer listed.
         /// </summary>
         private void RefreshDataEvent(params object[] _Args)
         {
             mTechnologtList = TechnologyModel.Instance.SortData();
             if (mTechnologtList.Count > 0)
             {
-                mSelectData = mTechnologtList[0];
-                // mSelectData was just set to element 0, so this search always ends with index 0.
+                // Finds the selected technology in the new order.
                 int index = -1;
                 for (int i = 0; i < mTechnologtList.Count; i++)
                 {
                     TechnologyData data = mTechnologtList[i];
-                    if (data.Sid == mSelectData.Sid)
+                    if (mSelectData != null && data.Sid == mSelectData.Sid)
                     {
                         index = i;
+                        mSelectData = data;
                         break;
                     }
 
+                }
+                if (index < 0)
+                {
+                    index = 0;
+                    mSelectData = mTechnologtList[0];
                 }
                 // Scrolls the list to the selected entry; only reached when the list has at least
                 // one entry.
@@ -201,9 +206,9 @@ namespace GameLib
 
         private void OnAccelerateBtn()
         {
-            // The cost in the prompt comes from the immediate-upgrade price, not from the
-            // remaining time shown on the accelerate button.
-            int cost = TechnologyModel.Instance.GetUpgradeImmediatelyCost(mSelectData.Sid, mSelectData.Lv);
+            // The cost in the prompt comes from the remaining time, as shown on the accelerate
+            // button.
+            int cost = GameUtils.GetTimeAndResChangeRmb(TechnologyModel.Instance.GetQueueData.LeftTime, null);
             PopViewManager.Instance.ShowConfirmView(Lang.Get("Tip_CostRmbSpeedUp2", cost, Lang.Get("BuildingUpgrade_Upgrade")),
                                                     Lang.Get("Common_Title"),
                                                     "",
