@@ -530,7 +530,10 @@ namespace GameLib
             // The card dips 200 units, then after 0.4 s rises by 200 again. The burn effect is
             // reparented back after 1.3 s.
             transform.localPosition -= new Vector3(0, 200, 0);
-            kapaiEffect.SetActive(true);
+            if (kapaiEffect != null)
+            {
+                kapaiEffect.SetActive(true);
+            }
             TimerManager.AddTimer(0.4f, () =>
             {
                 if (transform != null)
