@@ -631,11 +631,9 @@ namespace GameLib
         /// <returns></returns>
         public string ExportsInfoData()
         {
-            // Only 10 fields are exported, and the last two are the map size rather than the
-            // camera, seed and buff values. This string is not the input format ImportInfoData
-            // reads.
+            // All 14 fields are exported in the same order ImportInfoData reads them.
             return string
-                .Concat(
+                .Concat(new object[] {
                     _uBuffer.ToString(), ",",
                     _vBuffer.ToString(), ",",
                     _designTileSize.x, ",",
@@ -644,9 +642,13 @@ namespace GameLib
                     _bgVBuffer.ToString(), ",",
                     _designBGSize.x, ",",
                     _designBGSize.y, ",",
-                    tileDataUMaxNum, ",",
-                    _tileDataVMaxNum
-                    );
+                    CameraMinOrghorgraphicSize, ",",
+                    CameraMaxOrghorgraphicSize, ",",
+                    mapBackRandomSeed, ",",
+                    mapBackMinSize, ",",
+                    mapBackMaxSize, ",",
+                    mapBuffSize
+                    });
 
         }
 
@@ -1071,9 +1073,12 @@ namespace GameLib
             {
                 string path = Application.dataPath + "/Resources/" + _tileInfoPath;
                 string info = AorIO.ReadStringFormFile(path + "-t2i.txt");
-                // Start always re-imports the info file and then the binary map data from the same
-                // base path.
-                ImportInfoData(info);
+                // Start re-imports the info file when it is present and then the binary map data
+                // from the same base path.
+                if (!string.IsNullOrEmpty(info))
+                {
+                    ImportInfoData(info);
+                }
                 byte[] _data = AorIO.ReadBytesFormFile(path + "-t2d.txt");
                 if (_data != null && _data.Length > 0)
                 {
