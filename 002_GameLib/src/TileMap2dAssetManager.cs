@@ -77,28 +77,30 @@ namespace GameLib
 
         public void LoadQuadAtlasAsset(string _matPath, string _textPath)
         {
-            if (ContanisLoaded(_matPath))
+            if (ContanisLoaded(_matPath + "|" + _textPath))
             {
                 return;
             }
 
-            // The text path is checked only after the material arrives, so a second sheet sharing
-            // this text path gets no names, material or text entries.
+            // A sheet is keyed by its material and text paths together, so sheets sharing only
+            // one of them are still loaded.
             loader.AorLoadObj(_matPath, (mat) =>
             {
-                if (ContanisLoaded(_textPath))
-                {
-                    return;
-                }
                 loader.AorLoadObj(_textPath, (text) =>
                 {
                     List<string> names = ParseJsonDataToSpriteName(text as TextAsset);
                     for (int i = 0; i < names.Count; i++)
                     {
-                        // Add throws if a sprite name is already present, for example when two
+                        // The first entry cached under a sprite name is kept, for example when two
                         // sheets list the same name.
-                        _spritesMatCache.Add(names[i], mat as Material);
-                        _textAssetCahce.Add(names[i], text as TextAsset);
+                        if (!_spritesMatCache.ContainsKey(names[i]))
+                        {
+                            _spritesMatCache.Add(names[i], mat as Material);
+                        }
+                        if (!_textAssetCahce.ContainsKey(names[i]))
+                        {
+                            _textAssetCahce.Add(names[i], text as TextAsset);
+                        }
                     }
                 });
             });
@@ -129,8 +131,8 @@ namespace GameLib
         }
 
         /// <summary>
-        /// With a material path, sprites are cached only once that material loads. If the material
-        /// path was already loaded by another call, these sprites are never cached.
+        /// With a material path, sprites are cached only once that material loads. The material is
+        /// requested for each atlas, even when another call already loaded it.
         /// </summary>
         public void LoadAtlasAsset(string _atlasPath, string _matPath = "")
         {
@@ -144,10 +146,6 @@ namespace GameLib
 
                 if (_matPath != "")
                 {
-                    if (ContanisLoaded(_matPath))
-                    {
-                        return;
-                    }
                     loader.AorLoadObj(_matPath, (mat) =>
                     {
                         for (int i = 0; i < sp.Length; i++)
@@ -181,12 +179,12 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Each call is keyed by its atlas path, so a second sprite from the same atlas is never
-        /// loaded.
+        /// Each call is keyed by its atlas and sprite paths together, so each sprite from an atlas
+        /// is loaded once.
         /// </summary>
         public void LoadSpriteAsset(string _atlasPath, string _spritePath, string _matPath = "")
         {
-            if (ContanisLoaded(_atlasPath))
+            if (ContanisLoaded(_atlasPath + "|" + _spritePath))
             {
                 return;
             }
@@ -198,10 +196,6 @@ namespace GameLib
 
                 if (_matPath != "")
                 {
-                    if (ContanisLoaded(_matPath))
-                    {
-                        return;
-                    }
                     loader.AorLoadObj(_matPath, (mat) =>
                     {
                         spritesMatCache.Add(_spritePath, mat as Material);
