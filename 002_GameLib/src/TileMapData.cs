@@ -181,7 +181,7 @@ namespace GameLib
                u -= 10;
                v -= 10;
             }
-            if (u < 0 || v < 0)
+            if (u < 0 || v < 0 || tilebackSprite == null)
             {
                 return 0;
             }
