@@ -118,9 +118,9 @@ namespace GameLib
             MapBuildingState buildingState = GetCurBuildingState();
             if (buildingState == MapBuildingState.Building)
             {
-                // Elapsed seconds within the current unit's production cycle, taken modulo the
-                // per-unit time.
-                curLeftTime = (TimeKit.GetSecondTime() - BuildingServceStateStartTime) % GetProductCostTime(Lv);
+                // Seconds remaining in the current unit's production cycle: the per-unit time minus
+                // the elapsed time taken modulo the per-unit time.
+                curLeftTime = GetProductCostTime(Lv) - (TimeKit.GetSecondTime() - BuildingServceStateStartTime) % GetProductCostTime(Lv);
             }
             return curLeftTime;
         }
