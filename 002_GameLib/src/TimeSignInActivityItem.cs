@@ -72,8 +72,8 @@ namespace GameLib
         case eItemstate.CAN:
           m_BtnTxt.text = Lang.get("TS_MainPage_7");
           m_SignInImg.LoadImage("AtlasTest/Activity/Activity2_RGB", "btn_4");
-          // Adding a method-group delegate again on each refresh can register it more than once,
-          // so one tap may send several requests.
+          // Any earlier registration is removed first so the handler is registered only once.
+          m_SignInBtn.onClick.RemoveListener(SignInBtn);
           m_SignInBtn.onClick.AddListener(SignInBtn);
           break;
         case eItemstate.CANNOT:
