@@ -21,6 +21,8 @@ namespace GameLib
             new List<KeyValuePair<MapBuildingAttributeType, AttributeShowItem>>();
 
         private readonly List<ResCostItem> ResCostItemList = new List<ResCostItem>();
+
+        private List<ItemData> pendingCancelAwards;
             
         public override void OnAwake()
         {
@@ -397,10 +399,14 @@ namespace GameLib
                     needResNum;
 
                 //却换需要的资源和现在的资源
+                ResCostItemList[index].gameObject.SetActive(true);
                 ResCostItemList[index].InitCostData(ItemData.GetNewItemData((long)data.Key, null,
                     (int)needResNum), isMeditMoney, false);
                 index++;
             }
+
+            for (int i = index; i < ResCostItemList.Count; i++)
+                ResCostItemList[i].gameObject.SetActive(false);
         }
 
         void OnTagInit(int _index, GameObject obj)
@@ -467,13 +473,12 @@ namespace GameLib
         /// <param name="operateType"></param>
         void OperateBuildingOnSucceedCallback(Def.TownBuildingType buildingType, int buildingIndex, MapBuildingOperateType operateType)
         {
-            var buildingData =
-                CurTileTownData.GetTileBuildingDataByIndex(buildingType, buildingIndex);
-
-            // The building's data is read before the server reload and then passed to the message
+            // The building's data is read after the server reload and then passed to the message
             // queue update. The reload replaces the cached data for the town.
             MapBuildingModel.Instance.GetTownBuildingDataFromServce((int) CurTileTownData.InfoSid, () =>
             {
+                var buildingData =
+                    CurTileTownData.GetTileBuildingDataByIndex(buildingType, buildingIndex);
                 switch (operateType)
                 {
                     case MapBuildingOperateType.Repair:
@@ -484,6 +489,11 @@ namespace GameLib
                     case MapBuildingOperateType.CancleRebuild:
                     case MapBuildingOperateType.CancleProduct:
                         MapBuildingModel.Instance.RemoveBuildingMsgQueue(buildingData);
+                        if (pendingCancelAwards != null)
+                        {
+                            GetAwardManager.Instance.ShowGetAwardWindow(pendingCancelAwards, AwardCloseType.AutoClose, null);
+                            pendingCancelAwards = null;
+                        }
                         break;
                 }
                 RefreshDetailInfoPanel();
@@ -885,10 +895,9 @@ namespace GameLib
                         "", "",
                         _data =>
                         {
-                            // The award window opens as soon as the request is sent, not when the
-                            // server confirms it.
+                            // The award window opens when the server confirms the request.
+                            pendingCancelAwards = itemDatas;
                             SendBuildingOperateRequest(operateType);
-                            GetAwardManager.Instance.ShowGetAwardWindow(itemDatas, AwardCloseType.AutoClose, null);
                         }, null, cancleTime);
                     break;
                 case Def.TownBuildingType.BowTower:
@@ -897,8 +906,8 @@ namespace GameLib
                         "", "",
                         _data =>
                         {
+                            pendingCancelAwards = itemDatas;
                             SendBuildingOperateRequest(operateType);
-                            GetAwardManager.Instance.ShowGetAwardWindow(itemDatas, AwardCloseType.AutoClose, null);
                         }, null, cancleTime);
                     break;
             }
