@@ -43,6 +43,11 @@ namespace GameLib
             m_EffectRoot = transform.Find("effect");
             m_VirtualBtn = transform.Find("Panel/virtualBtn").GetComponent<AorButton>();
             m_VirtualBtnRect = m_VirtualBtn.GetComponent<RectTransform>();
+            m_VirtualListene = m_VirtualBtn.GetComponent<AorUIEventListener>();
+            if (m_VirtualListene == null)
+            {
+                m_VirtualListene = m_VirtualBtn.gameObject.AddComponent<AorUIEventListener>();
+            }
             m_HeroContent = transform.Find("Bottom/HeroList/iconRoot/Content").GetComponent<RectTransform>();
             m_Instance = this;
         }
