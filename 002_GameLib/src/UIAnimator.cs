@@ -54,7 +54,7 @@ namespace GameLib
                 if (background.transform.parent == transform)
                 {
                     background.transform.SetParent(transform.parent, false);
-                    background.transform.SetSiblingIndex(transform.GetSiblingIndex() - 1);
+                    background.transform.SetSiblingIndex(transform.GetSiblingIndex());
                 }
             }
             // The open animation always plays on start; the close path (false) is never triggered
