@@ -372,6 +372,8 @@ namespace GameLib
                 data = UISortModel.Instance.GetUISortData(m_nType);
                 m_nCallBack.Invoke(data);
             }
+
+            Close();
         }
 
     }
