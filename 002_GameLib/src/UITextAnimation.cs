@@ -54,7 +54,8 @@ namespace GameLib
             oldValue = int.MinValue;
 
             //防止被销毁的时候scale依然是大于1的数值
-            StopCoroutine(DoTextRolling());
+            StopAllCoroutines();
+            txt.transform.DOKill();
             txt.transform.localScale = Vector3.one;
         }
 
