@@ -23,6 +23,8 @@ namespace GameLib
         Transform mHeadItem2;
         Transform mArrow1;
         Transform mArrow2;
+        float mHeadItem1X;
+        float mGridX;
         /// <summary>
         /// Fields set here are overwritten in OnAwake, which looks them up again from the
         /// hierarchy.
@@ -43,6 +45,8 @@ namespace GameLib
 
             mGrid = UIUtils.GetChild<GridLayoutGroup>(transform, "back/Grid");
             mGrid1 = UIUtils.GetChild<GridLayoutGroup>(transform, "back/Grid1");
+            mHeadItem1X = mHeadItem1.localPosition.x;
+            mGridX = mGrid.transform.localPosition.x;
             mAttItem = UIUtils.GetChild(transform, "back/Content/Prefab/Item");
             mText = UIUtils.GetChild<AorText>(transform, "back/Content/Prefab/Text1");
             mArrow1 = UIUtils.GetChild(transform, "back/Content/Image");
@@ -137,6 +141,10 @@ namespace GameLib
             bool flag = mRoleData.IsMaxStage();
             if (flag == false)
             {
+                mHeadItem1.transform.localPosition = new Vector3(mHeadItem1X, mHeadItem1.localPosition.y, 0);
+                mGrid.transform.localPosition = new Vector3(mGridX, mGrid.transform.localPosition.y, 0);
+                mArrow1.gameObject.SetActive(true);
+                mArrow2.gameObject.SetActive(true);
                 // Only safe when not at max stage, since Stage+1 must have a config.
                 RiseStageConfig next = mRoleData.GetCurRiseStageConfig(mRoleData.Stage+1);
                 string[][] att2 = next.Attribute;
