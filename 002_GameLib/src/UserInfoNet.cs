@@ -333,7 +333,7 @@ namespace GameLib
                             string tempColor = castleArray.Value[4].GetValueString();
 
                             ErlArray tempClor = castleArray.Value[5] as ErlArray;
-                            if (tempClor != null && tempClor.Value.Length > 2)
+                            if (tempClor != null && tempClor.Value.Length > 3)
                             {
                                 string occPublic = tempClor.Value[0].GetValueString();
                                 string occPublicModify = tempClor.Value[1].GetValueString();
