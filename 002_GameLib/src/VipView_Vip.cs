@@ -72,7 +72,8 @@ namespace GameLib
             mCloseHelp.onClick.AddListener(CloseHelp);
            
             // Two items are loaded asynchronously. mItems fills in through the callback, so it may
-            // have fewer than two entries when RefreshCheckVIPInfo runs.
+            // have fewer than two entries when RefreshCheckVIPInfo runs; each item is filled when
+            // it arrives.
             for (int i=0;i<2;i++)
             {
                 ResourceTool.CreatObj("TSUprefabs/VIP/VIPItem",
@@ -81,6 +82,7 @@ namespace GameLib
                         go.transform.SetParent(mPrivilegeRoot,false);
                         VIPItem viItem = go.GetComponent<VIPItem>();
                         mItems.Add(viItem);
+                        RefreshPrivilege();
                     });
             }
 
@@ -207,6 +209,15 @@ namespace GameLib
         {
             mSelectVIPLV.text = "VIP  " + mSelectCheckVIPLV;
             RefreshCheckBtnState();
+            RefreshGiftBag();
+            RefreshPrivilege();
+        }
+
+        /// <summary>
+        /// 刷新特权
+        /// </summary>
+        void RefreshPrivilege()
+        {
             //VIP的特权的显示问题
             int vipOffset = 0;
             if (mSelectCheckVIPLV == VIPModel.Inst.MaxVIPLV)
