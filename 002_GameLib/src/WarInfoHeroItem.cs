@@ -16,6 +16,7 @@ namespace GameLib
         private RoleData m_Data;
 
         private GameObject roleItem;
+        private GameObject m_IconGO;
         /// <summary>
         /// Assigning null keeps the old visuals. Only a non-null value redraws.
         /// </summary>
@@ -61,7 +62,12 @@ namespace GameLib
         {
             // This clones the inactive template into m_IconPoint. The final true argument is
             // passed to UIUtils.AddChild as shown.
+            if (this.m_IconGO != null)
+            {
+                UnityEngine.Object.Destroy(this.m_IconGO);
+            }
             GameObject roleIconGO = UIUtils.AddChild(roleItem, this.m_IconPoint, true);
+            this.m_IconGO = roleIconGO;
             ItemPrefBase iconScript = roleIconGO.GetComponent<ItemPrefBase>();
             iconScript.Itemtype = ItemPrefBase.ItemBaseType.role;
             // The icon is drawn from the commander's stage and the big icon from its base config.
