@@ -109,7 +109,7 @@ namespace GameLib
                 else
                 {
                     // Only future days open item info; past days do nothing here.
-                    if (SignInModel.Instance.SignInDay < data.mSignInConfig.id)
+                    if (SignInModel.Instance.Index < data.mSignInConfig.id)
                     {
                         ItemInfoModel.Inst.OpenPanel(data.Data, worldPostion, true);
                     }
