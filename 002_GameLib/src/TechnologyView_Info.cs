@@ -151,7 +151,7 @@ namespace GameLib
             // cost text is only refreshed while the shown item is the one upgrading.
             if (m_kModel.CurUpgradeTechId != 0 && m_kModel.CurUpgradeTechId == m_nSid)
             {
-                int nCost = m_kModel.GetUpgradeImmediatelyCost(m_nSid, m_nLv);
+                int nCost = GameUtils.GetTimeAndResChangeRmb(m_kModel.GetUpgradeRemainTime(), null);
                 m_txtUpgradeNow_NotFree.gameObject.SetActive(true);
                 m_btnUpgradeNow_NotFreeBtnWriting.text = Lang.get("Common_RMBSpeed");
                 Color strColor = PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, nCost, false) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed;
@@ -199,7 +199,7 @@ namespace GameLib
                 m_objUpgrading.SetActive(true);
                 m_btnUpgradeNow_ItemSpeed.gameObject.SetActive(true);
 
-                int nCost = m_kModel.GetUpgradeImmediatelyCost(m_nSid, m_nLv);
+                int nCost = GameUtils.GetTimeAndResChangeRmb(m_kModel.GetUpgradeRemainTime(), null);
                 Color strColor = PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, nCost, false) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed;
                 m_txtUpgradeNow_NotFree.text = ColorTools.HandlerTextAddColor(strColor, nCost.ToString());
                 m_txtUpgradeNow_NotFree.gameObject.SetActive(true);
