@@ -58,7 +58,7 @@ namespace GameLib
                 {
                     // If the row was destroyed before the prefab came back, the prefab is
                     // discarded.
-                    if(this.gameObject == null || prefab == null)
+                    if(this == null || prefab == null)
                     {
                         if (prefab != null)
                             GameObject.Destroy(prefab);
