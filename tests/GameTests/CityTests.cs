@@ -819,6 +819,21 @@ namespace GameTests
         }
 
         [Fact]
+        public void AResearchUnderWayIsFinishedForItsTimeLeftAndStaysSelected()
+        {
+            const string window = "TechnologyQueueWindow", buttons = window + "/Btns/btns_grid/";
+            string log = StartFixture.Play("scholar", QuickQueue + "2", window + "?", window + "?", window + "?", window + "/ScrollList/1",
+                buttons + "UpgradeBtn/UpgradeBtn", window + "?", buttons + "AccelerateBtn/AccelerateBtn", "PopWindow/root/Op/Btn_Sure", window + "?");
+            Assert.True(StartFixture.LastExit == 0, log);
+
+            // Farming's 10 minutes left cost 23 diamonds, as its button says (not the 33 of its
+            // whole research); researched, Farming stays the one shown.
+            Assert.Contains("PopWindow/root/Lbl_Content: Spend 23 diamonds to finish the Upgrade?", log);
+            string after = log.Substring(log.IndexOf(Tip + "Farming researched."));
+            Assert.Contains(window + "/RightPanel/TopPanel/Lbl_Desc: Farms grow more food.", after);
+        }
+
+        [Fact]
         public void AnUpgradeFinishedWithDiamondsKeepsItsBuildingSelected()
         {
             string log = Play(Steps(QuickQueue + "1", "CityQuickQueueWindow?", Buttons + "UpgradeBtn/UpgradeBtn", LookAtTheList,

@@ -142,6 +142,17 @@ namespace GameTests
             Assert.Contains("SociatySystemView/root/Panel0/InputBG/InputField: March at dawn.", log);
         }
         [Fact]
+        public void TheCountryConfirmedWithoutAChoiceStaysTheGuildsCountry()
+        {
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/Panel0/infoRoot/Btn_Edit",
+                "SociatyEditWindow/root/EditPanel/editCountry/Btn", "SociatyEditCountryWindow/EditCountryPanel/SureBtn", "SociatyEditWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("request /game/corps/change_country", log);
+            // get_base gives the guild country 1; no row was picked, so it is kept.
+            Assert.Equal(1, SociatySystemModel.Inst.MySociatyData.Country);
+        }
+        [Fact]
         public void TheLeaderChangesTheGuildsMapColourOnlyWithAColourChosen()
         {
             string colours = "ModifSociatyColorWindow/root/Bottom/";
@@ -604,6 +615,47 @@ namespace GameTests
             string back = log.Substring(log.IndexOf("JoinSociatyWindow/Panel1/ScrollList/1/name: Grey Owls"));
             Assert.Contains("request /game/corps/get_recommends", back);
             Assert.Contains("JoinSociatyWindow/Panel0/ScrollList/2/name: [RFX]Red Foxes", back);
+        }
+
+        [Fact]
+        public void AGroupWhoseMemberWasKickedOutListsOnlyTheMembersLeft()
+        {
+            // Oswin, the third member, is in Brenna's group Vanguard; kicked out, the group keeps his uid.
+            string oswin = "SociatySystemView/root/Panel1(Clone)/ScrollList/Panel/SociatyMemberItem(Clone)#3/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/1/UnSelect", oswin + "BtnSetPosition", oswin + "BtnRoot/2",
+                "PopWindow/root/Op/Btn_Sure", "SociatySystemView/root/RightPageTagPref/4/UnSelect", "SociatySystemView/root/Panel4/ScrollList/0/Info/name/BtnWriteName",
+                "SociatyTeamCreatWindow/Window/teamerName/SetBtn", "SociatyTeamCreatWindow?", "SociatyTeamCreatWindow/Window/closeBtn",
+                "SociatySystemView/root/Panel4/ScrollList/0/Info/memberCount/SetBtn", "SociatySystemView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("request /game/corps/kickout", log);
+            Assert.Contains("SociatySetTeamerWidget/Window/ScrollList/0/name: Brenna", log);
+            Assert.Contains("SociatyTeamMemberInfoWidget/Window/RoleNumber: 1/4", log);
+            Assert.Contains("SociatyTeamMemberInfoWidget/Window/ScrollList/Panel/SociatyTeamMemberInfoItem/name: Brenna", log);
+            Assert.DoesNotContain("Exception", log);
+        }
+        [Fact]
+        public void ASearchThatFindsNoGuildLeavesNoWarTargetListed()
+        {
+            string find = "SociatySendFight/SociatyFindView/Panel0/";
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView/root/Panel2/Btns/BtnFight",
+                "SociatySendFight/Window/SociatyTarget/SelectTarget", find + "search/Btn", find + "search/InputField=Hawks", find + "search/Btn", "SociatySendFight?",
+                find + "search/InputField=Crows", find + "search/Btn", "SociatySendFight?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains(find + "ScrollList/0/name: [SHK]Silver Hawks", log);
+            Assert.Contains(Tip + "No guild has that name.", log);
+            Assert.DoesNotContain(find + "ScrollList/0/", log.Substring(log.LastIndexOf("SociatySendFight shows:")));
+        }
+        [Fact]
+        public void TheTownsTabOpenedTwiceAsksForItsAwardsOnce()
+        {
+            string log = StartFixture.Play("hero", GuildBtn, "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView/root/RightPageTagPref/0/UnSelect",
+                "SociatySystemView/root/RightPageTagPref/2/UnSelect", "SociatySystemView/root/Panel2/Btns/BtnAward", "SociatyCityAwardWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Equal(1, log.Split("request /game/corps/format_town_award").Length - 1);
+            Assert.Equal(1, log.Split("window open: SociatyCityAwardWindow").Length - 1);
         }
     }
 }

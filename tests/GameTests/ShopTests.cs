@@ -116,6 +116,16 @@ namespace GameTests
         }
 
         [Fact]
+        public void AServerLimitOnGoodsNoLongerOnSaleLeavesTheMallOpen()
+        {
+            // latecomer's mall names goods 553 in its server limits, though 553 is not on sale.
+            string log = StartFixture.Play("latecomer", ShopBtn, "ShopMallWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Shows(log, "ShopMallWindow/Window/scrollView/0/nameBG/Text: Gold Pouch");
+        }
+
+        [Fact]
         public void BuyAndUseOpensTheGoldPouchThenTheDiamondsRunShort()
         {
             string log = Play(ShopBtn, "ShopMallWindow/Window/scrollView/0/Btn", "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?",
@@ -164,6 +174,19 @@ namespace GameTests
                 "GetAwardWindow/Content/CommonItem/nameBG/Text: Wood Crate");
             // The gift's price at half off is taken once the server has sold it.
             Assert.Equal(90, GameLib.PlayerModel.Inst.GetCoinCount(GameLib.ResType.Res_Rmb));
+        }
+
+        [Fact]
+        public void TheVipGiftShowsItsContentsAndPricesAndIsMarkedBoughtOnceBought()
+        {
+            const string Gift = Vip + "Vip/DownBounding/RightBounding/";
+            string log = Play("TS_MainPage/MainView_HideNode/RoleView/vipBtn", "VIPView?", Gift + "PurchaseBtn", "PopWindow/root/Op/Btn_Sure", "GetAwardWindow?", "VIPView?");
+
+            // VIP 0's gift (2000 wood, a wood crate) costs 20 diamonds, 10 at half off; once bought it reads so.
+            string[] parts = log.Split("request /game/shop/buy_use");
+            Shows(parts[0], Gift + "GiftBagView/Content/CommonItem/nameBG/Text: Wood Crate", Gift + "GiftBagView/OriginPrice/Writing: 20",
+                Gift + "GiftBagView/DiscountPrice/Writing: 10", Gift + "PurchaseBtn/Writing: Buy");
+            Shows(parts[1], Gift + "PurchaseBtn/Writing: Bought");
         }
 
         [Fact]

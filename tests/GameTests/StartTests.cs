@@ -68,6 +68,17 @@ namespace GameTests
         }
 
         [Fact]
+        public void ARoleMadeWhoseCastlePointIsRefusedAsksForItAgainAtTheNextPress()
+        {
+            string log = StartFixture.Play("homeless", "PopWindow/root/Op/Btn_Sure", "RoleSelectPage/Btn_Sure", "PopWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            // The role is made once; the press after the refusal asks for the castle point again.
+            Assert.Equal(1, log.Split('\n').Count(l => l.Contains("Start: request /game/create_role")));
+            Assert.Equal(2, log.Split('\n').Count(l => l.Contains("Start: error reply: born_point_error")));
+        }
+
+        [Fact]
         public void AnEmptyAccountNameIsRefused()
         {
             StartFixture.BootToLogin();

@@ -307,6 +307,19 @@ namespace GameTests
         }
 
         [Fact]
+        public void ARolePastTheNoviceGuideLogsInWhereTheGameTeaches()
+        {
+            // regular has ended the novice guide and done none of the trigger guides (the map's,
+            // the dragon crystal's), whose steps the tables don't hold: none starts, and the main
+            // page opens.
+            string log = StartFixture.Play("--teach", "regular", "TS_MainPage?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("TS_MainPage/MainView_HideNode/RoleView/head/lv: Lv.5", log);
+            Assert.False(TriggerGuideModel.Instance.IsInGuide);
+        }
+
+        [Fact]
         public void TheVipGiftsSellTheReachedLevelsGiftAndSendTheOthersToRecharge()
         {
             const string Gifts = "VipGiftView/Window#/Panel/DataList/";

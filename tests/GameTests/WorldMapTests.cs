@@ -1011,6 +1011,18 @@ namespace GameTests
         }
 
         [Fact]
+        public void AnArrowTowersRebuildingTheServerRefusesToStopGivesNothingBack()
+        {
+            string log = StartFixture.Play("stonecutter", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/2/2",
+                TownWin + "/AllBuildingsTag/2/UnSelect", TownWin + "?", Towers + "Part_BuildingOperation/UpgradeBtn", TownWin + "?", Towers + "Part_BuildingState/CancleBtn",
+                "PopWindow/root/Op/Btn_Sure", TownWin + "?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("error reply: city_weapon_queue_busy", log);
+            Assert.DoesNotContain("window open: GetAwardWindow", log);
+        }
+
+        [Fact]
         public void ATownsHorseYardReportsAHorseMadeWhileItsWindowIsOpen()
         {
             string log = StartFixture.Play("breeder", MapBtn, Pos + "InputX=110", Pos + "InputY=104", Pos + "locateBtn", "FunctionCircle?", Tap, Tap, "FunctionCircle/BtnS/2/2",
