@@ -198,8 +198,8 @@ namespace GameLib
 					// The other panel is built only the first time it is shown. Init rebuilds
 					// myOtherList and enemyOtherList on every sort click, but the sort never
 					// changes their order or count, so the rows already bound stay correct.
-					int num = Mathf.Max(this.myOtherList.Count, this.enemyOtherList.Count);
-					this.otherParent_my.GetComponent<MyScrollList>().StartUpdataDragInfo(num, new Action<Transform, int>(this.RefreshMyOther), null, 0, null, null, true);
+					int rowCount = Mathf.Max(this.myOtherList.Count, this.enemyOtherList.Count);
+					this.otherParent_my.GetComponent<MyScrollList>().StartUpdataDragInfo(rowCount, new Action<Transform, int>(this.RefreshMyOther), null, 0, null, null, true);
 					this.otherInit = true;
 				}
 				this.m_Transform.Find("Window#/swicth/hero").gameObject.SetActive(false);
@@ -226,10 +226,10 @@ namespace GameLib
 			// the side names at [1] and [2]. A missing or wrongly typed entry fails here before
 			// anything is drawn.
 			this.m_BattleStatisticsDataList = ((this.m_AorWindowBase.StartArgs as object[])[0] as List<BattleReportStatisticsWindow.BattleStatisticsData>);
-			string inBattle = (string)(this.m_AorWindowBase.StartArgs as object[])[1];
-			string inBattle2 = (string)(this.m_AorWindowBase.StartArgs as object[])[2];
-			this.m_Transform.Find("Window#/Background/bg_name1/Name").GetComponent<AorText>().text = Lang.GetInBattle(inBattle);
-			this.m_Transform.Find("Window#/Background/bg_name2/Name").GetComponent<AorText>().text = Lang.GetInBattle(inBattle2);
+			string firstSideKey = (string)(this.m_AorWindowBase.StartArgs as object[])[1];
+			string secondSideKey = (string)(this.m_AorWindowBase.StartArgs as object[])[2];
+			this.m_Transform.Find("Window#/Background/bg_name1/Name").GetComponent<AorText>().text = Lang.GetInBattle(firstSideKey);
+			this.m_Transform.Find("Window#/Background/bg_name2/Name").GetComponent<AorText>().text = Lang.GetInBattle(secondSideKey);
 			this.Init();
 		}
 
@@ -247,7 +247,7 @@ namespace GameLib
 				// Role type 0 counts as a hero, and every other role type goes to the other panel.
 				if (this.m_BattleStatisticsDataList[i].camp == 0)
 				{
-					if (this.m_BattleStatisticsDataList[i].roleType == (EBattleRoleType)0)
+					if (this.m_BattleStatisticsDataList[i].roleType == EBattleRoleType.Chief)
 					{
 						this.m_MyBattleStatisticsDataList.Add(this.m_BattleStatisticsDataList[i]);
 					}
@@ -256,7 +256,7 @@ namespace GameLib
 						this.myOtherList.Add(this.m_BattleStatisticsDataList[i]);
 					}
 				}
-				else if (this.m_BattleStatisticsDataList[i].roleType == (EBattleRoleType)0)
+				else if (this.m_BattleStatisticsDataList[i].roleType == EBattleRoleType.Chief)
 				{
 					this.m_EnemyBattleStatisticsDataList.Add(this.m_BattleStatisticsDataList[i]);
 				}
@@ -287,61 +287,61 @@ namespace GameLib
 			// The scroll list gets one row per pair, as many as the longer side has. The shorter
 			// side's missing entries show up as index past Count in RefreshHero, and that half of
 			// the row is hidden.
-			int num = Mathf.Max(this.m_MyBattleStatisticsDataList.Count, this.m_EnemyBattleStatisticsDataList.Count);
-			this.heroParent_my.GetComponent<MyScrollList>().StartUpdataDragInfo(num, new Action<Transform, int>(this.RefreshHero), null, 0, null, null, true);
+			int rowCount = Mathf.Max(this.m_MyBattleStatisticsDataList.Count, this.m_EnemyBattleStatisticsDataList.Count);
+			this.heroParent_my.GetComponent<MyScrollList>().StartUpdataDragInfo(rowCount, new Action<Transform, int>(this.RefreshHero), null, 0, null, null, true);
 		}
 
 		private void RefreshHero(Transform trans, int index)
 		{
-			Transform transform = trans.Find("left");
-			Transform transform2 = trans.Find("right");
+			Transform leftTrans = trans.Find("left");
+			Transform rightTrans = trans.Find("right");
 			// A row index past this side's count leaves that half empty and hidden instead of
 			// throwing.
-			BattleReportStatisticsWindow.BattleStatisticsData battleStatisticsData = (index >= this.m_MyBattleStatisticsDataList.Count) ? null : this.m_MyBattleStatisticsDataList[index];
-			if (battleStatisticsData != null)
+			BattleReportStatisticsWindow.BattleStatisticsData myData = (index >= this.m_MyBattleStatisticsDataList.Count) ? null : this.m_MyBattleStatisticsDataList[index];
+			if (myData != null)
 			{
-				transform.gameObject.SetActive(true);
-				this.SetBaseMsg(transform, battleStatisticsData, true);
+				leftTrans.gameObject.SetActive(true);
+				this.SetBaseMsg(leftTrans, myData, true);
 				// The hero icon is the RoleConfig icon for the sid with "_big" added. A sid
 				// missing from the config would make the .icon access fail.
-				transform.GetComponentInChildren<RoleItem>().SetData(battleStatisticsData.stage, ConfigManager.Instance.GetConfigFromDic<RoleConfig>(battleStatisticsData.sid, null).icon + "_big");
-				transform.Find("icon/lvandStar/lv").GetComponent<Text>().text = Lang.get("Common_Level_4", new object[]
+				leftTrans.GetComponentInChildren<RoleItem>().SetData(myData.stage, ConfigManager.Instance.GetConfigFromDic<RoleConfig>(myData.sid, null).icon + "_big");
+				leftTrans.Find("icon/lvandStar/lv").GetComponent<Text>().text = Lang.get("Common_Level_4", new object[]
 				{
-					battleStatisticsData.level
+					myData.level
 				});
-				Transform transform3 = transform.Find("icon/lvandStar/stars");
+				Transform leftStars = leftTrans.Find("icon/lvandStar/stars");
 				// Star icons are cleared before they are added, because scroll rows are reused and
 				// would otherwise keep the stars of an earlier entry.
-				UIUtils.ClearChildren(transform3);
-				for (int i = 0; i < battleStatisticsData.star; i++)
+				UIUtils.ClearChildren(leftStars);
+				for (int i = 0; i < myData.star; i++)
 				{
-					UIUtils.AddChild(this.star, transform3, true);
+					UIUtils.AddChild(this.star, leftStars, true);
 				}
 			}
 			else
 			{
-				transform.gameObject.SetActive(false);
+				leftTrans.gameObject.SetActive(false);
 			}
-			BattleReportStatisticsWindow.BattleStatisticsData battleStatisticsData2 = (index >= this.m_EnemyBattleStatisticsDataList.Count) ? null : this.m_EnemyBattleStatisticsDataList[index];
-			if (battleStatisticsData2 != null)
+			BattleReportStatisticsWindow.BattleStatisticsData enemyData = (index >= this.m_EnemyBattleStatisticsDataList.Count) ? null : this.m_EnemyBattleStatisticsDataList[index];
+			if (enemyData != null)
 			{
-				transform2.gameObject.SetActive(true);
-				this.SetBaseMsg(transform2, battleStatisticsData2, true);
-				transform2.GetComponentInChildren<RoleItem>().SetData(battleStatisticsData2.stage, ConfigManager.Instance.GetConfigFromDic<RoleConfig>(battleStatisticsData2.sid, null).icon + "_big");
-				transform2.Find("icon/lvandStar/lv").GetComponent<Text>().text = Lang.get("Common_Level_4", new object[]
+				rightTrans.gameObject.SetActive(true);
+				this.SetBaseMsg(rightTrans, enemyData, true);
+				rightTrans.GetComponentInChildren<RoleItem>().SetData(enemyData.stage, ConfigManager.Instance.GetConfigFromDic<RoleConfig>(enemyData.sid, null).icon + "_big");
+				rightTrans.Find("icon/lvandStar/lv").GetComponent<Text>().text = Lang.get("Common_Level_4", new object[]
 				{
-					battleStatisticsData2.level
+					enemyData.level
 				});
-				Transform transform4 = transform2.Find("icon/lvandStar/stars");
-				UIUtils.ClearChildren(transform4);
-				for (int j = 0; j < battleStatisticsData2.star; j++)
+				Transform rightStars = rightTrans.Find("icon/lvandStar/stars");
+				UIUtils.ClearChildren(rightStars);
+				for (int j = 0; j < enemyData.star; j++)
 				{
-					UIUtils.AddChild(this.star, transform4, true);
+					UIUtils.AddChild(this.star, rightStars, true);
 				}
 			}
 			else
 			{
-				transform2.gameObject.SetActive(false);
+				rightTrans.gameObject.SetActive(false);
 			}
 			Vector3 anchoredPosition3D = this.heroParent_my.Find("Panel").GetComponent<RectTransform>().anchoredPosition3D;
 			// The inner Panel is pinned at x -315 on every refresh, so any drift made by the
@@ -352,86 +352,86 @@ namespace GameLib
 
 		private void RefreshMyOther(Transform trans, int index)
 		{
-			Transform transform = trans.Find("left");
-			Transform transform2 = trans.Find("right");
-			BattleReportStatisticsWindow.BattleStatisticsData battleStatisticsData = (index >= this.myOtherList.Count) ? null : this.myOtherList[index];
-			if (battleStatisticsData != null)
+			Transform leftTrans = trans.Find("left");
+			Transform rightTrans = trans.Find("right");
+			BattleReportStatisticsWindow.BattleStatisticsData myData = (index >= this.myOtherList.Count) ? null : this.myOtherList[index];
+			if (myData != null)
 			{
-				transform.gameObject.SetActive(true);
+				leftTrans.gameObject.SetActive(true);
 				// Non-hero units have no soldier counts, so the soldier fields are blanked and
 				// their rows hidden.
-				this.SetBaseMsg(transform, battleStatisticsData, false);
-				RoleItem componentInChildren = transform.GetComponentInChildren<RoleItem>();
-				transform.Find("icon/lvandStar/lv").GetComponent<Text>().text = Lang.get("Common_Level_4", new object[]
+				this.SetBaseMsg(leftTrans, myData, false);
+				RoleItem leftRoleItem = leftTrans.GetComponentInChildren<RoleItem>();
+				leftTrans.Find("icon/lvandStar/lv").GetComponent<Text>().text = Lang.get("Common_Level_4", new object[]
 				{
-					battleStatisticsData.level
+					myData.level
 				});
-				transform.Find("text/bing").gameObject.SetActive(false);
-				transform.Find("text/bingDeath").gameObject.SetActive(false);
+				leftTrans.Find("text/bing").gameObject.SetActive(false);
+				leftTrans.Find("text/bingDeath").gameObject.SetActive(false);
 				// Every non-hero unit on our side is looked up as a dragon, whatever its role
 				// type.
-				componentInChildren.SetData(battleStatisticsData.stage, ConfigManager.Instance.GetConfigFromDic<MagicDragonConfig>(battleStatisticsData.sid, null).icon);
-				Transform transform3 = transform.Find("icon/lvandStar/stars");
-				UIUtils.ClearChildren(transform3);
-				for (int i = 0; i < battleStatisticsData.star; i++)
+				leftRoleItem.SetData(myData.stage, ConfigManager.Instance.GetConfigFromDic<MagicDragonConfig>(myData.sid, null).icon);
+				Transform leftStars = leftTrans.Find("icon/lvandStar/stars");
+				UIUtils.ClearChildren(leftStars);
+				for (int i = 0; i < myData.star; i++)
 				{
-					UIUtils.AddChild(this.star, transform3, true);
+					UIUtils.AddChild(this.star, leftStars, true);
 				}
 			}
 			else
 			{
-				transform.gameObject.SetActive(false);
+				leftTrans.gameObject.SetActive(false);
 			}
-			BattleReportStatisticsWindow.BattleStatisticsData battleStatisticsData2 = (index >= this.enemyOtherList.Count) ? null : this.enemyOtherList[index];
-			if (battleStatisticsData2 != null)
+			BattleReportStatisticsWindow.BattleStatisticsData enemyData = (index >= this.enemyOtherList.Count) ? null : this.enemyOtherList[index];
+			if (enemyData != null)
 			{
-				transform2.gameObject.SetActive(true);
-				this.SetBaseMsg(transform2, battleStatisticsData2, false);
-				RoleItem componentInChildren2 = transform2.GetComponentInChildren<RoleItem>();
+				rightTrans.gameObject.SetActive(true);
+				this.SetBaseMsg(rightTrans, enemyData, false);
+				RoleItem rightRoleItem = rightTrans.GetComponentInChildren<RoleItem>();
 				// Only the enemy side checks the role type. Type 2 uses MagicDragonConfig with
 				// stars, while types 4 and 3 are defences with fixed CityDefenceConfig ids 1 and
 				// 2, no stars, and the level label moved down to y -32. Any other type shows only
 				// the base numbers and leaves the icon and level as the reused row last had them.
-				if (battleStatisticsData2.roleType == (EBattleRoleType)2)
+				if (enemyData.roleType == EBattleRoleType.Loong)
 				{
-					transform2.Find("icon/lvandStar/lv").GetComponent<Text>().text = Lang.get("Common_Level_4", new object[]
+					rightTrans.Find("icon/lvandStar/lv").GetComponent<Text>().text = Lang.get("Common_Level_4", new object[]
 					{
-						battleStatisticsData2.level
+						enemyData.level
 					});
-					componentInChildren2.SetData(battleStatisticsData2.stage, ConfigManager.Instance.GetConfigFromDic<MagicDragonConfig>(battleStatisticsData2.sid, null).icon);
-					Transform transform4 = transform2.Find("icon/lvandStar/stars");
-					UIUtils.ClearChildren(transform4);
-					for (int j = 0; j < battleStatisticsData2.star; j++)
+					rightRoleItem.SetData(enemyData.stage, ConfigManager.Instance.GetConfigFromDic<MagicDragonConfig>(enemyData.sid, null).icon);
+					Transform rightStars = rightTrans.Find("icon/lvandStar/stars");
+					UIUtils.ClearChildren(rightStars);
+					for (int j = 0; j < enemyData.star; j++)
 					{
-						UIUtils.AddChild(this.star, transform4, true);
+						UIUtils.AddChild(this.star, rightStars, true);
 					}
 				}
-				else if (battleStatisticsData2.roleType == (EBattleRoleType)4)
+				else if (enemyData.roleType == EBattleRoleType.Juma)
 				{
-					componentInChildren2.SetData(battleStatisticsData2.stage, ConfigManager.Instance.GetConfigFromDic<CityDefenceConfig>(1L, null).icon);
-					AorText component = transform2.Find("icon/lvandStar/lv").GetComponent<AorText>();
-					component.text = Lang.get("Common_Level_4", new object[]
+					rightRoleItem.SetData(enemyData.stage, ConfigManager.Instance.GetConfigFromDic<CityDefenceConfig>(1L, null).icon);
+					AorText levelText = rightTrans.Find("icon/lvandStar/lv").GetComponent<AorText>();
+					levelText.text = Lang.get("Common_Level_4", new object[]
 					{
-						battleStatisticsData2.level
+						enemyData.level
 					});
 					// Rows are reused but this position is never reset. A row that once held a
 					// defence keeps its level label at -32 when it later shows a dragon.
-					component.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0f, -32f, 0f);
+					levelText.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0f, -32f, 0f);
 				}
-				else if (battleStatisticsData2.roleType == (EBattleRoleType)3)
+				else if (enemyData.roleType == EBattleRoleType.Wall)
 				{
-					componentInChildren2.SetData(battleStatisticsData2.stage, ConfigManager.Instance.GetConfigFromDic<CityDefenceConfig>(2L, null).icon);
-					AorText component2 = transform2.Find("icon/lvandStar/lv").GetComponent<AorText>();
-					component2.text = Lang.get("Common_Level_4", new object[]
+					rightRoleItem.SetData(enemyData.stage, ConfigManager.Instance.GetConfigFromDic<CityDefenceConfig>(2L, null).icon);
+					AorText levelText = rightTrans.Find("icon/lvandStar/lv").GetComponent<AorText>();
+					levelText.text = Lang.get("Common_Level_4", new object[]
 					{
-						battleStatisticsData2.level
+						enemyData.level
 					});
-					component2.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0f, -32f, 0f);
+					levelText.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0f, -32f, 0f);
 				}
 			}
 			else
 			{
-				transform2.gameObject.SetActive(false);
+				rightTrans.gameObject.SetActive(false);
 			}
 			Vector3 anchoredPosition3D = this.otherParent_my.Find("Panel").GetComponent<RectTransform>().anchoredPosition3D;
 			this.otherParent_my.Find("Panel").GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-315f, anchoredPosition3D.y, anchoredPosition3D.z);
@@ -461,16 +461,16 @@ namespace GameLib
 			// rely on at most eight rows per side.
 			trans.Find("left/bg").GetComponent<RectTransform>().sizeDelta = new Vector2(this.widthsLeft[index], this.high);
 			trans.Find("right/bg").GetComponent<RectTransform>().sizeDelta = new Vector2(this.widthsRight[index], this.high);
-			RectTransform component = trans.Find("left/bg").GetComponent<RectTransform>();
+			RectTransform leftBg = trans.Find("left/bg").GetComponent<RectTransform>();
 			// Rows 0 to 3 sit at y -15.3 and rows 4 to 7 at y -9, and from row 4 the texture is
 			// flipped vertically through a negative uv height. With the symmetric width tables,
 			// the bottom half of the list mirrors the top half, for example row 1 and row 6 are
 			// both 647.7 wide on the left.
-			component.anchoredPosition3D = new Vector3(component.anchoredPosition3D.x, (index <= 3) ? -15.3f : -9f, component.anchoredPosition3D.z);
-			((RawImage)component.transform.GetComponent<AorRawImage>()).uvRect = new Rect(-0.005f, 0f, 1f, (float)((index > 3) ? -1 : 1));
-			RectTransform component2 = trans.Find("right/bg").GetComponent<RectTransform>();
-			component2.anchoredPosition3D = new Vector3(component2.anchoredPosition3D.x, (index <= 3) ? -15.3f : -9f, component2.anchoredPosition3D.z);
-			((RawImage)component2.transform.GetComponent<AorRawImage>()).uvRect = new Rect(0.005f, 0f, 1f, (float)((index > 3) ? -1 : 1));
+			leftBg.anchoredPosition3D = new Vector3(leftBg.anchoredPosition3D.x, (index <= 3) ? -15.3f : -9f, leftBg.anchoredPosition3D.z);
+			leftBg.transform.GetComponent<AorRawImage>().uvRect = new Rect(-0.005f, 0f, 1f, (float)((index > 3) ? -1 : 1));
+			RectTransform rightBg = trans.Find("right/bg").GetComponent<RectTransform>();
+			rightBg.anchoredPosition3D = new Vector3(rightBg.anchoredPosition3D.x, (index <= 3) ? -15.3f : -9f, rightBg.anchoredPosition3D.z);
+			rightBg.transform.GetComponent<AorRawImage>().uvRect = new Rect(0.005f, 0f, 1f, (float)((index > 3) ? -1 : 1));
 		}
 
 		private void Close()
