@@ -42,24 +42,22 @@ namespace GameLib
             // from the server are written into these entries later. Entries are never added after
             // construction.
             this.mBuildingAreaModel = new DictionaryExpand<long, BuildingAreaItemData>();
-            List<BuildingSID> list = new List<BuildingSID> {
+            this.mHouseS = new List<BuildingSID> {
                 BuildingSID.House1_1,
                 BuildingSID.House1_2,
                 BuildingSID.House1_3,
                 BuildingSID.House1_4
             };
-            this.mHouseS = list;
             // Area ids of the four house plots, in the same order as mHouseS.
             // GetAreaNowCanBuildingSIDByBuildingType pairs the two lists by index, so both lists
             // must keep the same length and order.
-            List<long> list2 = new List<long> {
+            this.mHouseAreaId = new List<long> {
                 0x4e38L,
                 0x4e39L,
                 0x4e3aL,
                 0x4e3bL
             };
-            this.mHouseAreaId = list2;
-            List<BuildingSID> list3 = new List<BuildingSID> {
+            this.mCropLandS = new List<BuildingSID> {
                 BuildingSID.Cropland_1,
                 BuildingSID.Cropland_2,
                 BuildingSID.Cropland_3,
@@ -82,8 +80,7 @@ namespace GameLib
                 BuildingSID.Cropland_20,
                 BuildingSID.Cropland_21
             };
-            this.mCropLandS = list3;
-            List<BuildingSID> list4 = new List<BuildingSID> {
+            this.mStonePitS = new List<BuildingSID> {
                 BuildingSID.StonePit_1,
                 BuildingSID.StonePit_2,
                 BuildingSID.StonePit_3,
@@ -106,8 +103,7 @@ namespace GameLib
                 BuildingSID.StonePit_20,
                 BuildingSID.StonePit_21
             };
-            this.mStonePitS = list4;
-            List<BuildingSID> list5 = new List<BuildingSID> {
+            this.mSawmillS = new List<BuildingSID> {
                 BuildingSID.Sawmill_1,
                 BuildingSID.Sawmill_2,
                 BuildingSID.Sawmill_3,
@@ -130,8 +126,7 @@ namespace GameLib
                 BuildingSID.Sawmill_20,
                 BuildingSID.Sawmill_21
             };
-            this.mSawmillS = list5;
-            List<BuildingSID> list6 = new List<BuildingSID> {
+            this.mIronMineS = new List<BuildingSID> {
                 BuildingSID.IronMine_1,
                 BuildingSID.IronMine_2,
                 BuildingSID.IronMine_3,
@@ -154,16 +149,14 @@ namespace GameLib
                 BuildingSID.IronMine_20,
                 BuildingSID.IronMine_21
             };
-            this.mIronMineS = list6;
-            List<BuildingSID> list7 = new List<BuildingSID> {
+            this.mSpecialBuild = new List<BuildingSID> {
                 BuildingSID.WarHall
             };
-            this.mSpecialBuild = list7;
-            List<BuildingAreaConfig> list8 = new List<BuildingAreaConfig>();
-            ConfigManager.Instance.GetConfigDic<BuildingAreaConfig>(list8);
-            for (int i = 0; i < list8.Count; i++)
+            List<BuildingAreaConfig> areaConfigs = new List<BuildingAreaConfig>();
+            ConfigManager.Instance.GetConfigDic<BuildingAreaConfig>(areaConfigs);
+            for (int i = 0; i < areaConfigs.Count; i++)
             {
-                BuildingAreaConfig config = list8[i];
+                BuildingAreaConfig config = areaConfigs[i];
                 long buildingSID = config.BuildingSID;
                 int[] buildType = config.BuildType;
                 BuildingItemData buildingItemData = null;
