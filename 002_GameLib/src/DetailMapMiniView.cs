@@ -383,8 +383,7 @@ namespace GameLib
             scalePoint = tData.position;
             // A positive scroll delta raises z toward -15, which moves the camera in. One scroll
             // unit changes z by one.
-            var temp = MapZoom + tData.scrollDelta.y / 1;
-            SetMapScale(temp);
+            SetMapScale(MapZoom + tData.scrollDelta.y / 1);
         }
         private bool isClick = false;
         void OnPointerDown(BaseEventData data)
@@ -432,13 +431,13 @@ namespace GameLib
             // The depth is -z because the map lies on the z = 0 plane and the camera sits z units
             // in front of it.
             Vector3 screenToWorldPoint = WorldCamera.ScreenToWorldPoint(new Vector3(position.x, position.y, -WorldCamera.transform.localPosition.z));
-            Vector2 vector2 = dmCore.DiamondToQuad(new Vector2(screenToWorldPoint.x, screenToWorldPoint.y));
+            Vector2 quadPos = dmCore.DiamondToQuad(new Vector2(screenToWorldPoint.x, screenToWorldPoint.y));
             // Quad v comes out negative from DiamondToQuad, so it is negated. A valid UV is
             // 0..1000 on both axes.
-            if (InRange(vector2.x, 1000, 0) && InRange(-vector2.y, 1000, 0))
+            if (InRange(quadPos.x, 1000, 0) && InRange(-quadPos.y, 1000, 0))
             {
-                int x = Mathf.Clamp(Mathf.RoundToInt(vector2.x), 0, 1000);
-                int y = Mathf.Clamp(-Mathf.RoundToInt(vector2.y), 0, 1000);
+                int x = Mathf.Clamp(Mathf.RoundToInt(quadPos.x), 0, 1000);
+                int y = Mathf.Clamp(-Mathf.RoundToInt(quadPos.y), 0, 1000);
                 MapAreaConfig aCfg = MapModel.Instance.GetAreaForUV(x, y);
                 bool isFindTown = false;
                 string townName = string.Empty;
@@ -526,8 +525,7 @@ namespace GameLib
                     // The change is scaled by screen width. For example, on a 1080 px wide screen,
                     // fingers ending 540 px closer than they started give z - 0.5, which zooms
                     // out.
-                    var temp = MapZoom - (lastPointDis - newPointDis) / Screen.width;
-                    SetMapScale(temp);
+                    SetMapScale(MapZoom - (lastPointDis - newPointDis) / Screen.width);
                 }
                 else
                 {
@@ -803,11 +801,11 @@ namespace GameLib
                         // The long press reads the first tracked pointer, so at least one pointer
                         // is down whenever isOnMapMouseDown is set.
                         Vector3 screenToWorldPoint = WorldCamera.ScreenToWorldPoint(new Vector3(points[0].position.x, points[0].position.y, -WorldCamera.transform.localPosition.z));
-                        Vector2 vector2 = dmCore.DiamondToQuad(new Vector2(screenToWorldPoint.x, screenToWorldPoint.y));
-                        if (InRange(vector2.x, 1000, 0) && InRange(-vector2.y, 1000, 0))
+                        Vector2 quadPos = dmCore.DiamondToQuad(new Vector2(screenToWorldPoint.x, screenToWorldPoint.y));
+                        if (InRange(quadPos.x, 1000, 0) && InRange(-quadPos.y, 1000, 0))
                         {
-                            int x = Mathf.Clamp(Mathf.RoundToInt(vector2.x), 0, 1000);
-                            int y = Mathf.Clamp(-Mathf.RoundToInt(vector2.y), 0, 1000);
+                            int x = Mathf.Clamp(Mathf.RoundToInt(quadPos.x), 0, 1000);
+                            int y = Mathf.Clamp(-Mathf.RoundToInt(quadPos.y), 0, 1000);
                             int areaId = MapModel.Instance.GetAreaIdForUV(x, y);
                             mUIWindow.InitPressJudg(points[0].position, areaId);
                             // The pressing pointer leaves the tracked list, so later drag events
@@ -1087,15 +1085,14 @@ namespace GameLib
         /// <summary>
         /// 坐标转换
         /// </summary>
-        private Vector2 DiamondToQuad(Vector3 temp)
+        private Vector2 DiamondToQuad(Vector3 worldPos)
         {
-            Vector3 vector3 = dmCore.DiamondToQuad(new Vector2(temp.x, temp.y));
+            Vector3 quadPos = dmCore.DiamondToQuad(new Vector2(worldPos.x, worldPos.y));
             // The result is rounded and clamped to the 0..1000 UV square, with v negated back to
             // positive.
-            vector3.x = Mathf.Clamp(Mathf.RoundToInt(vector3.x), 0, 1000);
-            vector3.y = Mathf.Clamp(-Mathf.RoundToInt(vector3.y), 0, 1000);
-            Vector2 pos = new Vector2(vector3.x, vector3.y);
-            return pos;
+            quadPos.x = Mathf.Clamp(Mathf.RoundToInt(quadPos.x), 0, 1000);
+            quadPos.y = Mathf.Clamp(-Mathf.RoundToInt(quadPos.y), 0, 1000);
+            return new Vector2(quadPos.x, quadPos.y);
         }
         void SetSmallTownState(bool _state)
         {
