@@ -10,10 +10,10 @@ namespace GameLib
     {
         private AorButton closeBtn;
         private AorRawImage buildingIcon;//建筑物图标
-        private AorText text1; //名字+级别
-        private AorText text2; //生命值
-        private AorText text3; //攻击值
-        private AorText text4; //攻击速度
+        private AorText nameText; //名字+级别
+        private AorText hpText; //生命值
+        private AorText atkText; //攻击值
+        private AorText atkSpeedText; //攻击速度
 
         private int curBuildingIndex;//当前建筑物索引，从0开始
         private MapTileTownBuildingData curTileBuildingData;
@@ -25,10 +25,10 @@ namespace GameLib
             Transform rootTran = transform;
             closeBtn = rootTran.Find("root/btn_close").GetComponent<AorButton>();
             closeBtn.onClick.AddListener(Close);
-            text1 = rootTran.Find("root/Info/infoTextContent/text1").GetComponent<AorText>();
-            text2 = rootTran.Find("root/Info/infoTextContent/text2").GetComponent<AorText>();
-            text3 = rootTran.Find("root/Info/infoTextContent/text3").GetComponent<AorText>();
-            text4 = rootTran.Find("root/Info/infoTextContent/text4").GetComponent<AorText>();
+            nameText = rootTran.Find("root/Info/infoTextContent/text1").GetComponent<AorText>();
+            hpText = rootTran.Find("root/Info/infoTextContent/text2").GetComponent<AorText>();
+            atkText = rootTran.Find("root/Info/infoTextContent/text3").GetComponent<AorText>();
+            atkSpeedText = rootTran.Find("root/Info/infoTextContent/text4").GetComponent<AorText>();
             buildingIcon = rootTran.Find("root/Info/image_BuildingIcon").GetComponent<AorRawImage>();
         }
 
@@ -65,22 +65,22 @@ namespace GameLib
             StringBuilder sb = new StringBuilder();
 
             // Uses the zero-based building index plus one, so index 0 shows as "1" after the name.
-            text1.text = ColorTools.HandlerTextAddColor(ColorTools.Color_White, sb.Append(curBuildingData.Name).Append(curBuildingData.BuildingIndex + 1).Append(" ").
+            nameText.text = ColorTools.HandlerTextAddColor(ColorTools.Color_White, sb.Append(curBuildingData.Name).Append(curBuildingData.BuildingIndex + 1).Append(" ").
                 Append(Lang.get("Common_Level_4", curBuildingData.Lv)).ToString()
                 );
 
             // Current HP and the maximum HP for the current level fill the two slots of the
             // localized format.
-            text2.text = ColorTools.HandlerTextAddColor(ColorTools.Color_White, Lang.get("MapBuilding_InfoPanel_Tip88", ColorTools.HandlerTextAddColor(ColorTools.Color_NewPurple, curBuildingData.GetCurrentHP().ToString()),
+            hpText.text = ColorTools.HandlerTextAddColor(ColorTools.Color_White, Lang.get("MapBuilding_InfoPanel_Tip88", ColorTools.HandlerTextAddColor(ColorTools.Color_NewPurple, curBuildingData.GetCurrentHP().ToString()),
                 ColorTools.HandlerTextAddColor(ColorTools.Color_NewPurple, curBuildingData.GetAttrValue(curBuildingData.Lv, MapBuildingAttributeType.HP).ToString())));
 
 
 
-            text3.text = ColorTools.HandlerTextAddColor(ColorTools.Color_White, Lang.get("MapBuilding_InfoPanel_Tip99", ColorTools.HandlerTextAddColor(ColorTools.Color_NewPurple, curBuildingData.GetAttrValue(curBuildingData.Lv,MapBuildingAttributeType.Atk).ToString())));
+            atkText.text = ColorTools.HandlerTextAddColor(ColorTools.Color_White, Lang.get("MapBuilding_InfoPanel_Tip99", ColorTools.HandlerTextAddColor(ColorTools.Color_NewPurple, curBuildingData.GetAttrValue(curBuildingData.Lv,MapBuildingAttributeType.Atk).ToString())));
 
             // The invariant culture keeps the decimal point the same in every locale. This reads
             // level and type from the field, not from the parameter.
-            text4.text = ColorTools.HandlerTextAddColor(ColorTools.Color_White, Lang.get("MapBuilding_InfoPanel_Tip100", ColorTools.HandlerTextAddColor(ColorTools.Color_NewPurple, curBuildingData.Config.GetBowTowerAttackSpeed(curTileBuildingData.Lv, curTileBuildingData.TownTileDataType).ToString(CultureInfo.InvariantCulture))));
+            atkSpeedText.text = ColorTools.HandlerTextAddColor(ColorTools.Color_White, Lang.get("MapBuilding_InfoPanel_Tip100", ColorTools.HandlerTextAddColor(ColorTools.Color_NewPurple, curBuildingData.Config.GetBowTowerAttackSpeed(curTileBuildingData.Lv, curTileBuildingData.TownTileDataType).ToString(CultureInfo.InvariantCulture))));
 
             //更换图标
             buildingIcon.LoadImage(curBuildingData.UIIconPath);
