@@ -207,9 +207,7 @@ namespace GameLib
 			var mirrored = false;
 			for (int i = 1; i <= 5; i++)
 			{
-				var vector1 = new Vector2(i, 0);
-
-				var posV1 = newPos + vector1;
+				var posV1 = newPos + new Vector2(i, 0);
 
 				var tileMapDataV1 = MapModel.Instance.FindTileMapData((int)posV1.x, (int)posV1.y);
 
@@ -218,9 +216,7 @@ namespace GameLib
 					return posV1;
 				}
 
-				var vector2 = new Vector2(i, i);
-
-				var posV2 = newPos + vector2;
+				var posV2 = newPos + new Vector2(i, i);
 
 				var tileMapDataV2 = MapModel.Instance.FindTileMapData((int)posV2.x, (int)posV2.y);
 				if (TileMapData.IsNonePoint(tileMapDataV2.spriteId))
@@ -228,9 +224,7 @@ namespace GameLib
 					return posV2;
 				}
 
-				var vector3 = new Vector2(0, i);
-
-				var posV3 = newPos + vector3;
+				var posV3 = newPos + new Vector2(0, i);
 
 				var tileMapDataV3 = MapModel.Instance.FindTileMapData((int)posV3.x, (int)posV3.y);
 				if (TileMapData.IsNonePoint(tileMapDataV3.spriteId))
