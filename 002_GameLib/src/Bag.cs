@@ -188,14 +188,14 @@ namespace GameLib {
         /// <param name="sid"></param>
         /// <returns></returns>
         public List<int> GetIndexsBySid(long sid) {
-            List<int> list1 = new List<int>();
+            List<int> indexes = new List<int>();
 
             for (int i = 0; i < list.Count; i++) {
                 if (list[i] != null && list[i].sid == sid) {
-                    list1.Add(i);
+                    indexes.Add(i);
                 }
             }
-            return list1;
+            return indexes;
         }
         /// <summary>
         /// 通过UID找到物品
@@ -249,12 +249,12 @@ namespace GameLib {
 
 
         public List<ItemData> GetItemDatasBySid(long sid) {
-            List<ItemData> list1 = new List<ItemData>();
-            List<int> list = GetIndexsBySid(sid);
-            for (int i = 0; i < list.Count; i++) {
-                list1.Add(this.GetItemByIndex(list[i]));
+            List<ItemData> items = new List<ItemData>();
+            List<int> indexes = GetIndexsBySid(sid);
+            for (int i = 0; i < indexes.Count; i++) {
+                items.Add(this.GetItemByIndex(indexes[i]));
             }
-            return list1;
+            return items;
         }
         /// <summary>
         /// 通过sid获取一个格子的物品数据
