@@ -125,23 +125,23 @@ namespace GameLib
 		{
 			// Searches only goods of the recovery and resource-box child types. The first value of
 			// the first useResult row holds the resource type the item grants.
-			List<ItemData> list1 = GetBag(ItemBagType.goods).GetItemListWithChildType(ItemChildType.recovery_goods, ItemChildType.box_Res);
-			List<ItemData> list2 = new List<ItemData>();
-			for (int i = 0; i < list1.Count; i++)
+			List<ItemData> recoveryItems = GetBag(ItemBagType.goods).GetItemListWithChildType(ItemChildType.recovery_goods, ItemChildType.box_Res);
+			List<ItemData> matchingItems = new List<ItemData>();
+			for (int i = 0; i < recoveryItems.Count; i++)
 			{
-				ItemData data = list1[i];
+				ItemData data = recoveryItems[i];
 				// Items with an empty useResult are skipped instead of failing on the index.
 				if (data.baseData.useResult.Length != 0 && data.baseData.useResult[0].Length != 0)
 				{
 					ResType type = (ResType)StringUtils.Str2Int(data.baseData.useResult[0][0]);
 					if (type == resType)
 					{
-						list2.Add(data);
+						matchingItems.Add(data);
 					}
 				}
 			}
 
-			return list2;
+			return matchingItems;
 		}
 
 		/// <summary>
