@@ -17,10 +17,10 @@ namespace GameLib
             mRightText = UIUtils.GetChild<AorText>(mLeftText.transform, "right");
         }
 
-        public void Init(string text1, string text2)
+        public void Init(string leftText, string rightText)
         {
-            mLeftText.text = text1;
-            mRightText.text = text2;
+            mLeftText.text = leftText;
+            mRightText.text = rightText;
         }
     }
 }
