@@ -48,38 +48,38 @@ namespace GameLib
 			{
 				return;
 			}
-			int num = 0;
-			this.m_TeamUID = erlArr.Value[num++].GetValueString();
-			this.CaptainName = erlArr.Value[num++].GetValueString();
-			this.floor = StringUtils.ToInt(erlArr.Value[num++].GetValueString());
-			ErlArray erlArray = erlArr.Value[num++] as ErlArray;
+			int index = 0;
+			this.m_TeamUID = erlArr.Value[index++].GetValueString();
+			this.CaptainName = erlArr.Value[index++].GetValueString();
+			this.floor = StringUtils.ToInt(erlArr.Value[index++].GetValueString());
+			ErlArray memberArray = erlArr.Value[index++] as ErlArray;
 			if (this.m_TeammateInfo == null)
 			{
 				this.m_TeammateInfo = new Dictionary<string, TeammateInfo>();
 			}
 			this.State = TeamState.JiJieZhong;
 			this.m_TeamType = 5;
-			bool flag = false;
-			for (int i = 0; i < erlArray.Value.Length; i++)
+			bool hasMyself = false;
+			for (int i = 0; i < memberArray.Value.Length; i++)
 			{
-				ErlArray erlArray2 = erlArray.Value[i] as ErlArray;
-				string value = erlArray2.Value[0].GetValueString();
-				string value2 = erlArray2.Value[1].GetValueString();
-				int id = StringUtils.Str2Int(erlArray2.Value[2].GetValueString());
-				if (!this.m_TeammateInfo.ContainsKey(value))
+				ErlArray memberData = memberArray.Value[i] as ErlArray;
+				string memberUid = memberData.Value[0].GetValueString();
+				string memberGid = memberData.Value[1].GetValueString();
+				int id = StringUtils.Str2Int(memberData.Value[2].GetValueString());
+				if (!this.m_TeammateInfo.ContainsKey(memberUid))
 				{
-					TeammateInfo teammateInfo = new TeammateInfo(value, id);
-					teammateInfo.SetGid(value2);
-					this.m_TeammateInfo.Add(value, teammateInfo);
+					TeammateInfo teammateInfo = new TeammateInfo(memberUid, id);
+					teammateInfo.SetGid(memberGid);
+					this.m_TeammateInfo.Add(memberUid, teammateInfo);
 				}
 				// If the local player is among the members, the team is registered as the player's
 				// own team.
-				if (value == PlayerModel.Inst.Uid)
+				if (memberUid == PlayerModel.Inst.Uid)
 				{
-					flag = true;
+					hasMyself = true;
 				}
 			}
-			if (flag)
+			if (hasMyself)
 			{
 				TeamMangement.Instance.AddMyTeam(this);
 			}
@@ -96,17 +96,17 @@ namespace GameLib
 			{
 				return;
 			}
-			int num = 0;
+			int index = 0;
 			this.State = TeamState.JiJieZhong;
 			this.m_TeamType = 5;
-			this.m_TeamUID = erlArr.Value[num++].GetValueString();
-			this.m_CaptainUID = erlArr.Value[num++].GetValueString();
-			this.floor = StringUtils.ToInt(erlArr.Value[num++].GetValueString());
+			this.m_TeamUID = erlArr.Value[index++].GetValueString();
+			this.m_CaptainUID = erlArr.Value[index++].GetValueString();
+			this.floor = StringUtils.ToInt(erlArr.Value[index++].GetValueString());
 			// This field is not read here, but it must be skipped to keep the positions aligned.
-			num++;
+			index++;
 			// A value of "0" means auto-start is on.
-			this.m_IsAutoStart = (erlArr.Value[num++].GetValueString() == "0");
-			ErlArray erlArray = erlArr.Value[num++] as ErlArray;
+			this.m_IsAutoStart = (erlArr.Value[index++].GetValueString() == "0");
+			ErlArray memberArray = erlArr.Value[index++] as ErlArray;
 			if (this.m_TeammateInfo == null)
 			{
 				this.m_TeammateInfo = new Dictionary<string, TeammateInfo>();
@@ -115,13 +115,13 @@ namespace GameLib
 			{
 				this.m_TeammateInfo.Clear();
 			}
-			if (erlArray != null && erlArray.Value.Length != 0)
+			if (memberArray != null && memberArray.Value.Length != 0)
 			{
-				bool flag = false;
-				for (int i = 0; i < erlArray.Value.Length; i++)
+				bool hasMyself = false;
+				for (int i = 0; i < memberArray.Value.Length; i++)
 				{
 					TeammateInfo teammateInfo = new TeammateInfo();
-					teammateInfo.InitTeammateUserInfo(erlArray.Value[i] as ErlArray);
+					teammateInfo.InitTeammateUserInfo(memberArray.Value[i] as ErlArray);
 					teammateInfo.SetIsCaptain(this.m_CaptainUID);
 					// Add throws if the list contains the same uid twice.
 					this.m_TeammateInfo.Add(teammateInfo.TeamateData.Uid, teammateInfo);
@@ -131,10 +131,10 @@ namespace GameLib
 					}
 					if (teammateInfo.TeamateData.Uid == PlayerModel.Inst.Uid)
 					{
-						flag = true;
+						hasMyself = true;
 					}
 				}
-				if (flag)
+				if (hasMyself)
 				{
 					TeamMangement.Instance.AddMyTeam(this);
 				}
