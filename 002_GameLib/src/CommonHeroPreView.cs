@@ -353,10 +353,10 @@ namespace GameLib
                     view = obj.GetComponent<RoleModelRenderView>();
 
                     string path = config.GetModel("uishow");
-                    view.InitRoleRenderView(path, m_roleImage, modelPose, scale, Vector3.zero, 1024, (GameObject obj1) =>
+                    view.InitRoleRenderView(path, m_roleImage, modelPose, scale, Vector3.zero, 1024, (GameObject model) =>
                     {
                         if (callBack != null)
-                            callBack(obj1);
+                            callBack(model);
                     }, ELoadType.Default, 40);
                 });
             }
