@@ -323,15 +323,15 @@ namespace GameLib
             {
                 ind = 0;
             }
-            int temp = ind;
-            if (temp%1!=0)
+            int trueIndex = ind;
+            if (trueIndex%1!=0)
             {
-                temp = temp - (temp % 1);
+                trueIndex = trueIndex - (trueIndex % 1);
             }
             // Clamps to DataCount, not DataCount - 1. A value equal to DataCount takes the
             // end-snap branch in SelectItem.
-            temp = Mathf.Clamp(temp, 0,DataCount);
-            return temp;
+            trueIndex = Mathf.Clamp(trueIndex, 0,DataCount);
+            return trueIndex;
         }
         private int jumpIndex;
         //跳转到某index
@@ -568,14 +568,14 @@ namespace GameLib
 
             /*中心垂直位置*/
             //中心设置1.5间隔差值
-            Vector3 temp = ((value + (loopcount - ShowOffect) / 2) * (View.horizontal ? weight : high) - space1) * move;
-            temp.x += -weight / 2;//居中 ？
+            Vector3 mainPos = ((value + (loopcount - ShowOffect) / 2) * (View.horizontal ? weight : high) - space1) * move;
+            mainPos.x += -weight / 2;//居中 ？
                                   /*偏移垂直位置*/
             Vector3 posVec = ((value % 1) * (View.horizontal ? high : weight) - space2) * cellmove;
             posVec.y += -high / 2;//居中 ？
-            temp.x -= space1 / 2;
+            mainPos.x -= space1 / 2;
             posVec.y -= space2 / 2;//居中 ？
-            tran.localPosition = -temp + posVec;//Items的层级结构特性
+            tran.localPosition = -mainPos + posVec;//Items的层级结构特性
             if (View.horizontal)
             {
                 var tempV2 = tran.localPosition - centerVec;
@@ -610,14 +610,14 @@ namespace GameLib
 
             /*中心垂直位置*/
             //中心设置1.5间隔差值
-            Vector3 temp = ((value + (loopcount - ShowOffect) / 2) * (View.horizontal ? weight : high) - space1) * move;
-            temp.x += -weight / 2;//居中 ？
+            Vector3 mainPos = ((value + (loopcount - ShowOffect) / 2) * (View.horizontal ? weight : high) - space1) * move;
+            mainPos.x += -weight / 2;//居中 ？
                                   /*偏移垂直位置*/
             Vector3 posVec = ((value % 1) * (View.horizontal ? high : weight) - space2) * cellmove;
             posVec.y += -high / 2;//居中 ？
-            temp.x -= space1 / 2;
+            mainPos.x -= space1 / 2;
             posVec.y -= space2 / 2;//居中 ？
-            return -temp + posVec;
+            return -mainPos + posVec;
         }
         #endregion
 
@@ -903,23 +903,23 @@ namespace GameLib
         public int NowShowCenterIndex()
         {
             float ItemPos = View.horizontal ? -Grid.GetComponent<RectTransform>().anchoredPosition.x : Grid.GetComponent<RectTransform>().anchoredPosition.y;
-            float temp = !View.horizontal ? high : weight;
+            float step = !View.horizontal ? high : weight;
             // Floor of position over step, clamped to 0 through DataCount + 1.
-            return Mathf.Clamp(Mathf.FloorToInt(ItemPos / temp), 0, DataCount + 1);
+            return Mathf.Clamp(Mathf.FloorToInt(ItemPos / step), 0, DataCount + 1);
         }
         public float NowShowCenterFloatIndex()
         {
             float ItemPos = View.horizontal ? -Grid.GetComponent<RectTransform>().anchoredPosition.x : Grid.GetComponent<RectTransform>().anchoredPosition.y;
-            float temp = !View.horizontal ? high : weight;
-            return Mathf.Clamp(ItemPos / temp, 0, DataCount + 1);//最大最小
+            float step = !View.horizontal ? high : weight;
+            return Mathf.Clamp(ItemPos / step, 0, DataCount + 1);//最大最小
         }
         public int NowShowTopIndex()
         {
             float ItemPos = View.horizontal ? -Grid.GetComponent<RectTransform>().anchoredPosition.x : Grid.GetComponent<RectTransform>().anchoredPosition.y;
-            float temp = !View.horizontal ? high : weight;
+            float step = !View.horizontal ? high : weight;
             // The top index is the centre index minus half the visible slots, clamped so the pool
             // never runs past the data end.
-            return Mathf.Clamp((int)((int)(ItemPos / temp) - (loopcount - ShowOffect) / 2), 0, DataCount - centerOffest);
+            return Mathf.Clamp((int)(ItemPos / step) - (loopcount - ShowOffect) / 2, 0, DataCount - centerOffest);
         }
 
         #endregion
