@@ -138,7 +138,7 @@ namespace GameLib
 
         private HonorCore.Mathlib.AABB2d aabb;
 
-        private BattleSystem.BattleRole temp;
+        private BattleSystem.BattleRole scanRole;
         private UnityEngine.Vector3 focus;
         private bool add;
         #endregion
@@ -1413,10 +1413,10 @@ namespace GameLib
             List<RoleView> views = new List<RoleView>();
             foreach (var view in _battleViews.Values)
             {
-                BattleRole temp = view.GetController<BattleRoleController>().BattleRole;
-                if (isMain == false || temp.Data.battleRoleType == EBattleRoleType.Chief)
+                BattleRole role = view.GetController<BattleRoleController>().BattleRole;
+                if (isMain == false || role.Data.battleRoleType == EBattleRoleType.Chief)
                 {
-                    if (camp == -1 || temp.Camp == camp)
+                    if (camp == -1 || role.Camp == camp)
                     {
                         views.Add(view);
                     }
@@ -1433,19 +1433,19 @@ namespace GameLib
         /// <returns></returns>
         public List<BattleRole> GetRoleDatas(int camp = -1, bool isMain = false)
         {
-            List<BattleRole> views = new List<BattleRole>();
+            List<BattleRole> roles = new List<BattleRole>();
             foreach (var view in _battleViews.Values)
             {
-                BattleRole temp = view.GetController<BattleRoleController>().BattleRole;
-                if (isMain == false || temp.Data.battleRoleType == EBattleRoleType.Chief)
+                BattleRole role = view.GetController<BattleRoleController>().BattleRole;
+                if (isMain == false || role.Data.battleRoleType == EBattleRoleType.Chief)
                 {
-                    if (camp == -1 || temp.Camp == camp)
+                    if (camp == -1 || role.Camp == camp)
                     {
-                        views.Add(temp);
+                        roles.Add(role);
                     }
                 }
             }
-            return views;
+            return roles;
         }
 
         public List<RoleView> GetXiaoBingViews()
@@ -1641,13 +1641,13 @@ namespace GameLib
 
                 for (int n = Battle.Attackers.Count - 1; n > -1; n--)
                 {
-                    temp = Battle.Attackers[n];
-                    if (!temp.CheckDeath())
+                    scanRole = Battle.Attackers[n];
+                    if (!scanRole.CheckDeath())
                     {
-                        if (temp.Data.battleRoleType == EBattleRoleType.Chief ||
-                            temp.Data.battleRoleType == EBattleRoleType.Troop)
+                        if (scanRole.Data.battleRoleType == EBattleRoleType.Chief ||
+                            scanRole.Data.battleRoleType == EBattleRoleType.Troop)
                         {
-                            aabb.AddPoint(temp.position);
+                            aabb.AddPoint(scanRole.position);
                             add = true;
                         }
                     }
@@ -1658,13 +1658,13 @@ namespace GameLib
                 {
                     for (int n = Battle.Defensers[0].Count - 1; n > -1; n--)
                     {
-                        temp = Battle.Defensers[0][n];
-                        if (!temp.CheckDeath())
+                        scanRole = Battle.Defensers[0][n];
+                        if (!scanRole.CheckDeath())
                         {
-                            if (temp.Data.battleRoleType == EBattleRoleType.Chief ||
-                                temp.Data.battleRoleType == EBattleRoleType.Troop)
+                            if (scanRole.Data.battleRoleType == EBattleRoleType.Chief ||
+                                scanRole.Data.battleRoleType == EBattleRoleType.Troop)
                             {
-                                aabb.AddPoint(temp.position);
+                                aabb.AddPoint(scanRole.position);
                                 add = true;
                             }
                         }
