@@ -493,10 +493,10 @@ namespace GameLib
                 GameAudioManager.Inst.PlayAudioByID(audio);
             }
 
-            var _temp_Animation = loongSkill.transform.Find("model").GetComponentInChildren<Animation>();
-            if (_temp_Animation != null)
+            var skillAnimation = loongSkill.transform.Find("model").GetComponentInChildren<Animation>();
+            if (skillAnimation != null)
             {
-                _temp_Animation.Play(config.modelAnim);
+                skillAnimation.Play(config.modelAnim);
             }
             var animator = loongSkill.transform.Find("model").GetComponentInChildren<Animator>();
             if (animator != null)
@@ -907,7 +907,7 @@ namespace GameLib
             // groups as they come up.
             for (int i = 0; i < m_BattleManager.Battle.DefenserChiefs[0].Count; i++)
             {
-                RoleView _temp_RoleView = m_BattleManager.GetRoleView(m_BattleManager.Battle.DefenserChiefs[0][i]);
+                RoleView roleView = m_BattleManager.GetRoleView(m_BattleManager.Battle.DefenserChiefs[0][i]);
                 var role = m_BattleManager.Battle.DefenserChiefs[0][i];
                 // Scene props get no health bar.
                 if (role.Data.battleRoleType != EBattleRoleType.SceneProp)
@@ -927,8 +927,7 @@ namespace GameLib
                             return;
                         }
                         obj.transform.SetParent(hpmanager.transform, false);
-                        var _temp = obj.GetComponent<BattleRolePropUpdateUI>();
-                        _temp.Init(m_BattleManager.GetPhalanxViews(role), 1);
+                        obj.GetComponent<BattleRolePropUpdateUI>().Init(m_BattleManager.GetPhalanxViews(role), 1);
                     });
                 }
             }
@@ -951,8 +950,7 @@ namespace GameLib
                         return;
                     }
                     obj.transform.SetParent(hpmanager.transform, false);
-                    var _temp = obj.GetComponent<BattleRolePropUpdateUI>();
-                    _temp.Init(m_BattleManager.GetPhalanxViews(data), 0);
+                    obj.GetComponent<BattleRolePropUpdateUI>().Init(m_BattleManager.GetPhalanxViews(data), 0);
                 });
             }
 
@@ -1030,8 +1028,8 @@ namespace GameLib
             // The first 90 frames are not counted, so the clock holds at its start value during
             // the opening. Frames are turned into whole seconds at 30 frames per second. For
             // example, Frame 990 gives 900 counted frames, which is 30 s.
-            var _temp_Max = Math.Max(m_BattleManager.Battle.Frame - 90, 0);
-            long ts = (long)(_temp_Max * (1.0 / 30));
+            var countedFrames = Math.Max(m_BattleManager.Battle.Frame - 90, 0);
+            long ts = (long)(countedFrames * (1.0 / 30));
             int s_ = (int)(ts / 60L % 60L);
             int ss_ = (int)(ts % 60L);
 
@@ -1102,9 +1100,7 @@ namespace GameLib
             var campIndex = (int)args[0];
             for (int i = 0; i < m_BattleManager.Battle.DefenserChiefs[campIndex].Count; i++)
             {
-                var _temp_I = i;
-
-                RoleView _temp_RoleView = m_BattleManager.GetRoleView(m_BattleManager.Battle.DefenserChiefs[campIndex][_temp_I]);
+                RoleView roleView = m_BattleManager.GetRoleView(m_BattleManager.Battle.DefenserChiefs[campIndex][i]);
                 var role = m_BattleManager.Battle.DefenserChiefs[campIndex][i];
                 if (role.Data.battleRoleType != EBattleRoleType.SceneProp)
                 {
@@ -1121,8 +1117,7 @@ namespace GameLib
                             return;
                         }
                         obj.transform.SetParent(hpmanager.transform, false);
-                        var _temp = obj.GetComponent<BattleRolePropUpdateUI>();
-                        _temp.Init(m_BattleManager.GetPhalanxViews(role), 1);
+                        obj.GetComponent<BattleRolePropUpdateUI>().Init(m_BattleManager.GetPhalanxViews(role), 1);
                     });
 
                 }
@@ -1272,35 +1267,35 @@ namespace GameLib
                 vData.AddRange(m_BattleManager.Battle.AttackerChiefs);
             }
 
-            var _temp_str = "";
-            int _temp_refuse_all = 0;
-            int _temp_refuse_Death = 0;
-            BattleRole _temp_wall_data = null;
+            var log = "";
+            int mejiaCount = 0;
+            int aliveMejiaCount = 0;
+            BattleRole wallData = null;
             for (int i = 0; i < vData.Count; i++)
             {
                 if (vData[i].Data.battleRoleType == EBattleRoleType.Chief)
                 {
-                    _temp_str += vData[i].name + " 剩余模型：" + vData[i].troopLifeCount + " / " + vData[i].mTroops.Length + "\r\n";
+                    log += vData[i].name + " 剩余模型：" + vData[i].troopLifeCount + " / " + vData[i].mTroops.Length + "\r\n";
                 }
                 else if (vData[i].Data.battleRoleType == EBattleRoleType.Mejia)
                 {
-                    _temp_refuse_all++;
+                    mejiaCount++;
                     if (!vData[i].CheckDeath())
                     {
-                        _temp_refuse_Death++;
+                        aliveMejiaCount++;
                     }
                 }
                 else if (vData[i].Data.battleRoleType == EBattleRoleType.SceneProp)
                 {
-                    _temp_wall_data = vData[i];
+                    wallData = vData[i];
                 }
             }
-            _temp_str += "拒马 剩余模型： " + _temp_refuse_Death + " / " + _temp_refuse_all;
+            log += "拒马 剩余模型： " + aliveMejiaCount + " / " + mejiaCount;
 
-            if (_temp_wall_data != null)
-                _temp_str += "城墙 剩余模型： " + _temp_wall_data.troopLifeCount + " / " + _temp_wall_data.mTroops.Length;
+            if (wallData != null)
+                log += "城墙 剩余模型： " + wallData.troopLifeCount + " / " + wallData.mTroops.Length;
 
-            Debug.LogError(_temp_str);
+            Debug.LogError(log);
 
         }
         public void SetActive(bool active)
