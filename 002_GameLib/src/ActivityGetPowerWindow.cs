@@ -397,9 +397,9 @@ namespace GameLib
         /// </summary>
         private void _SetNum(Transform root, int num, bool isUseFeed)
         {
-            var tmpNum1 = root.Find("Num_UnitsDigit").GetComponent<AorImage>();
-            var tmpNum2 = root.Find("Num_TensDigit").GetComponent<AorImage>();
-            var tmpNum3 = root.Find("Num_HundredsDigit").GetComponent<AorImage>();
+            var unitsImage = root.Find("Num_UnitsDigit").GetComponent<AorImage>();
+            var tensImage = root.Find("Num_TensDigit").GetComponent<AorImage>();
+            var hundredsImage = root.Find("Num_HundredsDigit").GetComponent<AorImage>();
             root.gameObject.SetActive(true);
             // Draws 0 to 999 using one sprite per digit, units first. Negative values or values of
             // 1000 and above hide the whole number. Example: 205 loads hundreds 2, tens 0 and
@@ -407,32 +407,32 @@ namespace GameLib
             string newColor = "green_";
             if (num < 10 && num >= 0)
             {
-                tmpNum1.gameObject.SetActive(true);
-                tmpNum2.gameObject.SetActive(false);
-                tmpNum3.gameObject.SetActive(false);
-                tmpNum1.LoadImage("Atlas/NumberAtlas/Number_RGBA", newColor + num, null, "Atlas/NumberAtlas/Number_RGBAMat");
+                unitsImage.gameObject.SetActive(true);
+                tensImage.gameObject.SetActive(false);
+                hundredsImage.gameObject.SetActive(false);
+                unitsImage.LoadImage("Atlas/NumberAtlas/Number_RGBA", newColor + num, null, "Atlas/NumberAtlas/Number_RGBAMat");
             }
             else if (num >= 10 && num < 100)
             {
-                tmpNum1.gameObject.SetActive(true);
-                tmpNum2.gameObject.SetActive(true);
-                tmpNum3.gameObject.SetActive(false);
+                unitsImage.gameObject.SetActive(true);
+                tensImage.gameObject.SetActive(true);
+                hundredsImage.gameObject.SetActive(false);
                 var unit = num % 10;
                 var ten = num / 10;
-                tmpNum1.LoadImage("Atlas/NumberAtlas/Number_RGBA", newColor + unit, null, "Atlas/NumberAtlas/Number_RGBAMat");
-                tmpNum2.LoadImage("Atlas/NumberAtlas/Number_RGBA", newColor + ten, null, "Atlas/NumberAtlas/Number_RGBAMat");
+                unitsImage.LoadImage("Atlas/NumberAtlas/Number_RGBA", newColor + unit, null, "Atlas/NumberAtlas/Number_RGBAMat");
+                tensImage.LoadImage("Atlas/NumberAtlas/Number_RGBA", newColor + ten, null, "Atlas/NumberAtlas/Number_RGBAMat");
             }
             else if (num >= 100 && num < 1000)
             {
-                tmpNum1.gameObject.SetActive(true);
-                tmpNum2.gameObject.SetActive(true);
-                tmpNum3.gameObject.SetActive(true);
+                unitsImage.gameObject.SetActive(true);
+                tensImage.gameObject.SetActive(true);
+                hundredsImage.gameObject.SetActive(true);
                 var unit = num % 10;
                 var ten = num / 10 % 10;
                 var hundred = num / 100;
-                tmpNum1.LoadImage("Atlas/NumberAtlas/Number_RGBA", newColor + unit, null, "Atlas/NumberAtlas/Number_RGBAMat");
-                tmpNum2.LoadImage("Atlas/NumberAtlas/Number_RGBA", newColor + ten, null, "Atlas/NumberAtlas/Number_RGBAMat");
-                tmpNum3.LoadImage("Atlas/NumberAtlas/Number_RGBA", newColor + hundred, null, "Atlas/NumberAtlas/Number_RGBAMat");
+                unitsImage.LoadImage("Atlas/NumberAtlas/Number_RGBA", newColor + unit, null, "Atlas/NumberAtlas/Number_RGBAMat");
+                tensImage.LoadImage("Atlas/NumberAtlas/Number_RGBA", newColor + ten, null, "Atlas/NumberAtlas/Number_RGBAMat");
+                hundredsImage.LoadImage("Atlas/NumberAtlas/Number_RGBA", newColor + hundred, null, "Atlas/NumberAtlas/Number_RGBAMat");
             }
             else
             {
