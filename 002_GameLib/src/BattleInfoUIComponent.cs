@@ -481,9 +481,9 @@ namespace GameLib
         }
 
         double _hp1;
-        double temp1;
+        double _myHpLerpTime;
         double _hp2;
-        double temp2;
+        double _enemyHpLerpTime;
         protected override void OnUpdate()
         {
             base.OnUpdate();
@@ -540,21 +540,21 @@ namespace GameLib
             // from the current animated value.
             if (battleProcessValue_my != _mybattleProcessValue)
             {
-                temp1 = 0;
+                _myHpLerpTime = 0;
             }
 
             if (battleProcessValue_enemy != _enemybattleProcessValue)
             {
-                temp2 = 0;
+                _enemyHpLerpTime = 0;
             }
 
-            if (_hp1 != (double)_mybattleProcessValue)
+            if (_hp1 != _mybattleProcessValue)
             {
-                // temp1 is the seconds since the last change and is used as the lerp t. Mathf.Lerp
+                // _myHpLerpTime is the seconds since the last change and is used as the lerp t. Mathf.Lerp
                 // clamps t to 1, so the animated bar reaches the real HP about one second after
                 // the last hit.
-                temp1 += Time.deltaTime;
-                _hp1 = Mathf.Lerp((float)_hp1, (float)_mybattleProcessValue, (float)temp1);
+                _myHpLerpTime += Time.deltaTime;
+                _hp1 = Mathf.Lerp((float)_hp1, (float)_mybattleProcessValue, (float)_myHpLerpTime);
 
                 // The light bar jumps straight to the real HP. The main bar follows it through the
                 // lerp.
@@ -569,10 +569,10 @@ namespace GameLib
             }
 
 
-            if (_hp2 != (double)_enemybattleProcessValue)
+            if (_hp2 != _enemybattleProcessValue)
             {
-                temp2 += Time.deltaTime;
-                _hp2 = Mathf.Lerp((float)_hp2, (float)_enemybattleProcessValue, (float)temp2);
+                _enemyHpLerpTime += Time.deltaTime;
+                _hp2 = Mathf.Lerp((float)_hp2, (float)_enemybattleProcessValue, (float)_enemyHpLerpTime);
 
                 m_enemyBloodLight.fillAmount = (float)(_enemybattleProcessValue / _enemybattleProcessMaxValue);
                 m_enemyBlood.fillAmount = (float)(_hp2 / _enemybattleProcessMaxValue);
