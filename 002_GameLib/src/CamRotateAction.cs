@@ -23,13 +23,13 @@ namespace GameLib
                     // 30, Time 2 gives 30 deg/s.
                     float sub = Sample.From-Sample.To;
                     float speed = sub / Sample.Time;
-                    float ftemp = 0.0f;
+                    float tweenTime = 0.0f;
                     TargetCam.transform.RotateAround(target,Vector3.up,Sample.From);
                     // The tweened float is a clock only; each update rotates by speed times the
                     // change in the tween value, so the total angle reaches speed * Time.
-                    DOTween.To(() => { return ftemp; }, (float p) => {
-                        TargetCam.transform.RotateAround(target,Vector3.up,speed*(p-ftemp));
-                        ftemp = p;
+                    DOTween.To(() => { return tweenTime; }, (float p) => {
+                        TargetCam.transform.RotateAround(target,Vector3.up,speed*(p-tweenTime));
+                        tweenTime = p;
                     }, Sample.Time, Sample.Time).OnComplete(actionCompleteCallBack).Complete(true);
                 }
                 else
@@ -39,11 +39,11 @@ namespace GameLib
                         Vector3 target = StoryPlayerCtrl.Instance.StoryRootToWorldPos(Sample.Target);
                         float sub = Sample.From-Sample.To;
                         float speed = sub / Sample.Time;
-                        float ftemp = 0.0f;
+                        float tweenTime = 0.0f;
                         TargetCam.transform.RotateAround(target,Vector3.up,Sample.From);
-                        DOTween.To(() => { return ftemp; }, (float p) => {
-                            TargetCam.transform.RotateAround(target,Vector3.up,speed*(p-ftemp));
-                            ftemp = p;
+                        DOTween.To(() => { return tweenTime; }, (float p) => {
+                            TargetCam.transform.RotateAround(target,Vector3.up,speed*(p-tweenTime));
+                            tweenTime = p;
                         }, Sample.Time,Sample.Time).SetEase(Ease.Linear).OnComplete(actionCompleteCallBack).Goto(GotoLength - Sample.Delay,IsPlay);
                     }
                     else
@@ -55,10 +55,10 @@ namespace GameLib
                                 Vector3 target = StoryPlayerCtrl.Instance.StoryRootToWorldPos(Sample.Target);
                                 float sub = Sample.From-Sample.To;
                                 float speed = sub / Sample.Time;
-                                float ftemp = 0.0f;
+                                float tweenTime = 0.0f;
                                 TargetCam.transform.RotateAround(target,Vector3.up,Sample.From);
-                                DOTween.To(() => { return ftemp; }, (float p) => {
-                                    ftemp = p;
+                                DOTween.To(() => { return tweenTime; }, (float p) => {
+                                    tweenTime = p;
                                     TargetCam.transform.RotateAround(target,Vector3.up,speed*Time.deltaTime);
                                 }, Sample.Time,Sample.Time).OnComplete(actionCompleteCallBack);
                             }
@@ -76,10 +76,10 @@ namespace GameLib
                     float sub = Sample.From-Sample.To;
                     // A Time of 0 makes this division give infinity or NaN.
                     float speed = sub / Sample.Time;
-                    float ftemp = 0.0f;
+                    float tweenTime = 0.0f;
                     TargetCam.transform.RotateAround(target,Vector3.up,Sample.From);
-                    DOTween.To(() => { return ftemp; }, (float p) => {
-                        ftemp = p;
+                    DOTween.To(() => { return tweenTime; }, (float p) => {
+                        tweenTime = p;
                         TargetCam.transform.RotateAround(target,Vector3.up,speed*Time.deltaTime);
                     }, Sample.Time,Sample.Time).OnComplete(actionCompleteCallBack);
                 }
