@@ -45,18 +45,18 @@ namespace GameLib
         {
 			base.Show(true);
 
-			Color _temp = mMaterial.GetColor("_TintColor");
+			Color tintColor = mMaterial.GetColor("_TintColor");
 			if (isPlayAnimation) {
 				if(mBackChange != null)
 				{
 					// Fades alpha from 0 to the alpha stored in Init at speed 20; the rgb values
 					// are captured once when the fade begins.
 					mBackChange.Init(0,0f,mMaterialAlpha,20f,delegate(float alpha) {
-						mMaterial.SetColor("_TintColor",new Color(_temp.r,_temp.g,_temp.b,alpha));
+						mMaterial.SetColor("_TintColor",new Color(tintColor.r,tintColor.g,tintColor.b,alpha));
 					});
 				}
 			} else {
-				mMaterial.SetColor("_TintColor",new Color(_temp.r,_temp.g,_temp.b,1f));
+				mMaterial.SetColor("_TintColor",new Color(tintColor.r,tintColor.g,tintColor.b,1f));
 			}
 		}
 
@@ -68,16 +68,16 @@ namespace GameLib
 		public override void Hide (bool isPlayAnimation = true)
 		{
 			base.Hide(true);
-			Color _temp = mMaterial.GetColor("_TintColor");
+			Color tintColor = mMaterial.GetColor("_TintColor");
 			if (isPlayAnimation) {
 				if(mBackChange != null)
 				{
 					mBackChange.Init(mMaterialAlpha,mMaterialAlpha,0f,20f,delegate(float alpha) {
-						mMaterial.SetColor("_TintColor",new Color(_temp.r,_temp.g,_temp.b,alpha));
+						mMaterial.SetColor("_TintColor",new Color(tintColor.r,tintColor.g,tintColor.b,alpha));
 					});
 				}
 			} else {
-				mMaterial.SetColor("_TintColor",new Color(_temp.r,_temp.g,_temp.b,0f));
+				mMaterial.SetColor("_TintColor",new Color(tintColor.r,tintColor.g,tintColor.b,0f));
 			}
 		}
 	}
