@@ -43,15 +43,15 @@ namespace GameLib {
         /// <summary>
         /// 显示属性增量部分
         /// </summary>
-        /// <param name="temp"></param>
-        public void InitByAttributeEntity(AttributeEntity temp) {
-            SetIcon(temp.AttributeType);
-            m_Value.text = temp.GetValueDes();
-            bool hasAddValue = temp.AddValue != 0;
+        /// <param name="attr"></param>
+        public void InitByAttributeEntity(AttributeEntity attr) {
+            SetIcon(attr.AttributeType);
+            m_Value.text = attr.GetValueDes();
+            bool hasAddValue = attr.AddValue != 0;
             m_Arow.gameObject.SetActive(hasAddValue);
             // The arrow and the whole new-value group are hidden together when there is no change.
             m_newValue.transform.parent.gameObject.SetActive(hasAddValue);
-            m_newValue.text = hasAddValue ? temp.GetAddValueDes() : "";
+            m_newValue.text = hasAddValue ? attr.GetAddValueDes() : "";
             SetLayoutElement(hasAddValue);
         }
 
@@ -101,12 +101,12 @@ namespace GameLib {
             // m_TitilText is used without a null check here, so this requires a prefab that has
             // titleText.
             m_TitilText.gameObject.SetActive(true);
-            string temp = Lang.get(attr.AttributeType);
+            string title = Lang.get(attr.AttributeType);
             // Attack and defence get their names wrapped in an extra localized format.
             if (attr.AttributeType == PropType.attack.ToString() || attr.AttributeType == PropType.defence.ToString()) {
-                temp = Lang.get("AdditionType_1", temp);
+                title = Lang.get("AdditionType_1", title);
             }
-            m_TitilText.text = temp;
+            m_TitilText.text = title;
             m_Value.text = attr.GetValueDes();
             m_Arow.gameObject.SetActive(false);
             m_newValue.transform.parent.gameObject.SetActive(false);
