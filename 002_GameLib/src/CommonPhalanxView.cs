@@ -53,7 +53,7 @@ namespace GameLib
         readonly int maxACount = 5;
 
 
-        PhalanxAudio temp;
+        PhalanxAudio scanPhalanx;
 
         public PhalanxAudioManager(BattleManager manager)
         {
@@ -89,19 +89,19 @@ namespace GameLib
             // maxACount are visible.
             for (int i = phalanxs.Count-1; i >-1 ; --i)
             {
-                temp = phalanxs[i];
-                if (inCameras.Contains(temp))
+                scanPhalanx = phalanxs[i];
+                if (inCameras.Contains(scanPhalanx))
                 {
                     if (nowCount < maxACount)
                     {
-                        playing.Add(temp);
-                        if (lastPlaying.Contains(temp))
+                        playing.Add(scanPhalanx);
+                        if (lastPlaying.Contains(scanPhalanx))
                         {
                             // Whatever is left in lastPlaying afterwards played last frame but not
                             // this frame, so it gets stopped below.
-                            lastPlaying.Remove(temp);
+                            lastPlaying.Remove(scanPhalanx);
                         }
-                        temp.Update();
+                        scanPhalanx.Update();
                         ++nowCount;
                         if (nowCount >= maxACount)
                         {
