@@ -1031,13 +1031,13 @@ namespace GameLib
                 for (int i = 0; i < roleArr.Value.Length;i++)
                 {
                     TeamRoleInfo roleinfo=new TeamRoleInfo();
-                    var temp = roleArr.Value[i] as ErlArray;
-                    roleinfo.sid = StringUtils.ToLong(temp.Value[0].GetValueString());
-                    roleinfo.Level = StringUtils.ToInt(temp.Value[1].GetValueString());
-                    roleinfo.stage = StringUtils.ToInt(temp.Value[2].GetValueString());
-                    roleinfo.star = StringUtils.ToInt(temp.Value[3].GetValueString());
-                    roleinfo.pos = StringUtils.ToInt(temp.Value[4].GetValueString());
-                    roleinfo.fight = StringUtils.ToInt(temp.Value[5].GetValueString());
+                    var roleEntry = roleArr.Value[i] as ErlArray;
+                    roleinfo.sid = StringUtils.ToLong(roleEntry.Value[0].GetValueString());
+                    roleinfo.Level = StringUtils.ToInt(roleEntry.Value[1].GetValueString());
+                    roleinfo.stage = StringUtils.ToInt(roleEntry.Value[2].GetValueString());
+                    roleinfo.star = StringUtils.ToInt(roleEntry.Value[3].GetValueString());
+                    roleinfo.pos = StringUtils.ToInt(roleEntry.Value[4].GetValueString());
+                    roleinfo.fight = StringUtils.ToInt(roleEntry.Value[5].GetValueString());
                     list.Add(roleinfo);
                 }
                 teamInfo.RoleInfos = list;
@@ -1054,10 +1054,10 @@ namespace GameLib
             for (int i = 0; i < arr.Value.Length; i++)
             {
                 CityWall wall=new CityWall();
-                var temp = arr.Value[i] as ErlArray;
-                wall.sid = StringUtils.ToLong(temp.Value[0].GetValueString());
-                wall.number = StringUtils.ToInt(temp.Value[1].GetValueString());
-                wall.lv = StringUtils.ToInt(temp.Value[2].GetValueString());
+                var wallEntry = arr.Value[i] as ErlArray;
+                wall.sid = StringUtils.ToLong(wallEntry.Value[0].GetValueString());
+                wall.number = StringUtils.ToInt(wallEntry.Value[1].GetValueString());
+                wall.lv = StringUtils.ToInt(wallEntry.Value[2].GetValueString());
                 list.Add(wall);
             }
 
