@@ -43,17 +43,17 @@ namespace GameLib
             // with a total of 500, a claimed tier of 300 ends at 2.
             for(int i = 0; i < ActivityRechargeDataList.Count; i++)
             {
-                TotalActivityRechargeData temp = ActivityRechargeDataList[i];
-                temp.ItemState = CurrentRechargeCount >= temp.AllCount ? 0 : 1;
+                TotalActivityRechargeData rechargeData = ActivityRechargeDataList[i];
+                rechargeData.ItemState = CurrentRechargeCount >= rechargeData.AllCount ? 0 : 1;
             }
 
             ErlArray gotArray = info.Value[0] as ErlArray;
             for(int i = 0; i < gotArray.Value.Length; i++)
             {
                 int sid = StringUtils.Str2Int(gotArray.Value[i].GetValueString());
-                TotalActivityRechargeData temp = ActivityRechargeDataList.Find(v => v.Sid == sid);
+                TotalActivityRechargeData rechargeData = ActivityRechargeDataList.Find(v => v.Sid == sid);
                 // Every claimed sid must exist in the list loaded by InitActivityInfo.
-                temp.ItemState = 2;
+                rechargeData.ItemState = 2;
             }
         }
 
