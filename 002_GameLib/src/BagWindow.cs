@@ -661,19 +661,19 @@ namespace GameLib
         //刷新展示格子图片信息
         private void RefreshItem(Transform t, int index)
         {
-            ItemPref temp_ = t.GetComponent<ItemPref>();
+            ItemPref itemPref = t.GetComponent<ItemPref>();
             // Indexes past the list show as empty cells.
             ItemData _data = index < nowDataList.Count ? nowDataList[index] : null;
-            temp_.SetData(_data);
-            temp_.ShowNewTag((_data != null && _data.IsNew));
+            itemPref.SetData(_data);
+            itemPref.ShowNewTag((_data != null && _data.IsNew));
             // The "new" tag shows once. Rendering the cell clears the flag, so the next redraw
             // hides it.
             if (_data != null && _data.IsNew == true)
             {
                 _data.IsNew = false;
             }
-            temp_.ShowCount((_data != null));
-            temp_.SetSelect((index == BagViewModel.Inst.SelectIndex && NowListSelectItem != null));
+            itemPref.ShowCount((_data != null));
+            itemPref.SetSelect((index == BagViewModel.Inst.SelectIndex && NowListSelectItem != null));
 
             if (index == BagViewModel.Inst.SelectIndex && NowListSelectItem != null)
             {
@@ -683,7 +683,7 @@ namespace GameLib
 
             bool findItem = index < nowDataList.Count && nowDataList[index] != null;
 
-            temp_.SetClick(OnItemClick, findItem);
+            itemPref.SetClick(OnItemClick, findItem);
             RedPointPref kRedPoint = t.Find("RedPointPref").GetComponent<RedPointPref>();
             // Only lottery goods get a per-cell badge.
             if (_data != null && _data.baseData.childType == (int)ItemChildType.Lottery_Goods)
@@ -704,8 +704,8 @@ namespace GameLib
             for (int i = 0; i < scrollList.Items.Count; i++)
             {
                 if (scrollList.Items[i] == null) continue;
-                ItemPref temp_ = scrollList.Items[i].GetComponent<ItemPref>();
-                temp_.SetData(null);
+                ItemPref itemPref = scrollList.Items[i].GetComponent<ItemPref>();
+                itemPref.SetData(null);
             }
         }
 
