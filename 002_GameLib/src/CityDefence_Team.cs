@@ -294,13 +294,13 @@ namespace GameLib
             m_TeamItemParent = UIUtils.GetChild(m_objWgt, "Team/Panel/Grid", true).transform;
             m_ItemPanel = UIUtils.GetChild<RectTransform>(m_objWgt, "Team/ItemPanel", true);
 
-            GameObject temp = UIUtils.GetChild(m_objWgt, "Army/temp", true);
-            temp.SetActive(false);
+            GameObject template = UIUtils.GetChild(m_objWgt, "Army/temp", true);
+            template.SetActive(false);
             // Sixteen unit slots are built once and reused for every team; slot i shows position i
             // + 1.
             for (int i = 0; i < 16; i++)
             {
-                SpecArmyItem item = new SpecArmyItem(UIUtils.AddChild(temp, temp.transform.parent, true), this);
+                SpecArmyItem item = new SpecArmyItem(UIUtils.AddChild(template, template.transform.parent, true), this);
                 m_kArmyList.Add(item);
             }
 
