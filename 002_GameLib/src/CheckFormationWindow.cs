@@ -25,13 +25,13 @@ namespace GameLib
             title = transform.Find("Title/Text").GetComponent<Text>();
             titleIcon = transform.Find("Title/Icon").GetComponent<AorImage>();
             // The template is hidden and used only to clone the 16 slots.
-            GameObject temp = UIUtils.GetChild(gameObject, "Army/temp");
-            temp.SetActive(false);
+            GameObject template = UIUtils.GetChild(gameObject, "Army/temp");
+            template.SetActive(false);
             // Slot i shows position i of the team, so this count must match PositionDataArray's
             // length.
             for (int i = 0; i < 16; i++)
             {
-                GameObject item = UIUtils.AddChild(temp, temp.transform.parent);
+                GameObject item = UIUtils.AddChild(template, template.transform.parent);
                 SpecArmyItem node = new SpecArmyItem(item);
                 m_kArmyList.Add(node);
             }
