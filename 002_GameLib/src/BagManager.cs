@@ -235,8 +235,7 @@ namespace GameLib
 		/// <returns></returns>
 		public bool CheckItemCountEnough(long sid, int count, bool bNotice = false)
         {
-            ItemData temp = ItemData.GetNewItemData(sid, count: count);
-			return CheckItemCountEoungh(temp, bNotice);
+            return CheckItemCountEoungh(ItemData.GetNewItemData(sid, count: count), bNotice);
         }
 
 		public bool CheckItemCountEnough(List<ItemData> data, bool bNotice = false)
@@ -968,10 +967,10 @@ namespace GameLib
 			// Starts at 1 because entry 0 is the default, not a type+capacity pair.
 			for (int i = 1; i < strList.Length; i++)
 			{
-				string[] temp = strList[i].Split('+');
-				if (StringUtils.Str2Int(temp[0]) == (int)type)
+				string[] parts = strList[i].Split('+');
+				if (StringUtils.Str2Int(parts[0]) == (int)type)
 				{
-					return StringUtils.Str2Int(temp[1]);
+					return StringUtils.Str2Int(parts[1]);
 				}	 
 			}
 			return StringUtils.Str2Int(strList[0]);
