@@ -632,28 +632,28 @@ namespace GameLib
                 // they always appear below the attributes.
                 m_txtName.text = data.BaseData.name;
                 UpdateAttrList(data.BaseData, data.Star);
-                GameObject tempObj = UIUtils.AddChild(m_AttrPrefab);
-                tempObj.transform.SetParent(m_AttrRoot, false);
-                tempObj.SetActive(true);
-                tempObj.transform.GetComponentInChildren<AorText>().text = Lang.Get("CityDefence_Tip10", data.Count + " / " + data.MaxCount);
-               tempObj = UIUtils.AddChild(m_AttrPrefab);
-                tempObj.transform.SetParent(m_AttrRoot, false);
-                tempObj.SetActive(true);
-                tempObj.transform.GetComponentInChildren<AorText>().text = Lang.Get("CityDefence_Tip11", data.AddLineupCount);
+                GameObject attrRow = UIUtils.AddChild(m_AttrPrefab);
+                attrRow.transform.SetParent(m_AttrRoot, false);
+                attrRow.SetActive(true);
+                attrRow.transform.GetComponentInChildren<AorText>().text = Lang.Get("CityDefence_Tip10", data.Count + " / " + data.MaxCount);
+               attrRow = UIUtils.AddChild(m_AttrPrefab);
+                attrRow.transform.SetParent(m_AttrRoot, false);
+                attrRow.SetActive(true);
+                attrRow.transform.GetComponentInChildren<AorText>().text = Lang.Get("CityDefence_Tip11", data.AddLineupCount);
             }
             public void UpdateData(CityDefenceConfig data)
             {
                 // Config-only types show zero counts, since nothing has been built.
                 m_txtName.text = data.name;
                 UpdateAttrList(data, 0);
-                GameObject tempObj = UIUtils.AddChild(m_AttrPrefab);
-                tempObj.transform.SetParent(m_AttrRoot, false);
-                tempObj.SetActive(true);
-                tempObj.transform.GetComponentInChildren<AorText>().text = Lang.Get("CityDefence_Tip10", "0/0");
-                tempObj = UIUtils.AddChild(m_AttrPrefab);
-                tempObj.transform.SetParent(m_AttrRoot, false);
-                tempObj.SetActive(true);
-                tempObj.transform.GetComponentInChildren<AorText>().text = Lang.Get("CityDefence_Tip11", 0);
+                GameObject attrRow = UIUtils.AddChild(m_AttrPrefab);
+                attrRow.transform.SetParent(m_AttrRoot, false);
+                attrRow.SetActive(true);
+                attrRow.transform.GetComponentInChildren<AorText>().text = Lang.Get("CityDefence_Tip10", "0/0");
+                attrRow = UIUtils.AddChild(m_AttrPrefab);
+                attrRow.transform.SetParent(m_AttrRoot, false);
+                attrRow.SetActive(true);
+                attrRow.transform.GetComponentInChildren<AorText>().text = Lang.Get("CityDefence_Tip11", 0);
             }
             /// <summary>
             /// 动态创建属性
@@ -664,14 +664,14 @@ namespace GameLib
                 // string is replaced by a label that depends on whether config.id is 1.
                 List<KeyValuePair<string, string>> list = CityDefenceModel.Instance.GetAttrDesc(config, curStar);
                 UIUtils.ClearChildren(m_AttrRoot);
-                GameObject tempObj = null;
+                GameObject attrRow = null;
                 string hp = Lang.Get("hp");
                 for (int i = 0; i < list.Count; i++)
                 {
-                   tempObj = UIUtils.AddChild(m_AttrPrefab);
-                    tempObj.transform.SetParent(m_AttrRoot, false);
-                    tempObj.SetActive(true);
-                    tempObj.transform.GetComponentInChildren<AorText>().text =list[i].Key.Replace(hp, Lang.Get(config.id == 1L ? "Team_76" : "Team_77")) ;
+                   attrRow = UIUtils.AddChild(m_AttrPrefab);
+                    attrRow.transform.SetParent(m_AttrRoot, false);
+                    attrRow.SetActive(true);
+                    attrRow.transform.GetComponentInChildren<AorText>().text =list[i].Key.Replace(hp, Lang.Get(config.id == 1L ? "Team_76" : "Team_77")) ;
                 }
             }
 
