@@ -87,16 +87,16 @@ namespace GameLib
         {
             get
             {
-                Vector3 tempVec = Vector3.zero;
+                Vector3 direction = Vector3.zero;
                 if (View.horizontal)
                 {
-                    tempVec = Vector3.left;
+                    direction = Vector3.left;
                 }
                 else if (View.vertical)
                 {
-                    tempVec = Vector3.up;
+                    direction = Vector3.up;
                 }
-                return tempVec;
+                return direction;
             }
         }
 
@@ -105,16 +105,16 @@ namespace GameLib
         {
             get
             {
-                Vector3 tempVec = Vector3.zero;
+                Vector3 direction = Vector3.zero;
                 if (View.horizontal)
                 {
-                    tempVec = Vector3.down;
+                    direction = Vector3.down;
                 }
                 else if (View.vertical)
                 {
-                    tempVec = Vector3.right;
+                    direction = Vector3.right;
                 }
-                return tempVec;
+                return direction;
             }
         }
         #endregion
@@ -432,9 +432,9 @@ namespace GameLib
             // Each slot i starts on data index i, and its name records that index.
             for (int i = 0;  i < loopcount; i++)
             {
-                int tampIndex = i;
-                int _index1 = tampIndex % loopcount;
-                SetItem(tampIndex, _index1,prefPath);
+                int dataIndex = i;
+                int slotIndex = dataIndex % loopcount;
+                SetItem(dataIndex, slotIndex,prefPath);
 
             }        
             UpdateCenter();
@@ -456,9 +456,9 @@ namespace GameLib
             SelectItem(jumpIndex);
         }
 
-        private void SetItem(int tampIndex, int _index1,string prefPath)
+        private void SetItem(int dataIndex, int slotIndex,string prefPath)
         {
-            if (Items[tampIndex % loopcount] == null)
+            if (Items[dataIndex % loopcount] == null)
             {
 
                 if (!string.IsNullOrEmpty(prefPath))
@@ -478,27 +478,27 @@ namespace GameLib
                         go.GetComponent<RectTransform>().anchorMin = new Vector2(0, 1);
                         go.GetComponent<RectTransform>().anchorMax = new Vector2(0, 1);
                         go.GetComponent<RectTransform>().sizeDelta = new Vector2(Grid.cellSize.x, Grid.cellSize.y);
-                        Items[_index1] = go;
+                        Items[slotIndex] = go;
                         if (go.GetComponent<CanvasGroup>() == null)
                         {
                             go.AddComponent<CanvasGroup>();
                         }
-                        CanvasList[_index1] = (go.GetComponent<CanvasGroup>());
+                        CanvasList[slotIndex] = (go.GetComponent<CanvasGroup>());
                         go.transform.AddCanvasGroupSetIgnoreParentGroups(false);
-                        go.name = tampIndex.ToString();
+                        go.name = dataIndex.ToString();
 
                         // Pool slots past the data count are created but stay inactive.
-                        go.SetActive(tampIndex < DataCount);
-                        if (tampIndex < DataCount)
+                        go.SetActive(dataIndex < DataCount);
+                        if (dataIndex < DataCount)
                         {
-                            UpItem(Items[_index1].transform, tampIndex);
+                            UpItem(Items[slotIndex].transform, dataIndex);
                         }
                         else
                         {
                             HonorCore.Log.Error("???");
                         }
 
-                        SetItemPosition(Items[_index1].transform, tampIndex);
+                        SetItemPosition(Items[slotIndex].transform, dataIndex);
                         // Only this asynchronous path counts toward m_targetCount. The prefab path
                         // below never raises FirstInitItemFinish.
                         m_currentCount++;
@@ -522,42 +522,42 @@ namespace GameLib
                     }
                     // A slot index past the end of the list appends to it, keeping Items and
                     // CanvasList the same length and aligned by index.
-                    if (_index1 + 1 > Items.Count)
+                    if (slotIndex + 1 > Items.Count)
                     {
                         CanvasList.Add(tItem.GetComponent<CanvasGroup>());
                         Items.Add(tItem);
                     }
                     else
                     {
-                        CanvasList[_index1] = tItem.GetComponent<CanvasGroup>();
-                        Items[_index1] = tItem;
+                        CanvasList[slotIndex] = tItem.GetComponent<CanvasGroup>();
+                        Items[slotIndex] = tItem;
                     }
                     tItem.transform.AddCanvasGroupSetIgnoreParentGroups(false);
-                    tItem.name = tampIndex.ToString();
+                    tItem.name = dataIndex.ToString();
 
-                    tItem.SetActive(tampIndex < DataCount);
-                    if (tampIndex < DataCount)
+                    tItem.SetActive(dataIndex < DataCount);
+                    if (dataIndex < DataCount)
                     {
-                        UpItem(Items[_index1].transform, tampIndex);
+                        UpItem(Items[slotIndex].transform, dataIndex);
                     }
                     else
                     {
                         HonorCore.Log.Error("??");
                     }
 
-                    SetItemPosition(Items[_index1].transform, tampIndex);
+                    SetItemPosition(Items[slotIndex].transform, dataIndex);
                 }             
             }
             else
             {
-                Items[_index1].SetActive(true);
-                Items[_index1].name = tampIndex.ToString();
-                Items[_index1].SetActive(tampIndex < DataCount);
-                if (tampIndex < DataCount)
+                Items[slotIndex].SetActive(true);
+                Items[slotIndex].name = dataIndex.ToString();
+                Items[slotIndex].SetActive(dataIndex < DataCount);
+                if (dataIndex < DataCount)
                 {
-                    UpItem(Items[_index1].transform, tampIndex);
+                    UpItem(Items[slotIndex].transform, dataIndex);
                 }
-                SetItemPosition(Items[_index1].transform, tampIndex);
+                SetItemPosition(Items[slotIndex].transform, dataIndex);
             }
         }
 
@@ -578,13 +578,13 @@ namespace GameLib
             tran.localPosition = -mainPos + posVec;//Items的层级结构特性
             if (View.horizontal)
             {
-                var tempV2 = tran.localPosition - centerVec;
+                var offsetFromCenter = tran.localPosition - centerVec;
                 // Places the entry on a circle of radius mRadius around centerVec, using sqrt(r² -
                 // d²) along the cross axis. When d exceeds r the root is NaN and the offset falls
                 // back to 0.
-                float tampV2Y = Mathf.Sqrt(Mathf.Pow(mRadius, 2) - Mathf.Pow(tempV2.x, 2));
+                float arcHeight = Mathf.Sqrt(Mathf.Pow(mRadius, 2) - Mathf.Pow(offsetFromCenter.x, 2));
                 // The sign of mRadius decides which side of the centre line the arc bends toward.
-                float dis = (mRadius > 0 ? tampV2Y : -tampV2Y) - mRadius - weight;
+                float dis = (mRadius > 0 ? arcHeight : -arcHeight) - mRadius - weight;
                 if (float.IsNaN(dis))
                 {
                     dis = 0;
@@ -593,9 +593,9 @@ namespace GameLib
             }
             else
             {
-                var tempV2 = tran.localPosition - centerVec;
-                float tampV2x = Mathf.Sqrt(Mathf.Pow(mRadius, 2) - Mathf.Pow(tempV2.y, 2));
-                float dis = (mRadius > 0 ? tampV2x : -tampV2x) - mRadius + weight;
+                var offsetFromCenter = tran.localPosition - centerVec;
+                float arcHeight = Mathf.Sqrt(Mathf.Pow(mRadius, 2) - Mathf.Pow(offsetFromCenter.y, 2));
+                float dis = (mRadius > 0 ? arcHeight : -arcHeight) - mRadius + weight;
                 if (float.IsNaN(dis))
                 {
                     dis = 0;
@@ -849,9 +849,9 @@ namespace GameLib
                 int itemIndex = Convert.ToInt32(Items[i].gameObject.name);
                 if (View.horizontal)
                 {
-                    var tempV2 = Items[i].transform.localPosition - centerVec;
-                    float tampV2Y = Mathf.Sqrt(Mathf.Pow(mRadius, 2) - Mathf.Pow(tempV2.x, 2));
-                    float dis = (mRadius > 0 ? tampV2Y : -tampV2Y) - mRadius - weight;
+                    var offsetFromCenter = Items[i].transform.localPosition - centerVec;
+                    float arcHeight = Mathf.Sqrt(Mathf.Pow(mRadius, 2) - Mathf.Pow(offsetFromCenter.x, 2));
+                    float dis = (mRadius > 0 ? arcHeight : -arcHeight) - mRadius - weight;
                     if (float.IsNaN(dis))
                     {
                         dis = 0;
@@ -866,9 +866,9 @@ namespace GameLib
                 }
                 else
                 {
-                    var tempV2 = Items[i].transform.localPosition - centerVec;
-                    float tampV2x = Mathf.Sqrt(Mathf.Pow(mRadius, 2) - Mathf.Pow(tempV2.y, 2));
-                    float dis = (mRadius > 0 ? tampV2x : -tampV2x) - mRadius + weight;
+                    var offsetFromCenter = Items[i].transform.localPosition - centerVec;
+                    float arcHeight = Mathf.Sqrt(Mathf.Pow(mRadius, 2) - Mathf.Pow(offsetFromCenter.y, 2));
+                    float dis = (mRadius > 0 ? arcHeight : -arcHeight) - mRadius + weight;
                     if (float.IsNaN(dis))
                     {
                         dis = 0;
