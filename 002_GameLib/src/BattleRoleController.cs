@@ -534,12 +534,12 @@ namespace GameLib
                     for (int i = 0; i < battleBehavior.SkillAudios.Length; i++)
                     {//神机斩关技能时间点音效
 
-                        int tempI = i;
-                        // Config.Times must have at least as many entries as SkillAudios. tempI is
+                        int audioIndex = i;
+                        // Config.Times must have at least as many entries as SkillAudios. audioIndex is
                         // copied so each timer plays its own clip.
                         _bm.AddBattleTimer((float)battleBehavior.Config.Times[i], () =>
                         {
-                            GameAudioManager.Inst.PlayAudioByID(battleBehavior.SkillAudios[tempI]);
+                            GameAudioManager.Inst.PlayAudioByID(battleBehavior.SkillAudios[audioIndex]);
                         }, true);
                     }
                 }
@@ -661,15 +661,15 @@ namespace GameLib
             {
                 for (int i = 0; i < battleBehavior.behaviorEffect.Length; ++i)
                 {
-                    int tempI = i;
+                    int effectIndex = i;
                     // effectTimes and EffectPoints must line up with behaviorEffect by index. The
                     // effect is then moved onto the view's own position and rotation, replacing
                     // where the mount point put it.
-                    _bm.AddBattleTimer(battleBehavior.effectTimes[tempI], () =>
+                    _bm.AddBattleTimer(battleBehavior.effectTimes[effectIndex], () =>
                     {
                         if (!BattleRole.CheckDeath())
                         {
-                            Transform eff = View.PlayEffect(battleBehavior.behaviorEffect[tempI], _roleView.GetPosTran(battleBehavior.EffectPoints[tempI]), create: _bm.CreateEffectObj).transform;
+                            Transform eff = View.PlayEffect(battleBehavior.behaviorEffect[effectIndex], _roleView.GetPosTran(battleBehavior.EffectPoints[effectIndex]), create: _bm.CreateEffectObj).transform;
                             eff.position = View.transform.position;
                             eff.rotation = View.transform.rotation;
                         }
@@ -687,10 +687,10 @@ namespace GameLib
             {
                 for (int i = 0; i < battleBehavior.SkillAudios.Length; i++)
                 {//神机斩关首领兵技能声音处理
-                    int tempI = i;
+                    int audioIndex = i;
                     _bm.AddBattleTimer((float)battleBehavior.Config.Times[i], () =>
                     {
-                        GameAudioManager.Inst.PlayAudioByID(battleBehavior.SkillAudios[tempI]);
+                        GameAudioManager.Inst.PlayAudioByID(battleBehavior.SkillAudios[audioIndex]);
                     }, true);
                 }
             }
