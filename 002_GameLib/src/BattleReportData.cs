@@ -652,8 +652,7 @@ namespace GameLib
                         for (int j = 0; j < defenderArray.Value.Length; j++)
                         {
                             ErlArray tmpDefenderArray = defenderArray.Value[j] as ErlArray;
-                            RoleBaseInfo tmpRoleBaseInfo = ParseRoleBaseInfo(tmpDefenderArray, true);
-                            DefenderBaseInfoList.Add(tmpRoleBaseInfo);
+                            DefenderBaseInfoList.Add(ParseRoleBaseInfo(tmpDefenderArray, true));
                         }
 
                         // 城墙信息
@@ -709,8 +708,7 @@ namespace GameLib
                         for (int j = 0; j < defenderArray.Value.Length; j++)
                         {
                             ErlArray tmpDefenderArray = defenderArray.Value[j] as ErlArray;
-                            RoleBaseInfo tmpRoleBaseInfo = ParseRoleBaseInfo(tmpDefenderArray);
-                            DefenderBaseInfoList.Add(tmpRoleBaseInfo);
+                            DefenderBaseInfoList.Add(ParseRoleBaseInfo(tmpDefenderArray));
                         }
 
                         //军队信息
@@ -1086,8 +1084,7 @@ namespace GameLib
             for (int i = 0; i < defenderArray.Value.Length; i++)
             {
                 ErlArray tmpDefenderArray = defenderArray.Value[i] as ErlArray;
-                RoleBaseInfo tmpRoleBaseInfo = ParseRoleBaseInfo(tmpDefenderArray);
-                DefenderBaseInfoList.Add(tmpRoleBaseInfo);
+                DefenderBaseInfoList.Add(ParseRoleBaseInfo(tmpDefenderArray));
             }
 
             // Result,EnemyPoint,SendTime
@@ -1130,21 +1127,21 @@ namespace GameLib
         /// </summary>
         public BattleSystem.FightRoleData GetFightRoleDataByUid(long uid, int camp)
         {
-            BattleSystem.FightRoleData a_role = null;
-            List<BattleSystem.FightRoleData> tmp_rolc = null;
+            BattleSystem.FightRoleData foundRole = null;
+            List<BattleSystem.FightRoleData> campRoles = null;
             if (camp == 0)
-                tmp_rolc = AttackRoles;
+                campRoles = AttackRoles;
             else if (1 == camp)
-                tmp_rolc = DefenseRoles;
-            for (var i = 0; i < tmp_rolc.Count; i++)
+                campRoles = DefenseRoles;
+            for (var i = 0; i < campRoles.Count; i++)
             {
-                if (tmp_rolc[i].uid.Equals(uid))
+                if (campRoles[i].uid.Equals(uid))
                 {
-                    a_role = tmp_rolc[i];
+                    foundRole = campRoles[i];
                     break;
                 }
             }
-            return a_role;
+            return foundRole;
         }
         /// <summary>
         /// MemberwiseClone is shallow. The clone shares m_BattleData, the damage tables,
