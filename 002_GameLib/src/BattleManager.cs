@@ -360,15 +360,15 @@ namespace GameLib
         {
             preLoadDic.Clear();
             audiosDic.Clear();
-            BattleBehavior bb;
+            BattleBehavior behavior;
             for (int n = 0; n < _battle.Attackers.Count; n++)
             {
                 if (_battle.Attackers[n].behaviors.ContainsKey(EBehaviorType.Attack_Skill))
                 {
-                    bb = _battle.Attackers[n].behaviors[EBehaviorType.Attack_Skill] as BattleBehavior;
-                    if (bb != null && bb.Config != null)
+                    behavior = _battle.Attackers[n].behaviors[EBehaviorType.Attack_Skill] as BattleBehavior;
+                    if (behavior != null && behavior.Config != null)
                     {
-                        foreach (string s in bb.Config.Assets)
+                        foreach (string s in behavior.Config.Assets)
                         {
                             if (preLoadDic.ContainsKey(s))
                             {
@@ -383,15 +383,15 @@ namespace GameLib
                                 preLoadDic.Add(s, ATTACK);
                             }
                         }
-                        audiosDicAdd(bb.Config);
+                        audiosDicAdd(behavior.Config);
                     }
                 }
                 if (_battle.Attackers[n].behaviors.ContainsKey(EBehaviorType.TroopStrengthenSkill))
                 {
-                    bb = _battle.Attackers[n].behaviors[EBehaviorType.TroopStrengthenSkill] as BattleBehavior;
-                    if (bb != null && bb.Config != null)
+                    behavior = _battle.Attackers[n].behaviors[EBehaviorType.TroopStrengthenSkill] as BattleBehavior;
+                    if (behavior != null && behavior.Config != null)
                     {
-                        foreach (string s in bb.Config.Assets)
+                        foreach (string s in behavior.Config.Assets)
                         {
                             if (preLoadDic.ContainsKey(s))
                             {
@@ -402,15 +402,15 @@ namespace GameLib
                                 preLoadDic.Add(s, SUPER);
                             }
                         }
-                        audiosDicAdd(bb.Config);
+                        audiosDicAdd(behavior.Config);
                     }
                 }
                 if (_battle.Attackers[n].behaviors.ContainsKey(EBehaviorType.ChiefStrengthenSkill))
                 {
-                    bb = _battle.Attackers[n].behaviors[EBehaviorType.ChiefStrengthenSkill] as BattleBehavior;
-                    if (bb != null && bb.Config != null)
+                    behavior = _battle.Attackers[n].behaviors[EBehaviorType.ChiefStrengthenSkill] as BattleBehavior;
+                    if (behavior != null && behavior.Config != null)
                     {
-                        foreach (string s in bb.Config.Assets)
+                        foreach (string s in behavior.Config.Assets)
                         {
                             if (preLoadDic.ContainsKey(s))
                             {
@@ -421,7 +421,7 @@ namespace GameLib
                                 preLoadDic.Add(s, SUPER);
                             }
                         }
-                        audiosDicAdd(bb.Config);
+                        audiosDicAdd(behavior.Config);
                     }
                 }
             }
@@ -431,10 +431,10 @@ namespace GameLib
                 {
                     if (_battle.Defensers[n][w].behaviors.ContainsKey(EBehaviorType.Attack_Skill))
                     {
-                        bb = _battle.Defensers[n][w].behaviors[EBehaviorType.Attack_Skill] as BattleBehavior;
-                        if (bb != null && bb.Config != null)
+                        behavior = _battle.Defensers[n][w].behaviors[EBehaviorType.Attack_Skill] as BattleBehavior;
+                        if (behavior != null && behavior.Config != null)
                         {
-                            foreach (string s in bb.Config.Assets)
+                            foreach (string s in behavior.Config.Assets)
                             {
                                 if (preLoadDic.ContainsKey(s))
                                 {
@@ -445,15 +445,15 @@ namespace GameLib
                                     preLoadDic.Add(s, ATTACK);
                                 }
                             }
-                            audiosDicAdd(bb.Config);
+                            audiosDicAdd(behavior.Config);
                         }
                     }
                     if (_battle.Defensers[n][w].behaviors.ContainsKey(EBehaviorType.TroopStrengthenSkill))
                     {
-                        bb = _battle.Defensers[n][w].behaviors[EBehaviorType.TroopStrengthenSkill] as BattleBehavior;
-                        if (bb != null && bb.Config != null)
+                        behavior = _battle.Defensers[n][w].behaviors[EBehaviorType.TroopStrengthenSkill] as BattleBehavior;
+                        if (behavior != null && behavior.Config != null)
                         {
-                            foreach (string s in bb.Config.Assets)
+                            foreach (string s in behavior.Config.Assets)
                             {
                                 if (preLoadDic.ContainsKey(s))
                                 {
@@ -464,15 +464,15 @@ namespace GameLib
                                     preLoadDic.Add(s, SUPER);
                                 }
                             }
-                            audiosDicAdd(bb.Config);
+                            audiosDicAdd(behavior.Config);
                         }
                     }
                     if (_battle.Defensers[n][w].behaviors.ContainsKey(EBehaviorType.ChiefStrengthenSkill))
                     {
-                        bb = _battle.Defensers[n][w].behaviors[EBehaviorType.ChiefStrengthenSkill] as BattleBehavior;
-                        if (bb != null && bb.Config != null)
+                        behavior = _battle.Defensers[n][w].behaviors[EBehaviorType.ChiefStrengthenSkill] as BattleBehavior;
+                        if (behavior != null && behavior.Config != null)
                         {
-                            foreach (string s in bb.Config.Assets)
+                            foreach (string s in behavior.Config.Assets)
                             {
                                 if (preLoadDic.ContainsKey(s))
                                 {
@@ -483,7 +483,7 @@ namespace GameLib
                                     preLoadDic.Add(s, SUPER);
                                 }
                             }
-                            audiosDicAdd(bb.Config);
+                            audiosDicAdd(behavior.Config);
                         }
                     }
                 }
@@ -493,10 +493,10 @@ namespace GameLib
             {
                 for (int n = 0; n < _battle.attackerStratagemsCaster.Infos.Length; n++)
                 {
-                    bb = _battle.attackerStratagemsCaster.Infos[n].behavior;
-                    if (bb != null && bb.Config != null)
+                    behavior = _battle.attackerStratagemsCaster.Infos[n].behavior;
+                    if (behavior != null && behavior.Config != null)
                     {
-                        foreach (string s in bb.Config.Assets)
+                        foreach (string s in behavior.Config.Assets)
                         {
                             if (preLoadDic.ContainsKey(s))
                             {
@@ -507,7 +507,7 @@ namespace GameLib
                                 preLoadDic.Add(s, SUPER);
                             }
                         }                        
-                        audiosDicAdd(bb.Config);
+                        audiosDicAdd(behavior.Config);
                     }
                 }
             }
@@ -515,10 +515,10 @@ namespace GameLib
             {
                 for (int n = 0; n < _battle.defenserStratagemsCaster.Infos.Length; n++)
                 {
-                    bb = _battle.defenserStratagemsCaster.Infos[n].behavior;
-                    if (bb != null && bb.Config != null)
+                    behavior = _battle.defenserStratagemsCaster.Infos[n].behavior;
+                    if (behavior != null && behavior.Config != null)
                     {
-                        foreach (string s in bb.Config.Assets)
+                        foreach (string s in behavior.Config.Assets)
                         {
                             if (preLoadDic.ContainsKey(s))
                             {
@@ -529,7 +529,7 @@ namespace GameLib
                                 preLoadDic.Add(s, SUPER);
                             }
                         }                        
-                        audiosDicAdd(bb.Config);
+                        audiosDicAdd(behavior.Config);
                     }
                 }
             }
@@ -862,10 +862,10 @@ namespace GameLib
             {
                 // Pooled children are despawned back to their pools first, so Destroy does not
                 // take pooled instances with it.
-                PoolGuard[] d = item.gameObject.GetComponentsInChildren<PoolGuard>(true);
-                for (int n = 0; n < d.Length; n++)
+                PoolGuard[] poolGuards = item.gameObject.GetComponentsInChildren<PoolGuard>(true);
+                for (int n = 0; n < poolGuards.Length; n++)
                 {
-                    d[n].Despawn();
+                    poolGuards[n].Despawn();
                 }
                 Destroy(item.gameObject);
                 
