@@ -296,12 +296,12 @@ namespace GameLib
                     }
 
                     var battle = AppMain.Instance.GetManager<BattleManager>();
-                    int c = 0;
-                    c += battle.Battle.AttackerChiefs.Count;
+                    int chiefCount = 0;
+                    chiefCount += battle.Battle.AttackerChiefs.Count;
                     if (!battle.Battle.isNoChief) {
-                        c += battle.Battle.DefenserChiefs[0].Count;
+                        chiefCount += battle.Battle.DefenserChiefs[0].Count;
                     }
-                    obj.transform.Find("con/RawImage").GetComponent<RectTransform>().sizeDelta = new Vector2(382.2f, c * 20 + 23f);
+                    obj.transform.Find("con/RawImage").GetComponent<RectTransform>().sizeDelta = new Vector2(382.2f, chiefCount * 20 + 23f);
                 });
             }
         }
@@ -1029,15 +1029,15 @@ namespace GameLib
             // the opening. Frames are turned into whole seconds at 30 frames per second. For
             // example, Frame 990 gives 900 counted frames, which is 30 s.
             var countedFrames = Math.Max(m_BattleManager.Battle.Frame - 90, 0);
-            long ts = (long)(countedFrames * (1.0 / 30));
-            int s_ = (int)(ts / 60L % 60L);
-            int ss_ = (int)(ts % 60L);
+            long elapsedSeconds = (long)(countedFrames * (1.0 / 30));
+            int minutes = (int)(elapsedSeconds / 60L % 60L);
+            int seconds = (int)(elapsedSeconds % 60L);
 
             // The remaining time is always measured from 180 seconds, whatever value InitView set
             // earlier. The minutes and seconds are split only to be recombined here. For example,
             // 30 s elapsed gives 180 - 0 - 30 = 150, and 95 s gives 180 - 60 - 35 = 85. Past 180 s
             // the value goes negative.
-            m_CountDownTime = 180 - s_ * 60 - ss_;
+            m_CountDownTime = 180 - minutes * 60 - seconds;
             AppMain.Instance.GlobalEvent.DispatchEvent(eName.BattleSurplusTime, m_CountDownTime);
             // This fires once, at 120 s left, which is 60 s into the fight. The flag stops
             // HideStar from being called on every later frame.
