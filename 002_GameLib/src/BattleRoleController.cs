@@ -365,8 +365,8 @@ namespace GameLib
                 // projectile heal still reaches the battle page.
                 if (casterRole is Bullet)
                 {
-                    Bullet b = (Bullet)casterRole;
-                    casterRole = ((DummyRole)(b)).RootCaster;
+                    Bullet bullet = (Bullet)casterRole;
+                    casterRole = bullet.RootCaster;
                 }
                 if (casterRole.Data.battleRoleType == EBattleRoleType.Loong && casterRole.Camp == BattleCamps.Attacker)
                 {//策略 我方
