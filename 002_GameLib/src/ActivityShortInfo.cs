@@ -188,7 +188,7 @@ namespace GameLib
                         // (0). For example, StartTime 3 gives an end day of 4.
                         if (Config.StartTime == 6)
                         {
-                            endDay = (DayOfWeek)0;
+                            endDay = DayOfWeek.Sunday;
                         }
                         else
                         {
