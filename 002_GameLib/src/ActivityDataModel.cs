@@ -552,10 +552,10 @@ namespace GameLib
             ActivityRankAwardList.Clear();
             ActivityTargetDataList.Clear();
 
-            var erlArrayConfigList1 = (ErlArray)erlArray.Value[0];
+            var activityArray = (ErlArray)erlArray.Value[0];
 
-            var erlArrayConfigList2 = (ErlArray)erlArrayConfigList1.Value[1];
-            var configParamList = (ErlArray)erlArrayConfigList2.Value[0];
+            var configArray = (ErlArray)activityArray.Value[1];
+            var configParamList = (ErlArray)configArray.Value[0];
             int count = 0;
             // Collect-target types carry the child script name first, then the targets. The rank
             // variant adds rank rewards at [1] and targets at [2].
@@ -564,7 +564,7 @@ namespace GameLib
                 scriptChildName = configParamList.Value[0].GetValueString();
                 if (ScriptName.Equals("active_collect_target"))
                 {
-                    var activityTargetList = (ErlArray)erlArrayConfigList2.Value[1];
+                    var activityTargetList = (ErlArray)configArray.Value[1];
                     count = activityTargetList.Value.Length;
                     for (int k = 0; k < count; k++)
                     {
@@ -573,18 +573,18 @@ namespace GameLib
                 }
                 else
                 {
-                    var activityRankList = (ErlArray)erlArrayConfigList2.Value[1];
+                    var activityRankList = (ErlArray)configArray.Value[1];
                     count = activityRankList.Value.Length;
                     for (int j = 0; j < count; j++)
                     {
                         ActivityRankAwardList.Add(new ActivityRankData((ErlArray)activityRankList.Value[j]));
                     }
 
-                    var activityRankList2 = (ErlArray)erlArrayConfigList2.Value[2];
-                    count = activityRankList2.Value.Length;
+                    var activityTargetList = (ErlArray)configArray.Value[2];
+                    count = activityTargetList.Value.Length;
                     for (int j = 0; j < count; j++)
                     {
-                        ActivityTargetDataList.Add(new ActivityRankData((ErlArray)activityRankList2.Value[j]));
+                        ActivityTargetDataList.Add(new ActivityRankData((ErlArray)activityTargetList.Value[j]));
                     }
                 }
             }
@@ -606,11 +606,11 @@ namespace GameLib
                         ActivityRankAwardList.Add(new ActivityRankData((ErlArray)configParamList.Value[j]));
                     }
                 }
-                var activityRankList2 = (ErlArray)erlArrayConfigList2.Value[1];
-                count = activityRankList2.Value.Length;
+                var activityTargetList = (ErlArray)configArray.Value[1];
+                count = activityTargetList.Value.Length;
                 for (int j = 0; j < count; j++)
                 {
-                    ActivityTargetDataList.Add(new ActivityRankData((ErlArray)activityRankList2.Value[j]));
+                    ActivityTargetDataList.Add(new ActivityRankData((ErlArray)activityTargetList.Value[j]));
                 }
             }
         }
@@ -647,13 +647,13 @@ namespace GameLib
             ActivityRankAwardList.Clear();
             ActivityTargetDataList.Clear();
 
-            var erlArrayConfigList1 = (ErlArray)erlArray.Value[0];
+            var activityArray = (ErlArray)erlArray.Value[0];
 
-            var erlArrayConfigList2 = (ErlArray)erlArrayConfigList1.Value[1];
+            var configArray = (ErlArray)activityArray.Value[1];
 
             if (ScriptName.Equals("active_corps_level"))
             {
-                var activityRankList = (ErlArray)erlArrayConfigList2.Value[0];
+                var activityRankList = (ErlArray)configArray.Value[0];
                 int count = 0;
                 count = activityRankList.Value.Length;
                 for (int j = 0; j < count; j++)
@@ -661,7 +661,7 @@ namespace GameLib
                     ActivityRankAwardList.Add(new ActivityRankData((ErlArray)activityRankList.Value[j]));
                 }
 
-                var activityTargetList = (ErlArray)erlArrayConfigList2.Value[1];
+                var activityTargetList = (ErlArray)configArray.Value[1];
                 count = activityTargetList.Value.Length;
                 for (int k = 0; k < count; k++)
                 {
@@ -672,10 +672,10 @@ namespace GameLib
             {
                 // Types other than corps level send rank rows directly, with no target list.
                 int count = 0;
-                count = erlArrayConfigList2.Value.Length;
+                count = configArray.Value.Length;
                 for (int j = 0; j < count; j++)
                 {
-                    ActivityRankAwardList.Add(new ActivityRankData((ErlArray)erlArrayConfigList2.Value[j]));
+                    ActivityRankAwardList.Add(new ActivityRankData((ErlArray)configArray.Value[j]));
                 }
             }
         }
@@ -711,8 +711,8 @@ namespace GameLib
 
             ActivityRankAwardList.Clear();
 
-            var erlArrayConfigList1 = (ErlArray)erlArray.Value[0];
-            var activityRankList = (ErlArray)erlArrayConfigList1.Value[1];
+            var activityArray = (ErlArray)erlArray.Value[0];
+            var activityRankList = (ErlArray)activityArray.Value[1];
             var count = activityRankList.Value.Length;
             for (int j = 0; j < count; j++)
             {
@@ -748,8 +748,8 @@ namespace GameLib
 
             ActivityRankAwardList.Clear();
 
-            var erlArrayConfigList1 = (ErlArray)erlArray.Value[0];
-            var activityRankList = (ErlArray)erlArrayConfigList1.Value[1];
+            var activityArray = (ErlArray)erlArray.Value[0];
+            var activityRankList = (ErlArray)activityArray.Value[1];
             var count = activityRankList.Value.Length;
             for (int j = 0; j < count; j++)
             {
