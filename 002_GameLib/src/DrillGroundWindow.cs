@@ -108,12 +108,12 @@ namespace GameLib
             }
         }
 
-        private void RefrsehInfoLabel(Text _txt, string _name, string _num1, int _num2 = -1)
+        private void RefrsehInfoLabel(Text _txt, string _name, string _current, int _max = -1)
         {
             _txt.text = _name + " :";
             // -1 means no maximum: the label shows just the number instead of "current/max".
-            if (_num2 != -1) { _txt.transform.Find("Text").GetComponent<AorText>().text = Lang.get("DrillGround_Num", _num1, _num2); }
-            else                 { _txt.transform.Find("Text").GetComponent<AorText>().text = _num1; }
+            if (_max != -1) { _txt.transform.Find("Text").GetComponent<AorText>().text = Lang.get("DrillGround_Num", _current, _max); }
+            else                 { _txt.transform.Find("Text").GetComponent<AorText>().text = _current; }
         }
         private void SetEvent()
         {
