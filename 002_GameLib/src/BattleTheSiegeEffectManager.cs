@@ -243,9 +243,9 @@ namespace GameLib{
 			string startPath = (string) args[3];
 			string endPath = (string) args[4];
 			int index = (int) args[5];
-			Vector2 vec2 = RandomVec(new Vector2(m_createXPos, m_createYOffset),
+			Vector2 screenPos = RandomVec(new Vector2(m_createXPos, m_createYOffset),
 				new Vector2(m_createXPos, Screen.height - m_createYOffset));
-			Ray ray = m_Camera.ScreenPointToRay(vec2);
+			Ray ray = m_Camera.ScreenPointToRay(screenPos);
 			RaycastHit hit = new RaycastHit();
 			// When the ray misses, no projectile is made and no landing event is sent for this
 			// index.
@@ -373,9 +373,9 @@ namespace GameLib{
 				//2，随机生成起始点
 				for (int i = 0; i < length; i++)
 				{
-					Vector2 vec2 = RandomVec(new Vector2(m_createXPos, m_createYOffset),
+					Vector2 screenPos = RandomVec(new Vector2(m_createXPos, m_createYOffset),
 						new Vector2(m_createXPos, Screen.height - m_createYOffset));
-					Ray ray = m_Camera.ScreenPointToRay(vec2);
+					Ray ray = m_Camera.ScreenPointToRay(screenPos);
 					RaycastHit hit = new RaycastHit();
 					if (Physics.Raycast(ray, out hit, 1000f))
 					{
