@@ -730,19 +730,19 @@ namespace GameLib
                         // Adding loopcount keeps n non-negative, so the modulo always gives a
                         // valid slot.
                         int n = index + i + loopcount;
-                        int n1 = n % loopcount;
-                        if (n1 < Items.Count && n1 >= 0)
+                        int slotIndex = n % loopcount;
+                        if (slotIndex < Items.Count && slotIndex >= 0)
                         {
-                            if (Items == null || Items.Count <= n1 || Items[n1] == null)
+                            if (Items == null || Items.Count <= slotIndex || Items[slotIndex] == null)
                             {
                                 return;
                             }
-                            SetItemPosition(Items[n1].transform, n);
-                            Items[n1].name = n.ToString();
-                            Items[n1].SetActive(n < DataCount);
+                            SetItemPosition(Items[slotIndex].transform, n);
+                            Items[slotIndex].name = n.ToString();
+                            Items[slotIndex].SetActive(n < DataCount);
                             if (n < DataCount)
                             {
-                                UpItem(Items[n1].transform, n);
+                                UpItem(Items[slotIndex].transform, n);
                             }
                         }
                     }
@@ -758,19 +758,19 @@ namespace GameLib
                         // Moving back reuses slots for indices index-2 and index-1. A negative n
                         // gives a negative remainder, and that slot is skipped by the check below.
                         int n = index + i - 1;
-                        int n1 = n % loopcount;
-                        if (n1 < Items.Count && n1 >= 0)
+                        int slotIndex = n % loopcount;
+                        if (slotIndex < Items.Count && slotIndex >= 0)
                         {
-                            if (Items == null || Items.Count <= n1 || Items[n1] == null)
+                            if (Items == null || Items.Count <= slotIndex || Items[slotIndex] == null)
                             {
                                 return;
                             }
-                            SetItemPosition(Items[n1].transform, n);
-                            Items[n1].name = n.ToString();
-                            Items[n1].SetActive(n < DataCount);
+                            SetItemPosition(Items[slotIndex].transform, n);
+                            Items[slotIndex].name = n.ToString();
+                            Items[slotIndex].SetActive(n < DataCount);
                             if (n < DataCount)
                             {
-                                UpItem(Items[n1].transform, n);
+                                UpItem(Items[slotIndex].transform, n);
                             }
                         }
                     }
