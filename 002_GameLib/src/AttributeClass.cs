@@ -45,16 +45,16 @@ namespace GameLib
         }
         public double GetValue()
         {
-            double str = 0;
+            double result = 0;
             if (isPercent)
             {
-                str = GameUtils.GetValue(Value + "%");
+                result = GameUtils.GetValue(Value + "%");
             }
             else
             {
-                str = GameUtils.GetValue(Value.ToString());
+                result = GameUtils.GetValue(Value.ToString());
             }
-            return str;
+            return result;
         }
         public string GetAddValueDes()
         {
