@@ -1035,28 +1035,28 @@ namespace GameLib
         /// <param name="callback"></param>
         void JumpItemCallBack(long BuildingSid, CallBack callback)
         {
-            int num = -1;
+            int foundIndex = -1;
             for (int i = 0; i < mCanUpgradeBuildings.Count; i++)
             {
                 if (mCanUpgradeBuildings[i].BuildingItemData.SID == BuildingSid)
                 {
-                    num = i;
+                    foundIndex = i;
                     break;
                 }
             }
             // An unknown SID leaves the selection unchanged and runs only the fallback callback,
             // which may be null.
-            if (num == -1)
+            if (foundIndex == -1)
             {
                 if (callback != null)
                     callback();
             }
             else
             {
-                mBuildingItemAreaData = mCanUpgradeBuildings[num];
+                mBuildingItemAreaData = mCanUpgradeBuildings[foundIndex];
                 // Setting the selection and then scrolling redraws the items, which runs
                 // RefreshBuildingItem and refreshes the right panel.
-                mAllBuildingMyScrollList.ResetItemListShow(num, 0, 0.5f);
+                mAllBuildingMyScrollList.ResetItemListShow(foundIndex, 0, 0.5f);
             }
         }
 
