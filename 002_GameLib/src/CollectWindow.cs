@@ -34,11 +34,11 @@ namespace GameLib
         {
             base.OnStart();
 
-            Transform panel1 = transform.Find("Confirm");
-            m_close = panel1.Find("btn_close").GetComponent<AorButton>();
+            Transform confirmPanel = transform.Find("Confirm");
+            m_close = confirmPanel.Find("btn_close").GetComponent<AorButton>();
             m_close.onClick.AddListener(Close);
 
-            sureBtn= panel1.Find("Btn_Sure").GetComponent<AorButton>();
+            sureBtn= confirmPanel.Find("Btn_Sure").GetComponent<AorButton>();
             sureBtn.onClick.AddListener(SureClick);
             //tag页签more
             btns = new List<AorButton>();
@@ -47,7 +47,7 @@ namespace GameLib
             for (int i = 0; i < 3; i++)
             {
                 int j = i + 1;
-                Transform tTrans = panel1.Find("Panel/Btn" + j);
+                Transform tTrans = confirmPanel.Find("Panel/Btn" + j);
                 AorButton btn = tTrans.GetComponent<AorButton>();
                 btns.Add(btn);
                 tTrans.Find("Select").gameObject.SetActive(false);
@@ -57,7 +57,7 @@ namespace GameLib
                     OnTypeClick(j);
                 });
             }
-            nameF = panel1.Find("NameInput").GetComponent<AorInputField>();
+            nameF = confirmPanel.Find("NameInput").GetComponent<AorInputField>();
 
             AorWindowBase window = GetComponent<AorWindowBase>();
             // StartArgs must be [u, v, TileMapData45R, MapTileView] in that order; unboxing a
