@@ -82,7 +82,7 @@ namespace GameLib {
         /// removed. Otherwise up to count matching entries are removed. isEvent is not read here.
         /// </summary>
         public void RemoveItemData(ItemData SGItemData, int count, bool isEvent = true) {
-            int num = count;
+            int remaining = count;
             for (int i = 0; i < list.Count; i++) {
                 if (count <= 0) {
                     break;
@@ -91,12 +91,12 @@ namespace GameLib {
                     if (SGItemData.baseData.canDuiDie == true //可叠加物品
                         ) {
                         if (list[i].sid == SGItemData.sid) {
-                            if (list[i].count > num) {
-                                list[i].count = list[i].count - num;
+                            if (list[i].count > remaining) {
+                                list[i].count = list[i].count - remaining;
                                 break;
                             }
                             else {
-                                num -= list[i].count;
+                                remaining -= list[i].count;
                                 // Step back after removing so the next element is still visited.
                                 list.Remove(list[i]);
                                 i--;
@@ -105,11 +105,11 @@ namespace GameLib {
                     }
                     else {
                         if (SGItemData.uid == list[i].uid && SGItemData.sid == list[i].sid) {
-                            if (num <= 0) {
+                            if (remaining <= 0) {
                                 break;
                             }
                             list.Remove(list[i]);
-                            num--;
+                            remaining--;
                         }
                     }
                 }
