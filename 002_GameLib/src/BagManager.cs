@@ -935,8 +935,8 @@ namespace GameLib
 			// skipped.
 			bag.Clear();
 			ErlArray arrayItem = null;
-            int num = array.Value.Length;
-			for (int i = 0; i < num; i++)
+            int count = array.Value.Length;
+			for (int i = 0; i < count; i++)
 			{
 				arrayItem = (ErlArray)array.Value[i];
 				if (arrayItem.Value.Length != 0)
@@ -947,7 +947,7 @@ namespace GameLib
 			}
 
 			// Sorts once after loading instead of on every add.
-			if (num > 0)
+			if (count > 0)
 			{
 				bag.ItemSortById();
 			}
@@ -1242,10 +1242,10 @@ namespace GameLib
 			{
 				for (int i = 0; i < _list.Count; i++) 
 				{
-					Dictionary<MSGQueueType, int> tempList = _list [i].GetQueueSpeedItemUseResult ();
-					if (tempList.ContainsKey (MSGQueueType.All))
+					Dictionary<MSGQueueType, int> useResult = _list [i].GetQueueSpeedItemUseResult ();
+					if (useResult.ContainsKey (MSGQueueType.All))
 						return true;
-					if (tempList.ContainsKey (MSGQueueType.BuildingUpgrade))
+					if (useResult.ContainsKey (MSGQueueType.BuildingUpgrade))
 						return true;
 				}
 			}
@@ -1253,13 +1253,13 @@ namespace GameLib
 			{
 				for (int i = 0; i < _list.Count; i++) 
 				{
-					Dictionary<MSGQueueType, int> tempList = _list [i].GetQueueSpeedItemUseResult ();
+					Dictionary<MSGQueueType, int> useResult = _list [i].GetQueueSpeedItemUseResult ();
 					// The building sid is used directly as the queue type.
 					var Type = (MSGQueueType)_BuildingSID;
 					// An item that speeds up every queue matches any building.
-					if (tempList.ContainsKey (MSGQueueType.All))
+					if (useResult.ContainsKey (MSGQueueType.All))
 						return true;
-					if (tempList.ContainsKey (Type))
+					if (useResult.ContainsKey (Type))
 						return true;
 				}
 			}
@@ -1545,8 +1545,8 @@ namespace GameLib
 		public static List<ItemData> ParseErlToItemDataList(ErlArray erl)
 		{
 			List<ItemData> dataList = new List<ItemData>();
-			int num = erl.Value.Length;
-			for (int i = 0; i < num; i++)
+			int count = erl.Value.Length;
+			for (int i = 0; i < count; i++)
 			{
 				ErlArray _erlArray = (ErlArray)erl.Value[i];
 				if (!_erlArray.Value.Length.Equals(KConst.INT_ZERO))
@@ -1592,8 +1592,8 @@ namespace GameLib
 		{
 			List<AwardData> dataList = new List<AwardData>();
 			List<ItemData> _itemList = new List<ItemData>();
-			int num = erl.Value.Length;
-			for (int i = 0; i < num; i++)
+			int count = erl.Value.Length;
+			for (int i = 0; i < count; i++)
 			{
 				ErlArray _erlArray = (ErlArray)erl.Value[i];
 				if (!_erlArray.Value.Length.Equals(KConst.INT_ZERO))
