@@ -149,9 +149,8 @@ namespace GameLib
         {
             // The local queue entry is removed right away, without waiting for the server reply.
             // Soldier counts only update when the reply comes back with num of 0 or more.
-            GameNetBase.getNet<BuildingNet>().BarrackRecruitFinishNEW(BarracksModel.Inst.Data.SID, (CallBack<int>)((int data1) =>
+            GameNetBase.getNet<BuildingNet>().BarrackRecruitFinishNEW(BarracksModel.Inst.Data.SID, (CallBack<int>)((int num) =>
             {
-                int num = data1;
                 if (num >= 0)
                 {
                     GameAudioManager.Inst.PlayAudioByID(10031);
