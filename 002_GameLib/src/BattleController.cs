@@ -1174,14 +1174,14 @@ namespace GameLib
             }
 
             //统计
-            Dictionary<long, bool> m_myRoleList = new Dictionary<long, bool>();
+            Dictionary<long, bool> myRoleAliveDic = new Dictionary<long, bool>();
             // Living attackers are added first and dead ones second, keyed by uid. Roles with uid
             // 0 are skipped, and a repeated uid makes Add throw.
             for (int i = 0; i < m_BattleManager.Battle.Attackers.Count; i++)
             {
                 if (m_BattleManager.Battle.Attackers[i].Data.uid != 0 && m_BattleManager.Battle.Attackers[i].Data[ERoleProperty.Hp] > 0)
                 {
-                    m_myRoleList.Add(m_BattleManager.Battle.Attackers[i].Data.uid, true);
+                    myRoleAliveDic.Add(m_BattleManager.Battle.Attackers[i].Data.uid, true);
                 }
             }
 
@@ -1189,7 +1189,7 @@ namespace GameLib
             {
                 if (m_BattleManager.Battle.Attackers[i].Data.uid != 0 && m_BattleManager.Battle.Attackers[i].Data[ERoleProperty.Hp] <= 0)
                 {
-                    m_myRoleList.Add(m_BattleManager.Battle.Attackers[i].Data.uid, false);
+                    myRoleAliveDic.Add(m_BattleManager.Battle.Attackers[i].Data.uid, false);
                 }
             } 
 
@@ -1227,13 +1227,13 @@ namespace GameLib
                         // 1.3 s.
                         if (m_BattleManager.IsPass)
                         {
-                            GameOverModel.Inst.GameOver(arrInfo, m_myRoleList, m_BattleManager.Battle.BattleRecord, this, m_BattleManager.Battle.attackerStratagemsCaster.Caster.Data.sid, m_BattleManager.winStory, m_BattleManager.loseStory);
+                            GameOverModel.Inst.GameOver(arrInfo, myRoleAliveDic, m_BattleManager.Battle.BattleRecord, this, m_BattleManager.Battle.attackerStratagemsCaster.Caster.Data.sid, m_BattleManager.winStory, m_BattleManager.loseStory);
                         }
                         else
                         {
                             StartCoroutine(WaitingFor(1.3f, () =>
                             {
-                                GameOverModel.Inst.GameOver(arrInfo, m_myRoleList, m_BattleManager.Battle.BattleRecord, this, m_BattleManager.Battle.attackerStratagemsCaster.Caster.Data.sid, m_BattleManager.winStory, m_BattleManager.loseStory);
+                                GameOverModel.Inst.GameOver(arrInfo, myRoleAliveDic, m_BattleManager.Battle.BattleRecord, this, m_BattleManager.Battle.attackerStratagemsCaster.Caster.Data.sid, m_BattleManager.winStory, m_BattleManager.loseStory);
                             })); 
                         }
                         // The END listener is removed only after the server reply or the back
