@@ -475,11 +475,11 @@ namespace GameLib
                 if (this.IsResourceBuilding((BuildingSID) ((int) _BuildingSID)) && (mBuildingAreaItemData.BuildingItemData.LV == 1))
                 {
                     mBuildingAreaItemData.BuildingItemData.OutputStartTime = TimeKit.GetSecondTime();
-                    int num = mBuildingAreaItemData.BuildingItemData.OutputStartTime + mBuildingAreaItemData.BuildingItemData.GetNullToFullOutputTime();
-                    if (num > 0)
+                    int endTime = mBuildingAreaItemData.BuildingItemData.OutputStartTime + mBuildingAreaItemData.BuildingItemData.GetNullToFullOutputTime();
+                    if (endTime > 0)
                     {
                         string psb_Local_Push_Content = Lang.get("MSGQueue_SDKPUSHTip2", new object[] { mBuildingAreaItemData.BuildingItemData.LV, mBuildingAreaItemData.BuildingItemData.GetName() });
-                        LocalPushModel.Inst.SendLocalPush(PushType.PUSH_RES_BUILD_FULL, psb_Local_Push_Content, num, 0x7a120 + this.GetResBuildingPushSID(mBuildingAreaItemData.BuildingItemData.SID));
+                        LocalPushModel.Inst.SendLocalPush(PushType.PUSH_RES_BUILD_FULL, psb_Local_Push_Content, endTime, 0x7a120 + this.GetResBuildingPushSID(mBuildingAreaItemData.BuildingItemData.SID));
                     }
                     Main.Inst.GlobalEvent.DispatchEvent(eName.HideBuildingBuildCircle, new object[0]);
                 }
@@ -1038,17 +1038,17 @@ namespace GameLib
 
         public int GetTotalOutputRate(ResBuildingType _ResType, bool _AddPromotion)
         {
-            int num = 0;
+            int totalRate = 0;
             List<BuildingSID> mResBuildingSIDS = this.GetTypeResBuildding(_ResType);
             for (int i = 0; i < mResBuildingSIDS.Count; i++)
             {
                 BuildingItemData mResBuildingItemData = this.GetMatchBuildingModel(mResBuildingSIDS[i]);
                 if (mResBuildingItemData != null)
                 {
-                    num += mResBuildingItemData.GetOutputRate(mResBuildingItemData.LV, _AddPromotion);
+                    totalRate += mResBuildingItemData.GetOutputRate(mResBuildingItemData.LV, _AddPromotion);
                 }
             }
-            return num;
+            return totalRate;
         }
 
         public bool IsInnerResouceBuilding(long _BuildingAreaID)
@@ -1328,7 +1328,7 @@ namespace GameLib
         /// </summary>
         public int GetAllBuildingSAwardcasfactor()
         {
-            int num = 0;
+            int total = 0;
             foreach (BuildingSID sid in Enum.GetValues(typeof(BuildingSID)))
             {
                 BuildingItemData mBuildingItemData = this.GetMatchBuildingModel((long) sid);
@@ -1336,18 +1336,18 @@ namespace GameLib
                 {
                     if (this.IsInteractiveBuilding(sid) && (mBuildingItemData.LV > 0))
                     {
-                        num += mBuildingItemData.GetAwardcasfactor(1, false);
+                        total += mBuildingItemData.GetAwardcasfactor(1, false);
                     }
                     else
                     {
                         for (int i = 0; i < mBuildingItemData.LV; i++)
                         {
-                            num += mBuildingItemData.GetAwardcasfactor(i + 1, false);
+                            total += mBuildingItemData.GetAwardcasfactor(i + 1, false);
                         }
                     }
                 }
             }
-            return num;
+            return total;
         }
 
         /// <summary>
@@ -1777,8 +1777,8 @@ namespace GameLib
                         int endTime = temAreaModel.BuildingItemData.OutputStartTime + temAreaModel.BuildingItemData.GetNullToFullOutputTime();
                         if (endTime > 0)
                         {
-                            string content2 = Lang.get("MSGQueue_SDKPUSHTip2", new object[] { temAreaModel.BuildingItemData.LV, temAreaModel.BuildingItemData.GetName() });
-                            LocalPushModel.Inst.SendLocalPush(PushType.PUSH_RES_BUILD_FULL, content2, endTime, 500000 + GetResBuildingPushSID(temAreaModel.BuildingItemData.SID));
+                            string pushContent = Lang.get("MSGQueue_SDKPUSHTip2", new object[] { temAreaModel.BuildingItemData.LV, temAreaModel.BuildingItemData.GetName() });
+                            LocalPushModel.Inst.SendLocalPush(PushType.PUSH_RES_BUILD_FULL, pushContent, endTime, 500000 + GetResBuildingPushSID(temAreaModel.BuildingItemData.SID));
                         }
                         Main.Inst.GlobalEvent.DispatchEvent(eName.HideBuildingBuildCircle, new object[0]);
                     }
