@@ -180,10 +180,10 @@ namespace GameLib
 
 		private void OnTimer()
 		{
-			int num = this.mState;
-			if (num != 0)
+			int state = this.mState;
+			if (state != 0)
 			{
-				if (num == 2)
+				if (state == 2)
 				{
 					this.mWriting.text = "";
 				}
