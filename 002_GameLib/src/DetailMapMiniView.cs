@@ -1248,14 +1248,14 @@ namespace GameLib
                                 item.Show(false);//隐藏自己
                                 // Dictionary.Add throws on a repeated id, so each town id may be
                                 // registered here only once.
-                                bigTownEffectList.Add(_config.id, item);//添加自己到范围内毗邻城池
+                                bigTownEffectDic.Add(_config.id, item);//添加自己到范围内毗邻城池
                                 item.ShowFightEffect(mZoomType == MapZoomType.Big);
                             }
                         }
                         else
                         {
                             item.Show(false);
-                            bigTownEffectList.Add(_config.id, item);
+                            bigTownEffectDic.Add(_config.id, item);
                             item.ShowFightEffect(mZoomType == MapZoomType.Big && mUIWindow.AllFightCityIDs.Contains(_config.id));
                         }
                     }
@@ -1265,7 +1265,7 @@ namespace GameLib
                         {
                             // Ordinary towns get a fight effect only while they are under attack,
                             // and only outside Big zoom.
-                            smallTownEffectList.Add(_config.id, item);
+                            smallTownEffectDic.Add(_config.id, item);
                             item.ShowFightEffect(mZoomType != MapZoomType.Big && mUIWindow.AllFightCityIDs.Contains(_config.id));
                         }
                     }
@@ -1313,24 +1313,24 @@ namespace GameLib
         /// <summary>
         /// Ordinary attacked towns, shown in Medium and Small zoom.
         /// </summary>
-        Dictionary<long, DetailMapTownItem> smallTownEffectList;//双地图共享，在大地图城池中为找点攻击城池（小地图），在小地图和中地图中地被攻击城池
+        Dictionary<long, DetailMapTownItem> smallTownEffectDic;//双地图共享，在大地图城池中为找点攻击城池（小地图），在小地图和中地图中地被攻击城池
         /// <summary>
         /// Area towns that are attacked or next to an attacked town, shown in Big zoom.
         /// </summary>
-        Dictionary<long, DetailMapTownItem> bigTownEffectList;
+        Dictionary<long, DetailMapTownItem> bigTownEffectDic;
         public void InitFightEffect(List<long> fightCityList)
         {
             if (initedFightEffectTown == null)
             {
                 initedFightEffectTown = new List<long>();
             }
-            if (smallTownEffectList == null)
+            if (smallTownEffectDic == null)
             {
-                smallTownEffectList = new Dictionary<long, DetailMapTownItem>();
+                smallTownEffectDic = new Dictionary<long, DetailMapTownItem>();
             }
-            if (bigTownEffectList == null)
+            if (bigTownEffectDic == null)
             {
-                bigTownEffectList = new Dictionary<long, DetailMapTownItem>();
+                bigTownEffectDic = new Dictionary<long, DetailMapTownItem>();
             }
             // The two effect sets never show together: Big zoom shows the area-town set, and
             // closer zooms show the ordinary-town set.
@@ -1347,8 +1347,8 @@ namespace GameLib
         }
         void SetSmallTownEffect(bool _state)
         {
-            DetailMapTownItem[] allTown = new DetailMapTownItem[smallTownEffectList.Keys.Count];
-            smallTownEffectList.Values.CopyTo(allTown, 0);
+            DetailMapTownItem[] allTown = new DetailMapTownItem[smallTownEffectDic.Keys.Count];
+            smallTownEffectDic.Values.CopyTo(allTown, 0);
             for (int i = 0; i < allTown.Length; i++)
             {
                 DetailMapTownItem item = allTown[i];
@@ -1357,15 +1357,15 @@ namespace GameLib
         }
         void SetBigTownEffect(bool _state)
         {
-            long[] keyList = new long[bigTownEffectList.Count];
-            bigTownEffectList.Keys.CopyTo(keyList, 0);
+            long[] keyList = new long[bigTownEffectDic.Count];
+            bigTownEffectDic.Keys.CopyTo(keyList, 0);
             for (int i = 0; i < keyList.Length; i++)
             {
                 // When hiding, towns still in the fight list keep their effect, and only the
                 // others are switched off.
                 if (_state||!mUIWindow.AllFightCityIDs.Contains(keyList[i]))
                 {
-                    bigTownEffectList[keyList[i]].ShowFightEffect(_state);
+                    bigTownEffectDic[keyList[i]].ShowFightEffect(_state);
                 }
             }
         }
