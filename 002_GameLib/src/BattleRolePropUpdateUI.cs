@@ -220,26 +220,26 @@ namespace GameLib
             if (null != _bm && mRoleViews!=null && mBattleRoles!=null)
             {
                 AABB3d aabb = new AABB3d().Reset();
-                int num = 0;
+                int pointCount = 0;
                 // Starts at 1: the box centres on the other living troop members, and element 0 is
                 // used only when none of them qualify.
                 for (int i = 1; i < mRoleViews.Length; i++)
                 {
                     if (mRoleViews[i] != null && !mBattleRoles[i].CheckDeath() && mRoleViews[i] is TroopView)
                     {
-                        num++;
+                        pointCount++;
                         aabb.AddPoint(vec3To3d(mRoleViews[i].transform.position));
                     }
                 }
-                if (num == 0 && mRoleViews!=null&& mRoleViews.Length>0 &&  mRoleViews[0] != null)
+                if (pointCount == 0 && mRoleViews!=null&& mRoleViews.Length>0 &&  mRoleViews[0] != null)
                 {
-                    num++;
+                    pointCount++;
                     aabb.AddPoint(vec3To3d(mRoleViews[0].transform.position));
                 }
 
 
                 // When no point was added the far-off point puts the bar off screen.
-                Vector3d vec= (num == 0 ? new Vector3d(100000, 100000, 0) : aabb.Center);
+                Vector3d vec= (pointCount == 0 ? new Vector3d(100000, 100000, 0) : aabb.Center);
                 // Lifted one world unit above the centre, then a further 60 screen units, so the
                 // bar sits over heads rather than on them.
                 return GameUtils.WorldToViewPoint(_bm.battleCamera, new Vector3((float)vec.x, (float)vec.y, (float)vec.z) + new Vector3(0, 1))+new Vector2(0,60);
