@@ -30,7 +30,7 @@ namespace GameLib
         }
 
         public Dictionary<long, CityDefenceConfig> BaseDataDic = new Dictionary<long, CityDefenceConfig>();
-        public Dictionary<long, CityDefenceData> CityDefenceList = new Dictionary<long, CityDefenceData>();
+        public Dictionary<long, CityDefenceData> CityDefenceDic = new Dictionary<long, CityDefenceData>();
         /// <summary>
         /// The tab the window opens on.
         /// </summary>
@@ -47,7 +47,7 @@ namespace GameLib
             foreach (CityDefenceConfig config in configs)
             {
                 BaseDataDic[config.id] = config;
-                CityDefenceList[config.id] = new CityDefenceData(config.id);
+                CityDefenceDic[config.id] = new CityDefenceData(config.id);
             }
         }
 
@@ -70,11 +70,11 @@ namespace GameLib
                 }
                 long sid = StringUtils.Str2Long(pair.Value[1].GetValueString());
                 int num = StringUtils.Str2Int(pair.Value[0].GetValueString());
-                if (!CityDefenceList.ContainsKey(sid))
+                if (!CityDefenceDic.ContainsKey(sid))
                 {
-                    CityDefenceList[sid] = new CityDefenceData(sid);
+                    CityDefenceDic[sid] = new CityDefenceData(sid);
                 }
-                CityDefenceList[sid].Count = num;
+                CityDefenceDic[sid].Count = num;
             }
             AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.CityDefenceView_Upgrade);
         }
@@ -281,7 +281,7 @@ namespace GameLib
             {
                 return false;
             }
-            long before = CityDefenceList.ContainsKey(sid) ? CityDefenceList[sid].Count : 0;
+            long before = CityDefenceDic.ContainsKey(sid) ? CityDefenceDic[sid].Count : 0;
             MSGQueueItemData old = GetQueueData;
             if (old != null)
             {
@@ -389,7 +389,7 @@ namespace GameLib
         public bool CheckCityDefencrByID(long sid)
         {
             CityDefenceData data;
-            if (CurUpgradeId != 0 || !CityDefenceList.TryGetValue(sid, out data) || GetLevel(sid) <= 0)
+            if (CurUpgradeId != 0 || !CityDefenceDic.TryGetValue(sid, out data) || GetLevel(sid) <= 0)
             {
                 return false;
             }

@@ -169,7 +169,7 @@ namespace GameLib
             }
             // Nothing is drawn until both the config and the model entry for the running upgrade
             // exist, because the indexers below need the entry.
-            if (config == null || !m_kModel.CityDefenceList.ContainsKey(m_kModel.CurUpgradeId))
+            if (config == null || !m_kModel.CityDefenceDic.ContainsKey(m_kModel.CurUpgradeId))
             {
                 return;
             }
@@ -181,9 +181,9 @@ namespace GameLib
             float x = (float)m / (float)sumStar;
             // When no time has elapsed on the current unit, the info panel is redrawn from the
             // selected entry so its counts follow the finished units.
-            if (m == 0 && m_kModel.CityDefenceList.ContainsKey(m_nSelectId))
+            if (m == 0 && m_kModel.CityDefenceDic.ContainsKey(m_nSelectId))
             {
-                m_kInfo.UpdateData(m_kModel.CityDefenceList[m_nSelectId]);
+                m_kInfo.UpdateData(m_kModel.CityDefenceDic[m_nSelectId]);
             }
             m = sumStar - m;
             m_sldTime.value = x;
@@ -193,7 +193,7 @@ namespace GameLib
             // Otherwise only the queue hint is updated.
             if (m_kModel.CurUpgradeId != 0 && m_kModel.CurUpgradeId == m_nSelectId)
             {
-                CityDefenceData data = m_kModel.CityDefenceList[m_nSelectId];
+                CityDefenceData data = m_kModel.CityDefenceDic[m_nSelectId];
                 // The total time left is the per-unit time multiplied by the units not yet
                 // finished, minus the time spent on the current unit. For example, 60 × (5 − 2) =
                 // 180, and 180 − 15 = 165 is converted into the premium-currency cost.
@@ -269,9 +269,9 @@ namespace GameLib
 
             // Types with player data are refreshed from that data. Any other item is filled from
             // its config.
-            if (m_kModel.CityDefenceList.ContainsKey(sid))
+            if (m_kModel.CityDefenceDic.ContainsKey(sid))
             {
-                CityDefenceData data = m_kModel.CityDefenceList[sid];
+                CityDefenceData data = m_kModel.CityDefenceDic[sid];
                 pref.UpdateData(data, sid == m_nSelectId);
             }
             else
@@ -294,9 +294,9 @@ namespace GameLib
             {
                 m_kTechList[i].SetSelectMask(m_kTechList[i].m_nSid == m_nSelectId);
             }
-            if (m_kModel.CityDefenceList.ContainsKey(m_nSelectId))
+            if (m_kModel.CityDefenceDic.ContainsKey(m_nSelectId))
             {
-                CityDefenceData data = m_kModel.CityDefenceList[m_nSelectId];
+                CityDefenceData data = m_kModel.CityDefenceDic[m_nSelectId];
                 // SetBuildingCount recomputes mBuildingNumber before the cost and state below use
                 // it.
                 SetBuildingCount(data);
@@ -348,7 +348,7 @@ namespace GameLib
             {
                 m_objFree.SetActive(false);
 
-                CityDefenceData data = m_kModel.CityDefenceList[m_nSelectId];
+                CityDefenceData data = m_kModel.CityDefenceDic[m_nSelectId];
                 int sumStar = m_kModel.GetUpgradeNeedTime(m_nSelectId, 1);
 
                 
@@ -419,9 +419,9 @@ namespace GameLib
             value = Mathf.Clamp(value, 0, mMaxBuildingNumber);
             mBuildingNumber = value;
             mSlider.value = value;
-            // The selected id must have an entry in CityDefenceList here, because the indexer is
+            // The selected id must have an entry in CityDefenceDic here, because the indexer is
             // used directly.
-            CityDefenceData data = m_kModel.CityDefenceList[m_nSelectId];
+            CityDefenceData data = m_kModel.CityDefenceDic[m_nSelectId];
             UpdateRes(data.Sid, mBuildingNumber);
             UpdateUpgradeState(m_nSelectId);
             mText.text = mBuildingNumber + "/" + mMaxBuildingNumber;
