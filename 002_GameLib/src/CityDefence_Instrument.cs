@@ -173,21 +173,21 @@ namespace GameLib
             {
                 return;
             }
-            // sumStar is the build time of one unit, m is the time already spent on the current
-            // unit, and x is the progress fraction. For example, with 60 per unit and 15 elapsed,
-            // x is 0.25 and 45 is shown as remaining.
-            int sumStar = m_kModel.GetUpgradeNeedTime(m_nSelectId, 1);
-            int m = (int)m_kModel.GetUpgradeMTime(sumStar);
-            float x = (float)m / (float)sumStar;
+            // unitTime is the build time of one unit, curTime is the time already spent on the current
+            // unit, and progress is the progress fraction. For example, with 60 per unit and 15 elapsed,
+            // progress is 0.25 and 45 is shown as remaining.
+            int unitTime = m_kModel.GetUpgradeNeedTime(m_nSelectId, 1);
+            int curTime = (int)m_kModel.GetUpgradeMTime(unitTime);
+            float progress = (float)curTime / (float)unitTime;
             // When no time has elapsed on the current unit, the info panel is redrawn from the
             // selected entry so its counts follow the finished units.
-            if (m == 0 && m_kModel.CityDefenceDic.ContainsKey(m_nSelectId))
+            if (curTime == 0 && m_kModel.CityDefenceDic.ContainsKey(m_nSelectId))
             {
                 m_kInfo.UpdateData(m_kModel.CityDefenceDic[m_nSelectId]);
             }
-            m = sumStar - m;
-            m_sldTime.value = x;
-            m_txtCurTime.text = TimeUtils.GetTimeDesc(m,3);
+            curTime = unitTime - curTime;
+            m_sldTime.value = progress;
+            m_txtCurTime.text = TimeUtils.GetTimeDesc(curTime,3);
 
             // The speed-up cost is refreshed only while the selected type is the one being built.
             // Otherwise only the queue hint is updated.
@@ -197,8 +197,8 @@ namespace GameLib
                 // The total time left is the per-unit time multiplied by the units not yet
                 // finished, minus the time spent on the current unit. For example, 60 × (5 − 2) =
                 // 180, and 180 − 15 = 165 is converted into the premium-currency cost.
-                int need_Time = sumStar *(data.BuildingCount-data.BuildingNumber);
-                int tarTime = need_Time - (int)m_kModel.GetUpgradeMTime(sumStar);
+                int need_Time = unitTime *(data.BuildingCount-data.BuildingNumber);
+                int tarTime = need_Time - (int)m_kModel.GetUpgradeMTime(unitTime);
                 //升级立即使用需要的元宝
                 int cost = GameUtils.GetTimeAndResChangeRmb(tarTime);
                 m_txtUpgradeNow_NotFree.gameObject.SetActive(true);
@@ -441,12 +441,12 @@ namespace GameLib
             // Each row of ret is read as an item id at [0] and an amount at [1]. A null result is
             // treated as zero rows, which hides the cost panel.
             long[][] ret = m_kModel.GetUpgradeCost(sid, num);
-            int n = 0;
+            int rowCount = 0;
             if (ret != null)
             {
-                n = ret.Length;
+                rowCount = ret.Length;
             }
-            for (int i = 0; i < n; i++)
+            for (int i = 0; i < rowCount; i++)
             {
                 // Cost rows are pooled. Rows are created only when more are needed than before,
                 // and any surplus rows are hidden.
@@ -460,12 +460,12 @@ namespace GameLib
                 ItemData kItemData = ItemData.GetNewItemData(ret[i][0], null, (int)(ret[i][1]));
                 m_kCostList[i].InitCostData(kItemData, true);
             }
-            for (int i = n; i < m_kCostList.Count; i++)
+            for (int i = rowCount; i < m_kCostList.Count; i++)
             {
                 m_kCostList[i].gameObject.SetActive(false);
             }
 
-            costResGrid2.parent.gameObject.SetActive(n > 0);
+            costResGrid2.parent.gameObject.SetActive(rowCount > 0);
         }
         private void UpdateBuilding(CityDefenceConfig data,int lv)
         {
