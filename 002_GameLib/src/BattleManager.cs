@@ -171,26 +171,26 @@ namespace GameLib
         {
             InitSuperEffects();
             GameObject obj = new GameObject("BattleManager");
-            var t = obj.AddComponent<BattleManager>();
+            var manager = obj.AddComponent<BattleManager>();
 
-            t.battleViewCenter = new GameObject("BattleViewCenter");
-            t.battleViewCenter.transform.SetParent(t.transform);
+            manager.battleViewCenter = new GameObject("BattleViewCenter");
+            manager.battleViewCenter.transform.SetParent(manager.transform);
 
-            t.battleRolesRoot = new GameObject("BattleRoles");
-            t.battleRolesRoot.transform.SetParent(t.transform);
+            manager.battleRolesRoot = new GameObject("BattleRoles");
+            manager.battleRolesRoot.transform.SetParent(manager.transform);
 
-            t.battleCameraPointRoot = new GameObject("BattleCamera");
-            t.battleCameraPointRoot.transform.SetParent(t.transform);
+            manager.battleCameraPointRoot = new GameObject("BattleCamera");
+            manager.battleCameraPointRoot.transform.SetParent(manager.transform);
 
-            t.battleEffectSpawnPool = PoolManager.Pools.Create("BattleEffectPool");
-            t.battleEffectSpawnPool.transform.SetParent(t.transform);
+            manager.battleEffectSpawnPool = PoolManager.Pools.Create("BattleEffectPool");
+            manager.battleEffectSpawnPool.transform.SetParent(manager.transform);
 
-            t.battleRoleSpawnPool = PoolManager.Pools.Create("BattleRolePool");
-            t.battleRoleSpawnPool.transform.SetParent(t.transform);
+            manager.battleRoleSpawnPool = PoolManager.Pools.Create("BattleRolePool");
+            manager.battleRoleSpawnPool.transform.SetParent(manager.transform);
             // Global config 107 holds the death time. A value that float.Parse cannot read throws
             // and stops the manager from being created.
-            t.deathTime = float.Parse(ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(107).value);
-            return t;
+            manager.deathTime = float.Parse(ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(107).value);
+            return manager;
         }
 
         public static void InitSuperEffects()
