@@ -132,10 +132,10 @@ namespace GameLib
             UnionName = arr.Value[2].GetValueString();
             PlayerLv =  StringUtils.Str2Int(arr.Value[3].GetValueString());
 
-            ErlArray p = arr.Value[4] as ErlArray;
+            ErlArray posArray = arr.Value[4] as ErlArray;
 
-            int px =  StringUtils.Str2Int(p.Value[0].GetValueString());
-            int py =  StringUtils.Str2Int(p.Value[1].GetValueString());
+            int px =  StringUtils.Str2Int(posArray.Value[0].GetValueString());
+            int py =  StringUtils.Str2Int(posArray.Value[1].GetValueString());
             // Packs both coordinates into one int, which GetPoint unpacks.
             Point = MapUtils.UVToInt(px, py);
         }
