@@ -633,18 +633,18 @@ namespace GameLib
         {
             // When isSet is false, _scale is added to the current zoom as a step. When it is true,
             // _scale is the target zoom itself.
-            float t = 0;
+            float zoom = 0;
             if (!isSet)
             {
-                t = MapZoom;
-                t += _scale;
+                zoom = MapZoom;
+                zoom += _scale;
             }
             else
             {
-                t = _scale;
+                zoom = _scale;
             }
-            t = Mathf.Clamp(t, maxZoomValue, minZoomValue);
-            CameraZoomByScreenPoint(_scalePoint, t);
+            zoom = Mathf.Clamp(zoom, maxZoomValue, minZoomValue);
+            CameraZoomByScreenPoint(_scalePoint, zoom);
             UpdateScale();
         }
         #endregion
@@ -725,8 +725,8 @@ namespace GameLib
                 if (miniConfig.id <= 100)
                 {
                   
-                    Vector2 p = dmCore.DiamondToQuad(new Vector2(backItem.transform.localPosition.x, backItem.transform.localPosition.y));
-                    var aid = MapModel.Instance.GetAreaIdForUV((int)p.x, (int)(-p.y));
+                    Vector2 quadPos = dmCore.DiamondToQuad(new Vector2(backItem.transform.localPosition.x, backItem.transform.localPosition.y));
+                    var aid = MapModel.Instance.GetAreaIdForUV((int)quadPos.x, (int)(-quadPos.y));
                     backItem.m_AreaData = MapTownModel.Instance.AreaDataS[aid];
                     backItem.OnRefreshInfluence(true);
                 }
