@@ -391,9 +391,9 @@ namespace GameLib
             return string.Format("#Pic{0}#", Path);
         }
 
-		public static string GetImgString(string Path, string Path1, string Path2)
+		public static string GetImgString(string Path, string MatPath, string SpriteName)
 		{
-			return string.Format("#Img{0}+{1}+{2}#", Path,Path1,Path2);
+			return string.Format("#Img{0}+{1}+{2}#", Path,MatPath,SpriteName);
 		}
 
         public static string GetPicString(ResType type)
