@@ -684,17 +684,17 @@ namespace GameLib
             // 空闲队列接收器
             GameObject _IdleQueueItem = UIUtils.AddChild(mRightItemPref, mDismantleItemContent);
             _IdleQueueItem.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
-            var resCostItem_1 = _IdleQueueItem.GetComponent<ResCostItem>();
+            var idleQueueCostItem = _IdleQueueItem.GetComponent<ResCostItem>();
             // The row always reads "1 / n" because one slot is needed. With no idle slot, the hint
             // is false and the soonest-finishing running queue is listed too.
             if (_IdleQueueCount >= 1)
             {
-                resCostItem_1.InitWritingAndHint(Lang.get("BuildingUpgrade_IdleBuildingQueue") + "1 / " + _IdleQueueCount, true);
+                idleQueueCostItem.InitWritingAndHint(Lang.get("BuildingUpgrade_IdleBuildingQueue") + "1 / " + _IdleQueueCount, true);
                 _IdleQueueItem.transform.SetAsFirstSibling();
             }
             else
             {
-                resCostItem_1.InitWritingAndHint(Lang.get("BuildingUpgrade_IdleBuildingQueue") + "1 / 0", false);
+                idleQueueCostItem.InitWritingAndHint(Lang.get("BuildingUpgrade_IdleBuildingQueue") + "1 / 0", false);
                 _IdleQueueItem.transform.SetAsFirstSibling();
                 AddDismantleInUpgradeShow();
             }
@@ -723,14 +723,14 @@ namespace GameLib
             // building data.
             int _CapacityStorageSize = mBuildingItemData.GetStorageLimit(mBuildingItemData.LV,false);
             string _ResName = Lang.get(((ResType)mBuildingItemData.GetOutputType()).ToString());
-            string _ResourceDisplay_1 = _ResName + Lang.get("BuildingUpgrade_ResourceDisplay_1");
+            string _CapacityTitle = _ResName + Lang.get("BuildingUpgrade_ResourceDisplay_1");
             string _CapacityStorageSizeDescr = _CapacityStorageSize.ToString();
-            AddPromoteItem(_ResourceDisplay_1, _CapacityStorageSizeDescr);
+            AddPromoteItem(_CapacityTitle, _CapacityStorageSizeDescr);
 
             int _ProductionSpeed = mBuildingItemData.GetOutputRate(mBuildingItemData.LV,false);
-            string _ResourceDisplay_2 = _ResName + Lang.get("BuildingUpgrade_ResourceDisplay_2");
+            string _SpeedTitle = _ResName + Lang.get("BuildingUpgrade_ResourceDisplay_2");
             string _ProductionSpeedDescr = _ProductionSpeed.ToString();
-            AddPromoteItem(_ResourceDisplay_2, _ProductionSpeedDescr);
+            AddPromoteItem(_SpeedTitle, _ProductionSpeedDescr);
         }
         // 拆除队列
         private void ShowDismantleBar()
@@ -1011,16 +1011,16 @@ namespace GameLib
         {
             int _IdleQueueCount = MSGQuequeManager.Inst.GetBuildingUpgradeIdleQueueCount();
             GameObject _IdleQueueItem = UIUtils.AddChild(mRightItemPref, mConditionDisplayPanelContent);
-            var resCostItem_1 = _IdleQueueItem.GetComponent<ResCostItem>();
+            var idleQueueCostItem = _IdleQueueItem.GetComponent<ResCostItem>();
             if (_IdleQueueCount >= 1)
             {
-                resCostItem_1.InitWritingAndHint(Lang.get("BuildingUpgrade_IdleBuildingQueue") + " 1/" + _IdleQueueCount, true);
+                idleQueueCostItem.InitWritingAndHint(Lang.get("BuildingUpgrade_IdleBuildingQueue") + " 1/" + _IdleQueueCount, true);
                 allRightConditionsPanelRect.enabled = false;
                 mConditionDisplayPanelContent.GetComponent<ContentSizeFitter>().verticalFit = ContentSizeFitter.FitMode.Unconstrained;
             }
             else
             {
-                resCostItem_1.InitWritingAndHint(Lang.get("BuildingUpgrade_IdleBuildingQueue") + " 1/0", false);
+                idleQueueCostItem.InitWritingAndHint(Lang.get("BuildingUpgrade_IdleBuildingQueue") + " 1/0", false);
                 //展示升级队列显示
                 List<MSGQueueItemData> _UpgradeRes = MSGQuequeManager.Inst.GetUpgradeBuildingList();
                 allRightConditionsPanelRect.enabled = true;
