@@ -561,11 +561,11 @@ namespace GameLib
                         ResourceTool.CreatObj("CommRes/Common/Items/RoleItemBase", (item) =>
                         {
                             item.transform.SetParent(roleRoot, false);
-                            var ri = item.GetComponent<RoleItem>();
-                            var rd = new RoleData(info.sid, info.stage, info.star, "", info.Level, info.fight);
+                            var roleItem = item.GetComponent<RoleItem>();
+                            var roleData = new RoleData(info.sid, info.stage, info.star, "", info.Level, info.fight);
 
-                            ri.SetData(rd);
-                            ri.SetClick((o) =>
+                            roleItem.SetData(roleData);
+                            roleItem.SetClick((o) =>
                             {
                                 CommonModel.Inst.SendHeroInfoData(info.sid.ToString(), (role) =>
                                 {
@@ -598,9 +598,9 @@ namespace GameLib
                         ResourceTool.CreatObj("CommRes/Common/Items/RoleItemBase", (item) =>
                         {
                             item.transform.SetParent(roleRoot, false);
-                            var ri = item.GetComponent<RoleItem>();
-                            ri.SetData(mailTeamInfo.mDragonStar, config.icon);
-                            ri.SetClick((o) =>
+                            var roleItem = item.GetComponent<RoleItem>();
+                            roleItem.SetData(mailTeamInfo.mDragonStar, config.icon);
+                            roleItem.SetClick((o) =>
                             {
                                 CommonModel.Inst.SendDragonInfoData(mailTeamInfo.mDragonSID.ToString(), (dragon) =>
                                 {
@@ -631,10 +631,10 @@ namespace GameLib
             ErlArray attachment = CurrentMailData.Attachment as ErlArray;
             // Attachment index 3 holds the scout award array. After it is shown, Award is cleared
             // on the report data.
-            var aw = attachment.Value[3] as ErlArray;
-            if (aw != null)
+            var awardArray = attachment.Value[3] as ErlArray;
+            if (awardArray != null)
             {
-                InitAwardInfo(m_InvestigationReport.Find("AwardScroll"), aw, m_InvestigationReport.transform);
+                InitAwardInfo(m_InvestigationReport.Find("AwardScroll"), awardArray, m_InvestigationReport.transform);
                 m_BattleReportData.Award = null;
             }
 
@@ -679,12 +679,12 @@ namespace GameLib
             m_LookForReport.gameObject.SetActive(true);
 
             m_SendTime = m_LookForReport.Find("SendTime").GetComponent<Text>();
-            var aw = m_BattleReportData.Award;
+            var awardArray = m_BattleReportData.Award;
             var AwardScroll = m_LookForReport.Find("AwardScroll");
             // Award is cleared after display, like in the scouting report.
-            if (aw != null)
+            if (awardArray != null)
             {
-                InitAwardInfo(AwardScroll, aw, m_LookForReport.transform);
+                InitAwardInfo(AwardScroll, awardArray, m_LookForReport.transform);
                 m_BattleReportData.Award = null;
             }
 
@@ -743,7 +743,7 @@ namespace GameLib
             ErlArray tran_type = attachment.Value[2] as ErlArray;
             int transType = StringUtils.Str2Int(tran_type.Value[0].GetValueString());
             string transParam = tran_type.Value[1].GetValueString();
-            int transParam3 = StringUtils.Str2Int(tran_type.Value[2].GetValueString());
+            int targetLv = StringUtils.Str2Int(tran_type.Value[2].GetValueString());
             //士兵数
             int soldierNum = StringUtils.ToInt(attachment.Value[3].GetValueString());
             //骑兵
@@ -761,29 +761,29 @@ namespace GameLib
             switch (transType)
             {
                 case 1:
-                    content1.text = Lang.get("MailData_195", type, transParam3, pos_str, soldierNum);
+                    content1.text = Lang.get("MailData_195", type, targetLv, pos_str, soldierNum);
                     content2.text = Lang.get("TransportMail_2", cavalryNum);
                     content3.text = Lang.get("TransportMail_3", archerNum);
                     break;
                 case 2:
-                    content1.text = Lang.get("MailData_196", type, transParam3, pos_str, soldierNum);
+                    content1.text = Lang.get("MailData_196", type, targetLv, pos_str, soldierNum);
                     content2.text = Lang.get("TransportMail_1", cavalryNum);
                     content3.text = Lang.get("TransportMail_3", archerNum);
                     break;
                 case 3:
                     MapAreaTownConfig town = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(StringUtils.Str2Long(transParam));
-                    content1.text = Lang.get("MailData_197", town.name, transParam3, pos_str, soldierNum);
+                    content1.text = Lang.get("MailData_197", town.name, targetLv, pos_str, soldierNum);
                     content2.text = Lang.get("TransportMail_1", cavalryNum);
                     content3.text = Lang.get("TransportMail_3", archerNum);
                     break;
                 case 4:
-                    content1.text = Lang.get("MailData_198", type, transParam3, pos_str);
+                    content1.text = Lang.get("MailData_198", type, targetLv, pos_str);
                     content2.text = Lang.get("TransportMail_1", cavalryNum);
                     content3.text = Lang.get("TransportMail_3", archerNum);
                     break;
                 case 5:
                     MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(StringUtils.Str2Long(transParam));
-                    content1.text = Lang.get("MailData_201", config.name, transParam3, pos_str);
+                    content1.text = Lang.get("MailData_201", config.name, targetLv, pos_str);
                     content2.text = Lang.get("TransportMail_1", cavalryNum);
                     content3.text = Lang.get("TransportMail_3", archerNum);
                     break;
