@@ -91,27 +91,27 @@ namespace GameLib
             maxScale = StringUtils.Str2Float(scales[2]);
             scaleFactor = StringUtils.Str2Float(scales[3]);
             
-            Transform t = transform.Find("Panel");
+            Transform panel = transform.Find("Panel");
 
             var tipStr = Lang.get("AR_Tip_1");
-            mMask = t.Find("Mask").gameObject;
+            mMask = panel.Find("Mask").gameObject;
             mMask.transform.Find("Tip").GetComponent<Text>().text = tipStr;
             
-            mSetTip = t.Find("SetTip").GetComponent<Text>();
+            mSetTip = panel.Find("SetTip").GetComponent<Text>();
             mSetTip.text = Lang.get("AR_Tip_2");
-            mBlackground = t.Find("RotateCtrl").GetComponent<Image>();
+            mBlackground = panel.Find("RotateCtrl").GetComponent<Image>();
 
-            mBtnClose = UIUtils.GetChild<AorButton>(t, "btn_close");
+            mBtnClose = UIUtils.GetChild<AorButton>(panel, "btn_close");
 
-            mHeroScrollList = t.Find("HeroPanel/ScrollPanel").GetComponent<MyScrollList>();
-            mHeroPanelRect = t.Find("HeroPanel").GetComponent<RectTransform>();
-            mActionScrollList = t.Find("ActionPanel").GetComponent<MyScrollList>();
+            mHeroScrollList = panel.Find("HeroPanel/ScrollPanel").GetComponent<MyScrollList>();
+            mHeroPanelRect = panel.Find("HeroPanel").GetComponent<RectTransform>();
+            mActionScrollList = panel.Find("ActionPanel").GetComponent<MyScrollList>();
             mActionPanelRect = mActionScrollList.transform.GetComponent<RectTransform>();
             
-            mTakePic = t.Find("TakePic").GetComponent<RawImage>();
-            mTakeAPic = t.Find("btn_TakeAPic").GetComponent<AorButton>();
-            mReset = t.Find("btn_Reset").GetComponent<AorButton>();
-            mHintArrowBtn = t.Find("HintArrowBtn").GetComponent<AorButton>();
+            mTakePic = panel.Find("TakePic").GetComponent<RawImage>();
+            mTakeAPic = panel.Find("btn_TakeAPic").GetComponent<AorButton>();
+            mReset = panel.Find("btn_Reset").GetComponent<AorButton>();
+            mHintArrowBtn = panel.Find("HintArrowBtn").GetComponent<AorButton>();
 
             // Every configured hero is listed, and each one is built with the locked flag set to
             // true.
