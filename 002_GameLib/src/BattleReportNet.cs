@@ -17,11 +17,10 @@ namespace GameLib
         {
             GlobalNet.addEvent("report_new", delegate(ErlKVMessage _msg)
             {
-                var v_kv = _msg;
                 // Flags the list as stale so the next mailbox view fetches again; GetAllReports
                 // clears it.
                 MailModel.Instance.NeedRequesBattleReport = true;
-                var _type = v_kv.GetValue("msg") as ErlType;
+                var _type = _msg.GetValue("msg") as ErlType;
                 // The pushed value is compared as text with the numeric Investigation type, e.g.
                 // "3" against ((int)Investigation).ToString().
                 var val = _type.GetValueString();
