@@ -150,18 +150,18 @@ namespace GameLib
                 {
                     Vector3 thisTimeMove = (targetNowPos - thisPos).normalized * (float)(config.bulletSpeed * Time.deltaTime);
                     thisPos = thisPos + thisTimeMove;
-                    float hig = _startHeight;
+                    float height = _startHeight;
                     float positive = 0;
                     if(config.Angle != 0)
                     {
                         double distanceNow = Math.Sqrt(Math.Pow(thisPos.z - starPos.z, 2) + Math.Pow(thisPos.x - starPos.x, 2));
                         float inputs = (float)(distanceNow / distance);
-                        hig = hig + GetParabolicHeight(delta, inputs, _startHeight/distance, distance);
+                        height = height + GetParabolicHeight(delta, inputs, _startHeight/distance, distance);
                         // Vertical forward component taken from the parabola's slope at the
                         // current progress, so the bullet points along its arc.
                         positive = (float)(2 * (-delta - _startHeight/distance) * distanceNow / distance + delta);
                     }
-                    cacheTrans.position = new Vector3(thisPos.x, hig, thisPos.z);
+                    cacheTrans.position = new Vector3(thisPos.x, height, thisPos.z);
 
                     Vector3 dir = (targetView.cacheTrans.position - thisPos).normalized;
                     
@@ -180,9 +180,9 @@ namespace GameLib
         {
             if (config != null && !string.IsNullOrEmpty(config.EndEffect))
             {
-                Transform et = PlayEffect(config.EndEffect, null, null, _bm.CreateEffectObj).transform;
-                et.position = transform.position;
-                et.rotation = transform.rotation;
+                Transform endEffectTran = PlayEffect(config.EndEffect, null, null, _bm.CreateEffectObj).transform;
+                endEffectTran.position = transform.position;
+                endEffectTran.rotation = transform.rotation;
             }
             // Trails are cleared before destroying so a pooled trail is not stretched.
             ClearRenderError();
