@@ -192,7 +192,7 @@ namespace GameLib
                 
                 if (_bulletEffect != null )
                 {
-                    var cb = (ChainBullet)_bullet;
+                    var chainBullet = (ChainBullet)_bullet;
                     var lineRenderer = _bulletEffect.GetComponentsInChildren<LineRenderer>();
                     if(lineRenderer != null)
                     {
@@ -200,7 +200,7 @@ namespace GameLib
                         {
                             // Both ends of the line are raised 2 units above the roles' positions.
                             lineRenderer[i].SetPosition(0, LastTarget.position.ToVector3U(2));
-                            lineRenderer[i].SetPosition(1, cb.LockedTarget.position.ToVector3U(2));
+                            lineRenderer[i].SetPosition(1, chainBullet.LockedTarget.position.ToVector3U(2));
 
                         }
                     }
@@ -268,24 +268,24 @@ namespace GameLib
             }
             // 更新姿态
             var height = _startHeight;
-            float inc = 0;
+            float slope = 0;
             if (_bullet is IParabolicMotion)
             {
-                var pb = (IParabolicMotion)_bullet;
-                if (pb.ParabolicEnable)
+                var parabolic = (IParabolicMotion)_bullet;
+                if (parabolic.ParabolicEnable)
                 {
                     // Angle is in degrees. An infinite Progress is treated as 1, meaning the end
                     // of the flight.
-                    var tan = Math.Tan(pb.Angle * Math.PI / 180);
-                    height = GetParabolicHeight(tan, double.IsInfinity(pb.Progress) ? 1 : pb.Progress, pb.Distance != 0 ? _startHeight / pb.Distance : 0,pb.Distance);
+                    var tan = Math.Tan(parabolic.Angle * Math.PI / 180);
+                    height = GetParabolicHeight(tan, double.IsInfinity(parabolic.Progress) ? 1 : parabolic.Progress, parabolic.Distance != 0 ? _startHeight / parabolic.Distance : 0,parabolic.Distance);
                     // This is the derivative of the arc, giving the slope for the facing. Unlike
                     // the height line, it does not guard against Distance being 0.
-                    inc = (float)(2 * (-tan - _startHeight / pb.Distance) * pb.Progress + tan);
+                    slope = (float)(2 * (-tan - _startHeight / parabolic.Distance) * parabolic.Progress + tan);
                 }
             }
             // Adds half a unit on top of the computed height.
             base.transform.position = _bullet.position.ToVector3U(height + 0.5f);
-            base.transform.forward = _bullet.Direction.ToVector3U(inc);
+            base.transform.forward = _bullet.Direction.ToVector3U(slope);
         }
 
 
