@@ -16,7 +16,7 @@ namespace GameLib
         #region 向服务器请求信息
         private CallBack m_callback;
         private CallBack<object> m_ObjCallback;
-        private CallBack m_callBack2;
+        private CallBack m_FailCallback;
         private CallBack<object> m_oneBagCallback;
 
         /// <summary>
@@ -211,10 +211,10 @@ namespace GameLib
             // the same pairs, each followed by a trailing comma, for example "12,3,15,1,".
             sendMessage.AddValue("props", new ErlString(string.Format("{0},{1}", _sid, _count)));
             // The callbacks are kept in shared fields, so a second sell started before the first
-            // reply arrives replaces the callbacks the first reply will call. Clearing m_callBack2
+            // reply arrives replaces the callbacks the first reply will call. Clearing m_FailCallback
             // stops a fail callback left by an earlier multi-item sell from firing for this one.
             m_ObjCallback = _callback;
-            m_callBack2 = null;
+            m_FailCallback = null;
             Access(sendMessage, OnRemoveBagPropCallBack);
         }
 
@@ -235,7 +235,7 @@ namespace GameLib
             ErlKVMessage sendMessage = new ErlKVMessage("/game/storage/sell");
             sendMessage.AddValue("props", new ErlString(msg));
             m_ObjCallback = _callback;
-            m_callBack2 = _failBack;
+            m_FailCallback = _failBack;
             Access(sendMessage, OnRemoveBagPropCallBack);
         }
 
@@ -245,9 +245,9 @@ namespace GameLib
             {
                 // Only the multi-item overload sets a fail callback. On failure the success
                 // callback is never called.
-                if (m_callBack2 != null)
+                if (m_FailCallback != null)
                 {
-                    m_callBack2();
+                    m_FailCallback();
                 }
                 return;
             }
