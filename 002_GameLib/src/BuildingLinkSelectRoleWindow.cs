@@ -369,9 +369,9 @@ namespace GameLib
                 int Index = GetRecommandedRole();
                 if (Index != -1)
                 {
-                    RoleData LJG1 = mNowHeroList[Index];
+                    RoleData recommendedRole = mNowHeroList[Index];
                     mNowHeroList.RemoveAt(Index);
-                    mNowHeroList.Insert(0, LJG1);
+                    mNowHeroList.Insert(0, recommendedRole);
                 }
             }
             else
@@ -380,9 +380,9 @@ namespace GameLib
                 {
                     if ( mNowHeroList[i].uid == mBuildingAreaItemData.BuildingItemData.LinkRole.uid && mNowHeroList[i].sid == mBuildingAreaItemData.BuildingItemData.LinkRole.sid)
                     {
-                        RoleData LJG2 = mNowHeroList[i];
+                        RoleData linkedRole = mNowHeroList[i];
                         mNowHeroList.RemoveAt(i);
-                        mNowHeroList.Insert(0, LJG2);
+                        mNowHeroList.Insert(0, linkedRole);
                         break;
                     }
                 }
