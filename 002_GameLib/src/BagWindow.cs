@@ -474,7 +474,7 @@ namespace GameLib
         private void ResolveClick()
         {
             ItemData resolveData = nowShowInfoData;
-            CallBack _call = delegate
+            CallBack _sendResolve = delegate
             {
                 // The uid is turned into a string by concatenating it with an empty string.
                 GameNetBase.getNet<EquipmentNet>().ResolveEquip(resolveData.uid+"", delegate(ErlArray erlArray)
@@ -497,7 +497,7 @@ namespace GameLib
                 });
             };
 
-            CallBack _call2 = delegate
+            CallBack _confirmResolve = delegate
             {
                 // Assumes an equipment item, since the cast result is used without a null check.
                 // Items with intersify above 10 trigger a second confirm before the break-down is
@@ -506,12 +506,12 @@ namespace GameLib
                 {
                     PopViewManager.Instance.ShowConfirmView(Lang.get("BagViewController_3"), Lang.get("Common_Title"), "", delegate(object[] args)
                     {
-                        _call();
+                        _sendResolve();
                     });
                 }
                 else
                 {
-                    _call();
+                    _sendResolve();
                 }
             };
 
@@ -519,7 +519,7 @@ namespace GameLib
             // call.
             PopViewManager.Instance.ShowConfirmView(Lang.get("BagViewController_2"), Lang.get("Common_Title"), "", delegate(object[] args)
             {
-                _call2();
+                _confirmResolve();
             });
         }
         private void SynthesisClick()
