@@ -81,8 +81,7 @@ namespace GameLib
                     object[] data = (object[])CityDefenceModel.Instance.GetQueueData.Arg;
                     // Units still being built, equal to the target minus the start. For example,
                     // an Arg of [3, 8] gives 5.
-                    int number = StringUtils.Str2Int(data[1].ToString()) - StringUtils.Str2Int(data[0].ToString());
-                    return number;
+                    return StringUtils.Str2Int(data[1].ToString()) - StringUtils.Str2Int(data[0].ToString());
                 }
                 else
                 {
@@ -117,8 +116,7 @@ namespace GameLib
                 {
                     return 0;
                 }
-                int data = m_BaseData.maxBuildCount[Star - 1];
-                return data;
+                return m_BaseData.maxBuildCount[Star - 1];
             }
         }
         //增加
