@@ -176,8 +176,7 @@ namespace GameLib
         {
             get
             {
-                int num = UseSoldierCount + IdleSoldierCount;
-                return num;
+                return UseSoldierCount + IdleSoldierCount;
             }
         }
 
