@@ -512,8 +512,7 @@ namespace GameLib
             }
 
             tempSum += originAttr * extralPerc;
-            int result = (int)tempSum;
-            return result;
+            return (int)tempSum;
         }
 
 
@@ -569,8 +568,7 @@ namespace GameLib
                 tempSum = AddAttrModel.Instance.GetFinalValueAfterAttrInfluence(tempSum, AddAttrType.Storage_Maximum_Wood);
             }
 
-            int result = (int)tempSum;
-            return result;
+            return (int)tempSum;
         }
 
         public int[] GetNameShowOffset()
