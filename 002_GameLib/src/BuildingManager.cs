@@ -530,8 +530,7 @@ namespace GameLib
 
         public List<KeyValuePair<string, string>> GetUpgradeItemPairDes2(BuildingItemData mBuildingItemData, int lv, bool isShowOffset = true)
         {
-            List<KeyValuePair<string, string>> list = new List<KeyValuePair<string, string>>();
-            return list;
+            return new List<KeyValuePair<string, string>>();
         }
 
         public List<KeyValuePair<string, string>> GetUpgradeItemPairDes3(BuildingItemData mBuildingItemData, int lv, bool isShowOffset = true)
