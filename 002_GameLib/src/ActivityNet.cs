@@ -28,8 +28,7 @@ namespace GameLib
         public void BroadcastAddActivity()
         {
             GlobalNet.addEvent("send_active", delegate(ErlKVMessage _msg){            
-            ErlKVMessage kv = _msg;
-            ErlArray data = kv.GetValue("msg") as ErlArray;
+            ErlArray data = _msg.GetValue("msg") as ErlArray;
                 // JudgeActivity classifies the incoming activity: 0 means it is new and gets
                 // added, 2 means it already exists and gets modified. Any other result is ignored,
                 // so the notice is dropped without effect.
@@ -49,8 +48,7 @@ namespace GameLib
         {
             GlobalNet.addEvent("active_delete", delegate (ErlKVMessage _msg)
             {
-                ErlKVMessage kv = _msg;
-                ErlArray data = kv.GetValue("msg") as ErlArray;
+                ErlArray data = _msg.GetValue("msg") as ErlArray;
                 // The payload is a list of activity sids as strings; each one is converted to int
                 // and deleted in order. A missing "msg" makes data null and this loop throws.
                 for (int i = 0, max = data.Value.Length; i < max; i++)
@@ -77,8 +75,7 @@ namespace GameLib
         {
             GlobalNet.addEvent("active_score_award", delegate (ErlKVMessage _msg)
             {
-                ErlKVMessage kv = _msg;
-                ErlArray data = kv.GetValue("msg") as ErlArray;
+                ErlArray data = _msg.GetValue("msg") as ErlArray;
                 // Score updates are forwarded unparsed to the activity model.
                 ActivityModel.Inst.ActivitySocreUpdate(data);
             }, false);
