@@ -103,7 +103,7 @@ public class CountryModel : ModelBase
     public void LoadCountry(AorImage image, int countryID)
     {
         // Uses the config's path as the sprite name within the country atlas.
-        CountryConfig mu = GetCountryByID(countryID);
-        image.LoadImage("Atlas/Country/RGB/CountryAtlas_RGB", mu.path);
+        CountryConfig config = GetCountryByID(countryID);
+        image.LoadImage("Atlas/Country/RGB/CountryAtlas_RGB", config.path);
     }
 }
