@@ -180,8 +180,8 @@ namespace GameLib
 
         void OnReceiveVipFreeReachUpdate(params object[] args)
         {
-            MSGQueueType bty = (MSGQueueType)args[0];
-            if (MSGQueueType.Barrack != bty)//不是招募士兵走下面的
+            MSGQueueType queueType = (MSGQueueType)args[0];
+            if (MSGQueueType.Barrack != queueType)//不是招募士兵走下面的
             {
                 return;
             }
