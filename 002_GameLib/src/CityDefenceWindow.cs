@@ -189,9 +189,9 @@ namespace GameLib
 
         private void OnReceiveVipFreeReachUpdate(params object[] args)
         {
-            MSGQueueType tp = (MSGQueueType)args[0];
+            MSGQueueType queueType = (MSGQueueType)args[0];
             // Only the defensive wall queue reaching its free speed-up time changes this window.
-            if (tp == MSGQueueType.DefensiveWall)
+            if (queueType == MSGQueueType.DefensiveWall)
             {
                 UpdateTab();
             }
