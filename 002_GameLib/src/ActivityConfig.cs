@@ -44,28 +44,28 @@ namespace GameLib
                 //计算当前时间 表格配置的是utc所以处理成utc时间
                 int targetTime = DateTime.UtcNow.Hour;
                 // targetTime is worked out here but never used in the result.
-                targetTime *= 3600;
-                int[][] tempArr = new int[OpenTime.Length][];
+                targetTime *= GameUtils.ONE_HOUR_SECOND;
+                int[][] openTimes = new int[OpenTime.Length][];
                 for( int i = 0; i < OpenTime.Length; i++ )
                 {
-                    tempArr[i] = new int[OpenTime[i].Length];
+                    openTimes[i] = new int[OpenTime[i].Length];
                     for( int j = 0; j < OpenTime[i].Length; j++ )
                     {
-                        tempArr[i][j] = OpenTime[i][j];
+                        openTimes[i][j] = OpenTime[i][j];
                         // A value shifts by one day at most, so anything more than a day out of
                         // range stays out of range. A value of exactly 86400 is left as it is.
-                        if( tempArr[i][j] < 0 )
+                        if( openTimes[i][j] < 0 )
                         {
-                            tempArr[i][j] += 1 * 24 * 3600;
+                            openTimes[i][j] += 1 * 24 * GameUtils.ONE_HOUR_SECOND;
                         }
-                        else if( tempArr[i][j] > 1 * 24 * 3600 )
+                        else if( openTimes[i][j] > 1 * 24 * GameUtils.ONE_HOUR_SECOND )
                         {
-                            tempArr[i][j] -= 1 * 24 * 3600;
+                            openTimes[i][j] -= 1 * 24 * GameUtils.ONE_HOUR_SECOND;
                         }
                     }
                 }
 
-                return tempArr;
+                return openTimes;
             }
         }
 
