@@ -61,7 +61,7 @@ namespace GameLib
 
             // Converts the configured interval from hours to seconds, e.g. 24 becomes 86400.
             // OnStart overwrites it with the caller's argument.
-            mNextChangeTime = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.ChangeNickInterval)) * 3600;
+            mNextChangeTime = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.ChangeNickInterval)) * GameUtils.ONE_HOUR_SECOND;
         }
 
         protected override void OnStart()
