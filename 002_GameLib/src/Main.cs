@@ -215,7 +215,7 @@ namespace GameLib
 		{
 			ResourceTool.LoadObj(base.GetConfigPath("Game/StageConfig"), delegate(UnityEngine.Object obj)
 			{
-				TextAsset textAsset = (TextAsset)((object)obj);
+				TextAsset textAsset = (TextAsset)obj;
 				if (base.UsedAssetBundle)
 				{
 					byte[] bytes = textAsset.bytes;
@@ -407,131 +407,131 @@ namespace GameLib
 				{
 					return;
 				}
-				UIVertex uIVertex = default(UIVertex);
-				UIVertex uIVertex2 = default(UIVertex);
-				UIVertex uIVertex3 = default(UIVertex);
-				UIVertex uIVertex4 = default(UIVertex);
-				toFill.PopulateUIVertex(ref uIVertex, p * 4);
-				toFill.PopulateUIVertex(ref uIVertex2, p * 4 + 1);
-				toFill.PopulateUIVertex(ref uIVertex3, p * 4 + 2);
-				toFill.PopulateUIVertex(ref uIVertex4, p * 4 + 3);
-				float num = uIVertex2.position.x - uIVertex.position.x;
-				uIVertex.position = new Vector3(uIVertex.position.x + num, uIVertex.position.y, uIVertex.position.z);
-				uIVertex2.position = new Vector3(uIVertex2.position.x - num, uIVertex2.position.y, uIVertex2.position.z);
-				uIVertex4.position = new Vector3(uIVertex4.position.x + num, uIVertex4.position.y, uIVertex4.position.z);
-				uIVertex3.position = new Vector3(uIVertex3.position.x - num, uIVertex3.position.y, uIVertex3.position.z);
-				toFill.SetUIVertex(uIVertex, p * 4);
-				toFill.SetUIVertex(uIVertex2, p * 4 + 1);
-				toFill.SetUIVertex(uIVertex3, p * 4 + 2);
-				toFill.SetUIVertex(uIVertex4, p * 4 + 3);
+				UIVertex vertex0 = default(UIVertex);
+				UIVertex vertex1 = default(UIVertex);
+				UIVertex vertex2 = default(UIVertex);
+				UIVertex vertex3 = default(UIVertex);
+				toFill.PopulateUIVertex(ref vertex0, p * 4);
+				toFill.PopulateUIVertex(ref vertex1, p * 4 + 1);
+				toFill.PopulateUIVertex(ref vertex2, p * 4 + 2);
+				toFill.PopulateUIVertex(ref vertex3, p * 4 + 3);
+				float width = vertex1.position.x - vertex0.position.x;
+				vertex0.position = new Vector3(vertex0.position.x + width, vertex0.position.y, vertex0.position.z);
+				vertex1.position = new Vector3(vertex1.position.x - width, vertex1.position.y, vertex1.position.z);
+				vertex3.position = new Vector3(vertex3.position.x + width, vertex3.position.y, vertex3.position.z);
+				vertex2.position = new Vector3(vertex2.position.x - width, vertex2.position.y, vertex2.position.z);
+				toFill.SetUIVertex(vertex0, p * 4);
+				toFill.SetUIVertex(vertex1, p * 4 + 1);
+				toFill.SetUIVertex(vertex2, p * 4 + 2);
+				toFill.SetUIVertex(vertex3, p * 4 + 3);
 			};
 			// Reflects every glyph in the run around the midpoint between the run's first glyph
 			// centre (uv1/uv2) and its last glyph centre (uv3/uv4). Each glyph moves by 2*(mid -
 			// centre). With a first centre of 100 and a last of 40 the midpoint is 70, so the
 			// glyph at 100 moves by -60 to 40 and the glyph at 40 moves to 100. The list is
 			// emptied afterwards so the next run starts fresh.
-			CallBack<UIVertex, UIVertex, UIVertex, UIVertex, List<int>> ResetArrayCall = delegate(UIVertex uv1, UIVertex uv2, UIVertex uv3, UIVertex uv4, List<int> array)
+			CallBack<UIVertex, UIVertex, UIVertex, UIVertex, List<int>> ResetArrayCall = delegate(UIVertex uv1, UIVertex uv2, UIVertex uv3, UIVertex uv4, List<int> indices)
 			{
-				float num = 0f;
-				float num2 = (uv3.position.x + uv4.position.x) / 2f + (uv1.position.x + uv2.position.x) / 2f;
-				num2 *= 0.5f;
-				for (int j = 0; j < array.Count; j++)
+				float shift = 0f;
+				float midX = (uv3.position.x + uv4.position.x) / 2f + (uv1.position.x + uv2.position.x) / 2f;
+				midX *= 0.5f;
+				for (int j = 0; j < indices.Count; j++)
 				{
 					// uv3 and uv4 are reused here as scratch. The midpoint was already captured
 					// above, so overwriting them is harmless.
-					toFill.PopulateUIVertex(ref uv3, array[j] * 4);
-					toFill.PopulateUIVertex(ref uv4, array[j] * 4 + 1);
-					num = num2 - (uv3.position.x + uv4.position.x) / 2f;
-					num *= 2f;
-					SwapCall(array[j], num);
+					toFill.PopulateUIVertex(ref uv3, indices[j] * 4);
+					toFill.PopulateUIVertex(ref uv4, indices[j] * 4 + 1);
+					shift = midX - (uv3.position.x + uv4.position.x) / 2f;
+					shift *= 2f;
+					SwapCall(indices[j], shift);
 				}
-				array.Clear();
+				indices.Clear();
 			};
-			ContentSizeFitter component = go.GetComponent<ContentSizeFitter>();
-			RectTransform component2 = go.GetComponent<RectTransform>();
-			AorText component3 = go.GetComponent<AorText>();
-			AorTextIncSprites component4 = go.GetComponent<AorTextIncSprites>();
+			ContentSizeFitter sizeFitter = go.GetComponent<ContentSizeFitter>();
+			RectTransform rectTransform = go.GetComponent<RectTransform>();
+			AorText aorText = go.GetComponent<AorText>();
+			AorTextIncSprites incSpritesText = go.GetComponent<AorTextIncSprites>();
 			// An empty mesh has no glyph quads to rearrange.
 			if (toFill.currentVertCount == 0)
 			{
 				return;
 			}
-			UIVertex uIVertex = default(UIVertex);
-			UIVertex uIVertex2 = default(UIVertex);
-			UIVertex uIVertex3 = default(UIVertex);
-			UIVertex uIVertex4 = default(UIVertex);
-			UIVertex uIVertex5 = default(UIVertex);
-			UIVertex uIVertex6 = default(UIVertex);
-			List<int> list = new List<int>();
+			UIVertex runStart0 = default(UIVertex);
+			UIVertex runStart1 = default(UIVertex);
+			UIVertex runEnd0 = default(UIVertex);
+			UIVertex runEnd1 = default(UIVertex);
+			UIVertex lastGlyph = default(UIVertex);
+			UIVertex glyph = default(UIVertex);
+			List<int> runIndices = new List<int>();
 			// Character indices are mapped to quads by i*4. Only AorText supplies the source
 			// string, so AorTextIncSprites meshes get an empty array and are left unchanged.
-			char[] array = (component3 != null) ? component3.text.ToCharArray() : new char[0];
-			// flag is true while a digit run is open. flag2 records whether the next character is
+			char[] chars = (aorText != null) ? aorText.text.ToCharArray() : new char[0];
+			// inRun is true while a digit run is open. nextIsDigit records whether the next character is
 			// a digit.
-			bool flag = false;
-			bool flag2 = false;
-			for (int i = 0; i < array.Length; i++)
+			bool inRun = false;
+			bool nextIsDigit = false;
+			for (int i = 0; i < chars.Length; i++)
 			{
 				// The text may have more characters than emitted quads, for example when it is
 				// truncated. Characters past the mesh are skipped.
 				if (i * 4 < 0 + toFill.currentVertCount)
 				{
-					toFill.PopulateUIVertex(ref uIVertex6, i * 4);
+					toFill.PopulateUIVertex(ref glyph, i * 4);
 					// A glyph whose first vertex sits exactly where the previously sampled glyph's
 					// did is treated as not drawn and skipped.
-					if (i == 0 || !(uIVertex5.position == uIVertex6.position))
+					if (i == 0 || !(lastGlyph.position == glyph.position))
 					{
-						toFill.PopulateUIVertex(ref uIVertex5, i * 4);
-						bool flag3 = char.IsNumber(array[i]);
-						bool flag4 = Lang.symbolIntArray.Contains(array[i]);
-						if (i != array.Length - 1)
+						toFill.PopulateUIVertex(ref lastGlyph, i * 4);
+						bool isDigit = char.IsNumber(chars[i]);
+						bool isSymbol = Lang.symbolIntArray.Contains(chars[i]);
+						if (i != chars.Length - 1)
 						{
-							flag2 = char.IsNumber(array[i + 1]);
+							nextIsDigit = char.IsNumber(chars[i + 1]);
 						}
 						else
 						{
-							flag2 = false;
+							nextIsDigit = false;
 						}
-						if (!flag4)
+						if (!isSymbol)
 						{
 							// Every non-symbol glyph is flipped horizontally, digits included,
 							// before the run handling below.
 							AdjustColonCall(i);
-							if (flag3)
+							if (isDigit)
 							{
 								// Opening a run stores its first glyph as the reference for the
 								// reflection midpoint.
-								if (!flag)
+								if (!inRun)
 								{
-									flag = true;
-									toFill.PopulateUIVertex(ref uIVertex, i * 4);
-									toFill.PopulateUIVertex(ref uIVertex2, i * 4 + 1);
+									inRun = true;
+									toFill.PopulateUIVertex(ref runStart0, i * 4);
+									toFill.PopulateUIVertex(ref runStart1, i * 4 + 1);
 								}
-								toFill.PopulateUIVertex(ref uIVertex3, i * 4);
-								toFill.PopulateUIVertex(ref uIVertex4, i * 4 + 1);
+								toFill.PopulateUIVertex(ref runEnd0, i * 4);
+								toFill.PopulateUIVertex(ref runEnd1, i * 4 + 1);
 								// A digit whose centre lies left of the run's first glyph closes
 								// the run. The previous glyph becomes the run end, and this digit
 								// is not added to the list.
-								if ((uIVertex3.position.x + uIVertex4.position.x) / 2f < (uIVertex.position.x + uIVertex2.position.x) / 2f)
+								if ((runEnd0.position.x + runEnd1.position.x) / 2f < (runStart0.position.x + runStart1.position.x) / 2f)
 								{
-									toFill.PopulateUIVertex(ref uIVertex3, (i - 1) * 4);
-									toFill.PopulateUIVertex(ref uIVertex4, (i - 1) * 4 + 1);
-									ResetArrayCall(uIVertex, uIVertex2, uIVertex3, uIVertex4, list);
-									flag = false;
+									toFill.PopulateUIVertex(ref runEnd0, (i - 1) * 4);
+									toFill.PopulateUIVertex(ref runEnd1, (i - 1) * 4 + 1);
+									ResetArrayCall(runStart0, runStart1, runEnd0, runEnd1, runIndices);
+									inRun = false;
 								}
 								else
 								{
-									list.Add(i);
+									runIndices.Add(i);
 								}
 							}
-							else if (flag && flag2)
+							else if (inRun && nextIsDigit)
 							{
-								list.Add(i);
+								runIndices.Add(i);
 							}
-							else if (flag)
+							else if (inRun)
 							{
-								ResetArrayCall(uIVertex, uIVertex2, uIVertex3, uIVertex4, list);
-								flag = false;
+								ResetArrayCall(runStart0, runStart1, runEnd0, runEnd1, runIndices);
+								inRun = false;
 							}
 						}
 					}
@@ -539,10 +539,10 @@ namespace GameLib
 			}
 			// A run still open when the text ends is closed here, or its digits would stay
 			// reversed.
-			if (flag)
+			if (inRun)
 			{
-				ResetArrayCall(uIVertex, uIVertex2, uIVertex3, uIVertex4, list);
-				flag = false;
+				ResetArrayCall(runStart0, runStart1, runEnd0, runEnd1, runIndices);
+				inRun = false;
 			}
 		}
 
@@ -551,21 +551,21 @@ namespace GameLib
 			AorUIManager manager = base.GetManager<AorUIManager>();
 			// Aspect ratio of the physical screen. For 2340x1080 it is about 2.1667, which takes
 			// the wide-screen branch below.
-			float num = (float)Screen.width / (float)Screen.height;
+			float aspect = (float)Screen.width / (float)Screen.height;
 			// Width of the screen relative to the stage's own aspect. With a 1280x720 stage and a
 			// 2.1667 screen this is 2.1667*720/1280 = 1.21875.
-			CommonModel.Inst.EffectScale = num * manager.StageSize.y / manager.StageSize.x;
+			CommonModel.Inst.EffectScale = aspect * manager.StageSize.y / manager.StageSize.x;
 			// Fraction of the width on each side that lies outside the stage when it is matched by
 			// height. Same numbers: (1 - 1280/(720*2.1667))*0.5 = (1 - 0.8205)*0.5 ≈ 0.0897.
-			CommonModel.Inst.EffectOffset = (1f - manager.StageSize.x / (manager.StageSize.y * num)) * 0.5f;
+			CommonModel.Inst.EffectOffset = (1f - manager.StageSize.x / (manager.StageSize.y * aspect)) * 0.5f;
 			// Only screens at 1.8:1 or wider switch to height matching and mark the layout as
 			// needing adaptation. Narrower screens keep the manager's default scale mode.
-			if (num >= 1.8f)
+			if (aspect >= 1.8f)
 			{
 				manager.ScaleMode = ScaleModeType.HeightMatch;
 				CommonModel.Inst.IsNeedAdapter = true;
-				Canvas component = manager.transform.Find("AorUICanvas#").GetComponent<Canvas>();
-				Rect pixelRect = component.pixelRect;
+				Canvas canvas = manager.transform.Find("AorUICanvas#").GetComponent<Canvas>();
+				Rect pixelRect = canvas.pixelRect;
 				// Background width in stage units, which is the canvas pixel width divided by the
 				// stage's horizontal scale.
 				CommonModel.Inst.BgWidth = pixelRect.width / manager.Stage.localScale.x;
@@ -581,41 +581,41 @@ namespace GameLib
 				}
 				// In the editor only, aspects above 2.1 simulate a notch of 68 units and add
 				// framing images. The mirrored right image is created inactive.
-				if (num > 2.1f && Application.isEditor)
+				if (aspect > 2.1f && Application.isEditor)
 				{
 					manager.IsNotchScreen = true;
 					manager.NotchSize = new Vector2(0f, 68f);
 					// The framing images overhang the canvas by 3.31% of the canvas pixel width on
 					// every side.
-					float num2 = 0.0331f * pixelRect.width;
-					GameObject gameObject = new GameObject("LeftIpheneBG");
-					RectTransform rectTransform = gameObject.AddComponent<RectTransform>();
+					float overhang = 0.0331f * pixelRect.width;
+					GameObject leftBg = new GameObject("LeftIpheneBG");
+					RectTransform leftRect = leftBg.AddComponent<RectTransform>();
 					// The framing overlays must not block raycasts, so clicks still reach the UI
 					// beneath them.
-					rectTransform.gameObject.AddComponent<CanvasGroup>().blocksRaycasts = false;
+					leftRect.gameObject.AddComponent<CanvasGroup>().blocksRaycasts = false;
 					Vector2 vector = new Vector2(0f, 0.5f);
-					rectTransform.anchorMin = new Vector2(0f, 0f);
-					rectTransform.anchorMax = new Vector2(1f, 1f);
-					rectTransform.pivot = new Vector2(0.5f, 0.5f);
-					rectTransform.SetParent(component.transform, false);
-					rectTransform.offsetMin = new Vector2(-num2, -num2);
-					rectTransform.offsetMax = new Vector2(num2, num2);
-					AorRawImage aorRawImage = gameObject.AddComponent<AorRawImage>();
-					aorRawImage.LoadImage("TextureTest/iphonexBG", null);
-					GameObject gameObject2 = new GameObject("RightIpheneBG");
-					RectTransform rectTransform2 = gameObject2.AddComponent<RectTransform>();
-					gameObject2.gameObject.AddComponent<CanvasGroup>().blocksRaycasts = false;
-					rectTransform2.anchorMin = new Vector2(0f, 0f);
-					rectTransform2.anchorMax = new Vector2(1f, 1f);
-					rectTransform2.pivot = new Vector2(0.5f, 0.5f);
-					rectTransform2.SetParent(component.transform, false);
-					rectTransform2.offsetMin = new Vector2(-num2, -num2);
-					rectTransform2.offsetMax = new Vector2(num2, num2);
+					leftRect.anchorMin = new Vector2(0f, 0f);
+					leftRect.anchorMax = new Vector2(1f, 1f);
+					leftRect.pivot = new Vector2(0.5f, 0.5f);
+					leftRect.SetParent(canvas.transform, false);
+					leftRect.offsetMin = new Vector2(-overhang, -overhang);
+					leftRect.offsetMax = new Vector2(overhang, overhang);
+					AorRawImage leftImage = leftBg.AddComponent<AorRawImage>();
+					leftImage.LoadImage("TextureTest/iphonexBG", null);
+					GameObject rightBg = new GameObject("RightIpheneBG");
+					RectTransform rightRect = rightBg.AddComponent<RectTransform>();
+					rightBg.gameObject.AddComponent<CanvasGroup>().blocksRaycasts = false;
+					rightRect.anchorMin = new Vector2(0f, 0f);
+					rightRect.anchorMax = new Vector2(1f, 1f);
+					rightRect.pivot = new Vector2(0.5f, 0.5f);
+					rightRect.SetParent(canvas.transform, false);
+					rightRect.offsetMin = new Vector2(-overhang, -overhang);
+					rightRect.offsetMax = new Vector2(overhang, overhang);
 					// Negative X scale mirrors the same texture for the right side.
-					rectTransform2.localScale = new Vector3(-1f, 1f, 1f);
-					AorRawImage aorRawImage2 = gameObject2.AddComponent<AorRawImage>();
-					aorRawImage2.LoadImage("TextureTest/iphonexBG", null);
-					gameObject2.SetActive(false);
+					rightRect.localScale = new Vector3(-1f, 1f, 1f);
+					AorRawImage rightImage = rightBg.AddComponent<AorRawImage>();
+					rightImage.LoadImage("TextureTest/iphonexBG", null);
+					rightBg.SetActive(false);
 				}
 				// Runs after ScaleMode and NotchSize are set, so the stage size is recomputed with
 				// them.
@@ -752,7 +752,7 @@ namespace GameLib
 			}
 			ResourceTool.LoadObj(base.GetConfigPath(path), delegate(UnityEngine.Object obj)
 			{
-				TextAsset textAsset = (TextAsset)((object)obj);
+				TextAsset textAsset = (TextAsset)obj;
 				// The binary form is used only when assets come from bundles and the caller allows
 				// it. Otherwise the text form is parsed.
 				if (base.UsedAssetBundle & allowBinary)
@@ -783,7 +783,7 @@ namespace GameLib
 			}
 			ResourceTool.LoadObj(base.GetConfigPath(path), delegate(UnityEngine.Object obj)
 			{
-				TextAsset textAsset = (TextAsset)((object)obj);
+				TextAsset textAsset = (TextAsset)obj;
 				if (base.UsedAssetBundle && allowBinary)
 				{
 					byte[] bytes = textAsset.bytes;
@@ -808,7 +808,7 @@ namespace GameLib
 		{
 			ResourceTool.LoadObj(base.GetConfigPath(path), delegate(UnityEngine.Object obj)
 			{
-				TextAsset textAsset = (TextAsset)((object)obj);
+				TextAsset textAsset = (TextAsset)obj;
 				if (base.UsedAssetBundle && allowBinary)
 				{
 					byte[] bytes = textAsset.bytes;
@@ -843,17 +843,17 @@ namespace GameLib
 			this._ImportGameConfig<LangConfig>("Game/LangConfig", true, null);
 			ResourceTool.LoadObj(base.GetConfigPath(Lang.GetLanguagePath()), delegate(UnityEngine.Object obj)
 			{
-				TextAsset textAsset = (TextAsset)((object)obj);
+				TextAsset textAsset = (TextAsset)obj;
 				Lang.InitLanguage(textAsset.text);
 			}, ELoadType.Default);
 			ResourceTool.LoadObj(base.GetConfigPath(Lang.GetLanguagePackagePath()), delegate(UnityEngine.Object obj)
 			{
-				TextAsset textAsset = (TextAsset)((object)obj);
+				TextAsset textAsset = (TextAsset)obj;
 				Lang.InitLanguagePackage(textAsset.text);
 			}, ELoadType.Default);
 			ResourceTool.LoadObj(base.GetConfigPath("Game/DenyWordConfig"), delegate(UnityEngine.Object obj)
 			{
-				TextAsset textAsset = (TextAsset)((object)obj);
+				TextAsset textAsset = (TextAsset)obj;
 				DenyWordModel.Instance.Init(textAsset.text);
 			}, ELoadType.Default);
 			this._ImportGameConfig<AnimationClipConfig>("Game/AnimationClipConfig", true, null);
@@ -1095,16 +1095,16 @@ namespace GameLib
 		/// </summary>
 		private Light CreatLight(string name, Transform root)
 		{
-			bool flag = name == "UpperLeftLight";
+			bool isUpperLeft = name == "UpperLeftLight";
 			GameObject gameObject = new GameObject();
 			gameObject.name = name;
 			gameObject.transform.SetParent(root, false);
-			gameObject.transform.localPosition = ((!flag) ? new Vector3(19.65f, -7.8f, -7f) : new Vector3(-26.1f, 20.25f, -15f));
+			gameObject.transform.localPosition = ((!isUpperLeft) ? new Vector3(19.65f, -7.8f, -7f) : new Vector3(-26.1f, 20.25f, -15f));
 			Light light = gameObject.AddComponent<Light>();
 			light.type = LightType.Point;
-			light.range = (float)((!flag) ? 50 : 1000);
-			light.color = ((!flag) ? new Color(0.388f, 0.505f, 0.941f) : Color.white);
-			light.intensity = ((!flag) ? 1f : 1.25f);
+			light.range = (float)((!isUpperLeft) ? 50 : 1000);
+			light.color = ((!isUpperLeft) ? new Color(0.388f, 0.505f, 0.941f) : Color.white);
+			light.intensity = ((!isUpperLeft) ? 1f : 1.25f);
 			light.cullingMask = 1 << LayerMask.NameToLayer("UI");
 			return light;
 		}
@@ -1407,9 +1407,9 @@ namespace GameLib
 			// the reconnect.
 			this.isConnectedDisable = false;
 			ConnectManager.Instance().factory.Ping();
-			long num = TimeKit.CurrentTimeMillis();
+			long now = TimeKit.CurrentTimeMillis();
 			Connect connect = ConnectManager.Instance().factory.GetConnect(ip, port);
-			if (connect == null || this.isConnectedDisable || (connect != null && (!connect.Active || num - connect.ActiveTime > 30000L)))
+			if (connect == null || this.isConnectedDisable || (connect != null && (!connect.Active || now - connect.ActiveTime > 30000L)))
 			{
 				GameNetBase.isReCounecting = true;
 				GameNetBase.isCounectEd = false;
@@ -1522,7 +1522,7 @@ namespace GameLib
 				{
 					Application.Quit();
 				}
-			}, null, delegate(object[] obj2)
+			}, null, delegate(object[] obj)
 			{
 				this.isShowExitAlert = false;
 			}, null, 0L, new object[0]);
