@@ -872,24 +872,24 @@ public List<MapArmyData> GetArmyData(string point, FormationState[] state)
 /// </summary>
 public List<int> GetMineArmyIds(string point, FormationState state)
 {
-    List<int> list = new List<int>();
-    List<MSGQueueItemData> list1 = MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.Formation);
-    List<MapArmyData> list2 = new List<MapArmyData>();
-    for (int i = 0; i < list1.Count; i++)
+    List<int> armyIds = new List<int>();
+    List<MSGQueueItemData> queueItems = MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.Formation);
+    List<MapArmyData> armies = new List<MapArmyData>();
+    for (int i = 0; i < queueItems.Count; i++)
     {
-        MapArmyData armyData = list1[i].Arg as MapArmyData;
+        MapArmyData armyData = queueItems[i].Arg as MapArmyData;
         if (armyData.originalEndPosInt.ToString() == point && armyData.State == state && armyData.userUid == PlayerModel.Inst.Uid)
         {
-            list2.Add(armyData);
+            armies.Add(armyData);
         }
     }
-    list2.Sort((data1, data2) => { return data1.endTime - data2.endTime; });
-    if (list2.Count > 0)
+    armies.Sort((data1, data2) => { return data1.endTime - data2.endTime; });
+    if (armies.Count > 0)
     {
-        for (int i = 0;i < list2.Count;i ++)
-            list.Add(list2[i].armySid);
+        for (int i = 0;i < armies.Count;i ++)
+            armyIds.Add(armies[i].armySid);
     }
-    return list;
+    return armyIds;
 }
 
 #region 状态相关  2050调整编辑锁定
