@@ -239,36 +239,36 @@ namespace GameLib
 
 
         /// <summary>
-        /// Merges list1 into list. An entry matches when both Addtype and AttributeType are equal.
-        /// Matched list1 values are added to AddValue and removed from list1. Both lists are
+        /// Merges additions into target. An entry matches when both Addtype and AttributeType are equal.
+        /// Matched additions values are added to AddValue and removed from additions. Both lists are
         /// changed in place.
         /// </summary>
-        private List<AttributeEntity> MageAttr(List<AttributeEntity> list, List<AttributeEntity> list1)
+        private List<AttributeEntity> MageAttr(List<AttributeEntity> target, List<AttributeEntity> additions)
         {
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < target.Count; i++)
             {
-                var index = list1.FindIndex(p => { return p.Addtype == list[i].Addtype && p.AttributeType == list[i].AttributeType; });
+                var index = additions.FindIndex(p => { return p.Addtype == target[i].Addtype && p.AttributeType == target[i].AttributeType; });
                 if (index != -1)
                 {
-                    list[i].AddValue += list1[index].Value;
-                    list1.RemoveAt(index);
+                    target[i].AddValue += additions[index].Value;
+                    additions.RemoveAt(index);
                 }
             }
 
             // Unmatched entries are appended with their Value moved into AddValue and Value set to
             // 0. For example, an unmatched entry with Value 50 becomes AddValue 50, Value 0.
-            if(list1.Count>0)
+            if(additions.Count>0)
             {
-                for (int i = 0; i < list1.Count; i++)
+                for (int i = 0; i < additions.Count; i++)
                 {
-                    list1[i].AddValue = list1[i].Value;
-                    list1[i].Value = 0;
+                    additions[i].AddValue = additions[i].Value;
+                    additions[i].Value = 0;
                 }
 
-                list.AddRange(list1);
+                target.AddRange(additions);
             }
 
-            return list;
+            return target;
         }
         #endregion
 
@@ -280,18 +280,18 @@ namespace GameLib
         /// </summary>
         private void CreatEffect(Transform mEffect, string path, string name, CallBack call)
         {
-            ResourceTool.CreatObj(actionPath, (obj) =>
+            ResourceTool.CreatObj(actionPath, (trail) =>
             {
-                obj.transform.SetParent(mEffect, false);
-                obj.transform.localPosition = new Vector3(-100, 300, 0);
-                var tween = obj.transform.DOLocalMove(Vector3.zero, 0.5f).OnComplete(() =>
+                trail.transform.SetParent(mEffect, false);
+                trail.transform.localPosition = new Vector3(-100, 300, 0);
+                var tween = trail.transform.DOLocalMove(Vector3.zero, 0.5f).OnComplete(() =>
                 {
-                    ResourceTool.CreatObj(showPath, (obj1) =>
+                    ResourceTool.CreatObj(showPath, (burst) =>
                     {
                             if (call != null)
                             call();
-                        obj.SetActive(false);
-                        obj1.transform.SetParent(mEffect, false);
+                        trail.SetActive(false);
+                        burst.transform.SetParent(mEffect, false);
                         TimerManager.AddTimer(1, () =>
                         {
                             UIUtils.ClearChildren(mEffect);
