@@ -105,14 +105,14 @@ namespace GameLib
 			// Every current item goes back to the pool first so a newly selected city never keeps
 			// the previous city's markers.
 			this.HideAllFloating();
-			int uV = this.data.Config.UVCoord[0];
-			int uV2 = this.data.Config.UVCoord[1];
-			string text = MapUtils.UVToStr(uV, uV2);
-			if (!this.flagDic.ContainsKey(text))
+			int u = this.data.Config.UVCoord[0];
+			int v = this.data.Config.UVCoord[1];
+			string key = MapUtils.UVToStr(u, v);
+			if (!this.flagDic.ContainsKey(key))
 			{
-				this.CreateFloating(text);
+				this.CreateFloating(key);
 			}
-			this.UpdataFloating(text);
+			this.UpdataFloating(key);
 		}
 
 		private void UpdateMapCityPointArmyNumChange(ErlType message)
@@ -130,8 +130,8 @@ namespace GameLib
 
 		private void CreateFloating(string key)
 		{
-			Vector2 vector = MapUtils.StrToUV(key);
-			TileShowInfo liveTile = this.mapView.GetLiveTile((int)vector.x, (int)vector.y, true);
+			Vector2 cityUV = MapUtils.StrToUV(key);
+			TileShowInfo liveTile = this.mapView.GetLiveTile((int)cityUV.x, (int)cityUV.y, true);
 			if (liveTile == null)
 			{
 				return;
@@ -168,9 +168,9 @@ namespace GameLib
 			{
 				for (int j = 0; j < this.data.Config.type; j++)
 				{
-					Vector2 vector2 = new Vector2(vector.x + (float)i, vector.y - (float)j);
-					string key2 = MapUtils.UVToStr((int)vector2.x, (int)vector2.y);
-					this.flagDic.Add(key2, item);
+					Vector2 tileUV = new Vector2(cityUV.x + (float)i, cityUV.y - (float)j);
+					string tileKey = MapUtils.UVToStr((int)tileUV.x, (int)tileUV.y);
+					this.flagDic.Add(tileKey, item);
 				}
 			}
 		}
@@ -193,27 +193,27 @@ namespace GameLib
 			// The name is set to the key so the async prefab callback in SetFloatFightPanel can
 			// tell whether this handler was reused for another city meanwhile.
 			floatingItemHandler.name = key;
-			Transform transform = floatingItemHandler.transform.Find("MapCityPoint");
-			AorImage component = transform.Find("Flag").GetComponent<AorImage>();
-			AorImage component2 = transform.Find("Flag2").GetComponent<AorImage>();
-			Text component3 = transform.Find("Flag/Num/Writing").GetComponent<Text>();
-			Text component4 = transform.Find("Flag2/Num/Writing").GetComponent<Text>();
-			transform.gameObject.SetActive(true);
+			Transform cityPoint = floatingItemHandler.transform.Find("MapCityPoint");
+			AorImage externalFlag = cityPoint.Find("Flag").GetComponent<AorImage>();
+			AorImage interiorFlag = cityPoint.Find("Flag2").GetComponent<AorImage>();
+			Text externalNum = cityPoint.Find("Flag/Num/Writing").GetComponent<Text>();
+			Text interiorNum = cityPoint.Find("Flag2/Num/Writing").GetComponent<Text>();
+			cityPoint.gameObject.SetActive(true);
 			string pointExternalFlagName = this.data.GetPointExternalFlagName();
-			bool flag = !string.IsNullOrEmpty(pointExternalFlagName);
-			component.gameObject.SetActive(flag);
-			if (flag)
+			bool hasExternal = !string.IsNullOrEmpty(pointExternalFlagName);
+			externalFlag.gameObject.SetActive(hasExternal);
+			if (hasExternal)
 			{
-				component.LoadImage("Atlas/MapView/RGB/MapView_RGB", pointExternalFlagName, null, "Atlas/MapView/RGB/MapViewMat");
-				component3.text = this.data.externalDefenceData.CityPiontArmyNum.ToString();
+				externalFlag.LoadImage("Atlas/MapView/RGB/MapView_RGB", pointExternalFlagName, null, "Atlas/MapView/RGB/MapViewMat");
+				externalNum.text = this.data.externalDefenceData.CityPiontArmyNum.ToString();
 			}
 			string pointInteriorFlagName = this.data.GetPointInteriorFlagName();
-			bool flag2 = !string.IsNullOrEmpty(pointInteriorFlagName);
-			component2.gameObject.SetActive(flag2);
-			if (flag2)
+			bool hasInterior = !string.IsNullOrEmpty(pointInteriorFlagName);
+			interiorFlag.gameObject.SetActive(hasInterior);
+			if (hasInterior)
 			{
-				component2.LoadImage("Atlas/MapView/RGB/MapView_RGB", pointInteriorFlagName, null, "Atlas/MapView/RGB/MapViewMat");
-				component4.text = this.data.interiorDefenceData.CityPiontArmyNum.ToString();
+				interiorFlag.LoadImage("Atlas/MapView/RGB/MapView_RGB", pointInteriorFlagName, null, "Atlas/MapView/RGB/MapViewMat");
+				interiorNum.text = this.data.interiorDefenceData.CityPiontArmyNum.ToString();
 			}
 			this.SetFloatFightPanel(this.data, key.ToString());
 			floatingItemHandler.transform.SetAsLastSibling();
