@@ -647,13 +647,13 @@ namespace GameLib
         private Dictionary<string, Sprite> citySkinSprite = new Dictionary<string, Sprite>();
         private string citySkinSpriteAssetName;
         const string citySkinSpriteFloderPath = "Effect/Scenes_effect/chengchitexiao_effect/";
-        public void CheckAndCreateCitySkin(MapTileData temp)
+        public void CheckAndCreateCitySkin(MapTileData tileData)
         {
-            if (temp.Type != MapInfoType.role_show)
+            if (tileData.Type != MapInfoType.role_show)
             {
                     return;
             }
-            MapTileRoleData info = temp as MapTileRoleData;
+            MapTileRoleData info = tileData as MapTileRoleData;
             if (info.OtherplayerInfo == null)
             {
                 return;
@@ -676,15 +676,15 @@ namespace GameLib
             // '|'. For "1+a|2+b" with a current season id of 2, the texture is "b". The first
             // matching pair wins. If no pair matches, a warning is logged and the callback never
             // runs.
-            string[] str1 =  _config.value.Split('|');
+            string[] seasonEntries =  _config.value.Split('|');
             
             string texturePath = "";
-            for (int i = 0; i < str1.Length; i++)
+            for (int i = 0; i < seasonEntries.Length; i++)
             {
-                string[] str2 = str1[i].Split('+');
-                if (StringUtils.Str2Long(str2[0]) == sConfig.id)
+                string[] pair = seasonEntries[i].Split('+');
+                if (StringUtils.Str2Long(pair[0]) == sConfig.id)
                 {
-                    texturePath = str2[1];
+                    texturePath = pair[1];
                     break;
                 }
             }
@@ -1147,23 +1147,23 @@ namespace GameLib
                 return;
             }
             
-            MapLineRender temp = null;
+            MapLineRender line = null;
             //刷新已有mapLine
             for (int i = LineList.Count - 1; i >= 0; i--)
             {
                 // The loop walks backwards so that removing a dead entry or one without captain
                 // data does not skip the entry after it.
-                temp = LineList[i];
-                if (temp == null || temp.Data.mCaptainData == null)
+                line = LineList[i];
+                if (line == null || line.Data.mCaptainData == null)
                 {
                     LineList.RemoveAt(i);
                     continue;
                 }
-                if (temp.Data.Equals(_data) && temp.Data.mCaptainData.IsJieJi == _data.mCaptainData.IsJieJi)
+                if (line.Data.Equals(_data) && line.Data.mCaptainData.IsJieJi == _data.mCaptainData.IsJieJi)
                 {
                     // An open function menu for this army is hidden when the incoming state
                     // differs from the one the line holds.
-                    if(temp.Data.mCaptainData.State != _data.mCaptainData.State && MapFuncMenuManage.Inst.IsOpenArmyFuncMenu(LineList[i].Data.mCaptainData))
+                    if(line.Data.mCaptainData.State != _data.mCaptainData.State && MapFuncMenuManage.Inst.IsOpenArmyFuncMenu(LineList[i].Data.mCaptainData))
                     {
                         MapFuncMenuManage.Inst.HideFuncMenu();
                     }
@@ -2257,18 +2257,18 @@ namespace GameLib
             {
                 return;
             }
-            Dictionary<int, MapBuildingTileAreaType> list = _data.GetCurrareaTypeDic;
-            List<int> keys = new List<int>(list.Keys);
+            Dictionary<int, MapBuildingTileAreaType> areaTypes = _data.GetCurrareaTypeDic;
+            List<int> keys = new List<int>(areaTypes.Keys);
             for (int i = 0; i < keys.Count; i++)
             {
                 int key = keys[i];
                 // Every non-Middle tile gets a Middle sprite first and then its own, so an edge
                 // tile always carries two renderers.
-                if (list[key] != MapBuildingTileAreaType.Middle)
+                if (areaTypes[key] != MapBuildingTileAreaType.Middle)
                 {
                     CreateMapBuildingArea(_data.GetPosInt, key, MapBuildingTileAreaType.Middle, _data.IsMySociatyData);
                 }
-                CreateMapBuildingArea(_data.GetPosInt, key, list[key], _data.IsMySociatyData);
+                CreateMapBuildingArea(_data.GetPosInt, key, areaTypes[key], _data.IsMySociatyData);
             }
         }
 
@@ -2642,14 +2642,14 @@ namespace GameLib
                             continue;
                         }
                         List<int> areaList = townBuildings.GetCurrAreaPointList;
-                        int i1 = 0;
+                        int lineIndex = 0;
                         // An army triggers the tower only while its current tile lies inside the
                         // tower's area, whatever its target. The first such army fires and ends
-                        // the scan. If i1 reaches the end of the list, no army qualified and the
+                        // the scan. If lineIndex reaches the end of the list, no army qualified and the
                         // effect goes back to the pool.
-                        for (; i1 < lineList.Count; i1++)
+                        for (; lineIndex < lineList.Count; lineIndex++)
                         {
-                            MapLineRender _lineRender = lineList[i1];
+                            MapLineRender _lineRender = lineList[lineIndex];
                             int nowArmyPosInt = _lineRender.GetNowArmyPos();
                             if (_lineRender.Data.mCaptainData.endPosype == MapInfoType.mapcity)
                             {
@@ -2694,7 +2694,7 @@ namespace GameLib
                             }
 
                         }
-                        if (i1 == lineList.Count)
+                        if (lineIndex == lineList.Count)
                         {
                             ClearTownTowerEffect(townBuildings.GetPosInt);
                         }
