@@ -717,7 +717,7 @@ namespace GameLib
                     break;
             }
 
-            Vector2 vector2 = new Vector2();
+            Vector2 slot = new Vector2();
 
             // Counts above nine use three units per column. Index % 3 picks the centre, outer or
             // opposite row (2, 0, 4), and index / 3 picks the column. For example, index 7 goes to
@@ -727,24 +727,24 @@ namespace GameLib
                 switch (_index % 3)
                 {
                     case 0:
-                        vector2 = new Vector2(_index / 3, 2);
+                        slot = new Vector2(_index / 3, 2);
                         break;
                     case 1:
-                        vector2 = new Vector2(_index / 3, 0);
+                        slot = new Vector2(_index / 3, 0);
                         break;
                     case 2:
-                        vector2 = new Vector2(_index / 3, 4);
+                        slot = new Vector2(_index / 3, 4);
                         break;
                 }
 
             }
             else
             {
-                vector2 = mCountList[_index];
+                slot = mCountList[_index];
             }
 
 
-            tran = mStartPos[(int)vector2.x][(int)vector2.y];
+            tran = mStartPos[(int)slot.x][(int)slot.y];
             return tran;
         }
 
