@@ -392,12 +392,12 @@ namespace GameLib
 		{
 			base.HandleServceData(arr);
 			// Fields are read in fixed order from index 1 of the inner array, and each read moves
-			// num on; changing the order moves every later field.
-			ErlArray arr2 = arr.Value[1] as ErlArray;
-			int num = 1;
-			int num2 = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
-			ParentTownUVPos = MapTownModel.Instance.GeTileTownData(num2).GetPosInt;
-			InfoSid = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
+			// index on; changing the order moves every later field.
+			ErlArray fields = arr.Value[1] as ErlArray;
+			int index = 1;
+			int townId = StringUtils.Str2Int(fields.Value[index++].GetValueString());
+			ParentTownUVPos = MapTownModel.Instance.GeTileTownData(townId).GetPosInt;
+			InfoSid = StringUtils.Str2Int(fields.Value[index++].GetValueString());
 			if (TownBuildingType == Def.TownBuildingType.BowTower)
 			{
 				switch (BuildingDetailType)
@@ -420,25 +420,25 @@ namespace GameLib
 			// position; if no slot matches, BuildingIndex keeps its old value.
 			for (int i = 0; i < Config.uvPos.Length; i++)
 			{
-				int num3 = Config.uvPos[i][0] + ParenTileTownData.u;
-				int num4 = Config.uvPos[i][1] + ParenTileTownData.v;
-				if (u == num3 && v == num4)
+				int slotU = Config.uvPos[i][0] + ParenTileTownData.u;
+				int slotV = Config.uvPos[i][1] + ParenTileTownData.v;
+				if (u == slotU && v == slotV)
 				{
 					BuildingIndex = i;
 				}
 			}
-			CurServerHP = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
-			ServerLv = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
+			CurServerHP = StringUtils.Str2Int(fields.Value[index++].GetValueString());
+			ServerLv = StringUtils.Str2Int(fields.Value[index++].GetValueString());
 			// Speed is sent as an integer scaled by 10000: 2500 becomes 0.25.
-			ArmyBuildingSpeed = (float)StringUtils.Str2Int(arr2.Value[num++].GetValueString()) * 0.0001f;
-			ArmyStartBuildingTime = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
-			ErlArray erlArray = arr2.Value[num++] as ErlArray;
+			ArmyBuildingSpeed = (float)StringUtils.Str2Int(fields.Value[index++].GetValueString()) * 0.0001f;
+			ArmyStartBuildingTime = StringUtils.Str2Int(fields.Value[index++].GetValueString());
+			ErlArray erlArray = fields.Value[index++] as ErlArray;
 			BuildingServceState = (MapBuildingState)StringUtils.Str2Int(erlArray.Value[0].GetValueString());
 			BuildingServceStateStartTime = StringUtils.Str2Int(erlArray.Value[1].GetValueString());
-			erlArray = (arr2.Value[num++] as ErlArray);
+			erlArray = (fields.Value[index++] as ErlArray);
 			buildingServceState2 = (MapBuildingState)StringUtils.Str2Int(erlArray.Value[0].GetValueString());
 			buildingServceStateTime2 = StringUtils.Str2Int(erlArray.Value[1].GetValueString());
-			erlArray = (arr2.Value[num++] as ErlArray);
+			erlArray = (fields.Value[index++] as ErlArray);
 			// The need time sits at a different index for each state. In any state but Repairing,
 			// RepairAllHp is set to the HP still missing.
 			switch (BuildingServceState)
@@ -455,10 +455,10 @@ namespace GameLib
 				break;
 			}
 			lastPatrolTime = StringUtils.Str2Int(erlArray.Value[4].GetValueString());
-			erlArray = (arr2.Value[num++] as ErlArray);
+			erlArray = (fields.Value[index++] as ErlArray);
 			SocUid = erlArray.Value[0].GetValueString();
 			SocName = erlArray.Value[1].GetValueString();
-			defArmyNum = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
+			defArmyNum = StringUtils.Str2Int(fields.Value[index++].GetValueString());
 			// Both updates run after every field is set so they read the new state.
 			MapBuildingModel.Instance.UpdateTownBuildingData(this);
 			MapBuildingModel.Instance.UpdateBuildingMsgQueue(this);
