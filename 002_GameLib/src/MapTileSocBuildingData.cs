@@ -57,15 +57,13 @@ namespace GameLib
 					MapModel.Instance.UpdateTileDataMap(item);
 					List<MapTileData> list = new List<MapTileData>();
 					list.Add(item);
-					List<MapTileData> obj = list;
-					Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, obj);
+					Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, list);
 				}
 				else
 				{
-					List<MapTileData> list2 = new List<MapTileData>();
-					list2.Add(this);
-					List<MapTileData> obj2 = list2;
-					Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, obj2);
+					List<MapTileData> list = new List<MapTileData>();
+					list.Add(this);
+					Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint, list);
 				}
 			};
 			if (BuildingServceState == MapBuildingState.Building || BuildingServceState == MapBuildingState.Upgrading)
