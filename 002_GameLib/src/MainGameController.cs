@@ -608,23 +608,23 @@ namespace GameLib
                     btn.onClick.RemoveAllListeners();
                     btn.onClick.AddListener(() =>
                     {
-                        string str1 = transform.Find("battletest/InputField1/Text").GetComponent<Text>().text;
-                        string str2 = transform.Find("battletest/InputField2/Text").GetComponent<Text>().text;
-                        int id1 = 0;
-                        int id2 = 0;
-                        if (!int.TryParse(str1, out id1))
+                        string attackerText = transform.Find("battletest/InputField1/Text").GetComponent<Text>().text;
+                        string defenderText = transform.Find("battletest/InputField2/Text").GetComponent<Text>().text;
+                        int attackerSid = 0;
+                        int defenderSid = 0;
+                        if (!int.TryParse(attackerText, out attackerSid))
                         {
                             Debug.LogError("攻击方sid 输入错误 ============================== ");
                             return;
                         }
-                        if (!int.TryParse(str2, out id2))
+                        if (!int.TryParse(defenderText, out defenderSid))
                         {
                             Debug.LogError("防御方sid 输入错误 ============================== ");
                             return;
                         }
-                        if (id1 != 0 && id2 != 0)
+                        if (attackerSid != 0 && defenderSid != 0)
                         {
-                            GameNetBase.getNet<FightNet>().TestFight(id1, id2);
+                            GameNetBase.getNet<FightNet>().TestFight(attackerSid, defenderSid);
                         }
                     });
                     Button btnmy = transform.Find("battletest/Buttonmy").GetComponent<Button>();
