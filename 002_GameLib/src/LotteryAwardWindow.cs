@@ -376,8 +376,8 @@ namespace GameLib
                     this.m_nFlyDuration.Add(this.m_nFlyDurtaion);
                     // Two rows of five, 150 apart and 156 apart. Example: j = 7 gives x = -300 +
                     // 2*150 = 0 and y = 66 - 156 = -90.
-                    Vector2 item2 = new Vector2((float)(-300 + j % 5 * 150), (float)(66 - j / 5 * 156));
-                    this.m_nFlyPos.Add(item2);
+                    Vector2 flyPos = new Vector2((float)(-300 + j % 5 * 150), (float)(66 - j / 5 * 156));
+                    this.m_nFlyPos.Add(flyPos);
                 }
             }
             ShowRaffleResult();
