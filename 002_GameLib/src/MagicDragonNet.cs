@@ -227,8 +227,8 @@ namespace GameLib
             {
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlArray msgD = msg.GetValue("msg") as ErlArray;
-                ErlArray array1 = msgD.Value[0] as ErlArray;
-                ResourceUtils.RefreshResource(array1);
+                ErlArray resources = msgD.Value[0] as ErlArray;
+                ResourceUtils.RefreshResource(resources);
                 //记录批量洗练属性信息 排在属性的第二个
                 ErlArray newAttribute = msgD.Value[1] as ErlArray;
 
