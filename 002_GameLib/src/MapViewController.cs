@@ -332,11 +332,11 @@ namespace GameLib
         private void _InitLoadWindowFinish()
         {
             string url = "TileDataRes/TileData/TileDataAsset";
-            _LoadTextAsset(url + "-t2i", (obj2) =>
+            _LoadTextAsset(url + "-t2i", (tileAsset) =>
             {
                 // The map view is built from the "-t2i" text asset and the tile template. All
                 // callbacks are attached before the map starts calling them.
-                mapView = TileMap2DView45R.CreateTileMap2DView45R<MapTileView>(MapModel.Instance.MapInfoData, obj2.text, mTileObj);
+                mapView = TileMap2DView45R.CreateTileMap2DView45R<MapTileView>(MapModel.Instance.MapInfoData, tileAsset.text, mTileObj);
                 mapView.isAwaked = true;
                 mapView.Initialization(_background.gameObject);
                 // The map root is moved 1000 units along x from the UI origin.
