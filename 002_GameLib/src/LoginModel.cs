@@ -45,7 +45,7 @@ namespace GameLib
             }), v => v.isHot), v => v.isNew), v => v.sid));
             // Ids no longer in the config are dropped, so stale history is ignored. An empty
             // history splits to a single empty entry that matches no sid.
-            foreach (string str2 in (from v in str.Split(new char[] { '+' })
+            foreach (string sidText in (from v in str.Split(new char[] { '+' })
                 where Enumerable.Any<SDK_ServerListInfo>(this.ServerList, delegate (SDK_ServerListInfo o) {
                     return o.sid.ToString().Equals(v);
                 })
@@ -54,7 +54,7 @@ namespace GameLib
                 // The filter above guarantees at least one match, so ElementAt(0) cannot run out
                 // of range.
                 this.NearList.Add(Enumerable.ElementAt<SDK_ServerListInfo>(Enumerable.Where<SDK_ServerListInfo>(this.ServerList, delegate (SDK_ServerListInfo o) {
-                    return o.sid.ToString().Equals(str2);
+                    return o.sid.ToString().Equals(sidText);
                 }), 0));
             }
             // With no usable history, the top-ranked server is offered, so NearList is never empty
