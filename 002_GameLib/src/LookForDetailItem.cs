@@ -34,24 +34,24 @@ namespace GameLib
             m_Transform = transform;
             m_Content = m_Transform.Find("Content").GetComponent<Text>();
             m_Content.text = info;
-            string[] info2 = info.Split('\n');
+            string[] lines = info.Split('\n');
             int linesDelta = 0;
             float maxWidth = m_Content.transform.GetComponent<RectTransform>().sizeDelta.x;
-            for (int i = 0; i < info2.Length; i++)
+            for (int i = 0; i < lines.Length; i++)
             {
-                string lineStr = info2[i];
+                string lineStr = lines[i];
                 List<string> strList = StringUtils.TargetStirngList('<', '>', lineStr);
                 for (int j = 0; j < strList.Count; j++)
                 {
                     lineStr = lineStr.Replace(strList[j], "");
                 }
                 float strWidthSum = lineStr.Length * m_Content.fontSize;
-                var temp = strWidthSum / maxWidth;
+                var wrapLines = strWidthSum / maxWidth;
                 // The cast truncates, so a partly filled final line adds nothing beyond the line
-                // counted at 277.
-                linesDelta += (int)temp;
+                // counted for it after the loop.
+                linesDelta += (int)wrapLines;
             }
-            linesDelta += info2.Length;
+            linesDelta += lines.Length;
             Vector2 size = (m_Transform as RectTransform).sizeDelta;
             m_SizeDeltaY = size.y = 10 + linesDelta  * (m_Content.fontSize) + m_Content.fontSize * 0.5f;
             (m_Transform as RectTransform).sizeDelta = size;
