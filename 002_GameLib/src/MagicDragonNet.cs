@@ -36,14 +36,14 @@ namespace GameLib
                 // Slot 0 is always the resource change and is applied before the callback runs.
                 ResourceUtils.RefreshResource(array.Value[0] as ErlArray);
 
-                long type1 = StringUtils.Str2Long(array.Value[1].GetValueString());
+                long result = StringUtils.Str2Long(array.Value[1].GetValueString());
 
 
 
 
                 if (callBack != null)
                 {
-                    callBack.Invoke(type1);
+                    callBack.Invoke(result);
                 }
             }, NetDef.SendType.Queue);
         }
@@ -97,11 +97,11 @@ namespace GameLib
                 ErlArray array = erlType as ErlArray;
                 ResourceUtils.RefreshResource(array.Value[0] as ErlArray);
 
-                int type1 = StringUtils.Str2Int(array.Value[1].GetValueString());
+                int result = StringUtils.Str2Int(array.Value[1].GetValueString());
 
                 if (callBack != null)
                 {
-                    callBack.Invoke(type1);
+                    callBack.Invoke(result);
                 }
 
                 AppMain.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
@@ -174,8 +174,8 @@ namespace GameLib
         private void ReadOpenLockMagicDragion(ErlKVMessage msg, CallBack<MagicDragonData> call)
         {
             ErlArray msgData = msg.GetValue("msg") as ErlArray;
-            ErlArray msg1 = msgData.Value[0] as ErlArray;
-            ResourceUtils.RefreshResource(msg1);
+            ErlArray resources = msgData.Value[0] as ErlArray;
+            ResourceUtils.RefreshResource(resources);
             ErlArray enhance = msgData.Value[1] as ErlArray;
             MagicDragonData magicData = new MagicDragonData(enhance);
             MagicDragonModel.Instance.AddMagicDragonData(magicData);
