@@ -633,9 +633,9 @@ namespace GameLib
                     {
                         GameNetBase.getNet<FightNet>().TestFight1();
                     });
-                    Button btn2 = transform.Find("battletest/Button1").GetComponent<Button>();
-                    btn2.onClick.RemoveAllListeners();
-                    btn2.onClick.AddListener(() =>
+                    Button btnTestFight0 = transform.Find("battletest/Button1").GetComponent<Button>();
+                    btnTestFight0.onClick.RemoveAllListeners();
+                    btnTestFight0.onClick.AddListener(() =>
                     {
                         GameNetBase.getNet<FightNet>().TestFight0();
                     });
