@@ -287,12 +287,12 @@ namespace GameLib
             }
             if (!isInitModel)
             {
-                Transform trans1 = trainRoot.Find("point_1");
-                Transform trans2 = trainRoot.Find("point_2");
+                Transform point1 = trainRoot.Find("point_1");
+                Transform point2 = trainRoot.Find("point_2");
                 // point_1 gets role 3 and point_2 gets role 4; the index only affects the object
                 // name.
-                InitModel(trans1, 1, 3);
-                InitModel(trans2, 2, 4);
+                InitModel(point1, 1, 3);
+                InitModel(point2, 2, 4);
                 isInitModel = true;
             }
             //判断能否训练
