@@ -146,17 +146,17 @@ namespace GameLib
             if (len == 0) return result;
             for (int i = -len; i <= len; i++)
             {
-                Vector2 pos1 = new Vector2(center.x + i, center.y + len);
-                Vector2 pos2 = new Vector2(center.x + i, center.y - len);
-                result.Add(pos1);
-                result.Add(pos2);
+                Vector2 top = new Vector2(center.x + i, center.y + len);
+                Vector2 bottom = new Vector2(center.x + i, center.y - len);
+                result.Add(top);
+                result.Add(bottom);
             }
             for (int i = -len; i <= len; i++)
             {
-                Vector2 pos1 = new Vector2(center.x + len, center.y + i);
-                Vector2 pos2 = new Vector2(center.x - len, center.y + i);
-                result.Add(pos1);
-                result.Add(pos2);
+                Vector2 right = new Vector2(center.x + len, center.y + i);
+                Vector2 left = new Vector2(center.x - len, center.y + i);
+                result.Add(right);
+                result.Add(left);
             }
             return result;
         }
@@ -322,9 +322,9 @@ namespace GameLib
         /// </summary>
         public double PointToLineDistance(int x, int y, double A, double B, double C)
         {
-            double d1 = A * x + B * y + C;
-            double d2 = Math.Sqrt(Math.Pow(A, 2) + Math.Pow(B, 2));
-            return Math.Abs(d1 / d2);
+            double numerator = A * x + B * y + C;
+            double denominator = Math.Sqrt(Math.Pow(A, 2) + Math.Pow(B, 2));
+            return Math.Abs(numerator / denominator);
         }
     }
 }
