@@ -856,8 +856,8 @@ public class MapBuildingModel : ModelBase
 		{
 			return false;
 		}
-		var v1 = MapModel.Instance.GetMapTileData(tileData.GetPosInt, true);
-		if(v1 == null)
+		var occupant = MapModel.Instance.GetMapTileData(tileData.GetPosInt, true);
+		if(occupant == null)
 		{
 			return true;
 		}
