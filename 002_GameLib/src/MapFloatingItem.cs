@@ -783,16 +783,14 @@ namespace GameLib
                 long difTime = curTime - startTime;
                 if (curTime < endTime)
                 {
-                    string time1 = TimeUtils.GetTimeChineseDescWithDay(pastTime, false, true, 2, true);
-                    mSliderText.text = time1;
+                    mSliderText.text = TimeUtils.GetTimeChineseDescWithDay(pastTime, false, true, 2, true);
                     slider.maxValue = 1;
                     slider.value = (perTime - difTime) / (float)perTime;
                     TimerManager.AddTimer(1, OnAvalongStateTimer, true);
                 }
                 else
                 {
-                    string time2 = TimeUtils.GetTimeChineseDescWithDay(pastTime, false, true, 2, true);
-                    mSliderText.text = time2;
+                    mSliderText.text = TimeUtils.GetTimeChineseDescWithDay(pastTime, false, true, 2, true);
                     slider.value = 0;
                     slider.gameObject.SetActive(false);
                     TimerManager.RemoveTimer(OnAvalongStateTimer);
