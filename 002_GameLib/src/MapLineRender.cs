@@ -1025,8 +1025,8 @@ namespace GameLib
                         int tileType = config.mapShowType;
                         if (ConfigManager.Instance.IsExistConfigFromDic<TileMapDataConfig>(tileType))
                         {
-                            TileMapDataConfig config2 = ConfigManager.Instance.GetConfigFromDic<TileMapDataConfig>(tileType);
-                            return config2.MarchBoxOffset;
+                            TileMapDataConfig tileConfig = ConfigManager.Instance.GetConfigFromDic<TileMapDataConfig>(tileType);
+                            return tileConfig.MarchBoxOffset;
                         }
                     }
                     break;
