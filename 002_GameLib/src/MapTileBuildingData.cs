@@ -450,8 +450,8 @@ namespace GameLib
                     _types = Config.GetRepairCostDic(Lv, GetDefaultHpByLv(Lv) - GetCurrentHP(), TownTileDataType);
                     break;
                 case MapBuildingOperateType.CancleProduct:
-                    Dictionary<ResType, long> dic = Config.GetProductCostResDic(Lv, TownTileDataType);
-                    foreach (KeyValuePair<ResType, long> _type in dic)
+                    Dictionary<ResType, long> productCost = Config.GetProductCostResDic(Lv, TownTileDataType);
+                    foreach (KeyValuePair<ResType, long> _type in productCost)
                     {
                         // Canceling refunds half of each cost through integer division, so an odd
                         // amount is rounded down: 5 becomes 2.
@@ -459,8 +459,8 @@ namespace GameLib
                     }
                     break;
                 case MapBuildingOperateType.CancleRebuild:
-                    Dictionary<ResType, long> dic2 = Config.GetRebuildCostDic(Lv, TownTileDataType);
-                    foreach (KeyValuePair<ResType, long> _type in dic2)
+                    Dictionary<ResType, long> rebuildCost = Config.GetRebuildCostDic(Lv, TownTileDataType);
+                    foreach (KeyValuePair<ResType, long> _type in rebuildCost)
                     {
                         _types.Add(_type.Key, _type.Value / 2);
                     }
