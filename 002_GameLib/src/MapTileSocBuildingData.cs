@@ -16,30 +16,30 @@ namespace GameLib
 		public override void HandleServceData(ErlArray arr)
 		{
 			base.HandleServceData(arr);
-			ErlArray arr2 = arr.Value[1] as ErlArray;
+			ErlArray fields = arr.Value[1] as ErlArray;
 			// Same fixed-order reads as in the town building, starting at index 1 of the inner
 			// array.
-			int num = 1;
+			int index = 1;
 			spriteId = 190;
-			SocUid = arr2.Value[num++].GetValueString();
-			InfoSid = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
-			CurServerHP = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
-			ServerLv = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
-			ArmyBuildingSpeed = (float)StringUtils.Str2Int(arr2.Value[num++].GetValueString()) * 0.0001f;
-			ArmyStartBuildingTime = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
-			ErlArray erlArray = arr2.Value[num++] as ErlArray;
+			SocUid = fields.Value[index++].GetValueString();
+			InfoSid = StringUtils.Str2Int(fields.Value[index++].GetValueString());
+			CurServerHP = StringUtils.Str2Int(fields.Value[index++].GetValueString());
+			ServerLv = StringUtils.Str2Int(fields.Value[index++].GetValueString());
+			ArmyBuildingSpeed = (float)StringUtils.Str2Int(fields.Value[index++].GetValueString()) * 0.0001f;
+			ArmyStartBuildingTime = StringUtils.Str2Int(fields.Value[index++].GetValueString());
+			ErlArray erlArray = fields.Value[index++] as ErlArray;
 			BuildingServceState = (MapBuildingState)StringUtils.Str2Int(erlArray.Value[0].GetValueString());
 			BuildingServceStateStartTime = StringUtils.Str2Int(erlArray.Value[1].GetValueString());
-			erlArray = (arr2.Value[num++] as ErlArray);
+			erlArray = (fields.Value[index++] as ErlArray);
 			buildingServceState2 = (MapBuildingState)StringUtils.Str2Int(erlArray.Value[0].GetValueString());
 			buildingServceStateTime2 = StringUtils.Str2Int(erlArray.Value[1].GetValueString());
-			erlArray = (arr2.Value[num++] as ErlArray);
+			erlArray = (fields.Value[index++] as ErlArray);
 			currEffectUseTimes = StringUtils.Str2Int(erlArray.Value[0].GetValueString());
 			lastEffectUseTime = StringUtils.Str2Int(erlArray.Value[1].GetValueString());
 			// Only the name is taken from this pair; SocUid was read earlier.
-			erlArray = (arr2.Value[num++] as ErlArray);
+			erlArray = (fields.Value[index++] as ErlArray);
 			SocName = erlArray.Value[1].GetValueString();
-			defArmyNum = StringUtils.Str2Int(arr2.Value[num++].GetValueString());
+			defArmyNum = StringUtils.Str2Int(fields.Value[index++].GetValueString());
 			MSGQueueItemData mSGQueueItemData = new MSGQueueItemData();
 			mSGQueueItemData.QueueType = MSGQueueType.MapBuidingState;
 			mSGQueueItemData.SID = GetPosInt;
