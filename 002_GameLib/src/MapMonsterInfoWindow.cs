@@ -92,11 +92,11 @@ namespace GameLib
             // Seconds left in the bonus: end (start plus duration) minus now, e.g. start 1000,
             // duration 600, now 1300 gives 300.
             long time = an.durationTime + an.startTime - TimeKit.GetNowUnixTime();
-            Text ttttt = (activeTip.transform.Find("Text")).GetComponent<Text>();
+            Text activeTipText = (activeTip.transform.Find("Text")).GetComponent<Text>();
             if (time > 0)
             {
                 // The opening parenthesis is closed by the localized suffix text.
-                ttttt.text = "(" + TimeUtils.GetTimeChineseDesc(time) + Lang.get("LevelDetailWindow_16");
+                activeTipText.text = "(" + TimeUtils.GetTimeChineseDesc(time) + Lang.get("LevelDetailWindow_16");
             }
             else
             {
