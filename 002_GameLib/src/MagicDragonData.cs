@@ -896,24 +896,20 @@ namespace GameLib
                 isDragonAttOrGlobalAtt = globalAttribute.Length > 0 || dragonAttribute.Length > 0;
                 for (int j = 0; j < battleAttribute.Length; j++)
                 {
-                    AttributeEntity temp = new AttributeEntity(battleAttribute[j], (int)AttribiuteType.BattleAttribute);
-                    attribute.Add(temp);
+                    attribute.Add(new AttributeEntity(battleAttribute[j], (int)AttribiuteType.BattleAttribute));
                 }
                 for (int j = 0; j < globalAttribute.Length; j++)
                 {
-                    AttributeEntity temp = new AttributeEntity(globalAttribute[j], (int)AttribiuteType.GlobalAttribute);
-                    attribute.Add(temp);
+                    attribute.Add(new AttributeEntity(globalAttribute[j], (int)AttribiuteType.GlobalAttribute));
                 }
                 for (int j = 0; j < attitude.Length; j++)
                 {
-                    AttributeEntity temp = new AttributeEntity(attitude[j], (int)AttribiuteType.SelfAttribute);
-                    attribute.Add(temp);
+                    attribute.Add(new AttributeEntity(attitude[j], (int)AttribiuteType.SelfAttribute));
                 }
                 for (int j = 0; j < dragonAttribute.Length; j++)
                 {
                     // Dragon attributes are tagged BattleAttribute in the flat list.
-                    AttributeEntity temp = new AttributeEntity(dragonAttribute[j], (int)AttribiuteType.BattleAttribute);
-                    attribute.Add(temp);
+                    attribute.Add(new AttributeEntity(dragonAttribute[j], (int)AttribiuteType.BattleAttribute));
                 }
             }
         }
