@@ -104,8 +104,7 @@ namespace GameLib
             long[] exps = MagicDragonSkillModel.Instance.GetSkillExpBySid(m_ConfigData.SkillExpSid);
 
             ExperienceUtils eu = new ExperienceUtils(exps);
-            int temp = eu.GetLvByExp(m_Exp);
-            return temp;
+            return eu.GetLvByExp(m_Exp);
         }
 
         public bool IsUnlock
