@@ -92,17 +92,17 @@ namespace GameLib
             }
         }
 
-        public void UpdateLotteryDataTime(LotteryType type, ErlArray temp)
+        public void UpdateLotteryDataTime(LotteryType type, ErlArray timeData)
         {
             LotteryData data = GetData(type);
             if (data != null)
             {
-                long activitySid = StringUtils.ToLong(temp.Value[0].GetValueString());
-                int sumTime = StringUtils.ToInt(temp.Value[1].GetValueString());
-                int sumTime_tenTimes = StringUtils.ToInt(temp.Value[2].GetValueString());
-                int nextTime = StringUtils.ToInt(temp.Value[3].GetValueString());
-                int freeTime = StringUtils.ToInt(temp.Value[4].GetValueString());
-                int todayTime = StringUtils.ToInt(temp.Value[5].GetValueString());
+                long activitySid = StringUtils.ToLong(timeData.Value[0].GetValueString());
+                int sumTime = StringUtils.ToInt(timeData.Value[1].GetValueString());
+                int sumTime_tenTimes = StringUtils.ToInt(timeData.Value[2].GetValueString());
+                int nextTime = StringUtils.ToInt(timeData.Value[3].GetValueString());
+                int freeTime = StringUtils.ToInt(timeData.Value[4].GetValueString());
+                int todayTime = StringUtils.ToInt(timeData.Value[5].GetValueString());
                 data.UpdateData(sumTime, sumTime_tenTimes, nextTime, freeTime, todayTime);
             }
         }
@@ -698,20 +698,20 @@ namespace GameLib
         public void OnReceiveLotteryInfo(ErlArray array)
         {
             int length = array.Value.Length;
-            ErlArray temp = null;
+            ErlArray entry = null;
             for (int i = 0; i < length; i++)
             {
-                temp = array.Value[i] as ErlArray;
-                long activitySid = StringUtils.ToLong(temp.Value[0].GetValueString());
+                entry = array.Value[i] as ErlArray;
+                long activitySid = StringUtils.ToLong(entry.Value[0].GetValueString());
                 LotteryConfig config = ConfigManager.Instance.GetConfigFromDic<LotteryConfig>(activitySid);
                 if (config != null)
                 {
                     LotteryType type = (LotteryType)config.type;
-                    int sumTime = StringUtils.ToInt(temp.Value[1].GetValueString());
-                    int sumTime_tenTimes = StringUtils.ToInt(temp.Value[2].GetValueString());
-                    int nextTime = StringUtils.ToInt(temp.Value[3].GetValueString());
-                    int freeTime = StringUtils.ToInt(temp.Value[4].GetValueString());
-                    int todayTime = StringUtils.ToInt(temp.Value[5].GetValueString());
+                    int sumTime = StringUtils.ToInt(entry.Value[1].GetValueString());
+                    int sumTime_tenTimes = StringUtils.ToInt(entry.Value[2].GetValueString());
+                    int nextTime = StringUtils.ToInt(entry.Value[3].GetValueString());
+                    int freeTime = StringUtils.ToInt(entry.Value[4].GetValueString());
+                    int todayTime = StringUtils.ToInt(entry.Value[5].GetValueString());
                     LotteryData data = GetData(type);
                     if (data != null)
                     {
