@@ -217,16 +217,16 @@ namespace GameLib
                 {
                     return;
                 }
-                string temp = "";
+                string attrText = "";
                 for (int i = 0; i < mData.attribute.Count; i++)
                 {
                     var attribute = mData.attribute[i];
-                    temp += (Lang.get(attribute.AttributeType) + "+" + attribute.GetValueDes() + "\n");
+                    attrText += (Lang.get(attribute.AttributeType) + "+" + attribute.GetValueDes() + "\n");
                 }
-                // Removes the trailing newline. With no attributes temp is empty, and Substring(0,
+                // Removes the trailing newline. With no attributes attrText is empty, and Substring(0,
                 // -1) throws.
-                temp = temp.Substring(0, temp.Length - 1);
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.AttributePreview, ELoadType.Default, temp, mData);
+                attrText = attrText.Substring(0, attrText.Length - 1);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.AttributePreview, ELoadType.Default, attrText, mData);
             };
             mItemPref.SetClick(call);
             if (data != null)
