@@ -30,27 +30,27 @@ namespace GameLib
         /// </summary>
         public List<Vector2> GetResAreaPoint(Vector2 center, createRes type)
         {
-            List<Vector2> temp = new List<Vector2>();
+            List<Vector2> points = new List<Vector2>();
             // ListAddNotExits keeps the outer ring free of points already in the inner ring.
-            ListAddNotExits(temp,GetQuadAreaPoint(center,min));
-            ListAddNotExits(temp, GetQuadAreaPoint(center, max-1));
+            ListAddNotExits(points,GetQuadAreaPoint(center,min));
+            ListAddNotExits(points, GetQuadAreaPoint(center, max-1));
             if (min!=0)
             {
-                temp = ScreenPoint(temp, type,center);
+                points = ScreenPoint(points, type,center);
             }
-            return temp;
+            return points;
         }
 
         /// <summary>
         /// Keeps the ring points on one side of center, then adds points along the row at distance
         /// min on that side.
         /// </summary>
-        public List<Vector2> ScreenPoint(List<Vector2> temp,createRes type,Vector2 center)
+        public List<Vector2> ScreenPoint(List<Vector2> points,createRes type,Vector2 center)
         {
             List<Vector2> target = new List<Vector2>();
-            for (int i = 0; i < temp.Count; i++)
+            for (int i = 0; i < points.Count; i++)
             {
-                Vector2 v = temp[i];
+                Vector2 v = points[i];
                 switch (type)
                 {
                     case createRes.Up:
@@ -224,7 +224,7 @@ namespace GameLib
         {
             int _min = min;
             int _max = max;
-            List<int[]> temp = new List<int[]>();
+            List<int[]> cells = new List<int[]>();
             for (int i = -_max + 1; i < _max; i++)
             {
                 for (int j = -_max + 1; j < _max; j++)
@@ -232,11 +232,11 @@ namespace GameLib
                     if (Mathf.Abs(i) >= _min || Mathf.Abs(j) >= _min)
                     {
                         // 500 is added to each axis, so these coordinates are centered on 500,500.
-                        temp.Add(new int[] { i + 500, j + 500 });
+                        cells.Add(new int[] { i + 500, j + 500 });
                     }
                 }
             }
-            return temp;
+            return cells;
         }
         /// <summary>
         /// Same square ring, kept only where both directions hold; opposite directions such as Up
@@ -246,7 +246,7 @@ namespace GameLib
         {
             int _min = min;
             int _max = max;
-            List<int[]> temp = new List<int[]>();
+            List<int[]> cells = new List<int[]>();
             for (int i = -_max + 1; i < _max; i++)
             {
                 for (int j = -_max + 1; j < _max; j++)
@@ -310,11 +310,11 @@ namespace GameLib
                                 break;
                         }
                         if(smallb&&bigb)
-                            temp.Add(new int[] { i + 500, j + 500 });
+                            cells.Add(new int[] { i + 500, j + 500 });
                     }
                 }
             }
-            return temp;
+            return cells;
         }
 
         /// <summary>
