@@ -95,12 +95,12 @@ namespace GameLib
             }
 			// Global defs are '+'-separated id lists, e.g. "3+7" gives [3, 7]; each part is parsed
 			// with StringUtils.ToInt.
-			string[] temp = GameUtils.GetGlobalDef(GlobalDef.SolderRandomType).Split('+');
+			string[] randomTypes = GameUtils.GetGlobalDef(GlobalDef.SolderRandomType).Split('+');
 			string[] drillGround = GameUtils.GetGlobalDef(GlobalDef.SolderDrillGroundType).Split ('+');
-			solderRandomType = new int[temp.Length];
-			for(int i = 0;i < temp.Length;++ i)
+			solderRandomType = new int[randomTypes.Length];
+			for(int i = 0;i < randomTypes.Length;++ i)
 			{
-				solderRandomType[i] = StringUtils.ToInt(temp[i]);
+				solderRandomType[i] = StringUtils.ToInt(randomTypes[i]);
 			}
 			solderType = new int[drillGround.Length];
 			for (int i = 0;i < drillGround.Length;++ i)
