@@ -93,8 +93,7 @@ namespace GameLib
                 long[] items = new long[townSpecialty.Length];
                 for (int i = 0; i < townSpecialty.Length; i++)
                 {
-                    ShopGoodsConfig temp = ConfigManager.Instance.GetConfigFromDic<ShopGoodsConfig>(townSpecialty[i]);
-                    items[i] = temp.goodsId;
+                    items[i] = ConfigManager.Instance.GetConfigFromDic<ShopGoodsConfig>(townSpecialty[i]).goodsId;
                 }
                 return items;
             }
@@ -294,14 +293,14 @@ namespace GameLib
             // Index 0 is skipped; the names come from the town sids at 1 and later. One condition
             // or none returns null.
             if (atkCondition.Length <= 1) return null;
-            string[] temp = new string[atkCondition.Length-1];
+            string[] townNames = new string[atkCondition.Length-1];
             for (int i = 1; i < atkCondition.Length; i++)
             {
                 long sid = atkCondition[i];
                 MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(sid);
-                temp[i-1] = config.name;
+                townNames[i-1] = config.name;
             }
-            return temp;
+            return townNames;
         }
     }
 }
