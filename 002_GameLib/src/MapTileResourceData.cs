@@ -92,15 +92,15 @@ namespace GameLib
 			if (armyData == null) {
 				ResType resType = (ResType)(int)Config.output [0];
 				int InfluenceAdd = (int)Config.output [1];
-				List<AddAttrSource> tmp = new List<AddAttrSource> ();
-				tmp.Add (AddAttrSource.SocialTech);
-				tmp.Add (AddAttrSource.ActivityBuff);
-				var AllFluenceListForSource = AddAttrModel.Instance.GetAllfluenceListForSource(tmp);
+				List<AddAttrSource> sources = new List<AddAttrSource> ();
+				sources.Add (AddAttrSource.SocialTech);
+				sources.Add (AddAttrSource.ActivityBuff);
+				var AllFluenceListForSource = AddAttrModel.Instance.GetAllfluenceListForSource(sources);
 				return (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence(InfluenceAdd, resType, GetSmallTownSid, AllFluenceListForSource, false);
 			}
-			float temp = ((int)Config.output [1]) * (1 + armyData.collectBaseAddition ());
+			float collectSpeed = ((int)Config.output [1]) * (1 + armyData.collectBaseAddition ());
 
-			return (int)temp;
+			return (int)collectSpeed;
 		}
 
 		/// <summary>
@@ -114,20 +114,20 @@ namespace GameLib
 			// that gives a non-zero bonus. Sources with neither a constant nor a percent bonus are
 			// left out.
 			var values = Enum.GetValues(typeof(AddAttrSource));
-			List<AddAttrSource> tmp = new List<AddAttrSource>();
+			List<AddAttrSource> sources = new List<AddAttrSource>();
 			for (int i = 0; i < values.Length; ++i)
 			{
-				tmp.Clear();
+				sources.Clear();
 				var value = (AddAttrSource)values.GetValue (i);
-				tmp.Add(value);
-				var temp = AddAttrModel.Instance.GetAddAttrInTown (resType, GetAreaTownSid, tmp);
+				sources.Add(value);
+				var bonus = AddAttrModel.Instance.GetAddAttrInTown (resType, GetAreaTownSid, sources);
 
-				if (temp.Key > 0 || temp.Value > 0) {
+				if (bonus.Key > 0 || bonus.Value > 0) {
 					MileTileAttr mileTileAttr = new MileTileAttr ();
 					mileTileAttr.source = value ;
-					mileTileAttr.AddConstant = temp.Key;
+					mileTileAttr.AddConstant = bonus.Key;
 					// The model gives the percent in ten-thousandths; AddPercent is a fraction.
-					mileTileAttr.AddPercent = temp.Value / 10000;
+					mileTileAttr.AddPercent = bonus.Value / 10000;
 					tmpList.Add (mileTileAttr);
 				}
 			}
@@ -151,27 +151,27 @@ namespace GameLib
 				ResType resType = (ResType)(int)Config.output [0];
 				int InfluenceAdd = (int)Config.output [1];
                 // 0:总产量 1:活动 2:科技 3：土地
-                List<AddAttrSource> tmp = new List<AddAttrSource>();
+                List<AddAttrSource> sources = new List<AddAttrSource>();
                 if (additiontype == 0)
                 {
-                    tmp = AddAttrModel.Instance.GetAllfluenceListForSource(null);
+                    sources = AddAttrModel.Instance.GetAllfluenceListForSource(null);
                 }
                 else if (additiontype == 1)
                 {
-                    tmp.Add(AddAttrSource.ActivityBuff);
+                    sources.Add(AddAttrSource.ActivityBuff);
                 }
                 else if (additiontype == 2)
                 {
-                    tmp.Add(AddAttrSource.SocialTech);
+                    sources.Add(AddAttrSource.SocialTech);
                 }
-				return (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence (InfluenceAdd, resType, GetAreaTownSid, tmp, true);
+				return (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence (InfluenceAdd, resType, GetAreaTownSid, sources, true);
 			}
 			// With an army, additiontype is used as an index into collectAdditionList. That list
 			// is null until a GetMapResInfo reply fills it in, and the index must be within its
 			// range.
-			float temp = ((int)Config.output [1]) * (armyData.collectAdditionList[additiontype]);
+			float collectSpeed = ((int)Config.output [1]) * (armyData.collectAdditionList[additiontype]);
 
-			return (int)temp;
+			return (int)collectSpeed;
 		}
 
 		public virtual int GetLocalAmryCollectSpeedAdditionFortype(int additiontype)
@@ -187,15 +187,15 @@ namespace GameLib
 			int InfluenceAdd = (int)Config.output [1];
 			ResType resType = (ResType)(int)Config.output [0];
             // 0:总产量 1:活动 2:科技 3：土地
-            List<AddAttrSource> tmp = new List<AddAttrSource>();
+            List<AddAttrSource> sources = new List<AddAttrSource>();
             if (additiontype == 0) {
-                tmp = AddAttrModel.Instance.GetAllfluenceListForSource(null);
+                sources = AddAttrModel.Instance.GetAllfluenceListForSource(null);
             } else if (additiontype == 1) {
-                tmp.Add(AddAttrSource.ActivityBuff);
+                sources.Add(AddAttrSource.ActivityBuff);
             } else if (additiontype == 2) {
-                tmp.Add(AddAttrSource.SocialTech);
+                sources.Add(AddAttrSource.SocialTech);
             }
-            return (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence(InfluenceAdd, resType, GetAreaTownSid, tmp, false);
+            return (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence(InfluenceAdd, resType, GetAreaTownSid, sources, false);
 		}
 
 		public override void HandleServceData (ErlArray arr)
