@@ -256,15 +256,15 @@ using HonorFore.Asset;
             var rankList = _erlarr.Value[4] as ErlArray;
             for (int i = 0; i < rankList.Value.Length; i++)
             {
-                var temp = rankList.Value[i] as ErlArray;
+                var entry = rankList.Value[i] as ErlArray;
                 RankListData rankData = new RankListData();
                 // Rank comes from list order, so the server must send the list sorted best first.
                 rankData.orderId = i + 1;
-                rankData.uid = temp.Value[0].GetValueString();
-                rankData.name = temp.Value[1].GetValueString();
-                rankData.sociatyName = temp.Value[2].GetValueString();
+                rankData.uid = entry.Value[0].GetValueString();
+                rankData.name = entry.Value[1].GetValueString();
+                rankData.sociatyName = entry.Value[2].GetValueString();
                 // Damage is read from index 4; index 3 of each entry is skipped.
-                rankData.killNum = StringUtils.Str2Int(temp.Value[4].GetValueString());
+                rankData.killNum = StringUtils.Str2Int(entry.Value[4].GetValueString());
                 rankDataList.Add(rankData);
                 // A matching uid marks the player's own row for the "my rank" button.
                 if (rankData.uid == PlayerModel.Inst.Uid)
