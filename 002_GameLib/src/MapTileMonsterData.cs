@@ -110,20 +110,20 @@ namespace GameLib
 		/// </summary>
 		private void DummyMapFightMonster(int formationIndex)
 		{
-			MapArmyData tmpArmyData = new MapArmyData ();
-			tmpArmyData.userUid = PlayerModel.Inst.Uid;
-			tmpArmyData.ServerState = FormationServerState.March;
-			tmpArmyData.startTime = TimeKit.GetSecondTime ();
+			MapArmyData marchData = new MapArmyData ();
+			marchData.userUid = PlayerModel.Inst.Uid;
+			marchData.ServerState = FormationServerState.March;
+			marchData.startTime = TimeKit.GetSecondTime ();
 			int needTime = MapModel.Instance.ArmyMoveToPiontCostTime (formationIndex, new Vector2 (u, v));
-			tmpArmyData.endTime = tmpArmyData.startTime + needTime;
-			tmpArmyData.startPos = MapModel.Instance.myCityMapPos;
-			tmpArmyData.endPos = new Vector2 (u, v);
-			tmpArmyData.originalEndPos = new Vector2 (u, v);
-			tmpArmyData.UseSpeedItemCount = 0;
-			tmpArmyData.TeamUID = "0";
-			tmpArmyData.endPosype = MapInfoType.monster;
-			tmpArmyData.BaseSpeed = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.FormationBaseSpeed));
-			LineManager.Inst.UpMapMarchData (tmpArmyData);
+			marchData.endTime = marchData.startTime + needTime;
+			marchData.startPos = MapModel.Instance.myCityMapPos;
+			marchData.endPos = new Vector2 (u, v);
+			marchData.originalEndPos = new Vector2 (u, v);
+			marchData.UseSpeedItemCount = 0;
+			marchData.TeamUID = "0";
+			marchData.endPosype = MapInfoType.monster;
+			marchData.BaseSpeed = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.FormationBaseSpeed));
+			LineManager.Inst.UpMapMarchData (marchData);
 			Main.Inst.GlobalEvent.DispatchEvent (eNameUI.UpdateArmyLine);
 			TimerManager.AddTimer (needTime, () => {
 				//战斗
@@ -136,24 +136,24 @@ namespace GameLib
 						return;
 					}
 
-					MapArmyData tmpArmyData2 = new MapArmyData ();
-					tmpArmyData2.userUid = PlayerModel.Inst.Uid;
-					tmpArmyData2.ServerState = FormationServerState.March_GoBack;
-					tmpArmyData2.startTime = TimeKit.GetSecondTime ();
-					tmpArmyData2.endTime = tmpArmyData2.startTime + needTime;
-					tmpArmyData2.startPos = new Vector2(u,v);
-					tmpArmyData2.endPos = MapModel.Instance.myCityMapPos;
-					tmpArmyData2.originalEndPos = MapModel.Instance.myCityMapPos;
-					tmpArmyData2.UseSpeedItemCount = 0;
-					tmpArmyData2.TeamUID = "0";
-					tmpArmyData2.endPosype = MapInfoType.monster;
-					tmpArmyData2.BaseSpeed = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.FormationBaseSpeed));
-					LineManager.Inst.UpMapMarchData (tmpArmyData2);
+					MapArmyData returnData = new MapArmyData ();
+					returnData.userUid = PlayerModel.Inst.Uid;
+					returnData.ServerState = FormationServerState.March_GoBack;
+					returnData.startTime = TimeKit.GetSecondTime ();
+					returnData.endTime = returnData.startTime + needTime;
+					returnData.startPos = new Vector2(u,v);
+					returnData.endPos = MapModel.Instance.myCityMapPos;
+					returnData.originalEndPos = MapModel.Instance.myCityMapPos;
+					returnData.UseSpeedItemCount = 0;
+					returnData.TeamUID = "0";
+					returnData.endPosype = MapInfoType.monster;
+					returnData.BaseSpeed = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.FormationBaseSpeed));
+					LineManager.Inst.UpMapMarchData (returnData);
 					Main.Inst.GlobalEvent.DispatchEvent (eNameUI.UpdateArmyLine);
 
-					var tmp = MapTileData.CreateData(u,v,0,true);
-					MapModel.Instance.UpdateTileDataMap(tmp);
-					Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint,new List<MapTileData>(){tmp});
+					var emptyTile = MapTileData.CreateData(u,v,0,true);
+					MapModel.Instance.UpdateTileDataMap(emptyTile);
+					Main.Inst.GlobalEvent.DispatchEvent(eNameUI.UpdateMapPoint,new List<MapTileData>(){emptyTile});
 
 					TriggerGuideModel.Instance.IsWaitMarch=false;
 				});
