@@ -415,8 +415,8 @@ namespace GameLib
         {
             // citySid must already be a key in TownDataS.
             MapAreaTownConfig TownConfig = MapTownModel.Instance.TownDataS[citySid].config;
-            Vector2 temp = StrToUV(Pos);
-            return GetTownDiamondPosName(TownConfig, (int)temp.x, (int)temp.y);
+            Vector2 uv = StrToUV(Pos);
+            return GetTownDiamondPosName(TownConfig, (int)uv.x, (int)uv.y);
         }
 
         public static string GetTownDiamondPosName(long citySid, int u, int v)
