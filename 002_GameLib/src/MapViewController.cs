@@ -1168,12 +1168,12 @@ namespace GameLib
             }
             // Values are copied first because the objects are destroyed while the dictionary is
             // being used.
-            List<FloatingItemHandler> temp = new List<FloatingItemHandler>(_floatingUI.Values);
-            for (int i = 0; i < temp.Count; i++)
+            List<FloatingItemHandler> handlers = new List<FloatingItemHandler>(_floatingUI.Values);
+            for (int i = 0; i < handlers.Count; i++)
             {
-                if (temp[i] != null)
+                if (handlers[i] != null)
                 {
-                    Destroy(temp[i].gameObject);
+                    Destroy(handlers[i].gameObject);
                 }
             }
             _floatingUI.Clear();
@@ -1322,10 +1322,10 @@ namespace GameLib
             // here and the label is filled in when it is shown again.
             if (!_floatingUI.ContainsKey(posInt) || _floatingUI[posInt] == null)
                 return;
-            Transform temp = _floatingUI[posInt].transform;
-            temp.GetComponent<MapFloatingItem>().RefreshData(tileData, type, _NeedShowMonsterMark, mapView.mShowType);
+            Transform itemTrans = _floatingUI[posInt].transform;
+            itemTrans.GetComponent<MapFloatingItem>().RefreshData(tileData, type, _NeedShowMonsterMark, mapView.mShowType);
             // This sets the same active state the object already has.
-            temp.gameObject.SetActive(temp.gameObject.activeSelf);
+            itemTrans.gameObject.SetActive(itemTrans.gameObject.activeSelf);
         }
 
         bool _NeedShowMonsterMark(long sid)
@@ -1944,10 +1944,10 @@ namespace GameLib
             ItemData data = BagManager.Inst.GetItemDataBySid(config.id);
             // The cost starts as the configured premium price and becomes the item sid when an
             // item is used.
-            long temp = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.Advance_CityMoveCost));
+            long costOrItemSid = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.Advance_CityMoveCost));
             if (data != null)
             {
-                temp = data.sid;
+                costOrItemSid = data.sid;
                 if (isRandom)
                 {
                     type = CityMoveType.MoveItem;
@@ -1960,7 +1960,7 @@ namespace GameLib
                     if (!BagManager.Inst.CheckItemCountEnough(data.sid, 1))
                     {
                         type = CityMoveType.Rmb;
-                        temp = StringUtils.Str2Long(GameUtils.GetGlobalDef(GlobalDef.Advance_CityMoveCost));
+                        costOrItemSid = StringUtils.Str2Long(GameUtils.GetGlobalDef(GlobalDef.Advance_CityMoveCost));
                     }
                 }
             }
@@ -1977,7 +1977,7 @@ namespace GameLib
             FormationManager.Instance.CanMoveCityWithFormation(() => {
                 GotoMap(() =>
                 {
-                    AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.CityPositionMove, MapUtils.UVToStr(u, v), type, (int)temp);
+                    AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.CityPositionMove, MapUtils.UVToStr(u, v), type, (int)costOrItemSid);
                 });
             });
         }
