@@ -36,8 +36,7 @@ namespace GameLib
             m_Icon.gameObject.SetActive(false);
             m_RawIcon.LoadImage(m_CostInfo.ItemInfo.baseData.alphaIcon);
 
-            string num = ColorTools.HandlerTextAddColor(m_CostInfo.ItemInfo.count < m_CostInfo.NeedCount ? ColorTools.red : ColorTools.LabelColor_Green, m_CostInfo.ItemInfo.count.ToString()) + "/" + m_CostInfo.NeedCount;
-            m_NumLabel.text = num;
+            m_NumLabel.text = ColorTools.HandlerTextAddColor(m_CostInfo.ItemInfo.count < m_CostInfo.NeedCount ? ColorTools.red : ColorTools.LabelColor_Green, m_CostInfo.ItemInfo.count.ToString()) + "/" + m_CostInfo.NeedCount;
         }
     }
 }
