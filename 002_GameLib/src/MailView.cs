@@ -92,7 +92,7 @@ namespace GameLib
             SelectedList = m_SelectedDic[m_currentMailBtnType.GetHashCode()];
             scrollList = m_Transform.Find("Window#/Scroll").GetComponent<MyScrollList>();
             // Three empty labels, one per tab; the tabs show icons only.
-            List<string> str = new List<string>() { "", "", "" };
+            List<string> tabLabels = new List<string>() { "", "", "" };
             List<string> normalNameList = new List<string>() 
             {
                 GameUtils.GetTagIconName(TagIconType.ReportMail, TagState.UnSelect), 
@@ -109,7 +109,7 @@ namespace GameLib
             m_PageTagManager = UIUtils.GetChild<PageTagManager>(this.transform, "Window#/Tab/RightPageTagPref", true);
             m_PageTagManager.IconAtlasMatPath = "Atlas/NewTagIcon/NewTagIconMat";
 
-            m_PageTagManager.InitData(str, normalNameList, selectNameList, OnTagChange, null, new Vector2(0, -100), m_currentMailBtnType.GetHashCode(), false,
+            m_PageTagManager.InitData(tabLabels, normalNameList, selectNameList, OnTagChange, null, new Vector2(0, -100), m_currentMailBtnType.GetHashCode(), false,
                  "Atlas/NewTagIcon/NewTagIconAtlas_RGB");
 
             // When both kinds need fetching, the calls are chained so the list is refreshed once,
