@@ -2372,8 +2372,8 @@ namespace GameLib
             {
                 return;
             }
-            Dictionary<int, MapBuildingTileAreaType> list = _data.GetCurrareaTypeDic;
-            List<int> keys = new List<int>(list.Keys);
+            Dictionary<int, MapBuildingTileAreaType> areaTypes = _data.GetCurrareaTypeDic;
+            List<int> keys = new List<int>(areaTypes.Keys);
             for (int i = 0; i < keys.Count; i++)
             {
                 int key = keys[i];
