@@ -627,8 +627,8 @@ namespace GameLib
             {
                 if (!AreaPointDic.ContainsKey(Lv))
                 {
-                    List<int> dic = MapUtils.GetMapInfoAreaPosList(u, v, this.CurAreaSize);
-                    AreaPointDic.Add(Lv, dic);
+                    List<int> areaPoints = MapUtils.GetMapInfoAreaPosList(u, v, this.CurAreaSize);
+                    AreaPointDic.Add(Lv, areaPoints);
                 }
                 return AreaPointDic[Lv];
             }
