@@ -322,14 +322,14 @@ namespace GameLib
 					if (OwnerInfo == null || armyData.collectAdditionList == null) {
 						// 请求野外资源信息,就不用关联族群请求了
 						GameNetBase.getNet<MapNet> ().GetMapResInfo (GetPosInt.ToString (), (msg) => {
-							var arr = msg as MapTileResourceData;
-							OwnerInfo = arr.OwnerInfo;
+							var resData = msg as MapTileResourceData;
+							OwnerInfo = resData.OwnerInfo;
 							// The reply's OwnerInfo is given the uid known from armyData. The
 							// reply is assumed to contain both OwnerInfo and armyData.
 							OwnerInfo.uid = armyData.userUid;
-							armyData.collectAdditionList = arr.armyData.collectAdditionList;
-							armyData.bear = arr.armyData.bear;
-							armyData.collectCount = arr.armyData.collectCount;
+							armyData.collectAdditionList = resData.armyData.collectAdditionList;
+							armyData.bear = resData.armyData.bear;
+							armyData.collectCount = resData.armyData.collectCount;
 							MapModel.Instance.UpdateTileDataMap (this);
 							ShowResInfo ();
 						});
@@ -397,12 +397,12 @@ namespace GameLib
 					if (OwnerInfo == null || armyData.collectAdditionList == null)
 					{
 						GameNetBase.getNet<MapNet> ().GetMapResInfo (GetPosInt.ToString (), (msg) => {
-							var arr = msg as MapTileResourceData;
-							OwnerInfo = arr.OwnerInfo;
+							var resData = msg as MapTileResourceData;
+							OwnerInfo = resData.OwnerInfo;
 							OwnerInfo.uid = armyData.userUid;
-							armyData.collectAdditionList = arr.armyData.collectAdditionList;
-							armyData.bear = arr.armyData.bear;
-							armyData.collectCount = arr.armyData.collectCount;
+							armyData.collectAdditionList = resData.armyData.collectAdditionList;
+							armyData.bear = resData.armyData.bear;
+							armyData.collectCount = resData.armyData.collectCount;
 							MapModel.Instance.UpdateTileDataMap (this);
 
 							// The ally membership warning needs OwnerInfo, so it can only run
