@@ -119,7 +119,7 @@ namespace GameLib
                 SDKHandler.inst.SendBIStep(eBIStep.LoginGameServerFailed);
                 // The "pid_disable" code marks this client as banned in the player prefs. Other
                 // failure codes send only the BI step.
-                if (((message != null) && (message.GetValue("msg") is ErlString)) && (((ErlString) (message.GetValue("msg") as ErlString)).GetValueString() == "pid_disable"))
+                if (((message != null) && (message.GetValue("msg") is ErlString)) && ((message.GetValue("msg") as ErlString).GetValueString() == "pid_disable"))
                 {
                     PlayerPrefsManager.Instance.SetClientBanded(true);
                 }
