@@ -237,7 +237,7 @@ namespace GameLib
 		{
 			get
 			{
-				return (int)index;
+				return index;
 			}
 		}
 
