@@ -284,7 +284,7 @@ namespace GameLib
                     return count;
                 }
                 else
-                    return (int)m_BaseData.timeLimit;
+                    return m_BaseData.timeLimit;
             }
             return 0; 
         }
@@ -298,7 +298,7 @@ namespace GameLib
         {
             if (m_Type != LotteryType.TimeLimitLottery)
             {
-                return (int)m_BaseData.freeTime;
+                return m_BaseData.freeTime;
             }
             return m_nMaxFreeTime;
         }
@@ -322,7 +322,7 @@ namespace GameLib
         {
             if (m_Type != LotteryType.TimeLimitLottery)
             {
-                return (int)m_BaseData.onceCost;
+                return m_BaseData.onceCost;
             }
             return 0;
         }
@@ -331,7 +331,7 @@ namespace GameLib
         {
             if (m_Type != LotteryType.TimeLimitLottery)
             {
-                return (int)m_BaseData.tenCost;
+                return m_BaseData.tenCost;
             }
             return 0;
         }
@@ -340,7 +340,7 @@ namespace GameLib
         {
             if (m_Type != LotteryType.TimeLimitLottery)
             {
-                return (int)m_BaseData.tenOriginal;
+                return m_BaseData.tenOriginal;
             }
             return 0;
         }
@@ -353,7 +353,7 @@ namespace GameLib
             }
             if (m_Type != LotteryType.TimeLimitLottery)
             {
-                return (int)m_BaseData.timeLimit;
+                return m_BaseData.timeLimit;
             }
             return 0;
         }
