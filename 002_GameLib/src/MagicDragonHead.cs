@@ -49,8 +49,8 @@ namespace GameLib
 
             // Listens to the global select and refresh events, so every portrait updates its own
             // background when any portrait is clicked; OnDestroy removes both handlers.
-            Main.Inst.GlobalEvent.AddEvent((Enum)eName.MagicDragonSelectChange, SelectChange);
-            Main.Inst.GlobalEvent.AddEvent((Enum)eName.MagicDragonHeadRefresh, RefreshItem);
+            Main.Inst.GlobalEvent.AddEvent(eName.MagicDragonSelectChange, SelectChange);
+            Main.Inst.GlobalEvent.AddEvent(eName.MagicDragonHeadRefresh, RefreshItem);
         }
         /// <summary>
         /// args[0] must be a MagicDragonConfig; only the portrait showing the same id redraws,
@@ -68,8 +68,8 @@ namespace GameLib
         {
             base.OnDestroy();
 
-            Main.Inst.GlobalEvent.RemoveEvent((Enum)eName.MagicDragonSelectChange, SelectChange);
-            Main.Inst.GlobalEvent.RemoveEvent((Enum)eName.MagicDragonHeadRefresh, RefreshItem);
+            Main.Inst.GlobalEvent.RemoveEvent(eName.MagicDragonSelectChange, SelectChange);
+            Main.Inst.GlobalEvent.RemoveEvent(eName.MagicDragonHeadRefresh, RefreshItem);
         }
         private void SelectChange(params object[] args)
         {
@@ -154,11 +154,11 @@ namespace GameLib
                 // The slot index comes from the GameObject's name, so portraits must be named by
                 // their number.
                 mCall(mConfig, StringUtils.ToInt(gameObject.name));
-                int num = Main.Inst.GlobalEvent.ContainsEventCount((Enum)eName.MagicDragonSelectChange);
+                int num = Main.Inst.GlobalEvent.ContainsEventCount(eName.MagicDragonSelectChange);
                 Log.Error(num.ToString());
                 // Sent after the callback, so every portrait, including this one, updates its
                 // selected background.
-                Main.Inst.GlobalEvent.DispatchEvent((Enum)eName.MagicDragonSelectChange, mConfig.id);
+                Main.Inst.GlobalEvent.DispatchEvent(eName.MagicDragonSelectChange, mConfig.id);
             }
         }
     }
