@@ -96,7 +96,7 @@ namespace GameLib
             // without it, only earned slots appear.
             SetStar(IsShowDragon ? m_Data.StarCongfig.MaxStar : Data.star, m_Data.star);
 
-            AttributeClass magicObj = m_Data.GetMagicDragonSelfAttributeByLv((int)m_Data.lv);
+            AttributeClass magicObj = m_Data.GetMagicDragonSelfAttributeByLv(m_Data.lv);
 
             m_MagicValue.text = ColorTools.HandlerTextAddColor(ColorTools.Qulity_Green,magicObj.GetShowAttributeByType(PropType.MDAnger).ToString());
             m_MagicRecovery.text = ColorTools.HandlerTextAddColor(ColorTools.Qulity_Green, magicObj.GetShowAttributeByType(PropType.MDRageRecoveryRate).ToString());
