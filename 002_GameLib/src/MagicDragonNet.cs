@@ -31,7 +31,7 @@ namespace GameLib
                 {
                     return;
                 }
-                ErlType erlType = msg.GetValue("msg") as ErlType;
+                ErlType erlType = msg.GetValue("msg");
                 ErlArray array = erlType as ErlArray;
                 // Slot 0 is always the resource change and is applied before the callback runs.
                 ResourceUtils.RefreshResource(array.Value[0] as ErlArray);
@@ -65,7 +65,7 @@ namespace GameLib
                 {
                     return;
                 }
-                ErlType erlType = msg.GetValue("msg") as ErlType;
+                ErlType erlType = msg.GetValue("msg");
                 ErlArray array = erlType as ErlArray;
 
                 ResourceUtils.RefreshResource(array.Value[0] as ErlArray);
@@ -93,7 +93,7 @@ namespace GameLib
                 {
                     return;
                 }
-                ErlType erlType = msg.GetValue("msg") as ErlType;
+                ErlType erlType = msg.GetValue("msg");
                 ErlArray array = erlType as ErlArray;
                 ResourceUtils.RefreshResource(array.Value[0] as ErlArray);
 
@@ -123,7 +123,7 @@ namespace GameLib
                     return;
                 }
                 var msg = obj as ErlKVMessage;
-                var erlType = msg.GetValue("msg") as ErlType;
+                var erlType = msg.GetValue("msg");
                 var array = erlType as ErlArray;
                 // Both reply slots are resource changes and are applied in order.
                 ResourceUtils.RefreshResource(array.Value[0] as ErlArray);
