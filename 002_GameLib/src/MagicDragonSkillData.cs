@@ -86,7 +86,7 @@ namespace GameLib
             {
                 for (int i = 0; i < m_Dragon.mBaseConfig.skills.Length; i++)
                 {
-                    if ((long)m_Dragon.mBaseConfig.skills[i] == (long)m_ConfigData.id)
+                    if (m_Dragon.mBaseConfig.skills[i] == m_ConfigData.id)
                     {
                         // One-based index; 0 means the skill is not in the dragon's list.
                         return i + 1;
