@@ -56,13 +56,13 @@ namespace GameLib
         public void IniTalen(int star)
         {
             UIUtils.ClearChildren(mGrid);
-            var base1 = ConfigManager.Instance.GetConfigFromDic<MagicDragonTalentBaseConfig>(mBaseConfig.talentID) as MagicDragonTalentBaseConfig;
+            var base1 = ConfigManager.Instance.GetConfigFromDic<MagicDragonTalentBaseConfig>(mBaseConfig.talentID);
             mTittle.text = base1.name;
             for (int i = 0; i < base1.talenEffectIDs.Length; i++)
             {
                 var eff= ConfigManager.Instance.GetConfigFromDic<MagicDragonTalentEffectConfig>(base1.talenEffectIDs[i]);
                 var go =UIUtils.AddChild(mItem.gameObject, mGrid);
-                InitEffectItem(go.transform,eff as MagicDragonTalentEffectConfig, star);
+                InitEffectItem(go.transform,eff, star);
             }
         }
 
