@@ -312,13 +312,13 @@ namespace GameLib
             {
                 if (i>= maxStar)
                 {
-                    (m_Star[i] as Image).gameObject.SetActive(false);
-                    (m_Starbg[i] as Image).gameObject.SetActive(false);
+                    m_Star[i].gameObject.SetActive(false);
+                    m_Starbg[i].gameObject.SetActive(false);
                 }
                 else
                 {
-                    (m_Star[i] as Image).gameObject.SetActive(true);
-                    (m_Starbg[i] as Image).gameObject.SetActive(true);
+                    m_Star[i].gameObject.SetActive(true);
+                    m_Starbg[i].gameObject.SetActive(true);
 
                 }
                 if (i < StarLv)
@@ -327,22 +327,22 @@ namespace GameLib
                     // flag is cleared so the burst plays only once per upgrade.
                     if(isShowBoomEffect&&i==StarLv-1)
                     {
-                        CreatEffect((m_Star[i] as Image).transform, showPath, "boom", () =>
+                        CreatEffect(m_Star[i].transform, showPath, "boom", () =>
                          {
-                             (m_Star[StarLv-1] as Image).enabled = true;
+                             m_Star[StarLv-1].enabled = true;
                          }
                         );
                         isShowBoomEffect = false;
                     }
                     else
                     {
-                        (m_Star[i] as Image).enabled = (i < StarLv);
+                        m_Star[i].enabled = (i < StarLv);
                     }
                    
                 }
                 else
                 {
-                    (m_Star[i] as Image).enabled =false;
+                    m_Star[i].enabled =false;
                 }
             }
         }
