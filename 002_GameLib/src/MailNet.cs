@@ -23,7 +23,7 @@ namespace GameLib
         {
             GlobalNet.addEvent("mail", new CallBack<ErlKVMessage>((_msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
 
                 // Marks the cached list stale so the next open of the mail view pulls from the
                 // server. GetAllMail clears this only when a callback was supplied.
@@ -32,8 +32,8 @@ namespace GameLib
                 // The push carries the source type as a string, compared against the enum's
                 // integer value in text form. Sociaty and AttackCity count as normal mail, and
                 // every other source counts as system mail.
-                if ((msg.GetValue("msg") as ErlType).GetValueString().Equals(MailSourceType.Sociaty.GetHashCode().ToString())
-                    || (msg.GetValue("msg") as ErlType).GetValueString().Equals(MailSourceType.AttackCity.GetHashCode().ToString()))
+                if (msg.GetValue("msg").GetValueString().Equals(MailSourceType.Sociaty.GetHashCode().ToString())
+                    || msg.GetValue("msg").GetValueString().Equals(MailSourceType.AttackCity.GetHashCode().ToString()))
                 {
                     MailModel.Instance.NewNormalMailCount += 1;
                 }
