@@ -1556,7 +1556,7 @@ namespace GameLib
         /// </summary>
         void BuildUpLevelEvent(long _sid, bool _isShowEffect)
         {
-            long _BuildingSID = (long)_sid;
+            long _BuildingSID = _sid;
             MajorCityBuildingItemData ModelData = GetMatchModelByBuildingSID(_BuildingSID);
             if (ModelData == null)
             {
