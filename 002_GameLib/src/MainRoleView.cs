@@ -117,15 +117,15 @@ namespace GameLib
             // Main.Inst may already be gone during shutdown, so unsubscribing is skipped then.
             if (Main.Inst != null)
             {
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.OnResUpdate, new EventCallBack(OnUserUpdate));
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.OnPlayerInfoInitOver, new EventCallBack(OnUserUpdate));
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.RoleFightingUpdate, new EventCallBack(OnUserUpdate));
+                Main.Inst.GlobalEvent.RemoveEvent(eName.OnResUpdate, new EventCallBack(OnUserUpdate));
+                Main.Inst.GlobalEvent.RemoveEvent(eName.OnPlayerInfoInitOver, new EventCallBack(OnUserUpdate));
+                Main.Inst.GlobalEvent.RemoveEvent(eName.RoleFightingUpdate, new EventCallBack(OnUserUpdate));
 
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.OnIconUpdate, new EventCallBack(OnUserIconUpdate));
+                Main.Inst.GlobalEvent.RemoveEvent(eName.OnIconUpdate, new EventCallBack(OnUserIconUpdate));
 
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eNameUI.RefreshSoliderNum, new EventCallBack(RefreshPowerTxt));
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.OnFormationUpdate, new EventCallBack(RefreshPowerTxt));
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.RoleFightingUpdate, new EventCallBack(RefreshPowerTxt));
+                Main.Inst.GlobalEvent.RemoveEvent(eNameUI.RefreshSoliderNum, new EventCallBack(RefreshPowerTxt));
+                Main.Inst.GlobalEvent.RemoveEvent(eName.OnFormationUpdate, new EventCallBack(RefreshPowerTxt));
+                Main.Inst.GlobalEvent.RemoveEvent(eName.RoleFightingUpdate, new EventCallBack(RefreshPowerTxt));
             }
             base.OnDestroy();
             
