@@ -60,9 +60,9 @@ namespace GameLib
         {
             base.OnStart();
             //队列发生变化
-            Main.Inst.GlobalEvent.AddEvent((System.Enum)MSGQueueState.QueueChange, ListenTraining);
-            Main.Inst.GlobalEvent.AddEvent((System.Enum)eName.OnFormationUpdate, ResetDrillGroundSolder);
-            Main.Inst.GlobalEvent.AddEvent((System.Enum)eNameUI.SolderGotoDrillGround, ListenGotoDrillGround);
+            Main.Inst.GlobalEvent.AddEvent(MSGQueueState.QueueChange, ListenTraining);
+            Main.Inst.GlobalEvent.AddEvent(eName.OnFormationUpdate, ResetDrillGroundSolder);
+            Main.Inst.GlobalEvent.AddEvent(eNameUI.SolderGotoDrillGround, ListenGotoDrillGround);
         }
 
 
@@ -450,9 +450,9 @@ namespace GameLib
         protected override void OnDestroy()
         {
             base.OnDestroy();
-            Main.Inst.GlobalEvent.RemoveEvent((System.Enum)MSGQueueState.QueueChange, ListenTraining);
-            Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.OnFormationUpdate, ResetDrillGroundSolder);
-            Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eNameUI.SolderGotoDrillGround, ListenGotoDrillGround);
+            Main.Inst.GlobalEvent.RemoveEvent(MSGQueueState.QueueChange, ListenTraining);
+            Main.Inst.GlobalEvent.RemoveEvent(eName.OnFormationUpdate, ResetDrillGroundSolder);
+            Main.Inst.GlobalEvent.RemoveEvent(eNameUI.SolderGotoDrillGround, ListenGotoDrillGround);
             for (int i = 0; i < solderTrainRootList.Count; i++)
             {
                 UIUtils.ClearChildren(solderTrainRootList[i]);
