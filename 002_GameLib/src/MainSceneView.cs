@@ -317,7 +317,7 @@ namespace GameLib
                 if (mDragonSid == 0 || mDragonSid != _sid)
                 {
                     mDragonSid = _sid;
-                    var cfg = ConfigManager.Instance.GetConfigFromDic<MagicDragonConfig>(_sid) as MagicDragonConfig;
+                    var cfg = ConfigManager.Instance.GetConfigFromDic<MagicDragonConfig>(_sid);
                     string dragonModelPath = cfg.modelshow;
                     if (mDragonObj != null)
                     {
