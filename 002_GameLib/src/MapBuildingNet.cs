@@ -74,7 +74,7 @@ namespace GameLib
                 var msg = obj as ErlKVMessage;
                 // The payload is passed as ErlType rather than ErlArray, so callers must accept
                 // any Erl value here.
-                var data = msg.GetValue("msg") as ErlType;
+                var data = msg.GetValue("msg");
                 if (callBack != null)
                 {
                     callBack(data);
