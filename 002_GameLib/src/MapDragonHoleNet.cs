@@ -28,7 +28,7 @@ namespace GameLib
                 // all.
                 if (msg != null && msg.GetValue("msg") is ErlType )
                 {
-                    var a = msg.GetValue("msg") as ErlType;
+                    var a = msg.GetValue("msg");
                     callBack(a);
                 }
             }, NetDef.SendType.NORMAL);
