@@ -1049,7 +1049,7 @@ namespace GameLib
             {
                 return null;
             }
-            return ConfigManager.Instance.GetConfigFromDic<MapAreaConfig>(id) as MapAreaConfig;
+            return ConfigManager.Instance.GetConfigFromDic<MapAreaConfig>(id);
         }
 
         /// <summary>
