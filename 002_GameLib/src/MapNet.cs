@@ -402,7 +402,7 @@ namespace GameLib
                 ErlKVMessage erKM = obj as ErlKVMessage;
                 if (state != NetDef.ReceiveFunState.Succeed)
                 {
-                    ErlType erarr = erKM.GetValue("msg") as ErlType;
+                    ErlType erarr = erKM.GetValue("msg");
                     // When the server reports garray_error, the local formation is reloaded from
                     // the server so the client stops acting on stale data.
                     if (erarr.GetValueString().Equals("garray_error"))
@@ -433,7 +433,7 @@ namespace GameLib
                 ErlKVMessage erKM = obj as ErlKVMessage;
                 if (state != NetDef.ReceiveFunState.Succeed)
                 {
-                    ErlType erarr = erKM.GetValue("msg") as ErlType;
+                    ErlType erarr = erKM.GetValue("msg");
                     if (erarr.GetValueString().Equals("garray_error"))
                     {
                         FormationManager.Instance.UpdateFormationDataForServer(armyId);
@@ -464,7 +464,7 @@ namespace GameLib
                 ErlKVMessage erKM = obj as ErlKVMessage;
                 if (state != NetDef.ReceiveFunState.Succeed)
                 {
-                    ErlType erarr = erKM.GetValue("msg") as ErlType;
+                    ErlType erarr = erKM.GetValue("msg");
                     if (erarr.GetValueString().Equals("garray_error"))
                     {
                         FormationManager.Instance.UpdateFormationDataForServer(armyId);
@@ -542,7 +542,7 @@ namespace GameLib
                 ErlKVMessage erKM = obj as ErlKVMessage;
                 if (state != NetDef.ReceiveFunState.Succeed)
                 {
-                    ErlType erarr = erKM.GetValue("msg") as ErlType;
+                    ErlType erarr = erKM.GetValue("msg");
                     if (erarr.GetValueString().Equals("garray_error"))
                     {
                         FormationManager.Instance.UpdateFormationDataForServer(armyId);
@@ -571,7 +571,7 @@ namespace GameLib
                 ErlKVMessage erKM = obj as ErlKVMessage;
                 if (state != NetDef.ReceiveFunState.Succeed)
                 {
-                    ErlType erarr = erKM.GetValue("msg") as ErlType;
+                    ErlType erarr = erKM.GetValue("msg");
                     if (erarr.GetValueString().Equals("garray_error"))
                     {
                         FormationManager.Instance.UpdateFormationDataForServer(armyId);
@@ -1036,7 +1036,7 @@ namespace GameLib
                 ErlKVMessage erKM = obj as ErlKVMessage;
                 if (state != NetDef.ReceiveFunState.Succeed)
                 {
-                    ErlType erarr = erKM.GetValue("msg") as ErlType;
+                    ErlType erarr = erKM.GetValue("msg");
                     if (erarr.GetValueString().Equals("garray_error"))
                     {
                         FormationManager.Instance.UpdateFormationDataForServer(armyId);
@@ -1063,7 +1063,7 @@ namespace GameLib
                 ErlKVMessage erKM = obj as ErlKVMessage;
                 if (state != NetDef.ReceiveFunState.Succeed)
                 {
-                    ErlType erarr = erKM.GetValue("msg") as ErlType;
+                    ErlType erarr = erKM.GetValue("msg");
                     if (erarr.GetValueString().Equals("garray_error"))
                     {
                         FormationManager.Instance.UpdateFormationDataForServer(armyId);
@@ -1181,7 +1181,7 @@ namespace GameLib
                 }
 
                 ErlKVMessage erKM = obj as ErlKVMessage;
-                ErlType erarr = erKM.GetValue("msg") as ErlType;
+                ErlType erarr = erKM.GetValue("msg");
                 // A negative reply means no monster point could be placed. The tip names the
                 // monster's level and name, and the callback is not raised.
                 if (StringUtils.Str2Int(erarr.GetValueString()) < 0)//刷点失败！
@@ -1281,7 +1281,7 @@ namespace GameLib
         {
             GlobalNet.addEvent("town_occ_change_num", delegate (ErlKVMessage msg)
             {
-                ErlType erarr = (ErlType)msg.GetValue("msg");
+                ErlType erarr = msg.GetValue("msg");
                 if (erarr == null)
                 {
                     return;
@@ -1766,7 +1766,7 @@ namespace GameLib
                 ErlKVMessage erKM = obj as ErlKVMessage;
                 if (state != NetDef.ReceiveFunState.Succeed)
                 {
-                    ErlType erarr = erKM.GetValue("msg") as ErlType;
+                    ErlType erarr = erKM.GetValue("msg");
                     if (erarr.GetValueString().Equals("garray_error"))
                     {
                         FormationManager.Instance.UpdateFormationDataForServer(armyId);
