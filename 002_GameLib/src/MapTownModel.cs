@@ -394,7 +394,7 @@ namespace GameLib
 
             if (TownDataS[citysid].config.IsCapital)
             {
-                int[] _pos = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)citysid).UVCoord;
+                int[] _pos = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(citysid).UVCoord;
                 long _mapAreaId = MapModel.Instance.GetAreaForUV(_pos[0], _pos[1]).id;
             }
 
@@ -688,7 +688,7 @@ namespace GameLib
         /// <param name="sid">Sid.</param>
         public string GetTownName(long sid)
         {
-            MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)sid);
+            MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(sid);
             if (config != null)
             {
                 return config.name;
@@ -703,7 +703,7 @@ namespace GameLib
         /// <param name="sid">Sid.</param>
         public int GetTownType(long sid)
         {
-            MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)sid);
+            MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(sid);
             if (config != null)
             {
                 return config.type;
@@ -714,7 +714,7 @@ namespace GameLib
 
         public string GetTownTypeName(long sid)
         {
-            MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)sid);
+            MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(sid);
             if (config != null)
             {
                 if (config.type == (int)TileDataType.city_Town)
