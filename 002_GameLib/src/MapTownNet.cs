@@ -84,8 +84,8 @@ namespace GameLib
         {
             ErlKVMessage kv = new ErlKVMessage("/game/town_port/get_events");
             // Values are already ints; the casts do nothing.
-            kv.AddValue("asid", new ErlInt((int)_StateID));
-            kv.AddValue("type", new ErlInt((int)_AskType));
+            kv.AddValue("asid", new ErlInt(_StateID));
+            kv.AddValue("type", new ErlInt(_AskType));
             Access(kv, (c, obj, state) =>
             {
                 if (state != NetDef.ReceiveFunState.Succeed)
@@ -110,7 +110,7 @@ namespace GameLib
         public void GetEventRed(int _StateID, CallBack<bool, bool> _CallBack)
         {
             ErlKVMessage kv = new ErlKVMessage("/game/town_port/get_event_red");
-            kv.AddValue("asid", new ErlInt((int)_StateID));
+            kv.AddValue("asid", new ErlInt(_StateID));
             Access(kv, (c, obj, state) =>
             {
                 if (state != NetDef.ReceiveFunState.Succeed)
