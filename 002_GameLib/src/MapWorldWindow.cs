@@ -364,8 +364,8 @@ namespace GameLib
 
             Vector2 coord = GetXYById((int)_config.id);
 
-            float tempx = (float)coord.x;
-            float tempy = (float)coord.y;
+            float tempx = coord.x;
+            float tempy = coord.y;
 
             xMax = Mathf.Max(xMax, Mathf.Abs((float)Math.Round(tempx, MidpointRounding.AwayFromZero)));
             yMax = Mathf.Max(yMax, Mathf.Abs((float)Math.Round(tempy, MidpointRounding.AwayFromZero)));
