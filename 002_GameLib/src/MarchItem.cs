@@ -496,8 +496,8 @@ namespace GameLib
                 }
                 else if(_isOut1 && _isOut2)
                 {
-                    float dis1 = Vector3.Distance((Vector3)startPoint, interPoints[0]);
-                    float dis2 = Vector3.Distance((Vector3)startPoint, interPoints[1]);
+                    float dis1 = Vector3.Distance(startPoint, interPoints[0]);
+                    float dis2 = Vector3.Distance(startPoint, interPoints[1]);
                     if (dis1 < dis2)
                     {
                         startPoint = interPoints[0];
