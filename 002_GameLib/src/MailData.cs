@@ -434,8 +434,8 @@ namespace GameLib
                                 this.SenderName = this.GetArrayString(senderArr);
                             break;
                         case "corps_mail":
-                            long position1 = StringUtils.ToInt(((HonorCore.Net.Erl.ErlArray)senderObject).Value[1].GetValueString());
-                            this.SenderPos = SociatySystemModel.Inst.GetPositionName(position1);
+                            long senderPosition = StringUtils.ToInt(((HonorCore.Net.Erl.ErlArray)senderObject).Value[1].GetValueString());
+                            this.SenderPos = SociatySystemModel.Inst.GetPositionName(senderPosition);
                             this.SenderName = ((HonorCore.Net.Erl.ErlArray)senderObject).Value[2].GetValueString();
                             break;
                     }
@@ -732,14 +732,14 @@ namespace GameLib
                         m_attackerInfo.Init(attackBuildingPlayer_attacker);
                         m_cityOwnerInfo.Init(attackBuildingPlayer_defens);
                         m_defenserInfo.Init(attackBuildingPlayer_defens);
-                        HonorCore.Net.Erl.ErlArray attackBuildingPlayer1 = themeArr.Value[3] as HonorCore.Net.Erl.ErlArray;
+                        HonorCore.Net.Erl.ErlArray attackBuildingInfo = themeArr.Value[3] as HonorCore.Net.Erl.ErlArray;
                         // The building sid and level are copied into both records. Text builders
                         // read the defender, and other views may read the owner.
-                        m_defenserInfo.BuildingSid = m_cityOwnerInfo.BuildingSid = StringUtils.Str2Long(attackBuildingPlayer1.Value[0].GetValueString());
-                        m_defenserInfo.BuildingLv = m_cityOwnerInfo.BuildingLv = StringUtils.Str2Int(attackBuildingPlayer1.Value[1].GetValueString());
-                        HonorCore.Net.Erl.ErlArray attackBuildingPlayer11 = attackBuildingPlayer1.Value[2] as HonorCore.Net.Erl.ErlArray;
-                        m_defenserInfo.LostBuildingValue = StringUtils.Str2Int(attackBuildingPlayer11.Value[0].GetValueString());
-                        m_defenserInfo.MaxBuildingValue = StringUtils.Str2Int(attackBuildingPlayer11.Value[1].GetValueString());
+                        m_defenserInfo.BuildingSid = m_cityOwnerInfo.BuildingSid = StringUtils.Str2Long(attackBuildingInfo.Value[0].GetValueString());
+                        m_defenserInfo.BuildingLv = m_cityOwnerInfo.BuildingLv = StringUtils.Str2Int(attackBuildingInfo.Value[1].GetValueString());
+                        HonorCore.Net.Erl.ErlArray attackBuildingValues = attackBuildingInfo.Value[2] as HonorCore.Net.Erl.ErlArray;
+                        m_defenserInfo.LostBuildingValue = StringUtils.Str2Int(attackBuildingValues.Value[0].GetValueString());
+                        m_defenserInfo.MaxBuildingValue = StringUtils.Str2Int(attackBuildingValues.Value[1].GetValueString());
                         break;
                     case GameBattleType.BuildingPlayerDefence:
                         HonorCore.Net.Erl.ErlArray BuildingPlayerDefence = themeArr.Value[2] as HonorCore.Net.Erl.ErlArray;
@@ -748,12 +748,12 @@ namespace GameLib
                         m_attackerInfo.Init(BuildingPlayerDefence_attacker);
                         m_cityOwnerInfo.Init(BuildingPlayerDefence_defenser);
                         m_defenserInfo.Init(BuildingPlayerDefence_defenser);
-                        HonorCore.Net.Erl.ErlArray BuildingPlayerDefence1 = themeArr.Value[3] as HonorCore.Net.Erl.ErlArray;
-                        m_defenserInfo.BuildingSid = m_cityOwnerInfo.BuildingSid = StringUtils.Str2Long(BuildingPlayerDefence1.Value[0].GetValueString());
-                        m_defenserInfo.BuildingLv = m_cityOwnerInfo.BuildingLv = StringUtils.Str2Int(BuildingPlayerDefence1.Value[1].GetValueString());
-                        HonorCore.Net.Erl.ErlArray BuildingPlayerDefence2 = BuildingPlayerDefence1.Value[2] as HonorCore.Net.Erl.ErlArray;
-                        m_defenserInfo.LostBuildingValue = StringUtils.Str2Int(BuildingPlayerDefence2.Value[0].GetValueString());
-                        m_defenserInfo.MaxBuildingValue = StringUtils.Str2Int(BuildingPlayerDefence2.Value[1].GetValueString());
+                        HonorCore.Net.Erl.ErlArray defenceBuildingInfo = themeArr.Value[3] as HonorCore.Net.Erl.ErlArray;
+                        m_defenserInfo.BuildingSid = m_cityOwnerInfo.BuildingSid = StringUtils.Str2Long(defenceBuildingInfo.Value[0].GetValueString());
+                        m_defenserInfo.BuildingLv = m_cityOwnerInfo.BuildingLv = StringUtils.Str2Int(defenceBuildingInfo.Value[1].GetValueString());
+                        HonorCore.Net.Erl.ErlArray defenceBuildingValues = defenceBuildingInfo.Value[2] as HonorCore.Net.Erl.ErlArray;
+                        m_defenserInfo.LostBuildingValue = StringUtils.Str2Int(defenceBuildingValues.Value[0].GetValueString());
+                        m_defenserInfo.MaxBuildingValue = StringUtils.Str2Int(defenceBuildingValues.Value[1].GetValueString());
                          break;
                     case GameBattleType.Tower:
                          // Tower reports always count as result 1 regardless of index 1. That
@@ -763,7 +763,7 @@ namespace GameLib
                          HonorCore.Net.Erl.ErlArray towerattacker = towerTuple.Value[0] as HonorCore.Net.Erl.ErlArray;
                          HonorCore.Net.Erl.ErlArray towerdefenser = towerTuple.Value[1] as HonorCore.Net.Erl.ErlArray;
                          m_attackerInfo.Init(towerattacker);
-                         // towerdefenser (line 700) is read but never applied.
+                         // towerdefenser is read but never applied.
                          HonorCore.Net.Erl.ErlArray toweradditional = themeArr.Value[3] as HonorCore.Net.Erl.ErlArray;
                          HonorCore.Net.Erl.ErlArray toweradditional1 = toweradditional.Value[0] as HonorCore.Net.Erl.ErlArray;
                          HonorCore.Net.Erl.ErlArray toweradditional2 = toweradditional.Value[1] as HonorCore.Net.Erl.ErlArray;
