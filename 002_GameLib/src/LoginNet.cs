@@ -41,10 +41,10 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     ErlKVMessage response = obj as ErlKVMessage;
-                    ErlString string2 = response.GetValue("msg") as ErlString;
-                    if ((callback != null) && (string2 != null))
+                    ErlString reply = response.GetValue("msg") as ErlString;
+                    if ((callback != null) && (reply != null))
                     {
-                        switch (string2.GetValueString())
+                        switch (reply.GetValueString())
                         {
                             case "sex_error":
                             case "trust_no_create":
@@ -183,8 +183,8 @@ namespace GameLib
                 if (this.mCallback != null)
                 {
                     ErlKVMessage message = obj as ErlKVMessage;
-                    ErlString string2 = message.GetValue("msg") as ErlString;
-                    string errorCode = string2.GetValueString();
+                    ErlString reply = message.GetValue("msg") as ErlString;
+                    string errorCode = reply.GetValueString();
                     // A bad born point is a real failure and shows an error tip.
                     if (errorCode == "born_point_error")
                     {
@@ -210,10 +210,10 @@ namespace GameLib
             }
             else
             {
-                ErlKVMessage message2 = obj as ErlKVMessage;
-                if ((message2 != null) && (message2.GetValue("msg") is ErlArray))
+                ErlKVMessage message = obj as ErlKVMessage;
+                if ((message != null) && (message.GetValue("msg") is ErlArray))
                 {
-                    ErlArray array = message2.GetValue("msg") as ErlArray;
+                    ErlArray array = message.GetValue("msg") as ErlArray;
                     // Element [1] holds the castle position as a string, which MapUtils.StrToUV
                     // converts.
                     string detail = array.Value[1].GetValueString();
