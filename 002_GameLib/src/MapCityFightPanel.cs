@@ -226,12 +226,12 @@ namespace GameLib
 				return;
 			}
 			Transform pare = this.flagDic[_key].transform;
-			MSGQueueItemData mSGQueue = MSGQuequeManager.Inst.GetMSGQueue((long)data.GetPosInt, MSGQueueType.MapCityState);
-			MSGQueueItemData mSGQueue2 = MSGQuequeManager.Inst.GetMSGQueue(data.Config.id, MSGQueueType.GivingUpCity);
+			MSGQueueItemData cityStateQueue = MSGQuequeManager.Inst.GetMSGQueue((long)data.GetPosInt, MSGQueueType.MapCityState);
+			MSGQueueItemData givingUpQueue = MSGQuequeManager.Inst.GetMSGQueue(data.Config.id, MSGQueueType.GivingUpCity);
 			Transform tempPare = pare.Find("MapCityPoint/CityFightPoint");
 			// The battle indicator is shown only while a city-state queue or a giving-up-city
 			// queue exists; otherwise any old indicator is removed.
-			if (mSGQueue == null && mSGQueue2 == null)
+			if (cityStateQueue == null && givingUpQueue == null)
 			{
 				UIUtils.ClearChildren(tempPare);
 			}
