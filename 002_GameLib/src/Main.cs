@@ -1313,10 +1313,10 @@ namespace GameLib
 			if (!ShowWindowManager.Instance.IsWindowExist(Def.eWindowType.TS_LoginPage))
 			{
 				AppMain.Instance.GlobalEvent.Dispose();
-				AorUIManager manager2 = AppMain.Instance.GetManager<AorUIManager>();
-				if (manager2 != null)
+				AorUIManager uiManager = AppMain.Instance.GetManager<AorUIManager>();
+				if (uiManager != null)
 				{
-					manager2.AddEnableHDRChangeEvent();
+					uiManager.AddEnableHDRChangeEvent();
 				}
 			}
 			// Audio was disposed above with the other models and is set up again here, so the next
