@@ -779,8 +779,8 @@ namespace GameLib
                     case FormationState.HelpDefense:
                     case FormationState.Mapcity_Defense:
                     case FormationState.Patrol:
-                        MSGQueueItemData formationItemData1 = Inst.GetMSGQueue(fmdata.id, MSGQueueType.Formation);
-                        if (formationItemData1 == null)
+                        MSGQueueItemData stationedItemData = Inst.GetMSGQueue(fmdata.id, MSGQueueType.Formation);
+                        if (stationedItemData == null)
                         {
                             queueCount++; // 还没有驻防/巡逻队列
                         }
