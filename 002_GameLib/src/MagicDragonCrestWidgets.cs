@@ -105,21 +105,21 @@ namespace GameLib
                     mChangeCrestItemList.Add(new ChangeCrestItem(child, this));
                 }
 
-                MagicDragonCrestData crestData1 = null;
+                MagicDragonCrestData newCrest = null;
                 if (data.newAttributeList.Count > 0)
                 {
-                    crestData1 = data.newAttributeList[i];
+                    newCrest = data.newAttributeList[i];
                 }
 
-                MagicDragonCrestData crestData2 = null;
+                MagicDragonCrestData curCrest = null;
                 // Slots beyond the current crest count get null for the current crest.
                 if (data.mCrestDatas.Count > i)
                 {
-                    crestData2 = data.mCrestDatas[i];
+                    curCrest = data.mCrestDatas[i];
                 }
 
                 // Slot numbers passed to the item are 1-based.
-                mChangeCrestItemList[i].RefreshData(crestData2, crestData1, data, i + 1, isPlayEffect);
+                mChangeCrestItemList[i].RefreshData(curCrest, newCrest, data, i + 1, isPlayEffect);
             }
         }
 
