@@ -440,18 +440,18 @@ namespace GameLib
             Vector2 RDP = new Vector3(vect[2].x, vect[2].y);
             Vector2 RTP = new Vector3(vect[1].x, vect[1].y);
             Vector2 LDP = new Vector3(vect[3].x, vect[3].y);
-            bool _isOut1 = false;
-            bool _isOut2 = false;
+            bool _isStartOut = false;
+            bool _isEndOut = false;
             int _outCount = 0;
            
                 if (!MathUtils.IsQuadInter(LTP, RDP, RTP, LDP, startPoint))
                 {
-                    _isOut1 = true;
+                    _isStartOut = true;
                     _outCount++;
                 }
                 if (!MathUtils.IsQuadInter(LTP, RDP, RTP, LDP, endPoint))
                 {
-                    _isOut2 = true;
+                    _isEndOut = true;
                     _outCount++;
                 }
 
@@ -486,15 +486,15 @@ namespace GameLib
                 if (inter == -1)
                     return;
 
-                if (_isOut1 && !_isOut2)
+                if (_isStartOut && !_isEndOut)
                 {
                     startPoint = interPoints[0];
                 }
-                else if (!_isOut1 && _isOut2)
+                else if (!_isStartOut && _isEndOut)
                 {
                     endPoint = interPoints[0];
                 }
-                else if(_isOut1 && _isOut2)
+                else if(_isStartOut && _isEndOut)
                 {
                     float dis1 = Vector3.Distance(startPoint, interPoints[0]);
                     float dis2 = Vector3.Distance(startPoint, interPoints[1]);
