@@ -482,8 +482,8 @@ namespace GameLib
             {
                 for (int j = 0; j < _data.Config.type; j++)
                 {
-                    UnityEngine.Vector2 tempv2 = new UnityEngine.Vector2(_data.GetCityPos().x + i, _data.GetCityPos().y - j);
-                    string str = UVToStr((int)tempv2.x, (int)tempv2.y);
+                    UnityEngine.Vector2 tileUV = new UnityEngine.Vector2(_data.GetCityPos().x + i, _data.GetCityPos().y - j);
+                    string str = UVToStr((int)tileUV.x, (int)tileUV.y);
                     uvlist.Add(str);
                 }
             }
@@ -501,8 +501,8 @@ namespace GameLib
             {
                 for (int j = 0; j < _data.Config.type; j++)
                 {
-                    UnityEngine.Vector2 tempv2 = new UnityEngine.Vector2(_data.GetCityPos().x + i, _data.GetCityPos().y - j);
-                    uvlist.Add(tempv2);
+                    UnityEngine.Vector2 tileUV = new UnityEngine.Vector2(_data.GetCityPos().x + i, _data.GetCityPos().y - j);
+                    uvlist.Add(tileUV);
                 }
             }
             return uvlist;
@@ -521,8 +521,8 @@ namespace GameLib
             {
                 for (int j = 0; j < area; j++)
                 {
-                    UnityEngine.Vector2 tempv2 = new UnityEngine.Vector2(x +i, y - j);
-                    uvlist.Add(tempv2);
+                    UnityEngine.Vector2 tileUV = new UnityEngine.Vector2(x +i, y - j);
+                    uvlist.Add(tileUV);
                 }
             }
             return uvlist;
