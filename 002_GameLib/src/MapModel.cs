@@ -811,10 +811,10 @@ namespace GameLib
 				case MapInfoType.monster:
 				case MapInfoType.monsterBoss:
 				case MapInfoType.TeamBoss:
-					long[] keys1 = ConfigManager.Instance.GetConfigSidDic<MapMonsterConfig> ();
-					for (int i = 0; i < keys1.Length; i++) 
+					long[] monsterSids = ConfigManager.Instance.GetConfigSidDic<MapMonsterConfig> ();
+					for (int i = 0; i < monsterSids.Length; i++) 
 					{
-						MapMonsterConfig tempConfig = ConfigManager.Instance.GetConfigFromDic<MapMonsterConfig> (keys1[i]);
+						MapMonsterConfig tempConfig = ConfigManager.Instance.GetConfigFromDic<MapMonsterConfig> (monsterSids[i]);
 						if (tempConfig.type == detailType) 
 						{
 							return tempConfig;
@@ -823,10 +823,10 @@ namespace GameLib
 					return null;
 				
 				case MapInfoType.resource:
-					long[] keys2 = ConfigManager.Instance.GetConfigSidDic<MapResourseConfig> ();
-					for (int i = 0; i < keys2.Length; i++) 
+					long[] resSids = ConfigManager.Instance.GetConfigSidDic<MapResourseConfig> ();
+					for (int i = 0; i < resSids.Length; i++) 
 					{
-						MapResourseConfig tempConfig = ConfigManager.Instance.GetConfigFromDic<MapResourseConfig> (keys2[i]);
+						MapResourseConfig tempConfig = ConfigManager.Instance.GetConfigFromDic<MapResourseConfig> (resSids[i]);
 						if (tempConfig.Lv == lv && (int)tempConfig.ResType == detailType) 
 						{
 							return tempConfig;
