@@ -636,8 +636,8 @@ namespace GameLib
 				{
 					// Tilts each entry by the angle between the reference axis and the entry,
 					// measured from rotationPoint1. This happens only when both points are set.
-					var angle1 = Vector3.Angle(rotationPoint2.position - rotationPoint1.position, tran.position - rotationPoint1.position);
-					tran.localEulerAngles = new Vector3(0, 0, angle1);
+					var tiltAngle = Vector3.Angle(rotationPoint2.position - rotationPoint1.position, tran.position - rotationPoint1.position);
+					tran.localEulerAngles = new Vector3(0, 0, tiltAngle);
 				}
 			}
 			else
