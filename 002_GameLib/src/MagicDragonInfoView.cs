@@ -72,26 +72,26 @@ using HonorFore.App;
         /// rather than by adding the shown strings.
         /// </summary>
         private void MagicUI() {
-            AttributeClass attributeClass1 = m_Data.GetMagicDragonSelfAttributeByLv(m_Data.lv);
-            AttributeClass attributeClass3 = m_Data.GetMagicDragonSelfAttributeByWenZhang();
+            AttributeClass lvAttr = m_Data.GetMagicDragonSelfAttributeByLv(m_Data.lv);
+            AttributeClass crestAttr = m_Data.GetMagicDragonSelfAttributeByWenZhang();
             m_Title.text = Lang.get("MagicDragon_Tab_39");
             m_ItemTitle.text = Lang.get("MagicDragon_Tab_33");
-            m_ItemValue1.text = attributeClass1.GetShowAttributeByType(PropType.MDAnger).ToString();
-            m_ItemValue3.text = attributeClass3.GetShowAttributeByType(PropType.MDAnger).ToString();
-            m_ItemValue4.text = (attributeClass1 + attributeClass3).GetShowAttributeByType(PropType.MDAnger).ToString();
+            m_ItemValue1.text = lvAttr.GetShowAttributeByType(PropType.MDAnger).ToString();
+            m_ItemValue3.text = crestAttr.GetShowAttributeByType(PropType.MDAnger).ToString();
+            m_ItemValue4.text = (lvAttr + crestAttr).GetShowAttributeByType(PropType.MDAnger).ToString();
         }
 
         /// <summary>
         /// Same layout as the anger popup, reading rage recovery rate instead.
         /// </summary>
         private void MagicRecoveryUI() {
-            AttributeClass attributeClass1 = m_Data.GetMagicDragonSelfAttributeByLv(m_Data.lv);
-            AttributeClass attributeClass3 = m_Data.GetMagicDragonSelfAttributeByWenZhang();
+            AttributeClass lvAttr = m_Data.GetMagicDragonSelfAttributeByLv(m_Data.lv);
+            AttributeClass crestAttr = m_Data.GetMagicDragonSelfAttributeByWenZhang();
             m_Title.text = Lang.get("MagicDragon_Tab_38");
             m_ItemTitle.text = Lang.get("MagicDragon_Tab_32");
-            m_ItemValue1.text = attributeClass1.GetShowAttributeByType(PropType.MDRageRecoveryRate).ToString();
-            m_ItemValue3.text = attributeClass3.GetShowAttributeByType(PropType.MDRageRecoveryRate).ToString();
-            m_ItemValue4.text = (attributeClass1 + attributeClass3).GetShowAttributeByType(PropType.MDRageRecoveryRate).ToString();
+            m_ItemValue1.text = lvAttr.GetShowAttributeByType(PropType.MDRageRecoveryRate).ToString();
+            m_ItemValue3.text = crestAttr.GetShowAttributeByType(PropType.MDRageRecoveryRate).ToString();
+            m_ItemValue4.text = (lvAttr + crestAttr).GetShowAttributeByType(PropType.MDRageRecoveryRate).ToString();
         }
 
         private void CloseWindow() {
