@@ -136,8 +136,8 @@ public class MapBuildingUpgradeView : HonorFore.GUI.AorUI.layout.AorWindowBase
         // picture.
         if (item.texture == null)
         {
-            TerrainConfig terrainConfig1 = MapModel.Instance.TerrainConfigDic[mapBuildingData.TreeainType];
-            item.LoadImage(terrainConfig1.GetQuadImagePathByShowSpriteId(mapBuildingData.spriteId).ToString(), (texture) => {
+            TerrainConfig terrainConfig = MapModel.Instance.TerrainConfigDic[mapBuildingData.TreeainType];
+            item.LoadImage(terrainConfig.GetQuadImagePathByShowSpriteId(mapBuildingData.spriteId).ToString(), (texture) => {
                 texture.SetNativeSize();
             });
   
@@ -201,16 +201,16 @@ public class MapBuildingUpgradeView : HonorFore.GUI.AorUI.layout.AorWindowBase
                 if (i < curAttrs.Count)
                 {
                     var curText = curNode.Find("bValue").GetComponent<Text>();
-                    string attrName1 = Lang.get("MapBuildingAttribute_" + (int)curAttrs[i].Key);
-                    float attrValue1 = curAttrs[i].Value;
+                    string attrName = Lang.get("MapBuildingAttribute_" + (int)curAttrs[i].Key);
+                    float attrValue = curAttrs[i].Value;
                     // Attack is stored scaled by 100 and is shown divided, e.g. 1250 displays as
                     // 12.5; its CD is passed to the localized format too.
                     if (curAttrs[i].Key == MapBuildingAttributeType.Atk)
                     {
-                        attrValue1 /= 100;
+                        attrValue /= 100;
                         dpsCD = mapBuildingData.GetAttrValue(mapBuildingData.Lv, MapBuildingAttributeType.CD);
                     }
-                    curText.text = attrName1 + " " + ColorTools.HandlerTextAddColor(new Color32(241, 241, 241, 255), Lang.get("MapBuildingAttribute_value_" + (int)curAttrs[i].Key, attrValue1.ToString(), dpsCD));
+                    curText.text = attrName + " " + ColorTools.HandlerTextAddColor(new Color32(241, 241, 241, 255), Lang.get("MapBuildingAttribute_value_" + (int)curAttrs[i].Key, attrValue.ToString(), dpsCD));
                 }
 
                 if (i < nextAttrs.Count)
