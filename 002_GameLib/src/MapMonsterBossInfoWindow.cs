@@ -223,7 +223,7 @@ using HonorFore.Asset;
                 Text orderText = trans.Find("RankText").GetComponent<Text>();
                 Text nameText = trans.Find("Name").GetComponent<Text>();
                 Text countText = trans.Find("Info1").GetComponent<Text>();
-                Text countText2 = trans.Find("Info2").GetComponent<Text>();
+                Text killCountText = trans.Find("Info2").GetComponent<Text>();
                 orderImage.gameObject.SetActive(_data.orderId <= 3);
                 orderText.gameObject.SetActive(_data.orderId > 3);
                 if (_data.orderId > 3)
@@ -237,7 +237,7 @@ using HonorFore.Asset;
                 }
                 nameText.text = _data.name;
                 countText.text = _data.sociatyName;
-                countText2.text = GameUtils.NumToFormatString(_data.killNum);
+                killCountText.text = GameUtils.NumToFormatString(_data.killNum);
 
             }, "TSUprefabs/MapPointInfo/MonsterBossRankItem");
           
