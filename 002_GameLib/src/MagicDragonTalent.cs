@@ -56,11 +56,11 @@ namespace GameLib
         public void IniTalen(int star)
         {
             UIUtils.ClearChildren(mGrid);
-            var base1 = ConfigManager.Instance.GetConfigFromDic<MagicDragonTalentBaseConfig>(mBaseConfig.talentID);
-            mTittle.text = base1.name;
-            for (int i = 0; i < base1.talenEffectIDs.Length; i++)
+            var baseConfig = ConfigManager.Instance.GetConfigFromDic<MagicDragonTalentBaseConfig>(mBaseConfig.talentID);
+            mTittle.text = baseConfig.name;
+            for (int i = 0; i < baseConfig.talenEffectIDs.Length; i++)
             {
-                var eff= ConfigManager.Instance.GetConfigFromDic<MagicDragonTalentEffectConfig>(base1.talenEffectIDs[i]);
+                var eff= ConfigManager.Instance.GetConfigFromDic<MagicDragonTalentEffectConfig>(baseConfig.talenEffectIDs[i]);
                 var go =UIUtils.AddChild(mItem.gameObject, mGrid);
                 InitEffectItem(go.transform,eff, star);
             }
@@ -72,16 +72,16 @@ namespace GameLib
             img.LoadImage(effectConfig.icon);
             AorText tex = eff.Find("Icon/Text").GetComponent<AorText>();
             tex.text = effectConfig.effectDes;
-            var lock1 = eff.Find("Icon/lock");
+            var lockIcon = eff.Find("Icon/lock");
             // The lock shows while the star level is below the effect's opening star; at exactly
             // that star it is unlocked.
-            lock1.gameObject.SetActive(star< effectConfig.openStar);
-            var star1 = eff.Find("Icon/Star");
+            lockIcon.gameObject.SetActive(star< effectConfig.openStar);
+            var starRoot = eff.Find("Icon/Star");
             // Shows as many star icons as the opening star, e.g. openStar 3 shows the first three
             // children; any beyond the children count are not shown.
-            for (int j = 0; j < star1.childCount; j++)
+            for (int j = 0; j < starRoot.childCount; j++)
             {
-                star1.GetChild(j).gameObject.SetActive(j < effectConfig.openStar);
+                starRoot.GetChild(j).gameObject.SetActive(j < effectConfig.openStar);
             }
         }
         /// <summary>
