@@ -349,8 +349,7 @@ namespace GameLib
             {
                 return null;
             }
-            var value = m_MarchDataList.Find(v => v._MapArmyData.ContainMapArmyData(_armyData));
-            return value;
+            return m_MarchDataList.Find(v => v._MapArmyData.ContainMapArmyData(_armyData));
         }
 
         /// <summary>
