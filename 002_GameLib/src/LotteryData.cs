@@ -280,8 +280,7 @@ namespace GameLib
 
                     int level = PlayerModel.Inst.Lv;
                     //base1 + floor(level/base2)*base3
-                    int count = (int)(base1 + (level / base2) * base3);
-                    return count;
+                    return base1 + (level / base2) * base3;
                 }
                 else
                     return m_BaseData.timeLimit;
