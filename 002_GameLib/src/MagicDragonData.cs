@@ -301,8 +301,7 @@ namespace GameLib
                 attr.Add(id);
                 str += id + "===";
             }
-            MagicDragonCrestData crestData = new MagicDragonCrestData(sid, attr);
-            return crestData;
+            return new MagicDragonCrestData(sid, attr);
         }
         /// <summary>
         /// 更换纹章
@@ -368,8 +367,7 @@ namespace GameLib
         public AttributeClass GetMagicDragonSelfAttributeByKeji()
         {
             // Always returns an empty AttributeClass.
-            AttributeClass attribute = new AttributeClass();
-            return attribute;
+            return new AttributeClass();
         }
 
         /// <summary>
