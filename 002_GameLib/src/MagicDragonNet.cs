@@ -205,8 +205,7 @@ namespace GameLib
                 long attId = StringUtils.Str2Long(nowCrestAttData.Value[j].GetValueString());
                 attIdList.Add(attId);
             }
-            MagicDragonCrestData cre  = new MagicDragonCrestData(index, attIdList);
-            return cre;
+            return new MagicDragonCrestData(index, attIdList);
 
         }
 
