@@ -341,8 +341,7 @@ namespace GameLib
 
         public Vector2 GetHeroScreenAnchorPosition()
         {
-            Vector2 screenRes = AppMain.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(heroBtn.transform.position);
-            return screenRes;
+            return AppMain.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(heroBtn.transform.position);
         }
 
         /// <summary>
