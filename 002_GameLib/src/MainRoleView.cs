@@ -97,8 +97,7 @@ namespace GameLib
         {
             // Converts the head button's world position through the UI camera. The result is in
             // screen pixels, with the z depth dropped.
-            var pos = AppMain.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(iconBtn.transform.position);
-            return pos;
+            return AppMain.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(iconBtn.transform.position);
         }
 		void OnClickVipBtn()
 		{
