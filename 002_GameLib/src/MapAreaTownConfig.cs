@@ -284,8 +284,7 @@ namespace GameLib
         public static MapAreaTownConfig GetMapTownConfigByPos(int pos)
         {
             Vector2 vector = MapUtils.IntToUV(pos);
-            MapAreaTownConfig config = GetMapAreaTownConfigByVec(vector);
-            return config;
+            return GetMapAreaTownConfigByVec(vector);
         }
 
         public string[] GetConditionName()
