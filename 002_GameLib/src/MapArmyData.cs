@@ -781,8 +781,7 @@ namespace GameLib
         {
             // The text key is "Formation_State_" followed by the numeric value of the enum, so
             // renumbering FormationState changes the labels.
-            string state = Lang.get("Formation_State_" + ((int)_state).ToString());
-            return state;
+            return Lang.get("Formation_State_" + ((int)_state).ToString());
         }
 
         /// <summary>
