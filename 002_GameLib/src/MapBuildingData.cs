@@ -122,9 +122,7 @@ namespace GameLib
         /// <returns></returns>
         public int GetBuildMaxNum()
         {
-            int num = 0;
-            num= SociatySystemModel.Inst.MySociatyData.GetCurrLvCanBuildNumBySid(bsid);
-            return num;
+            return SociatySystemModel.Inst.MySociatyData.GetCurrLvCanBuildNumBySid(bsid);
         }
 
 
