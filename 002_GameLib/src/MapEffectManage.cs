@@ -35,8 +35,7 @@ namespace GameLib
         {
             get
             {
-                MapEffectManage _instance = instance ?? (instance = new MapEffectManage());
-                return _instance;
+                return instance ?? (instance = new MapEffectManage());
             }
         }
         #endregion
