@@ -729,8 +729,7 @@ public List<PlayerMapFunc> GetTileFuncList(TileMapData45R _dataTile, int u, int 
 
 public string GetMapTileFuncIcon(PlayerMapFunc type)
 {
-    string _path = MapUtils.GetFuncIconName(type);
-    return _path;
+    return MapUtils.GetFuncIconName(type);
 }
 
 public bool IsAarrisonDispatched(string target,FormationState state)
