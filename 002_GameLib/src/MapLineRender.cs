@@ -940,8 +940,7 @@ namespace GameLib
             }
             GameObject obj = armyList[0].obj;
             int[] pos = mapView.getLiveTileInWorldPos(obj.transform.position, true);
-            int sid = MapUtils.UVToInt(pos[0], pos[1]);
-            return sid;
+            return MapUtils.UVToInt(pos[0], pos[1]);
         }
 
 
