@@ -786,8 +786,7 @@ namespace GameLib
 			_dataUV.y += 0.63f;
 
 			Vector2 viewCenter = new Vector2 (mapTileView.logicIndexU,mapTileView.logicIndexV);
-			int dis = Mathf.CeilToInt (Vector2.Distance (_dataUV, viewCenter));
-			return dis;
+			return Mathf.CeilToInt (Vector2.Distance (_dataUV, viewCenter));
 		}
 
 		/// <summary>
