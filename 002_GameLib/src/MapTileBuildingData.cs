@@ -554,8 +554,7 @@ namespace GameLib
             {
                 return BuildingStateNeedTime;
             }
-            int costTime = Config.GetUpgradeCostTime(_lv, TownTileDataType);
-            return costTime;
+            return Config.GetUpgradeCostTime(_lv, TownTileDataType);
         }
         // 获取建筑重建花费的时间
         public int GetRebuildCostTime()
@@ -565,8 +564,7 @@ namespace GameLib
             {
                 return BuildingStateNeedTime;
             }
-            int costTime = Config.GetTownBuildingAttr(Lv, MapBuildingAttributeType.RebuildCostTime, TownTileDataType);
-            return costTime;
+            return Config.GetTownBuildingAttr(Lv, MapBuildingAttributeType.RebuildCostTime, TownTileDataType);
         }
 
         // 获取升级需要花费的某种资源类型数量
