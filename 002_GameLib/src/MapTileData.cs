@@ -292,8 +292,7 @@ namespace GameLib
 
         public virtual List<PlayerMapFunc> GetTileFuncList(int _u, int _v)
         {
-            List<PlayerMapFunc> funcList = new List<PlayerMapFunc>();
-            return funcList;
+            return new List<PlayerMapFunc>();
         }
 
         public virtual bool UseMapTileFunction(MapTileView mapView, PlayerMapFunc type, params object[] args)
