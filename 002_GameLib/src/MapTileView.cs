@@ -77,8 +77,7 @@ namespace GameLib
             };
             mDragMoveComponent.SetBound(vec =>
             {
-                Vector3 bound = ModifBounds(vec);
-                return bound;
+                return ModifBounds(vec);
             });
 
 
