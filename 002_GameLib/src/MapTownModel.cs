@@ -370,8 +370,7 @@ namespace GameLib
         {
             MapAreaTownConfig cfg = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(tsid);
             // Returns null when the tile at the town's coordinate is not a town tile.
-            MapTileTownData tileData = MapModel.Instance.GetMapTileData(MapUtils.UVToInt(cfg.UVCoord[0], cfg.UVCoord[1])) as MapTileTownData;
-            return tileData;
+            return MapModel.Instance.GetMapTileData(MapUtils.UVToInt(cfg.UVCoord[0], cfg.UVCoord[1])) as MapTileTownData;
         }
         /// <summary>
         /// A missing old uid counts as "0", so an unowned town compares equal to a new owner id of
@@ -783,8 +782,7 @@ namespace GameLib
         #region 城池有活动，数值变动消息
         public MapTownLvConfig GetTownLvConfig(int Lv)
         {
-            MapTownLvConfig cfg = ConfigManager.Instance.GetConfigFromDic<MapTownLvConfig>((long)Lv);
-            return cfg;
+            return ConfigManager.Instance.GetConfigFromDic<MapTownLvConfig>((long)Lv);
         }
         MapTownCycleConfig TownCycleConfig
         {
