@@ -41,8 +41,7 @@ namespace GameLib
         public static int UVToInt(int u, int v)
         {
             //先把u向左移动16位，再与v做或运算
-            int id = (u << 16) | v;
-            return id;
+            return (u << 16) | v;
         }
 
         /// <summary>
