@@ -144,8 +144,7 @@ namespace GameLib{
             Vector3 point2Point1 = point - linePoint1;
             Vector3 point2Point2 = linePoint2 - linePoint1;
             Vector3 linePoint1Point = Vector3.Project(point2Point1, point2Point2);
-            float Distance = Mathf.Sqrt((Mathf.Pow(Vector3.Magnitude(point2Point1), 2)) - Mathf.Pow(Vector3.Magnitude(linePoint1Point), 2));
-            return Distance;
+            return Mathf.Sqrt((Mathf.Pow(Vector3.Magnitude(point2Point1), 2)) - Mathf.Pow(Vector3.Magnitude(linePoint1Point), 2));
         }
 
         public static double PointToSegDist(Vector3 point, Vector3 linePoint1, Vector3 linePoint2)
