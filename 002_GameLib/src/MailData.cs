@@ -2106,7 +2106,7 @@ namespace GameLib
             string result = "";
             // MailType value 0 takes the battle-report title path; all other mail uses the theme
             // path.
-            if ((int)this.MailType == 0)
+            if (this.MailType == MailType.BattleReport)
             {
                 result = GetReviewItemFormat();
             }
