@@ -787,7 +787,7 @@ namespace GameLib
         /// </summary>
         void InitCityWeather(params object[] _Args)
         {
-            if ((int)EffectPositionModel.Inst.MajorCityWeather == 0)
+            if (EffectPositionModel.Inst.MajorCityWeather == MajorCityWeatherState.Sunshine)
             {
                 if (mMajorCityWeather == null)
                 {
