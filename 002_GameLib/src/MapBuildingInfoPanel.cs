@@ -497,7 +497,7 @@ namespace GameLib
 
 			// Hidden for positions numbered above 7; shown but grayed for anyone who is not the
 			// consul.
-			btn2.gameObject.SetActive( (int)SociatySystemModel.Inst.MySelf.Position <= 7);
+			btn2.gameObject.SetActive( SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.Vice_President7);
 			btn2.onClick.RemoveAllListeners();
 			btn2.onClick.AddListener(()=>{
 				//建造
