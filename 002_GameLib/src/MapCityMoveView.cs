@@ -497,7 +497,7 @@ namespace GameLib
                         return;
                     }
                     // Only guild positions 7 or lower may call the army.
-                    if ((int)SociatySystemModel.Inst.MySelf.Position > 7)
+                    if (SociatySystemModel.Inst.MySelf.Position > SociatyPositionType.Vice_President7)
                     {
                         PopViewManager.Instance.ShowFloatView(Lang.get("ActivityTips_5"), 0.5f);
                         Close();
