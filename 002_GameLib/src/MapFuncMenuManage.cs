@@ -571,7 +571,7 @@ public bool OnFuncClick(PlayerMapFunc type,TileMapData45R _dataTile,params objec
                     {
                         // Only members whose position value is 7 or lower may open the alliance
                         // building selection; others fall through with no message.
-                        if((int)SociatySystemModel.Inst.MySelf.Position <= 7)
+                        if(SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.Vice_President7)
                         {
                             if (!SociatySystemModel.Inst.MySociatyData.HasCanBuildSocBuilding())
                             {
