@@ -696,7 +696,7 @@ namespace GameLib
 
                 // Only alliance positions with a value of 7 or below may demolish or use the
                 // special strike.
-                if ((int)SociatySystemModel.Inst.MySelf.Position <= 7)
+                if (SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.Vice_President7)
                 {
                     // While demolition is in progress, the demolish and strike actions are hidden.
                     if (this.BuildingServceState != MapBuildingState.Destorying)
