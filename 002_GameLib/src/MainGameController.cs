@@ -1860,17 +1860,17 @@ namespace GameLib
                 }
             }
 
-            var aa = mManager.GetSubFloatingLayerFromUIBackLayer("HarvertFloat");
-            if (aa != null)
+            var harvestFloatLayer = mManager.GetSubFloatingLayerFromUIBackLayer("HarvertFloat");
+            if (harvestFloatLayer != null)
             {
-                GameObject.Destroy(aa.gameObject);
+                GameObject.Destroy(harvestFloatLayer.gameObject);
             }
-            var ab = new List<MajorBuildAreaItemData>(mBuildAreaList.Values);
-            for (int i = 0; i < ab.Count; i++)
+            var buildAreas = new List<MajorBuildAreaItemData>(mBuildAreaList.Values);
+            for (int i = 0; i < buildAreas.Count; i++)
             {
-                if (ab[i].ShowFloatingItem != null)
+                if (buildAreas[i].ShowFloatingItem != null)
                 {
-                    GameObject.Destroy(ab[i].ShowFloatingItem.gameObject);
+                    GameObject.Destroy(buildAreas[i].ShowFloatingItem.gameObject);
                 }
             }
 
