@@ -1484,8 +1484,8 @@ namespace GameLib
 			// The listener is one-shot, so a repeated request does not stack handlers. Only the
 			// reply "0" continues to the confirm box.
 			Main.Inst.GlobalEvent.RemoveEvent(eSDKEvent.show_exit_success);
-			string b = args[0] as string;
-			if (b == "0")
+			string reply = args[0] as string;
+			if (reply == "0")
 			{
 				this.ShowQuitApplication();
 			}
