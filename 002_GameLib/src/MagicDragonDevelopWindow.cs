@@ -155,21 +155,21 @@ namespace GameLib
             RefreshTab();
             // The first start argument is expected to be the MagicDragonData being developed.
             RefreshUI(ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.MagicDragonDevelopWindow, null)[0] as MagicDragonData);
-            SceneManager ma = AppMain.Instance.GetManager<SceneManager>();
+            SceneManager sceneManager = AppMain.Instance.GetManager<SceneManager>();
             // The dragon model is taken from the first child of "point" in the separately loaded
             // scene. The rotate control is only hooked up when that model exists.
-            GameScene g = ma.GetLoadedScene("Scenes/molong/molong_scene_combined");
-            if (g != null)
+            GameScene dragonScene = sceneManager.GetLoadedScene("Scenes/molong/molong_scene_combined");
+            if (dragonScene != null)
             {
-                Transform too = g.sceneRoot.transform.Find("point");
-                if (too.childCount > 0)
+                Transform pointRoot = dragonScene.sceneRoot.transform.Find("point");
+                if (pointRoot.childCount > 0)
                 {
-                    GameObject obj = too.GetChild(0).gameObject;
-                    modelView = obj.GetComponent<ModelView>();
-                    modelView.ModelAnimator = obj.GetComponentInChildren<Animator>();
-                    modelView.ModelAnimation = obj.GetComponentInChildren<Animation>();
+                    GameObject dragonModel = pointRoot.GetChild(0).gameObject;
+                    modelView = dragonModel.GetComponent<ModelView>();
+                    modelView.ModelAnimator = dragonModel.GetComponentInChildren<Animator>();
+                    modelView.ModelAnimation = dragonModel.GetComponentInChildren<Animation>();
                     // The rotate controller's callback plays the "fire" animation.
-                    mRotate.Inite(obj.transform, true, () => { PlayAnim(); });
+                    mRotate.Inite(dragonModel.transform, true, () => { PlayAnim(); });
                 }
             }
         }
