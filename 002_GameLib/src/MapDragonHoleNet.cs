@@ -28,8 +28,8 @@ namespace GameLib
                 // all.
                 if (msg != null && msg.GetValue("msg") is ErlType )
                 {
-                    var a = msg.GetValue("msg");
-                    callBack(a);
+                    var reply = msg.GetValue("msg");
+                    callBack(reply);
                 }
             }, NetDef.SendType.NORMAL);
         }
