@@ -296,12 +296,12 @@ namespace GameLib
                 List<Vector2> VoList = MapUtils.GetPointArea(minU, maxU, size);
                 for (int i = 0; i < VoList.Count; i++)
                 {
-                    Vector2 e = VoList[i];
-                    TileMapData45R tileData = MapModel.Instance.FindTileMapData((int)e.x, (int)e.y);
-                    MapTileData mapTileData = MapModel.Instance.GetMapTileData(MapUtils.UVToInt(e));
+                    Vector2 cell = VoList[i];
+                    TileMapData45R tileData = MapModel.Instance.FindTileMapData((int)cell.x, (int)cell.y);
+                    MapTileData mapTileData = MapModel.Instance.GetMapTileData(MapUtils.UVToInt(cell));
                     // The background is hidden if any cell in its area already holds a tile
                     // sprite, map tile data, or the player's city.
-                    if ((tileData.spriteId != 0) || (mapTileData != null) || (e == MapModel.Instance.myCityMapPos))
+                    if ((tileData.spriteId != 0) || (mapTileData != null) || (cell == MapModel.Instance.myCityMapPos))
                     {
                         spriteRenderBg.gameObject.SetActive(false);
                         return false;
@@ -363,10 +363,10 @@ namespace GameLib
                 List<Vector2> VoList = MapUtils.GetPointArea(minU, minV, size);
                 for (int i = 0; i < VoList.Count; i++)
                 {
-                    Vector2 e = VoList[i];
-                    TileMapData45R tileData = MapModel.Instance.FindTileMapData((int)e.x, (int)e.y);
-                    MapTileData mapTileData = MapModel.Instance.GetMapTileData(MapUtils.UVToInt(e));
-                    if ((tileData.spriteId != 0) || (mapTileData != null) || (e == MapModel.Instance.myCityMapPos))
+                    Vector2 cell = VoList[i];
+                    TileMapData45R tileData = MapModel.Instance.FindTileMapData((int)cell.x, (int)cell.y);
+                    MapTileData mapTileData = MapModel.Instance.GetMapTileData(MapUtils.UVToInt(cell));
+                    if ((tileData.spriteId != 0) || (mapTileData != null) || (cell == MapModel.Instance.myCityMapPos))
                     {
                         // Unlike DrawBackSprite, a blocked area here deactivates this whole tile
                         // GameObject, not only the quad.
@@ -425,17 +425,17 @@ namespace GameLib
                 quadAtlasSprite.spriteName = spriteName;
 
                 int aresSize = mConfig.GetAreaSize();
-                Vector3 a = Vector3.zero;
+                Vector3 offset = Vector3.zero;
                 // Areas of 4 or more cells are raised by half a tile for each extra cell along a
                 // side. An area of 4 (2×2) rises by tileSize.y/2, and an area of 9 (3×3) by
                 // tileSize.y.
                 if (aresSize >= 4)
                 {
-                    a.y += mapView.tileSize.y / 2 * (Mathf.Sqrt(aresSize) - 1);
+                    offset.y += mapView.tileSize.y / 2 * (Mathf.Sqrt(aresSize) - 1);
                 }
 
-                a+=mConfig.OffsetPos;
-                quadAtlasSprite.transform.localPosition = a;
+                offset+=mConfig.OffsetPos;
+                quadAtlasSprite.transform.localPosition = offset;
 
                 quadAtlasSprite.gameObject.SetActive(true);
                 //设置大小
@@ -496,15 +496,15 @@ namespace GameLib
                                 return;
 
                                int aresSize = mConfig.GetAreaSize();
-                               Vector3 a = Vector3.zero;
+                               Vector3 offset = Vector3.zero;
                                float y = mapView.tileSize.y / 2 * (Mathf.Sqrt(aresSize) - 1);
                                if (aresSize >= 4)
                                {
-                                   a.y += y ;
+                                   offset.y += y ;
                                }
                                int sort = TileMapData.GetSorting(u, v);
-                               a+=mConfig.OffsetPos;
-                               quadTextureRender.transform.localPosition=a;
+                               offset+=mConfig.OffsetPos;
+                               quadTextureRender.transform.localPosition=offset;
                                quadTextureRender.material = mat;
                                // The quad's size in world units is the texture size divided by
                                // pixels per unit. Z uses the mean of width and height. For
@@ -543,14 +543,14 @@ namespace GameLib
             if (isShow)
             {
                 int aresSize = mConfig.GetAreaSize();
-                Vector3 a = Vector3.zero;
+                Vector3 offset = Vector3.zero;
                 if (aresSize >= 4)
                 {
-                    a.y += mapView.tileSize.y / 2 * (Mathf.Sqrt(aresSize) - 1);
+                    offset.y += mapView.tileSize.y / 2 * (Mathf.Sqrt(aresSize) - 1);
                 }
                 
-                a+=mConfig.OffsetPos;
-                spriteRenderTile.transform.localPosition = a;
+                offset+=mConfig.OffsetPos;
+                spriteRenderTile.transform.localPosition = offset;
 
                 spriteRenderTile.sortingOrder = TileMapData.GetSorting(u, v);
 
@@ -645,12 +645,12 @@ namespace GameLib
                         if(mat==null)
                         return;
 
-                        Vector3 a = Vector3.zero;
+                        Vector3 offset = Vector3.zero;
                         if (mConfig != null)
                         {
-                            a += mConfig.OffsetPos;
+                            offset += mConfig.OffsetPos;
                         }
-                        quadTextureRender.transform.localPosition = a;
+                        quadTextureRender.transform.localPosition = offset;
 
                         quadTextureRender.material = mat;
                         quadTextureRender.transform.localScale = new Vector3(mat.mainTexture.width / mapView.DefaultSpritePixelsPerUnit, mat.mainTexture.height / mapView.DefaultSpritePixelsPerUnit, (mat.mainTexture.height + mat.mainTexture.width) / 2f / mapView.DefaultSpritePixelsPerUnit);
