@@ -138,7 +138,7 @@ namespace GameLib
             }
             ErlArray infoErl = erlArr.Value[1] as ErlArray;
             MapInfoType _type = (MapInfoType)StringUtils.Str2Int(infoErl.Value[0].GetValueString());
-            int s = StringUtils.Str2Int(erlArr.Value[0].GetValueString());
+            int posInt = StringUtils.Str2Int(erlArr.Value[0].GetValueString());
             MapTileData _tile = null;
             if (_type == MapInfoType.mapcity)
             {
@@ -148,7 +148,7 @@ namespace GameLib
             else if (_type == MapInfoType.TownBuilding)
             {
                 //主城建筑数据即马上自己的
-                _tile = MapModel.Instance.GetMapTileData(s);
+                _tile = MapModel.Instance.GetMapTileData(posInt);
             }
             else
             {
