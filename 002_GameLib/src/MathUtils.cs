@@ -158,10 +158,10 @@ namespace GameLib{
                 return Vector3.Magnitude(point - linePoint1);
             }
 
-            double d2 = (linePoint2.x - linePoint1.x) * (linePoint2.x - linePoint1.x) + (linePoint2.y - linePoint1.y) * (linePoint2.y - linePoint1.y);
+            double lengthSq = (linePoint2.x - linePoint1.x) * (linePoint2.x - linePoint1.x) + (linePoint2.y - linePoint1.y) * (linePoint2.y - linePoint1.y);
             // A dot product of at least the squared length means the projection lies past
             // linePoint2, so the nearest point is that endpoint.
-            if (cross >= d2)
+            if (cross >= lengthSq)
             {
                 return Vector3.Magnitude(point - linePoint2);
             }
