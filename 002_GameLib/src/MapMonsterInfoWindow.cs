@@ -87,11 +87,11 @@ namespace GameLib
 
         private void duplicate_drop_addInvoke()
         {
-            ActivityDataBuff an = ActivityModel.Inst.GetTheAdditionActivity("monster_drop_add");
+            ActivityDataBuff dropBuff = ActivityModel.Inst.GetTheAdditionActivity("monster_drop_add");
 
             // Seconds left in the bonus: end (start plus duration) minus now, e.g. start 1000,
             // duration 600, now 1300 gives 300.
-            long time = an.durationTime + an.startTime - TimeKit.GetNowUnixTime();
+            long time = dropBuff.durationTime + dropBuff.startTime - TimeKit.GetNowUnixTime();
             Text activeTipText = (activeTip.transform.Find("Text")).GetComponent<Text>();
             if (time > 0)
             {
