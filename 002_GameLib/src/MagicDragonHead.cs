@@ -25,7 +25,7 @@ namespace GameLib
         AorRawImage image;
         Transform mBG;
         Transform mBG1;
-        Transform obj;
+        Transform mTran;
         MagicDragonView mMagicDragonView;
         Transform mEffect;
         int mIndex = 0;
@@ -33,15 +33,15 @@ namespace GameLib
         public override void OnAwake()
         {
             base.OnAwake();
-            obj = this.transform;
-            btn = obj.GetComponent<AorButton>();
-            red = obj.transform.Find("red");
-            mBG = obj.transform.Find("bg");
-            mBG1 = obj.transform.Find("bg1");
+            mTran = this.transform;
+            btn = mTran.GetComponent<AorButton>();
+            red = mTran.transform.Find("red");
+            mBG = mTran.transform.Find("bg");
+            mBG1 = mTran.transform.Find("bg1");
 
-            image = obj.transform.Find("Icon").GetComponent<AorRawImage>();
+            image = mTran.transform.Find("Icon").GetComponent<AorRawImage>();
 
-            mEffect = obj.transform.Find("Effect");
+            mEffect = mTran.transform.Find("Effect");
         }
         protected override void OnStart()
         {
