@@ -20,13 +20,13 @@ using HonorFore.App;
         private AorRawImage mBG;
 
 
-        public MagicDragonGlobalAttribute(GameObject obj,CallBack c) {
+        public MagicDragonGlobalAttribute(GameObject obj,CallBack callBack) {
             mObj = obj;
             mGrid = UIUtils.GetChild<GridLayoutGroup>(obj.transform, "Grid", true);
             lookBtn = UIUtils.GetChild<AorButton>(obj.transform, "Btn",true);
             mAttribute = obj.transform.Find("attribute");
             mBG = UIUtils.GetChild<AorRawImage>(obj.transform, "RawImage", true);
-            call = c;
+            call = callBack;
             lookBtn.onClick.AddListener(LookInfoBtnClick);
             mBG.LoadImage("Texture/MagicDragon/btn_page_02");
         }
@@ -60,13 +60,13 @@ using HonorFore.App;
             }
         }
 
-        private void SetAttributeInfo(GameObject item, string n, double tex) {
+        private void SetAttributeInfo(GameObject item, string attrName, double value) {
             AorImage icon = item.transform.Find("Icon").GetComponent<AorImage>();
             // The icon sprite name is "icon_" plus the enum name, so renaming a PropType member
             // breaks its icon.
-            icon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + n);
+            icon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + attrName);
             AorText numText = item.transform.Find("num").GetComponent<AorText>();
-            numText.text = tex.ToString();
+            numText.text = value.ToString();
         }
 
         private void LookInfoBtnClick() {
