@@ -723,12 +723,12 @@ namespace GameLib
                 }
             }
         }
-        void SetAttributeInfo(GameObject item, string n, string tex)
+        void SetAttributeInfo(GameObject item, string attrKey, string value)
         {
             AorText key = item.transform.Find("key").GetComponent<AorText>();
-            key.text = Lang.get(n);
-            AorText num = item.transform.Find("num").GetComponent<AorText>();
-            num.text = tex;
+            key.text = Lang.get(attrKey);
+            AorText numText = item.transform.Find("num").GetComponent<AorText>();
+            numText.text = value;
 
         }
         void InitSkillBtn(List<MagicDragonSkillData> skills)
