@@ -54,11 +54,11 @@ namespace GameLib
             }
         }
 
-        private CallBack m_callBack2;
+        private CallBack m_callBack;
 
         public void SendGetLotteryInfo(CallBack back = null )
         {
-            m_callBack2 = back;
+            m_callBack = back;
             ErlKVMessage msg = new ErlKVMessage("/game/lucky_draw/get_info");
             Access(msg, OnGetLotteryInfo);
         }
@@ -84,9 +84,9 @@ namespace GameLib
                     // The model is updated before the callback runs, so the callback sees the new
                     // data.
                     LotteryModel.Instance.OnReceiveLotteryInfo(_res);
-                    if (m_callBack2 != null)
+                    if (m_callBack != null)
                     {
-                        m_callBack2();
+                        m_callBack();
                     }
                 }
 
