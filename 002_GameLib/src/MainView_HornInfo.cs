@@ -67,10 +67,10 @@ namespace GameLib
 
         private void OnReceiveHornInfoUpdate2(params object[] args)
         {
-            bool flag = (bool) args[0];
+            bool isShow = (bool) args[0];
             // Hiding is done by a z scale of 10000 rather than deactivating, so the object keeps
             // running and keeps receiving events.
-            base.gameObject.transform.localScale = flag ? new Vector3(1f, 1f, 1f) : new Vector3(1f, 1f, 10000f);
+            base.gameObject.transform.localScale = isShow ? new Vector3(1f, 1f, 1f) : new Vector3(1f, 1f, 10000f);
         }
 
         private void ParseNextMsg()
