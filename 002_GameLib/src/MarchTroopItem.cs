@@ -677,7 +677,7 @@ namespace GameLib
             var effectPath = GetAttackAnimationEffectPath(_linedata);
             // The effect loads are deferred into callbacks so they start only when the chosen
             // soldier reaches its slot, not when attack begins.
-            CallBack callback = () =>
+            CallBack loadAttackEffect = () =>
             {
                 ResourceTool.CreatObj(effectPath, effect =>
                 {
@@ -695,7 +695,7 @@ namespace GameLib
             };
 
             var attackJinzhanEffectPath = GetAttackJinzhanAnimationEffectPath(_linedata);
-            CallBack callback2 = () =>
+            CallBack loadJinzhanEffect = () =>
             {
                 ResourceTool.CreatObj(attackJinzhanEffectPath, effect =>
                 {
@@ -717,13 +717,13 @@ namespace GameLib
                 MarchRoleItem _itemScrip = m_SoldierPlayList[i];
                 if (i == 3)
                 {
-                    _itemScrip.MoveToPos(target, _linedata, callback2);
+                    _itemScrip.MoveToPos(target, _linedata, loadJinzhanEffect);
                 }
                 else
                 {
                     if (i == 10)
                     {
-                        _itemScrip.MoveToPos(target, _linedata, callback);
+                        _itemScrip.MoveToPos(target, _linedata, loadAttackEffect);
                     }
                     else
                     {
