@@ -587,8 +587,8 @@ namespace GameLib
                 mCultivateEffectRoot.gameObject.SetActive(false);
                 return;
             }
-            var flag = MagicDragonModel.Instance.CheckCurDrgonIsShowRed(data.mSid);
-            if (flag)
+            var showRed = MagicDragonModel.Instance.CheckCurDrgonIsShowRed(data.mSid);
+            if (showRed)
             {
                 if (mCultivateEffect == null)
                 {
@@ -736,15 +736,15 @@ namespace GameLib
             MagicDragonTalentBaseConfig config = ConfigManager.Instance.GetConfigFromDic<MagicDragonTalentBaseConfig>(selecDragonConfig.talentID);
             // Skill slots are named children: "1" holds the talent, and "2" onward hold the skills
             // in order. The grid must have a slot named i+2 for each skill.
-            Transform tranYGT = mSkillGrid.Find("1");
+            Transform talentSlot = mSkillGrid.Find("1");
             GameObject talenItem = null;
-            if (tranYGT.childCount == 0)
+            if (talentSlot.childCount == 0)
             {
-                talenItem = UIUtils.AddChild(mSkillItem.gameObject, tranYGT);
+                talenItem = UIUtils.AddChild(mSkillItem.gameObject, talentSlot);
             }
             else
             {
-                talenItem = tranYGT.GetChild(0).gameObject;
+                talenItem = talentSlot.GetChild(0).gameObject;
             }
             talenItem.transform.localPosition = new Vector3(0, -100, 0);
             var moveTalent = talenItem.transform.DOLocalMoveY(0, 0.5f).SetDelay(0.1f);
@@ -759,10 +759,10 @@ namespace GameLib
             for (int i = 0; i < skills.Count; i++)
             {
                 GameObject skillItem = null;
-                Transform tranYG = mSkillGrid.Find((i + 2).ToString());
+                Transform skillSlot = mSkillGrid.Find((i + 2).ToString());
                 if (skilList.Count <= i)
                 {
-                    skillItem = UIUtils.AddChild(mSkillItem.gameObject, tranYG);
+                    skillItem = UIUtils.AddChild(mSkillItem.gameObject, skillSlot);
                     var skill = new SkillBtn(skillItem, this);
                     skilList.Add(skill);
                 }
@@ -782,10 +782,10 @@ namespace GameLib
         }
         private void SkillPreCloseCB()
         {
-            Transform tranYGT = mSkillGrid.Find("1");
+            Transform talentSlot = mSkillGrid.Find("1");
             // This assumes the talent button already exists in slot "1", that is, InitSkillBtn has
             // run at least once.
-            Transform talenItem = tranYGT.GetChild(0);
+            Transform talenItem = talentSlot.GetChild(0);
             talenItem.DOLocalMoveY(0, 0.2f);
             for (int i = 0; i < skilList.Count; i++)
             {
@@ -806,8 +806,8 @@ namespace GameLib
         }
         void SkillClickCloseOther(MagicDragonSkillData data)
         {
-            Transform tranYGT = mSkillGrid.Find("1");
-            Transform talenItem = tranYGT.GetChild(0);
+            Transform talentSlot = mSkillGrid.Find("1");
+            Transform talenItem = talentSlot.GetChild(0);
             talenItem.DOLocalMoveY(0, 0.2f);
             if (magicDragonTalent != null)
             {
