@@ -71,12 +71,12 @@ namespace GameLib
 
                     // Adds a Gradient on first use so GetServerStateWithGradient always receives a
                     // component to colour the state text.
-                    var g = mSelectedServerState.GetComponent<HonorFore.GUI.AorUI.effects.Gradient>();
-                    if (null == g)
+                    var gradient = mSelectedServerState.GetComponent<HonorFore.GUI.AorUI.effects.Gradient>();
+                    if (null == gradient)
                     {
-                        g = mSelectedServerState.gameObject.AddComponent<HonorFore.GUI.AorUI.effects.Gradient>();
+                        gradient = mSelectedServerState.gameObject.AddComponent<HonorFore.GUI.AorUI.effects.Gradient>();
                     }
-                    mSelectedServerState.text = LoginModel.Inst.GetServerStateWithGradient(_serverData, g);
+                    mSelectedServerState.text = LoginModel.Inst.GetServerStateWithGradient(_serverData, gradient);
 
                     CommonModel.Inst.CurServerName = _serverData.name;
                     CommonModel.Inst.CurServerId = _serverData.sid;
@@ -472,11 +472,11 @@ namespace GameLib
             //托管服务器
             if ((HonorFore.App.AppMain.Instance as Main).IsTuoGuan)
             {
-                String[] strs = mTrusteeshipAddress.text.Split(':');
+                String[] hostAndPort = mTrusteeshipAddress.text.Split(':');
                 PlayerPrefsManager.Instance.SetTrusteeshipAddress(mTrusteeshipAddress.text);
                 PlayerPrefsManager.Instance.SetTrusteeshipName(mLoginName.text);
-                PlayerModel.Ip = strs[0];
-                PlayerModel.Port = int.Parse(strs[1]);
+                PlayerModel.Ip = hostAndPort[0];
+                PlayerModel.Port = int.Parse(hostAndPort[1]);
                 PlayerModel.UserName = mLoginName.text;
             }
             else if (!Main.Inst.IsSDK)
