@@ -95,9 +95,9 @@ namespace GameLib
 
                     // Stage 0 shows no suffix; for example, stage 2 shows "+2".
                     string value = roleInfo.Stage == 0 ? "" : "+" + roleInfo.Stage;
-                    Text sp = launch.transform.Find("nameBG/Text/Text").GetComponent<Text>();
-                    sp.color = GameUtils.GetColorByQuality(roleInfo.Quality);
-                    sp.text = value;
+                    Text nameText = launch.transform.Find("nameBG/Text/Text").GetComponent<Text>();
+                    nameText.color = GameUtils.GetColorByQuality(roleInfo.Quality);
+                    nameText.text = value;
                     continue;
                 }
                 launch.SetData(null);
@@ -164,9 +164,9 @@ namespace GameLib
                     launch.ShowName(true, true, roleInfo.name);
 
                     string value = roleInfo.Stage == 0 ? "" : "+" + roleInfo.Stage;
-                    Text sp = launch.transform.Find("nameBG/Text/Text").GetComponent<Text>();
-                    sp.color = GameUtils.GetColorByQuality(roleInfo.Quality);
-                    sp.text = value;
+                    Text nameText = launch.transform.Find("nameBG/Text/Text").GetComponent<Text>();
+                    nameText.color = GameUtils.GetColorByQuality(roleInfo.Quality);
+                    nameText.text = value;
                     continue;
                 }
                 launch.SetData(null);
