@@ -45,12 +45,12 @@ namespace GameLib
         /// <param name="customCreate">自定义创建逻辑回调</param>
         public static RoleView Create(int camp, string name, RoleViewConfig roleCfg, int level, float light, CallBack finishCallBack = null, Action<string, Action<GameObject>, ELoadType> customCreate = null)
         {
-            GameObject gameObject = new GameObject(name);
-            gameObject.transform.position = new Vector3(0, -99999, 0);
+            GameObject viewObj = new GameObject(name);
+            viewObj.transform.position = new Vector3(0, -99999, 0);
 
-            LoongView roleVbj = gameObject.AddComponent<LoongView>();
-            roleVbj.config = roleCfg;
-            roleVbj.camp = camp;
+            LoongView loongView = viewObj.AddComponent<LoongView>();
+            loongView.config = roleCfg;
+            loongView.camp = camp;
 
             AppMain.Instance.GetManager<SceneManager>().AddGameObject(null, roleCfg.GetModelPath(camp, level), (model) =>
             {
@@ -58,34 +58,34 @@ namespace GameLib
                 model.transform.localRotation = Quaternion.identity;
                 model.transform.localPosition = Vector3.zero;
                 model.name = "root";
-                model.transform.SetParent(roleVbj.transform, false);
-                roleVbj.modelAnimator = roleVbj.gameObject.GetComponentInChildren<Animator>();
+                model.transform.SetParent(loongView.transform, false);
+                loongView.modelAnimator = loongView.gameObject.GetComponentInChildren<Animator>();
                 // Accessing .material gives this renderer its own material instance, so the tint
                 // and lighting changes below affect only this dragon.
-                roleVbj._material = model.GetComponentInChildren<SkinnedMeshRenderer>().material;
-                roleVbj._tintColor = roleVbj._material.GetColor("_TintColor");
+                loongView._material = model.GetComponentInChildren<SkinnedMeshRenderer>().material;
+                loongView._tintColor = loongView._material.GetColor("_TintColor");
 
-                var laaa = roleVbj._material.GetFloat("_Lighting");
+                var lighting = loongView._material.GetFloat("_Lighting");
                 // Lighting is scaled relative to the model's authored value, e.g. 1.2 authored
                 // with light 0.5 gives 0.6.
-                roleVbj._material.SetFloat("_Lighting", laaa * light);
+                loongView._material.SetFloat("_Lighting", lighting * light);
                 AppMain.Instance.GetManager<GraphicsManager>().AddShadow(model);
-                roleVbj._ModelShadowProjector = model.GetComponentInChildren<ModelShadowProjector>();
+                loongView._ModelShadowProjector = model.GetComponentInChildren<ModelShadowProjector>();
                 // The shadow projector is looked up after AddShadow and is assumed to exist on the
                 // loaded model.
-                roleVbj._ModelShadowProjector.SetAlwaysShow(true);
+                loongView._ModelShadowProjector.SetAlwaysShow(true);
 
                 // Effects attach to body_point and head_point, which must exist under root before
                 // this runs.
-                roleVbj.LoadOtherEffect(roleCfg.bodyEffect, roleCfg.headEffect);
-                ModelView.CreateModelPoint(roleVbj, model);
+                loongView.LoadOtherEffect(roleCfg.bodyEffect, roleCfg.headEffect);
+                ModelView.CreateModelPoint(loongView, model);
                 if (finishCallBack != null)
                 {
                     finishCallBack();
                 }
             }, customCreate);
 
-            return roleVbj;
+            return loongView;
         }
 
         /// <summary>
@@ -95,29 +95,29 @@ namespace GameLib
         /// <param name="customCreate">自定义创建逻辑回调</param>
         public static LoongView Create(string path, CallBack finishCallBack = null, Action<string, Action<GameObject>, ELoadType> customCreate = null)
         {
-            GameObject gameObject = new GameObject(path);
-            gameObject.transform.position = new Vector3(0, -99999, 0);
+            GameObject viewObj = new GameObject(path);
+            viewObj.transform.position = new Vector3(0, -99999, 0);
 
-            LoongView roleVbj = gameObject.AddComponent<LoongView>();
+            LoongView loongView = viewObj.AddComponent<LoongView>();
             AppMain.Instance.GetManager<SceneManager>().AddGameObject(null, path, (model) =>
             {
                 model.transform.localScale = Vector3.one;
                 model.transform.localRotation = Quaternion.identity;
                 model.transform.localPosition = Vector3.zero;
                 model.name = "root";
-                model.transform.SetParent(roleVbj.transform, false);
-                roleVbj.modelAnimator = roleVbj.gameObject.GetComponentInChildren<Animator>();
-                roleVbj._material = model.GetComponentInChildren<SkinnedMeshRenderer>().material;
-                roleVbj._tintColor = roleVbj._material.GetColor("_TintColor");
+                model.transform.SetParent(loongView.transform, false);
+                loongView.modelAnimator = loongView.gameObject.GetComponentInChildren<Animator>();
+                loongView._material = model.GetComponentInChildren<SkinnedMeshRenderer>().material;
+                loongView._tintColor = loongView._material.GetColor("_TintColor");
                 if (AppMain.Instance.GetManager<GraphicsManager>().GraphicsQuality > 0) AppMain.Instance.GetManager<GraphicsManager>().AddShadow(model);
-                ModelView.CreateModelPoint(roleVbj, model);
+                ModelView.CreateModelPoint(loongView, model);
                 if (finishCallBack != null)
                 {
                     finishCallBack();
                 }
             }, customCreate);
 
-            return roleVbj;
+            return loongView;
         }
 
         public void SetShadow(bool active)
