@@ -291,22 +291,22 @@ namespace GameLib
 			ResourceTool.LoadObj("Fonts/CommonFont", delegate(UnityEngine.Object obj)
 			{
 				this.commonFontObj = (obj as GameObject);
-				AorFont component = this.commonFontObj.GetComponent<AorFont>();
-				string text = component.fontPath.ToLower();
+				AorFont aorFont = this.commonFontObj.GetComponent<AorFont>();
+				string fontPath = aorFont.fontPath.ToLower();
 				// The font the prefab was built with is released only when neither font of the
 				// chosen language uses it.
-				if (this.CheckUseFont(text, configFromDic))
+				if (this.CheckUseFont(fontPath, configFromDic))
 				{
-					ResourceTool.ReleaseObj(text, null);
+					ResourceTool.ReleaseObj(fontPath, null);
 				}
 				// If the prefab's font already matches the language font, the handle finishes at
 				// once. Otherwise it finishes only after the replacement font has loaded and been
 				// assigned.
-				if (text != configFromDic.FontPath.ToLower())
+				if (fontPath != configFromDic.FontPath.ToLower())
 				{
 					ResourceTool.LoadObj(configFromDic.FontPath, delegate(UnityEngine.Object font)
 					{
-						component.useFont = (Font)font;
+						aorFont.useFont = (Font)font;
 						commonFontHandle.Finish();
 					}, ELoadType.Async);
 					return;
@@ -317,17 +317,17 @@ namespace GameLib
 			ResourceTool.LoadObj("Fonts/CommonTitleFont", delegate(UnityEngine.Object obj)
 			{
 				this.commonTitleFontObj = (obj as GameObject);
-				AorFont component = this.commonTitleFontObj.GetComponent<AorFont>();
-				string text = component.fontPath.ToLower();
-				if (this.CheckUseFont(text, configFromDic))
+				AorFont aorFont = this.commonTitleFontObj.GetComponent<AorFont>();
+				string fontPath = aorFont.fontPath.ToLower();
+				if (this.CheckUseFont(fontPath, configFromDic))
 				{
-					ResourceTool.ReleaseObj(text, null);
+					ResourceTool.ReleaseObj(fontPath, null);
 				}
-				if (text != configFromDic.TitleFontPath.ToLower())
+				if (fontPath != configFromDic.TitleFontPath.ToLower())
 				{
 					ResourceTool.LoadObj(configFromDic.TitleFontPath, delegate(UnityEngine.Object font)
 					{
-						component.useFont = (Font)font;
+						aorFont.useFont = (Font)font;
 						commonTitleFontHandle.Finish();
 					}, ELoadType.Async);
 					return;
@@ -1085,8 +1085,8 @@ namespace GameLib
 			}
 			// The UI canvas must supply normals and tangents to its meshes, or the point lights
 			// below cannot shade UI.
-			Canvas component = manager.transform.Find("AorUICanvas#").GetComponent<Canvas>();
-			component.additionalShaderChannels = (AdditionalCanvasShaderChannels.Normal | AdditionalCanvasShaderChannels.Tangent);
+			Canvas canvas = manager.transform.Find("AorUICanvas#").GetComponent<Canvas>();
+			canvas.additionalShaderChannels = (AdditionalCanvasShaderChannels.Normal | AdditionalCanvasShaderChannels.Tangent);
 		}
 
 		/// <summary>
@@ -1096,11 +1096,11 @@ namespace GameLib
 		private Light CreatLight(string name, Transform root)
 		{
 			bool isUpperLeft = name == "UpperLeftLight";
-			GameObject gameObject = new GameObject();
-			gameObject.name = name;
-			gameObject.transform.SetParent(root, false);
-			gameObject.transform.localPosition = ((!isUpperLeft) ? new Vector3(19.65f, -7.8f, -7f) : new Vector3(-26.1f, 20.25f, -15f));
-			Light light = gameObject.AddComponent<Light>();
+			GameObject lightObj = new GameObject();
+			lightObj.name = name;
+			lightObj.transform.SetParent(root, false);
+			lightObj.transform.localPosition = ((!isUpperLeft) ? new Vector3(19.65f, -7.8f, -7f) : new Vector3(-26.1f, 20.25f, -15f));
+			Light light = lightObj.AddComponent<Light>();
 			light.type = LightType.Point;
 			light.range = (float)((!isUpperLeft) ? 50 : 1000);
 			light.color = ((!isUpperLeft) ? new Color(0.388f, 0.505f, 0.941f) : Color.white);
