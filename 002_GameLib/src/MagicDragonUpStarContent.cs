@@ -240,7 +240,7 @@ namespace GameLib
 
         /// <summary>
         /// Merges additions into target. An entry matches when both Addtype and AttributeType are equal.
-        /// Matched additions values are added to AddValue and removed from additions. Both lists are
+        /// Matched values in additions are added to AddValue and removed from additions. Both lists are
         /// changed in place.
         /// </summary>
         private List<AttributeEntity> MageAttr(List<AttributeEntity> target, List<AttributeEntity> additions)
