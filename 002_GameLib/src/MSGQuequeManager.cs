@@ -721,12 +721,12 @@ namespace GameLib
         private int GetOtherIdleQueueCount()
         {
             int _num = 0;
-            List<MSGQueueType> _temp = GetOthersShowType();
-            for (int i = 0; i < _temp.Count; i++)
+            List<MSGQueueType> _showTypes = GetOthersShowType();
+            for (int i = 0; i < _showTypes.Count; i++)
             {
-                List<MSGQueueItemData> _list = Inst.GetMSGQueueListByType(_temp[i]);
+                List<MSGQueueItemData> _list = Inst.GetMSGQueueListByType(_showTypes[i]);
                 // The queue type value doubles as the building SID here.
-                BuildingItemData _build = BuildingManager.Inst.GetMatchBuildingModel((long)(int)_temp[i]);
+                BuildingItemData _build = BuildingManager.Inst.GetMatchBuildingModel((long)(int)_showTypes[i]);
                 if (_build.IsUnLock() && _list.Count == 0)
                 {
                     _num++;
