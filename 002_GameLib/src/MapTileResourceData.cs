@@ -288,14 +288,14 @@ namespace GameLib
 				break;
 			case PlayerMapFunc.ZhengCha:
 				if (!armyData.IsMineArmy) {
-					string _str1 = Lang.get ("Map_Func_Tip3", ColorTools.HandlerTextAddColor (ColorTools.Qulity_red, Name));
+					string _spyTip = Lang.get ("Map_Func_Tip3", ColorTools.HandlerTextAddColor (ColorTools.Qulity_red, Name));
 					string playerUid = armyData.userUid;
 					string point = GetPosInt.ToString ();
 					string[] costResInfo = GameUtils.GetGlobalDef (GlobalDef.SpyOnCost).Split ('+');
 					var resType = (ResType)StringUtils.Str2Int (costResInfo [0]);
 					var cost = StringUtils.Str2Int (costResInfo [1]);
 
-					PopViewManager.Instance.ShowPopView (_str1, tip, null, Lang.get("Common_Sure"), (obj) => {
+					PopViewManager.Instance.ShowPopView (_spyTip, tip, null, Lang.get("Common_Sure"), (obj) => {
 						// Coins are checked before the request but deducted locally only after the
 						// server confirms the spy, so a failed request costs nothing on the
 						// client.
