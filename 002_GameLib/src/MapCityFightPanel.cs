@@ -145,8 +145,8 @@ namespace GameLib
 				ResourceTool.CreatObj("TSUprefabs/MapView/MapShowItem", delegate(GameObject cloneShowItem)
 				{
 					cloneShowItem.SetActive(true);
-					RectTransform component = cloneShowItem.GetComponent<RectTransform>();
-					item = AppMain.Instance.GetManager<AorUIManager>().AddFloatingUiItemToUIBackLayer(t, component, this.mapView.viewCamera, Vector2.zero, Vector2.zero, ScaleType.UniformScale, 100f, ScaleModeType.OnlyScale);
+					RectTransform itemRect = cloneShowItem.GetComponent<RectTransform>();
+					item = AppMain.Instance.GetManager<AorUIManager>().AddFloatingUiItemToUIBackLayer(t, itemRect, this.mapView.viewCamera, Vector2.zero, Vector2.zero, ScaleType.UniformScale, 100f, ScaleModeType.OnlyScale);
 				}, ELoadType.Sync, true, Main.Inst.GetManager<AorUIManager>().UIBackLayer);
 			}
 			else
