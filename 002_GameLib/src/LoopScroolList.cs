@@ -495,12 +495,12 @@ namespace GameLib
 			});
 			for (int i = 0; i < loopcount; i++)
 			{
-				var _index1 = i;
-				var tampIndex = _index1 % loopcount;
+				var dataIndex = i;
+				var slot = dataIndex % loopcount;
 
 				// SetItem's first argument becomes the item name and data index. The second is the
 				// pool slot. Here both are equal.
-				SetItem(_index1, tampIndex, prefPath, combiner.CreateAsyncHandle());
+				SetItem(dataIndex, slot, prefPath, combiner.CreateAsyncHandle());
 			}
 			yield return null;
 			combinerHandle.Finish();
@@ -514,10 +514,10 @@ namespace GameLib
 		}
 			
 
-		void SetItem(int tampIndex, int _index1, string prefPath, AsyncCombiner.AsyncHandle asyncHandle)
+		void SetItem(int dataIndex, int slot, string prefPath, AsyncCombiner.AsyncHandle asyncHandle)
 		{
 			//进入此判断是实例化对象
-			if (Items[tampIndex % loopcount] == null)
+			if (Items[dataIndex % loopcount] == null)
 			{
 				if (!string.IsNullOrEmpty(prefPath))
 				{
@@ -540,22 +540,22 @@ namespace GameLib
 						t.GetComponent<RectTransform>().anchorMin = new Vector2(0, 1);
 						t.GetComponent<RectTransform>().anchorMax = new Vector2(0, 1);
 						t.GetComponent<RectTransform>().sizeDelta = new Vector2(Grid.cellSize.x, Grid.cellSize.y);
-						Items[_index1] = t;
+						Items[slot] = t;
 						if (t.GetComponent<CanvasGroup>() == null)
 						{
 							t.AddComponent<CanvasGroup>();
 						}
-						CanvasList[_index1] = t.GetComponent<CanvasGroup>();
+						CanvasList[slot] = t.GetComponent<CanvasGroup>();
 						UIUtils.AddCanvasGroupSetIgnoreParentGroups(t.transform, false);
-						t.name = tampIndex.ToString();
-						if (tampIndex < 0)
+						t.name = dataIndex.ToString();
+						if (dataIndex < 0)
 						{
 							// Wraps negative indices. With DataCount 5, -1 becomes 4, and -5
 							// becomes 5, which then wraps to 0 below. DataCount must be above zero
 							// whenever an entry is filled.
-							tampIndex = DataCount - Mathf.Abs(tampIndex) % DataCount;
+							dataIndex = DataCount - Mathf.Abs(dataIndex) % DataCount;
 						}
-						UpItem(Items[_index1].transform, Mathf.Abs(tampIndex) % DataCount);
+						UpItem(Items[slot].transform, Mathf.Abs(dataIndex) % DataCount);
 						m_currentCount++;
 						if (m_currentCount == m_targetCount)
 						{
@@ -582,35 +582,35 @@ namespace GameLib
 					}
 					// Appends when the slot lies past the end of the list. Otherwise it replaces
 					// the slot.
-					if (_index1 + 1 > Items.Count)
+					if (slot + 1 > Items.Count)
 					{
 						CanvasList.Add(t.GetComponent<CanvasGroup>());
 						Items.Add(t);
 					}
 					else
 					{
-						CanvasList[_index1] = t.GetComponent<CanvasGroup>();
-						Items[_index1] = t;
+						CanvasList[slot] = t.GetComponent<CanvasGroup>();
+						Items[slot] = t;
 					}
 					UIUtils.AddCanvasGroupSetIgnoreParentGroups(t.transform, false);
-					t.name = tampIndex.ToString();
-					if (tampIndex < 0)
+					t.name = dataIndex.ToString();
+					if (dataIndex < 0)
 					{
-						tampIndex = DataCount - Mathf.Abs(tampIndex) % DataCount;
+						dataIndex = DataCount - Mathf.Abs(dataIndex) % DataCount;
 					}
-					UpItem(Items[_index1].transform, Mathf.Abs(tampIndex) % DataCount);
+					UpItem(Items[slot].transform, Mathf.Abs(dataIndex) % DataCount);
 					asyncHandle.Finish();
 				}
 			}
 			else//Old对象直接赋数据
 			{
-				Items[_index1].SetActive(true);
-				Items[_index1].name = tampIndex.ToString();
-				if (tampIndex < 0)
+				Items[slot].SetActive(true);
+				Items[slot].name = dataIndex.ToString();
+				if (dataIndex < 0)
 				{
-					tampIndex = DataCount - Mathf.Abs(tampIndex) % DataCount;
+					dataIndex = DataCount - Mathf.Abs(dataIndex) % DataCount;
 				}
-				UpItem(Items[_index1].transform, Mathf.Abs(tampIndex) % DataCount);
+				UpItem(Items[slot].transform, Mathf.Abs(dataIndex) % DataCount);
 				asyncHandle.Finish();
 			}
 		}
