@@ -799,13 +799,13 @@ namespace GameLib
                     // confirmation.
                     if (SociatyAllyModel.Instance.IsMember(SocUid))
                     {
-                        CallBack<object[]> _cb2 = (args2) =>
+                        CallBack<object[]> _confirmCb = (confirmArgs) =>
                           {
                               ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Async,
                                 FormationShowViewType.SelectFormationWindow,
                                 OpenSelectFormationType.GoToBattle, _cb, this,mapView);
                           };
-                        PopViewManager.Instance.ShowConfirmView(Lang.get("Map_Army_Tip26"), Lang.get("Common_Title"), String.Empty,_cb2);
+                        PopViewManager.Instance.ShowConfirmView(Lang.get("Map_Army_Tip26"), Lang.get("Common_Title"), String.Empty,_confirmCb);
                     }
                     else
                     {
