@@ -280,11 +280,10 @@ namespace GameLib
 
                     int level = PlayerModel.Inst.Lv;
                     //base1 + floor(level/base2)*base3
-                    int count = (int)(base1 + (level / base2) * base3);
-                    return count;
+                    return base1 + (level / base2) * base3;
                 }
                 else
-                    return (int)m_BaseData.timeLimit;
+                    return m_BaseData.timeLimit;
             }
             return 0; 
         }
@@ -298,7 +297,7 @@ namespace GameLib
         {
             if (m_Type != LotteryType.TimeLimitLottery)
             {
-                return (int)m_BaseData.freeTime;
+                return m_BaseData.freeTime;
             }
             return m_nMaxFreeTime;
         }
@@ -322,7 +321,7 @@ namespace GameLib
         {
             if (m_Type != LotteryType.TimeLimitLottery)
             {
-                return (int)m_BaseData.onceCost;
+                return m_BaseData.onceCost;
             }
             return 0;
         }
@@ -331,7 +330,7 @@ namespace GameLib
         {
             if (m_Type != LotteryType.TimeLimitLottery)
             {
-                return (int)m_BaseData.tenCost;
+                return m_BaseData.tenCost;
             }
             return 0;
         }
@@ -340,7 +339,7 @@ namespace GameLib
         {
             if (m_Type != LotteryType.TimeLimitLottery)
             {
-                return (int)m_BaseData.tenOriginal;
+                return m_BaseData.tenOriginal;
             }
             return 0;
         }
@@ -353,7 +352,7 @@ namespace GameLib
             }
             if (m_Type != LotteryType.TimeLimitLottery)
             {
-                return (int)m_BaseData.timeLimit;
+                return m_BaseData.timeLimit;
             }
             return 0;
         }

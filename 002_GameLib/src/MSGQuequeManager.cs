@@ -721,12 +721,12 @@ namespace GameLib
         private int GetOtherIdleQueueCount()
         {
             int _num = 0;
-            List<MSGQueueType> _temp = GetOthersShowType();
-            for (int i = 0; i < _temp.Count; i++)
+            List<MSGQueueType> _showTypes = GetOthersShowType();
+            for (int i = 0; i < _showTypes.Count; i++)
             {
-                List<MSGQueueItemData> _list = Inst.GetMSGQueueListByType(_temp[i]);
+                List<MSGQueueItemData> _list = Inst.GetMSGQueueListByType(_showTypes[i]);
                 // The queue type value doubles as the building SID here.
-                BuildingItemData _build = BuildingManager.Inst.GetMatchBuildingModel((long)(int)_temp[i]);
+                BuildingItemData _build = BuildingManager.Inst.GetMatchBuildingModel((long)(int)_showTypes[i]);
                 if (_build.IsUnLock() && _list.Count == 0)
                 {
                     _num++;
@@ -779,8 +779,8 @@ namespace GameLib
                     case FormationState.HelpDefense:
                     case FormationState.Mapcity_Defense:
                     case FormationState.Patrol:
-                        MSGQueueItemData formationItemData1 = Inst.GetMSGQueue(fmdata.id, MSGQueueType.Formation);
-                        if (formationItemData1 == null)
+                        MSGQueueItemData stationedItemData = Inst.GetMSGQueue(fmdata.id, MSGQueueType.Formation);
+                        if (stationedItemData == null)
                         {
                             queueCount++; // 还没有驻防/巡逻队列
                         }

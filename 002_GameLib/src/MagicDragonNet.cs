@@ -31,19 +31,19 @@ namespace GameLib
                 {
                     return;
                 }
-                ErlType erlType = msg.GetValue("msg") as ErlType;
+                ErlType erlType = msg.GetValue("msg");
                 ErlArray array = erlType as ErlArray;
                 // Slot 0 is always the resource change and is applied before the callback runs.
                 ResourceUtils.RefreshResource(array.Value[0] as ErlArray);
 
-                long type1 = StringUtils.Str2Long(array.Value[1].GetValueString());
+                long result = StringUtils.Str2Long(array.Value[1].GetValueString());
 
 
 
 
                 if (callBack != null)
                 {
-                    callBack.Invoke(type1);
+                    callBack.Invoke(result);
                 }
             }, NetDef.SendType.Queue);
         }
@@ -65,7 +65,7 @@ namespace GameLib
                 {
                     return;
                 }
-                ErlType erlType = msg.GetValue("msg") as ErlType;
+                ErlType erlType = msg.GetValue("msg");
                 ErlArray array = erlType as ErlArray;
 
                 ResourceUtils.RefreshResource(array.Value[0] as ErlArray);
@@ -93,15 +93,15 @@ namespace GameLib
                 {
                     return;
                 }
-                ErlType erlType = msg.GetValue("msg") as ErlType;
+                ErlType erlType = msg.GetValue("msg");
                 ErlArray array = erlType as ErlArray;
                 ResourceUtils.RefreshResource(array.Value[0] as ErlArray);
 
-                int type1 = StringUtils.Str2Int(array.Value[1].GetValueString());
+                int result = StringUtils.Str2Int(array.Value[1].GetValueString());
 
                 if (callBack != null)
                 {
-                    callBack.Invoke(type1);
+                    callBack.Invoke(result);
                 }
 
                 AppMain.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel);
@@ -123,7 +123,7 @@ namespace GameLib
                     return;
                 }
                 var msg = obj as ErlKVMessage;
-                var erlType = msg.GetValue("msg") as ErlType;
+                var erlType = msg.GetValue("msg");
                 var array = erlType as ErlArray;
                 // Both reply slots are resource changes and are applied in order.
                 ResourceUtils.RefreshResource(array.Value[0] as ErlArray);
@@ -174,8 +174,8 @@ namespace GameLib
         private void ReadOpenLockMagicDragion(ErlKVMessage msg, CallBack<MagicDragonData> call)
         {
             ErlArray msgData = msg.GetValue("msg") as ErlArray;
-            ErlArray msg1 = msgData.Value[0] as ErlArray;
-            ResourceUtils.RefreshResource(msg1);
+            ErlArray resources = msgData.Value[0] as ErlArray;
+            ResourceUtils.RefreshResource(resources);
             ErlArray enhance = msgData.Value[1] as ErlArray;
             MagicDragonData magicData = new MagicDragonData(enhance);
             MagicDragonModel.Instance.AddMagicDragonData(magicData);
@@ -205,8 +205,7 @@ namespace GameLib
                 long attId = StringUtils.Str2Long(nowCrestAttData.Value[j].GetValueString());
                 attIdList.Add(attId);
             }
-            MagicDragonCrestData cre  = new MagicDragonCrestData(index, attIdList);
-            return cre;
+            return new MagicDragonCrestData(index, attIdList);
 
         }
 
@@ -227,8 +226,8 @@ namespace GameLib
             {
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlArray msgD = msg.GetValue("msg") as ErlArray;
-                ErlArray array1 = msgD.Value[0] as ErlArray;
-                ResourceUtils.RefreshResource(array1);
+                ErlArray resources = msgD.Value[0] as ErlArray;
+                ResourceUtils.RefreshResource(resources);
                 //记录批量洗练属性信息 排在属性的第二个
                 ErlArray newAttribute = msgD.Value[1] as ErlArray;
 

@@ -608,23 +608,23 @@ namespace GameLib
                     btn.onClick.RemoveAllListeners();
                     btn.onClick.AddListener(() =>
                     {
-                        string str1 = transform.Find("battletest/InputField1/Text").GetComponent<Text>().text;
-                        string str2 = transform.Find("battletest/InputField2/Text").GetComponent<Text>().text;
-                        int id1 = 0;
-                        int id2 = 0;
-                        if (!int.TryParse(str1, out id1))
+                        string attackerText = transform.Find("battletest/InputField1/Text").GetComponent<Text>().text;
+                        string defenderText = transform.Find("battletest/InputField2/Text").GetComponent<Text>().text;
+                        int attackerSid = 0;
+                        int defenderSid = 0;
+                        if (!int.TryParse(attackerText, out attackerSid))
                         {
                             Debug.LogError("攻击方sid 输入错误 ============================== ");
                             return;
                         }
-                        if (!int.TryParse(str2, out id2))
+                        if (!int.TryParse(defenderText, out defenderSid))
                         {
                             Debug.LogError("防御方sid 输入错误 ============================== ");
                             return;
                         }
-                        if (id1 != 0 && id2 != 0)
+                        if (attackerSid != 0 && defenderSid != 0)
                         {
-                            GameNetBase.getNet<FightNet>().TestFight(id1, id2);
+                            GameNetBase.getNet<FightNet>().TestFight(attackerSid, defenderSid);
                         }
                     });
                     Button btnmy = transform.Find("battletest/Buttonmy").GetComponent<Button>();
@@ -633,9 +633,9 @@ namespace GameLib
                     {
                         GameNetBase.getNet<FightNet>().TestFight1();
                     });
-                    Button btn2 = transform.Find("battletest/Button1").GetComponent<Button>();
-                    btn2.onClick.RemoveAllListeners();
-                    btn2.onClick.AddListener(() =>
+                    Button btnTestFight0 = transform.Find("battletest/Button1").GetComponent<Button>();
+                    btnTestFight0.onClick.RemoveAllListeners();
+                    btnTestFight0.onClick.AddListener(() =>
                     {
                         GameNetBase.getNet<FightNet>().TestFight0();
                     });
@@ -787,7 +787,7 @@ namespace GameLib
         /// </summary>
         void InitCityWeather(params object[] _Args)
         {
-            if ((int)EffectPositionModel.Inst.MajorCityWeather == 0)
+            if (EffectPositionModel.Inst.MajorCityWeather == MajorCityWeatherState.Sunshine)
             {
                 if (mMajorCityWeather == null)
                 {
@@ -1556,7 +1556,7 @@ namespace GameLib
         /// </summary>
         void BuildUpLevelEvent(long _sid, bool _isShowEffect)
         {
-            long _BuildingSID = (long)_sid;
+            long _BuildingSID = _sid;
             MajorCityBuildingItemData ModelData = GetMatchModelByBuildingSID(_BuildingSID);
             if (ModelData == null)
             {
@@ -1860,17 +1860,17 @@ namespace GameLib
                 }
             }
 
-            var aa = mManager.GetSubFloatingLayerFromUIBackLayer("HarvertFloat");
-            if (aa != null)
+            var harvestFloatLayer = mManager.GetSubFloatingLayerFromUIBackLayer("HarvertFloat");
+            if (harvestFloatLayer != null)
             {
-                GameObject.Destroy(aa.gameObject);
+                GameObject.Destroy(harvestFloatLayer.gameObject);
             }
-            var ab = new List<MajorBuildAreaItemData>(mBuildAreaList.Values);
-            for (int i = 0; i < ab.Count; i++)
+            var buildAreas = new List<MajorBuildAreaItemData>(mBuildAreaList.Values);
+            for (int i = 0; i < buildAreas.Count; i++)
             {
-                if (ab[i].ShowFloatingItem != null)
+                if (buildAreas[i].ShowFloatingItem != null)
                 {
-                    GameObject.Destroy(ab[i].ShowFloatingItem.gameObject);
+                    GameObject.Destroy(buildAreas[i].ShowFloatingItem.gameObject);
                 }
             }
 

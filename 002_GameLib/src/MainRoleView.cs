@@ -97,8 +97,7 @@ namespace GameLib
         {
             // Converts the head button's world position through the UI camera. The result is in
             // screen pixels, with the z depth dropped.
-            var pos = AppMain.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(iconBtn.transform.position);
-            return pos;
+            return AppMain.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(iconBtn.transform.position);
         }
 		void OnClickVipBtn()
 		{
@@ -117,15 +116,15 @@ namespace GameLib
             // Main.Inst may already be gone during shutdown, so unsubscribing is skipped then.
             if (Main.Inst != null)
             {
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.OnResUpdate, new EventCallBack(OnUserUpdate));
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.OnPlayerInfoInitOver, new EventCallBack(OnUserUpdate));
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.RoleFightingUpdate, new EventCallBack(OnUserUpdate));
+                Main.Inst.GlobalEvent.RemoveEvent(eName.OnResUpdate, new EventCallBack(OnUserUpdate));
+                Main.Inst.GlobalEvent.RemoveEvent(eName.OnPlayerInfoInitOver, new EventCallBack(OnUserUpdate));
+                Main.Inst.GlobalEvent.RemoveEvent(eName.RoleFightingUpdate, new EventCallBack(OnUserUpdate));
 
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.OnIconUpdate, new EventCallBack(OnUserIconUpdate));
+                Main.Inst.GlobalEvent.RemoveEvent(eName.OnIconUpdate, new EventCallBack(OnUserIconUpdate));
 
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eNameUI.RefreshSoliderNum, new EventCallBack(RefreshPowerTxt));
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.OnFormationUpdate, new EventCallBack(RefreshPowerTxt));
-                Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.RoleFightingUpdate, new EventCallBack(RefreshPowerTxt));
+                Main.Inst.GlobalEvent.RemoveEvent(eNameUI.RefreshSoliderNum, new EventCallBack(RefreshPowerTxt));
+                Main.Inst.GlobalEvent.RemoveEvent(eName.OnFormationUpdate, new EventCallBack(RefreshPowerTxt));
+                Main.Inst.GlobalEvent.RemoveEvent(eName.RoleFightingUpdate, new EventCallBack(RefreshPowerTxt));
             }
             base.OnDestroy();
             

@@ -60,9 +60,9 @@ namespace GameLib
         {
             base.OnStart();
             //队列发生变化
-            Main.Inst.GlobalEvent.AddEvent((System.Enum)MSGQueueState.QueueChange, ListenTraining);
-            Main.Inst.GlobalEvent.AddEvent((System.Enum)eName.OnFormationUpdate, ResetDrillGroundSolder);
-            Main.Inst.GlobalEvent.AddEvent((System.Enum)eNameUI.SolderGotoDrillGround, ListenGotoDrillGround);
+            Main.Inst.GlobalEvent.AddEvent(MSGQueueState.QueueChange, ListenTraining);
+            Main.Inst.GlobalEvent.AddEvent(eName.OnFormationUpdate, ResetDrillGroundSolder);
+            Main.Inst.GlobalEvent.AddEvent(eNameUI.SolderGotoDrillGround, ListenGotoDrillGround);
         }
 
 
@@ -287,12 +287,12 @@ namespace GameLib
             }
             if (!isInitModel)
             {
-                Transform trans1 = trainRoot.Find("point_1");
-                Transform trans2 = trainRoot.Find("point_2");
+                Transform point1 = trainRoot.Find("point_1");
+                Transform point2 = trainRoot.Find("point_2");
                 // point_1 gets role 3 and point_2 gets role 4; the index only affects the object
                 // name.
-                InitModel(trans1, 1, 3);
-                InitModel(trans2, 2, 4);
+                InitModel(point1, 1, 3);
+                InitModel(point2, 2, 4);
                 isInitModel = true;
             }
             //判断能否训练
@@ -450,9 +450,9 @@ namespace GameLib
         protected override void OnDestroy()
         {
             base.OnDestroy();
-            Main.Inst.GlobalEvent.RemoveEvent((System.Enum)MSGQueueState.QueueChange, ListenTraining);
-            Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eName.OnFormationUpdate, ResetDrillGroundSolder);
-            Main.Inst.GlobalEvent.RemoveEvent((System.Enum)eNameUI.SolderGotoDrillGround, ListenGotoDrillGround);
+            Main.Inst.GlobalEvent.RemoveEvent(MSGQueueState.QueueChange, ListenTraining);
+            Main.Inst.GlobalEvent.RemoveEvent(eName.OnFormationUpdate, ResetDrillGroundSolder);
+            Main.Inst.GlobalEvent.RemoveEvent(eNameUI.SolderGotoDrillGround, ListenGotoDrillGround);
             for (int i = 0; i < solderTrainRootList.Count; i++)
             {
                 UIUtils.ClearChildren(solderTrainRootList[i]);

@@ -571,7 +571,7 @@ public bool OnFuncClick(PlayerMapFunc type,TileMapData45R _dataTile,params objec
                     {
                         // Only members whose position value is 7 or lower may open the alliance
                         // building selection; others fall through with no message.
-                        if((int)SociatySystemModel.Inst.MySelf.Position <= 7)
+                        if(SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.Vice_President7)
                         {
                             if (!SociatySystemModel.Inst.MySociatyData.HasCanBuildSocBuilding())
                             {
@@ -729,8 +729,7 @@ public List<PlayerMapFunc> GetTileFuncList(TileMapData45R _dataTile, int u, int 
 
 public string GetMapTileFuncIcon(PlayerMapFunc type)
 {
-    string _path = MapUtils.GetFuncIconName(type);
-    return _path;
+    return MapUtils.GetFuncIconName(type);
 }
 
 public bool IsAarrisonDispatched(string target,FormationState state)
@@ -872,24 +871,24 @@ public List<MapArmyData> GetArmyData(string point, FormationState[] state)
 /// </summary>
 public List<int> GetMineArmyIds(string point, FormationState state)
 {
-    List<int> list = new List<int>();
-    List<MSGQueueItemData> list1 = MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.Formation);
-    List<MapArmyData> list2 = new List<MapArmyData>();
-    for (int i = 0; i < list1.Count; i++)
+    List<int> armyIds = new List<int>();
+    List<MSGQueueItemData> queueItems = MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.Formation);
+    List<MapArmyData> armies = new List<MapArmyData>();
+    for (int i = 0; i < queueItems.Count; i++)
     {
-        MapArmyData armyData = list1[i].Arg as MapArmyData;
+        MapArmyData armyData = queueItems[i].Arg as MapArmyData;
         if (armyData.originalEndPosInt.ToString() == point && armyData.State == state && armyData.userUid == PlayerModel.Inst.Uid)
         {
-            list2.Add(armyData);
+            armies.Add(armyData);
         }
     }
-    list2.Sort((data1, data2) => { return data1.endTime - data2.endTime; });
-    if (list2.Count > 0)
+    armies.Sort((data1, data2) => { return data1.endTime - data2.endTime; });
+    if (armies.Count > 0)
     {
-        for (int i = 0;i < list2.Count;i ++)
-            list.Add(list2[i].armySid);
+        for (int i = 0;i < armies.Count;i ++)
+            armyIds.Add(armies[i].armySid);
     }
-    return list;
+    return armyIds;
 }
 
 #region 状态相关  2050调整编辑锁定

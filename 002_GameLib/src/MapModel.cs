@@ -786,8 +786,7 @@ namespace GameLib
 			_dataUV.y += 0.63f;
 
 			Vector2 viewCenter = new Vector2 (mapTileView.logicIndexU,mapTileView.logicIndexV);
-			int dis = Mathf.CeilToInt (Vector2.Distance (_dataUV, viewCenter));
-			return dis;
+			return Mathf.CeilToInt (Vector2.Distance (_dataUV, viewCenter));
 		}
 
 		/// <summary>
@@ -811,10 +810,10 @@ namespace GameLib
 				case MapInfoType.monster:
 				case MapInfoType.monsterBoss:
 				case MapInfoType.TeamBoss:
-					long[] keys1 = ConfigManager.Instance.GetConfigSidDic<MapMonsterConfig> ();
-					for (int i = 0; i < keys1.Length; i++) 
+					long[] monsterSids = ConfigManager.Instance.GetConfigSidDic<MapMonsterConfig> ();
+					for (int i = 0; i < monsterSids.Length; i++) 
 					{
-						MapMonsterConfig tempConfig = ConfigManager.Instance.GetConfigFromDic<MapMonsterConfig> (keys1[i]);
+						MapMonsterConfig tempConfig = ConfigManager.Instance.GetConfigFromDic<MapMonsterConfig> (monsterSids[i]);
 						if (tempConfig.type == detailType) 
 						{
 							return tempConfig;
@@ -823,10 +822,10 @@ namespace GameLib
 					return null;
 				
 				case MapInfoType.resource:
-					long[] keys2 = ConfigManager.Instance.GetConfigSidDic<MapResourseConfig> ();
-					for (int i = 0; i < keys2.Length; i++) 
+					long[] resSids = ConfigManager.Instance.GetConfigSidDic<MapResourseConfig> ();
+					for (int i = 0; i < resSids.Length; i++) 
 					{
-						MapResourseConfig tempConfig = ConfigManager.Instance.GetConfigFromDic<MapResourseConfig> (keys2[i]);
+						MapResourseConfig tempConfig = ConfigManager.Instance.GetConfigFromDic<MapResourseConfig> (resSids[i]);
 						if (tempConfig.Lv == lv && (int)tempConfig.ResType == detailType) 
 						{
 							return tempConfig;
@@ -1049,7 +1048,7 @@ namespace GameLib
             {
                 return null;
             }
-            return ConfigManager.Instance.GetConfigFromDic<MapAreaConfig>(id) as MapAreaConfig;
+            return ConfigManager.Instance.GetConfigFromDic<MapAreaConfig>(id);
         }
 
         /// <summary>

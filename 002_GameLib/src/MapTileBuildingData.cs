@@ -450,8 +450,8 @@ namespace GameLib
                     _types = Config.GetRepairCostDic(Lv, GetDefaultHpByLv(Lv) - GetCurrentHP(), TownTileDataType);
                     break;
                 case MapBuildingOperateType.CancleProduct:
-                    Dictionary<ResType, long> dic = Config.GetProductCostResDic(Lv, TownTileDataType);
-                    foreach (KeyValuePair<ResType, long> _type in dic)
+                    Dictionary<ResType, long> productCost = Config.GetProductCostResDic(Lv, TownTileDataType);
+                    foreach (KeyValuePair<ResType, long> _type in productCost)
                     {
                         // Canceling refunds half of each cost through integer division, so an odd
                         // amount is rounded down: 5 becomes 2.
@@ -459,8 +459,8 @@ namespace GameLib
                     }
                     break;
                 case MapBuildingOperateType.CancleRebuild:
-                    Dictionary<ResType, long> dic2 = Config.GetRebuildCostDic(Lv, TownTileDataType);
-                    foreach (KeyValuePair<ResType, long> _type in dic2)
+                    Dictionary<ResType, long> rebuildCost = Config.GetRebuildCostDic(Lv, TownTileDataType);
+                    foreach (KeyValuePair<ResType, long> _type in rebuildCost)
                     {
                         _types.Add(_type.Key, _type.Value / 2);
                     }
@@ -554,8 +554,7 @@ namespace GameLib
             {
                 return BuildingStateNeedTime;
             }
-            int costTime = Config.GetUpgradeCostTime(_lv, TownTileDataType);
-            return costTime;
+            return Config.GetUpgradeCostTime(_lv, TownTileDataType);
         }
         // 获取建筑重建花费的时间
         public int GetRebuildCostTime()
@@ -565,8 +564,7 @@ namespace GameLib
             {
                 return BuildingStateNeedTime;
             }
-            int costTime = Config.GetTownBuildingAttr(Lv, MapBuildingAttributeType.RebuildCostTime, TownTileDataType);
-            return costTime;
+            return Config.GetTownBuildingAttr(Lv, MapBuildingAttributeType.RebuildCostTime, TownTileDataType);
         }
 
         // 获取升级需要花费的某种资源类型数量
@@ -627,8 +625,8 @@ namespace GameLib
             {
                 if (!AreaPointDic.ContainsKey(Lv))
                 {
-                    List<int> dic = MapUtils.GetMapInfoAreaPosList(u, v, this.CurAreaSize);
-                    AreaPointDic.Add(Lv, dic);
+                    List<int> areaPoints = MapUtils.GetMapInfoAreaPosList(u, v, this.CurAreaSize);
+                    AreaPointDic.Add(Lv, areaPoints);
                 }
                 return AreaPointDic[Lv];
             }
@@ -698,7 +696,7 @@ namespace GameLib
 
                 // Only alliance positions with a value of 7 or below may demolish or use the
                 // special strike.
-                if ((int)SociatySystemModel.Inst.MySelf.Position <= 7)
+                if (SociatySystemModel.Inst.MySelf.Position <= SociatyPositionType.Vice_President7)
                 {
                     // While demolition is in progress, the demolish and strike actions are hidden.
                     if (this.BuildingServceState != MapBuildingState.Destorying)
@@ -801,13 +799,13 @@ namespace GameLib
                     // confirmation.
                     if (SociatyAllyModel.Instance.IsMember(SocUid))
                     {
-                        CallBack<object[]> _cb2 = (args2) =>
+                        CallBack<object[]> _confirmCb = (confirmArgs) =>
                           {
                               ShowWindowManager.Instance.OpenUI(Def.eWindowType.FormationWindow, ELoadType.Async,
                                 FormationShowViewType.SelectFormationWindow,
                                 OpenSelectFormationType.GoToBattle, _cb, this,mapView);
                           };
-                        PopViewManager.Instance.ShowConfirmView(Lang.get("Map_Army_Tip26"), Lang.get("Common_Title"), String.Empty,_cb2);
+                        PopViewManager.Instance.ShowConfirmView(Lang.get("Map_Army_Tip26"), Lang.get("Common_Title"), String.Empty,_confirmCb);
                     }
                     else
                     {

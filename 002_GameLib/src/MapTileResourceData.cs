@@ -92,15 +92,15 @@ namespace GameLib
 			if (armyData == null) {
 				ResType resType = (ResType)(int)Config.output [0];
 				int InfluenceAdd = (int)Config.output [1];
-				List<AddAttrSource> tmp = new List<AddAttrSource> ();
-				tmp.Add (AddAttrSource.SocialTech);
-				tmp.Add (AddAttrSource.ActivityBuff);
-				var AllFluenceListForSource = AddAttrModel.Instance.GetAllfluenceListForSource(tmp);
+				List<AddAttrSource> sources = new List<AddAttrSource> ();
+				sources.Add (AddAttrSource.SocialTech);
+				sources.Add (AddAttrSource.ActivityBuff);
+				var AllFluenceListForSource = AddAttrModel.Instance.GetAllfluenceListForSource(sources);
 				return (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence(InfluenceAdd, resType, GetSmallTownSid, AllFluenceListForSource, false);
 			}
-			float temp = ((int)Config.output [1]) * (1 + armyData.collectBaseAddition ());
+			float collectSpeed = ((int)Config.output [1]) * (1 + armyData.collectBaseAddition ());
 
-			return (int)temp;
+			return (int)collectSpeed;
 		}
 
 		/// <summary>
@@ -114,20 +114,20 @@ namespace GameLib
 			// that gives a non-zero bonus. Sources with neither a constant nor a percent bonus are
 			// left out.
 			var values = Enum.GetValues(typeof(AddAttrSource));
-			List<AddAttrSource> tmp = new List<AddAttrSource>();
+			List<AddAttrSource> sources = new List<AddAttrSource>();
 			for (int i = 0; i < values.Length; ++i)
 			{
-				tmp.Clear();
+				sources.Clear();
 				var value = (AddAttrSource)values.GetValue (i);
-				tmp.Add(value);
-				var temp = AddAttrModel.Instance.GetAddAttrInTown (resType, GetAreaTownSid, tmp);
+				sources.Add(value);
+				var bonus = AddAttrModel.Instance.GetAddAttrInTown (resType, GetAreaTownSid, sources);
 
-				if (temp.Key > 0 || temp.Value > 0) {
+				if (bonus.Key > 0 || bonus.Value > 0) {
 					MileTileAttr mileTileAttr = new MileTileAttr ();
 					mileTileAttr.source = value ;
-					mileTileAttr.AddConstant = temp.Key;
+					mileTileAttr.AddConstant = bonus.Key;
 					// The model gives the percent in ten-thousandths; AddPercent is a fraction.
-					mileTileAttr.AddPercent = temp.Value / 10000;
+					mileTileAttr.AddPercent = bonus.Value / 10000;
 					tmpList.Add (mileTileAttr);
 				}
 			}
@@ -151,27 +151,27 @@ namespace GameLib
 				ResType resType = (ResType)(int)Config.output [0];
 				int InfluenceAdd = (int)Config.output [1];
                 // 0:总产量 1:活动 2:科技 3：土地
-                List<AddAttrSource> tmp = new List<AddAttrSource>();
+                List<AddAttrSource> sources = new List<AddAttrSource>();
                 if (additiontype == 0)
                 {
-                    tmp = AddAttrModel.Instance.GetAllfluenceListForSource(null);
+                    sources = AddAttrModel.Instance.GetAllfluenceListForSource(null);
                 }
                 else if (additiontype == 1)
                 {
-                    tmp.Add(AddAttrSource.ActivityBuff);
+                    sources.Add(AddAttrSource.ActivityBuff);
                 }
                 else if (additiontype == 2)
                 {
-                    tmp.Add(AddAttrSource.SocialTech);
+                    sources.Add(AddAttrSource.SocialTech);
                 }
-				return (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence (InfluenceAdd, resType, GetAreaTownSid, tmp, true);
+				return (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence (InfluenceAdd, resType, GetAreaTownSid, sources, true);
 			}
 			// With an army, additiontype is used as an index into collectAdditionList. That list
 			// is null until a GetMapResInfo reply fills it in, and the index must be within its
 			// range.
-			float temp = ((int)Config.output [1]) * (armyData.collectAdditionList[additiontype]);
+			float collectSpeed = ((int)Config.output [1]) * (armyData.collectAdditionList[additiontype]);
 
-			return (int)temp;
+			return (int)collectSpeed;
 		}
 
 		public virtual int GetLocalAmryCollectSpeedAdditionFortype(int additiontype)
@@ -187,15 +187,15 @@ namespace GameLib
 			int InfluenceAdd = (int)Config.output [1];
 			ResType resType = (ResType)(int)Config.output [0];
             // 0:总产量 1:活动 2:科技 3：土地
-            List<AddAttrSource> tmp = new List<AddAttrSource>();
+            List<AddAttrSource> sources = new List<AddAttrSource>();
             if (additiontype == 0) {
-                tmp = AddAttrModel.Instance.GetAllfluenceListForSource(null);
+                sources = AddAttrModel.Instance.GetAllfluenceListForSource(null);
             } else if (additiontype == 1) {
-                tmp.Add(AddAttrSource.ActivityBuff);
+                sources.Add(AddAttrSource.ActivityBuff);
             } else if (additiontype == 2) {
-                tmp.Add(AddAttrSource.SocialTech);
+                sources.Add(AddAttrSource.SocialTech);
             }
-            return (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence(InfluenceAdd, resType, GetAreaTownSid, tmp, false);
+            return (int)AddAttrModel.Instance.GetFinalCollectRateAfterInfluence(InfluenceAdd, resType, GetAreaTownSid, sources, false);
 		}
 
 		public override void HandleServceData (ErlArray arr)
@@ -288,14 +288,14 @@ namespace GameLib
 				break;
 			case PlayerMapFunc.ZhengCha:
 				if (!armyData.IsMineArmy) {
-					string _str1 = Lang.get ("Map_Func_Tip3", ColorTools.HandlerTextAddColor (ColorTools.Qulity_red, Name));
+					string _spyTip = Lang.get ("Map_Func_Tip3", ColorTools.HandlerTextAddColor (ColorTools.Qulity_red, Name));
 					string playerUid = armyData.userUid;
 					string point = GetPosInt.ToString ();
 					string[] costResInfo = GameUtils.GetGlobalDef (GlobalDef.SpyOnCost).Split ('+');
 					var resType = (ResType)StringUtils.Str2Int (costResInfo [0]);
 					var cost = StringUtils.Str2Int (costResInfo [1]);
 
-					PopViewManager.Instance.ShowPopView (_str1, tip, null, Lang.get("Common_Sure"), (obj) => {
+					PopViewManager.Instance.ShowPopView (_spyTip, tip, null, Lang.get("Common_Sure"), (obj) => {
 						// Coins are checked before the request but deducted locally only after the
 						// server confirms the spy, so a failed request costs nothing on the
 						// client.
@@ -322,14 +322,14 @@ namespace GameLib
 					if (OwnerInfo == null || armyData.collectAdditionList == null) {
 						// 请求野外资源信息,就不用关联族群请求了
 						GameNetBase.getNet<MapNet> ().GetMapResInfo (GetPosInt.ToString (), (msg) => {
-							var arr = msg as MapTileResourceData;
-							OwnerInfo = arr.OwnerInfo;
+							var resData = msg as MapTileResourceData;
+							OwnerInfo = resData.OwnerInfo;
 							// The reply's OwnerInfo is given the uid known from armyData. The
 							// reply is assumed to contain both OwnerInfo and armyData.
 							OwnerInfo.uid = armyData.userUid;
-							armyData.collectAdditionList = arr.armyData.collectAdditionList;
-							armyData.bear = arr.armyData.bear;
-							armyData.collectCount = arr.armyData.collectCount;
+							armyData.collectAdditionList = resData.armyData.collectAdditionList;
+							armyData.bear = resData.armyData.bear;
+							armyData.collectCount = resData.armyData.collectCount;
 							MapModel.Instance.UpdateTileDataMap (this);
 							ShowResInfo ();
 						});
@@ -397,12 +397,12 @@ namespace GameLib
 					if (OwnerInfo == null || armyData.collectAdditionList == null)
 					{
 						GameNetBase.getNet<MapNet> ().GetMapResInfo (GetPosInt.ToString (), (msg) => {
-							var arr = msg as MapTileResourceData;
-							OwnerInfo = arr.OwnerInfo;
+							var resData = msg as MapTileResourceData;
+							OwnerInfo = resData.OwnerInfo;
 							OwnerInfo.uid = armyData.userUid;
-							armyData.collectAdditionList = arr.armyData.collectAdditionList;
-							armyData.bear = arr.armyData.bear;
-							armyData.collectCount = arr.armyData.collectCount;
+							armyData.collectAdditionList = resData.armyData.collectAdditionList;
+							armyData.bear = resData.armyData.bear;
+							armyData.collectCount = resData.armyData.collectCount;
 							MapModel.Instance.UpdateTileDataMap (this);
 
 							// The ally membership warning needs OwnerInfo, so it can only run

@@ -370,8 +370,7 @@ namespace GameLib
         {
             MapAreaTownConfig cfg = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(tsid);
             // Returns null when the tile at the town's coordinate is not a town tile.
-            MapTileTownData tileData = MapModel.Instance.GetMapTileData(MapUtils.UVToInt(cfg.UVCoord[0], cfg.UVCoord[1])) as MapTileTownData;
-            return tileData;
+            return MapModel.Instance.GetMapTileData(MapUtils.UVToInt(cfg.UVCoord[0], cfg.UVCoord[1])) as MapTileTownData;
         }
         /// <summary>
         /// A missing old uid counts as "0", so an unowned town compares equal to a new owner id of
@@ -394,7 +393,7 @@ namespace GameLib
 
             if (TownDataS[citysid].config.IsCapital)
             {
-                int[] _pos = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)citysid).UVCoord;
+                int[] _pos = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(citysid).UVCoord;
                 long _mapAreaId = MapModel.Instance.GetAreaForUV(_pos[0], _pos[1]).id;
             }
 
@@ -688,7 +687,7 @@ namespace GameLib
         /// <param name="sid">Sid.</param>
         public string GetTownName(long sid)
         {
-            MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)sid);
+            MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(sid);
             if (config != null)
             {
                 return config.name;
@@ -703,7 +702,7 @@ namespace GameLib
         /// <param name="sid">Sid.</param>
         public int GetTownType(long sid)
         {
-            MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)sid);
+            MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(sid);
             if (config != null)
             {
                 return config.type;
@@ -714,7 +713,7 @@ namespace GameLib
 
         public string GetTownTypeName(long sid)
         {
-            MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>((long)sid);
+            MapAreaTownConfig config = ConfigManager.Instance.GetConfigFromDic<MapAreaTownConfig>(sid);
             if (config != null)
             {
                 if (config.type == (int)TileDataType.city_Town)
@@ -783,8 +782,7 @@ namespace GameLib
         #region 城池有活动，数值变动消息
         public MapTownLvConfig GetTownLvConfig(int Lv)
         {
-            MapTownLvConfig cfg = ConfigManager.Instance.GetConfigFromDic<MapTownLvConfig>((long)Lv);
-            return cfg;
+            return ConfigManager.Instance.GetConfigFromDic<MapTownLvConfig>((long)Lv);
         }
         MapTownCycleConfig TownCycleConfig
         {

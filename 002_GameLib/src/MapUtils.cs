@@ -41,8 +41,7 @@ namespace GameLib
         public static int UVToInt(int u, int v)
         {
             //先把u向左移动16位，再与v做或运算
-            int id = (u << 16) | v;
-            return id;
+            return (u << 16) | v;
         }
 
         /// <summary>
@@ -415,8 +414,8 @@ namespace GameLib
         {
             // citySid must already be a key in TownDataS.
             MapAreaTownConfig TownConfig = MapTownModel.Instance.TownDataS[citySid].config;
-            Vector2 temp = StrToUV(Pos);
-            return GetTownDiamondPosName(TownConfig, (int)temp.x, (int)temp.y);
+            Vector2 uv = StrToUV(Pos);
+            return GetTownDiamondPosName(TownConfig, (int)uv.x, (int)uv.y);
         }
 
         public static string GetTownDiamondPosName(long citySid, int u, int v)
@@ -482,8 +481,8 @@ namespace GameLib
             {
                 for (int j = 0; j < _data.Config.type; j++)
                 {
-                    UnityEngine.Vector2 tempv2 = new UnityEngine.Vector2(_data.GetCityPos().x + i, _data.GetCityPos().y - j);
-                    string str = UVToStr((int)tempv2.x, (int)tempv2.y);
+                    UnityEngine.Vector2 tileUV = new UnityEngine.Vector2(_data.GetCityPos().x + i, _data.GetCityPos().y - j);
+                    string str = UVToStr((int)tileUV.x, (int)tileUV.y);
                     uvlist.Add(str);
                 }
             }
@@ -501,8 +500,8 @@ namespace GameLib
             {
                 for (int j = 0; j < _data.Config.type; j++)
                 {
-                    UnityEngine.Vector2 tempv2 = new UnityEngine.Vector2(_data.GetCityPos().x + i, _data.GetCityPos().y - j);
-                    uvlist.Add(tempv2);
+                    UnityEngine.Vector2 tileUV = new UnityEngine.Vector2(_data.GetCityPos().x + i, _data.GetCityPos().y - j);
+                    uvlist.Add(tileUV);
                 }
             }
             return uvlist;
@@ -521,8 +520,8 @@ namespace GameLib
             {
                 for (int j = 0; j < area; j++)
                 {
-                    UnityEngine.Vector2 tempv2 = new UnityEngine.Vector2(x +i, y - j);
-                    uvlist.Add(tempv2);
+                    UnityEngine.Vector2 tileUV = new UnityEngine.Vector2(x +i, y - j);
+                    uvlist.Add(tileUV);
                 }
             }
             return uvlist;

@@ -144,8 +144,7 @@ namespace GameLib{
             Vector3 point2Point1 = point - linePoint1;
             Vector3 point2Point2 = linePoint2 - linePoint1;
             Vector3 linePoint1Point = Vector3.Project(point2Point1, point2Point2);
-            float Distance = Mathf.Sqrt((Mathf.Pow(Vector3.Magnitude(point2Point1), 2)) - Mathf.Pow(Vector3.Magnitude(linePoint1Point), 2));
-            return Distance;
+            return Mathf.Sqrt((Mathf.Pow(Vector3.Magnitude(point2Point1), 2)) - Mathf.Pow(Vector3.Magnitude(linePoint1Point), 2));
         }
 
         public static double PointToSegDist(Vector3 point, Vector3 linePoint1, Vector3 linePoint2)
@@ -159,10 +158,10 @@ namespace GameLib{
                 return Vector3.Magnitude(point - linePoint1);
             }
 
-            double d2 = (linePoint2.x - linePoint1.x) * (linePoint2.x - linePoint1.x) + (linePoint2.y - linePoint1.y) * (linePoint2.y - linePoint1.y);
+            double lengthSq = (linePoint2.x - linePoint1.x) * (linePoint2.x - linePoint1.x) + (linePoint2.y - linePoint1.y) * (linePoint2.y - linePoint1.y);
             // A dot product of at least the squared length means the projection lies past
             // linePoint2, so the nearest point is that endpoint.
-            if (cross >= d2)
+            if (cross >= lengthSq)
             {
                 return Vector3.Magnitude(point - linePoint2);
             }
