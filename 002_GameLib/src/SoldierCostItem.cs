@@ -60,14 +60,14 @@ namespace GameLib
             }
             else
             {
-                int num2 = BagManager.Inst.GetItemDataCountBySid(sid);
+                int ownedCount = BagManager.Inst.GetItemDataCountBySid(sid);
                 if (IsCompare == true)
                 {
-                    m_Num.text = ColorTools.HandlerTextAddColor(m_NeetNum > num2 ? ColorTools.Color_NewRed : NORMAL, m_NeetNum.ToString()) + ColorTools.HandlerTextAddColor(NORMAL, "/" + num2);
+                    m_Num.text = ColorTools.HandlerTextAddColor(m_NeetNum > ownedCount ? ColorTools.Color_NewRed : NORMAL, m_NeetNum.ToString()) + ColorTools.HandlerTextAddColor(NORMAL, "/" + ownedCount);
                 }
                 else
                 {
-                    m_Num.text = ColorTools.HandlerTextAddColor(m_NeetNum > num2 ? ColorTools.Color_NewRed : NORMAL, m_NeetNum.ToString());
+                    m_Num.text = ColorTools.HandlerTextAddColor(m_NeetNum > ownedCount ? ColorTools.Color_NewRed : NORMAL, m_NeetNum.ToString());
                 }
                 
             }
