@@ -133,13 +133,12 @@ namespace GameLib
                 PropType t = (PropType)Enum.Parse(typeof(PropType), curAtt[0]);
                 double a = GameUtils.GetValue(curAtt[1]);
                 // Shown with two decimals, e.g. 12.5 becomes "12.50".
-                string num1 = a.ToString("f2");
+                string valueText = a.ToString("f2");
                 icon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + t);
-                value.text = num1;
+                value.text = valueText;
 
             }
-            bool flag = mRoleData.IsMaxStage();
-            if (flag == false)
+            if (mRoleData.IsMaxStage() == false)
             {
                 mHeadItem1.transform.localPosition = new Vector3(mHeadItem1X, mHeadItem1.localPosition.y, 0);
                 mGrid.transform.localPosition = new Vector3(mGridX, mGrid.transform.localPosition.y, 0);
@@ -147,19 +146,18 @@ namespace GameLib
                 mArrow2.gameObject.SetActive(true);
                 // Only safe when not at max stage, since Stage+1 must have a config.
                 RiseStageConfig next = mRoleData.GetCurRiseStageConfig(mRoleData.Stage+1);
-                string[][] att2 = next.Attribute;
+                string[][] nextAtt = next.Attribute;
                 InitHead(mHeadItem2, mRoleData, mRoleData.Stage+1);
-                for (int i = 0; i < att2.Length; i++)
+                for (int i = 0; i < nextAtt.Length; i++)
                 {
-                    string[] curAtt = att2[i];
+                    string[] curAtt = nextAtt[i];
                     // The next-stage column only gets value texts; it lines up row by row with the
                     // icons in mGrid, so both configs need the same attribute order.
                     GameObject go = UIUtils.AddChild(mText.gameObject, mGrid1.transform);
                     AorText value = go.GetComponent<AorText>();
                     PropType t = (PropType)Enum.Parse(typeof(PropType), curAtt[0]);
                     double a = GameUtils.GetValue(curAtt[1]);
-                    string num1 = a.ToString("f2");
-                    value.text = num1;
+                    value.text = a.ToString("f2");
                 }
             }
             else
