@@ -1943,7 +1943,7 @@ namespace GameLib
             item.InitView(nowDataList[index], this);
         }
 
-        private void OnChangeTagIndex(int index, GameObject o1, GameObject o2)
+        private void OnChangeTagIndex(int index, GameObject newObj, GameObject oldObj)
         {
             // Tab switches are ignored while a tab prefab is still loading, so m_currentIndex
             // cannot change under the pending callback.
