@@ -2232,11 +2232,11 @@ namespace GameLib
                 ErlArray data = erlmessage.GetValue("msg") as ErlArray;
                 ErlAtom res = data.Value[0] as ErlAtom;
                 ErlArray msgTemp = data.Value[1] as ErlArray;
-                ErlArray msgTemp2 = msgTemp.Value[0] as ErlArray;
+                ErlArray firstEntry = msgTemp.Value[0] as ErlArray;
                 // Tech points are deducted locally from the cost in the reply's first entry before
                 // the result atom is checked, so the deduction applies whatever the result is. The
                 // callback runs only on "ok".
-                SociatySystemModel.Inst.MySociatyData.TechNumber -= StringUtils.ToInt(msgTemp2.Value[1].GetValueString());
+                SociatySystemModel.Inst.MySociatyData.TechNumber -= StringUtils.ToInt(firstEntry.Value[1].GetValueString());
                 if (res.GetValueString() == "ok")
                 {
                     if (call != null)
