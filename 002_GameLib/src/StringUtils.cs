@@ -544,19 +544,19 @@ namespace GameLib
 
         public static string DeleteRichText_Boldface(string text)
         {
-            Regex reg = new Regex("<b>", RegexOptions.IgnoreCase);
-            text = reg.Replace(text, "");
-            Regex reg2 = new Regex("</b>", RegexOptions.IgnoreCase);
-            text = reg2.Replace(text, "");
+            Regex openTagReg = new Regex("<b>", RegexOptions.IgnoreCase);
+            text = openTagReg.Replace(text, "");
+            Regex closeTagReg = new Regex("</b>", RegexOptions.IgnoreCase);
+            text = closeTagReg.Replace(text, "");
             return text;
         }
 
         public static string DeleteRichText_Italics(string text)
         {
-            Regex reg = new Regex("<i>", RegexOptions.IgnoreCase);
-            text = reg.Replace(text, "");
-            Regex reg2 = new Regex("</i>", RegexOptions.IgnoreCase);
-            text = reg2.Replace(text, "");
+            Regex openTagReg = new Regex("<i>", RegexOptions.IgnoreCase);
+            text = openTagReg.Replace(text, "");
+            Regex closeTagReg = new Regex("</i>", RegexOptions.IgnoreCase);
+            text = closeTagReg.Replace(text, "");
             return text;
         }
 
@@ -564,29 +564,29 @@ namespace GameLib
         {
             // Unlike the closing tags, these opening patterns are case-sensitive, so "<SIZE=10>"
             // or "<Color=red>" stays in the text.
-            Regex reg = new Regex("<size=[0-9]+?>");
-            text = reg.Replace(text, "");
-            Regex reg2 = new Regex("</size>", RegexOptions.IgnoreCase);
-            text = reg2.Replace(text, "");
+            Regex openTagReg = new Regex("<size=[0-9]+?>");
+            text = openTagReg.Replace(text, "");
+            Regex closeTagReg = new Regex("</size>", RegexOptions.IgnoreCase);
+            text = closeTagReg.Replace(text, "");
             return text;
         }
 
         public static string DeleteRichText_Color(string text)
         {
             // The lazy ".+?" stops at the first '>', so the value itself must not contain '>'.
-            Regex reg = new Regex("<color=.+?>");
-            text = reg.Replace(text, "");
-            Regex reg2 = new Regex("</color>", RegexOptions.IgnoreCase);
-            text = reg2.Replace(text, "");
+            Regex openTagReg = new Regex("<color=.+?>");
+            text = openTagReg.Replace(text, "");
+            Regex closeTagReg = new Regex("</color>", RegexOptions.IgnoreCase);
+            text = closeTagReg.Replace(text, "");
             return text;
         }
 
         public static string DeleteRichText_Material(string text)
         {
-            Regex reg = new Regex("<material=.+?>");
-            text = reg.Replace(text, "");
-            Regex reg2 = new Regex("</material>", RegexOptions.IgnoreCase);
-            text = reg2.Replace(text, "");
+            Regex openTagReg = new Regex("<material=.+?>");
+            text = openTagReg.Replace(text, "");
+            Regex closeTagReg = new Regex("</material>", RegexOptions.IgnoreCase);
+            text = closeTagReg.Replace(text, "");
             return text;
         }
 
@@ -636,13 +636,13 @@ namespace GameLib
             // Split on both symbols as regex patterns; a piece counts only if it contains
             // endSymbol, and the text before the first end after a start is taken. A leading piece
             // with an end but no start is collected too.
-            string[] mStr1 = Regex.Split(text, starSymbol);
-            foreach (string var in mStr1)
+            string[] pieces = Regex.Split(text, starSymbol);
+            foreach (string piece in pieces)
             {
-                string[] mStr2 = Regex.Split(var, endSymbol);
-                if (mStr2.Length > 1)
+                string[] parts = Regex.Split(piece, endSymbol);
+                if (parts.Length > 1)
                 {
-                    list.Add(mStr2[0]);
+                    list.Add(parts[0]);
                 }
             }
             return list;
