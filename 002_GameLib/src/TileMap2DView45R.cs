@@ -845,9 +845,9 @@ namespace GameLib
             //加载图集
             List<TileMapDataConfig> tempList = new List<TileMapDataConfig>();
             ConfigManager.Instance.GetConfigDic<TileMapDataConfig>(tempList);
-            var path1 = new StringBuilder();
-            var path2 = new StringBuilder();
-            var path3 = new StringBuilder();
+            var atlasPath = new StringBuilder();
+            var materialPath = new StringBuilder();
+            var jsonPath = new StringBuilder();
             for (int i = 1; i <= terrainCount; i++)
             {
                 TerrainConfig terrainConfig = MapModel.Instance.TerrainConfigDic[i];
@@ -861,18 +861,18 @@ namespace GameLib
                             {
                                 if (string.IsNullOrEmpty(tileMapDataConfig.spriteAtlasPath) || string.IsNullOrEmpty(tileMapDataConfig.materiarPath))
                                     break;
-                                path1 = terrainConfig.GetImagePathByType(tileMapDataConfig.spriteAtlasPath);
-                                path2 = terrainConfig.GetImagePathByType(tileMapDataConfig.materiarPath);
+                                atlasPath = terrainConfig.GetImagePathByType(tileMapDataConfig.spriteAtlasPath);
+                                materialPath = terrainConfig.GetImagePathByType(tileMapDataConfig.materiarPath);
                             
-                                mAssetManager.LoadAtlasAsset(path1.ToString(), path2.ToString());
+                                mAssetManager.LoadAtlasAsset(atlasPath.ToString(), materialPath.ToString());
                             }
                             break;
                         case TileShowType.QuadAtlasSprite:
                             {
-                                path2 = terrainConfig.GetImagePathByType(tileMapDataConfig.materiarPath);
-                                path3 = terrainConfig.GetImagePathByType(tileMapDataConfig.jsonDataPath);
+                                materialPath = terrainConfig.GetImagePathByType(tileMapDataConfig.materiarPath);
+                                jsonPath = terrainConfig.GetImagePathByType(tileMapDataConfig.jsonDataPath);
                             
-                                mAssetManager.LoadQuadAtlasAsset(path2.ToString(), path3.ToString());
+                                mAssetManager.LoadQuadAtlasAsset(materialPath.ToString(), jsonPath.ToString());
                             }
                             break;
                     }
@@ -931,13 +931,13 @@ namespace GameLib
         protected virtual void OnInitComplete()
         {
             Vector2 centerPoint = new Vector2(Screen.width / 2f, Screen.height / 2f);
-            var yuandianScreenWordPos1 = ScreenPosToWorldPos(centerPoint);
+            var centerWorldPos = ScreenPosToWorldPos(centerPoint);
 
             // Moving the pivot to the world point at screen centre also moves the child camera.
             // Its world position is saved and restored so the view does not jump.
             var cam_pos = viewCamera.transform.position;
 
-            viewCameraPos.transform.position = yuandianScreenWordPos1;
+            viewCameraPos.transform.position = centerWorldPos;
 
             viewCamera.transform.position = cam_pos;
 
@@ -1387,10 +1387,10 @@ namespace GameLib
                     sr = _bgItemCahe[a].AddComponent<SpriteRenderer>();
                 }
 
-                var name1 = new StringBuilder();
-                name1.Append(MapUtils.GetTerrainStr(localUVT));
-                name1.Append(@"_caodi");
-                sr.sprite = getSpriteInCache(name1.ToString());
+                var spriteName = new StringBuilder();
+                spriteName.Append(MapUtils.GetTerrainStr(localUVT));
+                spriteName.Append(@"_caodi");
+                sr.sprite = getSpriteInCache(spriteName.ToString());
 
                 sr.sortingOrder = -1;
 
