@@ -21,11 +21,11 @@ namespace GameLib
             this.CurResDayLimitNum = StringUtils.Str2Int(ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(118).value);
 
             CurStorageResNumDic = new Dictionary<TownStorageGoodsType, int>();
-            foreach (TownStorageGoodsType storageType1 in Enum.GetValues(typeof(TownStorageGoodsType)))
+            foreach (TownStorageGoodsType storageType in Enum.GetValues(typeof(TownStorageGoodsType)))
             {
                 // Every enum value is given an entry of 0, so lookups by any storage type never
                 // miss.
-                CurStorageResNumDic.Add(storageType1, 0);
+                CurStorageResNumDic.Add(storageType, 0);
             }
 
             this.AllStorageGoodsConfigs = new Dictionary<TownStorageGoodsType, TownStorageGoodsConfig>();
