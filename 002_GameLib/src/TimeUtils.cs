@@ -557,20 +557,20 @@ namespace GameLib
             // The timestamp is read as UTC without an offset, and the result counts seconds to
             // midnight of the next given weekday. The same weekday gives a full 7 days ahead,
             // never 0.
-            DateTime time0 = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(time);
+            DateTime startTime = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(time);
 
             int maxWeek;
-            if((int)time0.DayOfWeek < (int)week)
+            if((int)startTime.DayOfWeek < (int)week)
             {
-                maxWeek = (int)week - (int)time0.DayOfWeek;
+                maxWeek = (int)week - (int)startTime.DayOfWeek;
             }
             else
             {
-                maxWeek = 7 + (int)week - (int)time0.DayOfWeek;
+                maxWeek = 7 + (int)week - (int)startTime.DayOfWeek;
             }
-            DateTime time1 = time0.AddDays(maxWeek);
-            DateTime time2 = new DateTime(time1.Year, time1.Month, time1.Day, 0, 0, 0);
-            TimeSpan timeDistance = time2 - time0;
+            DateTime targetDay = startTime.AddDays(maxWeek);
+            DateTime targetMidnight = new DateTime(targetDay.Year, targetDay.Month, targetDay.Day, 0, 0, 0);
+            TimeSpan timeDistance = targetMidnight - startTime;
             return (long)timeDistance.TotalSeconds;
         }
 
