@@ -68,9 +68,9 @@ namespace GameLib
         }
         public void BroadcastApply()
         {
-            GlobalNet.addEvent("corps_request", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_request", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 SociatyMemberData applyData = new SociatyMemberData();
                 applyData.ParseApplyData(data);
@@ -87,14 +87,14 @@ namespace GameLib
                         AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyApplyUpdate);
                     }
                 }
-            }));
+            });
         }
 
         public void BroadcastSocityMemberNameChange()
         {
-            GlobalNet.addEvent("town_owner_info", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("town_owner_info", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
 
                 // Only fields 1.0 (uid) and 1.1 (name) are applied. The city id is parsed but does
@@ -105,14 +105,14 @@ namespace GameLib
                 string name = strData.Value[1].GetValueString();
 
                 SociatySystemModel.Inst.MySociatyData.SetMemberNameByUid(uid, name);
-            }));
+            });
         }
 
         public void BroadcastSocityTowerNameChange()
         {
-            GlobalNet.addEvent("town_onwer_change", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("town_onwer_change", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
 
                 long cityId = StringUtils.ToLong(data.Value[0].GetValueString());
@@ -121,15 +121,15 @@ namespace GameLib
 
                 // The new owner uid and name are set on the city with this sid.
                 SociatySystemModel.Inst.MySociatyData.ChangeCityer(cityId, uid, name);
-            }));
+            });
         }
 
 
         public void BroadcastPowerChange()
         {
-            GlobalNet.addEvent("set_power", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("set_power", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlList data = msg.GetValue("msg") as HonorCore.Net.Erl.ErlList;
 
                 for (int i = 0; i < data.Value.Length; i++)
@@ -149,14 +149,14 @@ namespace GameLib
                     }
                     Main.Inst.GlobalEvent.DispatchEvent(eName.SoicatyPowerChange);
                 }
-            }));
+            });
         }
 
         public void BroadcastCancelApply()
         {
-            GlobalNet.addEvent("corps_cancel_request", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_cancel_request", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlType data = msg.GetValue("msg") as ErlType;
                 string uid = data.GetValueString();
                 // Nothing happens when the player has no guild or the uid is not in the apply
@@ -167,14 +167,14 @@ namespace GameLib
                     SociatySystemModel.Inst.MySociatyData.RemoveApplyData(member);
                     AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyApplyUpdate);
                 }
-            }));
+            });
         }
 
         public void BroadcastRefuseApply()
         {
-            GlobalNet.addEvent("corps_refuse_request", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_refuse_request", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
 
                 string sociatyUid = data.Value[0].GetValueString();
@@ -211,17 +211,17 @@ namespace GameLib
                         }
                     }
                 }
-            }));
+            });
         }
 
         public void BroadcastAgreeApply()
         {
-            GlobalNet.addEvent("corps_agree_request", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_agree_request", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 agreeApply(data);
-            }));
+            });
         }
 
         /// <summary>
@@ -267,16 +267,16 @@ namespace GameLib
 
         public void BroadcastAgreeApplyExceptApplier()
         {
-            GlobalNet.addEvent("corps_agree_request_member", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_agree_request_member", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 // The first element is the joined member's uid. The member list is refetched so
                 // the new member's full data is available before the update event.
                 string uid = data.Value[0].GetValueString();
                 GetMember(() =>
                 {
-                    string a = SociatySystemModel.Inst.MySociatyData.GetMemberByUid(uid).name;
+                    string memberName = SociatySystemModel.Inst.MySociatyData.GetMemberByUid(uid).name;
                     AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyMemberUpdate, uid);
                 });
 
@@ -285,36 +285,36 @@ namespace GameLib
                 // returns.
                 if (SociatySystemModel.Inst.MySociatyData.GetApplyList().Exists((SociatyMemberData v) => v.Uid.Equals(uid)))
                 {
-                    SociatyMemberData c = SociatySystemModel.Inst.MySociatyData.GetApplyList().Find((SociatyMemberData v) => v.Uid.Equals(uid));
-                    SociatySystemModel.Inst.MySociatyData.RemoveApplyData(c);
+                    SociatyMemberData member = SociatySystemModel.Inst.MySociatyData.GetApplyList().Find((SociatyMemberData v) => v.Uid.Equals(uid));
+                    SociatySystemModel.Inst.MySociatyData.RemoveApplyData(member);
                 }
 
                 if (SociatySystemModel.Inst.MySociatyData.RecomendInvitationList.Exists((SociatyMemberData v) => v.Uid.Equals(uid)))
                 {
-                    SociatyMemberData c = SociatySystemModel.Inst.MySociatyData.RecomendInvitationList.Find((SociatyMemberData v) => v.Uid.Equals(uid));
-                    SociatySystemModel.Inst.MySociatyData.RecomendInvitationList.Remove(c);
+                    SociatyMemberData member = SociatySystemModel.Inst.MySociatyData.RecomendInvitationList.Find((SociatyMemberData v) => v.Uid.Equals(uid));
+                    SociatySystemModel.Inst.MySociatyData.RecomendInvitationList.Remove(member);
                 }
-            }));
+            });
         }
 
         public void BroadcastAgreeInvitation()
         {
-            GlobalNet.addEvent("corps_agree_invite", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_agree_invite", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 SomeoneJoinSociaty(data);
-            }));
+            });
         }
 
         public void corps_request_enter()
         {
-            GlobalNet.addEvent("corps_request_enter", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_request_enter", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 SomeoneJoinSociaty(data);
-            }));
+            });
         }
 
         /// <summary>
@@ -332,21 +332,21 @@ namespace GameLib
             {
                 GetMember(() =>
                 {
-                    string a = SociatySystemModel.Inst.MySociatyData.GetMemberByUid(uid).name;
+                    string memberName = SociatySystemModel.Inst.MySociatyData.GetMemberByUid(uid).name;
                     AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyMemberUpdate, uid);
                 });
             }
             // 删除申请
             if (SociatySystemModel.Inst.MySociatyData.GetApplyList().Exists((SociatyMemberData v) => v.Uid.Equals(uid)))
             {
-                SociatyMemberData c = SociatySystemModel.Inst.MySociatyData.GetApplyList().Find((SociatyMemberData v) => v.Uid.Equals(uid));
-                SociatySystemModel.Inst.MySociatyData.RemoveApplyData(c);
+                SociatyMemberData member = SociatySystemModel.Inst.MySociatyData.GetApplyList().Find((SociatyMemberData v) => v.Uid.Equals(uid));
+                SociatySystemModel.Inst.MySociatyData.RemoveApplyData(member);
             }
             // 如果被邀请列表里有，也删除
             if (SociatySystemModel.Inst.MySociatyData.RecomendInvitationList.Exists((SociatyMemberData v) => v.Uid.Equals(uid)))
             {
-                SociatyMemberData c = SociatySystemModel.Inst.MySociatyData.RecomendInvitationList.Find((SociatyMemberData v) => v.Uid.Equals(uid));
-                SociatySystemModel.Inst.MySociatyData.RecomendInvitationList.Remove(c);
+                SociatyMemberData member = SociatySystemModel.Inst.MySociatyData.RecomendInvitationList.Find((SociatyMemberData v) => v.Uid.Equals(uid));
+                SociatySystemModel.Inst.MySociatyData.RecomendInvitationList.Remove(member);
             }
         }
 
@@ -354,9 +354,9 @@ namespace GameLib
 
         public void BroadcastKickOut()
         {
-            GlobalNet.addEvent("corps_kickout", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_kickout", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlType data = msg.GetValue("msg") as ErlType;
                 string uid = data.GetValueString();
                 SociatyMemberData member = SociatySystemModel.Inst.MySociatyData.GetMemberByUid(uid);
@@ -381,28 +381,28 @@ namespace GameLib
                         AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyMemberUpdate, uid);
                     }
                 }
-            }));
+            });
         }
 
         public void BroadcastTechLevelUp()
         {
-            GlobalNet.addEvent("corps_science_up", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_science_up", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 long uid = StringUtils.ToLong(data.Value[0].GetValueString());
                 int level = StringUtils.ToInt(data.Value[1].GetValueString());
                 SociatyTecData tecData = SociatySystemModel.Inst.MySociatyData.GetTecData(uid);
                 SociatySystemModel.Inst.MySociatyData.UpdateTecData(uid, level, tecData.teamID);
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate, AddAttrSource.SocialTech, true);
-            }));
+            });
         }
 
         public void BroadcastQuit()
         {
-            GlobalNet.addEvent("corps_quit", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_quit", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlType data = msg.GetValue("msg") as ErlType;
                 string uid = data.GetValueString();
                 // The quitting member's city ownership is cancelled before the member is removed
@@ -411,14 +411,14 @@ namespace GameLib
                 SociatyMemberData member = SociatySystemModel.Inst.MySociatyData.GetMemberByUid(uid);
                 SociatySystemModel.Inst.MySociatyData.MemberList.Remove(member);
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyMemberUpdate, uid);
-            }));
+            });
         }
 
         public void BroadcastInvited()
         {
-            GlobalNet.addEvent("corps_invite", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_invite", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 SociatyData invitationData = new SociatyData();
                 int temp = 0;
@@ -439,14 +439,14 @@ namespace GameLib
                     SociatySystemModel.Inst.AddInvitationData(invitationData);
                 }
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyInvitationUpdate);
-            }));
+            });
         }
 
         public void BroadcastSetPosition()
         {
-            GlobalNet.addEvent("corps_set_position", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_set_position", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 string uid = data.Value[0].GetValueString();
                 SociatyMemberData member = SociatySystemModel.Inst.MySociatyData.GetMemberByUid(uid);
@@ -461,14 +461,14 @@ namespace GameLib
                 }
                 // The payload tells listeners whether the changed member is the local player.
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyMemberUpdate, isSelf);
-            }));
+            });
         }
 
         public void BroadcastSetPower() /*设置权限*/
         {
-            GlobalNet.addEvent("corps_set_power", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_set_power", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 int type = StringUtils.ToInt(data.Value[0].GetValueString());
                 int quanxianNumber = StringUtils.ToInt(data.Value[1].GetValueString());
@@ -476,14 +476,14 @@ namespace GameLib
                 SociatySystemModel.Inst.SociatyPermissionsDic[(SociatyPositionType)type] = quanxianNumber;
                 bool isSelf = false;
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyMemberUpdate, isSelf);
-            }));
+            });
         }
 
         public void BroadcastSetPosName() /*设置职位名字*/
         {
-            GlobalNet.addEvent("corps_set_position_name", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_set_position_name", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 for (int i = 0; i < data.Value.Length; i++)
                 {
@@ -498,14 +498,14 @@ namespace GameLib
                         SociatySystemModel.Inst.PositionNameList[type] = name;
                     }
                 }
-            }));
+            });
         }
 
         public void BroadcastArmyStageChange()
         {
-            GlobalNet.addEvent("send_corps_set_grade", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("send_corps_set_grade", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlInt data = msg.GetValue("msg") as ErlInt;
                 // A stage change clears any pending stage-up monster target, so the id goes to 0
                 // and the coordinates to zero.
@@ -513,14 +513,14 @@ namespace GameLib
                 SociatySystemModel.Inst.MySociatyData.monsterID = 0;
                 SociatySystemModel.Inst.MySociatyData.monsterCoord = Vector2.zero;
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyStageChange);
-            }));
+            });
         }
 
         public void BroadcastTeamDiss()
         {
-            GlobalNet.addEvent("group_dismiss", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("group_dismiss", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlByte data = msg.GetValue("msg") as ErlByte;
                 long iTeamId = StringUtils.ToLong(data.GetValueString());
                 if (SociatySystemModel.Inst.MySociatyData.m_SociatyTeamDataDic.ContainsKey(iTeamId))
@@ -541,14 +541,14 @@ namespace GameLib
                 Main.Inst.GlobalEvent.DispatchEvent(eName.OnSociatyPositionChange);
                 ChatModel.Instance.ClearChatRecordByChannel(ChatChannel.Legion);
                 Log.Error("军团解散" + StringUtils.ToInt(data.GetValueString()));
-            }));
+            });
         }
 
         public void BroadcastTeamTickMember()
         {
-            GlobalNet.addEvent("group_kick", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("group_kick", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlByte data = msg.GetValue("msg") as ErlByte;
                 long iTeamId = StringUtils.ToLong(data.GetValueString());
                 if (SociatySystemModel.Inst.MySociatyData.m_SociatyTeamDataDic.ContainsKey(iTeamId))
@@ -562,14 +562,14 @@ namespace GameLib
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyTeamMemberUpdate);
                 ChatModel.Instance.ClearChatRecordByChannel(ChatChannel.Legion);
                 Log.Error("军团踢人" + iTeamId);
-            }));
+            });
         }
 
         public void BroadcastTeamAddMember()
         {
-            GlobalNet.addEvent("group_add", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("group_add", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlByte data = msg.GetValue("msg") as ErlByte;
                 long iTeamId = StringUtils.ToLong(data.GetValueString());
                 if (SociatySystemModel.Inst.MySociatyData.m_SociatyTeamDataDic.ContainsKey(iTeamId))
@@ -580,14 +580,14 @@ namespace GameLib
                 }
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate, AddAttrSource.SocialTech);
                 Log.Error("军团添加人" + iTeamId);
-            }));
+            });
         }
 
         public void BroadcastTeamTotemChange()
         {
-            GlobalNet.addEvent("group_statue", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("group_statue", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 int uid = StringUtils.ToInt(data.Value[0].GetValueString());
                 int old = StringUtils.ToInt(data.Value[1].GetValueString());
@@ -610,40 +610,40 @@ namespace GameLib
                 }
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate, AddAttrSource.SocialTech, true);
                 Main.Inst.GlobalEvent.DispatchEvent(eName.OnSociatyPositionChange);
-            }));
+            });
         }
 
         public void BroadcastStartDownArmyStageChange()
         {
-            GlobalNet.addEvent("send_corps_grade_time", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("send_corps_grade_time", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlInt data = msg.GetValue("msg") as ErlInt;
                 // The value is stored as received. Its meaning as a time comes from the stage UI.
                 SociatySystemModel.Inst.MySociatyData.downStageTime = data.Value;
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyStageChange);
-            }));
+            });
         }
 
         public void BroadcastStartUpStageChange()
         {
-            GlobalNet.addEvent("send_corps_start_grade_up", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("send_corps_start_grade_up", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 // The first field is a coordinate string converted by MapUtils, and the second is
                 // the monster id.
                 SociatySystemModel.Inst.MySociatyData.monsterCoord = MapUtils.StrToUV(data.Value[0].GetValueString());
                 SociatySystemModel.Inst.MySociatyData.monsterID = StringUtils.ToLong(data.Value[1].GetValueString());
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyStageChange);
-            }));
+            });
         }
 
         public void BroadcastTranslatePosition()
         {
-            GlobalNet.addEvent("corps_trans_position", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_trans_position", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 string uid = data.Value[0].GetValueString();
                 SociatyMemberData member = SociatySystemModel.Inst.MySociatyData.GetMemberByUid(uid);
@@ -660,14 +660,14 @@ namespace GameLib
                     isSelf = true;
                 }
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyMemberUpdate, isSelf);
-            }));
+            });
         }
 
         public void BroadcastReplacePresident()
         {
-            GlobalNet.addEvent("corps_replace_owner", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_replace_owner", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 // The current President is demoted before the new one is looked up. Doing it
                 // afterwards would demote the member just promoted.
@@ -687,14 +687,14 @@ namespace GameLib
                 // so the new president moves to the top.
                 SociatySystemModel.Inst.MySociatyData.MemberList = SociatySystemModel.Inst.MySociatyData.MemberList.OrderBy(v => v.Position).ThenByDescending(v => v.onLine).ThenByDescending(v => v.Level).ThenByDescending(v => v.Contribution).ToList();
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyMemberUpdate, isSelf);
-            }));
+            });
         }
 
         public void BroadcastDismiss()
         {
-            GlobalNet.addEvent("corps_dissolve", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_dissolve", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlType data = msg.GetValue("msg") as ErlType;
                 string sociatyUid = data.GetValueString();
                 // Local guild state is dropped only when the dissolved guild is the player's own.
@@ -723,14 +723,14 @@ namespace GameLib
                 ChatModel.Instance.ClearChatRecordByChannel(ChatChannel.Legion);
                 ChatModel.Instance.ClearChatRecordByChannel(ChatChannel.Union);
                 AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyDismiss, sociatyUid);
-            }));
+            });
         }
 
         public void BroadcastExpUpdate()
         {
-            GlobalNet.addEvent("corps_exp", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_exp", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlType data = msg.GetValue("msg") as ErlType;
                 int exp = StringUtils.Str2Int(data.GetValueString());
                 // Pushes that arrive after the player has left a guild are ignored.
@@ -739,14 +739,14 @@ namespace GameLib
                     SociatySystemModel.Inst.MySociatyData.Exp = exp;
                     AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyInfoUpdate);
                 }
-            }));
+            });
         }
 
         public void BroadcastTechPointUpdate()
         {
-            GlobalNet.addEvent("corps_science_point", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_science_point", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlType data = msg.GetValue("msg") as ErlType;
                 int tecPoint = StringUtils.Str2Int(data.GetValueString());
                 if (SociatySystemModel.Inst.HasSociaty())
@@ -754,12 +754,12 @@ namespace GameLib
                     SociatySystemModel.Inst.MySociatyData.TechNumber = tecPoint;
                     AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyInfoUpdate);
                 }
-            }));
+            });
         }
 
         public void BroadcastChangeFlag()
         {
-            GlobalNet.addEvent("corps_change_banner", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_change_banner", (ErlKVMessage _msg) =>
             {
                 ErlArray data = _msg.GetValue("msg") as ErlArray;
                 string sociatyUid = data.Value[0].GetValueString();
@@ -772,12 +772,12 @@ namespace GameLib
                     SociatySystemModel.Inst.MySociatyData.IconInfoData = banner;
                     AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyInfoUpdate);
                 }
-            }));
+            });
         }
 
         public void BroadcastAbandonCity()
         {
-            GlobalNet.addEvent("corps_abandon_town", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_abandon_town", (ErlKVMessage _msg) =>
             {
                 if (SociatySystemModel.Inst.HasSociaty())
                 {
@@ -799,12 +799,12 @@ namespace GameLib
                         AppMain.Instance.GlobalEvent.DispatchEvent(eName.SociatyAbandonCity, citySid);
                     }
                 }
-            }));
+            });
         }
 
         public void BroadcastCancelAbandonCity()
         {
-            GlobalNet.addEvent("corps_abandoning_town", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_abandoning_town", (ErlKVMessage _msg) =>
             {
                 if (SociatySystemModel.Inst.HasSociaty())
                 {
@@ -838,12 +838,12 @@ namespace GameLib
                     // The refresh event fires for every type, including the logged error case.
                     Main.Inst.GlobalEvent.DispatchEvent(eName.SociatyAbandonCity);
                 }
-            }));
+            });
         }
 
         public void BroadcastSociatyTecUpdate()
         {
-            GlobalNet.addEvent("corps_skill_up", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("corps_skill_up", (ErlKVMessage _msg) =>
             {
                 if (SociatySystemModel.Inst.HasSociaty())
                 {
@@ -859,12 +859,12 @@ namespace GameLib
                         AppMain.Instance.GlobalEvent.DispatchEvent(eName.AddAttrRecalculate, AddAttrSource.SocialTech, true);
                     }
                 }
-            }));
+            });
         }
 
         public void BroadcastSociatySupportChange()
         {
-            GlobalNet.addEvent("complete_help", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("complete_help", (ErlKVMessage _msg) =>
             {
                 ErlArray _array = _msg.GetValue("msg") as ErlArray;
                 // Help pushes are handled only while the player is in a guild.
@@ -872,19 +872,19 @@ namespace GameLib
                 {
                     SociatySupportModel.Inst.ParseListenSupportDataChange(_array);
                 }
-            }));
+            });
         }
 
         public void BroadcastAskNewSociatySupport()
         {
-            GlobalNet.addEvent("request_help", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("request_help", (ErlKVMessage _msg) =>
             {
                 ErlArray _array = _msg.GetValue("msg") as ErlArray;
                 if (SociatySystemModel.Inst.HasSociaty())
                 {
                     SociatySupportModel.Inst.ParseListenAskNewSupportData(_array);
                 }
-            }));
+            });
         }
 
         public void GetSociatyBase(CallBack callback)
@@ -1630,7 +1630,7 @@ namespace GameLib
 
         public void SociatyNoticeChange_Public_Listen()
         {
-            GlobalNet.addEvent("corps_public_notice_time", (CallBack<ErlKVMessage>)((ErlKVMessage msg) =>
+            GlobalNet.addEvent("corps_public_notice_time", (ErlKVMessage msg) =>
             {
                 ErlArray msgArray = msg.GetValue("msg") as ErlArray;
                 long uid = StringUtils.Str2Long(msgArray.Value[0].GetValueString());
@@ -1639,12 +1639,12 @@ namespace GameLib
                 // The first field is passed on as the change time for the public notice cooldown.
                 SociatySystemModel.Inst.SetSociatyNoticeChangeTime_Public(uid);
 
-            }));
+            });
         }
 
         public void SociatyNoticeChange_Private_Listen()
         {
-            GlobalNet.addEvent("corps_private_notice_time", (CallBack<ErlKVMessage>)((ErlKVMessage msg) =>
+            GlobalNet.addEvent("corps_private_notice_time", (ErlKVMessage msg) =>
             {
                 ErlArray msgArray = msg.GetValue("msg") as ErlArray;
                 long uid = StringUtils.Str2Long(msgArray.Value[0].GetValueString());
@@ -1653,7 +1653,7 @@ namespace GameLib
                 // The same applies to the private notice.
                 SociatySystemModel.Inst.SetSociatyNoticeChangeTime_Private(uid);
 
-            }));
+            });
         }
 
         public void AskSociatyHelp(int _BuildingSID, CallBack _CallBack)  // 请求联盟内帮助
@@ -1943,9 +1943,9 @@ namespace GameLib
         }
         public void BroadcastInviteSociatyAlly()
         {
-            GlobalNet.addEvent("ally_request", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("ally_request", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 SociatyInviteData sociatyInviteData = new SociatyInviteData();
 
@@ -1955,27 +1955,27 @@ namespace GameLib
                 sociatyInviteData.SociatyPower = int.Parse(data.Value[3].GetValueString());
                 SociatyAllyModel.Instance.AllyInviteList.Add(sociatyInviteData);
                 Main.Inst.GlobalEvent.DispatchEvent(eName.SociatyAllyInvite);
-            }));
+            });
         }
 
         public void BroadcastAgreeInviteSociatyAlly()
         {
-            GlobalNet.addEvent("ally_reply", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("ally_reply", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 SociatyAllyModel.Instance.InitAllyData(data);
 
                 Main.Inst.GlobalEvent.DispatchEvent(eName.SociatyAllyAgree);
 
-            }));
+            });
         }
 
         public void BroadcastDissolutionSociatyAlly()
         {
-            GlobalNet.addEvent("ally_delete", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("ally_delete", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 // Only the president sees the alliance cooldown timer. Other members go straight
                 // to the no-alliance state.
@@ -1995,34 +1995,34 @@ namespace GameLib
                 SociatyAllyModel.Instance.AllyInviteList.Clear();
                 SociatyAllyModel.Instance.AllySociatyMemberList.Clear();
                 Main.Inst.GlobalEvent.DispatchEvent(eName.SociatyAllyRelieve);
-            }));
+            });
         }
 
         public void BroadcastAddSociatyAllyMember()
         {
-            GlobalNet.addEvent("ally_add_member", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("ally_add_member", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 for (int i = 0; i < data.Value.Length; i++)
                 {
                     // true adds each listed guild uid to the alliance and false removes it.
                     SociatyAllyModel.Instance.ChangeAllyMember(data.Value[i].GetValueString(), true);
                 }
-            }));
+            });
         }
 
         public void BroadcastDeleteSociatyAllyMember()
         {
-            GlobalNet.addEvent("ally_delete_member", (CallBack<ErlKVMessage>)((ErlKVMessage _msg) =>
+            GlobalNet.addEvent("ally_delete_member", (ErlKVMessage _msg) =>
             {
-                ErlKVMessage msg = _msg as ErlKVMessage;
+                ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 for (int i = 0; i < data.Value.Length; i++)
                 {
                     SociatyAllyModel.Instance.ChangeAllyMember(data.Value[i].GetValueString(), false);
                 }
-            }));
+            });
         }
 
         public void GetSocDonatePersonalTimes(CallBack<object> _CallBack)
@@ -2071,7 +2071,7 @@ namespace GameLib
         /// </summary>
         public void ListeningSociatyNameChange()
         {
-            GlobalNet.addEvent("corps_change_name", (CallBack<ErlKVMessage>)((ErlKVMessage msg) =>
+            GlobalNet.addEvent("corps_change_name", (ErlKVMessage msg) =>
             {
                 ErlArray msgArray = msg.GetValue("msg") as ErlArray;
                 string copsUid = msgArray.Value[0].GetValueString();
@@ -2092,7 +2092,7 @@ namespace GameLib
                 MapTownModel.Instance.OnSociatyNameChange(copsUid, name);
                 MapModel.Instance.OnSociatyNameChange(copsUid, name);
                 Main.Inst.GlobalEvent.DispatchEvent(eName.OnSociatyNameChange, copsUid, name);
-            }));
+            });
 
         }
 
