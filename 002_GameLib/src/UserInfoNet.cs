@@ -19,22 +19,22 @@ namespace GameLib
         /// Every request keeps its reply callback in a single field. Issuing the same request again
         /// before the reply arrives replaces the earlier callback.
         /// </summary>
-        private CallBack mCallback1;
-        private CallBack mCallback2;
-        private CallBack mCallback20;
-        private CallBack<bool> mCallBack3;
+        private CallBack mUserInfoCallback;
+        private CallBack mExtraInfoCallback;
+        private CallBack mAfterExtraInfoCallback;
+        private CallBack<bool> mSalaryCallBack;
         private CallBack<bool> mCallBack4;
         private CallBack<bool> mCallBack5;
-        private CallBack<bool> mCallBack11;
-        private CallBack mCallBack6;
-        private CallBack mCallBack7;
-        private CallBack mCallBack8;
-        private CallBack<ErlArray> mCallBack9;
-        private CallBack<int> mCallBack10;
+        private CallBack<bool> mUpdateNickNameCallBack;
+        private CallBack mIconListCallBack;
+        private CallBack mUpdateIconCallBack;
+        private CallBack mUnlockIconCallBack;
+        private CallBack<ErlArray> mOtherUserInfoCallBack;
+        private CallBack<int> mPurchaseCallBack;
         private CallBack<ErlArray> mCallBack12;
-        private CallBack<ErlArray> mCallback13;
-        private CallBack<ErlArray> mCallback14;
-        private CallBack m_CallBack_1;
+        private CallBack<ErlArray> mLvAwardBoxCallback;
+        private CallBack<ErlArray> mLvUpAwardCallback;
+        private CallBack mReGetUserInfoCallBack;
         private readonly List<string> userInfoKeyList;
         private bool isSend;
 
@@ -127,7 +127,7 @@ namespace GameLib
         public void GetUserLVUpAward(CallBack<ErlArray> _CallBack)
         {
             ErlKVMessage message = new ErlKVMessage("/game/role/get_level_award");
-            mCallback14 = _CallBack;
+            mLvUpAwardCallback = _CallBack;
             Access(message, OnGetUserLVUpAwardCallBack, NetDef.SendType.Queue);
         }
 
@@ -144,7 +144,7 @@ namespace GameLib
                 PlayerModel.Inst.ParseAward(msgArrary.Value[1] as ErlArray);
 
                 ErlArray tempArray = msgArrary.Value[0] as ErlArray;
-                mCallback14(tempArray);
+                mLvUpAwardCallback(tempArray);
             }
         }
 
@@ -152,7 +152,7 @@ namespace GameLib
         public void GetUserLVAwardBox(int id, CallBack<ErlArray> _CallBack)
         {
             ErlKVMessage message = new ErlKVMessage("/game/role/box_award");
-            mCallback13 = _CallBack;
+            mLvAwardBoxCallback = _CallBack;
             message.AddValue("index", new ErlInt(id));
             Access(message, OnGetUserLVAwardBoxCallBack, NetDef.SendType.Queue);
         }
@@ -170,7 +170,7 @@ namespace GameLib
             if (message != null && message.GetValue("msg") is ErlArray)
             {
                 ErlArray msgArrary = message.GetValue("msg") as ErlArray;
-                mCallback13(msgArrary);
+                mLvAwardBoxCallback(msgArrary);
             }
         }
 
@@ -220,7 +220,7 @@ namespace GameLib
             // The only reply handling that dispatches OnPlayerInfoInitOver and runs the delayed
             // flourish update.
             ErlKVMessage message = new ErlKVMessage("/game/role/get_user");
-            mCallback1 = callback;
+            mUserInfoCallback = callback;
             Access(message, OnGetUserInfoCallBack, NetDef.SendType.NORMAL);
         }
 
@@ -237,13 +237,13 @@ namespace GameLib
             //更新繁荣度收:改为延迟1秒后更新繁荣度，为了解决安卓启动闪退问题
             TimerManager.AddTimer(1.0f, PlayerModel.Inst.UpdateFlourishPoint, false, true);
 
-            if (mCallback1 != null)
+            if (mUserInfoCallback != null)
             {
-                mCallback1();
+                mUserInfoCallback();
             }
             // The stored callback is cleared after use, so each request fires its callback at most
             // once.
-            mCallback1 = null;
+            mUserInfoCallback = null;
             AppMain.Instance.GlobalEvent.DispatchEvent(eName.OnPlayerInfoInitOver);
         }
 
@@ -554,7 +554,7 @@ namespace GameLib
         public void GetUserExtraInfo(CallBack callback)
         {
             ErlKVMessage message = new ErlKVMessage("/game/role/get_extra_user");
-            mCallback2 = callback;
+            mExtraInfoCallback = callback;
             Access(message, OnGetUserExtraInfoCallBack, NetDef.SendType.Queue);
         }
 
@@ -774,11 +774,11 @@ namespace GameLib
             // This runs on every successful reply, even when msg is not an array. A failed reply
             // returns before reaching it and before the callback.
             MapBuildingModel.Instance.UpdateFightingSids();
-            if (mCallback2 != null)
+            if (mExtraInfoCallback != null)
             {
-                mCallback2();
+                mExtraInfoCallback();
             }
-            mCallback2 = null;
+            mExtraInfoCallback = null;
         }
 
         private void InitTeam(ErlArray arr)
@@ -800,7 +800,7 @@ namespace GameLib
         {
             ErlKVMessage message = new ErlKVMessage("/game/role/get_data");
             // Shared with ReGetUserAfterExtraInfo, which uses the same field and handler.
-            mCallback20 = callBack;
+            mAfterExtraInfoCallback = callBack;
             Access(message, GetUserAfterExtraInfoCallBack, NetDef.SendType.Queue);
         }
 
@@ -930,11 +930,11 @@ namespace GameLib
                         }
                     }
                 }
-                if (mCallback20 != null)
+                if (mAfterExtraInfoCallback != null)
                 {
-                    mCallback20();
+                    mAfterExtraInfoCallback();
                 }
-                mCallback20 = null;
+                mAfterExtraInfoCallback = null;
             }
         }
 
@@ -1000,10 +1000,10 @@ namespace GameLib
                         int fOffset = PlayerModel.Inst.FlourishPiont;
                         // For flourish, index 1 is the current value used for the change offset,
                         // and index 2 is passed as the second argument.
-                        int b = StringUtils.Str2Int(tempArr.Value[1].GetValueString());
-                        int a = StringUtils.Str2Int(tempArr.Value[2].GetValueString());
-                        PlayerModel.Inst.InitFlourish(b, a);
-                        fOffset = b - fOffset;
+                        int flourishPoint = StringUtils.Str2Int(tempArr.Value[1].GetValueString());
+                        int flourishLastRTime = StringUtils.Str2Int(tempArr.Value[2].GetValueString());
+                        PlayerModel.Inst.InitFlourish(flourishPoint, flourishLastRTime);
+                        fOffset = flourishPoint - fOffset;
                         if (needEvent && fOffset != 0)
                             AppMain.Instance.GlobalEvent.DispatchEvent(eName.OnResUpdate, ResType.Res_Flourish, fOffset);
                         break;
@@ -1015,7 +1015,7 @@ namespace GameLib
         public void SendGetUserIconList(CallBack back)
         {
             ErlKVMessage message = new ErlKVMessage("/game/role/get_style");
-            mCallBack6 = back;
+            mIconListCallBack = back;
             Access(message, OnRecieveUserIconListBack, NetDef.SendType.Queue);
         }
 
@@ -1025,8 +1025,8 @@ namespace GameLib
             if (state != NetDef.ReceiveFunState.Succeed) return;
             if (message != null && message.GetValue("msg") is ErlArray)
             {
-                if (mCallBack6 != null)
-                    mCallBack6();
+                if (mIconListCallBack != null)
+                    mIconListCallBack();
             }
         }
 
@@ -1037,7 +1037,7 @@ namespace GameLib
         {
             ErlKVMessage message = new ErlKVMessage("/game/role/style_unlock");
             message.AddValue("style", new ErlInt((int)iconId));
-            mCallBack8 = back;
+            mUnlockIconCallBack = back;
             Access(message, OnRecieveUnlockUserIconBack, NetDef.SendType.Queue);
         }
 
@@ -1048,8 +1048,8 @@ namespace GameLib
             ErlKVMessage message = obj as ErlKVMessage;
             if (message != null)
             {
-                if (mCallBack8 != null)
-                    mCallBack8();
+                if (mUnlockIconCallBack != null)
+                    mUnlockIconCallBack();
             }
         }
 
@@ -1061,7 +1061,7 @@ namespace GameLib
         {
             ErlKVMessage tempMessage = new ErlKVMessage("/game/role/update_name");
             tempMessage.AddValue("name", new ErlString(_Name));
-            mCallBack11 = _CallBack;
+            mUpdateNickNameCallBack = _CallBack;
             Access(tempMessage, OnReceiveUpdateUserNickNameBack, NetDef.SendType.Queue);
         }
 
@@ -1077,15 +1077,15 @@ namespace GameLib
             // the reply is a key-value message.
             if (state != NetDef.ReceiveFunState.Succeed)
             {
-                if (mCallBack11 != null)
-                    mCallBack11(false);
+                if (mUpdateNickNameCallBack != null)
+                    mUpdateNickNameCallBack(false);
                 return;
             }
             ErlKVMessage message = obj as ErlKVMessage;
             if (message != null)
             {
-                if (mCallBack11 != null)
-                    mCallBack11(true);
+                if (mUpdateNickNameCallBack != null)
+                    mUpdateNickNameCallBack(true);
             }
         }
 
@@ -1098,7 +1098,7 @@ namespace GameLib
         {
             ErlKVMessage message = new ErlKVMessage("/game/role/update_style");
             message.AddValue("style", new ErlInt((int)id));
-            mCallBack7 = back;
+            mUpdateIconCallBack = back;
             Access(message, OnReceiveUpdateUserIconBack, NetDef.SendType.Queue);
         }
 
@@ -1114,8 +1114,8 @@ namespace GameLib
             ErlKVMessage message = obj as ErlKVMessage;
             if (message != null)
             {
-                if (mCallBack7 != null)
-                    mCallBack7();
+                if (mUpdateIconCallBack != null)
+                    mUpdateIconCallBack();
             }
         }
 
@@ -1131,7 +1131,7 @@ namespace GameLib
             Access(message, (c, obj, state) =>
             {
                 if (state != NetDef.ReceiveFunState.Succeed) return;
-                ErlKVMessage message2 = obj as ErlKVMessage;
+                ErlKVMessage reply = obj as ErlKVMessage;
                 if (callback != null)
                 {
                     callback();
@@ -1145,11 +1145,11 @@ namespace GameLib
             ErlKVMessage message = new ErlKVMessage("/game/vip/get_vip_count");
             Access(message, (conn, obj, state) =>
             {
-                ErlKVMessage message2 = obj as ErlKVMessage;
+                ErlKVMessage reply = obj as ErlKVMessage;
                 // Error tips are turned off for this reply. msg is [resources, continuous day
                 // count], and a non-array msg changes nothing.
-                message2.IsErrorTips = false;
-                ErlType backType = message2.GetValue("msg") as ErlType;
+                reply.IsErrorTips = false;
+                ErlType backType = reply.GetValue("msg");
                 if (backType is ErlArray)
                 {
                     ErlArray type = backType as ErlArray;
@@ -1197,7 +1197,7 @@ namespace GameLib
         {
             GlobalNet.addEvent("system_notice", (msg) =>
             {
-                ErlType msgType = msg.GetValue("msg") as ErlType;
+                ErlType msgType = msg.GetValue("msg");
                 SystemInfoModel.Instance.OnReceiveSystemInfoNotice(msgType.GetValueString());
             }, false);
         }
@@ -1209,7 +1209,7 @@ namespace GameLib
         {
             GlobalNet.addEvent("new_system_notice", (msg) =>
             {
-                ErlType msgType = msg.GetValue("msg") as ErlType;
+                ErlType msgType = msg.GetValue("msg");
                 SystemInfoModel.Instance.OnReceiveNewSystemInfoNotice(msgType.GetValueString());
             }, false);
         }
@@ -1271,9 +1271,9 @@ namespace GameLib
         public void GetSalary(CallBack<bool> callback)
         {
             ErlKVMessage message = new ErlKVMessage("/game/official/get_award");
-            // Both salary requests share mCallBack3, so a reply to one can reach the callback set
+            // Both salary requests share mSalaryCallBack, so a reply to one can reach the callback set
             // by the other.
-            mCallBack3 = callback;
+            mSalaryCallBack = callback;
             Access(message, OnGetSalaryBack, NetDef.SendType.Queue);
         }
 
@@ -1283,7 +1283,7 @@ namespace GameLib
         public void GetOffcialSalary(CallBack<bool> callback)
         {
             ErlKVMessage message = new ErlKVMessage("/game/official/get_first_award");
-            mCallBack3 = callback;
+            mSalaryCallBack = callback;
             Access(message, OnGetOffcialSalaryBack, NetDef.SendType.Queue);
         }
 
@@ -1293,7 +1293,7 @@ namespace GameLib
             // Any other failure gives the caller no callback.
             if (state != NetDef.ReceiveFunState.Succeed)
             {
-                if (mCallBack3 != null)
+                if (mSalaryCallBack != null)
                 {
                     ErlKVMessage message = obj as ErlKVMessage;
                     ErlString errString = message.GetValue("msg") as ErlString;
@@ -1301,7 +1301,7 @@ namespace GameLib
                     if (errValue == "official_error" || errValue == "have_awarded")
                     {
                         message.IsErrorTips = true;
-                        mCallBack3(false);
+                        mSalaryCallBack(false);
                         return;
                     }
                 }
@@ -1322,7 +1322,7 @@ namespace GameLib
                 {
                     GetAwardManager.Instance.ShowGetAwardWindow(awardDatalist, AwardCloseType.AutoClose);
                 }
-                mCallBack3(true);
+                mSalaryCallBack(true);
             }
         }
 
@@ -1330,7 +1330,7 @@ namespace GameLib
         {
             if (state != NetDef.ReceiveFunState.Succeed)
             {
-                if (mCallBack3 != null)
+                if (mSalaryCallBack != null)
                 {
                     ErlKVMessage message = obj as ErlKVMessage;
                     ErlString errString = message.GetValue("msg") as ErlString;
@@ -1338,7 +1338,7 @@ namespace GameLib
                     if (errValue == "official_error" || errValue == "have_awarded")
                     {
                         message.IsErrorTips = true;
-                        mCallBack3(false);
+                        mSalaryCallBack(false);
                         return;
                     }
                 }
@@ -1357,7 +1357,7 @@ namespace GameLib
                 // Awards are applied and shown before the local salary state is updated and the
                 // caller is told.
                 PlayerModel.Inst.GetSalary();
-                mCallBack3(true);
+                mSalaryCallBack(true);
             }
         }
 
@@ -1365,12 +1365,12 @@ namespace GameLib
         {
             GlobalNet.addEvent("feats_change", (msg) =>
              {
-                 ErlType num = (ErlType)msg.GetValue("msg");
-                 if (num == null)
+                 ErlType erlValue = msg.GetValue("msg");
+                 if (erlValue == null)
                  {
                      return;
                  }
-                 int value = StringUtils.Str2Int(num.GetValueString());
+                 int value = StringUtils.Str2Int(erlValue.GetValueString());
                  PlayerModel.Inst.SyncCoinCount(ResType.Res_Feats, value);
              }, false);
         }
@@ -1379,12 +1379,12 @@ namespace GameLib
         {
             GlobalNet.addEvent("official_change", (msg) =>
             {
-                ErlType num = (ErlType)msg.GetValue("msg");
-                if (num == null)
+                ErlType erlValue = msg.GetValue("msg");
+                if (erlValue == null)
                 {
                     return;
                 }
-                int value = StringUtils.Str2Int(num.GetValueString());
+                int value = StringUtils.Str2Int(erlValue.GetValueString());
                 PlayerModel.Inst.UpdateOfficalLv(value);
             }, false);
         }
@@ -1393,7 +1393,7 @@ namespace GameLib
         {
             ErlKVMessage message = new ErlKVMessage("/game/role/get_role_by_name");
             message.AddValue("name", new ErlString(name));
-            mCallBack9 = callBack;
+            mOtherUserInfoCallBack = callBack;
             Access(message, OnReceiveOtherUserInfo, NetDef.SendType.Queue);
         }
 
@@ -1405,7 +1405,7 @@ namespace GameLib
             ErlKVMessage tempMessage = new ErlKVMessage("/game/role/get_role_by_id");
             // The uid is sent as a string, not as an integer.
             tempMessage.AddValue("uid", new ErlString(_UID.ToString()));
-            mCallBack9 = _CallBack;
+            mOtherUserInfoCallBack = _CallBack;
             Access(tempMessage, OnReceiveOtherUserInfo, NetDef.SendType.Queue);
         }
 
@@ -1417,9 +1417,9 @@ namespace GameLib
                 ErlKVMessage message = obj as ErlKVMessage;
                 if (message != null && message.GetValue("msg") is ErlArray)
                 {
-                    ErlArray cb = message.GetValue("msg") as ErlArray;
-                    if (mCallBack9 != null)
-                        mCallBack9(cb);
+                    ErlArray msgArray = message.GetValue("msg") as ErlArray;
+                    if (mOtherUserInfoCallBack != null)
+                        mOtherUserInfoCallBack(msgArray);
                 }
             }
         }
@@ -1427,7 +1427,7 @@ namespace GameLib
         public void SendPurchase(PurchaseType type, CallBack<int> callback)
         {
             ErlKVMessage message = new ErlKVMessage("/game/restore/buy");
-            mCallBack10 = callback;
+            mPurchaseCallBack = callback;
             Access(message, OnReceivePurchaseBack, NetDef.SendType.Queue);
         }
 
@@ -1437,12 +1437,12 @@ namespace GameLib
             ErlKVMessage back = obj as ErlKVMessage;
             if (back != null && back.GetValue("msg") is ErlType)
             {
-                ErlType num = back.GetValue("msg") as ErlType;
-                int purchaseLv = StringUtils.Str2Int(num.GetValueString());
+                ErlType erlValue = back.GetValue("msg");
+                int purchaseLv = StringUtils.Str2Int(erlValue.GetValueString());
 
-                if (mCallBack10 != null)
+                if (mPurchaseCallBack != null)
                 {
-                    mCallBack10(purchaseLv);
+                    mPurchaseCallBack(purchaseLv);
                 }
             }
         }
@@ -1535,7 +1535,7 @@ namespace GameLib
         private void SendReGetUserInfo(CallBack back)
         {
             ErlKVMessage message = new ErlKVMessage("/game/role/get_user");
-            m_CallBack_1 = back;
+            mReGetUserInfoCallBack = back;
             // Uses its own callback field so it does not interfere with a pending GetUserInfo.
             // Unlike that method, it does not reset the map model or dispatch the init-over event.
             Access(message, ReGetUserInfoBack, NetDef.SendType.NORMAL);
@@ -1554,11 +1554,11 @@ namespace GameLib
             ErlKVMessage message = obj as ErlKVMessage;
             ReadUserInfoData(message);
 
-            if (m_CallBack_1 != null)
+            if (mReGetUserInfoCallBack != null)
             {
-                m_CallBack_1();
+                mReGetUserInfoCallBack();
             }
-            m_CallBack_1 = null;
+            mReGetUserInfoCallBack = null;
         }
 
         /// <summary>
@@ -1567,8 +1567,8 @@ namespace GameLib
         public void ReGetUserExtraInfo(CallBack callback)
         {
             ErlKVMessage message = new ErlKVMessage("/game/role/get_extra_user");
-            // Shares mCallback2 and its handler with GetUserExtraInfo.
-            mCallback2 = callback;
+            // Shares mExtraInfoCallback and its handler with GetUserExtraInfo.
+            mExtraInfoCallback = callback;
             Access(message, OnGetUserExtraInfoCallBack, NetDef.SendType.Queue);
         }
 
@@ -1588,7 +1588,7 @@ namespace GameLib
         public void ReGetUserAfterExtraInfo(CallBack callBack)
         {
             ErlKVMessage message = new ErlKVMessage("/game/role/get_data");
-            mCallback20 = callBack;
+            mAfterExtraInfoCallback = callBack;
             Access(message, GetUserAfterExtraInfoCallBack, NetDef.SendType.Queue);
         }
 
@@ -1605,9 +1605,9 @@ namespace GameLib
             {
                 if (state != NetDef.ReceiveFunState.Succeed) return;
                 ErlKVMessage message = obj as ErlKVMessage;
-                ErlArray cb = message.GetValue("msg") as ErlArray;
+                ErlArray msgArray = message.GetValue("msg") as ErlArray;
                 if (_CallBack != null)
-                    _CallBack(cb);
+                    _CallBack(msgArray);
             }, NetDef.SendType.Queue);
         }
 
@@ -1623,9 +1623,9 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed) return;
 
                 ErlKVMessage message = obj as ErlKVMessage;
-                ErlArray cb = message.GetValue("msg") as ErlArray;
+                ErlArray msgArray = message.GetValue("msg") as ErlArray;
                 if (_CallBack != null)
-                    _CallBack(cb);
+                    _CallBack(msgArray);
             }, NetDef.SendType.Queue);
         }
     }
