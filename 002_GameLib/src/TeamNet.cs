@@ -45,7 +45,7 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlType val = msg.GetValue("msg") as ErlType;
+                ErlType val = msg.GetValue("msg");
                 callBack?.Invoke(val as ErlArray);
             });
         }
@@ -159,8 +159,8 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlType VA = msg.GetValue("msg") as ErlType;
-                if (VA.GetValueString() == "ok") {
+                ErlType val = msg.GetValue("msg");
+                if (val.GetValueString() == "ok") {
                     TeamMangement.Instance.InvitCD = TimeKit.GetNowUnixTime();
                     callBack?.Invoke();
                 }
@@ -182,8 +182,8 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlType VA = msg.GetValue("msg") as ErlType;
-                ErlArray v=VA as ErlArray;
+                ErlType val = msg.GetValue("msg");
+                ErlArray v=val as ErlArray;
                 // Value[0] is read only after the null check, which also filters out replies that
                 // are not arrays.
                 if (v!=null&&v.Value[0].GetValueString()== "ok")
@@ -208,8 +208,8 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlType VA = msg.GetValue("msg") as ErlType;
-                ErlArray v = VA as ErlArray;
+                ErlType val = msg.GetValue("msg");
+                ErlArray v = val as ErlArray;
                 if (v != null && v.Value[0].GetValueString() == "ok") {
                     TeamMangement.Instance.SetTeamAuto(teamId, v.Value[1].GetValueString() == "1");
                     callBack?.Invoke();
@@ -231,19 +231,19 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlType VA = msg.GetValue("msg") as ErlType;
+                ErlType val = msg.GetValue("msg");
                 // Any reply that is not an array counts as success here, even one that is not
                 // "ok".
-                if (!(VA is ErlArray) || VA.GetValueString()== "ok")
+                if (!(val is ErlArray) || val.GetValueString()== "ok")
                 {
                     // teamInfo is looked up but never used after this line.
                     TeamInfo teamInfo = TeamMangement.Instance.GetTeamByTeamUID(teamId);
                     TeamMangement.Instance.RemoveTeam(teamId, LeaveType.Leave_01);
                     callBack?.Invoke();
                 }
-                else if (VA is ErlArray)
+                else if (val is ErlArray)
                 {
-                    ErlArray v = VA as ErlArray;
+                    ErlArray v = val as ErlArray;
                     if (v.Value[0].GetValueString() == "ok")
                     {
                         TeamInfo teamInfo = TeamMangement.Instance.GetTeamByTeamUID(teamId);
@@ -258,7 +258,7 @@ namespace GameLib
         /// <summary>
         /// Kicks a member. The reply is expected as ["ok", removedRoleUid], and the role uid is
         /// taken from the reply rather than from the argument. A reply that is not an array makes
-        /// VA null here.
+        /// val null here.
         /// </summary>
         public void TeamKick(string teamId,string roleUid, CallBack callBack)
         {
@@ -270,10 +270,10 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlArray VA = msg.GetValue("msg") as ErlArray;
-                if (VA.Value[0].GetValueString()== "ok")
+                ErlArray val = msg.GetValue("msg") as ErlArray;
+                if (val.Value[0].GetValueString()== "ok")
                 {
-                    TeamMangement.Instance.RemoveTeamMate(teamId, VA.Value[1].GetValueString());
+                    TeamMangement.Instance.RemoveTeamMate(teamId, val.Value[1].GetValueString());
                     callBack?.Invoke();
                 }
             });
@@ -292,8 +292,8 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlType VA = msg.GetValue("msg") as ErlType;
-                if (VA.GetValueString()== "ok")
+                ErlType val = msg.GetValue("msg");
+                if (val.GetValueString()== "ok")
                 {
                     TeamMangement.Instance.SetTeamInfoState(teamId, TeamState.Lock);
                     callBack?.Invoke();
@@ -314,10 +314,10 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlArray VA = msg.GetValue("msg") as ErlArray;
-                if (VA != null)
+                ErlArray val = msg.GetValue("msg") as ErlArray;
+                if (val != null)
                 {
-                    TeamInfo teamInfo = TeamInfo.GetTeamInfoByErlArray(VA);
+                    TeamInfo teamInfo = TeamInfo.GetTeamInfoByErlArray(val);
                     callBack?.Invoke(teamInfo);
                 }
                 else
@@ -338,7 +338,7 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlType val = msg.GetValue("msg") as ErlType;
+                ErlType val = msg.GetValue("msg");
                 callBack?.Invoke(val as ErlArray);
             });
         }
@@ -352,10 +352,10 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlArray VA = msg.GetValue("msg") as ErlArray;
-                if (VA != null)
+                ErlArray val = msg.GetValue("msg") as ErlArray;
+                if (val != null)
                 {
-                    TeamInfo teamInfo = TeamInfo.GetTeamInfoByErlArray(TeamTypeEnum.dragonHole,VA,false);                    
+                    TeamInfo teamInfo = TeamInfo.GetTeamInfoByErlArray(TeamTypeEnum.dragonHole,val,false);                    
                     callBack?.Invoke(teamInfo as DragonHoleTeamInfo);
                 }
                 else
@@ -374,8 +374,8 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlType VA = msg.GetValue("msg") as ErlType;
-                if (VA.GetValueString()== "ok")
+                ErlType val = msg.GetValue("msg");
+                if (val.GetValueString()== "ok")
                 {
                     TeamMangement.Instance.RemoveTeam(teamId, LeaveType.Leave_04, false);
                     callBack?.Invoke();
@@ -393,10 +393,10 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlArray VA = msg.GetValue("msg") as ErlArray;
-                if (VA.Value[0].GetValueString()== "ok")
+                ErlArray val = msg.GetValue("msg") as ErlArray;
+                if (val.Value[0].GetValueString()== "ok")
                 {
-                    TeamMangement.Instance.RemoveTeamMate(teamId, VA.Value[1].GetValueString());
+                    TeamMangement.Instance.RemoveTeamMate(teamId, val.Value[1].GetValueString());
                     callBack?.Invoke();
                 }
             });
@@ -411,8 +411,8 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlType VA = msg.GetValue("msg") as ErlType;
-                if (VA.GetValueString()== "ok")
+                ErlType val = msg.GetValue("msg");
+                if (val.GetValueString()== "ok")
                 {
                     if (!TeamMangement.Instance.JudgeMyIsCaptainByTeamUID(teamId))
                     {
@@ -443,7 +443,7 @@ namespace GameLib
                 if (state != NetDef.ReceiveFunState.Succeed)
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlType val = msg.GetValue("msg") as ErlType;
+                ErlType val = msg.GetValue("msg");
                 if (val.GetValueString()== "ok")
                 {
                     TeamMangement.Instance.InvitCD = TimeKit.GetNowUnixTime();
@@ -502,7 +502,7 @@ namespace GameLib
                     return;
                 }
                 ErlKVMessage msg = obj as ErlKVMessage;
-                ErlType val = msg.GetValue("msg") as ErlType;
+                ErlType val = msg.GetValue("msg");
                 if (val != null && val.GetValueString()== "ok")
                 {
                     //参加队伍减少背包内龙洞入场券(法典)
@@ -536,10 +536,10 @@ namespace GameLib
         private void MagicDragonHoleTeamInfo()
         {
             GlobalNet.addEvent("cave_team_info", delegate (ErlKVMessage msg){
-                ErlArray VA = msg.GetValue("msg") as ErlArray;
-                if (VA != null)
+                ErlArray val = msg.GetValue("msg") as ErlArray;
+                if (val != null)
                 {
-                    TeamInfo teamInfo = TeamInfo.GetTeamInfoByErlArray(TeamTypeEnum.dragonHole, VA, false);
+                    TeamInfo teamInfo = TeamInfo.GetTeamInfoByErlArray(TeamTypeEnum.dragonHole, val, false);
                 }
             }, false);
             
@@ -551,10 +551,10 @@ namespace GameLib
         private void AddTeamJoin()
         {
             GlobalNet.addEvent("concentrate_team_info", delegate (ErlKVMessage msg) {
-                ErlArray VA = msg.GetValue("msg") as ErlArray;
-                if (VA != null)
+                ErlArray val = msg.GetValue("msg") as ErlArray;
+                if (val != null)
                 {
-                    TeamInfo teamInfo = TeamInfo.GetTeamInfoByErlArray(VA);
+                    TeamInfo teamInfo = TeamInfo.GetTeamInfoByErlArray(val);
                     TeamMangement.Instance.AddMyTeam(teamInfo);
                 }
             }, false);
@@ -568,11 +568,11 @@ namespace GameLib
         private void AddTeamKick()
         {
             GlobalNet.addEvent("concentrate_team_kick", delegate (ErlKVMessage msg) {
-                ErlArray VA = msg.GetValue("msg") as ErlArray;
-                if (VA != null)
+                ErlArray val = msg.GetValue("msg") as ErlArray;
+                if (val != null)
                 {
-                    string teamID = VA.Value[0].GetValueString();
-                    string roleId = VA.Value[1].GetValueString();
+                    string teamID = val.Value[0].GetValueString();
+                    string roleId = val.Value[1].GetValueString();
                     if (roleId == "dismiss")
                     {
                         TeamInfo teamInfo = TeamMangement.Instance.GetTeamByTeamUID(teamID);
@@ -592,11 +592,11 @@ namespace GameLib
         private void AddTeamAutoMarch()
         {
             GlobalNet.addEvent("concentrate_team_auto", delegate (ErlKVMessage msg) {
-                ErlArray VA = msg.GetValue("msg") as ErlArray;
-                if (VA != null)
+                ErlArray val = msg.GetValue("msg") as ErlArray;
+                if (val != null)
                 {
-                    string teamID = VA.Value[0].GetValueString();
-                    bool auto = VA.Value[1].GetValueString() == "1";
+                    string teamID = val.Value[0].GetValueString();
+                    bool auto = val.Value[1].GetValueString() == "1";
                     TeamMangement.Instance.SetTeamAuto(teamID, auto);
                 }
             }, false);
@@ -608,11 +608,11 @@ namespace GameLib
         private void AddTeamLvLimit()
         {
             GlobalNet.addEvent("concentrate_team_level", delegate (ErlKVMessage msg) {
-                ErlArray VA = msg.GetValue("msg") as ErlArray;
-                if (VA != null)
+                ErlArray val = msg.GetValue("msg") as ErlArray;
+                if (val != null)
                 {
-                    string teamID = VA.Value[0].GetValueString();
-                    int lv = StringUtils.Str2Int(VA.Value[1].GetValueString());
+                    string teamID = val.Value[0].GetValueString();
+                    int lv = StringUtils.Str2Int(val.Value[1].GetValueString());
                     TeamMangement.Instance.SetTeanLvLimit(teamID, lv);
                 }
             }, false);
@@ -620,13 +620,13 @@ namespace GameLib
         private void AddTeamStateChange()
         {
             GlobalNet.addEvent("concentrate_team_state", delegate (ErlKVMessage msg) {
-                ErlArray VA = msg.GetValue("msg") as ErlArray;
-                if (VA != null)
+                ErlArray val = msg.GetValue("msg") as ErlArray;
+                if (val != null)
                 {
-                    string teamID = VA.Value[0].GetValueString();
+                    string teamID = val.Value[0].GetValueString();
                     // The integer state is cast straight to TeamState with no range check, so an
                     // unknown code becomes an undefined enum value.
-                    TeamState state = (TeamState)StringUtils.Str2Int(VA.Value[1].GetValueString());
+                    TeamState state = (TeamState)StringUtils.Str2Int(val.Value[1].GetValueString());
                     TeamMangement.Instance.SetTeamInfoState(teamID, state);
                 }
             }, false);
