@@ -157,7 +157,7 @@ namespace GameLib
             GlobalNet.addEvent("corps_cancel_request", (ErlKVMessage _msg) =>
             {
                 ErlKVMessage msg = _msg;
-                ErlType data = msg.GetValue("msg") as ErlType;
+                ErlType data = msg.GetValue("msg");
                 string uid = data.GetValueString();
                 // Nothing happens when the player has no guild or the uid is not in the apply
                 // list.
@@ -357,7 +357,7 @@ namespace GameLib
             GlobalNet.addEvent("corps_kickout", (ErlKVMessage _msg) =>
             {
                 ErlKVMessage msg = _msg;
-                ErlType data = msg.GetValue("msg") as ErlType;
+                ErlType data = msg.GetValue("msg");
                 string uid = data.GetValueString();
                 SociatyMemberData member = SociatySystemModel.Inst.MySociatyData.GetMemberByUid(uid);
                 string name = member.name;
@@ -403,7 +403,7 @@ namespace GameLib
             GlobalNet.addEvent("corps_quit", (ErlKVMessage _msg) =>
             {
                 ErlKVMessage msg = _msg;
-                ErlType data = msg.GetValue("msg") as ErlType;
+                ErlType data = msg.GetValue("msg");
                 string uid = data.GetValueString();
                 // The quitting member's city ownership is cancelled before the member is removed
                 // from the list.
@@ -695,7 +695,7 @@ namespace GameLib
             GlobalNet.addEvent("corps_dissolve", (ErlKVMessage _msg) =>
             {
                 ErlKVMessage msg = _msg;
-                ErlType data = msg.GetValue("msg") as ErlType;
+                ErlType data = msg.GetValue("msg");
                 string sociatyUid = data.GetValueString();
                 // Local guild state is dropped only when the dissolved guild is the player's own.
                 // It is also removed from the recommendation, invitation and recommend-uid lists,
@@ -731,7 +731,7 @@ namespace GameLib
             GlobalNet.addEvent("corps_exp", (ErlKVMessage _msg) =>
             {
                 ErlKVMessage msg = _msg;
-                ErlType data = msg.GetValue("msg") as ErlType;
+                ErlType data = msg.GetValue("msg");
                 int exp = StringUtils.Str2Int(data.GetValueString());
                 // Pushes that arrive after the player has left a guild are ignored.
                 if (SociatySystemModel.Inst.HasSociaty())
@@ -747,7 +747,7 @@ namespace GameLib
             GlobalNet.addEvent("corps_science_point", (ErlKVMessage _msg) =>
             {
                 ErlKVMessage msg = _msg;
-                ErlType data = msg.GetValue("msg") as ErlType;
+                ErlType data = msg.GetValue("msg");
                 int tecPoint = StringUtils.Str2Int(data.GetValueString());
                 if (SociatySystemModel.Inst.HasSociaty())
                 {
@@ -2313,7 +2313,7 @@ namespace GameLib
             {
                 ErlKVMessage erlmessage = obj as ErlKVMessage;
                 // The raw reply is passed through, so the caller decides success.
-                ErlType data = erlmessage.GetValue("msg") as ErlType;
+                ErlType data = erlmessage.GetValue("msg");
                 if (call != null)
                 {
                     call(data);
@@ -2539,7 +2539,7 @@ namespace GameLib
                     return;
                 }
                 ErlKVMessage erlmessage = obj as ErlKVMessage;
-                ErlType data = erlmessage.GetValue("msg") as ErlType;
+                ErlType data = erlmessage.GetValue("msg");
                 if (data.GetValueString() == "ok")
                 {
                     // Type 1 marks the city as starred, and any other type unmarks it. The local
