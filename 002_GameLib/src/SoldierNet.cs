@@ -23,7 +23,7 @@ namespace GameLib{
                     return;
                 }
                 ErlKVMessage rMsg = obj as ErlKVMessage;
-                ErlType rt = rMsg.GetValue("msg") as ErlType;
+                ErlType rt = rMsg.GetValue("msg");
                 ErlArray rObj = rt as ErlArray;
                 // Reply layout is [status, resources]; index 0 is the status code.
                 int ret = StringUtils.Str2Int(rObj.Value[0].GetValueString());//返回状态码
@@ -52,7 +52,7 @@ namespace GameLib{
                     return;
                 }
                 ErlKVMessage rMsg = obj as ErlKVMessage;
-                ErlType rt = rMsg.GetValue("msg") as ErlType;
+                ErlType rt = rMsg.GetValue("msg");
                 ErlArray rObj = rt as ErlArray;
 
                 // Awaken reply nests differently: index 1 is resources, index 0 is an inner array
@@ -86,7 +86,7 @@ namespace GameLib{
                     return;
                 }
                 ErlKVMessage rMsg = obj as ErlKVMessage;
-                ErlType rt = rMsg.GetValue("msg") as ErlType;
+                ErlType rt = rMsg.GetValue("msg");
                 ErlArray rObj = rt as ErlArray;
                 // Same [status, resources] layout as the star-up reply.
                 int ret = StringUtils.Str2Int(rObj.Value[0].GetValueString()); //返回状态码
