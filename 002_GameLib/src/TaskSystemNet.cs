@@ -216,7 +216,7 @@ namespace GameLib
                 ErlKVMessage response = obj as ErlKVMessage;
                 if (state == NetDef.ReceiveFunState.Succeed)
                 {
-                    ErlType type = response.GetValue("msg") as ErlType;
+                    ErlType type = response.GetValue("msg");
                     if (_callBack != null)
                     {
                         _callBack(StringUtils.Str2Int(type.GetValueString()));
