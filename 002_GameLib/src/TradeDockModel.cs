@@ -103,9 +103,9 @@ namespace GameLib
             delayTime = StringUtils.ToInt(strArr[2]);         
             
 
-            arr_1 = FlyTypeInfoDic[ShipFlyType.depart].poslist.ToArray();
-            arr_2 = FlyTypeInfoDic[ShipFlyType.outside].poslist.ToArray();
-            arr_3 = FlyTypeInfoDic[ShipFlyType.getback].poslist.ToArray();
+            departPath = FlyTypeInfoDic[ShipFlyType.depart].poslist.ToArray();
+            outsidePath = FlyTypeInfoDic[ShipFlyType.outside].poslist.ToArray();
+            getbackPath = FlyTypeInfoDic[ShipFlyType.getback].poslist.ToArray();
 
             Main.Inst.GlobalEvent.AddEvent(eName.TradeDockShipFly, ShipFlyInit);
 
@@ -175,9 +175,9 @@ namespace GameLib
                 // overwrites it.
                 Data.CurAwardBoxNum = 0;
                 GameAudioManager.Inst.PlayAudioByID(10037);
-                ErlArray arr2 = (ErlArray)messageData.Value[0];                
-                int curAwardBoxNum = StringUtils.Str2Int(arr2.Value[0].GetValueString());              
-                long curAwardBoxTime = StringUtils.Str2Long(arr2.Value[1].GetValueString());
+                ErlArray awardBoxInfo = (ErlArray)messageData.Value[0];                
+                int curAwardBoxNum = StringUtils.Str2Int(awardBoxInfo.Value[0].GetValueString());              
+                long curAwardBoxTime = StringUtils.Str2Long(awardBoxInfo.Value[1].GetValueString());
                 this.Data.InitTradeDockData(curAwardBoxNum, curAwardBoxTime);
                 Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RedPoint_Update, RedPointType.BuildingBubble_TradeDock);
                 
@@ -450,9 +450,9 @@ namespace GameLib
         int outSideTime;
         int delayTime;
 
-        Vector3[] arr_1;
-        Vector3[] arr_2;
-        Vector3[] arr_3;
+        Vector3[] departPath;
+        Vector3[] outsidePath;
+        Vector3[] getbackPath;
 
         /// <summary>
         /// Called through the TradeDockShipFly event with the ship root and ship object. It resumes
@@ -466,9 +466,9 @@ namespace GameLib
             flyShipAni = flyShipGo.GetComponent<Animator>();
             tradeDockAni = _FlyShipRoot.parent.Find("ani/budao11").GetComponent<Animation>();
             kuangcheAnimation = _FlyShipRoot.parent.Find("ani/ZC_kuangche").GetComponent<Animation>();
-            arr_1 = FlyTypeInfoDic[ShipFlyType.depart].poslist.ToArray();
-            arr_2 = FlyTypeInfoDic[ShipFlyType.outside].poslist.ToArray();
-            arr_3 = FlyTypeInfoDic[ShipFlyType.getback].poslist.ToArray();
+            departPath = FlyTypeInfoDic[ShipFlyType.depart].poslist.ToArray();
+            outsidePath = FlyTypeInfoDic[ShipFlyType.outside].poslist.ToArray();
+            getbackPath = FlyTypeInfoDic[ShipFlyType.getback].poslist.ToArray();
 
             //【规定飞行时间+开始时间】跟建筑现在经历时间进行对比 计算路径
             MSGQueueItemData data = MSGQuequeManager.Inst.GetMSGQueue((long)34301, MSGQueueType.TradeDockAwardBox);
@@ -574,13 +574,13 @@ namespace GameLib
             
             if (spendTime < departTime)
             {
-                trans.position = arr_1[0];
-                trans?.DOPath(arr_1, departTime, PathType.Linear, PathMode.Ignore, 10).SetEase(Ease.Linear).SetLookAt(0.05f).OnComplete(() =>
+                trans.position = departPath[0];
+                trans?.DOPath(departPath, departTime, PathType.Linear, PathMode.Ignore, 10).SetEase(Ease.Linear).SetLookAt(0.05f).OnComplete(() =>
                 {
                                     
-                    trans?.DOPath(arr_2, outSideTime, PathType.Linear, PathMode.Ignore, 5).SetEase(Ease.Linear).SetLookAt(0.05f).OnComplete(() =>
+                    trans?.DOPath(outsidePath, outSideTime, PathType.Linear, PathMode.Ignore, 5).SetEase(Ease.Linear).SetLookAt(0.05f).OnComplete(() =>
                     {                         
-                        trans?.DOPath(arr_3, getbackTime, PathType.Linear, PathMode.Ignore, 10).SetEase(Ease.Linear).SetLookAt(0.05f).OnComplete(() =>
+                        trans?.DOPath(getbackPath, getbackTime, PathType.Linear, PathMode.Ignore, 10).SetEase(Ease.Linear).SetLookAt(0.05f).OnComplete(() =>
                         {
                             if (call!=null)
                             {
@@ -598,10 +598,10 @@ namespace GameLib
             else if (spendTime >= departTime && spendTime < departTime + outSideTime)
             {
                 spendTime -= departTime;
-                trans.position = arr_2[0];
-                trans?.DOPath(arr_2, outSideTime, PathType.Linear, PathMode.Ignore, 5).SetEase(Ease.Linear).SetLookAt(0.05f).OnComplete(() =>
+                trans.position = outsidePath[0];
+                trans?.DOPath(outsidePath, outSideTime, PathType.Linear, PathMode.Ignore, 5).SetEase(Ease.Linear).SetLookAt(0.05f).OnComplete(() =>
                 {               
-                    trans?.DOPath(arr_3, getbackTime, PathType.Linear, PathMode.Ignore, 10).SetEase(Ease.Linear).SetLookAt(0.05f).OnComplete(() =>
+                    trans?.DOPath(getbackPath, getbackTime, PathType.Linear, PathMode.Ignore, 10).SetEase(Ease.Linear).SetLookAt(0.05f).OnComplete(() =>
                     {
                         if (call != null)
                         {
@@ -616,8 +616,8 @@ namespace GameLib
             else
             {
                 spendTime -= departTime + outSideTime;
-                trans.position = arr_3[0];
-                var backTween = trans?.DOPath(arr_3, getbackTime, PathType.Linear, PathMode.Ignore, 10).SetEase(Ease.Linear).SetLookAt(0.05f).OnComplete(() =>
+                trans.position = getbackPath[0];
+                var backTween = trans?.DOPath(getbackPath, getbackTime, PathType.Linear, PathMode.Ignore, 10).SetEase(Ease.Linear).SetLookAt(0.05f).OnComplete(() =>
                 {
                     if (call != null)
                     {
