@@ -6,8 +6,8 @@ namespace GameLib
 {
     public class WorshipNet : GameNetBase
     {
-        private CallBack m_Callback1;
-        private CallBack<ErlArray> m_Callback2;
+        private CallBack m_GetInfoCallback;
+        private CallBack<ErlArray> m_ExecuteCallback;
 
         public void SendWorshipExecute(int type, CallBack<ErlArray> back)
         {
@@ -16,7 +16,7 @@ namespace GameLib
 
             // Only one pending execute callback is kept, so a second send before the reply
             // replaces the first and the earlier caller is never called.
-            m_Callback2 = back;
+            m_ExecuteCallback = back;
             Access(message, OnWorshipExecuteCallBack, NetDef.SendType.NoWaiting);
         }
 
@@ -28,9 +28,9 @@ namespace GameLib
             if (kvMsg != null && kvMsg.GetValue("msg") is ErlArray)
             {
                 ErlArray array = kvMsg.GetValue("msg") as ErlArray;
-                if (m_Callback2 != null) 
+                if (m_ExecuteCallback != null) 
                 {
-                    m_Callback2(array);
+                    m_ExecuteCallback(array);
                 }
             }
         }
@@ -40,7 +40,7 @@ namespace GameLib
         {
             ErlKVMessage message = new ErlKVMessage("/game/fete/get_info");
             // Like the execute callback, this one is overwritten by each new request.
-            m_Callback1 = back;
+            m_GetInfoCallback = back;
             Access(message, OnWorshipGetInfoCallBack, NetDef.SendType.NoWaiting);
         }
 
@@ -53,9 +53,9 @@ namespace GameLib
                 // The model is updated before the callback runs, so the callback can read fresh
                 // data.
                 WorshipModel.Instance.UpdateInfo(array);
-                if (m_Callback1 != null)
+                if (m_GetInfoCallback != null)
                 {
-                    m_Callback1();
+                    m_GetInfoCallback();
                 }
             }
         }
