@@ -703,10 +703,10 @@ namespace GameLib
                                     for (int k = 0; k < allTownTaskDatas.Count; k++)
                                     {
                                         bool isSave = false;
-                                        for (int k2 = 0; k2 < TaskSystemModel.Inst.TaskList.Count; k2++)
+                                        for (int taskIndex = 0; taskIndex < TaskSystemModel.Inst.TaskList.Count; taskIndex++)
                                         {
                                             //已从服务器获取并保存在本地中
-                                            if (allTownTaskDatas[k].SID == TaskSystemModel.Inst.TaskList[k2].SID)
+                                            if (allTownTaskDatas[k].SID == TaskSystemModel.Inst.TaskList[taskIndex].SID)
                                             {
                                                 isSave = true;
                                                 break;
