@@ -66,26 +66,26 @@ namespace GameLib
 
         void ShowPanel(params object[] args)
         {
-            sortVipConfig.Sort((VipConfig data1, VipConfig data2)=>
+            sortVipConfig.Sort((VipConfig leftConfig, VipConfig rightConfig)=>
                 {
-                    bool bIsNot1 = ShopModel.Instance.ShopDic[Def.ShopType.VIP].IsAbleToBuy(data1.GiftBag);
-                    bool bIsNot2 = ShopModel.Instance.ShopDic[Def.ShopType.VIP].IsAbleToBuy(data2.GiftBag);
+                    bool leftCanBuy = ShopModel.Instance.ShopDic[Def.ShopType.VIP].IsAbleToBuy(leftConfig.GiftBag);
+                    bool rightCanBuy = ShopModel.Instance.ShopDic[Def.ShopType.VIP].IsAbleToBuy(rightConfig.GiftBag);
                     // Buyable packs sort before bought ones; within each group, lower level comes
                     // first.
-                    if (bIsNot1 != bIsNot2)
+                    if (leftCanBuy != rightCanBuy)
                     {
-                        if (bIsNot1)
+                        if (leftCanBuy)
                         {
                             return -1;
                         }
-                        else if(bIsNot2)
+                        else if(rightCanBuy)
                         {
                             return 1;
                         }
                     }
 
                     // The id difference is cast to int, which is fine while ids stay in int range.
-                    return (int)(data1.id - data2.id);
+                    return (int)(leftConfig.id - rightConfig.id);
                 });
 
             _myScrollLiat.StartUpdataDragInfo(sortVipConfig.Count, RefreshItem, "TSUprefabs/VipGiftView/VipGiftViewItem");
