@@ -686,8 +686,8 @@ public static class UIUtils
 	{
 		// Uses the height of the first character as one line, so the text must not be empty. For
 		// example, a preferred height of 60 with a line height of 20 gives 3.
-		float height_1 = _text.cachedTextGenerator.GetPreferredHeight(_text.text[0].ToString(), _text.GetGenerationSettings(Vector2.right * _text.GetPixelAdjustedRect().size.x)) / _text.pixelsPerUnit;
-		return (int)(_text.preferredHeight / height_1);
+		float lineHeight = _text.cachedTextGenerator.GetPreferredHeight(_text.text[0].ToString(), _text.GetGenerationSettings(Vector2.right * _text.GetPixelAdjustedRect().size.x)) / _text.pixelsPerUnit;
+		return (int)(_text.preferredHeight / lineHeight);
 	}
 }
 }
