@@ -80,12 +80,12 @@ namespace GameLib
                         break;
                     }
 
-                    var a = list[i].IsChange();
-                    if (!string.IsNullOrEmpty(a))
+                    var changeEntry = list[i].GetChangeEntry();
+                    if (!string.IsNullOrEmpty(changeEntry))
                     {
                         // Each changed row adds "type,name,", for example "3,Knights," and the
                         // result keeps its trailing comma.
-                        str += a + ",";
+                        str += changeEntry + ",";
                     }
                     else
                     {
@@ -180,10 +180,9 @@ namespace GameLib
             return mOldContentText != contentText;
         }
 
-        public string IsChange()
+        public string GetChangeEntry()
         {
-            var str = (int) mType + "," + contentText;
-            return str;
+            return (int) mType + "," + contentText;
         }
 
         public bool OnCheckEdit()
