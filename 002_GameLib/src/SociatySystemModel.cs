@@ -1076,8 +1076,7 @@ namespace GameLib
         /// </summary>
         public bool CheckMemberIsInTeam(string uid)
         {
-            bool boo = MemberDatas.Contains(uid);
-            return boo;
+            return MemberDatas.Contains(uid);
         }
 
         public void AddMember(SociatyMemberData data)
