@@ -455,11 +455,11 @@ namespace GameLib
                 case TeamReportType.Multiy:
                     {
 
-                        // pN[k] is how many rows belong to report k, and it is counted under the
-                        // same detail filter as p. For example, pN = {2, 3} puts titles before
-                        // rows 0 and 2. tl and pN must line up by index.
-                        List<int> pN = BattleRData.multiReport.GetAllTeamTitleIndex(!m_IsDetail);
-                        List<TeamBattleReport> tl = BattleRData.multiReport.GetAllTeamBattleReport();
+                        // reportRowCounts[k] is how many rows belong to report k, and it is counted under
+                        // the same detail filter as p. For example, reportRowCounts = {2, 3} puts titles
+                        // before rows 0 and 2. teamReports and reportRowCounts must line up by index.
+                        List<int> reportRowCounts = BattleRData.multiReport.GetAllTeamTitleIndex(!m_IsDetail);
+                        List<TeamBattleReport> teamReports = BattleRData.multiReport.GetAllTeamBattleReport();
                         UIUtils.ClearChildren(m_ReportPanel);
                         if (p != null && p.Count > 0)
                         {
@@ -472,16 +472,16 @@ namespace GameLib
                             for (int i = 0; i < p.Count; i++)
                             {
                                 //增加标题
-                                if ((i == CurrentAddTitleNum && CurrentAddReprotNum < tl.Count) || CurrentAddTitleNum == 0)
+                                if ((i == CurrentAddTitleNum && CurrentAddReprotNum < teamReports.Count) || CurrentAddTitleNum == 0)
                                 {
                                     //增加第一行title
-                                    GameObject bObh = UIUtils.AddChild(m_TitleText);
-                                    bObh.transform.SetParent(m_ReportPanel, false);
-                                    bObh.SetActive(true);
-                                    AorText aT = bObh.GetComponent<AorText>();
-                                    aT.text = tl[CurrentAddReprotNum].m_Title;
+                                    GameObject titleObj = UIUtils.AddChild(m_TitleText);
+                                    titleObj.transform.SetParent(m_ReportPanel, false);
+                                    titleObj.SetActive(true);
+                                    AorText titleText = titleObj.GetComponent<AorText>();
+                                    titleText.text = teamReports[CurrentAddReprotNum].m_Title;
 
-                                    CurrentAddTitleNum += pN[CurrentAddReprotNum];
+                                    CurrentAddTitleNum += reportRowCounts[CurrentAddReprotNum];
                                     CurrentAddReprotNum++;
                                 }
 
