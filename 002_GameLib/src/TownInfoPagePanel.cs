@@ -668,7 +668,7 @@ namespace GameLib
         }
 
 
-        void OnTagChange(int _index, GameObject nobj, GameObject oobg)
+        void OnTagChange(int _index, GameObject newObj, GameObject oldObj)
         {
             CurSelectTagIndex = _index;
 
