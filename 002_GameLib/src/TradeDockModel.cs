@@ -202,8 +202,8 @@ namespace GameLib
                 {
                     onComplete.Invoke();
                 }
-                ErlArray r = messageData.Value[1] as ErlArray;
-                List<AwardData> awards = PlayerModel.Inst.ParseAward(r, 2);
+                ErlArray awardInfo = messageData.Value[1] as ErlArray;
+                List<AwardData> awards = PlayerModel.Inst.ParseAward(awardInfo, 2);
                 GetAwardManager.Instance.ShowGetAwardWindow(awards, AwardCloseType.BtnClose, null, null, false);
 
                 Main.Inst.GlobalEvent.DispatchEvent(eName.AwardBoxCompass);
