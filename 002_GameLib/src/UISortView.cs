@@ -298,8 +298,7 @@ namespace GameLib
         {
             RectTransform transform = m_kRichGrid.transform.parent.GetComponent<RectTransform>();
             // Sets the content parent's height to the grid's total, keeping its width.
-            Vector2 v2 = new Vector2(transform.sizeDelta.x, m_kRichGrid.GetSumHeight());
-            transform.sizeDelta = v2;
+            transform.sizeDelta = new Vector2(transform.sizeDelta.x, m_kRichGrid.GetSumHeight());
         }
 
         // 刷新全选状态
