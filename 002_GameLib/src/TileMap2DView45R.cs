@@ -1313,9 +1313,9 @@ namespace GameLib
             int[] keys = new int[_tileLivePool.Keys.Count];
             _tileLivePool.Keys.CopyTo(keys, 0);
             TileShowInfo info;
-            for (int g = 0; g < keys.Length; g++)
+            for (int i = 0; i < keys.Length; i++)
             {
-                info = _tileLivePool[keys[g]];
+                info = _tileLivePool[keys[i]];
                 if (info == null)
                     continue;
                 // Tiles outside the buffered view quad are returned to the despawn queue and
@@ -1323,7 +1323,7 @@ namespace GameLib
                 // and IsCameraInter use.
                 if (!MathUtils.IsQuadInter(quadPointArray[0], quadPointArray[2], quadPointArray[1], quadPointArray[3], new Vector2(info.u, info.v)))
                 {
-                    _tileLivePool.Remove(keys[g]);
+                    _tileLivePool.Remove(keys[i]);
                     info.Cache();
                     _tileDespawnPool.Add(info);
                     info.SetActive(false);
@@ -1353,10 +1353,10 @@ namespace GameLib
 
             UpdateBGMax();
 
-            for (int a = 0; a < _bgItemMax; a++)
+            for (int i = 0; i < _bgItemMax; i++)
             {
                 //求得，当前tile的位置
-                Vector3 _tilePos = standTilePos + new Vector3(((a % _bgItemUmax) - showBgUNum) * _backgroundSize.x, ((a / _bgItemUmax) - showBgVNum) * _backgroundSize.x, 0f);
+                Vector3 _tilePos = standTilePos + new Vector3(((i % _bgItemUmax) - showBgUNum) * _backgroundSize.x, ((i / _bgItemUmax) - showBgVNum) * _backgroundSize.x, 0f);
                 Vector2 LocalocaUV = dmCore.DiamondToQuad(new Vector2(_tilePos.x, _tilePos.y));
                 // The terrain under each background piece is sampled from the nearest data tile,
                 // clamped into the data range.
@@ -1365,9 +1365,9 @@ namespace GameLib
                 int localUVT = MapModel.Instance.GetTerrainForUV(localUVU, localUVV);
 
 
-                // The cache grows one piece at a time, so index a is new exactly when it equals
+                // The cache grows one piece at a time, so index i is new exactly when it equals
                 // the current count.
-                if (a == _bgItemCahe.Count)
+                if (i == _bgItemCahe.Count)
                 {
                     GameObject _obj = new GameObject();
                     _obj.name = "bgItem#";
@@ -1381,10 +1381,10 @@ namespace GameLib
                     _obj.gameObject.SetActive(true);
                 }
 
-                SpriteRenderer sr = _bgItemCahe[a].GetComponent<SpriteRenderer>();
+                SpriteRenderer sr = _bgItemCahe[i].GetComponent<SpriteRenderer>();
                 if (sr == null)
                 {
-                    sr = _bgItemCahe[a].AddComponent<SpriteRenderer>();
+                    sr = _bgItemCahe[i].AddComponent<SpriteRenderer>();
                 }
 
                 var spriteName = new StringBuilder();
@@ -1395,15 +1395,15 @@ namespace GameLib
                 sr.sortingOrder = -1;
 
 
-                _bgItemCahe[a].transform.localPosition = _tilePos;
-                _bgItemCahe[a].SetActive(true);
+                _bgItemCahe[i].transform.localPosition = _tilePos;
+                _bgItemCahe[i].SetActive(true);
             }
 
             // Pieces beyond the current need stay in the cache but are hidden, ready for when the
             // view grows again.
-            for (int q = _bgItemMax; q < _bgItemCahe.Count; q++)
+            for (int i = _bgItemMax; i < _bgItemCahe.Count; i++)
             {
-                _bgItemCahe[q].gameObject.SetActive(false);
+                _bgItemCahe[i].gameObject.SetActive(false);
             }
         }
 
