@@ -209,8 +209,7 @@ namespace GameLib
         private string GetBuildingUpgradeDesc()
         {
             BuildingConfig _config = ConfigManager.Instance.GetConfigFromDic<BuildingConfig>(this.FunctionSID, null);
-            string _des = _config.Name + ":Lv." + (CurLvOrNum) + "→" + _config.Name + "Lv." + (CurLvOrNum + 1);
-            return _des;
+            return _config.Name + ":Lv." + (CurLvOrNum) + "→" + _config.Name + "Lv." + (CurLvOrNum + 1);
         }
 
     }
