@@ -18,8 +18,7 @@ namespace GameLib
     {
         public static string GetChineseNumDesc(int num)
         {
-            string text = Lang.get("Num_" + num);
-            return text;
+            return Lang.get("Num_" + num);
         }
 
         /// <summary>
