@@ -258,8 +258,7 @@ namespace GameLib
             {
                 baseRatio = 1.0f / Data.GetConvertRatio();
             }
-            long num = (long)(baseRatio * needNum);
-            return num;
+            return (long)(baseRatio * needNum);
         }
 
 
