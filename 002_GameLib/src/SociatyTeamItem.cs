@@ -131,21 +131,21 @@ namespace GameLib
                     mTotemIcon.gameObject.SetActive(true);
                     mTotemIcon.LoadImage(tec.config.icon);
                     var newLv = tec.Lv;
-                    string ss = string.Empty;
+                    string percentText = string.Empty;
                     string newss = string.Empty;
                     if (tec.IsMaxLevel)
                     {
                         // At max level the text is cut just before the last '0' in desc, which
                         // drops the format placeholder, and the value is appended instead.
-                        ss = tec.config.PercentGet[tec.Lv];
-                        mTotemDes.text = tec.config.desc.Substring(0, tec.config.desc.LastIndexOf('0') - 1) + ColorTools.HandlerTextAddColor(ColorTools.Color_NewGreen, ss);
+                        percentText = tec.config.PercentGet[tec.Lv];
+                        mTotemDes.text = tec.config.desc.Substring(0, tec.config.desc.LastIndexOf('0') - 1) + ColorTools.HandlerTextAddColor(ColorTools.Color_NewGreen, percentText);
                     }
                     else
                     {
-                        ss = tec.config.PercentGet[newLv];
+                        percentText = tec.config.PercentGet[newLv];
                         // Below max, desc is used as a format string with the colored percent at
                         // index 0.
-                        mTotemDes.text = string.Format(tec.config.desc, ColorTools.HandlerTextAddColor(ColorTools.Color_NewGreen, ss));
+                        mTotemDes.text = string.Format(tec.config.desc, ColorTools.HandlerTextAddColor(ColorTools.Color_NewGreen, percentText));
                     }
                 }
                 else
