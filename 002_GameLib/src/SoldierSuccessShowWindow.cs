@@ -31,7 +31,7 @@ namespace GameLib
         private RoleData m_Role;
         private SoldierItem m_LeftItem;
         private SoldierItem m_RightItem;
-        private int m_WindowType = 1;
+        private int m_WindowType = QIANGHUACHENGONG;
 
         public override void OnAwake()
         {
