@@ -219,7 +219,7 @@ namespace GameLib
                     role.OnUpdateProp(RoleData.PropModelType.Soldier, true);
 
                     // The fourth argument selects the conversion title in the success window.
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierSuccessShowWindow, ELoadType.Default, new object[] { oldData, m_RightData, m_Role, (int)SoldierSuccessShowWindow.ZHUANHUANCHENGGONG});
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.SoldierSuccessShowWindow, ELoadType.Default, new object[] { oldData, m_RightData, m_Role, SoldierSuccessShowWindow.ZHUANHUANCHENGGONG});
                 });
         }
 
