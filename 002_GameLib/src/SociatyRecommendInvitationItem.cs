@@ -42,7 +42,7 @@ namespace GameLib
 
             m_name.text = CurrentData.name;
             m_level.text = "Lv." + CurrentData.Level.ToString();
-            Vector2 _Vec2 = CurrentData.Coord;
+            Vector2 coord = CurrentData.Coord;
             // The jump button passes the text shown on the location label, so the label must hold
             // "x,y" when it is clicked.
             UIUtils.JustAddOneButtonEvent(m_PosBtn, () =>
@@ -51,7 +51,7 @@ namespace GameLib
             });
             // Coordinates are cut to integers for display, for example (12.7, 40.2) shows as
             // "12,40".
-            m_location.text = ((int)_Vec2.x).ToString() + "," + ((int)_Vec2.y).ToString();
+            m_location.text = ((int)coord.x).ToString() + "," + ((int)coord.y).ToString();
             m_lastLoginTime.text = CurrentData.GetLastLoginTime();
 
             UIUtils.JustAddOneButtonEvent(m_BtnInvite, InviteBtn);
