@@ -24,11 +24,11 @@ namespace GameLib
         private AorWindowBase m_AorWindowBase;
         private Transform m_panel;
         //对应面板的字典
-        private Dictionary<int, Transform> m_panelList = new Dictionary<int, Transform>();
+        private Dictionary<int, Transform> m_panelDic = new Dictionary<int, Transform>();
         //加载完成标记
         private bool m_loadfinish = true;
         //按钮对应回调
-        public Dictionary<int, CallBack<Transform>> m_callBackList = new Dictionary<int, CallBack<Transform>>();
+        public Dictionary<int, CallBack<Transform>> m_callBackDic = new Dictionary<int, CallBack<Transform>>();
         private List<string> nameList = new List<string>();
         private List<RedPointPref> m_kRedPoint = new List<RedPointPref>();
         private bool isInit = true;
@@ -202,7 +202,7 @@ namespace GameLib
         {
             if (m_currentIndex.Equals(0))
             {
-                InitPanel0(m_panelList[0]);
+                InitPanel0(m_panelDic[0]);
             }
         }
 
@@ -265,11 +265,11 @@ namespace GameLib
         {
             // Any panels that are already built are destroyed immediately before the tables are
             // reset, so a repeated call does not leave orphaned panel objects under root.
-            int count = m_panelList.Count;
+            int count = m_panelDic.Count;
             if (count > 0)
             {
                 Transform[] keys = new Transform[count];
-                m_panelList.Values.CopyTo(keys, 0);
+                m_panelDic.Values.CopyTo(keys, 0);
                 for (int i = 0; i < count; i++)
                 {
                     if (null != keys[i])
@@ -279,8 +279,8 @@ namespace GameLib
                 }
             }
 
-            m_panelList.Clear();
-            m_callBackList.Clear();
+            m_panelDic.Clear();
+            m_callBackDic.Clear();
             if (nameList != null)
             {
                 nameList.Clear();
@@ -300,17 +300,17 @@ namespace GameLib
             // OnChangeTagIndex the first time that tab is opened.
             for (int i = 0; i < 5; i++)
             {
-                m_panelList.Add(i, null);
+                m_panelDic.Add(i, null);
                 nameList.Add("");
             }
 
             // The callback keys must match the tab indices, because RefreshView calls
-            // m_callBackList[m_currentIndex] directly.
-            m_callBackList.Add(0, InitPanel0);
-            m_callBackList.Add(1, InitPanel1);
-            m_callBackList.Add(2, InitPanel2);
-            m_callBackList.Add(3, InitPanel3);
-            m_callBackList.Add(4, InitPanel4);
+            // m_callBackDic[m_currentIndex] directly.
+            m_callBackDic.Add(0, InitPanel0);
+            m_callBackDic.Add(1, InitPanel1);
+            m_callBackDic.Add(2, InitPanel2);
+            m_callBackDic.Add(3, InitPanel3);
+            m_callBackDic.Add(4, InitPanel4);
             m_unselectedIconNameList = new List<string>(5) {
                 "UnInformation",
                 "UnMember",
@@ -370,13 +370,13 @@ namespace GameLib
                     isInit = true;
                     // m_currentPanel is null until some tab has been shown, so this relies on
                     // OnTagIndexPartFunction having run first.
-                    m_callBackList[m_currentIndex](m_currentPanel);
+                    m_callBackDic[m_currentIndex](m_currentPanel);
                     RefreshRedPoint();
                 }
                 else
                 {
 
-                    m_callBackList[m_currentIndex](m_currentPanel);
+                    m_callBackDic[m_currentIndex](m_currentPanel);
                 }
             }
 
@@ -824,9 +824,9 @@ namespace GameLib
         private void OnSocNameChange(params object[] args)
         {
             // This ignores renames that arrive before panel 0 has been loaded.
-            if (m_panelList == null || m_panelList.Count == 0 || m_panelList[0] == null) return;
+            if (m_panelDic == null || m_panelDic.Count == 0 || m_panelDic[0] == null) return;
 
-            Text sociatyName = m_panelList[0].Find("infoRoot/SociatyNameBg/SociatyName").GetComponent<Text>();
+            Text sociatyName = m_panelDic[0].Find("infoRoot/SociatyNameBg/SociatyName").GetComponent<Text>();
             sociatyName.text = "[" + SociatySystemModel.Inst.MySociatyData.NameSX + "]" + SociatySystemModel.Inst.MySociatyData.Name;
         }
 
@@ -834,7 +834,7 @@ namespace GameLib
         {
             // This assumes panel 0 exists. Ally events that arrive before the info tab has loaded
             // would pass null.
-            InitSociatyAlly(m_panelList[0]);
+            InitSociatyAlly(m_panelDic[0]);
         }
 
         private void OnSociatyNameChange(params object[] args)
@@ -845,7 +845,7 @@ namespace GameLib
             if (SociatyAllyModel.Instance.AllyState == SociatyAllyModel.EAllyState.Have && SociatyAllyModel.Instance.AllyData.Uid == allyUid)
             {
                 SociatyAllyModel.Instance.AllyData.Name = allyName;
-                InitSociatyAlly(m_panelList[0]);
+                InitSociatyAlly(m_panelDic[0]);
             }
         }
         /// <summary>
@@ -1195,15 +1195,15 @@ namespace GameLib
 
         private void SociatyGetContributeAward(params object[] args)
         {
-            InitBtnRoot(m_panelList[0]);
+            InitBtnRoot(m_panelDic[0]);
             RefreshRedPoint();
         }
 
         private void SociatyNoticeUpdate(params object[] args)
         {
-            if (m_panelList != null && m_panelList.Count > 0)
+            if (m_panelDic != null && m_panelDic.Count > 0)
             {
-                Transform panel = m_panelList[0];
+                Transform panel = m_panelDic[0];
                 if (null != panel)
                 {
                     AorText _Text = panel.Find("InputBG/InputField/Text").GetComponent<AorText>();
@@ -1954,27 +1954,27 @@ namespace GameLib
             // m_panel6 is hidden together with the tab panels when it exists.
             if (m_panel6 != null)
             {
-                for (int i = 0; i < m_panelList.Count; i++)
+                for (int i = 0; i < m_panelDic.Count; i++)
                 {
-                    if (m_panelList[i] != null)
+                    if (m_panelDic[i] != null)
                     {
-                        m_panelList[i].gameObject.SetActive(false);
+                        m_panelDic[i].gameObject.SetActive(false);
                     }
                 }
                 m_panel6.gameObject.SetActive(false);
             }
             else
             {
-                for (int i = 0; i < m_panelList.Count; i++)
+                for (int i = 0; i < m_panelDic.Count; i++)
                 {
-                    if (m_panelList[i] != null)
+                    if (m_panelDic[i] != null)
                     {
-                        m_panelList[i].gameObject.SetActive(false);
+                        m_panelDic[i].gameObject.SetActive(false);
                     }
                 }
             }
             m_currentIndex = index;
-            if (m_panelList[m_currentIndex] == null)
+            if (m_panelDic[m_currentIndex] == null)
             {
                 m_loadfinish = false;
 
@@ -1989,7 +1989,7 @@ namespace GameLib
                     {
                         // m_currentIndex cannot change before this runs, because m_loadfinish
                         // blocks tab switches until then.
-                        m_panelList[m_currentIndex] = go.transform;
+                        m_panelDic[m_currentIndex] = go.transform;
                         go.transform.SetParent(mRoot, false);
 
                         m_loadfinish = true;
@@ -2007,7 +2007,7 @@ namespace GameLib
 
         void OnTagIndexPartFunction()
         {
-            m_currentPanel = m_panelList[m_currentIndex];
+            m_currentPanel = m_panelDic[m_currentIndex];
             m_currentPanel.gameObject.SetActive(true);
             if (m_currentIndex.Equals(0))
             {
