@@ -26,7 +26,7 @@ namespace GameLib
         AorButton m_CloseBtn;
 
         List<MapTileData> m_TargetList;
-        Dictionary<string, List<TeamInfo>> m_InfoList;
+        Dictionary<string, List<TeamInfo>> m_InfoDic;
 
         int m_TargetIndex;
         int m_InfoIndex;
@@ -102,9 +102,9 @@ namespace GameLib
             {
                 m_TargetList.Clear();
             }
-            if (m_InfoList != null)
+            if (m_InfoDic != null)
             {
-                m_InfoList.Clear();
+                m_InfoDic.Clear();
             }
 
             GetTargetList();
@@ -175,7 +175,7 @@ namespace GameLib
 		{
             // Team lists are cached per target key; a target is fetched only once until OnEvent
             // clears the cache.
-            if (m_InfoList == null) m_InfoList = new Dictionary<string, List<TeamInfo>>();
+            if (m_InfoDic == null) m_InfoDic = new Dictionary<string, List<TeamInfo>>();
             
             if (data == null || data.TeamConfig == null) {
                 // An empty key tells RefreshTeam to show zero rows.
@@ -186,7 +186,7 @@ namespace GameLib
 
             m_MapTileUid = MapUtils.UVToStr(data.u, data.v);
 
-            if (m_InfoList.ContainsKey(m_MapTileUid) && m_InfoList[m_MapTileUid] != null)
+            if (m_InfoDic.ContainsKey(m_MapTileUid) && m_InfoDic[m_MapTileUid] != null)
             {
                 RefreshTeam();  
                 return;
@@ -222,7 +222,7 @@ namespace GameLib
                 // empty results are never cached.
                 if(infoList.Count > 0){
                     infoList.Sort(new TeamInfoSort());
-                    m_InfoList[tileUid] = infoList;
+                    m_InfoDic[tileUid] = infoList;
                     if (tileUid == m_MapTileUid) RefreshTeam();
                 }
                 else
@@ -245,7 +245,7 @@ namespace GameLib
             if (m_MapTileUid == "") {
                 m_TeamScrollList.StartUpdataDragInfo(0, RefreshTeamItem, TEAMITEM_PATH, m_InfoIndex);
             }else{
-                m_TeamScrollList.StartUpdataDragInfo(m_InfoList[m_MapTileUid].Count, RefreshTeamItem, TEAMITEM_PATH, m_InfoIndex);
+                m_TeamScrollList.StartUpdataDragInfo(m_InfoDic[m_MapTileUid].Count, RefreshTeamItem, TEAMITEM_PATH, m_InfoIndex);
             }
 
         }
@@ -256,7 +256,7 @@ namespace GameLib
             // Remembers the last drawn row as the restore position for the next redraw.
             m_InfoIndex = index;
             List<TeamInfo> infos;
-            if (!m_InfoList.TryGetValue(m_MapTileUid, out infos)) return;
+            if (!m_InfoDic.TryGetValue(m_MapTileUid, out infos)) return;
             m_TempTeamItem = tran.GetComponent<TeamItem>();
             m_TempTeamItem.Info = infos[index];
             m_TempTeamItem.m_JoinCallBack = JoinEvent;
