@@ -33,7 +33,7 @@ namespace GameLib
         /// <summary>
         /// Researched technologies by id; a technology never researched is absent (level 0).
         /// </summary>
-        public Dictionary<long, TechnologyData> TechnoligyList = new Dictionary<long, TechnologyData>();
+        public Dictionary<long, TechnologyData> TechnologyDic = new Dictionary<long, TechnologyData>();
 
         /// <summary>
         /// Per tree type, the technology ids grouped by the academy level that opens them, lowest
@@ -88,7 +88,7 @@ namespace GameLib
         /// </summary>
         public void Init(ErlArray data)
         {
-            TechnoligyList.Clear();
+            TechnologyDic.Clear();
             if (data == null)
             {
                 return;
@@ -101,7 +101,7 @@ namespace GameLib
                     continue;
                 }
                 long sid = StringUtils.Str2Long(tech.Value[0].GetValueString());
-                TechnoligyList[sid] = new TechnologyData(sid, StringUtils.Str2Int(tech.Value[1].GetValueString()));
+                TechnologyDic[sid] = new TechnologyData(sid, StringUtils.Str2Int(tech.Value[1].GetValueString()));
             }
         }
 
@@ -140,7 +140,7 @@ namespace GameLib
         public TechnologyData GetTechnologyData(long sid)
         {
             TechnologyData data;
-            if (!TechnoligyList.TryGetValue(sid, out data))
+            if (!TechnologyDic.TryGetValue(sid, out data))
             {
                 data = new TechnologyData(sid, 0);
             }
@@ -150,7 +150,7 @@ namespace GameLib
         public int GetLevel(long sid)
         {
             TechnologyData data;
-            return TechnoligyList.TryGetValue(sid, out data) ? data.Lv : 0;
+            return TechnologyDic.TryGetValue(sid, out data) ? data.Lv : 0;
         }
 
         public int GetMaxLevel(long sid)
@@ -170,7 +170,7 @@ namespace GameLib
         public int GetReachLVTechnologyCount(int lv)
         {
             int count = 0;
-            foreach (TechnologyData data in TechnoligyList.Values)
+            foreach (TechnologyData data in TechnologyDic.Values)
             {
                 if (data.Lv >= lv)
                 {
@@ -481,10 +481,10 @@ namespace GameLib
         private void LevelUp(long sid)
         {
             TechnologyData data;
-            if (!TechnoligyList.TryGetValue(sid, out data))
+            if (!TechnologyDic.TryGetValue(sid, out data))
             {
                 data = new TechnologyData(sid, 0);
-                TechnoligyList.Add(sid, data);
+                TechnologyDic.Add(sid, data);
             }
             data.UpLevel();
             PopViewManager.Instance.ShowFloatView(Lang.get("MSGQueue_SDKPUSHTip6_2", data.Config.name));

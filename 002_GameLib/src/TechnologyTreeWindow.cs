@@ -266,8 +266,8 @@ namespace GameLib
             this.m_nSelectId = selectId;
 
             TechnologyData kData = null;
-            if (TechnologyModel.Instance.TechnoligyList.ContainsKey(this.m_nSelectId))
-                kData = TechnologyModel.Instance.TechnoligyList[this.m_nSelectId];
+            if (TechnologyModel.Instance.TechnologyDic.ContainsKey(this.m_nSelectId))
+                kData = TechnologyModel.Instance.TechnologyDic[this.m_nSelectId];
             else
                 kData = new TechnologyData(this.m_nSelectId, 0);
             this.m_kInfo.UpdateData(kData);
@@ -460,8 +460,8 @@ namespace GameLib
             public void UpdateData(long sid)
             {
                 TechnologyData kData = null;
-                if (TechnologyModel.Instance.TechnoligyList.ContainsKey(sid))
-                    kData = TechnologyModel.Instance.TechnoligyList[sid];
+                if (TechnologyModel.Instance.TechnologyDic.ContainsKey(sid))
+                    kData = TechnologyModel.Instance.TechnologyDic[sid];
                 else
                     kData = new TechnologyData(sid, 0);
                 // Fill is level over max level, e.g. 3/5 gives 0.6; a MaxLv of 0 gives NaN.
