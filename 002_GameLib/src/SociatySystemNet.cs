@@ -421,16 +421,16 @@ namespace GameLib
                 ErlKVMessage msg = _msg;
                 ErlArray data = msg.GetValue("msg") as ErlArray;
                 SociatyData invitationData = new SociatyData();
-                int temp = 0;
+                int index = 0;
                 // The fields are read in a fixed order with a running index: uid, name, level,
                 // stage, member count, banner, country.
-                invitationData.Uid = data.Value[temp++].GetValueString();
-                invitationData.Name = data.Value[temp++].GetValueString();
-                invitationData.Level = StringUtils.Str2Int(data.Value[temp++].GetValueString());
-                invitationData.CurSociatyStage = StringUtils.ToInt(data.Value[temp++].GetValueString());
-                invitationData.memberCount = StringUtils.ToInt(data.Value[temp++].GetValueString());
-                invitationData.IconInfoData = new IconInfo(StringUtils.Str2Long(data.Value[temp++].GetValueString()));
-                invitationData.Country = StringUtils.Str2Int(data.Value[temp++].GetValueString());
+                invitationData.Uid = data.Value[index++].GetValueString();
+                invitationData.Name = data.Value[index++].GetValueString();
+                invitationData.Level = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                invitationData.CurSociatyStage = StringUtils.ToInt(data.Value[index++].GetValueString());
+                invitationData.memberCount = StringUtils.ToInt(data.Value[index++].GetValueString());
+                invitationData.IconInfoData = new IconInfo(StringUtils.Str2Long(data.Value[index++].GetValueString()));
+                invitationData.Country = StringUtils.Str2Int(data.Value[index++].GetValueString());
 
                 // The same guild is never listed twice, but the update event fires even for a
                 // duplicate.
