@@ -81,7 +81,7 @@ namespace GameLib
             // Seconds since the last claim; a clock behind the server time counts as zero elapsed.
             long timeLen = TimeKit.GetSecondTime() - lastGetTime;
             if (timeLen < 0) timeLen = 0;
-            int temp = 0;
+            int totalRefreshTime = 0;
             int nowGetNum = 0;
             int maxNum = GetAwardBoxLimitNum(LordLv);
             int leftTime = 0;
@@ -98,11 +98,11 @@ namespace GameLib
                 {
                     return;
                 }
-                temp += CurAwardBoxCD;
+                totalRefreshTime += CurAwardBoxCD;
 
-                if (jdex <= maxNum && temp > timeLen)
+                if (jdex <= maxNum && totalRefreshTime > timeLen)
                 {
-                    leftTime = temp - (int)timeLen;
+                    leftTime = totalRefreshTime - (int)timeLen;
                     break;
                 }
                 else if (jdex >= maxNum + 1)
