@@ -195,8 +195,8 @@ namespace GameLib
             {
                 if (!string.IsNullOrEmpty(str))
                 {
-                    int temp = StringUtils.ToInt(str);
-                    m_needPlayerLevel = temp > max ? max : (temp < min ? min : temp);
+                    int typedLevel = StringUtils.ToInt(str);
+                    m_needPlayerLevel = typedLevel > max ? max : (typedLevel < min ? min : typedLevel);
                     mField.text = m_needPlayerLevel.ToString();
                 }
             });
