@@ -116,7 +116,7 @@ namespace GameLib
         /// </summary>
         private List<TaskType> mAllShowTaskTypes = new List<TaskType>();
 
-        private PageTagManager Ptm;
+        private PageTagManager mPageTagManager;
 
         private List<string> _tagNorIconList = new List<string>();
 
@@ -137,7 +137,7 @@ namespace GameLib
         protected override void OnStart()
         {
             base.OnStart();
-            Ptm = transform.Find("RightPageTagPref").GetComponent<PageTagManager>();
+            mPageTagManager = transform.Find("RightPageTagPref").GetComponent<PageTagManager>();
             mMainLineShowNode = transform.Find("TaskPanel/TaskShowNode/MainLineTask").gameObject;
             mAwardResourceContent = transform.Find("AwardPanel/ScrollList/ResourceContent").transform;
             mAwardItemContent = transform.Find("AwardPanel/ScrollList/ItemContent").transform;
@@ -212,7 +212,7 @@ namespace GameLib
                     closetType = 2;
                     break;
             }
-            Ptm.TagClick(closetType);
+            mPageTagManager.TagClick(closetType);
 
             #region -按钮绑定事件-
             UIUtils.JustAddOneButtonEvent(mGiveUpBtn, () =>
@@ -318,13 +318,13 @@ namespace GameLib
             int old = mAllShowTaskTypes.FindIndex(type => type == mSelectType);
             //找不到或者第一次开启，设置选中的页签为第0个
             if (old < 0) old = 0;
-            Ptm.needInitCallBack = true;
-            Ptm.IconAtlasPath = "Atlas/NewTagIcon/NewTagIconAtlas_RGB";
+            mPageTagManager.needInitCallBack = true;
+            mPageTagManager.IconAtlasPath = "Atlas/NewTagIcon/NewTagIconAtlas_RGB";
             // Red points are set up per tab through onTagInit. Tabs that are closed hide their red
             // point.
-            Ptm.OnInitTagCallback = onTagInit;
-            Ptm.IconAtlasMatPath = "Atlas/NewTagIcon/NewTagIconMat";
-            Ptm.InitData(
+            mPageTagManager.OnInitTagCallback = onTagInit;
+            mPageTagManager.IconAtlasMatPath = "Atlas/NewTagIcon/NewTagIconMat";
+            mPageTagManager.InitData(
             GetTagNameList(),      //tag页页签name
                _tagSelectIconList,                  //选中icon图标
                _tagNorIconList,
@@ -358,13 +358,13 @@ namespace GameLib
 
             // A closed tab is never selected. The second call, with true, lets the model react to
             // the closed type. Focus then goes back to the last tab that worked. On first open
-            // oldIndex is still -1, so that index goes straight to Ptm.
+            // oldIndex is still -1, so that index goes straight to mPageTagManager.
             if (!isOpen)
             {
                 TaskSystemModel.Inst.CheckTaskSystemIsOpenByTaskType(mSelectType, true);
 
                 lastTypeIsOpen = false;
-                Ptm.TagClick(oldIndex);
+                mPageTagManager.TagClick(oldIndex);
                 return;
             }
             // When a closed tab bounces back to the previous tab, TagClick(oldIndex) calls back
