@@ -760,21 +760,21 @@ namespace GameLib
         ///在荣耀之路 提升武力 根据任务子类型检查有没有可领取的任务
         public bool CheckKnightGloryTaskRed(int mChildType)
         {
-            var tList = GetTypeSortedTaskList(TaskType.KnightGloryTask);
-            List<TaskItemData> tIList = new List<TaskItemData>();
+            var gloryTasks = GetTypeSortedTaskList(TaskType.KnightGloryTask);
+            List<TaskItemData> shownTasks = new List<TaskItemData>();
             // -1 means all child types.
             if (mChildType == -1)
             {
-                tIList = tList;
+                shownTasks = gloryTasks;
             }
             else
             {
-                tIList = tList.FindAll(p => p.BaseData.TaskChildType == mChildType);
+                shownTasks = gloryTasks.FindAll(p => p.BaseData.TaskChildType == mChildType);
             }
 
-            for (int i = 0; i < tIList.Count; i++)
+            for (int i = 0; i < shownTasks.Count; i++)
             {
-                if (tIList[i].State == TaskState.FinishButNotAward)
+                if (shownTasks[i].State == TaskState.FinishButNotAward)
                 {
                     return true;
                 }
