@@ -714,13 +714,13 @@ namespace GameLib
         /// </summary>
         public int getCullingMask()
         {
-            int m = 0;
-            int[] mask = Layers;
-            for (int i = 0; i < mask.Length; i++)
+            int cullingMask = 0;
+            int[] layers = Layers;
+            for (int i = 0; i < layers.Length; i++)
             {
-                m |= 1 << mask[i];
+                cullingMask |= 1 << layers[i];
             }
-            return m;
+            return cullingMask;
         }
     }
 
