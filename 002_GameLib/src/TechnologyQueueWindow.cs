@@ -253,9 +253,9 @@ namespace GameLib
             itemScript.InitData(data);
             itemScript.OnItemClick(mSelectData.Sid == data.Sid);
 
-            AorButton m = itemScript.GetComponent<AorButton>();
-            m.onClick.RemoveAllListeners();
-            m.onClick.AddListener(() =>
+            AorButton button = itemScript.GetComponent<AorButton>();
+            button.onClick.RemoveAllListeners();
+            button.onClick.AddListener(() =>
             {
                 GameAudioManager.Inst.PlayAudioByID(103);
                 // Clicking the already selected item only plays the sound and skips the event and
