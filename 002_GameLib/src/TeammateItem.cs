@@ -111,13 +111,13 @@ namespace GameLib
 
         private void StateRefresh()
         {
-            long s = m_TeammateInfo.CountDown;
+            long countDown = m_TeammateInfo.CountDown;
 
             if (m_TeammateInfo.State == TeammateState.JiJieZhong)
             {
                 // A negative countdown means gathering is over: the state is moved forward locally
                 // and the timer stops, so this branch runs once per row.
-                if (s < 0)
+                if (countDown < 0)
                 {
                     m_TeammateInfo.State = TeammateState.YiJiJie;
                     m_StateLabel.text = Lang.get("Team_10");
@@ -132,12 +132,12 @@ namespace GameLib
                 }
                 else
                 {
-                    m_StateLabel.text = Lang.get("Team_09") + TimeUtils.ConvertSecondSTo_h_m_s(s);
+                    m_StateLabel.text = Lang.get("Team_09") + TimeUtils.ConvertSecondSTo_h_m_s(countDown);
                 }
             }
             else if (m_TeammateInfo.State == TeammateState.XingJunZhong)
             {
-                if (s < 0)
+                if (countDown < 0)
                 {
                     m_TeammateInfo.State = TeammateState.ToPlace;
                     m_StateLabel.text = Lang.get("Team_12");
@@ -150,7 +150,7 @@ namespace GameLib
                 }
                 else
                 {
-                    m_StateLabel.text = Lang.get("Team_11") + TimeUtils.ConvertSecondSTo_h_m_s(s);
+                    m_StateLabel.text = Lang.get("Team_11") + TimeUtils.ConvertSecondSTo_h_m_s(countDown);
                 }
             }
             else
