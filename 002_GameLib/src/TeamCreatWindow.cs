@@ -263,14 +263,14 @@ namespace GameLib
             m_ScrollList.StartUpdataDragInfo(m_TeamInfoList.Count, RefreshItem, "TSUprefabs/TeamCreatWindow/TeamItem", m_CurrentIndex);
         }
 
-        void RefreshItem(Transform Trns, int index)
+        void RefreshItem(Transform tran, int index)
         {
             // Scroll rows are recycled prefabs; a TeamItem is added the first time a row lacks
             // one.
-            m_TeamItem = Trns.GetComponent<TeamItem>();
+            m_TeamItem = tran.GetComponent<TeamItem>();
             if(m_TeamItem == null)
             {
-                m_TeamItem = Trns.gameObject.AddComponent<TeamItem>();
+                m_TeamItem = tran.gameObject.AddComponent<TeamItem>();
             }
             m_TeamItem.Info = m_TeamInfoList[index];
             m_TeamItem.m_JoinCallBack = JoinEvent;
