@@ -130,11 +130,11 @@ namespace GameLib
                 AorText value = go.transform.Find("Text").GetComponent<AorText>();
                 // Attribute rows are [propName, value]; the name must match a PropType member or
                 // Enum.Parse throws.
-                PropType t = (PropType)Enum.Parse(typeof(PropType), curAtt[0]);
-                double a = GameUtils.GetValue(curAtt[1]);
+                PropType propType = (PropType)Enum.Parse(typeof(PropType), curAtt[0]);
+                double attValue = GameUtils.GetValue(curAtt[1]);
                 // Shown with two decimals, e.g. 12.5 becomes "12.50".
-                string valueText = a.ToString("f2");
-                icon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + t);
+                string valueText = attValue.ToString("f2");
+                icon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + propType);
                 value.text = valueText;
 
             }
@@ -155,9 +155,9 @@ namespace GameLib
                     // icons in mGrid, so both configs need the same attribute order.
                     GameObject go = UIUtils.AddChild(mText.gameObject, mGrid1.transform);
                     AorText value = go.GetComponent<AorText>();
-                    PropType t = (PropType)Enum.Parse(typeof(PropType), curAtt[0]);
-                    double a = GameUtils.GetValue(curAtt[1]);
-                    value.text = a.ToString("f2");
+                    PropType propType = (PropType)Enum.Parse(typeof(PropType), curAtt[0]);
+                    double attValue = GameUtils.GetValue(curAtt[1]);
+                    value.text = attValue.ToString("f2");
                 }
             }
             else
