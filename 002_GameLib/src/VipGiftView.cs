@@ -92,14 +92,14 @@ namespace GameLib
           
         }
 
-        void RefreshItem(Transform Trns,int index)
+        void RefreshItem(Transform tran,int index)
 		{
 			VipConfig data = sortVipConfig[index];
 			long giftBagID = data.GiftBag;
 			ShopGoodsConfig giftBag = ConfigManager.Instance.GetConfigFromDic<ShopGoodsConfig>(giftBagID);
 			ItemConfig item = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(giftBag.goodsId);
 			List<ItemData> items = BagManager.Inst.GetItemListForConfig(item.useResult);
-			Transform itemsNode = Trns.Find("Items");
+			Transform itemsNode = tran.Find("Items");
 
             Transform tempNode = null;
 			// Each row has five fixed item slots named 1 to 5; a pack with more than five items
@@ -116,13 +116,13 @@ namespace GameLib
 			}
 
 			//购买按钮
-			Trns.Find("Title/Text").GetComponent<Text>().text = Lang.get("Vip_Gift_Tip1", data.id);
+			tran.Find("Title/Text").GetComponent<Text>().text = Lang.get("Vip_Gift_Tip1", data.id);
 			bool IsCanBuy = ShopModel.Instance.ShopDic[Def.ShopType.VIP].IsAbleToBuy(giftBagID);
 
             bool lvEnough = PlayerModel.Inst.VipLv >= data.id;
 
-			Trns.Find("Purchased").gameObject.SetActive(!IsCanBuy);
-            var btnBuy = Trns.Find("SureBtn").GetComponent<AorButton>();
+			tran.Find("Purchased").gameObject.SetActive(!IsCanBuy);
+            var btnBuy = tran.Find("SureBtn").GetComponent<AorButton>();
 
             var btnBuyImage = btnBuy.GetComponent<AorImage>();
             var btnBuyText = btnBuy.transform.Find("Text").GetComponent<Text>();
