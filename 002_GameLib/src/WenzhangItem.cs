@@ -112,15 +112,15 @@ namespace GameLib
                 return;
             // Lines are joined with newlines and the trailing one is cut; an empty attribute list
             // gives an empty string.
-            string s = "";
+            string attrText = "";
             for(int i = 0; i < Data.attribute.Count; i++)
             {
-                AttributeEntity et = Data.attribute[i];
-                s += Lang.get(et.AttributeType) + "+" + et.GetValueDes() + "\n";
+                AttributeEntity entity = Data.attribute[i];
+                attrText += Lang.get(entity.AttributeType) + "+" + entity.GetValueDes() + "\n";
             }
-            if (s.Length > 0)
-                s = s.Substring(0, s .Length - 1);
-            ShowWindowManager.Instance.OpenUI(Def.eWindowType.AttributePreview,ELoadType.Default,s,Data);
+            if (attrText.Length > 0)
+                attrText = attrText.Substring(0, attrText .Length - 1);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.AttributePreview,ELoadType.Default,attrText,Data);
         }
     }
 }
