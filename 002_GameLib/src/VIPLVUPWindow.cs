@@ -87,9 +87,9 @@ namespace GameLib {
             VipConfig ConfigPreData = VIPModel.Inst.GetBaseConfigBy(mCurrentVIPLV-1);
             string[][] VIPDesCur = ConfigCuData.VIPDes;
             string[][] VIPDesPre = ConfigPreData.VIPDes;
-            for (int t = 0; t < VIPDesPre.Length; t++)
+            for (int i = 0; i < VIPDesPre.Length; i++)
             {
-                string[] desStr = VIPDesPre[t];
+                string[] desStr = VIPDesPre[i];
                 int desSID = StringUtils.ToInt(desStr[0]);
                 string desString = desStr[1];
                 // Dictionary.Add throws if the previous level lists the same SID twice.
