@@ -150,10 +150,10 @@ namespace GameLib
                     List<SociatyMemberData> dataSource = new List<SociatyMemberData>();//排除已经是主城管理官和总大将的人
                     for (int i = 0; i < SociatySystemModel.Inst.MySociatyData.MemberList.Count; i++)
                     {
-                        SociatyMemberData n = SociatySystemModel.Inst.MySociatyData.MemberList[i];
-                        if(!CommanderUid.Contains(n.Uid) || n.Uid== CurrentData.GetMiniData().CityerUID.ToString())
+                        SociatyMemberData member = SociatySystemModel.Inst.MySociatyData.MemberList[i];
+                        if(!CommanderUid.Contains(member.Uid) || member.Uid== CurrentData.GetMiniData().CityerUID.ToString())
                         {
-                            dataSource.Add(n);
+                            dataSource.Add(member);
                         }
                     }
 
