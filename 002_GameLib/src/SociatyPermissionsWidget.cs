@@ -89,8 +89,8 @@ namespace GameLib
                 SociatyPermissionsType type = mSociatyPositionTypeList[i];
                 // One label per permission, cloned from the hidden template under Pre.
                 GameObject obj = UIUtils.AddChild(mText.gameObject, mPermissionsGrid);
-                AorText t = obj.GetComponentInChildren<AorText>();
-                t.text = Lang.get(type.ToString());
+                AorText label = obj.GetComponentInChildren<AorText>();
+                label.text = Lang.get(type.ToString());
             }
             myScroll.StartUpdataDragInfo(positionList.Count, InitItem, "TSUprefabs/SociatySystemView/Item/PermissionsItem");
         }
