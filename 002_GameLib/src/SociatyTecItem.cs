@@ -119,8 +119,8 @@ namespace GameLib
                      PopViewManager.Instance.ShowFloatView(Lang.get("Tips_Sociaty3"), 0.5f);
                      return;
                  }
-                 int l = m_SociatyTecData.Lv + 1;
-                 GameNetBase.getNet<SociatySystemNet>().SociatyTechUpLevel(m_SociatyTecData.config.id.ToString(), l.ToString(), () =>
+                 int nextLv = m_SociatyTecData.Lv + 1;
+                 GameNetBase.getNet<SociatySystemNet>().SociatyTechUpLevel(m_SociatyTecData.config.id.ToString(), nextLv.ToString(), () =>
                  {
                      // The effect prefab is loaded once; later upgrades restart it by toggling it
                      // off and on, and a timer hides it after 2 seconds.
@@ -145,7 +145,7 @@ namespace GameLib
                      });
                      // The model is updated with the level the server accepted, keeping the team
                      // binding, and the row is redrawn from the updated data.
-                     SociatySystemModel.Inst.MySociatyData.UpdateTecData(m_SociatyTecData.config.id, l, m_SociatyTecData.teamID);
+                     SociatySystemModel.Inst.MySociatyData.UpdateTecData(m_SociatyTecData.config.id, nextLv, m_SociatyTecData.teamID);
                      m_SociatyTecData = SociatySystemModel.Inst.MySociatyData.GetTecData(m_SociatyTecData.config.id);
                      InitView(m_SociatyTecData);
                      Main.Inst.GlobalEvent.DispatchEvent(eName.RefreshSociatyCurPanel);
