@@ -20,9 +20,7 @@ namespace GameLib
             {
                 // Channels are divided by 255f into the 0–1 range. Alpha takes Color's default of
                 // 1, since only three components are passed.
-                Color c = new Color(color[0] / 255f, color[1] / 255f, color[2] / 255f);
-
-                return c;
+                return new Color(color[0] / 255f, color[1] / 255f, color[2] / 255f);
             }
         }
     }
