@@ -64,18 +64,18 @@ namespace GameLib
         private void InitInfo(int continuouDay)
         {
             int mContinuouDay = continuouDay;
-            int mVIPLv = PlayerModel.Inst.VipLv;
-            int mMaxVIPLv = VIPModel.Inst.MaxVIPLV;
-            // Despite the names, this holds the ingots already recharged and the next line holds
+            int vipLv = PlayerModel.Inst.VipLv;
+            int maxVipLv = VIPModel.Inst.MaxVIPLV;
+            // This holds the ingots already recharged and the next line holds
             // the ingots the next level needs, so the text reads "recharged/needed".
-            int mNextVIPNeedIngot = VIPModel.Inst.HasRechargeIngot;
-            int mCurvVIPIngot = VIPModel.Inst.GetNextBaseConfig().NeedIngot;
-            bool isMaxlv = mVIPLv >= mMaxVIPLv;
-            this.mVIPLv.text = Lang.get("Vip_Lv", mVIPLv.ToString());
-            this.mProgressWriting.text = isMaxlv ? "Max" : mNextVIPNeedIngot + "/" + mCurvVIPIngot;
+            int rechargedIngot = VIPModel.Inst.HasRechargeIngot;
+            int nextLvNeedIngot = VIPModel.Inst.GetNextBaseConfig().NeedIngot;
+            bool isMaxlv = vipLv >= maxVipLv;
+            this.mVIPLv.text = Lang.get("Vip_Lv", vipLv.ToString());
+            this.mProgressWriting.text = isMaxlv ? "Max" : rechargedIngot + "/" + nextLvNeedIngot;
             // The slider is assumed to run from 0 to 100: e.g. 300 of 1200 ingots gives 25; at max
             // level it is full.
-            this.mVIPLVProgressBarHandler.value = isMaxlv ? 100 : (float)mNextVIPNeedIngot / mCurvVIPIngot * 100;
+            this.mVIPLVProgressBarHandler.value = isMaxlv ? 100 : (float)rechargedIngot / nextLvNeedIngot * 100;
             // The number of config entries acts as the last day; days past it use that day's
             // entry.
             int maxday = ConfigManager.Instance.GetConfigCount<AutoAddExpConfig>();
