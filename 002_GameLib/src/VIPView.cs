@@ -230,7 +230,7 @@ namespace GameLib
         {
             int iLV = PlayerModel.Inst.VipLv;
             int iCurRecharge = VIPModel.Inst.HasRechargeIngot;
-            int iNeed = (int)VIPModel.Inst.GetNextBaseConfig().NeedIngot;
+            int iNeed = VIPModel.Inst.GetNextBaseConfig().NeedIngot;
             int maxVipLV = VIPModel.Inst.MaxVIPLV;
 
             bool isMax = iLV >= maxVipLV;
