@@ -130,7 +130,7 @@ namespace GameLib
         {
             // Map coordinates are cast to int before jumping; this needs a non-null Target, and
             // dungeon teams hide the position button.
-            MapViewController.JumpMapPoint((int)Data.Target.u, (int)Data.Target.v, MapJumpType.JustShowSelect);
+            MapViewController.JumpMapPoint(Data.Target.u, Data.Target.v, MapJumpType.JustShowSelect);
         }
     }
 }
