@@ -30,7 +30,7 @@ namespace GameLib
         private CallBack mUpdateIconCallBack;
         private CallBack mUnlockIconCallBack;
         private CallBack<ErlArray> mOtherUserInfoCallBack;
-        private CallBack<int> mPurchaseCallBack;
+        private CallBack<int> mCallBack10;
         private CallBack<ErlArray> mCallBack12;
         private CallBack<ErlArray> mLvAwardBoxCallback;
         private CallBack<ErlArray> mLvUpAwardCallback;
@@ -1427,7 +1427,7 @@ namespace GameLib
         public void SendPurchase(PurchaseType type, CallBack<int> callback)
         {
             ErlKVMessage message = new ErlKVMessage("/game/restore/buy");
-            mPurchaseCallBack = callback;
+            mCallBack10 = callback;
             Access(message, OnReceivePurchaseBack, NetDef.SendType.Queue);
         }
 
@@ -1437,12 +1437,12 @@ namespace GameLib
             ErlKVMessage back = obj as ErlKVMessage;
             if (back != null && back.GetValue("msg") is ErlType)
             {
-                ErlType erlValue = back.GetValue("msg");
-                int purchaseLv = StringUtils.Str2Int(erlValue.GetValueString());
+                ErlType num = back.GetValue("msg") as ErlType;
+                int purchaseLv = StringUtils.Str2Int(num.GetValueString());
 
-                if (mPurchaseCallBack != null)
+                if (mCallBack10 != null)
                 {
-                    mPurchaseCallBack(purchaseLv);
+                    mCallBack10(purchaseLv);
                 }
             }
         }
