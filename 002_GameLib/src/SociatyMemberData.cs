@@ -25,9 +25,9 @@ namespace GameLib
         {
             get
             {
-                int num = 0;
+                int lv = 0;
                 // Zero contribution is always level 1, even with an empty config list.
-                if (this.Contribution.Equals(0) && num.Equals(0))
+                if (this.Contribution.Equals(0) && lv.Equals(0))
                 {
                     return 1;
                 }
@@ -38,18 +38,18 @@ namespace GameLib
                 {
                     if (this.Contribution < this._arrConfig[i].exp || i == this._arrConfig.Count - 1)
                     {
-                        num = i + 1;
+                        lv = i + 1;
                         break;
                     }
                 }
                 // Only the last level sets the max flag, and it is never cleared, so a reused
                 // instance stays at max.
-                if (num >= this._arrConfig.Count)
+                if (lv >= this._arrConfig.Count)
                 {
-                    num = this._arrConfig.Count;
+                    lv = this._arrConfig.Count;
                     this.isMaxContirbution = true;
                 }
-                return num;
+                return lv;
             }
         }
         public long CurContributionLvExp
@@ -116,21 +116,21 @@ namespace GameLib
         }
         public void ParseData(ErlArray erlArray)
         {
-            int num = 0;
+            int index = 0;
             // Field order must match the server's member record; each read advances the index.
-            this.Uid = erlArray.Value[num++].GetValueString();
-            this.name = erlArray.Value[num++].GetValueString();
-            this.Level = StringUtils.Str2Int(erlArray.Value[num++].GetValueString());
-            this.Coord = MapUtils.StrToUV(erlArray.Value[num++].GetValueString());
-            this.Position = (SociatyPositionType)StringUtils.Str2Int(erlArray.Value[num++].GetValueString());
-            this.Contribution = StringUtils.Str2Int(erlArray.Value[num++].GetValueString());
-            this.LastLoginTime = StringUtils.Str2Long(erlArray.Value[num++].GetValueString());
-            this.IconSid = StringUtils.Str2Long(erlArray.Value[num++].GetValueString());
-            this.TeamID = StringUtils.Str2Long(erlArray.Value[num++].GetValueString());
+            this.Uid = erlArray.Value[index++].GetValueString();
+            this.name = erlArray.Value[index++].GetValueString();
+            this.Level = StringUtils.Str2Int(erlArray.Value[index++].GetValueString());
+            this.Coord = MapUtils.StrToUV(erlArray.Value[index++].GetValueString());
+            this.Position = (SociatyPositionType)StringUtils.Str2Int(erlArray.Value[index++].GetValueString());
+            this.Contribution = StringUtils.Str2Int(erlArray.Value[index++].GetValueString());
+            this.LastLoginTime = StringUtils.Str2Long(erlArray.Value[index++].GetValueString());
+            this.IconSid = StringUtils.Str2Long(erlArray.Value[index++].GetValueString());
+            this.TeamID = StringUtils.Str2Long(erlArray.Value[index++].GetValueString());
             // The VIP flag is optional and keeps its default of true when absent.
-            if (erlArray.Value.Length > num)
+            if (erlArray.Value.Length > index)
             {
-                this.IsShowVIP = StringUtils.Str2Bool(erlArray.Value[num++].GetValueString());
+                this.IsShowVIP = StringUtils.Str2Bool(erlArray.Value[index++].GetValueString());
             }
         }
         /// <summary>
@@ -139,15 +139,15 @@ namespace GameLib
         /// </summary>
         public void ParseApplyData(ErlArray erlArray)
         {
-            int num = 0;
-            this.Uid = erlArray.Value[num++].GetValueString();
-            this.name = erlArray.Value[num++].GetValueString();
-            this.Level = StringUtils.Str2Int(erlArray.Value[num++].GetValueString());
-            this.Coord = MapUtils.StrToUV(erlArray.Value[num++].GetValueString());
-            this.LastLoginTime = StringUtils.Str2Long(erlArray.Value[num++].GetValueString());
-            if (erlArray.Value.Length > num)
+            int index = 0;
+            this.Uid = erlArray.Value[index++].GetValueString();
+            this.name = erlArray.Value[index++].GetValueString();
+            this.Level = StringUtils.Str2Int(erlArray.Value[index++].GetValueString());
+            this.Coord = MapUtils.StrToUV(erlArray.Value[index++].GetValueString());
+            this.LastLoginTime = StringUtils.Str2Long(erlArray.Value[index++].GetValueString());
+            if (erlArray.Value.Length > index)
             {
-                this.IsShowVIP = StringUtils.Str2Bool(erlArray.Value[num++].GetValueString());
+                this.IsShowVIP = StringUtils.Str2Bool(erlArray.Value[index++].GetValueString());
             }
         }
         public string GetPositionName()
