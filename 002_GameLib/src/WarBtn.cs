@@ -59,7 +59,7 @@ namespace GameLib
         /// </summary>
         private bool IsShow(FormationState state)
         {
-            bool flag = false;
+            bool isShow = false;
             // A team in a travelling or stationed state with no queue entry has nothing to recall
             // or speed up, so it gets the Idle button set. Garrison and TransPort are not in this
             // list, so they keep their own sets even without a queue entry.
@@ -72,21 +72,21 @@ namespace GameLib
             switch (state)
             {
             case FormationState.Garrison:
-                flag = (this.Type == WarBtnTypeEnum.CheFang || this.Type == WarBtnTypeEnum.Goto);
+                isShow = (this.Type == WarBtnTypeEnum.CheFang || this.Type == WarBtnTypeEnum.Goto);
                 break;
             // An idle team can only be reorganised, auto-filled with troops or sent to garrison.
             case FormationState.Idle:
-                flag = (this.Type == WarBtnTypeEnum.Change || this.Type == WarBtnTypeEnum.OneKeyForce || this.Type == WarBtnTypeEnum.ZhuFang);
+                isShow = (this.Type == WarBtnTypeEnum.Change || this.Type == WarBtnTypeEnum.OneKeyForce || this.Type == WarBtnTypeEnum.ZhuFang);
                 break;
             // A returning team and a rally fighting a monster can be sped up but not recalled.
             case FormationState.March_GoBack:
             case FormationState.JiJieDaGuai:
-                flag = (this.Type == WarBtnTypeEnum.Speed || this.Type == WarBtnTypeEnum.Goto);
+                isShow = (this.Type == WarBtnTypeEnum.Speed || this.Type == WarBtnTypeEnum.Goto);
                 break;
             case FormationState.March:
             case FormationState.JiJieXingJunZhong:
             case FormationState.TransPort:
-                flag = (this.Type == WarBtnTypeEnum.Speed || this.Type == WarBtnTypeEnum.Back || this.Type == WarBtnTypeEnum.Goto);
+                isShow = (this.Type == WarBtnTypeEnum.Speed || this.Type == WarBtnTypeEnum.Back || this.Type == WarBtnTypeEnum.Goto);
                 break;
             // Stationary work such as defending, gathering or patrolling can be recalled but not
             // sped up.
@@ -96,13 +96,13 @@ namespace GameLib
             case FormationState.MapBuidingDefense:
             case FormationState.Patrol:
             case FormationState.JiJieDengDai:
-                flag = (this.Type == WarBtnTypeEnum.Back || this.Type == WarBtnTypeEnum.Goto);
+                isShow = (this.Type == WarBtnTypeEnum.Back || this.Type == WarBtnTypeEnum.Goto);
                 break;
             default:
-                flag = true;
+                isShow = true;
                 break;
             }
-            return flag;
+            return isShow;
         }
         private void RefreshUI()
         {
