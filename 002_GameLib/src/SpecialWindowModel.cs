@@ -401,15 +401,15 @@ namespace GameLib
         /// <returns></returns>
         bool Formation1Pos3Empty()
         {
-            FormationData _fd = FormationManager.Instance.FormationDic[1];
+            FormationData _formation = FormationManager.Instance.FormationDic[1];
             // Reads index 0 of formation 1. The summary's slot number does not match the index.
-            var _pos = _fd.PositionDataArray[0];
+            var _pos = _formation.PositionDataArray[0];
             return _pos.State == 0;
         }
         bool IsCanShowTroopPosOpenWindow()
         {
-            FormationData _formation0 = FormationManager.Instance.FormationDic[1];
-            bool _isOpen = _formation0.CanEdite();//部队阵容开放中
+            FormationData _formation = FormationManager.Instance.FormationDic[1];
+            bool _isOpen = _formation.CanEdite();//部队阵容开放中
             return !ShowWindowManager.Instance.isInOpenWindow//界面未打开
                 && _isOpen
                 && ShowWindowManager.Instance.IsMainUIOnlyAndNoMainSceneMove()
