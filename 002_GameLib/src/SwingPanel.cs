@@ -24,7 +24,7 @@ namespace GameLib
         private Transform m_Transfrom;
         private Vector2 m_Rot = Vector2.zero;
         private Vector3 m_pos = Vector3.zero;
-        private Vector3 m_TempVe = Vector3.zero;
+        private Vector3 m_CenterPos = Vector3.zero;
         private RectTransform m_RectTran;
         private Quaternion m_Start;
         private Transform m_Canvas;
@@ -80,19 +80,19 @@ namespace GameLib
         /// </summary>
         private void SetPos(ref float x, ref float y)
         {
-            m_TempVe.x = this.transform.localPosition.x;
-            m_TempVe.y = this.transform.localPosition.y;
-            m_TempVe.z = this.transform.localPosition.z;
+            m_CenterPos.x = this.transform.localPosition.x;
+            m_CenterPos.y = this.transform.localPosition.y;
+            m_CenterPos.z = this.transform.localPosition.z;
             RectTransform rect = this.transform as RectTransform;
-            m_TempVe.x += rect.rect.width * (0.5f - rect.pivot.x);
-            m_TempVe.y += rect.rect.height * (0.5f - rect.pivot.y);
+            m_CenterPos.x += rect.rect.width * (0.5f - rect.pivot.x);
+            m_CenterPos.y += rect.rect.height * (0.5f - rect.pivot.y);
             // The local position is treated as a point in canvas space. This only holds when the
             // panel is a direct child of the canvas.
-            m_TempVe = m_Canvas.TransformPoint(m_TempVe);
+            m_CenterPos = m_Canvas.TransformPoint(m_CenterPos);
             AorUIManager _uiManager = AppMain.Instance.GetManager<AorUIManager>();
-            m_TempVe = _uiManager.UICamera.WorldToScreenPoint(m_TempVe);
-            x = m_TempVe.x;
-            y = m_TempVe.y;
+            m_CenterPos = _uiManager.UICamera.WorldToScreenPoint(m_CenterPos);
+            x = m_CenterPos.x;
+            y = m_CenterPos.y;
         }
 
         private void Swing()
