@@ -894,7 +894,7 @@ namespace GameLib
             {
                 // On a failed receive the callback is not invoked, so callers waiting on it never
                 // continue. This pattern repeats across the request methods.
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -925,7 +925,7 @@ namespace GameLib
             msg.AddValue("uid", new ErlString(uid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -945,7 +945,7 @@ namespace GameLib
             msg.AddValue("cuid", new ErlString(uid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -963,7 +963,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/corps/get_role_invite_list");
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -983,7 +983,7 @@ namespace GameLib
             msg.AddValue("type", new ErlInt(type));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1003,7 +1003,7 @@ namespace GameLib
 
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1032,7 +1032,7 @@ namespace GameLib
             msg.AddValue("cuid", new ErlString(uid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1052,7 +1052,7 @@ namespace GameLib
             msg.AddValue("name", new ErlString(name));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1076,7 +1076,7 @@ namespace GameLib
 
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1098,7 +1098,7 @@ namespace GameLib
 
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1118,7 +1118,7 @@ namespace GameLib
 
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1138,7 +1138,7 @@ namespace GameLib
             msg.AddValue("town_sids", new ErlString(sid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1157,7 +1157,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/corps/quit");
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1199,7 +1199,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/corps/get_corps_member");
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1231,7 +1231,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/corps/get_corps_requests");
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1270,7 +1270,7 @@ namespace GameLib
             msg.AddValue("type", new ErlInt(type));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1289,7 +1289,7 @@ namespace GameLib
             msg.AddValue("ruid", new ErlString(uid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1309,7 +1309,7 @@ namespace GameLib
             msg.AddValue("pos", new ErlInt(pos));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1328,7 +1328,7 @@ namespace GameLib
             msg.AddValue("ruid", new ErlString(uid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1348,7 +1348,7 @@ namespace GameLib
             msg.AddValue("name", new ErlString(name));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1376,7 +1376,7 @@ namespace GameLib
             msg.AddValue("ruids", new ErlString(uid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1419,7 +1419,7 @@ namespace GameLib
             msg.AddValue("type", new ErlInt(typeTemp));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1443,7 +1443,7 @@ namespace GameLib
             msg.AddValue("context", new ErlString(content));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1462,7 +1462,7 @@ namespace GameLib
             msg.AddValue("ruid", new ErlString(Uid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1480,7 +1480,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/corps/get_corps_town");
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1510,7 +1510,7 @@ namespace GameLib
             msg.AddValue("town_sid", new ErlInt(sid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1528,7 +1528,7 @@ namespace GameLib
             msg.AddValue("town_sid", new ErlInt(sid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1547,7 +1547,7 @@ namespace GameLib
             msg.AddValue("corps_sid", new ErlString(sociatyUid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1563,7 +1563,7 @@ namespace GameLib
 
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1589,7 +1589,7 @@ namespace GameLib
 
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1610,7 +1610,7 @@ namespace GameLib
 
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1662,7 +1662,7 @@ namespace GameLib
             msg.AddValue("bsid", new ErlInt(_BuildingSID));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1680,7 +1680,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/corps/get_help");
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1700,7 +1700,7 @@ namespace GameLib
             msg.AddValue("id", new ErlString(_AllSpeedIDs));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1718,7 +1718,7 @@ namespace GameLib
             msg.AddValue("number", new ErlInt(number));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1736,7 +1736,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/corps/position_award");
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1755,7 +1755,7 @@ namespace GameLib
             msg.AddValue("ruid", new ErlString(uid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1773,7 +1773,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/corps/ally_get_corps_info");
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1795,7 +1795,7 @@ namespace GameLib
             msg.AddValue("corps_uid", new ErlString(uid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1826,7 +1826,7 @@ namespace GameLib
             msg.AddValue("cuid", new ErlString(uid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1848,7 +1848,7 @@ namespace GameLib
             msg.AddValue("corps_uid", new ErlString(uid));// 即将发起邀请的军团uid
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -1871,7 +1871,7 @@ namespace GameLib
 
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     // This is the only request here that reports failure, through the optional
                     // errorCallBack.
@@ -1897,7 +1897,7 @@ namespace GameLib
             msg.AddValue("name", new ErlString(name));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -2030,7 +2030,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/corps/get_corps_donate_award");
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -2053,7 +2053,7 @@ namespace GameLib
             msg.AddValue("type", new ErlInt(type));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -2104,7 +2104,7 @@ namespace GameLib
             msg.AddValue("town_sid", new ErlString(cityID));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -2122,7 +2122,7 @@ namespace GameLib
             msg.AddValue("town_sid", new ErlString(cityID));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -2143,7 +2143,7 @@ namespace GameLib
             msg.AddValue("content", new ErlString(content));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -2160,7 +2160,7 @@ namespace GameLib
             msg.AddValue("pow", new ErlString(power));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -2195,7 +2195,7 @@ namespace GameLib
             msg.AddValue("name", new ErlString(power));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -2431,7 +2431,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/point_port/get_map_info");
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -2453,7 +2453,7 @@ namespace GameLib
             msg.AddValue("corps_uid", new ErlString(_sociatyUid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -2470,7 +2470,7 @@ namespace GameLib
             msg.AddValue("corps_uid", new ErlString(corps_uid));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -2503,7 +2503,7 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/corps/get_town_award");
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
@@ -2534,7 +2534,7 @@ namespace GameLib
             msg.AddValue("type", new ErlString(type.ToString()));
             Access(msg, (Connect c, object obj, NetDef.ReceiveFunState state) =>
             {
-                if (state != 0)
+                if (state != NetDef.ReceiveFunState.Succeed)
                 {
                     return;
                 }
