@@ -84,9 +84,9 @@ namespace GameLib
             if (_TaskItemData.TaskType == TaskType.City)
             {
                 mTaskResourceRoot.gameObject.SetActive(true);
-                TownTaskData die = _TaskItemData as TownTaskData;
-                string town = Lang.get("Map_Town_Type_" + (int) die.TownData.TownScopeType);
-                text_taskResourceTitle.text = Lang.get("Map_TownTask_Tip1", die.TownData.config.name, die.TownData.Lv, town);
+                TownTaskData townTaskData = _TaskItemData as TownTaskData;
+                string town = Lang.get("Map_Town_Type_" + (int) townTaskData.TownData.TownScopeType);
+                text_taskResourceTitle.text = Lang.get("Map_TownTask_Tip1", townTaskData.TownData.config.name, townTaskData.TownData.Lv, town);
             }
             else
             {
