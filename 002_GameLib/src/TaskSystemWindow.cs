@@ -651,9 +651,9 @@ namespace GameLib
                 int tempIndex = i;
                 ItemPref.LoadPref((_ItemPref) =>
                 {
-                    ItemPref AxtScript = _ItemPref.GetComponent<ItemPref>();
-                    AxtScript.SetData(showItemData[tempIndex], true, true);
-                    AxtScript.ShowName(true);
+                    ItemPref awardItemScript = _ItemPref.GetComponent<ItemPref>();
+                    awardItemScript.SetData(showItemData[tempIndex], true, true);
+                    awardItemScript.ShowName(true);
                 }, mAwardItemContent, ItemPref.ItemPrefType.prop);
             }
             // Runs only when a task is selected, because RefreshBtn switches on
