@@ -66,40 +66,40 @@ namespace GameLib
 
         void ShowPanel(params object[] args)
         {
-            sortVipConfig.Sort((VipConfig data1, VipConfig data2)=>
+            sortVipConfig.Sort((VipConfig leftConfig, VipConfig rightConfig)=>
                 {
-                    bool bIsNot1 = ShopModel.Instance.ShopDic[Def.ShopType.VIP].IsAbleToBuy(data1.GiftBag);
-                    bool bIsNot2 = ShopModel.Instance.ShopDic[Def.ShopType.VIP].IsAbleToBuy(data2.GiftBag);
+                    bool leftCanBuy = ShopModel.Instance.ShopDic[Def.ShopType.VIP].IsAbleToBuy(leftConfig.GiftBag);
+                    bool rightCanBuy = ShopModel.Instance.ShopDic[Def.ShopType.VIP].IsAbleToBuy(rightConfig.GiftBag);
                     // Buyable packs sort before bought ones; within each group, lower level comes
                     // first.
-                    if (bIsNot1 != bIsNot2)
+                    if (leftCanBuy != rightCanBuy)
                     {
-                        if (bIsNot1)
+                        if (leftCanBuy)
                         {
                             return -1;
                         }
-                        else if(bIsNot2)
+                        else if(rightCanBuy)
                         {
                             return 1;
                         }
                     }
 
                     // The id difference is cast to int, which is fine while ids stay in int range.
-                    return (int)(data1.id - data2.id);
+                    return (int)(leftConfig.id - rightConfig.id);
                 });
 
             _myScrollLiat.StartUpdataDragInfo(sortVipConfig.Count, RefreshItem, "TSUprefabs/VipGiftView/VipGiftViewItem");
           
         }
 
-        void RefreshItem(Transform Trns,int index)
+        void RefreshItem(Transform tran,int index)
 		{
 			VipConfig data = sortVipConfig[index];
 			long giftBagID = data.GiftBag;
 			ShopGoodsConfig giftBag = ConfigManager.Instance.GetConfigFromDic<ShopGoodsConfig>(giftBagID);
 			ItemConfig item = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(giftBag.goodsId);
 			List<ItemData> items = BagManager.Inst.GetItemListForConfig(item.useResult);
-			Transform itemsNode = Trns.Find("Items");
+			Transform itemsNode = tran.Find("Items");
 
             Transform tempNode = null;
 			// Each row has five fixed item slots named 1 to 5; a pack with more than five items
@@ -116,13 +116,13 @@ namespace GameLib
 			}
 
 			//购买按钮
-			Trns.Find("Title/Text").GetComponent<Text>().text = Lang.get("Vip_Gift_Tip1", data.id);
+			tran.Find("Title/Text").GetComponent<Text>().text = Lang.get("Vip_Gift_Tip1", data.id);
 			bool IsCanBuy = ShopModel.Instance.ShopDic[Def.ShopType.VIP].IsAbleToBuy(giftBagID);
 
             bool lvEnough = PlayerModel.Inst.VipLv >= data.id;
 
-			Trns.Find("Purchased").gameObject.SetActive(!IsCanBuy);
-            var btnBuy = Trns.Find("SureBtn").GetComponent<AorButton>();
+			tran.Find("Purchased").gameObject.SetActive(!IsCanBuy);
+            var btnBuy = tran.Find("SureBtn").GetComponent<AorButton>();
 
             var btnBuyImage = btnBuy.GetComponent<AorImage>();
             var btnBuyText = btnBuy.transform.Find("Text").GetComponent<Text>();
