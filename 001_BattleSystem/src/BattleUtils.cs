@@ -106,7 +106,7 @@ namespace BattleSystem
                     // The Math.Abs keeps the denominator positive when IgnoreDef plus
                     // effectIgnoreDef exceed 1. In that case reduction is negative and the
                     // multiplier rises above 1, so the hit deals more than its base damage.
-                    var heartbeatBonus = 1d - reduction / (Defence + Math.Abs(reduction));
+                    var defenceRatio = 1d - reduction / (Defence + Math.Abs(reduction));
                     // The multiplier is floored at 0.001 so that a reduction larger than the rate
                     // can never zero out or invert the damage.
                     var fightingRatio = Math.Max(1 + attacker.Data[ERoleProperty.PugongRate] -
@@ -115,7 +115,7 @@ namespace BattleSystem
                     // property directly. attackerAffectProp and the defender arrays are ignored on
                     // this path, so the factor array must have at least one entry.
                     finalDamade = (awakenFactor * attacker.Data[ERoleProperty.Attack] *
-                        attackerAffectFactor[0] * GetTroopAttackAdd(attacker, defender, distance) + fixedDamage) * heartbeatBonus * fightingRatio;
+                        attackerAffectFactor[0] * GetTroopAttackAdd(attacker, defender, distance) + fixedDamage) * defenceRatio * fightingRatio;
                     break;
                 }
                 default:
@@ -192,13 +192,13 @@ namespace BattleSystem
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ApplyDamage(BattleRole caster, BattleRole target, int damage, long sid)
         {
-            var deductearly = target.Data[ERoleProperty.Hp];
-            target.Data.SetBaseProperty(ERoleProperty.Hp, MathEx.Clamp(deductearly - damage, .0, target.Data[ERoleProperty.MaxHp]));
+            var hpBefore = target.Data[ERoleProperty.Hp];
+            target.Data.SetBaseProperty(ERoleProperty.Hp, MathEx.Clamp(hpBefore - damage, .0, target.Data[ERoleProperty.MaxHp]));
             if (caster != null && caster.Data[ERoleProperty.Vampire] > .0)
             {
                 // Example: 80 HP removed with Vampire 0.1 gives 8 HP to the caster, capped at
                 // MaxHp. The heal event fires only when HP really rose.
-                var vampireHp = (deductearly - target.Data[ERoleProperty.Hp]) * caster.Data[ERoleProperty.Vampire];
+                var vampireHp = (hpBefore - target.Data[ERoleProperty.Hp]) * caster.Data[ERoleProperty.Vampire];
                 var earlyHp = caster.Data[ERoleProperty.Hp];
                 caster.Data.SetBaseProperty(ERoleProperty.Hp, Math.Min(earlyHp + vampireHp, caster.Data[ERoleProperty.MaxHp]));
                 var healed = caster.Data[ERoleProperty.Hp] - earlyHp;
@@ -289,8 +289,8 @@ namespace BattleSystem
             }
 
             var shieldEffects = target.Shields();
-            var num = shieldEffects.Size;
-            for (var j = 0; j < num; j++)
+            var shieldCount = shieldEffects.Size;
+            for (var j = 0; j < shieldCount; j++)
             {
                 // Count-limited shields use up one charge per hit, even when the hit passes
                 // through. A count shield with a sumShield of 0 absorbs the whole hit.
@@ -328,7 +328,7 @@ namespace BattleSystem
         public static double ApplyTroopArr(BattleRole caster, BattleRole target, double damage, bool isNormalAttack)
         {
             double troopDmgRatio = 1;
-            double fixedDmgReduction = 0;
+            double fixedDmgBonus = 0;
 
             if (caster.Data.armsType == SoldierType.Attack && target.Data.armsType == SoldierType.Defense)
             {
@@ -350,12 +350,11 @@ namespace BattleSystem
             if (caster.Data.armsType == SoldierType.Shooter
                 && isNormalAttack)
             {
-                // The Shooter's value1 is added as a flat amount after the ratio, not subtracted,
-                // despite its variable name.
-                fixedDmgReduction += caster.value1;
+                // The Shooter's value1 is added as a flat amount after the ratio, not subtracted.
+                fixedDmgBonus += caster.value1;
             }
 
-            return troopDmgRatio * damage + fixedDmgReduction;
+            return troopDmgRatio * damage + fixedDmgBonus;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -379,7 +378,7 @@ namespace BattleSystem
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static double ApplyTroopArr(BattleRole caster, BattleRole target, double isAdded) //触发 buff
+        public static double ApplyTroopArr(BattleRole caster, BattleRole target, double addedValue) //触发 buff
         {
             if (caster.Data.armsType != SoldierType.Assault)
             {
@@ -393,9 +392,9 @@ namespace BattleSystem
                 && (target.Data.armsType == SoldierType.Shooter || target.Data.armsType == SoldierType.Magic))
             {
                 // The buff is already active, so it is not stacked again.
-                if (isAdded != 0)
+                if (addedValue != 0)
                 {
-                    return isAdded;
+                    return addedValue;
                 }
                 if (speedAdd > 0)
                 {
@@ -410,7 +409,7 @@ namespace BattleSystem
                 return 0;
             }
 
-            if (isAdded == 0)
+            if (addedValue == 0)
             {
                 return 0;
             }
@@ -418,12 +417,12 @@ namespace BattleSystem
             {
                 // The reversal uses the stored amount rather than the current value1, so a change
                 // of value1 in between cannot leave a remainder.
-                phalanxPropertyChange(caster, ERoleProperty.AttackSpeed, -1 * isAdded);
+                phalanxPropertyChange(caster, ERoleProperty.AttackSpeed, -1 * addedValue);
                 return 0;
             }
             if (attackAdd > 0)
             {
-                phalanxPropertyChange(caster, ERoleProperty.Attack, -1 * isAdded);
+                phalanxPropertyChange(caster, ERoleProperty.Attack, -1 * addedValue);
                 return 0;
             }
             return 0;
@@ -514,14 +513,14 @@ namespace BattleSystem
                             {
                                 case ESortOrderType.Ascending:
                                 {
-                                    var double_ = obj1.GetPhalanxArr(arrType, false);
-                                    ret = double_.CompareTo(obj2.GetPhalanxArr(arrType, false));
+                                    var phalanxArr = obj1.GetPhalanxArr(arrType, false);
+                                    ret = phalanxArr.CompareTo(obj2.GetPhalanxArr(arrType, false));
                                     break;
                                 }
                                 case ESortOrderType.Descending:
                                 {
-                                    var double_ = obj1.GetPhalanxArr(arrType, false);
-                                    ret = double_.CompareTo(obj2.GetPhalanxArr(arrType, false));
+                                    var phalanxArr = obj1.GetPhalanxArr(arrType, false);
+                                    ret = phalanxArr.CompareTo(obj2.GetPhalanxArr(arrType, false));
                                     ret = -ret;
                                     break;
                                 }
@@ -803,21 +802,21 @@ namespace BattleSystem
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<BattleRole> Query(BattleRole self, List<BattleRole> queryObjects, List<BattleRole> buffer, QueryFilterFun filter)
         {
-            _queryCountFlag = queryObjects.Count;
-            for (var i = 0; i < _queryCountFlag; i++)
+            _queryCount = queryObjects.Count;
+            for (var i = 0; i < _queryCount; i++)
             {
-                _queryValueFlag = queryObjects[i];
-                if (_queryValueFlag.Enable && filter(self, _queryValueFlag))
+                _queryCandidate = queryObjects[i];
+                if (_queryCandidate.Enable && filter(self, _queryCandidate))
                 {
-                    buffer.Add(_queryValueFlag);
+                    buffer.Add(_queryCandidate);
                 }
             }
 
             return buffer;
         }
 
-        private static int _queryCountFlag;
-        private static BattleRole _queryValueFlag;
+        private static int _queryCount;
+        private static BattleRole _queryCandidate;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void BattleTargetFilter(BattleRole role, List<BattleRole> targets, uint posLimitMask)
@@ -1032,7 +1031,7 @@ namespace BattleSystem
             return !obj.CheckPhalanxDeath() && CheckRelation(self, obj) != ERoleRelationType.Self;
         }
 
-        public delegate bool QueryFilterFun(BattleRole self, BattleRole BattleRole);
+        public delegate bool QueryFilterFun(BattleRole self, BattleRole obj);
 
         #endregion
     }
