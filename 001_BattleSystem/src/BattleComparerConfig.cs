@@ -55,38 +55,38 @@ namespace BattleSystem
         {
             // Both sides must resolve to a role; a missing target on either side makes the whole
             // condition false rather than comparing against zero.
-            BattleRole comParerObj1 = GetComparerTarget(caster, ComparerTarget1);
-            if (comParerObj1 == null)
+            BattleRole target1 = GetComparerTarget(caster, ComparerTarget1);
+            if (target1 == null)
                 return false;
-            double ComparerObj1 = GetComparerValue(comParerObj1, ComparerProperty1, sceneEventParam);
+            double value1 = GetComparerValue(target1, ComparerProperty1, sceneEventParam);
 
-            BattleRole comParerObj2 = GetComparerTarget(caster, ComparerTarget2);
-            if (comParerObj2 == null)
+            BattleRole target2 = GetComparerTarget(caster, ComparerTarget2);
+            if (target2 == null)
                 return false;
 
-            double ComparerObj2 = GetComparerValue(comParerObj2, ComparerProperty2, sceneEventParam);
+            double value2 = GetComparerValue(target2, ComparerProperty2, sceneEventParam);
             // The two property values are combined first, then the result is compared with
             // ComparerValue. For example, Hp 300 Div MaxHp 1000 gives 0.3, which LessThan 0.5
             // makes true.
-            double OperatorValue = GetOperatorValue(ComparerObj1, ComparerObj2, Operator);
+            double operatorValue = GetOperatorValue(value1, value2, Operator);
 
-            return GetComparer(OperatorValue, ComparerValue, Comparer);
+            return GetComparer(operatorValue, ComparerValue, Comparer);
         }
 
-        private double GetOperatorValue(double OperatorValue1, double OperatorValue2, ComparerDefine.EOperator Operator)
+        private double GetOperatorValue(double left, double right, ComparerDefine.EOperator operatorType)
         {
-            switch (Operator)
+            switch (operatorType)
             {
-                case ComparerDefine.EOperator.Add: return OperatorValue1 + OperatorValue2;
-                case ComparerDefine.EOperator.Sub: return OperatorValue1 - OperatorValue2;
-                case ComparerDefine.EOperator.Mul: return OperatorValue1 * OperatorValue2;
+                case ComparerDefine.EOperator.Add: return left + right;
+                case ComparerDefine.EOperator.Sub: return left - right;
+                case ComparerDefine.EOperator.Mul: return left * right;
                 case ComparerDefine.EOperator.Div:
                     {
                         // Division and modulo by zero throw instead of yielding infinity or NaN,
                         // so a configured divisor that can reach zero aborts the evaluation.
-                        if (OperatorValue2 != 0)
+                        if (right != 0)
                         {
-                            return OperatorValue1 / OperatorValue2;
+                            return left / right;
                         }
                         else
                         {
@@ -95,14 +95,14 @@ namespace BattleSystem
                     }
                 case ComparerDefine.EOperator.Mod:
                     {
-                        if (OperatorValue2 == 0)
+                        if (right == 0)
                             throw new Exception("ComparerObj2不能为0!");
 
-                        return OperatorValue1 % OperatorValue2;
+                        return left % right;
                     }
             }
             // Operator values not listed fall back to addition, the same as the field's default.
-            return OperatorValue1 + OperatorValue2;
+            return left + right;
         }
 
         private BattleRole GetComparerTarget(BattleRole caster, ComparerDefine.EComparerTarget comparerTarget)
@@ -120,27 +120,27 @@ namespace BattleSystem
             }
         }
 
-        private bool GetComparer(double value1, double value2, ComparerDefine.EComparer Comparer)
+        private bool GetComparer(double left, double right, ComparerDefine.EComparer comparer)
         {
-            switch (Comparer)
+            switch (comparer)
             {
                 // Doubles are compared exactly, so Equal only holds for values that match bit for
                 // bit, such as counts, camp or arms type.
-                case ComparerDefine.EComparer.Equal: return value1 == value2;
-                case ComparerDefine.EComparer.NoEqual: return !(value1 == value2);
-                case ComparerDefine.EComparer.MoreThan: return value1 > value2;
-                case ComparerDefine.EComparer.LessThan: return value1 < value2;
-                case ComparerDefine.EComparer.MoreThanOrEqual: return value1 >= value2;
-                case ComparerDefine.EComparer.LessThanOrEqual: return value1 <= value2;
+                case ComparerDefine.EComparer.Equal: return left == right;
+                case ComparerDefine.EComparer.NoEqual: return !(left == right);
+                case ComparerDefine.EComparer.MoreThan: return left > right;
+                case ComparerDefine.EComparer.LessThan: return left < right;
+                case ComparerDefine.EComparer.MoreThanOrEqual: return left >= right;
+                case ComparerDefine.EComparer.LessThanOrEqual: return left <= right;
             }
             // Unlisted comparer values fall back to Equal.
-            return value1 == value2;
+            return left == right;
 
         }
 
-        private double GetComparerValue(BattleRole role, ComparerDefine.EComparerProperty comparerValue, double sceneEventParam)
+        private double GetComparerValue(BattleRole role, ComparerDefine.EComparerProperty comparerProperty, double sceneEventParam)
         {
-            switch (comparerValue)
+            switch (comparerProperty)
             {
                 // Zero and One are constants, so a side can be neutralised. For example, Hp Mul
                 // One compares raw Hp.
@@ -170,45 +170,45 @@ namespace BattleSystem
                     return role.GetEffectMarkCout(128u);
                 case ComparerDefine.EComparerProperty.NumbersOfMyTeam:
                     {
-                        List<BattleRole> teamCopy;
+                        List<BattleRole> team;
                         // Camp 0 reads the attacker list; any other camp reads the defender list
                         // for the current BattleIndex.
-                        if (role.Camp == 0)
-                            teamCopy = role.battle.AttackerChiefs;
+                        if (role.Camp == BattleCamps.Attacker)
+                            team = role.battle.AttackerChiefs;
                         else
-                            teamCopy = role.battle.DefenserChiefs[role.battle.BattleIndex];
+                            team = role.battle.DefenserChiefs[role.battle.BattleIndex];
 
-                        int value1 = 0;
+                        int aliveCount = 0;
 
-                        for (int i = 0; i < teamCopy.Count; i++)
+                        for (int i = 0; i < team.Count; i++)
                         {
                             // Only chiefs that are still alive are counted, so the result ranges
                             // from 0 to the team size.
-                            if (teamCopy[i].CheckDeath() == false)
-                                value1++;
+                            if (team[i].CheckDeath() == false)
+                                aliveCount++;
                         }
 
-                        return value1;
+                        return aliveCount;
                     }
                 case ComparerDefine.EComparerProperty.NumbersOfEnemyTeam:
                     {
-                        List<BattleRole> teamCopy;
+                        List<BattleRole> team;
                         // This mirrors the own-team case. Camp 1 counts attackers; any other camp,
                         // including 0, counts the current defender group.
-                        if (role.Camp == 1)
-                            teamCopy = role.battle.AttackerChiefs;
+                        if (role.Camp == BattleCamps.Deffener)
+                            team = role.battle.AttackerChiefs;
                         else
-                            teamCopy = role.battle.DefenserChiefs[role.battle.BattleIndex];
+                            team = role.battle.DefenserChiefs[role.battle.BattleIndex];
 
-                        int value1 = 0;
+                        int aliveCount = 0;
 
-                        for (int i = 0; i < teamCopy.Count; i++)
+                        for (int i = 0; i < team.Count; i++)
                         {
-                            if (teamCopy[i].CheckDeath() == false)
-                                value1++;
+                            if (team[i].CheckDeath() == false)
+                                aliveCount++;
                         }
 
-                        return value1;
+                        return aliveCount;
                     }
                 case ComparerDefine.EComparerProperty.SceneEventParam:
                     // This passes through the value supplied by the caller, which defaults to 0
