@@ -267,14 +267,12 @@ namespace BattleSystem
 		{
 			// While disabled, time does not advance lastReplayTime, so the first update after
 			// enabling may grant a refill immediately.
-			bool flag = this.enble;
-			if (flag)
+			if (this.enble)
 			{
 				// Refill happens in whole steps: at most one grant of replySpeed per call once
 				// replayTime has elapsed, and the timer restarts from this call's time rather than
 				// the scheduled one, so late calls lose the overshoot.
-				bool flag2 = time - this.lastReplayTime >= this.replayTime;
-				if (flag2)
+				if (time - this.lastReplayTime >= this.replayTime)
 				{
 					this.lastReplayTime = time;
 					this.nowMagic = Math.Min(this.nowMagic + this.replySpeed, (double)this.MaxMagic);
@@ -302,9 +300,8 @@ namespace BattleSystem
 		{
 			// Spending is all or nothing: on failure the pool is untouched. Negative mp passes the
 			// check and adds magic without the MaxMagic cap.
-			bool flag = this.nowMagic >= (double)mp;
 			bool result;
-			if (flag)
+			if (this.nowMagic >= (double)mp)
 			{
 				this.nowMagic -= (double)mp;
 				result = true;
