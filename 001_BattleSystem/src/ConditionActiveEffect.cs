@@ -22,13 +22,13 @@ namespace BattleSystem
 		{
 			base.SetData(args);
 			ConditionActiveEffectConfig conditionActiveEffectConfig = (ConditionActiveEffectConfig)args[0];
-			for (int j = 0; j < conditionActiveEffectConfig.WorkingEffects.Length; j++)
+			for (int i = 0; i < conditionActiveEffectConfig.WorkingEffects.Length; i++)
 			{
-				workingEffects.Add(conditionActiveEffectConfig.WorkingEffects[j].GetObject());
+				workingEffects.Add(conditionActiveEffectConfig.WorkingEffects[i].GetObject());
 			}
-			for (int num = 0; num < conditionActiveEffectConfig.LoseEffects.Length; num++)
+			for (int i = 0; i < conditionActiveEffectConfig.LoseEffects.Length; i++)
 			{
-				loseEffects.Add(conditionActiveEffectConfig.LoseEffects[num].GetObject());
+				loseEffects.Add(conditionActiveEffectConfig.LoseEffects[i].GetObject());
 			}
 			isCombine = conditionActiveEffectConfig.IsCombine;
 			conditions = conditionActiveEffectConfig.Conditions;
@@ -42,46 +42,46 @@ namespace BattleSystem
 			{
 				return;
 			}
-			bool flag;
+			bool conditionsMet;
 			// No conditions always counts as a pass.
 			if (conditions.Length == 0)
 			{
-				flag = true;
+				conditionsMet = true;
 			}
 			else if (isCombine)
 			{
-				flag = true;
+				conditionsMet = true;
 				for (int j = 0; j < conditions.Length; j++)
 				{
 					// All conditions are evaluated even after one fails, since &= does not
 					// short-circuit.
-					flag &= conditions[j].GetComparerResult(self, sceneEventParam);
+					conditionsMet &= conditions[j].GetComparerResult(self, sceneEventParam);
 				}
 			}
 			else
 			{
-				flag = false;
+				conditionsMet = false;
 				for (int j = 0; j < conditions.Length; j++)
 				{
 					// Any single passing condition is enough; every comparer is still called.
-					flag |= conditions[j].GetComparerResult(self, sceneEventParam);
+					conditionsMet |= conditions[j].GetComparerResult(self, sceneEventParam);
 				}
 			}
-			if (flag)
+			if (conditionsMet)
 			{
-				for (int num = 0; num < workingEffects.Count; num++)
+				for (int i = 0; i < workingEffects.Count; i++)
 				{
-					Effect effect = Effect.CreateEffect<Effect>(workingEffects[num], behavior);
+					Effect effect = Effect.CreateEffect<Effect>(workingEffects[i], behavior);
 					effect.Init(Caster, ProcessData);
 					target.AddEffects(new Effect[1] { effect });
 				}
 				return;
 			}
-			for (int num2 = 0; num2 < loseEffects.Count; num2++)
+			for (int i = 0; i < loseEffects.Count; i++)
 			{
-				Effect effect2 = Effect.CreateEffect<Effect>(loseEffects[num2], behavior);
-				effect2.Init(Caster, ProcessData);
-				target.AddEffects(new Effect[1] { effect2 });
+				Effect loseEffect = Effect.CreateEffect<Effect>(loseEffects[i], behavior);
+				loseEffect.Init(Caster, ProcessData);
+				target.AddEffects(new Effect[1] { loseEffect });
 			}
 		}
 	}
