@@ -214,7 +214,7 @@ namespace BattleSystem
                         // more are placed at wall points 1..troopCount-1. Only these extra roles
                         // are added inside the loop. The first one is added after the branch and
                         // gets no troops, because troops stays null.
-                        if (sid == 90000)
+                        if (sid == BattleDefine.JuMaSid)
                         {
                             // This overwrites the server position, because the point comes from
                             // the wall layout and not from the team grid.
@@ -229,7 +229,7 @@ namespace BattleSystem
                                 slgBattle.AddDefensers(i, new BattleRole[] { tower });
                             }
                         }
-                        else if (sid == 90001)
+                        else if (sid == BattleDefine.WallSid)
                         {
                             // For sid 90001, one role is placed at wall point 8 and given
                             // troopCount troops of 1 HP each. Its BeHurt handler then kills those
@@ -404,11 +404,11 @@ namespace BattleSystem
                     // The position difference is divided by 4 with integer division before Abs and
                     // before scaling, which gives whole rows of 7 units. For example, indices 9
                     // and 1 give 8 / 4 = 2 rows, so 14.0. Indices less than 4 apart give 0.
-                    double disrow = Math.Abs ((r.Data.positionIndex - qibingTemp.Data.positionIndex) / 4) * 7.0;
-                    // When both speeds are equal, disspeed is 0, and the division below yields
+                    double rowDistance = Math.Abs ((r.Data.positionIndex - qibingTemp.Data.positionIndex) / 4) * BattleDefine.lineOffset;
+                    // When both speeds are equal, speedGap is 0, and the division below yields
                     // Infinity or NaN before the cast to int.
-                    double disspeed = Math.Abs (r.Data [ERoleProperty.MoveSpeed] - qibingTemp.Data [ERoleProperty.MoveSpeed]);
-                    qibingTemp.bAI.edChecker.SetAwakeTime ((int)(disrow / disspeed));
+                    double speedGap = Math.Abs (r.Data [ERoleProperty.MoveSpeed] - qibingTemp.Data [ERoleProperty.MoveSpeed]);
+                    qibingTemp.bAI.edChecker.SetAwakeTime ((int)(rowDistance / speedGap));
 
                 }
             }
