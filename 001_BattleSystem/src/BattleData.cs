@@ -119,7 +119,7 @@ namespace BattleSystem
 
                             // Units with sid 90000 or 90001 are kept in the role list but never
                             // count toward the longest attack range.
-                            if (fightRoleData.sid != 90000 && fightRoleData.sid != 90001)
+                            if (fightRoleData.sid != BattleDefine.JuMaSid && fightRoleData.sid != BattleDefine.WallSid)
                             {
                                 maxAttackRange = Math.Max(maxAttackRange, fightRoleData.attackRange);
                             }
@@ -194,7 +194,7 @@ namespace BattleSystem
                             FightRoleData data = GetFightRoleData(fighter, defCamp,
                                 defFightLv, DefenceName, defPower);
 
-                            if (data.sid != 90000 && data.sid != 90001)
+                            if (data.sid != BattleDefine.JuMaSid && data.sid != BattleDefine.WallSid)
                             {
                                 maxAttackRange = Math.Max(maxAttackRange, data.attackRange);
                             }
