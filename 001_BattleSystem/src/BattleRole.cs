@@ -365,10 +365,10 @@ namespace BattleSystem
 		/// </summary>
 		public bool TroopsIsMoving(out int notBeControlCount)
 		{
-			var p_body = chiefRole ?? this;
+			var phalanx = chiefRole ?? this;
 			var res = true;
 			notBeControlCount = 0;
-			foreach (var t in p_body.mTroops)
+			foreach (var t in phalanx.mTroops)
 			{
 				if (t.CheckDeath())
 					continue;
@@ -551,18 +551,18 @@ namespace BattleSystem
 					}
 					break;
 				case ERoleRelationType.SelfPhalanx:
-					var TmpPhalanx = chiefRole == null ? this : chiefRole;
-					if (!TmpPhalanx.CheckDeath())
+					var phalanx = chiefRole == null ? this : chiefRole;
+					if (!phalanx.CheckDeath())
 					{
-						buffer.Add(TmpPhalanx);
+						buffer.Add(phalanx);
 					}
-					if (TmpPhalanx.Data.battleRoleType == EBattleRoleType.Chief)
+					if (phalanx.Data.battleRoleType == EBattleRoleType.Chief)
 					{
-						for (int i = 0; i < TmpPhalanx.mTroops.Length; i++)
+						for (int i = 0; i < phalanx.mTroops.Length; i++)
 						{
-							if (!TmpPhalanx.mTroops[i].CheckDeath())
+							if (!phalanx.mTroops[i].CheckDeath())
 							{
-								buffer.Add(TmpPhalanx.mTroops[i]);
+								buffer.Add(phalanx.mTroops[i]);
 							}
 						}
 					}
@@ -571,7 +571,7 @@ namespace BattleSystem
 					// In the Enemy, EnemyChief and EnemyPhalanx cases, Camp 1 means the opponents
 					// are the attackers; the defender lists are indexed by the current
 					// BattleIndex.
-					src = (Camp == 1 ? battle.Attackers : battle.DefensersBeChoose[battle.BattleIndex]);
+					src = (Camp == BattleCamps.Deffener ? battle.Attackers : battle.DefensersBeChoose[battle.BattleIndex]);
 					BattleUtils.Query(this, src, buffer, BattleUtils.QueryFuncAllies);
 					break;
 				case ERoleRelationType.AllExceptSelf:
@@ -579,24 +579,24 @@ namespace BattleSystem
 					BattleUtils.Query(this, battle.DefensersBeChoose[battle.BattleIndex], buffer, BattleUtils.QueryFuncAllExceptSelf);
 					break;
 				case ERoleRelationType.Allies:
-					src = (Camp == 0 ? battle.Attackers : battle.DefensersBeChoose[battle.BattleIndex]);
+					src = (Camp == BattleCamps.Attacker ? battle.Attackers : battle.DefensersBeChoose[battle.BattleIndex]);
 					BattleUtils.Query(this, src, buffer, BattleUtils.QueryFuncAllies);
 					break;
 				case ERoleRelationType.AlliesExceptSelf:
-					src = (Camp == 0 ? battle.Attackers : battle.DefensersBeChoose[battle.BattleIndex]);
+					src = (Camp == BattleCamps.Attacker ? battle.Attackers : battle.DefensersBeChoose[battle.BattleIndex]);
 					BattleUtils.Query(this, src, buffer, BattleUtils.QueryFuncAlliesExceptSelf);
 					break;
 				case ERoleRelationType.SelfLoong:
-					var  self_role = Camp == 0 ? battle.AttackerLoong : battle.DefenserLoong[battle.BattleIndex];
-					buffer.Add(self_role);
+					var  selfRole = Camp == BattleCamps.Attacker ? battle.AttackerLoong : battle.DefenserLoong[battle.BattleIndex];
+					buffer.Add(selfRole);
 					
 					break;
 				case ERoleRelationType.EnemyLoong:
-					var enemyRole = Camp == 1 ? battle.AttackerLoong : battle.DefenserLoong[battle.BattleIndex];
+					var enemyRole = Camp == BattleCamps.Deffener ? battle.AttackerLoong : battle.DefenserLoong[battle.BattleIndex];
 					buffer.Add(enemyRole);
 					break;
 				case ERoleRelationType.EnemyChief:
-					src = (Camp == 1 ? battle.AttackerChiefs : battle.DefenserChiefs[battle.BattleIndex]);
+					src = (Camp == BattleCamps.Deffener ? battle.AttackerChiefs : battle.DefenserChiefs[battle.BattleIndex]);
 					BattleUtils.Query(this, src, buffer, BattleUtils.QueryFuncAllies);
 					break;
 				case ERoleRelationType.AllChief:
@@ -608,19 +608,19 @@ namespace BattleSystem
 					BattleUtils.Query(this, battle.DefenserChiefs[battle.BattleIndex], buffer, BattleUtils.QueryFuncAllExceptSelf);
 					break;
 				case ERoleRelationType.AlliesChief:
-					src = (Camp == 0 ? battle.AttackerChiefs : battle.DefenserChiefs[battle.BattleIndex]);
+					src = (Camp == BattleCamps.Attacker ? battle.AttackerChiefs : battle.DefenserChiefs[battle.BattleIndex]);
 					BattleUtils.Query(this, src, buffer, BattleUtils.QueryFuncAllies);
 					break;
 				case ERoleRelationType.AlliesExceptSelfChief:
-					src = (Camp == 0 ? battle.AttackerChiefs : battle.DefenserChiefs[battle.BattleIndex]);
+					src = (Camp == BattleCamps.Attacker ? battle.AttackerChiefs : battle.DefenserChiefs[battle.BattleIndex]);
 					BattleUtils.Query(this, src, buffer, BattleUtils.QueryFuncAlliesExceptSelf);
 					break;
 				case ERoleRelationType.AlliesPhalanx:
-					src = (Camp == 0 ? battle.AttackerChiefs : battle.DefenserChiefs[battle.BattleIndex]);
+					src = (Camp == BattleCamps.Attacker ? battle.AttackerChiefs : battle.DefenserChiefs[battle.BattleIndex]);
 					BattleUtils.Query(this, src, buffer, BattleUtils.PhalanxQueryFuncAllies);
 					break;
 				case ERoleRelationType.AlliesExceptSelfPhalanx:
-					src = (Camp == 0 ? battle.AttackerChiefs : battle.DefenserChiefs[battle.BattleIndex]);
+					src = (Camp == BattleCamps.Attacker ? battle.AttackerChiefs : battle.DefenserChiefs[battle.BattleIndex]);
 					BattleUtils.Query(this, src, buffer, BattleUtils.PhalanxQueryFuncAlliesExceptSelf);
 					break;
 				case ERoleRelationType.AllPhalanx:
@@ -632,11 +632,11 @@ namespace BattleSystem
 					BattleUtils.Query(this, battle.DefenserChiefs[battle.BattleIndex], buffer, BattleUtils.PhalanxQueryFuncAllExceptSelf);
 					break;
 				case ERoleRelationType.EnemyPhalanx:
-					src = (Camp == 1 ? battle.AttackerChiefs : battle.DefenserChiefs[battle.BattleIndex]);
+					src = (Camp == BattleCamps.Deffener ? battle.AttackerChiefs : battle.DefenserChiefs[battle.BattleIndex]);
 					BattleUtils.Query(this, src, buffer, BattleUtils.PhalanxQueryFuncAllies);
 					break;
 				case ERoleRelationType.AlliesRaceType:
-					if (Camp == 0)
+					if (Camp == BattleCamps.Attacker)
 					{
 						if (raceMask != null)
 						{
@@ -678,7 +678,7 @@ namespace BattleSystem
 					}
 					break;
 				case ERoleRelationType.EnemyRaceType:
-					if (Camp == 1)
+					if (Camp == BattleCamps.Deffener)
 					{
 						if (raceMask != null)
 						{
@@ -716,7 +716,7 @@ namespace BattleSystem
 					}
 					break;
 				case ERoleRelationType.AlliesSoldierType:
-					if (Camp == 0)
+					if (Camp == BattleCamps.Attacker)
 					{
 						if (soldierLimit != null)
 						{
@@ -756,7 +756,7 @@ namespace BattleSystem
 					}
 					break;
 				case ERoleRelationType.EnemySoldierType:
-					if (Camp == 1)
+					if (Camp == BattleCamps.Deffener)
 					{
 						if (soldierLimit != null)
 						{
@@ -984,8 +984,8 @@ namespace BattleSystem
 		/// </summary>
 		private void ChooseOnConfuse()
 		{
-			var roles = Camp == 1 ? battle.DefensersBeChoose[battle.BattleIndex] : battle.Attackers;
-			int mIndex = -1;
+			var roles = Camp == BattleCamps.Deffener ? battle.DefensersBeChoose[battle.BattleIndex] : battle.Attackers;
+			int nearestIndex = -1;
 			double dis = double.MaxValue;
 			for (int i = roles.Count - 1; i > -1; i--)
 			{
@@ -993,9 +993,9 @@ namespace BattleSystem
 				if (roles[i] == this || roles[i].CheckDeath() || !(curDis < dis))
 					continue;
 				dis = curDis;
-				mIndex = i;
+				nearestIndex = i;
 			}
-			Target = mIndex == -1 ? null : roles[mIndex];
+			Target = nearestIndex == -1 ? null : roles[nearestIndex];
 		}
 		public string GetEffectIdStr()
 		{
@@ -1016,9 +1016,9 @@ namespace BattleSystem
 		/// </summary>
 		private void WallBowManChoose()
 		{
-			var roles = Camp == 0 ? battle.DefenserFars[battle.BattleIndex] : battle.AttackerFars;
-			int mIndex = battle.LastChooseIndex;
-			for (int i = mIndex; i < roles.Count + battle.LastChooseIndex; i++)
+			var roles = Camp == BattleCamps.Attacker ? battle.DefenserFars[battle.BattleIndex] : battle.AttackerFars;
+			int startIndex = battle.LastChooseIndex;
+			for (int i = startIndex; i < roles.Count + battle.LastChooseIndex; i++)
 			{
 				int chooseIndex = i % roles.Count;
 				if (!roles[chooseIndex].CheckDeath() && roles[chooseIndex].position.DistanceSquared(position) < Data[ERoleProperty.AttackRange] * Data[ERoleProperty.AttackRange]) {
@@ -1033,10 +1033,10 @@ namespace BattleSystem
 				return;
 			}
 
-			roles = Camp == 0 ? battle.DefenserNears[battle.BattleIndex] : battle.AttackerNears;
+			roles = Camp == BattleCamps.Attacker ? battle.DefenserNears[battle.BattleIndex] : battle.AttackerNears;
 
-			mIndex = battle.LastChooseIndex;
-			for (int i = mIndex; i < roles.Count + battle.LastChooseIndex; i++)
+			startIndex = battle.LastChooseIndex;
+			for (int i = startIndex; i < roles.Count + battle.LastChooseIndex; i++)
 			{
 				int chooseIndex = i % roles.Count;
 				if (!roles[chooseIndex].CheckDeath() && roles[chooseIndex].position.DistanceSquared(position) < Data[ERoleProperty.AttackRange] * Data[ERoleProperty.AttackRange]) {
@@ -1118,11 +1118,11 @@ namespace BattleSystem
 				return role.CheckDeath() ? null : role;
 			}
 
-			BattleRole TmpTroop = null;
+			BattleRole nearestTroop = null;
 			double minDis = double.MaxValue;
-			int addValue = Data.phalanxIndex;
-			int endIndex = roles.Length + addValue;
-			for (int index = addValue; index < endIndex; index++)
+			int startIndex = Data.phalanxIndex;
+			int endIndex = roles.Length + startIndex;
+			for (int index = startIndex; index < endIndex; index++)
 			{
 				int roleIndex = index % roles.Length;
 				if (roles[roleIndex].CheckDeath()) continue;
@@ -1149,13 +1149,13 @@ namespace BattleSystem
 				double dis = position.DistanceSquared(roles[roleIndex].position);
 				if (dis < minDis) {
 					minDis = dis;
-					TmpTroop = roles[roleIndex];
+					nearestTroop = roles[roleIndex];
 				}
 			}
 
-			if (TmpTroop != null)
+			if (nearestTroop != null)
 			{
-				return TmpTroop;
+				return nearestTroop;
 			}
 
 			return role.CheckDeath() ? null : role;
@@ -1392,11 +1392,11 @@ namespace BattleSystem
 		/// </summary>
 		private void _RefreshStatusMask()
 		{
-			uint tempMask = statusMask;
+			uint oldMask = statusMask;
 			statusMask = 0;
 			statusTypeMask = 0;
 			effects.Foreach(CollectStatusMask);
-			if (tempMask != statusMask)
+			if (oldMask != statusMask)
 			{
 				DispatchEvent(ERoleEvent.StatusChanged, this, statusMask);
 			}
