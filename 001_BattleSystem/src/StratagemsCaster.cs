@@ -91,19 +91,19 @@ namespace BattleSystem {
 				SortInfos.Add(strategems[i]);
 				_infos.Add(strategems[i]);
 
-				List<double> cd = strategems[i].behavior.AwakeTimes;
-				double cdd = 0;
+				List<double> awakeTimes = strategems[i].behavior.AwakeTimes;
+				double maxAwakeTime = 0;
 
-				for (int k = 0; k < cd.Count; k++) {
-					if (cd[k] > cdd) {
-						cdd = cd[k];
+				for (int k = 0; k < awakeTimes.Count; k++) {
+					if (awakeTimes[k] > maxAwakeTime) {
+						maxAwakeTime = awakeTimes[k];
 					}
 				}
 
 				// Auto-cast cooldown is the longest awake time scaled by 30 plus 3, never below
 				// 20. Example: a max awake time of 2.5 gives 2.5*30+3 = 78; a max of 0.4 gives 15,
 				// raised to 20.
-				_infoMaxCd.Add(Math.Max((int)(cdd * 30 + 3), 20));
+				_infoMaxCd.Add(Math.Max((int)(maxAwakeTime * 30 + 3), 20));
 
 				//自动施法时要用
 				if (strategems[i].isMain) {
@@ -143,7 +143,7 @@ namespace BattleSystem {
 			}
 			// Camp 1 always auto-casts; the other camp does so only while the battle is in
 			// auto-fight mode.
-			if (_caster.Camp == 1 || _battle._autoFight)
+			if (_caster.Camp == BattleCamps.Deffener || _battle._autoFight)
 			{
 				AutoCaster();
 			}
@@ -157,7 +157,7 @@ namespace BattleSystem {
 			if (_caster.battle.Frame - LastFrame < autoCd) {
 				return;
 			}
-			BattleRole c = null;
+			BattleRole target = null;
 			// While a main skill exists and is ready, it is the only candidate: lacking magic or a
 			// target returns without trying the other skills.
 			if (mainInfo != null && enable && _caster.CdManager.GetCd(mainInfo.behaviorid, mainInfo.behavior.cd) <= 0) {
@@ -167,11 +167,11 @@ namespace BattleSystem {
 				// Magic is spent before a target is chosen, so if autoChoose returns null the cost
 				// is already paid.
 				if (_battle.CostMagic(mainInfo.Config.MagicCost, _caster.Camp) == false) return;
-				c = autoChoose(mainInfo.Config);
-				if (c == null) {
+				target = autoChoose(mainInfo.Config);
+				if (target == null) {
 					return;
 				}
-				DoCastStratagems(_infos.FindIndex(p => p.behaviorid == mainInfo.behaviorid), BattleRole.GetPhalaxPos(c, needReallyPosition(mainInfo.Config.castType) == false));
+				DoCastStratagems(_infos.FindIndex(p => p.behaviorid == mainInfo.behaviorid), BattleRole.GetPhalaxPos(target, needReallyPosition(mainInfo.Config.castType) == false));
 				return;
 			}
 			for (int i = SortInfos.Count - 1; i > -1; i--) {
@@ -180,10 +180,10 @@ namespace BattleSystem {
 				// one exists.
 				info.isCanCast = enable && _caster.CdManager.GetCd(info.behaviorid, info.behavior.cd) <= 0 && _battle.GetMagicValue(_caster.Camp) >= info.Config.MagicCost;
 				if (info.isCanCast == false) continue;
-				c = autoChoose(info.Config);
-				if (c == null) continue;
+				target = autoChoose(info.Config);
+				if (target == null) continue;
 				if (_battle.CostMagic(info.Config.MagicCost, _caster.Camp) == false) continue;
-				DoCastStratagems(_infos.FindIndex(p => p.behaviorid == info.behaviorid), BattleRole.GetPhalaxPos(c, needReallyPosition(info.Config.castType) == false));
+				DoCastStratagems(_infos.FindIndex(p => p.behaviorid == info.behaviorid), BattleRole.GetPhalaxPos(target, needReallyPosition(info.Config.castType) == false));
 				return;
 			}
 		}
@@ -211,13 +211,13 @@ namespace BattleSystem {
 			// error is logged.
 			List<BattleRole> choose = null;
 			if (type == ERoleRelationType.Enemy) {
-				if (Caster.Camp == 0) {
+				if (Caster.Camp == BattleCamps.Attacker) {
 					choose = Caster.battle.DefenserChiefs[Caster.battle.BattleIndex];
 				} else {
 					choose = Caster.battle.AttackerChiefs;
 				}
 			} else if (type == ERoleRelationType.Allies) {
-				if (Caster.Camp == 1) {
+				if (Caster.Camp == BattleCamps.Deffener) {
 					choose = Caster.battle.DefenserChiefs[Caster.battle.BattleIndex];
 				} else {
 					choose = Caster.battle.AttackerChiefs;
@@ -227,15 +227,15 @@ namespace BattleSystem {
 			}
 
 			for (int i = 0; i < typs.Length; ++i) {
-				List<BattleRole> tmp = choose.FindAll((p) => {
+				List<BattleRole> matches = choose.FindAll((p) => {
 					return p.Data.armsType == typs[i] && p.CheckPhalanxDeath() == false;
 				});
 
-				if (tmp.Count <= 0) continue;
+				if (matches.Count <= 0) continue;
 
 				// Picks one matching, living phalanx at random through the battle's own Random,
 				// taking the first soldier type in the list that has any.
-				return tmp[Caster.battle.Random.randomInt() % tmp.Count];
+				return matches[Caster.battle.Random.randomInt() % matches.Count];
 			}
 
 			return null;
@@ -297,20 +297,20 @@ namespace BattleSystem {
 
 		//这是主流程
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void DoCastStratagems(int index, Vector2d v2f) {
-			v2f = getSkillPosition(_infos[index].Config, v2f);
+		private void DoCastStratagems(int index, Vector2d position) {
+			position = getSkillPosition(_infos[index].Config, position);
 			// Cleared right away so the same skill cannot be cast again before the next Update
 			// recomputes it.
 			_infos[index].isCanCast = false;
-			_battle.Scene.DispatchEvent(EBattleEvent.StrategySkillCast, index, _caster.Camp, v2f);
+			_battle.Scene.DispatchEvent(EBattleEvent.StrategySkillCast, index, _caster.Camp, position);
 			// Sets the auto-cast gap from this skill's derived value.
 			autoCd = _infoMaxCd[index];//每次施法后更新自动施法CD上限
 			LastFrame = _caster.battle.Frame;
-			_caster.position = v2f;
+			_caster.position = position;
 			// The behavior runs and its cooldown starts one trigger step later; index is captured,
 			// so _infos must not be reordered in between.
-			_battle.Trigger.WaitForTrigger(1, (Action)(() => {
-				_caster.DoBehavior((Behavior)_infos[index].behavior, true);
+			_battle.Trigger.WaitForTrigger(1, (() => {
+				_caster.DoBehavior(_infos[index].behavior, true);
 				_caster.CdManager.SetCd(_infos[index].behaviorid, _infos[index].behavior.cd);
 			}
 			));
@@ -353,15 +353,15 @@ namespace BattleSystem {
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private Vector2d getSkillPosition(LoongSkillConfig config, Vector2d v2) {
+		private Vector2d getSkillPosition(LoongSkillConfig config, Vector2d position) {
 			ELoongCastType loongCastType = config.castType;
 			// Only FirstMiddle casts override the given point; all other types use it unchanged.
 			if (loongCastType != ELoongCastType.FirstMiddle) {
-				return v2;
+				return position;
 			}
 
 			List<BattleRole> list;
-			if (Caster.Camp == 1) {
+			if (Caster.Camp == BattleCamps.Deffener) {
 				list = _battle.Attackers;
 			} else {
 				list = _battle.DefensersBeChoose[_battle.BattleIndex];
@@ -377,17 +377,17 @@ namespace BattleSystem {
 
 			// X is the battle center; Y is the nearest edge of the living opposing roles' bounding
 			// box, max.y when the caster is camp 0 and min.y otherwise.
-			return new Vector2d(_battle.battleCenter.x, Caster.Camp == 0 ? aabb.max.y : aabb.min.y);
+			return new Vector2d(_battle.battleCenter.x, Caster.Camp == BattleCamps.Attacker ? aabb.max.y : aabb.min.y);
 		}
 
 		//default auto select 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private BattleRole autoChoose(LoongSkillConfig config) {
-			ELoongCastType CastType = config.castType;
+			ELoongCastType castType = config.castType;
 
 			// The default cast type chooses by soldier type when SoldierOrder has entries,
 			// otherwise by sort order.
-			if (CastType == default(ELoongCastType)) {
+			if (castType == default(ELoongCastType)) {
 				if (config.SoldierOrder == null || config.SoldierOrder.Length == 0) {
 					return SkillAutoChooseByOrder(Caster, config.SortStyle, config.Property, config.SortOrder, config.RelationType, BattleUtils.CombineMask(config.TargetPosLimit));
 				}
@@ -395,8 +395,8 @@ namespace BattleSystem {
 				return SkillAutoChooseBySoldierType(config.SoldierOrder, config.RelationType);
 			}
 
-			if (CastType == ELoongCastType.FirstMiddle) {
-				if (Caster.Camp == 0) {
+			if (castType == ELoongCastType.FirstMiddle) {
+				if (Caster.Camp == BattleCamps.Attacker) {
 					// FirstMiddle just returns the first opposing role, since getSkillPosition
 					// later recomputes the point.
 					return _battle.DefensersBeChoose[0][0];
