@@ -49,7 +49,7 @@ namespace BattleSystem {
             List<BattleRole> rList;
             // Camp 0 attacks, so it only ever looks at the defender list for the current
             // BattleIndex; any other camp looks at the attacker list.
-            if (chief.Camp == 0) {
+            if (chief.Camp == BattleCamps.Attacker) {
                 rList = chief.battle.DefenserChiefs[chief.battle.BattleIndex];
             } else {
                 rList = chief.battle.AttackerChiefs;
@@ -120,9 +120,9 @@ namespace BattleSystem {
             }
 
             //谁先出手选择谁
-            var p = GetEnemyChooseMe(rList);
-            if (p != null) {
-                targetChief = p;
+            var chooser = GetEnemyChooseMe(rList);
+            if (chooser != null) {
+                targetChief = chooser;
                 return targetChief;
             }
 
@@ -150,16 +150,16 @@ namespace BattleSystem {
         [MethodImpl (MethodImplOptions.NoInlining)]
         private BattleRole GetJumaOrJianta(List<BattleRole> roles) {
             
-            BattleRole tc = null;
+            BattleRole target = null;
 
             // Prefers the nearest live Juma, measured from the Juma's own position; if there is
             // none, takes the first live Wall in list order.
-            tc = NearestTargetRole(roles, EBattleRoleType.Juma);
-            if (tc == null) {
-                tc = roles.Find((p) => { return p.Data.battleRoleType == EBattleRoleType.Wall && !p.CheckDeath(); });
+            target = NearestTargetRole(roles, EBattleRoleType.Juma);
+            if (target == null) {
+                target = roles.Find((p) => { return p.Data.battleRoleType == EBattleRoleType.Wall && !p.CheckDeath(); });
             }
 
-            return tc;
+            return target;
         }
 
         [MethodImpl (MethodImplOptions.NoInlining)]
@@ -186,7 +186,7 @@ namespace BattleSystem {
                 }
             }
             //取最近的
-            BattleRole tc = null;
+            BattleRole nearest = null;
             // Squared distances are compared, so the order is the same as with real distances and
             // no square root is needed.
             var nearDis = double.MaxValue;
@@ -195,10 +195,10 @@ namespace BattleSystem {
                 var d = phalaPos.DistanceSquared (GetPhalaxPos (enemys[i]));
                 if (d < nearDis) {
                     nearDis = d;
-                    tc = enemys[i];
+                    nearest = enemys[i];
                 }
             }
-            return tc;
+            return nearest;
         }
 
         /// <summary>
@@ -212,7 +212,7 @@ namespace BattleSystem {
 
             // Slots form a 4-wide grid, and positionIndex % 4 is the lane. Example: index 6 gives
             // lane 2, so slots 2, 6, 10 and 14 are checked front to back.
-            var starIndex = chief.Data.positionIndex % 4;
+            var laneIndex = chief.Data.positionIndex % 4;
 
             target = null;
 
@@ -221,7 +221,7 @@ namespace BattleSystem {
                 // type, the search moves on to the next row and does not look at other roles in
                 // that slot.
                 target = rList.Find (p => {
-                    return p.Data.positionIndex == starIndex + i * 4 && p.Camp != chief.Camp && p.Data.battleRoleType != EBattleRoleType.Loong;
+                    return p.Data.positionIndex == laneIndex + i * 4 && p.Camp != chief.Camp && p.Data.battleRoleType != EBattleRoleType.Loong;
                 });
                 if (target != null) {
                     if (tType == EBattleRoleType.None || target.Data.battleRoleType == tType) {
