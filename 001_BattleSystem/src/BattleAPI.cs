@@ -951,7 +951,7 @@ namespace BattleSystem
 
             // isRight means the troop stands on the far side of its leader when seen from its own
             // camp's direction. The comparison is flipped for camps other than 0.
-            role.isRight = role.Camp == 0 ? role.position.x < chiefRole.position.x
+            role.isRight = role.Camp == BattleCamps.Attacker ? role.position.x < chiefRole.position.x
                            : role.position.x > chiefRole.position.x;
 
 
