@@ -54,11 +54,11 @@ namespace BattleSystem
                 // the initial value of _currentSeed.
                 if (this._currentSeed != this._battle.Random.getSeed())
                 {
-                    this._logs.Add(AddLog());
+                    this._logs.Add(BuildLog());
                 }
                 else
                 {
-                    this._logs.Add(this.AddLogPosition());
+                    this._logs.Add(this.BuildLogPosition());
                 }
                 // The seed is stored after the entry is written, so the next call compares against
                 // the seed seen at this call rather than the current one.
@@ -197,7 +197,7 @@ namespace BattleSystem
             {
                 // The "battle end" header is prefixed so this entry can be told apart from
                 // per-event entries when two runs are compared.
-                this._logs.Add("战斗结束：\r\n" + AddLog());
+                this._logs.Add("战斗结束：\r\n" + BuildLog());
 
                 for (int i = 0; i < this._battle.Attackers.Count; i++)
                 {
@@ -304,10 +304,10 @@ namespace BattleSystem
 
         /// <summary>
         /// Builds a full snapshot: battle type, frame, random seed, then one line per attacker and
-        /// per defender with name, position and direction. Despite the name, this method returns
-        /// the text and does not add it to Logs.
+        /// per defender with name, position and direction. This method returns the text and does
+        /// not add it to Logs.
         /// </summary>
-        internal string AddLog()
+        internal string BuildLog()
         {
             StringBuilder s = new StringBuilder();
             s.Append("战斗类型: ").Append(this._battle.battleType).Append("\r\n");
@@ -332,10 +332,10 @@ namespace BattleSystem
             return s.ToString();
         }
         /// <summary>
-        /// Same layout as AddLog without the battle type and seed lines. It is used when the seed
+        /// Same layout as BuildLog without the battle type and seed lines. It is used when the seed
         /// has not changed, so entries stay shorter while positions are still compared.
         /// </summary>
-        private string AddLogPosition()
+        private string BuildLogPosition()
         {
             StringBuilder s = new StringBuilder();
             s.Append("当前帧: ").Append(this._battle.Frame).Append("\r\n");
@@ -345,7 +345,7 @@ namespace BattleSystem
                 s.Append(" 位置: ").Append(this._battle.Attackers[i].position);
                 s.Append(" 方向: ").Append(this._battle.Attackers[i].Direction).Append("\r\n");
             }
-            // The same BattleIndex rule as in AddLog applies here.
+            // The same BattleIndex rule as in BuildLog applies here.
             for (int i = 0; i < this._battle.Defensers[this._battle.BattleIndex].Count; i++)
             {
                 s.Append("Defender name: ").Append(this._battle.Defensers[this._battle.BattleIndex][i].name);
@@ -374,19 +374,19 @@ namespace BattleSystem
                     if (!(behavior is BattleBehavior))
                     {
                         // Camp 0 is labelled Attacker and every other camp value Defender.
-                        _stringBuilder.Append((role.Camp == 0 ? "Attacker:" : "Defender:") + role.name + " DoBehavior Type:" + behavior + "\r\n");
+                        _stringBuilder.Append((role.Camp == BattleCamps.Attacker ? "Attacker:" : "Defender:") + role.name + " DoBehavior Type:" + behavior + "\r\n");
                     }
                     else
                     {
                         BattleBehavior _behavior = (BattleBehavior)behavior;
-                        _stringBuilder.Append((role.Camp == 0 ? "Attacker:" : "Defender:") + role.name + " DoBehavior id:" + _behavior.id + "\r\n");
+                        _stringBuilder.Append((role.Camp == BattleCamps.Attacker ? "Attacker:" : "Defender:") + role.name + " DoBehavior id:" + _behavior.id + "\r\n");
                     }
                     _stringBuilder.Append("位置:" + role.position + " 方向:" + role.Direction + "\r\n");
                 }
 
-                // Each event entry is the event text followed by a full AddLog snapshot, so one
+                // Each event entry is the event text followed by a full BuildLog snapshot, so one
                 // event produces one list element.
-                this._logs.Add(_stringBuilder + AddLog());
+                this._logs.Add(_stringBuilder + BuildLog());
             } while (false);
         }
 
@@ -402,16 +402,16 @@ namespace BattleSystem
                 StringBuilder _stringBuilder = new StringBuilder();
                 if (!(behavior is BattleBehavior))
                 {
-                    _stringBuilder.Append((role.Camp == 0 ? "Attacker:" : "Defender:") + role.name + " Behavior End Type:" + behavior + "\r\n");
+                    _stringBuilder.Append((role.Camp == BattleCamps.Attacker ? "Attacker:" : "Defender:") + role.name + " Behavior End Type:" + behavior + "\r\n");
                 }
                 else
                 {
                     BattleBehavior _behavior = (BattleBehavior)behavior;
-                    _stringBuilder.Append((role.Camp == 0 ? "Attacker:" : "Defender:") + role.name + " Behavior End id:" + _behavior.id + "\r\n");
+                    _stringBuilder.Append((role.Camp == BattleCamps.Attacker ? "Attacker:" : "Defender:") + role.name + " Behavior End id:" + _behavior.id + "\r\n");
                 }
                 _stringBuilder.Append("位置:" + role.position + " 方向:" + role.Direction + "\r\n");
 
-                this._logs.Add(_stringBuilder + AddLog());
+                this._logs.Add(_stringBuilder + BuildLog());
             } while (false);
         }
         /// <summary>
@@ -430,10 +430,10 @@ namespace BattleSystem
                     // The break leaves the do/while(false), so nothing is added to Logs.
                     break;
                 }
-                _stringBuilder.Append((role.Camp == 0 ? "Attacker:" : "Defender:") + role.name + " Effect Start id:" + ((BattleEffect)effect).ID + "\r\n");
+                _stringBuilder.Append((role.Camp == BattleCamps.Attacker ? "Attacker:" : "Defender:") + role.name + " Effect Start id:" + ((BattleEffect)effect).ID + "\r\n");
                 _stringBuilder.Append("位置:" + role.position + " 方向:" + role.Direction + "\r\n");
 
-                this._logs.Add(_stringBuilder + AddLog());
+                this._logs.Add(_stringBuilder + BuildLog());
             } while (false);
         }
         /// <summary>
@@ -450,10 +450,10 @@ namespace BattleSystem
                 {
                     break;
                 }
-                _stringBuilder.Append((role.Camp == 0 ? "Attacker:" : "Defender:") + role.name + " Effect End id:" + ((BattleEffect)effect).ID + "\r\n");
+                _stringBuilder.Append((role.Camp == BattleCamps.Attacker ? "Attacker:" : "Defender:") + role.name + " Effect End id:" + ((BattleEffect)effect).ID + "\r\n");
                 _stringBuilder.Append("位置:" + role.position + " 方向:" + role.Direction + "\r\n");
 
-                this._logs.Add(_stringBuilder + AddLog());
+                this._logs.Add(_stringBuilder + BuildLog());
             } while (false);
         }
 
@@ -468,10 +468,10 @@ namespace BattleSystem
                 StringBuilder _stringBuilder = new StringBuilder();
                 BattleRole role = (BattleRole)args[0];
                 int value = (int)args[1];
-                _stringBuilder.Append((role.Camp == 0 ? "Attacker:" : "Defender:") + role.name + " is Damaged value:" + value + "\r\n");
+                _stringBuilder.Append((role.Camp == BattleCamps.Attacker ? "Attacker:" : "Defender:") + role.name + " is Damaged value:" + value + "\r\n");
             
                 _stringBuilder.Append("位置:" + role.position + " 方向:" + role.Direction + "\r\n");
-                this._logs.Add(_stringBuilder + AddLog());
+                this._logs.Add(_stringBuilder + BuildLog());
                 break;
             } 
         }
@@ -485,9 +485,9 @@ namespace BattleSystem
             {
                 StringBuilder _stringBuilder = new StringBuilder();
                 BattleRole role = (BattleRole)args[0];
-                _stringBuilder.Append((role.Camp == 0 ? "Attacker:" : "Defender:") + role.name + " is Dodged\r\n");
+                _stringBuilder.Append((role.Camp == BattleCamps.Attacker ? "Attacker:" : "Defender:") + role.name + " is Dodged\r\n");
                 _stringBuilder.Append("位置:" + role.position + " 方向:" + role.Direction + "\r\n");
-                this._logs.Add(_stringBuilder + AddLog());
+                this._logs.Add(_stringBuilder + BuildLog());
                 break;
             } 
         }
@@ -508,9 +508,9 @@ namespace BattleSystem
                     break;
                 }
                 BattleBehavior _behavior = (BattleBehavior)behavior;
-                _stringBuilder.Append((role.Camp == 0 ? "Attacker:" : "Defender:") + role.name + " Cast Skill id:" + _behavior.id + "\r\n");
+                _stringBuilder.Append((role.Camp == BattleCamps.Attacker ? "Attacker:" : "Defender:") + role.name + " Cast Skill id:" + _behavior.id + "\r\n");
                 _stringBuilder.Append("位置:" + role.position + " 方向:" + role.Direction + "\r\n");
-                this._logs.Add(_stringBuilder + AddLog());
+                this._logs.Add(_stringBuilder + BuildLog());
             } while (false);
         }
         /// <summary>
@@ -524,9 +524,9 @@ namespace BattleSystem
                 StringBuilder _stringBuilder = new StringBuilder();
                 var role = (BattleRole)args[0];
                 var value = (int)args[2];
-                _stringBuilder.Append((role.Camp == 0 ? "Attacker:" : "Defender:") + role.name + " is Healed value:" + value + "\r\n");
+                _stringBuilder.Append((role.Camp == BattleCamps.Attacker ? "Attacker:" : "Defender:") + role.name + " is Healed value:" + value + "\r\n");
                 _stringBuilder.Append("位置:" + role.position + " 方向:" + role.Direction + "\r\n");
-                this._logs.Add(_stringBuilder + AddLog());
+                this._logs.Add(_stringBuilder + BuildLog());
             } while (false);
         }
 
@@ -542,9 +542,9 @@ namespace BattleSystem
                 StringBuilder _stringBuilder = new StringBuilder();
                 var myRole = (BattleRole)args[0];
                 var killerRole = (BattleRole)args[1];
-                _stringBuilder.Append((myRole.Camp == 0 ? "Attacker:" : "Defender:") + myRole.name + "击杀" + (killerRole.Camp == 0 ? "Attacker:" : "Defender:") + killerRole.name + "\r\n");
+                _stringBuilder.Append((myRole.Camp == BattleCamps.Attacker ? "Attacker:" : "Defender:") + myRole.name + "击杀" + (killerRole.Camp == BattleCamps.Attacker ? "Attacker:" : "Defender:") + killerRole.name + "\r\n");
                 _stringBuilder.Append("位置:" + myRole.position + " 方向:" + myRole.Direction + "\r\n");
-                this._logs.Add(_stringBuilder + AddLog());
+                this._logs.Add(_stringBuilder + BuildLog());
             } while (false);
         }
     }

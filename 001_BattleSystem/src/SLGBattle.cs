@@ -493,7 +493,7 @@ namespace BattleSystem
             }
             Scene.DispatchEvent(EBattleEvent.BattleRoundStart, _battleIndex);
             if (isRecordLog)
-                logs.Add("回合开始：\r\n" + battleRecordListener.AddLog());
+                logs.Add("回合开始：\r\n" + battleRecordListener.BuildLog());
             State = EBattleState.Run;
             if (mylmmanager != null)
                 mylmmanager.SetEnble();
