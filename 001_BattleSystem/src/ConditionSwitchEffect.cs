@@ -19,8 +19,8 @@ namespace BattleSystem
         public int count = 0;
         public int activeCount = 0;
 
-        private int _countFlag = 0;
-        private int _activeCountFlag = 0;
+        private int _evaluatedCount = 0;
+        private int _activatedCount = 0;
         private bool _isActive = false;
 
         private List<Effect> workingEffect = new List<Effect>();
@@ -67,60 +67,60 @@ namespace BattleSystem
             {
                 for (int i = 0; i < workingEffects.Count; i++)
                 {
-                    var ef = Effect.CreateEffect<Effect>(workingEffects[i], behavior);
-                    ef.Init(Caster, ProcessData);
-                    target.AddEffects(new Effect[] {ef});
-                    workingEffect.Add(ef);
+                    var effect = Effect.CreateEffect<Effect>(workingEffects[i], behavior);
+                    effect.Init(Caster, ProcessData);
+                    target.AddEffects(new Effect[] {effect});
+                    workingEffect.Add(effect);
                 }
-                _activeCountFlag++;
+                _activatedCount++;
             }
             else
             {
                 for(int i = 0; i < loseEffects.Count; i++)
                 {
-                    var ef = Effect.CreateEffect<Effect>(loseEffects[i], behavior);
-                    ef.Init(Caster, ProcessData);
-                    target.AddEffects(new Effect[] {ef});
-                    loseEffect.Add(ef);
+                    var effect = Effect.CreateEffect<Effect>(loseEffects[i], behavior);
+                    effect.Init(Caster, ProcessData);
+                    target.AddEffects(new Effect[] {effect});
+                    loseEffect.Add(effect);
                 }
             }
-            _countFlag++;
+            _evaluatedCount++;
         }
 
         public override bool OnTrigger(BattleRole target)
         {
-            // A limit of zero means unlimited. With count 3, the check passes while _countFlag is
+            // A limit of zero means unlimited. With count 3, the check passes while _evaluatedCount is
             // 0, 1 or 2; the OnStart evaluation already counts as one.
-            bool ca = count == 0 ? true : _countFlag < count;
-            bool ct = activeCount == 0 ? true : _activeCountFlag < activeCount;
+            bool countOk = count == 0 ? true : _evaluatedCount < count;
+            bool activeCountOk = activeCount == 0 ? true : _activatedCount < activeCount;
 
             // Once either limit is reached, the effect stops re-evaluating and skips the base
             // trigger.
-            if (!(ca && ct))
+            if (!(countOk && activeCountOk))
                 return false;
 
-            bool c;
+            bool conditionsMet;
             if (conditions.Length == 0)
-                c = true;
+                conditionsMet = true;
             else if (isCombine)
             {
-                c = true;
+                conditionsMet = true;
                 for (int i = 0; i < conditions.Length; i++)
-                    c &= conditions[i].GetComparerResult(self, 0d);
+                    conditionsMet &= conditions[i].GetComparerResult(self, 0d);
             }
             else
             {
-                c = false;
+                conditionsMet = false;
                 for (int i = 0; i < conditions.Length; i++)
-                    c |= conditions[i].GetComparerResult(self, 0d);
+                    conditionsMet |= conditions[i].GetComparerResult(self, 0d);
             }
 
             // Effects are created or dispersed only when the result flips, so repeated triggers in
             // the same state add no duplicates.
-            if (c != _isActive)
+            if (conditionsMet != _isActive)
             {
-                _isActive = c;
-                if (c)
+                _isActive = conditionsMet;
+                if (conditionsMet)
                 {
                     // Every lose effect created so far is marked for dispersal, including ones
                     // already marked in earlier switches.
@@ -129,14 +129,14 @@ namespace BattleSystem
 
                     for (int i = 0; i < workingEffects.Count; i++)
                     {
-                        var ef = Effect.CreateEffect<Effect>(workingEffects[i], behavior);
-                        ef.Init(Caster, ProcessData);
-                        target.AddEffects(new Effect[] {ef});
-                        workingEffect.Add(ef);
+                        var effect = Effect.CreateEffect<Effect>(workingEffects[i], behavior);
+                        effect.Init(Caster, ProcessData);
+                        target.AddEffects(new Effect[] {effect});
+                        workingEffect.Add(effect);
                     }
                     // activeCount limits how many times the working set is applied, counting the
                     // application in OnStart.
-                    _activeCountFlag++;
+                    _activatedCount++;
                 }
                 else
                 {
@@ -146,17 +146,17 @@ namespace BattleSystem
                     }
                     for (int i = 0; i < loseEffects.Count; i++)
                     {
-                        var ef = Effect.CreateEffect<Effect>(loseEffects[i], behavior);
-                        ef.Init(Caster, ProcessData);
-                        target.AddEffects(new Effect[] {ef});
-                        loseEffect.Add(ef);
+                        var effect = Effect.CreateEffect<Effect>(loseEffects[i], behavior);
+                        effect.Init(Caster, ProcessData);
+                        target.AddEffects(new Effect[] {effect});
+                        loseEffect.Add(effect);
                     }
                 }
             }
 
             // Every evaluation that passes the limits is counted, whether or not the state
             // flipped.
-            _countFlag++;
+            _evaluatedCount++;
             return base.OnTrigger(target);
         }
     }
