@@ -70,20 +70,19 @@ namespace BattleSystem
 
             foreach (ReflectionData<Bullet> bullet in bullets)
             {
-                ReflectionData<Bullet> bullet1 = bullet;
                 BattleRole aloneRole=firstRole;
-                var temp = Bullet.CreateBullet<Bullet>(bullet1,behavior);
-                if (temp is ITargetLock)
+                var newBullet = Bullet.CreateBullet<Bullet>(bullet,behavior);
+                if (newBullet is ITargetLock)
                 {
-                    (temp as ITargetLock).LockedTarget = aloneRole;
+                    (newBullet as ITargetLock).LockedTarget = aloneRole;
                 }
-                temp.Init(caster, processData);
+                newBullet.Init(caster, processData);
                 // LookAt sets the direction toward the first role, but the next line replaces it
                 // with the caster's facing, so only LookAt's other effects remain.
-                if(aloneRole!=null)temp.LookAt(aloneRole.position);
-                temp.Direction = caster.Direction;
-                temp.moveDir = temp.Direction;
-                caster.Scene.AddObject(temp);
+                if(aloneRole!=null)newBullet.LookAt(aloneRole.position);
+                newBullet.Direction = caster.Direction;
+                newBullet.moveDir = newBullet.Direction;
+                caster.Scene.AddObject(newBullet);
             }
 
             _cache.Clear();
