@@ -77,19 +77,18 @@ namespace BattleSystem
             for (int i = 0; i < bullets.Count; i++)
             {
                 ReflectionData<Bullet> bullet = bullets[i];
-                ReflectionData<Bullet> bullet1 = bullet;
                 BattleRole aRoleTarget=target;
-                var temp = Bullet.CreateBullet<Bullet>(bullet1,behavior);
-                if (temp is ITargetLock)
+                var newBullet = Bullet.CreateBullet<Bullet>(bullet,behavior);
+                if (newBullet is ITargetLock)
                 {
-                 (temp as ITargetLock).LockedTarget = aRoleTarget;
+                 (newBullet as ITargetLock).LockedTarget = aRoleTarget;
                 }
-                temp.Init(caster, processData);
+                newBullet.Init(caster, processData);
                 // The target must not be null here, because its position is read directly.
-                temp.LookAt(aRoleTarget.position);
+                newBullet.LookAt(aRoleTarget.position);
                 // moveDir follows the direction that LookAt has set.
-                temp.moveDir = temp.Direction;
-                caster.Scene.AddObject(temp);
+                newBullet.moveDir = newBullet.Direction;
+                caster.Scene.AddObject(newBullet);
             }
         }
     }
