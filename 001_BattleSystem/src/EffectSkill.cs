@@ -74,17 +74,16 @@ namespace BattleSystem
                     for (int j = 0; j < bullets.Count; j++)
                     {//攻击子弹
                         ReflectionData<Bullet> bullet = bullets[j];
-                        ReflectionData<Bullet> bullet1 = bullet;
                         BattleRole attackTarget=role;
-                        Bullet temp = Bullet.CreateBullet<Bullet>(bullet1,behavior);
-                        if (temp is ITargetLock)
+                        Bullet newBullet = Bullet.CreateBullet<Bullet>(bullet,behavior);
+                        if (newBullet is ITargetLock)
                         {
-                            (temp as ITargetLock).LockedTarget = (attackTarget);
+                            (newBullet as ITargetLock).LockedTarget = (attackTarget);
                         }
-                        temp.Init(caster, processData);
-                        if(attackTarget!=null)temp.LookAt(attackTarget.position);
-                        temp.moveDir = temp.Direction;
-                        caster.Scene.AddObject(temp);
+                        newBullet.Init(caster, processData);
+                        if(attackTarget!=null)newBullet.LookAt(attackTarget.position);
+                        newBullet.moveDir = newBullet.Direction;
+                        caster.Scene.AddObject(newBullet);
                     }
                 }
             }
