@@ -71,20 +71,20 @@ namespace BattleSystem
                 for (int i = 0; i < bullets.Count; i++)
                 {
                     ReflectionData<Bullet> bullet = bullets[i];
-                    var temp = Bullet.CreateBullet<Bullet>(bullet,behavior);
+                    var newBullet = Bullet.CreateBullet<Bullet>(bullet,behavior);
                     // Bullets that lock onto a target are skipped, because this skill aims at an
                     // area, not a role.
-                    if (temp is ITargetLock)
+                    if (newBullet is ITargetLock)
                     {
                         continue;
                     }
-                    temp.Init(caster, processData);
-                    temp.Direction = (aabb2D.Center - caster.position).Normalized;
-                    temp.moveDir = temp.Direction;
+                    newBullet.Init(caster, processData);
+                    newBullet.Direction = (aabb2D.Center - caster.position).Normalized;
+                    newBullet.moveDir = newBullet.Direction;
                     // The bullet starts at the centre of the box and is pushed along its direction
                     // by positionBias, e.g. a centre of (10,0) with a bias of 2 gives (12,0).
-                    temp.position = aabb2D.Center + temp.Direction * positionBias;
-                    caster.Scene.AddObject(temp);
+                    newBullet.position = aabb2D.Center + newBullet.Direction * positionBias;
+                    caster.Scene.AddObject(newBullet);
                 }
             }
             // _cache is shared between calls, so it is emptied even when nothing was hit.
