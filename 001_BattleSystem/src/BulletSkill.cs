@@ -14,19 +14,19 @@ namespace BattleSystem
             // Bullets are fired in the caster's facing and never aimed at a target position.
             foreach (ReflectionData<Bullet> bullet in bullets)
             {
-                var temp = Bullet.CreateBullet<Bullet>(bullet,behavior);
-                if (temp is ITargetLock)
+                var newBullet = Bullet.CreateBullet<Bullet>(bullet,behavior);
+                if (newBullet is ITargetLock)
                 {
                     if (role.Target == null)
                     {//锁定子弹，但没有目标的情况,不放出技能
                         continue;
                     }
-                    (temp as ITargetLock).LockedTarget = (role.Target);
+                    (newBullet as ITargetLock).LockedTarget = (role.Target);
                 }
-                temp.Init(role, processData);
-                temp.Direction = role.Direction;
-                temp.moveDir = role.Direction;
-                role.Scene.AddObject(temp);
+                newBullet.Init(role, processData);
+                newBullet.Direction = role.Direction;
+                newBullet.moveDir = role.Direction;
+                role.Scene.AddObject(newBullet);
             }
         }
     }
