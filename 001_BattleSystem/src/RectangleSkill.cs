@@ -165,15 +165,14 @@ internal class RectangleSkill : EffectSkill
         for (int i=0;i<bullets.Count;i++)
         {
             ReflectionData<Bullet> data = bullets[i];
-            ReflectionData<Bullet> data_ = data;
-            BattleRole target_ = target;
+            BattleRole bulletTarget = target;
             // Target-locking bullets are given the target before Init and before being aimed.
-            Bullet bullet = Bullet.CreateBullet<Bullet>(data_,behavior);
+            Bullet bullet = Bullet.CreateBullet<Bullet>(data,behavior);
             if (bullet is ITargetLock)
-                (bullet as ITargetLock).LockedTarget = target_;
+                (bullet as ITargetLock).LockedTarget = bulletTarget;
             bullet.Init(caster, processData);
-            if (target_ != null)
-                bullet.LookAt(target_.position);
+            if (bulletTarget != null)
+                bullet.LookAt(bulletTarget.position);
             // The move direction is taken from the facing just set by LookAt, so bullets fly
             // toward the target's position at launch time.
             bullet.moveDir = bullet.Direction;
