@@ -62,8 +62,8 @@ namespace BattleSystem
 
         public bool IsBattleBehavioring() { return CurrentBehavior is BattleBehavior; }
 
-        private int dm;
-        public int Camp { get { return dm; } set { dm = value; } }
+        private int _camp;
+        public int Camp { get { return _camp; } set { _camp = value; } }
 
         public int StrengthenCount;
 
