@@ -38,7 +38,7 @@ namespace BattleSystem
 
 		protected double aiTriggerPassed = double.MaxValue;
 		// The AI decides again every 5 frames (in seconds, like the other timers here).
-		protected double aiTriggerInterval = 5 * 0.03333333333333333;
+		protected double aiTriggerInterval = 5 * BattleDefine.FRAME_DELTA;
 		protected double rageReplySpeed = 0.05f;
 		protected double rageReplySpeedTimePass = 0;
 
@@ -248,7 +248,7 @@ namespace BattleSystem
 		{
 			if (Data.battleRoleType != EBattleRoleType.Chief)
 				return;
-			rageReplySpeedTimePass += 0.03333333333333333;
+			rageReplySpeedTimePass += BattleDefine.FRAME_DELTA;
 			if (!(rageReplySpeedTimePass > rageReplySpeed))
 				return;
 			rageReplySpeedTimePass = 0;
@@ -269,7 +269,7 @@ namespace BattleSystem
 		/// </summary>
 		private void _UpdataAI()
 		{
-			aiTriggerPassed += 0.03333333333333333;
+			aiTriggerPassed += BattleDefine.FRAME_DELTA;
 			if (AI == null || !AiEnble)
 				return;
 			if (!(aiTriggerPassed > aiTriggerInterval))
@@ -1334,7 +1334,7 @@ namespace BattleSystem
 				return true;
 			}
 
-			((BattleTimer)effect).TimePassed += 0.03333333333333333;
+			((BattleTimer)effect).TimePassed += BattleDefine.FRAME_DELTA;
 
 			uint passedCount;
 			// An interval of 0 means the effect fires once on every tick. Its LastTriggerPassed
@@ -1350,7 +1350,7 @@ namespace BattleSystem
 				// TimePassed 0.1, LastTriggerPassed -0.5, interval 0.5 gives floor(0.6/0.5) = 1.
 				passedCount = (uint)Math.Floor((((BattleTimer)effect).TimePassed - ((BattleTimer)effect).LastTriggerPassed) / ((Effect)effect).interval);
 			}
-			((BattleTimer)effect).LastTriggerPassed += ((Effect) effect).interval == 0 ? 0.03333333333333333 : 0;
+			((BattleTimer)effect).LastTriggerPassed += ((Effect) effect).interval == 0 ? BattleDefine.FRAME_DELTA : 0;
 
 			for (uint i = 0; i < passedCount; i++)
 			{
@@ -1461,7 +1461,7 @@ namespace BattleSystem
 		{
 			double startTime;
 
-			currentBehavior.TimePassed += 0.03333333333333333;
+			currentBehavior.TimePassed += BattleDefine.FRAME_DELTA;
 
 			int awakeCount = currentBehavior.AwakeTimes.Count;
 			for (int i = 0; i < awakeCount; i++)
