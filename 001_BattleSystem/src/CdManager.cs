@@ -77,7 +77,7 @@ namespace BattleSystem
             {
                 // Each update subtracts one fixed tick (1/30 s) and clamps at 0. Finished entries
                 // stay in the map until ClearCd.
-                info.cd -= 0.03333333333333333;
+                info.cd -= BattleDefine.FRAME_DELTA;
                 info.cd = Math.Max(0, info.cd);
                 return true;
             });
