@@ -68,7 +68,7 @@ namespace BattleSystem
                 return;
             // Frames are turned into seconds at 30 per second: frame 300 is 10.0 s, so with cd 8
             // and lastTime 1.5 this passes.
-            if (role.battle.Frame * 0.03333333333333333 - lastTime < cd)
+            if (role.battle.Frame * BattleDefine.FRAME_DELTA - lastTime < cd)
                 return;
             // skillType is a bit mask built from the configured ids; any shared bit allows the
             // copy.
@@ -76,7 +76,7 @@ namespace BattleSystem
             if (!CheckProbability(me)) return;
             // The cooldown starts only once every check has passed, so a failed roll does not use
             // it up.
-            lastTime = (double)role.battle.Frame * 0.03333333333333333;
+            lastTime = (double)role.battle.Frame * BattleDefine.FRAME_DELTA;
             BattleBehavior roleSuperSkill = (BattleBehavior)role.behaviors[EBehaviorType.SuperSkill];
             // The copy is built at the level of the caster's own SuperSkill, not at this role's
             // level.
