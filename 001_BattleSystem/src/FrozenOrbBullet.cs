@@ -63,9 +63,9 @@ namespace BattleSystem
                 angle = (float)battle.Random.randomValue(0f, 2 * (float)Math.PI);
             }
 
-            // 0.03333333333333333 is one fixed tick (1/30 s), so movement here is speed per second
+            // BattleDefine.FRAME_DELTA is one fixed tick (1/30 s), so movement here is speed per second
             // scaled to one tick.
-            position += moveDir * speed * 0.03333333333333333;
+            position += moveDir * speed * BattleDefine.FRAME_DELTA;
             Vector2d dir = Direction;
             // Direction is copied to a local before Set, so whether the facing changes depends on
             // Vector2d's copy semantics.
@@ -87,7 +87,7 @@ namespace BattleSystem
                     int localVar = i;
                     // Bursts are staggered over 0.2 s. With 4 bursts, burst i waits 0.05*i/(1/30)
                     // ticks, so the delays are 0, 1, 3 and 4 ticks after int truncation.
-                    battle.Trigger.WaitForTrigger((int)(0.2 / explosionCount * localVar / 0.03333333333333333),
+                    battle.Trigger.WaitForTrigger((int)(0.2 / explosionCount * localVar / BattleDefine.FRAME_DELTA),
                         () =>
                     {
                         Vector2d dir = Direction;
