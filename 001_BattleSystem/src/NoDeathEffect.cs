@@ -27,7 +27,7 @@ namespace BattleSystem
             effects.AddRange(buffs);
 
             // Seconds become frames at 30 per second, so a cd of 1.5 gives 45 frames.
-            this.CDFrame = (int)(data.cd / 0.03333333333333333);
+            this.CDFrame = (int)(data.cd / BattleDefine.FRAME_DELTA);
             maxCount = data.maxCount;
             times = data.times;
             EffectStatusMask = NODEATH;
@@ -62,7 +62,7 @@ namespace BattleSystem
             // hadCount, the older callback is skipped.
             int thisCount = ++hadCount;
             // The no-death status stays on for times seconds, at 30 frames per second.
-            deathRole.battle.Trigger.WaitForTrigger((int)(times / 0.03333333333333333), () =>
+            deathRole.battle.Trigger.WaitForTrigger((int)(times / BattleDefine.FRAME_DELTA), () =>
             {
                 if (thisCount != hadCount)
                 {
