@@ -8,7 +8,7 @@ namespace BattleSystem
     {
         protected override bool OnDummyRoleUpdate()
         {
-            position += moveDir * speed * 0.03333333333333333;
+            position += moveDir * speed * BattleDefine.FRAME_DELTA;
             return base.OnDummyRoleUpdate();
         }
     }
