@@ -509,9 +509,9 @@ namespace BattleSystem
         {
             _trigger.Update();
             if (mylmmanager != null)
-                mylmmanager.Update(Frame * 0.03333333333333333);
+                mylmmanager.Update(Frame * BattleDefine.FRAME_DELTA);
             if (enemylmmanager != null)
-                enemylmmanager.Update(Frame * 0.03333333333333333);
+                enemylmmanager.Update(Frame * BattleDefine.FRAME_DELTA);
 
             // The timeout is checked before the wipe checks, so past frame 5490 camp 1 wins even
             // if the defenders fall on that same frame. Delayed events for this frame have already
