@@ -102,14 +102,14 @@ namespace BattleSystem
             bool alive;
             // The bullet arrives when the remaining distance is less than one tick's travel. It
             // then lands exactly on the target and ends only if isClearWhenMaxAttackCount is set.
-            if (distance < speed * 0.03333333333333333)
+            if (distance < speed * BattleDefine.FRAME_DELTA)
             {
                 position = _targetPos;
                 alive = !isClearWhenMaxAttackCount;
             }
             else
             {
-                position += moveDir * speed * 0.03333333333333333;
+                position += moveDir * speed * BattleDefine.FRAME_DELTA;
                 alive = true;
             }
 
@@ -124,7 +124,7 @@ namespace BattleSystem
 
             // The clock advances before the timeout check, so the bullet gets at most about
             // timeOut*30 ticks.
-            timePassed += 0.03333333333333333;
+            timePassed += BattleDefine.FRAME_DELTA;
             if (timePassed > timeOut)
             {
                 return false;
