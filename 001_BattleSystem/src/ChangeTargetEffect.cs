@@ -55,21 +55,20 @@ namespace BattleSystem
 				return;
 			}
 			// A posType other than Near, Far or Wall never matches, so it only ever disperses.
-			bool flag = false;
-			ERolePosType eRolePosType = posType;
-			switch (eRolePosType)
+			bool isMatch = false;
+			switch (posType)
 			{
 			case ERolePosType.Near:
-				flag = battleRole.IsNearType();
+				isMatch = battleRole.IsNearType();
 				break;
 			case ERolePosType.Far:
-				flag = battleRole.IsFarType();
+				isMatch = battleRole.IsFarType();
 				break;
 			case ERolePosType.Wall:
-				flag = battleRole.Data.battleRoleType == EBattleRoleType.Wall;
+				isMatch = battleRole.Data.battleRoleType == EBattleRoleType.Wall;
 				break;
 			}
-			if (flag)
+			if (isMatch)
 			{
 				// Effects are added once per matching streak; a second matching pick is ignored
 				// while adds holds any.
@@ -92,9 +91,9 @@ namespace BattleSystem
 					{
 						continue;
 					}
-					for (int num = 0; num < WorkingEffects.Length; num++)
+					for (int j = 0; j < WorkingEffects.Length; j++)
 					{
-						Effect effect = Effect.CreateEffect<Effect>(WorkingEffects[num], behavior);
+						Effect effect = Effect.CreateEffect<Effect>(WorkingEffects[j], behavior);
 						effect.Init(Caster, ProcessData);
 						list[i].AddEffects(effect);
 						adds.Add(effect);
