@@ -94,26 +94,26 @@ namespace BattleSystem
 			{
 				return true;
 			}
-			bool flag;
+			bool conditionsMet;
 			// isCombine requires all comparers to pass, otherwise one is enough; each comparer is
 			// called either way.
 			if (isCombine)
 			{
-				flag = true;
+				conditionsMet = true;
 				for (int i = 0; i < conditions.Length; i++)
 				{
-					flag &= conditions[i].GetComparerResult(self, sceneEventParam);
+					conditionsMet &= conditions[i].GetComparerResult(self, sceneEventParam);
 				}
 			}
 			else
 			{
-				flag = false;
+				conditionsMet = false;
 				for (int i = 0; i < conditions.Length; i++)
 				{
-					flag |= conditions[i].GetComparerResult(self, sceneEventParam);
+					conditionsMet |= conditions[i].GetComparerResult(self, sceneEventParam);
 				}
 			}
-			return flag;
+			return conditionsMet;
 		}
 	}
 }
