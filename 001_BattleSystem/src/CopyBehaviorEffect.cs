@@ -55,10 +55,10 @@ namespace BattleSystem
         private void OnCastSkill(object[] args)
         {
             BattleRole role = (BattleRole)args[0];
-            BattleBehavior bb = (BattleBehavior)args[1];
+            BattleBehavior castBehavior = (BattleBehavior)args[1];
             // Copied casts are never copied again; when this role casts its copy, the slot returns
             // to its own skill.
-            if (bb.isCopy)
+            if (castBehavior.isCopy)
             {
                 if (role.UUID == me.UUID)
                     me.behaviors[EBehaviorType.SuperSkill] = meSuperSkill;
@@ -72,7 +72,7 @@ namespace BattleSystem
                 return;
             // skillType is a bit mask built from the configured ids; any shared bit allows the
             // copy.
-            if ((skillType & bb.skillType) == 0) return;
+            if ((skillType & castBehavior.skillType) == 0) return;
             if (!CheckProbability(me)) return;
             // The cooldown starts only once every check has passed, so a failed roll does not use
             // it up.
@@ -80,7 +80,7 @@ namespace BattleSystem
             BattleBehavior roleSuperSkill = (BattleBehavior)role.behaviors[EBehaviorType.SuperSkill];
             // The copy is built at the level of the caster's own SuperSkill, not at this role's
             // level.
-            BattleBehavior behavior = ConfigManager.Instance.GetConfigFromDic<BattleBehaviorConfig>(bb.id, 
+            BattleBehavior behavior = ConfigManager.Instance.GetConfigFromDic<BattleBehaviorConfig>(castBehavior.id, 
                     new LevelVaryingExtension(new int[] { ((LevelVaryingExtension)roleSuperSkill.Config.VaryingExtension).Lv[0] })).GetObject();
             // A copy costs no rage and is marked so that casting it restores the original skill.
             behavior.rageCost = 0;
