@@ -16,13 +16,13 @@ namespace BattleSystem
         public override void OnStart(BattleRole target)
         {
             base.OnStart(target);
-            BattleRole target2;
+            BattleRole deathSource;
             // For a bullet, the death that counts is the shooter's, not the bullet's.
             if (Caster is Bullet)
-                target2 = ((Bullet)Caster).caster;
+                deathSource = ((Bullet)Caster).caster;
             else
-                target2 = Caster;
-            target2.AddEvent(EActionEvent.BeKilled, OnDeath);
+                deathSource = Caster;
+            deathSource.AddEvent(EActionEvent.BeKilled, OnDeath);
             for (int i = 0; i < targetEffects.Count; i++)
 			{
 			    var e = Effect.CreateEffect<Effect>(targetEffects[i], behavior);
@@ -46,14 +46,14 @@ namespace BattleSystem
         public override void OnEnd(BattleRole target)
         {
             base.OnEnd(target);
-            BattleRole target2;
+            BattleRole deathSource;
             if(Caster is Bullet)
-                target2= ((Bullet)Caster).caster;
+                deathSource= ((Bullet)Caster).caster;
             else
-                target2=Caster;
+                deathSource=Caster;
             // Uses the same source choice as OnStart so that the handler added there is the one
             // removed.
-            target2.RemoveEvent(EActionEvent.BeKilled, OnDeath);
+            deathSource.RemoveEvent(EActionEvent.BeKilled, OnDeath);
         }
         public override void SetData(params object[] args)
         {
