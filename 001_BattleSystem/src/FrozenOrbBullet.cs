@@ -84,14 +84,14 @@ namespace BattleSystem
                 {
                     // Copying i keeps each delayed callback on its own index instead of the shared
                     // loop variable.
-                    int localVar = i;
+                    int burstIndex = i;
                     // Bursts are staggered over 0.2 s. With 4 bursts, burst i waits 0.05*i/(1/30)
                     // ticks, so the delays are 0, 1, 3 and 4 ticks after int truncation.
-                    battle.Trigger.WaitForTrigger((int)(0.2 / explosionCount * localVar / BattleDefine.FRAME_DELTA),
+                    battle.Trigger.WaitForTrigger((int)(0.2 / explosionCount * burstIndex / BattleDefine.FRAME_DELTA),
                         () =>
                     {
                         Vector2d dir = Direction;
-                        dir.Set((float)Math.Cos(dRot * localVar), (float)Math.Sin(dRot * localVar));
+                        dir.Set((float)Math.Cos(dRot * burstIndex), (float)Math.Sin(dRot * burstIndex));
 
                         foreach (IActionEvent action in bulletSkills[2])
                         {
