@@ -16,10 +16,10 @@ namespace BattleSystem
 		public override void SetData (params object[] args)
 		{
 			base.SetData(args);
-			var c= (AttackSpeedEffectConfig)args[0];
-			speedAdd = c.addPer;
-			isStackable = c.IsStackable;
-			maxLayers = c.maxLayers;
+			var config= (AttackSpeedEffectConfig)args[0];
+			speedAdd = config.addPer;
+			isStackable = config.IsStackable;
+			maxLayers = config.maxLayers;
 		}
 
 		/// <summary>
