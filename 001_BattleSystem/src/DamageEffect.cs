@@ -84,19 +84,19 @@ namespace BattleSystem
             uint result = 0;
             var damage = BattleUtils.CorrectionDamage(Attacker, target, _damageResult,
                 critStatus, critRate, dodgeStatus, ref result);
-            var d = BattleUtils.ApplyShield(target, damage);
+            var finalDamage = BattleUtils.ApplyShield(target, damage);
 
             if (Attacker.Data.battleRoleType != EBattleRoleType.Loong)
             {
                 // The last argument is true only when this effect belongs to the attacker's basic
                 // attack behavior.
-                d = BattleUtils.ApplyTroopArr(Attacker, target, d, Attacker.behaviors[EBehaviorType.Attack] == behavior);
+                finalDamage = BattleUtils.ApplyTroopArr(Attacker, target, finalDamage, Attacker.behaviors[EBehaviorType.Attack] == behavior);
             }
 
             // The damage is truncated to int here, so a fractional part such as 12.9 is dealt as
             // 12.
-            BattleUtils.ApplyDamage(Attacker, target, (int)d, ID);
-            BattleUtils.ApplyDamageAction(Attacker, target, attackType, (int)d, result,ProcessData, behavior, duration);
+            BattleUtils.ApplyDamage(Attacker, target, (int)finalDamage, ID);
+            BattleUtils.ApplyDamageAction(Attacker, target, attackType, (int)finalDamage, result,ProcessData, behavior, duration);
             // A zero duration makes this a one-shot hit; any other value keeps the effect
             // triggering.
             return duration != 0;
