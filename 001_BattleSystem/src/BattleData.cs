@@ -71,19 +71,19 @@ namespace BattleSystem
             {
                 ErlArray erl = erlData.Value.GetErlArray(i);
 
-                string st = erl.Value.GetAtom(0);
+                string key = erl.Value.GetAtom(0);
 
-                if (st == "seed")
+                if (key == "seed")
                 {
                     randomSeed = erl.Value.GetInt(1);
                 }
-                else if (st == "auto")
+                else if (key == "auto")
                 {
                     // The server sends 0 to mean manual play is allowed; any other value leaves
                     // the battle automatic.
                     isCanManual = erl.Value.GetInt(1) == 0;
                 }
-                else if (st == "fight_role")
+                else if (key == "fight_role")
                 {
                     ErlArray attackRole = erl.Value.GetErlArray(1); // 攻击方
 
@@ -148,7 +148,7 @@ namespace BattleSystem
                     // tuple is not tagged battlefield.
                     myLosePer = attackRole.Value[13] is ErlByte ? 0 : attackRole.Value.GetInt(13) / 10000f;
                 }
-                else if (st == "fight_enemy")
+                else if (key == "fight_enemy")
                 {
                     ErlList defenseRole = erl.Value.GetErlList(1);
 
@@ -231,11 +231,11 @@ namespace BattleSystem
                         enemyLosePer = firstEnemy.Value[13] is ErlByte ? 0 : firstEnemy.Value.GetInt(13) / 10000f;
                     }
                 }
-                else if (st == "duplicate_sid")
+                else if (key == "duplicate_sid")
                 {
                     battleId = erl.Value.GetInt(1);
                 }
-                else if (st == "fight_type")
+                else if (key == "fight_type")
                 {
                     fightType = erl.Value.GetInt(1);
                 }
