@@ -83,11 +83,11 @@ namespace BattleSystem
 
 
             for (int i = 0; i < configs.Count; i++) {
-                TroopCountConfig config1 = configs [i];
-                if (config1.id / 100 == headId) {
-                    long[] points = TroopCountConfig.GetTroopHpList (troop, config1);
+                TroopCountConfig rowConfig = configs [i];
+                if (rowConfig.id / 100 == headId) {
+                    long[] points = TroopCountConfig.GetTroopHpList (troop, rowConfig);
                     if (points != null) {
-                        config = config1;
+                        config = rowConfig;
                         return points;
                     }
                 }
