@@ -45,34 +45,34 @@ namespace BattleSystem
 			
 			// Positions are divided by cell size to get cell indices, e.g. x 25 with width 10
 			// gives column 2.5.
-			double speci = role.mZonePosition.x ;
-			double speco = role.mZonePosition.y ;
+			double cellX = role.mZonePosition.x ;
+			double cellY = role.mZonePosition.y ;
 			
-			speci/=_unitWidth ;
-			speco/=_unitHeight;
+			cellX/=_unitWidth ;
+			cellY/=_unitHeight;
 			
 			// With round 1 that column spans cells 1 to 3; the casts truncate toward zero, so
 			// slightly negative bounds become 0.
-			var mini = (int)(speci - round);
-			var maxi = (int)(speci + round);
-			var mino = (int)(speco - round);
-			var maxo = (int)(speco + round);
+			var minX = (int)(cellX - round);
+			var maxX = (int)(cellX + round);
+			var minY = (int)(cellY - round);
+			var maxY = (int)(cellY + round);
 			
 			// Only the low edge past the grid returns null; a high edge is clamped to the last
 			// cell.
-			if (mini>=_zones.Length)return null ;
-			if (maxi>=_zones.Length)maxi=_zones.Length-1;
-			if (mino>=_zones[0].Length)return null ;
-			if (maxo>=_zones[0].Length)maxo=_zones[0].Length-1;
-			if (mini<0)mini=0;
-			if (mino<0)mino=0;
+			if (minX>=_zones.Length)return null ;
+			if (maxX>=_zones.Length)maxX=_zones.Length-1;
+			if (minY>=_zones[0].Length)return null ;
+			if (maxY>=_zones[0].Length)maxY=_zones[0].Length-1;
+			if (minX<0)minX=0;
+			if (minY<0)minY=0;
 			
 			// The same list is returned on every call, so a caller must finish with it before the
 			// next query.
 			tempList.Clear();
-			for (var i = mini; i <=maxi; i++)
+			for (var i = minX; i <=maxX; i++)
 			{
-				for (var j = mino; j <=maxo; j++){
+				for (var j = minY; j <=maxY; j++){
 					tempList.AddRange(_zones[i][j]);
 				}
 			}
@@ -86,27 +86,27 @@ namespace BattleSystem
 		[MethodImpl(MethodImplOptions.NoInlining)] 
 		public void Update(BattleRole role){
 			
-			var p = (int)(role.mZonePosition.x/_unitWidth) ;
-			var q = (int)(role.mZonePosition.y/_unitHeight);
+			var cellX = (int)(role.mZonePosition.x/_unitWidth) ;
+			var cellY = (int)(role.mZonePosition.y/_unitHeight);
 			
 			// A role that moves off the grid keeps its old cell rather than being removed.
-			if (p<0)return;
-			if (p>=_zones.Length) return;
-			if (q<0)return;
-			if (q>=_zones[0].Length)return;
+			if (cellX<0)return;
+			if (cellX>=_zones.Length) return;
+			if (cellY<0)return;
+			if (cellY>=_zones[0].Length)return;
 
 			var zoneX = role.mZoneX ;
 			var zoneY = role.mZoneY ;
 			
 			// Nothing is done while the role stays in its recorded cell.
-			if (p==zoneX && q ==zoneY)return ;
+			if (cellX==zoneX && cellY ==zoneY)return ;
 			
 			// This relies on mZoneX and mZoneY naming the cell the role is actually in.
 			_zones[zoneX][zoneY].RemoveAtFast(role);
-			_zones[p][q].Add(role);
+			_zones[cellX][cellY].Add(role);
 			
-			role.mZoneX = p;
-			role.mZoneY = q ;
+			role.mZoneX = cellX;
+			role.mZoneY = cellY ;
 		}
 
 		/// <summary>
@@ -118,28 +118,27 @@ namespace BattleSystem
 		{
 			if (_zones==null)
 				return;
-			int p,q;
-			ArrayList<BattleRole> temp, lockList = null;
+			int cellX,cellY;
+			ArrayList<BattleRole> zone;
 			for (int i = 0; i < nodes.Length; i++)
 			{
 			    if (nodes[i] == null) continue;
-				p = (int)(nodes[i].mZonePosition.x / _unitWidth);
-			    if (p < 0) continue;
-			    if (p >= _zones.Length) continue;
+				cellX = (int)(nodes[i].mZonePosition.x / _unitWidth);
+			    if (cellX < 0) continue;
+			    if (cellX >= _zones.Length) continue;
 
-			    q = (int)(nodes[i].mZonePosition.y / _unitHeight);
-			    if (q < 0) continue;
-			    if (q >= _zones[0].Length) continue;
+			    cellY = (int)(nodes[i].mZonePosition.y / _unitHeight);
+			    if (cellY < 0) continue;
+			    if (cellY >= _zones[0].Length) continue;
 
 			    // Each cell is locked on its own, so adds to different cells do not wait on each
 			    // other.
-			    temp = _zones[p][q];
-			    lockList = temp;
-			    lock (lockList)
+			    zone = _zones[cellX][cellY];
+			    lock (zone)
 			    {
-                    temp.Add(nodes[i]);
-                    nodes[i].mZoneX = p;
-                    nodes[i].mZoneY = q;
+                    zone.Add(nodes[i]);
+                    nodes[i].mZoneX = cellX;
+                    nodes[i].mZoneY = cellY;
                 }
             }
 			
@@ -150,20 +149,19 @@ namespace BattleSystem
 			if (_zones==null)
 				return;
 
-			int p = (int)(node.mZonePosition.x/_unitWidth);
-			if (p<0)return;
-			if (p>=_zones.Length)return;
+			int cellX = (int)(node.mZonePosition.x/_unitWidth);
+			if (cellX<0)return;
+			if (cellX>=_zones.Length)return;
 
-			int q = (int)(node.mZonePosition.y/_unitHeight);
-			if (q<0)return;
-			if (q>=_zones[0].Length)return;
+			int cellY = (int)(node.mZonePosition.y/_unitHeight);
+			if (cellY<0)return;
+			if (cellY>=_zones[0].Length)return;
 
-			var temp = _zones[p][q];
-			var lockList = temp;
-			lock (lockList){
-				temp.Add(node);
-				node.mZoneX = p;
-				node.mZoneY = q;
+			var zone = _zones[cellX][cellY];
+			lock (zone){
+				zone.Add(node);
+				node.mZoneX = cellX;
+				node.mZoneY = cellY;
 			}
 		}
 
@@ -180,18 +178,17 @@ namespace BattleSystem
 				return;
 			
 			// The cell is found from mZoneX and mZoneY, the cell the role was last placed in.
-			var p = node.mZoneX;
-			if (p<0)return;
-			if (p>=_zones.Length)return ;
+			var cellX = node.mZoneX;
+			if (cellX<0)return;
+			if (cellX>=_zones.Length)return ;
 			
-			var q = node.mZoneY;
-			if (q<0)return;
-			if (q>=_zones[0].Length)return;
+			var cellY = node.mZoneY;
+			if (cellY<0)return;
+			if (cellY>=_zones[0].Length)return;
 			
-			var temp = _zones[p][q];
-			var lockList = temp;
-			lock (lockList){
-				temp.RemoveAtFast(node);
+			var zone = _zones[cellX][cellY];
+			lock (zone){
+				zone.RemoveAtFast(node);
 				// After removal the recorded cell reads as 0,0, the same as a role really in the
 				// first cell.
 				node.mZoneX = 0;
