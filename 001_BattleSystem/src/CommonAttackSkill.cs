@@ -103,9 +103,9 @@ namespace BattleSystem {
                     if (effectProbability == 1 || caster.battle.Random.randomDouble() < effectProbability) {
                         foreach (var r in skillEffects) {
                             
-                            var se = Effect.CreateEffect<Effect>(r, behavior);
-                            se.Init(caster, processData);
-                            target.AddEffects(se);
+                            var effect = Effect.CreateEffect<Effect>(r, behavior);
+                            effect.Init(caster, processData);
+                            target.AddEffects(effect);
 
                         }
                     }
@@ -152,18 +152,18 @@ namespace BattleSystem {
 
         [MethodImpl (MethodImplOptions.NoInlining)]
         public override BattleSkill GetObject() {
-            var rt = new CommonAttackSkill();
-            SetData(rt);
-            rt.isBullet = isBullet;
-            rt.skillId = id;
+            var skill = new CommonAttackSkill();
+            SetData(skill);
+            skill.isBullet = isBullet;
+            skill.skillId = id;
             // A damageConfig that is not a DamageEffectConfig gives null here, and the next line
             // then throws.
-            rt.DamageConfig = damageConfig as DamageEffectConfig;
+            skill.DamageConfig = damageConfig as DamageEffectConfig;
             // This copy is overwritten from DConfig on every hit, so this value is only a starting
             // one.
-            rt.ignoreDefValue = rt.DamageConfig.IgnoreDefValue;
-            rt.flySpeed = bulletSpeed;
-            return rt;
+            skill.ignoreDefValue = skill.DamageConfig.IgnoreDefValue;
+            skill.flySpeed = bulletSpeed;
+            return skill;
         }
 
         public readonly double[] Offset = new double[3];
