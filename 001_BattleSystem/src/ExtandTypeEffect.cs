@@ -67,10 +67,10 @@ namespace BattleSystem
             // The handler expects the affected effect at index 1 of the event arguments; anything
             // that isn't a BattleEffect is ignored.
             Effect effect = (Effect)args[1];
-            var be = effect as BattleEffect;
-            if      (be  == null)       return;
+            var battleEffect = effect as BattleEffect;
+            if      (battleEffect  == null)       return;
             // An effect matches when any type bit overlaps; failing that, its ID must be in ids.
-            if      ((targetTypes & be.EffectTypeMask) == 0)
+            if      ((targetTypes & battleEffect.EffectTypeMask) == 0)
             {
                 if (ids == null || !ids.Contains(effect.ID))
                 {
@@ -79,7 +79,7 @@ namespace BattleSystem
             }
             // The same overtime is added each time the event fires for a matching effect, so
             // repeated events keep stacking.
-            be.duration += overtime;
+            battleEffect.duration += overtime;
         }
     }
 }
