@@ -13,23 +13,23 @@ namespace BattleSystem
 		/// Removes all.
 		/// </summary>
 		/// <returns>The number of items removed from the list.</returns>
-		/// <param name="array">Array.</param>
+		/// <param name="list">List.</param>
 		/// <param name="match">Match.</param>
 		/// <typeparam name="T">The 1st type parameter.</typeparam>
 		[MethodImpl(MethodImplOptions.NoInlining)] 
-		public static int RemoveAll<T> (this LinkedList<T> array, CallbackBool<T,BattleRole> match, BattleRole role){
+		public static int RemoveAll<T> (this LinkedList<T> list, CallbackBool<T,BattleRole> match, BattleRole role){
 			
-			var linkNode = array.First ;
+			var linkNode = list.First ;
 			var count = 0 ;
 			while (linkNode!=null){
 				// Next is read before any removal so the walk can continue after the current node
 				// is taken out.
-				var tempNode = linkNode.Next ;
+				var nextNode = linkNode.Next ;
 				if (match(linkNode.Value,role)){
-					array.Remove(linkNode) ;
+					list.Remove(linkNode) ;
 					count++ ;
 				}
-				linkNode = tempNode ;
+				linkNode = nextNode ;
 			}
 			return count ;
 		}
