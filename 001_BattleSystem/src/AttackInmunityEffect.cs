@@ -33,8 +33,8 @@ namespace BattleSystem
         public override void OnStart(BattleRole target)
         {
             base.OnStart(target);
-            target.AddEvent((ERoleEvent)(_isForSelf ? ERoleEvent.BeSendEffect : ERoleEvent.SendEffect), OnEffect);
-            target.AddEvent((ERoleEvent)(_isForSelf ? ERoleEvent.BeCommonAttack: ERoleEvent.CommonAttack), OnCommonAttack);
+            target.AddEvent(_isForSelf ? ERoleEvent.BeSendEffect : ERoleEvent.SendEffect, OnEffect);
+            target.AddEvent(_isForSelf ? ERoleEvent.BeCommonAttack: ERoleEvent.CommonAttack, OnCommonAttack);
         }
 
         /// <summary>
@@ -44,8 +44,8 @@ namespace BattleSystem
         public override void OnEnd(BattleRole target)
         {
             base.OnEnd(target);
-            target.RemoveEvent((ERoleEvent)(_isForSelf ? ERoleEvent.BeSendEffect : ERoleEvent.SendEffect), OnEffect);
-            target.RemoveEvent((ERoleEvent)(_isForSelf ? ERoleEvent.BeCommonAttack : ERoleEvent.CommonAttack), OnCommonAttack);
+            target.RemoveEvent(_isForSelf ? ERoleEvent.BeSendEffect : ERoleEvent.SendEffect, OnEffect);
+            target.RemoveEvent(_isForSelf ? ERoleEvent.BeCommonAttack : ERoleEvent.CommonAttack, OnCommonAttack);
         }
 
         private void OnCommonAttack(params object[] args)
