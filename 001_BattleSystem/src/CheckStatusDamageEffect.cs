@@ -42,15 +42,15 @@ namespace BattleSystem
         public override void OnStart(BattleRole target)
         {
             base.OnStart(target);
-            target.AddEvent((ERoleEvent)(isForSelf ? ERoleEvent.BeCommonAttack : ERoleEvent.CommonAttack), OnCommonAttack);
-            target.AddEvent((ERoleEvent)(isForSelf ? ERoleEvent.BeSendEffect : ERoleEvent.SendEffect), OnEffect);
+            target.AddEvent(isForSelf ? ERoleEvent.BeCommonAttack : ERoleEvent.CommonAttack, OnCommonAttack);
+            target.AddEvent(isForSelf ? ERoleEvent.BeSendEffect : ERoleEvent.SendEffect, OnEffect);
         }
 
         public override void OnEnd(BattleRole target)
         {
             base.OnEnd(target);
-            target.RemoveEvent((ERoleEvent)(isForSelf ? ERoleEvent.BeCommonAttack : ERoleEvent.CommonAttack), OnCommonAttack);
-            target.RemoveEvent((ERoleEvent)(isForSelf ? ERoleEvent.BeSendEffect : ERoleEvent.SendEffect), OnEffect);
+            target.RemoveEvent(isForSelf ? ERoleEvent.BeCommonAttack : ERoleEvent.CommonAttack, OnCommonAttack);
+            target.RemoveEvent(isForSelf ? ERoleEvent.BeSendEffect : ERoleEvent.SendEffect, OnEffect);
         }
 
 
