@@ -130,7 +130,7 @@ namespace BattleSystem
             slgBattle.battleType = (EBattleType)data.fightType;
             slgBattle.battleTypeInt = data.fightType;
 
-            ((RandomBase)battle.Random).setSeed(data.randomSeed);
+            battle.Random.setSeed(data.randomSeed);
 
             slgBattle._isCanManual = data.isCanManual;//能否手动
             slgBattle._autoFight = !data.isCanManual;//自动战斗
@@ -683,7 +683,7 @@ namespace BattleSystem
                         EBattleRoleType.Chief, EBehaviorType.Attack, ref config);
                 }
 
-                r.behaviors[EBehaviorType.Attack] = (Behavior)config.GetObject();
+                r.behaviors[EBehaviorType.Attack] = config.GetObject();
             }
 
             r.behaviors[EBehaviorType.StartSkill] = null;
@@ -695,7 +695,7 @@ namespace BattleSystem
                     BattleBehaviorConfig.BehaviorConfigChange(skillBuffs[i],
                         EBattleRoleType.Chief, EBehaviorType.StartSkill, ref starConfig);
                 }
-                r.behaviors[EBehaviorType.StartSkill] = (Behavior)starConfig.GetObject();
+                r.behaviors[EBehaviorType.StartSkill] = starConfig.GetObject();
             }
 
             r.behaviors[EBehaviorType.SuperSkill] = null;
@@ -710,7 +710,7 @@ namespace BattleSystem
                     BattleBehaviorConfig.BehaviorConfigChange(skillBuffs[i],
                         EBattleRoleType.Chief, EBehaviorType.SuperSkill, ref skillConfig);
                 }
-                r.behaviors[EBehaviorType.SuperSkill] = (Behavior)skillConfig.GetObject();
+                r.behaviors[EBehaviorType.SuperSkill] = skillConfig.GetObject();
             }
 
             // Attack speed is the inverse of the attack cooldown. For example, a cd of 0.5 gives 2
@@ -929,7 +929,7 @@ namespace BattleSystem
                 }
             }
 
-            role.behaviors[EBehaviorType.Attack] = (Behavior)config.GetObject();
+            role.behaviors[EBehaviorType.Attack] = config.GetObject();
             attribute.SetBaseProperty(ERoleProperty.AttackSpeed,
                 roleConfig.Attack == null
                     ? 0
