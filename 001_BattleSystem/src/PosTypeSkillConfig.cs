@@ -18,7 +18,7 @@ public class PosTypeSkillConfig : EffectSkillConfig
         SetData(skill);
         // Soldier types are merged into one bit mask; a null list gives 0, which the skill treats
         // as allowing every type.
-        skill.Soldiers = Soldiers != null ? (uint) BattleUtils.CombineMask<SoldierType>(Soldiers) : 0;
+        skill.Soldiers = Soldiers != null ? BattleUtils.CombineMask<SoldierType>(Soldiers) : 0;
         return skill;
     }
 }
