@@ -82,43 +82,43 @@ namespace BattleSystem
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void LoadAdvanceAI()
         {
-            AICondition i = new AICondition();
-            i.Negative.Add(ABS_ENEMY_DETECTED);
-            i.Negative.Add(ABS_ROLE_IN_CONTROLLED);
-            AddDecisions(ABD_ADVANCE, i);
+            AICondition condition = new AICondition();
+            condition.Negative.Add(ABS_ENEMY_DETECTED);
+            condition.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            AddDecisions(ABD_ADVANCE, condition);
             AddDecisionInfoEvents(ABD_ADVANCE, new DecisionDoneCallBack(OnAdvanceDecisionDone));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void LoadAttackAI()
         {
-            AICondition i = new AICondition();
-            i.Positive.Add(ABS_IN_MAX_RANGE);
-            i.Positive.Add(ABS_ATTACK_OUT_CD);
-            i.Negative.Add(ABS_ROLE_IN_CONTROLLED);
-            AddDecisions(ABD_ATTACK, i);
+            AICondition condition = new AICondition();
+            condition.Positive.Add(ABS_IN_MAX_RANGE);
+            condition.Positive.Add(ABS_ATTACK_OUT_CD);
+            condition.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            AddDecisions(ABD_ATTACK, condition);
             AddDecisionInfoEvents(ABD_ATTACK, new DecisionDoneCallBack(OnAttackDecisionDone));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void LoadSuperSkillAI()
         {
-            AICondition i = new AICondition();
-            i.Positive.Add(ABS_IN_MAX_RANGE);
-            i.Positive.Add(ABS_SUPER_SKILL_CHARGED);
-            i.Negative.Add(ABS_ROLE_IN_CONTROLLED);
-            AddDecisions(ABD_SUPER_SKILL, i);
+            AICondition condition = new AICondition();
+            condition.Positive.Add(ABS_IN_MAX_RANGE);
+            condition.Positive.Add(ABS_SUPER_SKILL_CHARGED);
+            condition.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            AddDecisions(ABD_SUPER_SKILL, condition);
             AddDecisionInfoEvents(ABD_SUPER_SKILL, new DecisionDoneCallBack(OnSuperSkillDecisionDone));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void LoadGetCloseAI()
         {
-            AICondition i = new AICondition();
-            i.Positive.Add(ABS_ENEMY_DETECTED);
-            i.Negative.Add(ABS_IN_MAX_RANGE);
-            i.Negative.Add(ABS_ROLE_IN_CONTROLLED);
-            AddDecisions(ABD_GET_CLOSE, i);
+            AICondition condition = new AICondition();
+            condition.Positive.Add(ABS_ENEMY_DETECTED);
+            condition.Negative.Add(ABS_IN_MAX_RANGE);
+            condition.Negative.Add(ABS_ROLE_IN_CONTROLLED);
+            AddDecisions(ABD_GET_CLOSE, condition);
             AddDecisionInfoEvents(ABD_GET_CLOSE, new DecisionDoneCallBack(OnGetCloseDecisionDone));
         }
 
@@ -164,21 +164,21 @@ namespace BattleSystem
                 _role.DoDefaultBehavior(false);
                 return;
             }
-            MoveToBehavior i = (MoveToBehavior)_role.behaviors[EBehaviorType.MoveTo];
-            i.destination = Destination;
-            i.speed = Role.Data[ERoleProperty.MoveSpeed];
-            _role.DoBehavior(i, false);
+            MoveToBehavior behavior = (MoveToBehavior)_role.behaviors[EBehaviorType.MoveTo];
+            behavior.destination = Destination;
+            behavior.speed = Role.Data[ERoleProperty.MoveSpeed];
+            _role.DoBehavior(behavior, false);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public virtual void OnAttackDecisionDone()
         {
-            Behavior i = _role.behaviors[EBehaviorType.Attack];
+            Behavior behavior = _role.behaviors[EBehaviorType.Attack];
             Role.DispatchEvent(EActionEvent.ReadyAttackOrSkill);
             // The battle switches to Fight as soon as any attack is chosen, even if the behavior
             // then fails to start.
             Role.battle.State = EBattleState.Fight;
-            if (!Role.DoBehavior(i, false))
+            if (!Role.DoBehavior(behavior, false))
             {
                 Role.DoDefaultBehavior(false);
             }
@@ -187,11 +187,11 @@ namespace BattleSystem
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void OnSuperSkillDecisionDone()
         {
-            Behavior i = Role.behaviors[EBehaviorType.SuperSkill];
+            Behavior behavior = Role.behaviors[EBehaviorType.SuperSkill];
             // A super skill also signals BattleReady to the whole scene before the role acts.
             Role.Scene.DispatchEvent(EBattleEvent.BattleReady);
             Role.DispatchEvent(EActionEvent.ReadyAttackOrSkill);
-            if (!Role.DoBehavior(i, false))
+            if (!Role.DoBehavior(behavior, false))
             {
                 Role.DoDefaultBehavior(false);
             }
@@ -200,7 +200,7 @@ namespace BattleSystem
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void OnGetCloseDecisionDone()
         {
-            MoveBehavior i = (MoveBehavior)_role.behaviors[EBehaviorType.Move];
+            MoveBehavior behavior = (MoveBehavior)_role.behaviors[EBehaviorType.Move];
             if (_role.Data[ERoleProperty.MoveSpeed] == 0.0)
             {
                 _role.DoDefaultBehavior(false);
@@ -212,8 +212,8 @@ namespace BattleSystem
                 _role.DoDefaultBehavior(false);
                 return;
             }
-            i.speed = Role.Data[ERoleProperty.MoveSpeed];
-            _role.DoBehavior(i, false);
+            behavior.speed = Role.Data[ERoleProperty.MoveSpeed];
+            _role.DoBehavior(behavior, false);
         }
     }
 }
