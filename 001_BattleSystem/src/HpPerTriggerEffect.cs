@@ -61,22 +61,22 @@ namespace BattleSystem
         {
             double nowhp = isPer ? self.Data[ERoleProperty.Hp] / self.Data[ERoleProperty.MaxHp] : self.Data[ERoleProperty.Hp];
             // Counts whole HpCd steps lost since the last grant. Example: HpCd 0.1, from 0.9 to
-            // 0.65 gives t = 2; the 0.05 left over is dropped.
-            int t = (int)((nowValue - nowhp) / HpCd);
-            // Healing gives a negative t, so bonuses are only ever added, never taken back here.
-            if (t <= 0)
+            // 0.65 gives steps = 2; the 0.05 left over is dropped.
+            int steps = (int)((nowValue - nowhp) / HpCd);
+            // Healing gives negative steps, so bonuses are only ever added, never taken back here.
+            if (steps <= 0)
                 return;
 
             // Set only after a grant, so losses smaller than one step add up across hits.
             nowValue = nowhp;
 
             if (isPropPer)
-                self.Data.AddBuffFactor(addProp, value * t);
+                self.Data.AddBuffFactor(addProp, value * steps);
             else
-                self.Data.AddBaseProperty(addProp, value * t);
+                self.Data.AddBaseProperty(addProp, value * steps);
 
             // The running total lets OnEnd undo every grant with one call.
-            hadAddValue += value*t;
+            hadAddValue += value*steps;
         }
 
         public override void OnEnd(BattleRole target)
