@@ -33,9 +33,9 @@ namespace BattleSystem
             {
                 // Scales each value by troop count: 5 with 3 troops becomes 15. Starting twice
                 // multiplies again, to 45.
-                int x = target.mTroops.Length;
+                int troopCount = target.mTroops.Length;
                 for (int i = 0; i < values.Length; i++)
-                    values[i] *= x;
+                    values[i] *= troopCount;
 
                 // Iterates over properties, so values and isMul must be at least as long as
                 // propertys.
