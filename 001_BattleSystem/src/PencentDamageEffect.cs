@@ -52,19 +52,19 @@ namespace BattleSystem
 
         private void OnEffectBeAdd(params object[] args)
         {
-            DamageEffect de = args[1] as DamageEffect;
-            if (de != null)
+            DamageEffect damageEffect = args[1] as DamageEffect;
+            if (damageEffect != null)
             {
-                de.damageFactor = pencent;
+                damageEffect.damageFactor = pencent;
             }
         }
 
         private void OnCommonBeAttack(params object[] args)
         {
-            CommonAttackSkill cas = args[0] as CommonAttackSkill;
-            if (cas != null)
+            CommonAttackSkill attackSkill = args[0] as CommonAttackSkill;
+            if (attackSkill != null)
             {
-                cas.damageFactor = pencent;
+                attackSkill.damageFactor = pencent;
             }
         }
     }
