@@ -123,9 +123,9 @@ namespace BattleSystem
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void SetDestination(Vector2d v)
+        public void SetDestination(Vector2d destination)
         {
-            Destination = v;
+            Destination = destination;
         }
 
         /// <summary>
