@@ -99,9 +99,9 @@ namespace BattleSystem
             addEffects(target, _isActive);
         }
 
-        void addEffects(BattleRole target, bool _isActive)
+        void addEffects(BattleRole target, bool isActive)
         {
-            if (_isActive)
+            if (isActive)
             {
                 // A chance of exactly 1 skips the random draw, so a certain effect never consumes
                 // a random number; any other value is compared against randomDouble().
