@@ -109,12 +109,12 @@ namespace BattleSystem
             AddEvent(role);
         }
 
-        private void AddEvent(BattleRole  Attacker)
+        private void AddEvent(BattleRole  attacker)
         {
-            if(!addEvents.Contains(Attacker))
+            if(!addEvents.Contains(attacker))
             {
-                addEvents.Add(Attacker);
-                Attacker.AddEvent(EBattleRoleEvent.ChangeTarget,OnChangeTarget,true);
+                addEvents.Add(attacker);
+                attacker.AddEvent(EBattleRoleEvent.ChangeTarget,OnChangeTarget,true);
             }
         }
         
