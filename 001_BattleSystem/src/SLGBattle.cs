@@ -357,7 +357,7 @@ namespace BattleSystem
             // manager reads as 0.
             switch (camp)
             {
-                case 0:
+                case BattleCamps.Attacker:
                     if (mylmmanager == null)
                         return 0;
                     else
@@ -376,7 +376,7 @@ namespace BattleSystem
             // call returns false.
             switch (camp)
             {
-                case 0:
+                case BattleCamps.Attacker:
                     if (mylmmanager == null)
                         return false;
                     else
@@ -399,7 +399,7 @@ namespace BattleSystem
                 // Battle, camp and lists are set before the role is added to the scene and zone
                 // and AddRole is dispatched, so listeners see the role already filed.
                 role.battle = this;
-                role.Camp = 0;
+                role.Camp = BattleCamps.Attacker;
                 AddAttacker(role);
                 Scene.AddObject(role);
                 mapZone.Add_(role);
@@ -421,7 +421,7 @@ namespace BattleSystem
             {
                 role = item;
                 role.battle = this;
-                role.Camp = 1;
+                role.Camp = BattleCamps.Deffener;
                 AddDefenser(role, battleIndex);
                 Scene.AddObject(role);
                 mapZone.Add_(role);
@@ -516,9 +516,9 @@ namespace BattleSystem
             // The timeout is checked before the wipe checks, so past frame 5490 camp 1 wins even
             // if the defenders fall on that same frame. Delayed events for this frame have already
             // fired.
-            if (Frame > 5490)
+            if (Frame > BattleDefine.BATTLEALLFRAME)
             {
-                _victorCamp = 1;
+                _victorCamp = BattleCamps.Deffener;
                 End();
                 return;
             }
@@ -534,7 +534,7 @@ namespace BattleSystem
         {
             switch (camp)
             {
-                case 0:
+                case BattleCamps.Attacker:
                     {
                         myAllCount--;
                         if (isTroop)
@@ -618,7 +618,7 @@ namespace BattleSystem
                 // the battle with camp 0 as victor.
                 if (_battleIndex >= _defensers.Count - 1)
                 {
-                    _victorCamp = 0;
+                    _victorCamp = BattleCamps.Attacker;
                     End();
                     return true;
                 }
@@ -630,7 +630,7 @@ namespace BattleSystem
             // check returns first and camp 0 wins.
             if (MyOver())
             {
-                _victorCamp = 1;
+                _victorCamp = BattleCamps.Deffener;
                 End();
                 return true;
             }
