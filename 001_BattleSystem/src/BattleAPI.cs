@@ -723,7 +723,7 @@ namespace BattleSystem
 
             // Camp 0 uses its own side's formation slot 0, and every other camp uses the enemy
             // slot 0.
-            r.position = points == null ? center : center + (((FightRoleData)roleData).camp == 0
+            r.position = points == null ? center : center + (((FightRoleData)roleData).camp == BattleCamps.Attacker
                 ? points.GetMyPos(0)
                 : points.GetEnemyPos(0));
             r.Camp = ((FightRoleData)roleData).camp;
