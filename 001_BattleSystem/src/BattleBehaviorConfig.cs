@@ -212,15 +212,15 @@ namespace BattleSystem
         {
             if (config is EffectPropertyChangeEffectConfig)
             {
-                EffectPropertyChangeEffectConfig ep = config as EffectPropertyChangeEffectConfig;
+                EffectPropertyChangeEffectConfig effectChange = config as EffectPropertyChangeEffectConfig;
                 // The default EBehaviorType means no behaviour filter. Any other value must match
                 // the effect's type.
-                if (eType != default(EBehaviorType) && eType != ep.effectType)
+                if (eType != default(EBehaviorType) && eType != effectChange.effectType)
                 {
                     return;
                 }
 
-                if (ep.roleType != roleType)
+                if (effectChange.roleType != roleType)
                 {
                     return;
                 }
@@ -238,12 +238,12 @@ namespace BattleSystem
                 // "1001+2+Effects+5+0+BattleSkills" reads skill 1001 of type 2 and field Effects,
                 // then holder 5 of type 0 and field BattleSkills. Missing parts or non-numeric ids
                 // throw.
-                string[] tempChanges = ep.skillIdAndPro.Split('+');
+                string[] tempChanges = effectChange.skillIdAndPro.Split('+');
                 long sid = long.Parse(tempChanges[0]);
                 int rType = int.Parse(tempChanges[1]);
                 string pName = tempChanges[2];
 
-                if (ep.isAdd)
+                if (effectChange.isAdd)
                 {
                     Config skillConfig = mainConfig.GetConfigByIdandType(sid, rType);//需要替换的技能
                     // If no skill matches, the call returns quietly. mainConfig is still the copy.
@@ -256,20 +256,20 @@ namespace BattleSystem
                     // The skill is deep-copied so that the shared skill config keeps its original
                     // effect list.
                     BattleSkillConfig newSkill = ConfigUtils.DeepCopy<BattleSkillConfig>(oldSkill);
-                    BattleEffectConfig addEffect = ConfigManager.Instance.GetConfigFromDic<BattleEffectConfig>(ep.TargetEffectId, ep.VaryingExtension);
+                    BattleEffectConfig addEffect = ConfigManager.Instance.GetConfigFromDic<BattleEffectConfig>(effectChange.TargetEffectId, effectChange.VaryingExtension);
 
                     object oldValue = newSkill.GetType().GetField(pName).GetValue(newSkill);
                     if (oldValue is IList<BattleEffectConfig>)
                     {
                         var originEffects = (IList<BattleEffectConfig>) oldValue;
 
-                        var newop = GetNewIList<BattleEffectConfig>(originEffects);
+                        var newEffects = GetNewIList<BattleEffectConfig>(originEffects);
 
                         // The added effect goes to the front of the list, ahead of the existing
                         // effects.
-                        newop.Insert(0, addEffect);
+                        newEffects.Insert(0, addEffect);
 
-                        ConfigUtils.SetConfigValue(newSkill, pName, newop);
+                        ConfigUtils.SetConfigValue(newSkill, pName, newEffects);
 
                         // The new effect and everything it references become dependencies of the
                         // new skill.
@@ -313,7 +313,7 @@ namespace BattleSystem
                     }
                     else
                     {
-                        Log.Error(ep.id + " 字段配置错误，ID为 " + cid + " 的配置表不是引用BattleSkillConfig的类型");
+                        Log.Error(effectChange.id + " 字段配置错误，ID为 " + cid + " 的配置表不是引用BattleSkillConfig的类型");
                     }
 
                     // The holder's references are rebuilt. First the old skill and all of its
@@ -353,7 +353,7 @@ namespace BattleSystem
                     var index = mainConfig.ConfigRef.Count - 1;
                     while (index > -1)
                     {
-                        if (mainConfig.ConfigRef[index] is BattleEffectConfig && mainConfig.ConfigRef[index].id == ep.TargetEffectId)
+                        if (mainConfig.ConfigRef[index] is BattleEffectConfig && mainConfig.ConfigRef[index].id == effectChange.TargetEffectId)
                         {
                             BattleEffectConfig newEffect = ConfigUtils.DeepCopy<BattleEffectConfig>(
                                 (BattleEffectConfig) mainConfig.ConfigRef[index]);
@@ -362,11 +362,11 @@ namespace BattleSystem
                             // that line up by index. For example "Damage^Range" with "10^2" and
                             // two operator names changes both fields. Fewer values or operators
                             // than names throws.
-                            string[] pNames = ep.EffectProperties.Split('^');
+                            string[] pNames = effectChange.EffectProperties.Split('^');
 
-                            string[] pValues = ep.ChangeValues.Split('^');
+                            string[] pValues = effectChange.ChangeValues.Split('^');
 
-                            string[] oprators = ep.Operators.Split('^');
+                            string[] oprators = effectChange.Operators.Split('^');
 
                             for (int i = 0; i < pNames.Length; i++)
                             {
@@ -375,35 +375,35 @@ namespace BattleSystem
                                 // The change value is parsed as the same runtime type as the
                                 // current field value. A null field value throws here.
                                 object changeValue = ConfigManager.ParseConfigField(newEffect, pValues[i],
-                                    oldValue.GetType(), ep.VaryingExtension);
+                                    oldValue.GetType(), effectChange.VaryingExtension);
 
                                 object _operator = Enum.Parse(typeof(HonorCore.Misc.OperatorUtils.OperatorCode), oprators[i]);
 
                                 if (_operator is HonorCore.Misc.OperatorUtils.OperatorCode)
                                 {
-                                    object nValue = ConfigUtils.ConfigOperator(oldValue, changeValue, (HonorCore.Misc.OperatorUtils.OperatorCode) _operator);
+                                    object newValue = ConfigUtils.ConfigOperator(oldValue, changeValue, (HonorCore.Misc.OperatorUtils.OperatorCode) _operator);
 
-                                    ConfigUtils.SetConfigValue(newEffect, pNames[i], nValue);
+                                    ConfigUtils.SetConfigValue(newEffect, pNames[i], newValue);
                                 }
                             }
 
                             object refValue = skillConfig.GetType().GetField(pName).GetValue(skillConfig);
                             if (refValue is IList<BattleEffectConfig>)
                             {
-                                var newop = GetNewIList<BattleEffectConfig>(refValue as IList<BattleEffectConfig>);
+                                var newEffects = GetNewIList<BattleEffectConfig>(refValue as IList<BattleEffectConfig>);
 
-                                for (int j = 0; j < newop.Count; j++)
+                                for (int j = 0; j < newEffects.Count; j++)
                                 {
                                     // The id compared comes from the ConfigRef entry, which is
                                     // still the original effect at this point.
-                                    if (mainConfig.ConfigRef[index].id == newop[j].id)
+                                    if (mainConfig.ConfigRef[index].id == newEffects[j].id)
                                     {
-                                        newop[j] = newEffect;
+                                        newEffects[j] = newEffect;
                                         break;
                                     }
                                 }
 
-                                ConfigUtils.SetConfigValue(skillConfig, pName, newop);
+                                ConfigUtils.SetConfigValue(skillConfig, pName, newEffects);
                             }
                             else if (refValue is BattleEffectConfig)
                             {
@@ -414,7 +414,7 @@ namespace BattleSystem
                             }
                             else
                             {
-                                Log.Error("该类型无法转换 EffectPropertyChangeEffectConfig.id === ： " + ep.id);
+                                Log.Error("该类型无法转换 EffectPropertyChangeEffectConfig.id === ： " + effectChange.id);
                             }
 
                             // The ConfigRef entry is replaced last, because the loop above still
@@ -428,14 +428,14 @@ namespace BattleSystem
             }
             else if (config is SkillPropertyChangeEffectConfig)
             {
-                var sp = config as SkillPropertyChangeEffectConfig;
+                var skillChange = config as SkillPropertyChangeEffectConfig;
 
-                if (eType != default(EBehaviorType) && eType != sp.skillType)
+                if (eType != default(EBehaviorType) && eType != skillChange.skillType)
                 {
                     return;
                 }
 
-                if (sp.roleType != roleType)
+                if (skillChange.roleType != roleType)
                 {
                     return;
                 }
@@ -447,22 +447,22 @@ namespace BattleSystem
 
                 // When addTime is set, the effect only adds timed skills and returns. No property
                 // change is made. addTime must be at least as long as addSkills.
-                if (sp.addTime != null && sp.addTime.Length != 0)
+                if (skillChange.addTime != null && skillChange.addTime.Length != 0)
                 {
-                    for (int i = 0; i < sp.addSkills.Length; i++)
+                    for (int i = 0; i < skillChange.addSkills.Length; i++)
                     {
                         // A time that is already used is rejected with an error, and that skill is
                         // not added.
-                        if (mainConfig.Times.Contains(sp.addTime[i]))
+                        if (mainConfig.Times.Contains(skillChange.addTime[i]))
                         {
-                            Log.Error("不能替换技能 ======================================= 效果ID = " + sp.id);
+                            Log.Error("不能替换技能 ======================================= 效果ID = " + skillChange.id);
                         }
                         else
                         {
                             // The time and the skill are appended together, so Times and
                             // BattleSkills keep matching counts for GetObject.
-                            mainConfig.Times.Add(sp.addTime[i]);
-                            BattleSkillConfig addSkill = ConfigManager.Instance.GetConfigFromDic<BattleSkillConfig>(sp.addSkills[i], sp.VaryingExtension);
+                            mainConfig.Times.Add(skillChange.addTime[i]);
+                            BattleSkillConfig addSkill = ConfigManager.Instance.GetConfigFromDic<BattleSkillConfig>(skillChange.addSkills[i], skillChange.VaryingExtension);
                             mainConfig.BattleSkills.Add(addSkill);
                             mainConfig.ConfigRef.AddRange(addSkill.ConfigRef);
                             mainConfig.ConfigRef.Add(addSkill);
@@ -473,7 +473,7 @@ namespace BattleSystem
                 }
 
                 // changeMsg has the form "holderId+fieldName", for example "0+BattleSkills".
-                string[] tempChanges = sp.changeMsg.Split('+');
+                string[] tempChanges = skillChange.changeMsg.Split('+');
                 long sid = long.Parse(tempChanges[0]);
 
                 string fieldName = tempChanges[1];
@@ -484,7 +484,7 @@ namespace BattleSystem
                 var index = mainConfig.ConfigRef.Count - 1;
                 while (index > -1)
                 {
-                    if (mainConfig.ConfigRef[index] is BattleSkillConfig && mainConfig.ConfigRef[index].id == sp.TargetSkillId)
+                    if (mainConfig.ConfigRef[index] is BattleSkillConfig && mainConfig.ConfigRef[index].id == skillChange.TargetSkillId)
                     {
                         BattleSkillConfig newSkill = ConfigUtils.DeepCopy<BattleSkillConfig>(
                             (BattleSkillConfig) mainConfig.ConfigRef[index]);
@@ -492,46 +492,46 @@ namespace BattleSystem
                         // Here pValues holds the field names from SkillProperties, and pNames
                         // holds the values from ChangeValues. Both line up by index with
                         // Operators.
-                        string[] pValues = sp.SkillProperties.Split('^');
+                        string[] pValues = skillChange.SkillProperties.Split('^');
 
-                        string[] pNames = sp.ChangeValues.Split('^');
+                        string[] pNames = skillChange.ChangeValues.Split('^');
 
-                        string[] oprators = sp.Operators.Split('^');
+                        string[] oprators = skillChange.Operators.Split('^');
 
                         for (int i = 0; i < pValues.Length; i++)
                         {
                             object oldValue = newSkill.GetType().GetField(pValues[i]).GetValue(newSkill);
 
                             object changeValue = ConfigManager.ParseConfigField(newSkill, pNames[i],
-                                oldValue.GetType(), sp.VaryingExtension);
+                                oldValue.GetType(), skillChange.VaryingExtension);
 
                             object _operator = Enum.Parse(typeof(HonorCore.Misc.OperatorUtils.OperatorCode), oprators[i]);
 
                             if (_operator is HonorCore.Misc.OperatorUtils.OperatorCode)
                             {
-                                object nValue = ConfigUtils.ConfigOperator(oldValue, changeValue, (HonorCore.Misc.OperatorUtils.OperatorCode) _operator);
+                                object newValue = ConfigUtils.ConfigOperator(oldValue, changeValue, (HonorCore.Misc.OperatorUtils.OperatorCode) _operator);
 
-                                ConfigUtils.SetConfigValue(newSkill, pValues[i], nValue);
+                                ConfigUtils.SetConfigValue(newSkill, pValues[i], newValue);
                             }
                         }
 
                         object refValue = inAttriConfig.GetType().GetField(fieldName).GetValue(inAttriConfig);
                         if (refValue is IList<BattleSkillConfig>)
                         {
-                            var newop = GetNewIList<BattleSkillConfig>(refValue as IList<BattleSkillConfig>);
+                            var newSkills = GetNewIList<BattleSkillConfig>(refValue as IList<BattleSkillConfig>);
 
-                            for (int j = 0, jlen = newop.Count; j < jlen; j++)
+                            for (int j = 0, jlen = newSkills.Count; j < jlen; j++)
                             {
                                 // The id compared is still the original skill's id, since
                                 // ConfigRef is only replaced below.
-                                if (mainConfig.ConfigRef[index].id == newop[j].id)
+                                if (mainConfig.ConfigRef[index].id == newSkills[j].id)
                                 {
-                                    newop[j] = newSkill;
+                                    newSkills[j] = newSkill;
                                     break;
                                 }
                             }
 
-                            ConfigUtils.SetConfigValue(inAttriConfig, fieldName, newop);
+                            ConfigUtils.SetConfigValue(inAttriConfig, fieldName, newSkills);
                         }
                         else if (refValue is BattleSkillConfig)
                         {
@@ -542,7 +542,7 @@ namespace BattleSystem
                         }
                         else
                         {
-                            Log.Error("该类型无法转换 SkillPropertyChangeEffectConfig.id === ： " + sp.id);
+                            Log.Error("该类型无法转换 SkillPropertyChangeEffectConfig.id === ： " + skillChange.id);
                         }
 
                         // The ConfigRef entry is replaced last, after the holder's field no longer
@@ -563,14 +563,14 @@ namespace BattleSystem
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static IList<T> GetNewIList<T>(IList<T> old) where T : Config
         {
-            IList<T> newop = (IList<T>) Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(T)));
+            IList<T> newList = (IList<T>) Activator.CreateInstance(typeof(List<>).MakeGenericType(typeof(T)));
 
             for (int i = old.Count - 1; i > -1; i--)
             {
-                newop.Insert(0, old[i]);
+                newList.Insert(0, old[i]);
             }
 
-            return newop;
+            return newList;
         }
 
         /// <summary>
