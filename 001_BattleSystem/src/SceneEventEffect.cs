@@ -191,8 +191,7 @@ namespace BattleSystem
             }
             // The count rises only after a cast that passes the probability roll and the camp
             // filter.
-            int curLimit = this.nowTimes;
-            nowTimes = curLimit+1;
+            nowTimes = this.nowTimes+1;
         }
         /// <summary>
         /// 战斗发起时触发
@@ -236,8 +235,7 @@ namespace BattleSystem
             }
             // As with strategy casts, the count rises only when the camp filter and the self
             // death check let the effects apply.
-            var curlimit = nowTimes;
-            nowTimes = curlimit+1;
+            nowTimes = nowTimes+1;
         }
 
         /// <summary>
