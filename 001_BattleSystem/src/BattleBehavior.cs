@@ -44,7 +44,7 @@ namespace BattleSystem
 
         private Behavior superSkill;
 
-        private int starIndex;
+        private int startBattleIndex;
 
         private BattleBehaviorConfig _config;
 
@@ -68,7 +68,7 @@ namespace BattleSystem
         /// </summary>
         public override void OnStart(BattleRole role)
         {
-            starIndex = role.battle.BattleIndex;
+            startBattleIndex = role.battle.BattleIndex;
             processData.Clear();
             role.behaviors.TryGetValue(EBehaviorType.SuperSkill, out superSkill);
             if (role.Target != null)
@@ -95,7 +95,7 @@ namespace BattleSystem
         {
             // A behavior started in an earlier battle stops advancing once the battle index moves
             // on.
-            if (starIndex != role.battle.BattleIndex)
+            if (startBattleIndex != role.battle.BattleIndex)
             {
                 return;
             }
