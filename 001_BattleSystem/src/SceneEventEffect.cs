@@ -203,8 +203,7 @@ namespace BattleSystem
             // roll passes.
             if (!CheckProbability(_target)) return;
             AddEffect(_target, args);
-            int limit = this.nowTimes;
-            nowTimes = limit+1;
+            nowTimes = this.nowTimes+1;
         }
         /// <summary>
         /// 角色死亡时触发
