@@ -23,8 +23,7 @@ public class StrategySkillCmdAction : BattleCmdAction
     {
         // Fields are joined with '+' in the order index, x, y; BytesRead must split them the same
         // way.
-        string sendString=_index.ToString(CultureInfo.InvariantCulture)+"+"+circle_x.ToString(CultureInfo.InvariantCulture)+"+"+circle_y.ToString(CultureInfo.InvariantCulture);
-        return sendString;
+        return _index.ToString(CultureInfo.InvariantCulture)+"+"+circle_x.ToString(CultureInfo.InvariantCulture)+"+"+circle_y.ToString(CultureInfo.InvariantCulture);
     }
 
     protected override void BytesRead(string data)
