@@ -132,7 +132,7 @@ namespace BattleSystem {
 		public void Update() {
 			// At frame 90 every skill's cooldown is set to its behavior's firstCd, overriding
 			// whatever was set before.
-			if (_caster.battle.Frame == 90)
+			if (_caster.battle.Frame == BattleDefine.LOONGCDAWAIT)
             {
 				SetLoongCd();
 			}
