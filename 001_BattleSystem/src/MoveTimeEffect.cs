@@ -12,7 +12,7 @@ namespace BattleSystem
             MoveTimeEffectConfig data = args[0] as MoveTimeEffectConfig;
             base.SetData(args);
             // Seconds become frames at 30 per second, so a value of 2 gives 60 frames.
-            moveTime = (int)(data.times * 30);
+            moveTime = (int)(data.times * BattleDefine.Frame);
             if (data.skills == null || data.skills.Length == 0)
             {
                 return;
