@@ -103,7 +103,7 @@ namespace BattleSystem {
 				// Auto-cast cooldown is the longest awake time scaled by 30 plus 3, never below
 				// 20. Example: a max awake time of 2.5 gives 2.5*30+3 = 78; a max of 0.4 gives 15,
 				// raised to 20.
-				_infoMaxCd.Add(Math.Max((int)(maxAwakeTime * 30 + 3), 20));
+				_infoMaxCd.Add(Math.Max((int)(maxAwakeTime * BattleDefine.Frame + 3), 20));
 
 				//自动施法时要用
 				if (strategems[i].isMain) {
