@@ -72,19 +72,19 @@ namespace BattleSystem
 		[MethodImpl(MethodImplOptions.NoInlining)] 
 		public override bool OnCover(Effect incomingEffect)
 		{
-			var a = (AttackSpeedEffect)incomingEffect;
+			var incoming = (AttackSpeedEffect)incomingEffect;
 			if(isStackable)
 			{
 				// The incoming effect takes over the layer count and adds the old bonus to its
 				// own; a config bonus of 0.1 reaches 0.3 by the third layer.
-				a.currentLayers = currentLayers ;
+				incoming.currentLayers = currentLayers ;
 				// A maxLayers of 0 turns stacking off, and the bonus falls back to the old
 				// effect's value.
 				if(maxLayers !=0 && currentLayers < maxLayers){
-					a.currentLayers ++;
-					a.speedAdd += speedAdd ;
+					incoming.currentLayers ++;
+					incoming.speedAdd += speedAdd ;
 				}else{
-					a.speedAdd = speedAdd;
+					incoming.speedAdd = speedAdd;
 				}
 			}
 			return true;
