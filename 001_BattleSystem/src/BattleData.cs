@@ -215,11 +215,11 @@ namespace BattleSystem
                         }
 
                         // 战报显示的buff?
-                        ErlArray dStore = defData.Value.GetErlArray(9);
+                        ErlArray defenseBuffStore = defData.Value.GetErlArray(9);
 
-                        for (int k = 0; k < dStore.Value.Length; k++)
+                        for (int k = 0; k < defenseBuffStore.Value.Length; k++)
                         {
-                            defenseBuffList.Add(dStore.Value.GetInt(k));
+                            defenseBuffList.Add(defenseBuffStore.Value.GetInt(k));
                         }
                     }
 
