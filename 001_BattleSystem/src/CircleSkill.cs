@@ -58,11 +58,11 @@ namespace BattleSystem
                 // sequence is not advanced.
                 if (effectProbability == 1 || caster.battle.Random.randomDouble() < effectProbability)
                 {
-                    foreach (var verbobj in skillEffects)
+                    foreach (var effectData in skillEffects)
                     {
-                        var play = Effect.CreateEffect<Effect>(verbobj, behavior);
-                        play.Init(caster, processData);
-                        r.AddEffects(play);
+                        var effect = Effect.CreateEffect<Effect>(effectData, behavior);
+                        effect.Init(caster, processData);
+                        r.AddEffects(effect);
                     }
                 }
 
