@@ -3,7 +3,7 @@ namespace BattleSystem
 {
     public class MoveTimeEffect : BattleEffect
     {
-        private double starTime = -1;
+        private double startTime = -1;
         private int moveTime;
         private IActionEvent[] skillEvents;
         private bool isIn = false;
@@ -29,15 +29,15 @@ namespace BattleSystem
         {
             // The first start-move event only records the frame; skills can fire no earlier than a
             // later event.
-            if (starTime == -1)
+            if (startTime == -1)
             {
-                starTime = self.battle.Frame;
+                startTime = self.battle.Frame;
                 return;
             }
 
             // The skills need strictly more than moveTime frames since the first start-move, and
             // an event must arrive after that point.
-            if ((self.battle.Frame - starTime) <= moveTime)
+            if ((self.battle.Frame - startTime) <= moveTime)
             {
                 return;
             }
@@ -57,7 +57,7 @@ namespace BattleSystem
         {
             // Stopping clears both the start frame and the fired flag, so the next move restarts
             // the count.
-            starTime = -1;
+            startTime = -1;
             isIn = false;
         }
 
