@@ -15,7 +15,7 @@ namespace BattleSystem
         private bool isCasterPoint;
 
         private Vector2d repelDir;
-        private Vector2d starPos;
+        private Vector2d startPos;
         private double distance;
 
         private Vector2d posOffset;
@@ -45,7 +45,7 @@ namespace BattleSystem
                 return;
             }
 
-            starPos = target.position;
+            startPos = target.position;
             distance = target.Data.battleRoleType == EBattleRoleType.Chief ? chiefDis : troopDis;
             if (isCasterPoint)
             {
@@ -77,7 +77,7 @@ namespace BattleSystem
             target.position.Add(posOffset);
             // Returns true while the target is still short of the full push distance from where it
             // started.
-            return target.position.DistanceSquared( starPos) < distance;
+            return target.position.DistanceSquared( startPos) < distance;
         }
     }
 }
