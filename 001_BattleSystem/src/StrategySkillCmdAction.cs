@@ -38,14 +38,14 @@ public class StrategySkillCmdAction : BattleCmdAction
 
     public override bool OnAction(Battle battle)
     {
-        var sbattle = (SLGBattle) battle;
+        var slgBattle = (SLGBattle) battle;
         // Manual stratagem commands are refused while auto-fight is on.
-        if (sbattle._autoFight == true)
+        if (slgBattle._autoFight == true)
         {
             return false;
         }
 
-        return sbattle.CastStratagems(_index, circle_x, circle_y);
+        return slgBattle.CastStratagems(_index, circle_x, circle_y);
     }
 }
 }
