@@ -44,11 +44,11 @@ namespace BattleSystem
                 // whatever the draw.
                 if (effectProbability == 1 || caster.battle.Random.randomDouble() < effectProbability)
                 {
-                    foreach (var obj in skillEffects)
+                    foreach (var effectData in skillEffects)
                     {
-                        var play = Effect.CreateEffect<Effect>(obj,behavior);
-                        play.Init(caster, processData);
-                        role.AddEffects(play);
+                        var effect = Effect.CreateEffect<Effect>(effectData,behavior);
+                        effect.Init(caster, processData);
+                        role.AddEffects(effect);
                     }
                 }
 
