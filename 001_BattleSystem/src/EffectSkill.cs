@@ -64,11 +64,11 @@ namespace BattleSystem
                 maxHitCount++;
                 if (effectProbability == 1 || caster.battle.Random.randomDouble() < effectProbability)
                 {//效果施放概率为1 或者施放概率满足。
-                    foreach (var skill in skillEffects)
+                    foreach (var effectData in skillEffects)
                     {//攻击单位
-                        Effect play = Effect.CreateEffect<Effect>(skill,behavior);
-                        play.Init(caster, processData);
-                        role.AddEffects(play);
+                        Effect effect = Effect.CreateEffect<Effect>(effectData,behavior);
+                        effect.Init(caster, processData);
+                        role.AddEffects(effect);
                     }
                     // Bullets fire only when the probability draw succeeds, one set per target.
                     for (int j = 0; j < bullets.Count; j++)
