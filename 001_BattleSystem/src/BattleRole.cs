@@ -1412,7 +1412,7 @@ namespace BattleSystem
 		}
 		public void _FreshEffectQueue()
 		{
-			HonorCore.Set.ArrayList<Effect> temp;
+			HonorCore.Set.ArrayList<Effect> sameIdEffects;
 			Effect effect;
 
 			while (_effectQueue.Count != 0)
@@ -1422,24 +1422,24 @@ namespace BattleSystem
 				// Starting at -interval makes the first floor computation give 1 on the first
 				// tick, so an interval effect fires straight away instead of waiting one interval.
 				effect.LastTriggerPassed = -effect.interval;
-				if (!effects.TryGetValue(effect.ID, out temp))
+				if (!effects.TryGetValue(effect.ID, out sameIdEffects))
 				{
-					temp = new HonorCore.Set.ArrayList<Effect>(16);
-					effects.Add(effect.ID, temp);
+					sameIdEffects = new HonorCore.Set.ArrayList<Effect>(16);
+					effects.Add(effect.ID, sameIdEffects);
 				}
 
 				// Non-covering effects stack in the same ID list. A covering effect keeps only
 				// slot 0, and the newcomer replaces it only when the existing effect's OnCover
 				// accepts it. A rejected newcomer is dropped without OnStart.
-				if (!effect.Cover || temp.Size == 0)
+				if (!effect.Cover || sameIdEffects.Size == 0)
 				{
-					temp.Add(effect);
+					sameIdEffects.Add(effect);
 					effect.OnStart(this);
 				}
-				else if (temp[0].OnCover(effect))
+				else if (sameIdEffects[0].OnCover(effect))
 				{
-					temp[0].OnEnd(this);
-					temp[0] = effect;
+					sameIdEffects[0].OnEnd(this);
+					sameIdEffects[0] = effect;
 					effect.OnStart(this);
 				}
 			}
