@@ -44,13 +44,13 @@ namespace BattleSystem
         {
             base.SetData(args);
 
-            SwitchSkillEffectConfig pNodeInfo = (SwitchSkillEffectConfig)args[0];
+            SwitchSkillEffectConfig config = (SwitchSkillEffectConfig)args[0];
 
-            SwitchBehavior = pNodeInfo.SwitchBehavior.GetObject();
+            SwitchBehavior = config.SwitchBehavior.GetObject();
 
-            BehaviorType = pNodeInfo.BehaviorType;
+            BehaviorType = config.BehaviorType;
 
-            OverBack = pNodeInfo.overBack;
+            OverBack = config.overBack;
         }
 
         public override void OnStart(BattleRole target)
