@@ -55,7 +55,7 @@ namespace BattleSystem {
                 rList = chief.battle.AttackerChiefs;
             }
 
-            SoldierType cType;
+            SoldierType chiefArmsType;
             if (!isFirst) {
                 // Re-picking a target resets sleepFrame on every sleeping troop of this phalanx.
                 for (var i = 0; i < chief.mTroops.Length; i++) {
@@ -71,10 +71,10 @@ namespace BattleSystem {
                     return targetChief;
                 }
 
-                cType = chief.Data.armsType;
+                chiefArmsType = chief.Data.armsType;
                 // Only Attack, Defense, Shooter, Magic and Assault are handled; for any other
                 // armsType, targetChief keeps its old value and that value is returned.
-                switch (cType) {
+                switch (chiefArmsType) {
                     case SoldierType.Attack:
                     case SoldierType.Defense:
                     case SoldierType.Shooter:
@@ -126,8 +126,8 @@ namespace BattleSystem {
                 return targetChief;
             }
 
-            cType = chief.Data.armsType;
-            switch (cType) {
+            chiefArmsType = chief.Data.armsType;
+            switch (chiefArmsType) {
                 case SoldierType.Attack:
                 case SoldierType.Defense:
                     // If the own lane holds nothing, fall back to the nearest phalanx.
