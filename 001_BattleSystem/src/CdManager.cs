@@ -8,9 +8,9 @@ namespace BattleSystem
     {
         partial class CdInfo
         {
-            public CdInfo(double v)
+            public CdInfo(double duration)
             {
-                Set(v);
+                Set(duration);
             }
 
             public double cd; //剩余冷却时间
@@ -19,10 +19,10 @@ namespace BattleSystem
             /// <summary>
             /// Resets both the remaining time and the total together.
             /// </summary>
-            public void Set(double v)
+            public void Set(double duration)
             {
-                cd = v;
-                total = v;
+                cd = duration;
+                total = duration;
             }
         }
 
