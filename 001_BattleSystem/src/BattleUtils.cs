@@ -210,30 +210,30 @@ namespace BattleSystem
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static double CorrectionDamage(BattleRole attack, BattleRole defender, double damage, ECritStatus critStatus, double critRate, int dodgeStatus, ref uint briefMask)
+        public static double CorrectionDamage(BattleRole attacker, BattleRole defender, double damage, ECritStatus critStatus, double critRate, int dodgeStatus, ref uint briefMask)
         {
-            if (!CorrectionDamage_Dodge(attack, defender, dodgeStatus, ref briefMask))
-                return CorrectionDamage_Crit(attack, defender, damage, critStatus, critRate, ref briefMask);
+            if (!CorrectionDamage_Dodge(attacker, defender, dodgeStatus, ref briefMask))
+                return CorrectionDamage_Crit(attacker, defender, damage, critStatus, critRate, ref briefMask);
             else
                 return 0;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static bool CorrectionDamage_Dodge(BattleRole attack, BattleRole defender, int dodgeStatus, ref uint briefMask)
+        public static bool CorrectionDamage_Dodge(BattleRole attacker, BattleRole defender, int dodgeStatus, ref uint briefMask)
         {
             // A non-zero dodgeStatus disables dodging. So does the defender's Dodge not exceeding
             // the attacker's Hit, and in that case no random number is drawn.
-            if (dodgeStatus != 0 || !(defender.Data[ERoleProperty.Dodge] > attack.Data[ERoleProperty.Hit]))
+            if (dodgeStatus != 0 || !(defender.Data[ERoleProperty.Dodge] > attacker.Data[ERoleProperty.Hit]))
             {
                 return false;
             }
 
-            var dodgeChangeFactor = defender.Data[ERoleProperty.Dodge] - attack.Data[ERoleProperty.Hit];
+            var dodgeChangeFactor = defender.Data[ERoleProperty.Dodge] - attacker.Data[ERoleProperty.Hit];
             // Example: a Dodge surplus of 250 over Hit, with Dodge at 1000, gives 250/1250 = 0.2
             // dodge chance.
             var dodgeByHit = dodgeChangeFactor / (Dodge + dodgeChangeFactor);
 
-            double randValue = attack.battle.Random.randomDouble();
+            double randValue = attacker.battle.Random.randomDouble();
             if (randValue <= dodgeByHit)
             {
                 briefMask |= DodgeMask;
@@ -243,30 +243,30 @@ namespace BattleSystem
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static double CorrectionDamage_Crit(BattleRole attack, BattleRole defender, double damage, ECritStatus critStatus, double critRate, ref uint briefMask)
+        public static double CorrectionDamage_Crit(BattleRole attacker, BattleRole defender, double damage, ECritStatus critStatus, double critRate, ref uint briefMask)
         {
             var finalDamage = damage;
-            var rand = attack.battle.Random.randomDouble();
-            if ((critStatus == ECritStatus.CannotCrit || rand > (attack.Data[ERoleProperty.Crit] - defender.Data[ERoleProperty.Tenacity]) / Crit )
+            var rand = attacker.battle.Random.randomDouble();
+            if ((critStatus == ECritStatus.CannotCrit || rand > (attacker.Data[ERoleProperty.Crit] - defender.Data[ERoleProperty.Tenacity]) / Crit )
                 && critStatus != ECritStatus.SureCrit)
                 return finalDamage;
 
             // The crit multiplier starts at 2 and is floored at 0.5, so a crit with heavy defence
             // can still reduce damage. Example: critRate 0.3 and a CritRateDefence of 0.8 give
             // 1.5x.
-            finalDamage *= Math.Max(2 + critRate + attack.Data[ERoleProperty.CritRate] - defender.Data[ERoleProperty.CritRateDefence], 0.5);
+            finalDamage *= Math.Max(2 + critRate + attacker.Data[ERoleProperty.CritRate] - defender.Data[ERoleProperty.CritRateDefence], 0.5);
             briefMask |= CritMask;
 
             return finalDamage;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static double CorrectionDamage_Crit(BattleRole attack, double damage, ECritStatus critStatus, double critRate, ref uint briefMask)
+        public static double CorrectionDamage_Crit(BattleRole attacker, double damage, ECritStatus critStatus, double critRate, ref uint briefMask)
         {
             var finalDamage = damage;
-            if (critStatus == ECritStatus.SureCrit || (critStatus != ECritStatus.CannotCrit && attack.battle.Random.randomDouble() <= attack.Data[ERoleProperty.Crit] / Crit))
+            if (critStatus == ECritStatus.SureCrit || (critStatus != ECritStatus.CannotCrit && attacker.battle.Random.randomDouble() <= attacker.Data[ERoleProperty.Crit] / Crit))
             {
-                finalDamage *= Math.Max(2 + critRate + attack.Data[ERoleProperty.CritRate], 0.5);
+                finalDamage *= Math.Max(2 + critRate + attacker.Data[ERoleProperty.CritRate], 0.5);
                 briefMask |= CritMask;
             }
 
