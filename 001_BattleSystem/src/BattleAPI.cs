@@ -83,11 +83,11 @@ namespace BattleSystem
 
 
             for (int i = 0; i < configs.Count; i++) {
-                TroopCountConfig config1 = configs [i];
-                if (config1.id / 100 == headId) {
-                    long[] points = TroopCountConfig.GetTroopHpList (troop, config1);
+                TroopCountConfig rowConfig = configs [i];
+                if (rowConfig.id / 100 == headId) {
+                    long[] points = TroopCountConfig.GetTroopHpList (troop, rowConfig);
                     if (points != null) {
-                        config = config1;
+                        config = rowConfig;
                         return points;
                     }
                 }
@@ -130,7 +130,7 @@ namespace BattleSystem
             slgBattle.battleType = (EBattleType)data.fightType;
             slgBattle.battleTypeInt = data.fightType;
 
-            ((RandomBase)battle.Random).setSeed(data.randomSeed);
+            battle.Random.setSeed(data.randomSeed);
 
             slgBattle._isCanManual = data.isCanManual;//能否手动
             slgBattle._autoFight = !data.isCanManual;//自动战斗
@@ -214,7 +214,7 @@ namespace BattleSystem
                         // more are placed at wall points 1..troopCount-1. Only these extra roles
                         // are added inside the loop. The first one is added after the branch and
                         // gets no troops, because troops stays null.
-                        if (sid == 90000)
+                        if (sid == BattleDefine.JuMaSid)
                         {
                             // This overwrites the server position, because the point comes from
                             // the wall layout and not from the team grid.
@@ -229,7 +229,7 @@ namespace BattleSystem
                                 slgBattle.AddDefensers(i, new BattleRole[] { tower });
                             }
                         }
-                        else if (sid == 90001)
+                        else if (sid == BattleDefine.WallSid)
                         {
                             // For sid 90001, one role is placed at wall point 8 and given
                             // troopCount troops of 1 HP each. Its BeHurt handler then kills those
@@ -404,11 +404,11 @@ namespace BattleSystem
                     // The position difference is divided by 4 with integer division before Abs and
                     // before scaling, which gives whole rows of 7 units. For example, indices 9
                     // and 1 give 8 / 4 = 2 rows, so 14.0. Indices less than 4 apart give 0.
-                    double disrow = Math.Abs ((r.Data.positionIndex - qibingTemp.Data.positionIndex) / 4) * 7.0;
-                    // When both speeds are equal, disspeed is 0, and the division below yields
+                    double rowDistance = Math.Abs ((r.Data.positionIndex - qibingTemp.Data.positionIndex) / 4) * BattleDefine.lineOffset;
+                    // When both speeds are equal, speedGap is 0, and the division below yields
                     // Infinity or NaN before the cast to int.
-                    double disspeed = Math.Abs (r.Data [ERoleProperty.MoveSpeed] - qibingTemp.Data [ERoleProperty.MoveSpeed]);
-                    qibingTemp.bAI.edChecker.SetAwakeTime ((int)(disrow / disspeed));
+                    double speedGap = Math.Abs (r.Data [ERoleProperty.MoveSpeed] - qibingTemp.Data [ERoleProperty.MoveSpeed]);
+                    qibingTemp.bAI.edChecker.SetAwakeTime ((int)(rowDistance / speedGap));
 
                 }
             }
@@ -683,7 +683,7 @@ namespace BattleSystem
                         EBattleRoleType.Chief, EBehaviorType.Attack, ref config);
                 }
 
-                r.behaviors[EBehaviorType.Attack] = (Behavior)config.GetObject();
+                r.behaviors[EBehaviorType.Attack] = config.GetObject();
             }
 
             r.behaviors[EBehaviorType.StartSkill] = null;
@@ -695,7 +695,7 @@ namespace BattleSystem
                     BattleBehaviorConfig.BehaviorConfigChange(skillBuffs[i],
                         EBattleRoleType.Chief, EBehaviorType.StartSkill, ref starConfig);
                 }
-                r.behaviors[EBehaviorType.StartSkill] = (Behavior)starConfig.GetObject();
+                r.behaviors[EBehaviorType.StartSkill] = starConfig.GetObject();
             }
 
             r.behaviors[EBehaviorType.SuperSkill] = null;
@@ -710,7 +710,7 @@ namespace BattleSystem
                     BattleBehaviorConfig.BehaviorConfigChange(skillBuffs[i],
                         EBattleRoleType.Chief, EBehaviorType.SuperSkill, ref skillConfig);
                 }
-                r.behaviors[EBehaviorType.SuperSkill] = (Behavior)skillConfig.GetObject();
+                r.behaviors[EBehaviorType.SuperSkill] = skillConfig.GetObject();
             }
 
             // Attack speed is the inverse of the attack cooldown. For example, a cd of 0.5 gives 2
@@ -723,7 +723,7 @@ namespace BattleSystem
 
             // Camp 0 uses its own side's formation slot 0, and every other camp uses the enemy
             // slot 0.
-            r.position = points == null ? center : center + (((FightRoleData)roleData).camp == 0
+            r.position = points == null ? center : center + (((FightRoleData)roleData).camp == BattleCamps.Attacker
                 ? points.GetMyPos(0)
                 : points.GetEnemyPos(0));
             r.Camp = ((FightRoleData)roleData).camp;
@@ -929,7 +929,7 @@ namespace BattleSystem
                 }
             }
 
-            role.behaviors[EBehaviorType.Attack] = (Behavior)config.GetObject();
+            role.behaviors[EBehaviorType.Attack] = config.GetObject();
             attribute.SetBaseProperty(ERoleProperty.AttackSpeed,
                 roleConfig.Attack == null
                     ? 0
@@ -951,7 +951,7 @@ namespace BattleSystem
 
             // isRight means the troop stands on the far side of its leader when seen from its own
             // camp's direction. The comparison is flipped for camps other than 0.
-            role.isRight = role.Camp == 0 ? role.position.x < chiefRole.position.x
+            role.isRight = role.Camp == BattleCamps.Attacker ? role.position.x < chiefRole.position.x
                            : role.position.x > chiefRole.position.x;
 
 

@@ -71,19 +71,19 @@ namespace BattleSystem
             {
                 ErlArray erl = erlData.Value.GetErlArray(i);
 
-                string st = erl.Value.GetAtom(0);
+                string key = erl.Value.GetAtom(0);
 
-                if (st == "seed")
+                if (key == "seed")
                 {
                     randomSeed = erl.Value.GetInt(1);
                 }
-                else if (st == "auto")
+                else if (key == "auto")
                 {
                     // The server sends 0 to mean manual play is allowed; any other value leaves
                     // the battle automatic.
                     isCanManual = erl.Value.GetInt(1) == 0;
                 }
-                else if (st == "fight_role")
+                else if (key == "fight_role")
                 {
                     ErlArray attackRole = erl.Value.GetErlArray(1); // 攻击方
 
@@ -119,7 +119,7 @@ namespace BattleSystem
 
                             // Units with sid 90000 or 90001 are kept in the role list but never
                             // count toward the longest attack range.
-                            if (fightRoleData.sid != 90000 && fightRoleData.sid != 90001)
+                            if (fightRoleData.sid != BattleDefine.JuMaSid && fightRoleData.sid != BattleDefine.WallSid)
                             {
                                 maxAttackRange = Math.Max(maxAttackRange, fightRoleData.attackRange);
                             }
@@ -148,7 +148,7 @@ namespace BattleSystem
                     // tuple is not tagged battlefield.
                     myLosePer = attackRole.Value[13] is ErlByte ? 0 : attackRole.Value.GetInt(13) / 10000f;
                 }
-                else if (st == "fight_enemy")
+                else if (key == "fight_enemy")
                 {
                     ErlList defenseRole = erl.Value.GetErlList(1);
 
@@ -194,7 +194,7 @@ namespace BattleSystem
                             FightRoleData data = GetFightRoleData(fighter, defCamp,
                                 defFightLv, DefenceName, defPower);
 
-                            if (data.sid != 90000 && data.sid != 90001)
+                            if (data.sid != BattleDefine.JuMaSid && data.sid != BattleDefine.WallSid)
                             {
                                 maxAttackRange = Math.Max(maxAttackRange, data.attackRange);
                             }
@@ -215,11 +215,11 @@ namespace BattleSystem
                         }
 
                         // 战报显示的buff?
-                        ErlArray dStore = defData.Value.GetErlArray(9);
+                        ErlArray defenseBuffStore = defData.Value.GetErlArray(9);
 
-                        for (int k = 0; k < dStore.Value.Length; k++)
+                        for (int k = 0; k < defenseBuffStore.Value.Length; k++)
                         {
-                            defenseBuffList.Add(dStore.Value.GetInt(k));
+                            defenseBuffList.Add(defenseBuffStore.Value.GetInt(k));
                         }
                     }
 
@@ -231,11 +231,11 @@ namespace BattleSystem
                         enemyLosePer = firstEnemy.Value[13] is ErlByte ? 0 : firstEnemy.Value.GetInt(13) / 10000f;
                     }
                 }
-                else if (st == "duplicate_sid")
+                else if (key == "duplicate_sid")
                 {
                     battleId = erl.Value.GetInt(1);
                 }
-                else if (st == "fight_type")
+                else if (key == "fight_type")
                 {
                     fightType = erl.Value.GetInt(1);
                 }

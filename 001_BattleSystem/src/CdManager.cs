@@ -8,9 +8,9 @@ namespace BattleSystem
     {
         partial class CdInfo
         {
-            public CdInfo(double v)
+            public CdInfo(double duration)
             {
-                Set(v);
+                Set(duration);
             }
 
             public double cd; //剩余冷却时间
@@ -19,10 +19,10 @@ namespace BattleSystem
             /// <summary>
             /// Resets both the remaining time and the total together.
             /// </summary>
-            public void Set(double v)
+            public void Set(double duration)
             {
-                cd = v;
-                total = v;
+                cd = duration;
+                total = duration;
             }
         }
 
@@ -77,7 +77,7 @@ namespace BattleSystem
             {
                 // Each update subtracts one fixed tick (1/30 s) and clamps at 0. Finished entries
                 // stay in the map until ClearCd.
-                info.cd -= 0.03333333333333333;
+                info.cd -= BattleDefine.FRAME_DELTA;
                 info.cd = Math.Max(0, info.cd);
                 return true;
             });

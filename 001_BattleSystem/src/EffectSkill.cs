@@ -64,27 +64,26 @@ namespace BattleSystem
                 maxHitCount++;
                 if (effectProbability == 1 || caster.battle.Random.randomDouble() < effectProbability)
                 {//效果施放概率为1 或者施放概率满足。
-                    foreach (var skill in skillEffects)
+                    foreach (var effectData in skillEffects)
                     {//攻击单位
-                        Effect play = Effect.CreateEffect<Effect>(skill,behavior);
-                        play.Init(caster, processData);
-                        role.AddEffects(play);
+                        Effect effect = Effect.CreateEffect<Effect>(effectData,behavior);
+                        effect.Init(caster, processData);
+                        role.AddEffects(effect);
                     }
                     // Bullets fire only when the probability draw succeeds, one set per target.
                     for (int j = 0; j < bullets.Count; j++)
                     {//攻击子弹
                         ReflectionData<Bullet> bullet = bullets[j];
-                        ReflectionData<Bullet> bullet1 = bullet;
                         BattleRole attackTarget=role;
-                        Bullet temp = Bullet.CreateBullet<Bullet>(bullet1,behavior);
-                        if (temp is ITargetLock)
+                        Bullet newBullet = Bullet.CreateBullet<Bullet>(bullet,behavior);
+                        if (newBullet is ITargetLock)
                         {
-                            (temp as ITargetLock).LockedTarget = (attackTarget);
+                            (newBullet as ITargetLock).LockedTarget = (attackTarget);
                         }
-                        temp.Init(caster, processData);
-                        if(attackTarget!=null)temp.LookAt(attackTarget.position);
-                        temp.moveDir = temp.Direction;
-                        caster.Scene.AddObject(temp);
+                        newBullet.Init(caster, processData);
+                        if(attackTarget!=null)newBullet.LookAt(attackTarget.position);
+                        newBullet.moveDir = newBullet.Direction;
+                        caster.Scene.AddObject(newBullet);
                     }
                 }
             }

@@ -23,8 +23,7 @@ public class StrategySkillCmdAction : BattleCmdAction
     {
         // Fields are joined with '+' in the order index, x, y; BytesRead must split them the same
         // way.
-        string sendString=_index.ToString(CultureInfo.InvariantCulture)+"+"+circle_x.ToString(CultureInfo.InvariantCulture)+"+"+circle_y.ToString(CultureInfo.InvariantCulture);
-        return sendString;
+        return _index.ToString(CultureInfo.InvariantCulture)+"+"+circle_x.ToString(CultureInfo.InvariantCulture)+"+"+circle_y.ToString(CultureInfo.InvariantCulture);
     }
 
     protected override void BytesRead(string data)
@@ -39,14 +38,14 @@ public class StrategySkillCmdAction : BattleCmdAction
 
     public override bool OnAction(Battle battle)
     {
-        var sbattle = (SLGBattle) battle;
+        var slgBattle = (SLGBattle) battle;
         // Manual stratagem commands are refused while auto-fight is on.
-        if (sbattle._autoFight == true)
+        if (slgBattle._autoFight == true)
         {
             return false;
         }
 
-        return sbattle.CastStratagems(_index, circle_x, circle_y);
+        return slgBattle.CastStratagems(_index, circle_x, circle_y);
     }
 }
 }
