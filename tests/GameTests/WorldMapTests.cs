@@ -3,9 +3,9 @@ using Xunit;
 namespace GameTests
 {
     /// <summary>
-    /// The world map (issue 15), played as a player does against the game-server stand-in: the
+    /// The world map, played as a player does against the game-server stand-in: the
     /// castle of "hero" stands at (100,100), with two monsters, two resource points of the map's
-    /// tile data, another player's city and a town near it. Issue 25's cases play accounts of their
+    /// tile data, another player's city and a town near it. Some cases play accounts of their
     /// own (hero's data but for what their case needs; see replies.txt): marshal, rallier, victor,
     /// exile and castellan.
     /// </summary>
@@ -16,7 +16,7 @@ namespace GameTests
         private const string CityBtn = "MapViewPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn";
         private const string NearBtn = "MapViewPage/MainView_HideNode/UpMoveNode/nearBtn";
 
-        // Issue 31, items 1-4: accounts of their own (hero's data but for what their case needs; see
+        // Cases that play accounts of their own (hero's data but for what their case needs; see
         // replies.txt): spymaster, guardian, stronghold and patroller.
 
         [Fact]
@@ -901,7 +901,7 @@ namespace GameTests
             Assert.Contains("ScrollList/1/content/infoPanel/targetpanel/position/value: 101,101", log.Substring(log.IndexOf("push map_state")));
         }
 
-        // Issue 31, items 5-8: revenge with a Tracker's Map, a town's arrow towers, a march that
+        // Revenge with a Tracker's Map, a town's arrow towers, a march that
         // arrives and comes home, the transport panel (the accounts avenger, raider, mason, breeder)
 
         private const string Queue = "MapViewPage/MainView_HideNode/TS_MainButtomView/LeftView/QuikQueuePanel/0";
@@ -1038,7 +1038,7 @@ namespace GameTests
             Assert.Contains("request /game/town_port/get_town_info", log.Substring(made));
         }
 
-        // Issue 36, item 1: a guild siege camp garrisoned and recalled (hero; the camp at (104,100))
+        // A guild siege camp garrisoned and recalled (hero; the camp at (104,100))
 
         [Fact]
         public void ASiegeCampIsGarrisonedAndItsFormationRecalledFromTheWarInfoWindow()
@@ -1071,7 +1071,7 @@ namespace GameTests
             Assert.Contains(War + "timePanel/Slider/TimeValue: 00:04:", back);
         }
 
-        // Issue 43: a resource tile that no army holds offers the attack/collect entry.
+        // A resource tile that no army holds offers the attack/collect entry.
 
         [Fact]
         public void AResourceTileWithoutAnArmyOffersItsAttackEntry()
@@ -1081,7 +1081,7 @@ namespace GameTests
             Assert.Equal(new[] { GameLib.PlayerMapFunc.ChaKan, GameLib.PlayerMapFunc.GongDaZiYuan }, funcs);
         }
 
-        // Issue 43: a diamond's own centre lies inside it, in either winding order.
+        // A diamond's own centre lies inside it, in either winding order.
 
         [Fact]
         public void ADiamondHoldsItsCentreInEitherWindingOrder()
