@@ -161,19 +161,19 @@ namespace GameTests
         [Fact]
         public void BattleRunsToItsEndTheSameWayForTheSameSeed()
         {
-            SLGBattle b1 = BattleFixture.Create(BattleFixture.Data());
-            Assert.Equal(4, b1.Attackers.Count);    // the commander and its 3 troops (1500 split by TroopCountConfig)
-            Assert.Equal(new double[] { 1000, 400, 100 }, b1.AttackerChiefs[0].mTroops.Select(t => t.Data[ERoleProperty.Hp]));
-            int frames = BattleFixture.Run(b1);
-            Assert.True(b1.IsEnd);
-            Assert.Equal(0, b1.VictorCamp);
+            SLGBattle first = BattleFixture.Create(BattleFixture.Data());
+            Assert.Equal(4, first.Attackers.Count);    // the commander and its 3 troops (1500 split by TroopCountConfig)
+            Assert.Equal(new double[] { 1000, 400, 100 }, first.AttackerChiefs[0].mTroops.Select(t => t.Data[ERoleProperty.Hp]));
+            int frames = BattleFixture.Run(first);
+            Assert.True(first.IsEnd);
+            Assert.Equal(0, first.VictorCamp);
             Assert.True(frames < 5490);
-            Assert.True(BattleFixture.SideHp(b1.Attackers) > 0);
-            Assert.Equal(0, BattleFixture.SideHp(b1.Defensers[0]));
+            Assert.True(BattleFixture.SideHp(first.Attackers) > 0);
+            Assert.Equal(0, BattleFixture.SideHp(first.Defensers[0]));
 
-            SLGBattle b2 = BattleFixture.Create(BattleFixture.Data());
-            Assert.Equal(frames, BattleFixture.Run(b2));
-            Assert.Equal(BattleFixture.SideHp(b1.Attackers), BattleFixture.SideHp(b2.Attackers));
+            SLGBattle second = BattleFixture.Create(BattleFixture.Data());
+            Assert.Equal(frames, BattleFixture.Run(second));
+            Assert.Equal(BattleFixture.SideHp(first.Attackers), BattleFixture.SideHp(second.Attackers));
         }
 
         [Fact]
@@ -269,31 +269,31 @@ namespace GameTests
         [Fact]
         public void CommandsRecordedInOneBattleReplayIntoAnother()
         {
-            SLGBattle b1 = BattleFixture.Create(BattleFixture.Data(seed: 9, manual: true, anger: 60));
-            BattleFixture.RunTo(b1, 170);
-            b1.DoCmdAction(new CastSkillCmdAction(b1.AttackerChiefs[0].UUID));
-            b1.DoCmdAction(new CastStrategyCmdAction(0));
-            BattleFixture.RunTo(b1, 200);
-            b1.DoCmdAction(new AutoFightCmdAction(true));
-            int frames = b1.Frame + BattleFixture.Run(b1);
-            List<string> cmds = b1.GetExternalActionCmds();
+            SLGBattle recorded = BattleFixture.Create(BattleFixture.Data(seed: 9, manual: true, anger: 60));
+            BattleFixture.RunTo(recorded, 170);
+            recorded.DoCmdAction(new CastSkillCmdAction(recorded.AttackerChiefs[0].UUID));
+            recorded.DoCmdAction(new CastStrategyCmdAction(0));
+            BattleFixture.RunTo(recorded, 200);
+            recorded.DoCmdAction(new AutoFightCmdAction(true));
+            int frames = recorded.Frame + BattleFixture.Run(recorded);
+            List<string> cmds = recorded.GetExternalActionCmds();
             Assert.Equal(3, cmds.Count);
 
-            ByteBuffer buffer = new ByteBuffer(b1.GetCMD().ToArray());
+            ByteBuffer buffer = new ByteBuffer(recorded.GetCMD().ToArray());
             int count = buffer.readShort();
             Assert.Equal(cmds, Enumerable.Range(0, count).Select(_ => buffer.readString()));
 
-            SLGBattle b2 = BattleFixture.Create(BattleFixture.Data(seed: 9, manual: true, anger: 60));
-            b2.GetExternalAction(cmds);
-            Assert.Equal(frames, BattleFixture.Run(b2));
-            Assert.Equal(b1.VictorCamp, b2.VictorCamp);
-            Assert.Equal(BattleFixture.SideHp(b1.Attackers), BattleFixture.SideHp(b2.Attackers));
-            Assert.Equal(cmds, b2.GetExternalActionCmds());
+            SLGBattle replayed = BattleFixture.Create(BattleFixture.Data(seed: 9, manual: true, anger: 60));
+            replayed.GetExternalAction(cmds);
+            Assert.Equal(frames, BattleFixture.Run(replayed));
+            Assert.Equal(recorded.VictorCamp, replayed.VictorCamp);
+            Assert.Equal(BattleFixture.SideHp(recorded.Attackers), BattleFixture.SideHp(replayed.Attackers));
+            Assert.Equal(cmds, replayed.GetExternalActionCmds());
 
             // Without the commands the same battle goes differently.
-            SLGBattle b3 = BattleFixture.Create(BattleFixture.Data(seed: 9, manual: true, anger: 60));
-            BattleFixture.Run(b3);
-            Assert.NotEqual(BattleFixture.SideHp(b1.Attackers), BattleFixture.SideHp(b3.Attackers));
+            SLGBattle unsteered = BattleFixture.Create(BattleFixture.Data(seed: 9, manual: true, anger: 60));
+            BattleFixture.Run(unsteered);
+            Assert.NotEqual(BattleFixture.SideHp(recorded.Attackers), BattleFixture.SideHp(unsteered.Attackers));
         }
 
         [Fact]
