@@ -515,17 +515,17 @@ namespace HonorCore.Config
                 }
                 if (values.ValueKind == JsonValueKind.Object)
                 {
-                    double b = 0, s = 0;
+                    double baseValue = 0, step = 0;
                     JsonElement part;
                     if (values.TryGetProperty("base", out part))
                     {
-                        b = (double)ParseNumber(ScalarText(part), typeof(double), owner);
+                        baseValue = (double)ParseNumber(ScalarText(part), typeof(double), owner);
                     }
                     if (values.TryGetProperty("step", out part))
                     {
-                        s = (double)ParseNumber(ScalarText(part), typeof(double), owner);
+                        step = (double)ParseNumber(ScalarText(part), typeof(double), owner);
                     }
-                    return b + s * (level - 1);
+                    return baseValue + step * (level - 1);
                 }
                 throw new FormatException("Config " + owner + ": bad $lv " + values.GetRawText());
             }
