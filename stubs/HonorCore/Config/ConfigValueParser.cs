@@ -626,12 +626,12 @@ namespace HonorCore.Config
                     long l;
                     if (!long.TryParse(text, whole, c, out l))
                     {
-                        double dd;
-                        if (!double.TryParse(text, real, c, out dd))
+                        double realNumber;
+                        if (!double.TryParse(text, real, c, out realNumber))
                         {
                             break;
                         }
-                        l = (long)dd;
+                        l = (long)realNumber;
                     }
                     return Convert.ChangeType(l, type, c);
             }
