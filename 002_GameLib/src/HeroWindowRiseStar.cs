@@ -96,61 +96,61 @@ namespace GameLib
         {
             // type is 1 for a single cell and 2 for all affordable cells. The reply holds the new
             // lit-cell count at index 0 and resource changes at index 1.
-            GameNetBase.getNet<HeroNet>().ActionRiseStar(this.m_RoleData.uid, type, new CallBack<object>((object array) => {
+            GameNetBase.getNet<HeroNet>().ActionRiseStar(this.m_RoleData.uid, type, new CallBack<object>((object result) => {
                 GameAudioManager.Inst.PlayAudioByID(0x2723L, false, null);
-                ErlArray array2 = array as ErlArray;
-                int num = StringUtils.ToInt(array2.Value[0].GetValueString());
-                ErlArray array3 = array2.Value[1] as ErlArray;
+                ErlArray reply = result as ErlArray;
+                int newActionNumber = StringUtils.ToInt(reply.Value[0].GetValueString());
+                ErlArray resources = reply.Value[1] as ErlArray;
                 // Attack, defence and hp are seeded at zero so they are always keys. Only keys
                 // with a positive gain reach the float view.
-                Dictionary<string, double> dictionary = new Dictionary<string, double>();
-                dictionary.Add(PropType.attack.ToString(), 0.0);
-                dictionary.Add(PropType.defence.ToString(), 0.0);
-                dictionary.Add(PropType.hp.ToString(), 0.0);
-                // num2 is the number of cells lit by this request. For example, 3 lit before and 7
+                Dictionary<string, double> gains = new Dictionary<string, double>();
+                gains.Add(PropType.attack.ToString(), 0.0);
+                gains.Add(PropType.defence.ToString(), 0.0);
+                gains.Add(PropType.hp.ToString(), 0.0);
+                // newCellCount is the number of cells lit by this request. For example, 3 lit before and 7
                 // in the reply gives 4 cells whose bonuses are summed.
-                int num2 = num - this.m_RoleData.StarActionNumber;
-                for (int i = 1; i <= num2; i++)
+                int newCellCount = newActionNumber - this.m_RoleData.StarActionNumber;
+                for (int i = 1; i <= newCellCount; i++)
                 {
                     // The config id is built by joining commander type, aptitude, star and cell
                     // number as decimal text. For example, "2"+"5"+"3"+"4" gives 2534. This only
                     // works while each part keeps its expected digit count.
-                    string str2 = this.m_RoleData.baseConfig.commanderType.ToString() + this.m_RoleData.baseConfig.aptitude + this.m_RoleData.Star + (this.m_RoleData.StarActionNumber + i);
-                    long id = StringUtils.ToLong(str2);
+                    string configIdText = this.m_RoleData.baseConfig.commanderType.ToString() + this.m_RoleData.baseConfig.aptitude + this.m_RoleData.Star + (this.m_RoleData.StarActionNumber + i);
+                    long id = StringUtils.ToLong(configIdText);
                     RiseStarConfig fromDic = ConfigManager.Instance.GetConfigFromDic<RiseStarConfig>(id, null);
                     string[] showAttribute = fromDic.showAttribute;
-                    if (!dictionary.ContainsKey(showAttribute[0]))
+                    if (!gains.ContainsKey(showAttribute[0]))
                     {
-                        dictionary.Add(showAttribute[0], GameUtils.GetValue(showAttribute[1]));
+                        gains.Add(showAttribute[0], GameUtils.GetValue(showAttribute[1]));
                     }
                     else
                     {
-                        dictionary[showAttribute[0]] += GameUtils.GetValue(showAttribute[1]);
+                        gains[showAttribute[0]] += GameUtils.GetValue(showAttribute[1]);
                     }
                 }
-                List<FloatAttrInfo> vct = new List<FloatAttrInfo>();
-                foreach (string str4 in dictionary.Keys)
+                List<FloatAttrInfo> floatInfos = new List<FloatAttrInfo>();
+                foreach (string attrName in gains.Keys)
                 {
-                    double num6 = 0.0;
-                    string str5 = null;
-                    if (dictionary[str4] > 0.0)
+                    double gain = 0.0;
+                    string gainText = null;
+                    if (gains[attrName] > 0.0)
                     {
-                        num6 = dictionary[str4];
-                        int num7 = (int) num6;
+                        gain = gains[attrName];
+                        int wholeGain = (int) gain;
                         // Whole numbers show without decimals. 12.0 shows as "12" and 12.5 shows
                         // as "12.5".
-                        str5 = (num6 == num7) ? num7.ToString() : num6.ToString("f1");
-                        FloatAttrInfo item = new FloatAttrInfo("", Lang.get(str4, new object[0]), Lang.get("SociatyColor_Green", new object[] { "+" + str5 }));
-                        vct.Add(item);
+                        gainText = (gain == wholeGain) ? wholeGain.ToString() : gain.ToString("f1");
+                        FloatAttrInfo item = new FloatAttrInfo("", Lang.get(attrName, new object[0]), Lang.get("SociatyColor_Green", new object[] { "+" + gainText }));
+                        floatInfos.Add(item);
                     }
                 }
-                PopViewManager.Instance.ShowFloatView_Alone(vct, false, false);
-                ResourceUtils.RefreshResource(array3);
+                PopViewManager.Instance.ShowFloatView_Alone(floatInfos, false, false);
+                ResourceUtils.RefreshResource(resources);
                 // StarActionNumber must be updated before OnShowRole, because OnShowRole reads it
-                // to pick the lit cells. num2 is passed so that only the new cells play the appear
+                // to pick the lit cells. newCellCount is passed so that only the new cells play the appear
                 // effect.
-                this.m_RoleData.StarActionNumber = num;
-                this.OnShowRole(this.m_RoleData, num2);
+                this.m_RoleData.StarActionNumber = newActionNumber;
+                this.OnShowRole(this.m_RoleData, newCellCount);
             }));
         }
 
@@ -217,11 +217,11 @@ namespace GameLib
         {
             int num = this.m_RoleData.StarActionNumber;
             long itemId = this.m_RoleData.baseConfig.heroDebrisID;
-            int num3 = this.mStarConfig.CostPropArray;
+            int cellCost = this.mStarConfig.CostPropArray;
             ItemData data = BagManager.Inst.GetItemDataBySid(itemId);
             // The owned count turns red when it is below the per-cell cost. The text takes the
             // form "owned/cost".
-            this.mCostNumber.text = ((data.count >= num3) ? data.count.ToString() : ColorTools.HandlerTextAddColor(ColorTools.red, data.count.ToString())) + "/" + num3.ToString();
+            this.mCostNumber.text = ((data.count >= cellCost) ? data.count.ToString() : ColorTools.HandlerTextAddColor(ColorTools.red, data.count.ToString())) + "/" + cellCost.ToString();
             this.mItemPref.SetData(data, false, false);
             this.mItemPref.ShowName(false, false, null);
             this.mItemPref.ShowCount(false);
@@ -268,45 +268,45 @@ namespace GameLib
         {
             // At max star the config of the previous star is shown, so the ten lit cells still
             // have rows to read.
-            int num = this.m_RoleData.IsMaxStar() ? (this.m_RoleData.Star - 1) : this.m_RoleData.Star;
-            int num2 = -1;
+            int configStar = this.m_RoleData.IsMaxStar() ? (this.m_RoleData.Star - 1) : this.m_RoleData.Star;
+            int firstNewCell = -1;
             if (actionCount > 0)
             {
-                num2 = actionNumber - actionCount;
+                firstNewCell = actionNumber - actionCount;
             }
             for (int i = 0; i < this.starList.Count; i++)
             {
                 string dataFileName = (i >= actionNumber) ? "Role_stone01" : "Role_yellowstone01";
                 // Cells 4 and 9 (the fifth and tenth) use the large stone art and large effects.
-                bool flag = (i == 4) || (i == 9);
-                if (flag)
+                bool isBigCell = (i == 4) || (i == 9);
+                if (isBigCell)
                 {
                     dataFileName = (i >= actionNumber) ? "Role_stone02" : "Role_yellowstone02";
                 }
                 Transform effect = this.starList[i].transform.Find("effect");
                 this.starList[i].transform.Find("0").GetComponent<AorImage>().LoadImage("Atlas/HeroWindowAtlas_New/RGB/HeroWindowAtlas_RGB", dataFileName, null, "");
                 AorText onlyText = this.starList[i].transform.Find("0/Text").GetComponent<AorText>();
-                RiseStarConfig config = this.m_RoleData.GetRiseStarConfig(num, i + 1);
+                RiseStarConfig config = this.m_RoleData.GetRiseStarConfig(configStar, i + 1);
                 string[] showAttribute = config.showAttribute;
-                double num6 = GameUtils.GetValue(showAttribute[1]);
-                int num7 = (int) num6;
-                string str2 = (num6 == num7) ? num7.ToString() : num6.ToString("f1");
+                double value = GameUtils.GetValue(showAttribute[1]);
+                int wholeValue = (int) value;
+                string valueText = (value == wholeValue) ? wholeValue.ToString() : value.ToString("f1");
                 string path = "Effect/uiEffect/UI_yingxiongshengxing_effect/";
-                string str4 = path + (flag ? "UI_yingxiong_chuxian_big" : "UI_yingxiong_chuxian_small");
-                string str5 = path + (flag ? "UI_yingxiong_huxi_big" : "UI_yingxiong_huxi_small");
-                string str6 = path + (flag ? "UI_yingxiong_jihuo_big" : "UI_yingxiong_jihuo_small");
-                if (((actionCount > 0) && (i >= num2)) && (i < actionNumber))
+                string appearEffectPath = path + (isBigCell ? "UI_yingxiong_chuxian_big" : "UI_yingxiong_chuxian_small");
+                string breathEffectPath = path + (isBigCell ? "UI_yingxiong_huxi_big" : "UI_yingxiong_huxi_small");
+                string activeEffectPath = path + (isBigCell ? "UI_yingxiong_jihuo_big" : "UI_yingxiong_jihuo_small");
+                if (((actionCount > 0) && (i >= firstNewCell)) && (i < actionNumber))
                 {
-                    this.CreatEffect(effect, str4, "chuxian");
+                    this.CreatEffect(effect, appearEffectPath, "chuxian");
                     // The appear effect is removed after 2 seconds. The null checks cover the cell
                     // being cleared or destroyed before then.
                     TimerManager.AddTimer(2f, delegate {
                         if (effect != null)
                         {
-                            Transform transform = effect.Find("chuxian");
-                            if (transform != null)
+                            Transform appearEffect = effect.Find("chuxian");
+                            if (appearEffect != null)
                             {
-                                UnityEngine.Object.Destroy(transform.gameObject);
+                                UnityEngine.Object.Destroy(appearEffect.gameObject);
                             }
                         }
                     }, true, false);
@@ -314,36 +314,34 @@ namespace GameLib
                 if (i < actionNumber)
                 {
                     onlyText.color = ColorTools.Color_White;
-                    string str7 = Lang.get("Common_" + showAttribute[0], new object[0]) + Lang.get("SociatyColor_Green", new object[] { " +" + str2 });
-                    onlyText.text = str7;
+                    onlyText.text = Lang.get("Common_" + showAttribute[0], new object[0]) + Lang.get("SociatyColor_Green", new object[] { " +" + valueText });
                     // A lit cell keeps exactly one "jihuo" effect. Any "huxi" left from when it
                     // was the next cell is removed.
                     if (effect.childCount == 0)
                     {
-                        this.CreatEffect(effect, str6, "jihuo");
+                        this.CreatEffect(effect, activeEffectPath, "jihuo");
                     }
                     else
                     {
-                        Transform transform2 = effect.Find("jihuo");
-                        Transform transform3 = effect.Find("huxi");
-                        if (transform3 != null)
+                        Transform activeEffect = effect.Find("jihuo");
+                        Transform breathEffect = effect.Find("huxi");
+                        if (breathEffect != null)
                         {
-                            UnityEngine.Object.Destroy(transform3.gameObject);
+                            UnityEngine.Object.Destroy(breathEffect.gameObject);
                         }
-                        if (transform2 == null)
+                        if (activeEffect == null)
                         {
-                            this.CreatEffect(effect, str6, "jihuo");
+                            this.CreatEffect(effect, activeEffectPath, "jihuo");
                         }
                     }
                 }
                 else if (i == actionNumber)
                 {
-                    string str8 = Lang.get("Common_" + showAttribute[0], new object[0]) + " +" + str2;
-                    onlyText.text = str8;
+                    onlyText.text = Lang.get("Common_" + showAttribute[0], new object[0]) + " +" + valueText;
                     onlyText.color = ColorTools.gray;
                     if (effect.childCount == 0)
                     {
-                        this.CreatEffect(effect, str5, "huxi");
+                        this.CreatEffect(effect, breathEffectPath, "huxi");
                     }
                 }
                 else
@@ -425,28 +423,28 @@ namespace GameLib
         private void RiseStar()
         {
             // The reply holds the new star and cell count at index 0 and resource changes at index
-            // 1. The role data is only updated once the success window invokes mCallBack.
-            GameNetBase.getNet<HeroNet>().RiseStar(this.m_RoleData.uid, delegate (object array) {
+            // 1. The role data is only updated once the success window invokes onConfirm.
+            GameNetBase.getNet<HeroNet>().RiseStar(this.m_RoleData.uid, delegate (object result) {
                 GameAudioManager.Inst.PlayAudioByID(0x2724L, false, null);
-                ErlArray array2 = array as ErlArray;
-                ErlArray array3 = array2.Value[0] as ErlArray;
-                int star = StringUtils.ToInt(array3.Value[0].GetValueString());
-                int starNumber = StringUtils.ToInt(array3.Value[1].GetValueString());
-                ErlArray dependAward = array2.Value[1] as ErlArray;
+                ErlArray reply = result as ErlArray;
+                ErlArray starInfo = reply.Value[0] as ErlArray;
+                int star = StringUtils.ToInt(starInfo.Value[0].GetValueString());
+                int newActionNumber = StringUtils.ToInt(starInfo.Value[1].GetValueString());
+                ErlArray dependAward = reply.Value[1] as ErlArray;
                 ResourceUtils.RefreshResource(dependAward);
-                CallBack mCallBack = new CallBack(delegate {
+                CallBack onConfirm = new CallBack(delegate {
                     // m_oldFighting is captured before OnUpdateProp so it still holds the power
                     // from before the upgrade.
                     this.m_oldFighting = this.m_RoleData.Fighting;
-                    this.m_RoleData.StarActionNumber = starNumber;
+                    this.m_RoleData.StarActionNumber = newActionNumber;
                     this.m_RoleData.Star = star;
                     this.m_RoleData.OnUpdateProp(RoleData.PropModelType.Star, true);
                     PopViewManager.Instance.ShowFloatView(Lang.get("MagicDragon_Tab_55", new object[0]), 0.5f, 0f, false);
                     this.OnShowRole(this.m_RoleData, 0);
                 });
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroUpStarSuccessWindow, ELoadType.Default, new object[] { this.m_RoleData, mCallBack });
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroUpStarSuccessWindow, ELoadType.Default, new object[] { this.m_RoleData, onConfirm });
                 AppMain.Instance.GlobalEvent.DispatchEvent(TaskChangeEvent.RefreshTaskModel, new object[0]);
-                // This runs before mCallBack, so it is passed the star from before the upgrade.
+                // This runs before onConfirm, so it is passed the star from before the upgrade.
                 this.m_parent.ShowRiseStarEffect(this.m_RoleData.Star);
             });
         }
