@@ -54,16 +54,16 @@ namespace GameLib
         {
             // The byte cast keeps only the low eight bits, so each field stays in 0..255 even when
             // the top bit makes num negative.
-            bg = (int)(((byte)(num >> 56)));
-            logo = (int)(((byte)(num >> 48)));
+            bg = (byte)(num >> 56);
+            logo = (byte)(num >> 48);
 
-            r1 = (int)(((byte)(num >> 40)));
-            g1 = (int)(((byte)(num >> 32)));
-            b1 = (int)(((byte)(num >> 24)));
+            r1 = (byte)(num >> 40);
+            g1 = (byte)(num >> 32);
+            b1 = (byte)(num >> 24);
 
-            r2 = (int)(((byte)(num >> 16)));
-            g2 = (int)(((byte)(num >> 8)));
-            b2 = (int)(((byte)(num)));
+            r2 = (byte)(num >> 16);
+            g2 = (byte)(num >> 8);
+            b2 = (byte)(num);
         }
 
         public void flagRandom()
@@ -87,20 +87,17 @@ namespace GameLib
         /// </summary>
         public float RToHub(bool isBg)
         {
-            float val = (float)(isBg ? r1 : r2) / 255;
-            return val;
+            return (float)(isBg ? r1 : r2) / 255;
         }
 
         public float GToSat(bool isBg)
         {
-            float val = (float)(isBg ? g1 : g2) / 255;
-            return val;
+            return (float)(isBg ? g1 : g2) / 255;
         }
 
         public float BToVal(bool isBg)
         {
-            float val = (float)(isBg ? b1 : b2) / 255;
-            return val;
+            return (float)(isBg ? b1 : b2) / 255;
         }
 
         public Color RgbToColor(bool isBg)
