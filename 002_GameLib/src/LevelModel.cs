@@ -199,8 +199,7 @@ namespace GameLib
         {
             get
             {
-                ChapterConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(this.m_currentChapter.nextCId, null);
-                return configFromDic;
+                return ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(this.m_currentChapter.nextCId, null);
             }
         }
 
@@ -212,30 +211,30 @@ namespace GameLib
             ErlArray erlArray = _msg;
             for (int i = 0; i < erlArray.Value.Length; i++)
             {
-                ErlArray erlArray2 = erlArray.Value[i] as ErlArray;
+                ErlArray entry = erlArray.Value[i] as ErlArray;
                 int num = 0;
                 LevelItemData _data = new LevelItemData();
-                string valueString = erlArray2.Value[num++].GetValueString();
-                LevelConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<LevelConfig>(long.Parse(valueString), null);
-                if (configFromDic != null)
+                string valueString = entry.Value[num++].GetValueString();
+                LevelConfig levelConfig = ConfigManager.Instance.GetConfigFromDic<LevelConfig>(long.Parse(valueString), null);
+                if (levelConfig != null)
                 {
-                    _data.config = configFromDic;
+                    _data.config = levelConfig;
                     // The second field of each entry is skipped. The fields read are, in order:
                     // level id, one skipped field, fight count, reset count and star count. Moving
                     // this increment shifts every later field.
                     num++;
-                    _data.AllFightTimes = int.Parse(erlArray2.Value[num++].GetValueString());
-                    _data.resetTimes = int.Parse(erlArray2.Value[num++].GetValueString());
-                    _data.GotStarCount = int.Parse(erlArray2.Value[num++].GetValueString());
-                    ChapterConfig configFromDic2 = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(_data.config.chapterId, null);
+                    _data.AllFightTimes = int.Parse(entry.Value[num++].GetValueString());
+                    _data.resetTimes = int.Parse(entry.Value[num++].GetValueString());
+                    _data.GotStarCount = int.Parse(entry.Value[num++].GetValueString());
+                    ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(_data.config.chapterId, null);
                     LevelDifficultyType levelDifficultyType = LevelDifficultyType.end;
                     // "PT" maps to Normal and "JY" to Difficulty. Any other style leaves the key
                     // as end, so that level is stored under end and never merged into LevelDic.
-                    if (configFromDic2.style.Equals("PT"))
+                    if (chapterConfig.style.Equals("PT"))
                     {
                         levelDifficultyType = LevelDifficultyType.Normal;
                     }
-                    else if (configFromDic2.style.Equals("JY"))
+                    else if (chapterConfig.style.Equals("JY"))
                     {
                         levelDifficultyType = LevelDifficultyType.Difficulty;
                     }
@@ -349,8 +348,8 @@ namespace GameLib
             else
             {
                 int chapterId = StringUtils.Str2Int(normalLevel);
-                ChapterConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(chapterId, null);
-                if (configFromDic == null)
+                ChapterConfig normalChapter = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(chapterId, null);
+                if (normalChapter == null)
                 {
                     normalLevel = ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(112L, null).value;
                     PlayerPrefsManager.Instance.SetNormalLevel(normalLevel);
@@ -365,17 +364,17 @@ namespace GameLib
             }
             else
             {
-                int chapterId2 = StringUtils.Str2Int(eliteLevel);
-                ChapterConfig configFromDic2 = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(chapterId2, null);
-                if (configFromDic2 == null)
+                int eliteChapterId = StringUtils.Str2Int(eliteLevel);
+                ChapterConfig eliteChapter = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(eliteChapterId, null);
+                if (eliteChapter == null)
                 {
                     normalLevel = ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(113L, null).value;
                     PlayerPrefsManager.Instance.SetEliteLevel(normalLevel.ToString());
                 }
             }
             this.CurrentDiffcultyType = LevelDifficultyType.Normal;
-            List<LevelItemData> list = new List<LevelItemData>();
-            List<LevelItemData> list2 = new List<LevelItemData>();
+            List<LevelItemData> normalLevels = new List<LevelItemData>();
+            List<LevelItemData> eliteLevels = new List<LevelItemData>();
             // Only PVE levels whose chapter has style PT or JY go into the lists, and GuidLevelSid
             // never does.
             long[] configSidDic = ConfigManager.Instance.GetConfigSidDic<LevelConfig>();
@@ -394,7 +393,7 @@ namespace GameLib
                             long value = item.config.id;
 							if (!value.Equals(GuidLevelSid))
                             {
-								list.Add(item);
+								normalLevels.Add(item);
 								// Skips the JY check for a level already added to the normal list.
 								continue;
 							}
@@ -404,7 +403,7 @@ namespace GameLib
                             long value = item.config.id;
                             if (!value.Equals(GuidLevelSid))
                             {
-                                list2.Add(item);
+                                eliteLevels.Add(item);
                             }
                         }
                     }
@@ -414,12 +413,12 @@ namespace GameLib
             // and the order gap 10. For example, chapter 2 order 3 against chapter 2 order 1 gives
             // 20, so the first sorts after. Chapter 3 order 1 against chapter 2 order 9 gives 1000
             // - 80 = 920.
-            list.Sort((LevelItemData a, LevelItemData b) => ((int)(a.config.chapterIndex - b.config.chapterIndex) * 1000 + (a.config.order - b.config.order) * 10));
+            normalLevels.Sort((LevelItemData a, LevelItemData b) => ((int)(a.config.chapterIndex - b.config.chapterIndex) * 1000 + (a.config.order - b.config.order) * 10));
             // Elite levels use the same key, but the order gap has weight 1. For example, chapter
             // 1 order 5 against chapter 1 order 2 gives 3.
-            list2.Sort((LevelItemData a, LevelItemData b) => ((int)(a.config.chapterIndex - b.config.chapterIndex) * 1000 + a.config.order - b.config.order));
-            this.LevelDic.Add(LevelDifficultyType.Normal, list);
-            this.LevelDic.Add(LevelDifficultyType.Difficulty, list2);
+            eliteLevels.Sort((LevelItemData a, LevelItemData b) => ((int)(a.config.chapterIndex - b.config.chapterIndex) * 1000 + a.config.order - b.config.order));
+            this.LevelDic.Add(LevelDifficultyType.Normal, normalLevels);
+            this.LevelDic.Add(LevelDifficultyType.Difficulty, eliteLevels);
             // Type was just set to Normal, so the starting chapter is the saved normal chapter.
             this.m_currentChapter = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(this.OnGetCurrentChapterId(this.CurrentDiffcultyType), null);
             // Day rollover zeroes fight and reset counts. Dispose removes this handler.
@@ -734,16 +733,16 @@ namespace GameLib
         /// </summary>
         public List<LevelItemData> OnGetLevelesByChapter(LevelDifficultyType type, long chapterId)
         {
-            List<LevelItemData> list = new List<LevelItemData>();
-            List<LevelItemData> list2 = this.LevelDic[type];
-            for (int i = 0; i < list2.Count; i++)
+            List<LevelItemData> levels = new List<LevelItemData>();
+            List<LevelItemData> allLevels = this.LevelDic[type];
+            for (int i = 0; i < allLevels.Count; i++)
             {
-                if (list2[i].config.chapterId.Equals(chapterId))
+                if (allLevels[i].config.chapterId.Equals(chapterId))
                 {
-                    list.Add(list2[i]);
+                    levels.Add(allLevels[i]);
                 }
             }
-            return list;
+            return levels;
         }
         /// <summary>
         /// 在当前难度的已通关数据中按关卡Id查找该关卡数据
@@ -788,15 +787,15 @@ namespace GameLib
                 // The flag is stored before the fight check, so it stays set even if the page does
                 // not open.
                 this.NeedShowDetailWindow = showDetailWindow;
-                LevelConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<LevelConfig>(id, null);
-                ChapterConfig configFromDic2 = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(configFromDic.chapterId, null);
+                LevelConfig levelConfig = ConfigManager.Instance.GetConfigFromDic<LevelConfig>(id, null);
+                ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(levelConfig.chapterId, null);
                 // With an id, the level's chapter style decides the type and overrides the _type
                 // argument.
-                if (configFromDic2.style.Equals("PT"))
+                if (chapterConfig.style.Equals("PT"))
                 {
                     _type = LevelDifficultyType.Normal;
                 }
-                else if (configFromDic2.style.Equals("JY"))
+                else if (chapterConfig.style.Equals("JY"))
                 {
                     _type = LevelDifficultyType.Difficulty;
                 }
@@ -805,7 +804,7 @@ namespace GameLib
                 if (this.IsAbleToFight(_type, true))
                 {
                     this.CurrentDiffcultyType = _type;
-                    this.m_currentChapter = configFromDic2;
+                    this.m_currentChapter = chapterConfig;
                     List<LevelItemData> list = this.LevelDic[this.CurrentDiffcultyType];
                     for (int i = list.Count, j = 0; j < i; j++)
                     {
@@ -833,18 +832,18 @@ namespace GameLib
             {
                 // With an id, the chapter, type and level are set without the IsAbleToFight check.
                 // With -1, the existing CurrentLevelItemData is used and must be set.
-                LevelConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<LevelConfig>(id, null);
-                ChapterConfig configFromDic2 = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(configFromDic.chapterId, null);
+                LevelConfig levelConfig = ConfigManager.Instance.GetConfigFromDic<LevelConfig>(id, null);
+                ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(levelConfig.chapterId, null);
                 _type = LevelDifficultyType.Normal;
-                if (configFromDic2.style.Equals("PT"))
+                if (chapterConfig.style.Equals("PT"))
                 {
                     _type = LevelDifficultyType.Normal;
                 }
-                else if (configFromDic2.style.Equals("JY"))
+                else if (chapterConfig.style.Equals("JY"))
                 {
                     _type = LevelDifficultyType.Difficulty;
                 }
-                this.m_currentChapter = configFromDic2;
+                this.m_currentChapter = chapterConfig;
                 this.CurrentDiffcultyType = _type;
                 List<LevelItemData> list = this.LevelDic[this.CurrentDiffcultyType];
                 for (int i = list.Count, j = 0; j < i; j++)
@@ -933,25 +932,25 @@ namespace GameLib
 
         public List<long> GetPassChapterListByDifficultType(LevelDifficultyType type)
         {
-            List<long> list = new List<long>();
+            List<long> chapterIds = new List<long>();
             if (!this.PassedLevelDic.ContainsKey(type))
             {
-                return list;
+                return chapterIds;
             }
-            List<LevelItemData> list2 = this.PassedLevelDic[type];
-            if (list2 != null)
+            List<LevelItemData> passedLevels = this.PassedLevelDic[type];
+            if (passedLevels != null)
             {
                 // Chapter ids appear once each, in the order first met in the passed list.
-                for (int i = 0; i < list2.Count; i++)
+                for (int i = 0; i < passedLevels.Count; i++)
                 {
-                    long item = list2[i].config.chapterId;
-                    if (!list.Contains(item))
+                    long item = passedLevels[i].config.chapterId;
+                    if (!chapterIds.Contains(item))
                     {
-                        list.Add(item);
+                        chapterIds.Add(item);
                     }
                 }
             }
-            return list;
+            return chapterIds;
         }
 
         public bool CheckHasAwardCanGet(LevelDifficultyType type)
@@ -1019,9 +1018,9 @@ namespace GameLib
             // CheckStarAwardCanGet. A chapter with 3 or more is treated as having nothing left.
             if (this.StarAwardDic.ContainsKey(chapterId) && this.StarAwardDic[chapterId].Count < 3)
             {
-                int num = this.OnGetCurrentChapterStarCount(chapterId);
-                ChapterConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(chapterId, null);
-                for (int i = 0; i < configFromDic.StarCountArray.Length; i++)
+                int starCount = this.OnGetCurrentChapterStarCount(chapterId);
+                ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(chapterId, null);
+                for (int i = 0; i < chapterConfig.StarCountArray.Length; i++)
                 {
                     if (this.CheckStarAwardCanGet(chapterId, i + 1))
                     {
@@ -1031,11 +1030,11 @@ namespace GameLib
             }
             else if (!this.StarAwardDic.ContainsKey(chapterId))
             {
-                int num2 = this.OnGetCurrentChapterStarCount(chapterId);
-                ChapterConfig configFromDic2 = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(chapterId, null);
-                for (int j = 0; j < configFromDic2.StarCountArray.Length; j++)
+                int starCount = this.OnGetCurrentChapterStarCount(chapterId);
+                ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(chapterId, null);
+                for (int j = 0; j < chapterConfig.StarCountArray.Length; j++)
                 {
-                    if (num2 >= configFromDic2.StarCountArray[j])
+                    if (starCount >= chapterConfig.StarCountArray[j])
                     {
                         return true;
                     }
