@@ -141,12 +141,12 @@ namespace GameLib
 						// record dictionary.
 						_recordDic = GameUtils.GenerateBattleRecord2(data, out orders);
 					} catch (System.Exception) {
-						ErlKVMessage msg5 = new ErlKVMessage("/game/match_port/fight_error");
-						msg5.AddValue("fight_result", new ErlInt(0));
-						Access(msg5, (c121, obj121, state121) =>
+						ErlKVMessage errorReport = new ErlKVMessage("/game/match_port/fight_error");
+						errorReport.AddValue("fight_result", new ErlInt(0));
+						Access(errorReport, (errorConnect, errorObj, errorState) =>
 						{
-							ErlKVMessage m2 = obj121 as ErlKVMessage;
-							if (state121 == NetDef.ReceiveFunState.Succeed)
+							ErlKVMessage errorMsg = errorObj as ErlKVMessage;
+							if (errorState == NetDef.ReceiveFunState.Succeed)
 							{
 								Log.Error("发送错误消息成功,测试停止！ 0000000000000000");
 							}
@@ -154,27 +154,27 @@ namespace GameLib
 					}
                     // Filled from the first local role seen during the comparison.
                     BattleSystem.SLGBattle battle = null;
-                    ErlKVMessage msg2 = new ErlKVMessage("/game/match_port/test_result");
-					Access(msg2, (c2, obj2, state2) =>
+                    ErlKVMessage testResultMsg = new ErlKVMessage("/game/match_port/test_result");
+					Access(testResultMsg, (resultConnect, resultObj, resultState) =>
 					{
-						ErlKVMessage m2 = obj2 as ErlKVMessage;
-						if (state2 == NetDef.ReceiveFunState.Succeed)
+						ErlKVMessage resultMsg = resultObj as ErlKVMessage;
+						if (resultState == NetDef.ReceiveFunState.Succeed)
 						{
-							ErlArray type = m2.GetValue("msg") as ErlArray;
+							ErlArray reply = resultMsg.GetValue("msg") as ErlArray;
 
 							// Element 1 of the reply holds one entry per unit; each entry's
 							// element 1 is a list of uid, total HP and revive count.
-							ErlList enemy = type.Value[1] as ErlList;
+							ErlList enemy = reply.Value[1] as ErlList;
 
 							int equalCount = 0;
 
 							for (int i = 0; i < enemy.Value.Length; i++)
 							{
-								ErlArray temp1 = enemy.Value[i] as ErlArray;
-								ErlList temp2 = temp1.Value[1] as ErlList;
-								long uid = HonorCore.Net.Erl.ErlExtension.GetLong(temp2.Value, 0);
-								long total_hp = long.Parse(temp2.Value[1].GetValueString());
-								int reviveTime = int.Parse(temp2.Value[2].GetValueString());
+								ErlArray unitEntry = enemy.Value[i] as ErlArray;
+								ErlList unitInfo = unitEntry.Value[1] as ErlList;
+								long uid = HonorCore.Net.Erl.ErlExtension.GetLong(unitInfo.Value, 0);
+								long total_hp = long.Parse(unitInfo.Value[1].GetValueString());
+								int reviveTime = int.Parse(unitInfo.Value[2].GetValueString());
 								//实际数据
 								foreach (var item in _recordDic)
 								{
@@ -202,12 +202,12 @@ namespace GameLib
 							if (equalCount == enemy.Value.Length)
 							{
 								
-								ErlKVMessage msg5 = new ErlKVMessage("/game/match_port/fight_error");
-								msg5.AddValue("fight_result", new ErlInt(1));
-								Access(msg5, (c11, obj11, state11) =>
+								ErlKVMessage passReport = new ErlKVMessage("/game/match_port/fight_error");
+								passReport.AddValue("fight_result", new ErlInt(1));
+								Access(passReport, (passConnect, passObj, passState) =>
 								{
-									ErlKVMessage m3 = obj11 as ErlKVMessage;
-									if (state11 == NetDef.ReceiveFunState.Succeed)
+									ErlKVMessage passMsg = passObj as ErlKVMessage;
+									if (passState == NetDef.ReceiveFunState.Succeed)
 									{
 										Log.Error("第 " + testCount + " 次验证成功！!");
 										// A pass starts the next round, so checks chain one after
@@ -222,12 +222,12 @@ namespace GameLib
 							}
 							else
 							{
-								ErlKVMessage msg5 = new ErlKVMessage("/game/match_port/fight_error");
-								msg5.AddValue("fight_result", new ErlInt(0));
-								Access(msg5, (c12, obj12, state12) =>
+								ErlKVMessage failReport = new ErlKVMessage("/game/match_port/fight_error");
+								failReport.AddValue("fight_result", new ErlInt(0));
+								Access(failReport, (failConnect, failObj, failState) =>
 								{
-									ErlKVMessage m3 = obj12 as ErlKVMessage;
-									if (state12 == NetDef.ReceiveFunState.Succeed)
+									ErlKVMessage failMsg = failObj as ErlKVMessage;
+									if (failState == NetDef.ReceiveFunState.Succeed)
 									{
 										Log.Error("发送错误消息成功,测试停止!");
 									}
@@ -260,8 +260,8 @@ namespace GameLib
 				ErlKVMessage m = obj as ErlKVMessage;
 				// Only a reply whose "msg" is an array reaches the callback; the state is not
 				// checked, so an error reply with a non-array payload is dropped silently.
-				ErlArray type = m.GetValue("msg") as ErlArray;
-				if (type != null) {
+				ErlArray payload = m.GetValue("msg") as ErlArray;
+				if (payload != null) {
 					if (callback != null) 
 					{
 						callback.Invoke(m.GetValue("msg") as ErlArray);
