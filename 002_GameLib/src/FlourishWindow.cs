@@ -23,10 +23,10 @@ namespace GameLib
                 m_txtDesc_1 = m_objItem.GetComponent<Text>();
             }
 
-            public void UpdateData(string text1)
+            public void UpdateData(string desc)
             {
                 m_objItem.SetActive(true);
-                m_txtDesc_1.text = text1;
+                m_txtDesc_1.text = desc;
             }
 
             public void Hide()
