@@ -304,10 +304,10 @@ namespace GameLib
 
             for (int i = 0; i < totalList.Count; i++)
             {
-                GameObject item2 = UIUtils.AddChild(itemModel.gameObject, awardParent);
+                GameObject awardItem = UIUtils.AddChild(itemModel.gameObject, awardParent);
                 // Items start at zero scale and pop in later through the timers below.
-                item2.transform.localScale = Vector3.zero;
-                ItemPref itemPref = item2.GetComponentInChildren<ItemPref>();
+                awardItem.transform.localScale = Vector3.zero;
+                ItemPref itemPref = awardItem.GetComponentInChildren<ItemPref>();
                 if (null != itemPref)
                 {
                     itemPref.SetData(new AwardGroup(totalList[i]).ThisItemData, true);
@@ -316,10 +316,10 @@ namespace GameLib
                     itemPref.transform.Find("nameBG").gameObject.SetActive(false);
                     itemPref.transform.Find("bottonRightTextBG/Text").GetComponent<AorText>().text = totalList[i].num.ToString();
 
-                    GameObject effect_item = UIUtils.AddChild(effect,item2.transform);
+                    GameObject effect_item = UIUtils.AddChild(effect,awardItem.transform);
                     effect_item.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
                     effect_item.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-                    awardTrans.Add(item2.transform);
+                    awardTrans.Add(awardItem.transform);
                 }
             }
 
