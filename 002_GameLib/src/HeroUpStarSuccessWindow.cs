@@ -101,16 +101,16 @@ namespace GameLib
             base.Close();
         }
 
-        private void InitAttItem(string type, double att1, double att2)
+        private void InitAttItem(string type, double curValue, double nextValue)
         {
             GameObject itemObj = UIUtils.AddChild(mAttItem.gameObject, mAttGrid);
 
             AorText name = itemObj.transform.Find("attributeName").GetComponent<AorText>();
-            AorText text = itemObj.transform.Find("Text").GetComponent<AorText>();
-            AorText text1 = itemObj.transform.Find("Text1").GetComponent<AorText>();
+            AorText curText = itemObj.transform.Find("Text").GetComponent<AorText>();
+            AorText nextText = itemObj.transform.Find("Text1").GetComponent<AorText>();
 
-            text.text = att1.ToString("f2");
-            text1.text = att2.ToString("f2");
+            curText.text = curValue.ToString("f2");
+            nextText.text = nextValue.ToString("f2");
             name.text = Lang.get("UP_" + type);
 
         }
@@ -134,8 +134,7 @@ namespace GameLib
             double curStarHp = GameUtils.GetValue(mRoleData.baseConfig.HPGrowUpValue[mRoleData.Star - 1].ToString()); ;
             double nextStarHp = GameUtils.GetValue(mRoleData.baseConfig.HPGrowUpValue[mRoleData.Star].ToString());
             InitAttItem("hp", curStarHp, nextStarHp);
-            long l = StringUtils.ToLong(id);
-            RiseStarConfig config = ConfigManager.Instance.GetConfigFromDic<RiseStarConfig>(l);
+            RiseStarConfig config = ConfigManager.Instance.GetConfigFromDic<RiseStarConfig>(StringUtils.ToLong(id));
 
             ShowStar(mStarGrid, mRoleData.Star, false);
             // Only in the next-star row does the slot at index Star, the newly earned star, get
