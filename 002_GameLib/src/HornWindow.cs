@@ -76,9 +76,9 @@ namespace GameLib
             {
                 // Remaining words equal the maximum minus half the units used, rounded up. For
                 // example, 20 words with 7 units used gives 20-4=16.
-                int num2 = Mathf.CeilToInt(((float) StringUtils.CharacterLength(this.m_kInputField.text)) * 0.5f);
-                int num3 = this.m_nMaxCount - num2;
-                this.m_txtWordNum.text = Lang.get("Horn_WordLimit", new object[] { num3 });
+                int usedWords = Mathf.CeilToInt(((float) StringUtils.CharacterLength(this.m_kInputField.text)) * 0.5f);
+                int remainingWords = this.m_nMaxCount - usedWords;
+                this.m_txtWordNum.text = Lang.get("Horn_WordLimit", new object[] { remainingWords });
             }
         }
     }
