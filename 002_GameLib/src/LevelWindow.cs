@@ -427,9 +427,8 @@ namespace GameLib
                 if (chapterStarAwardsConfig != null)
                 {
                     List<ItemData> list = new List<ItemData>();
-                    for (int i2 = 0; i2 < chapterStarAwardsConfig.awards.Length; i2++)
+                    for (int index = 0; index < chapterStarAwardsConfig.awards.Length; index++)
                     {
-                        int index = i2;
                         // Each award entry is read as [item id, count].
                         ItemData itemData = ItemData.GetNewItemData(chapterStarAwardsConfig.awards[index][0], null, (int)chapterStarAwardsConfig.awards[index][1]);
                         list.Add(itemData);
