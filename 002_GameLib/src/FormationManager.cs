@@ -1160,17 +1160,17 @@ namespace GameLib
         /// </summary>
         public void OnReceiveGarrisonChange(ErlArray arr)
         {
-            ErlArray arr1 = arr.Value[0] as ErlArray;
-            for (int i = 0; i < arr1.Value.Length; i++)
+            ErlArray formationList = arr.Value[0] as ErlArray;
+            for (int i = 0; i < formationList.Value.Length; i++)
             {
-                ErlArray arr2 = arr1.Value[i] as ErlArray;
-                int formationIndex = StringUtils.Str2Int(arr2.Value[0].GetValueString());
-                ErlArray arr3 = arr2.Value[1] as ErlArray;
+                ErlArray formationEntry = formationList.Value[i] as ErlArray;
+                int formationIndex = StringUtils.Str2Int(formationEntry.Value[0].GetValueString());
+                ErlArray formationInfo = formationEntry.Value[1] as ErlArray;
                 if (m_FormationDic.ContainsKey(formationIndex))
                 {
                     FormationData data = m_FormationDic[formationIndex];
-                    ErlArray arrSoldiers = arr3.Value[0] as ErlArray;
-                    ErlArray arrIds = arr3.Value[1] as ErlArray;
+                    ErlArray arrSoldiers = formationInfo.Value[0] as ErlArray;
+                    ErlArray arrIds = formationInfo.Value[1] as ErlArray;
 
                     for (int roleSoldierIndex = 0; roleSoldierIndex < arrSoldiers.Value.Length; roleSoldierIndex++)
                     {
