@@ -59,7 +59,7 @@ namespace GameLib
         private GameObject star3;
         private GameObject star3_effect;
         private List<Transform> awardTrans = new List<Transform>();
-        private List<Transform> awardTrans2 = new List<Transform>();
+        private List<Transform> roleItemTrans = new List<Transform>();
 
         protected override void OnStart()
         {
@@ -356,8 +356,7 @@ namespace GameLib
                 {
                     GameObject roleItemObj = UIUtils.AddChild(roleItem, heroGrid);
                     roleItemObj.transform.localScale = Vector3.zero;
-                    RoleItem roleItem1 = roleItemObj.GetComponent<RoleItem>();
-                    roleItem1.SetData(roleData.Stage, roleData.baseConfig.icon + "_big");
+                    roleItemObj.GetComponent<RoleItem>().SetData(roleData.Stage, roleData.baseConfig.icon + "_big");
 
                     GameObject heroExp = UIUtils.AddChild(heroExpMsg.gameObject, roleItemObj.transform);
                     heroExp.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
@@ -407,17 +406,17 @@ namespace GameLib
                     effect_role.GetComponent<RectTransform>().sizeDelta = Vector2.zero;
                     effect_role.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
                     effect_role.transform.GetChild(0).localScale = new Vector3(1.0f, 1.35f, 1.0f);
-                    awardTrans2.Add(roleItemObj.transform);
+                    roleItemTrans.Add(roleItemObj.transform);
                 }
             }
-            for (int i = 0; i < awardTrans2.Count; i++)
+            for (int i = 0; i < roleItemTrans.Count; i++)
             {
                 int index = i;
                 TimerManager.AddTimer(0.3f + index * 0.1f, delegate ()
                 {
-                    if (awardTrans2[index] != null)
+                    if (roleItemTrans[index] != null)
                     {
-                        awardTrans2[index].DOScale(Vector3.one * 0.48f, 0.2f);
+                        roleItemTrans[index].DOScale(Vector3.one * 0.48f, 0.2f);
                     }
                 });
             }
@@ -425,9 +424,9 @@ namespace GameLib
 
         /// <summary>
         /// Fills the bar once per level gained, with a level-up effect after each, then tweens to
-        /// the final fraction temp.
+        /// the final fraction expRate.
         /// </summary>
-        private void TweenExp(GameObject mItem, Slider mSlider, RoleData _roleData, int count, float temp, bool isMax)
+        private void TweenExp(GameObject mItem, Slider mSlider, RoleData _roleData, int count, float expRate, bool isMax)
         {
             int tempCount = count;
             if (tempCount > 0)
@@ -446,12 +445,12 @@ namespace GameLib
                     mSlider.value = isMax ? 1:0;
 
                     // Each recursion lowers the count by one; at zero it moves to the final value.
-                    TweenExp(mItem, mSlider, _roleData, --tempCount, temp, isMax);
+                    TweenExp(mItem, mSlider, _roleData, --tempCount, expRate, isMax);
                 });
             }
             else
             {
-                mSlider.DOValue(temp, 1.5f);
+                mSlider.DOValue(expRate, 1.5f);
             }
         }
         
@@ -474,8 +473,8 @@ namespace GameLib
 
             long temp = 0;
             // For example, thresholds 300 and 500 with exp 400 give a final fill of 0.5.
-            float temp2 = ((float)hasExp) / totalExp;
-            TweenExp(mItem, mSlider, _roleData, count, temp2, _roleData.Lv >= _roleData.MaxLv);
+            float expRate = ((float)hasExp) / totalExp;
+            TweenExp(mItem, mSlider, _roleData, count, expRate, _roleData.Lv >= _roleData.MaxLv);
         }
         protected override void OnDestroy()
         {
