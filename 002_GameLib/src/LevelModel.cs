@@ -1113,12 +1113,12 @@ namespace GameLib
                     current.Value[i].resetTimes = 0;
                 }
             }
-            foreach (KeyValuePair<LevelDifficultyType, List<LevelItemData>> current2 in this.LevelDic)
+            foreach (KeyValuePair<LevelDifficultyType, List<LevelItemData>> levelEntry in this.LevelDic)
             {
-                for (int i = 0; i < current2.Value.Count; i++)
+                for (int i = 0; i < levelEntry.Value.Count; i++)
                 {
-                    current2.Value[i].AllFightTimes = 0;
-                    current2.Value[i].resetTimes = 0;
+                    levelEntry.Value[i].AllFightTimes = 0;
+                    levelEntry.Value[i].resetTimes = 0;
                 }
             }
             // Dispatched after both collections are zeroed, so listeners read the reset counts.
