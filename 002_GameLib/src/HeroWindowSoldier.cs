@@ -391,9 +391,9 @@ namespace GameLib
         /// <summary>
         /// 初始化士兵Item
         /// </summary>
-        private void InitSoldierItem(SoldierData data1, SoldierData data2 , bool isShowStar, bool isSelect, CallBack<SoldierItem> clickCall)
+        private void InitSoldierItem(SoldierData leftData, SoldierData rightData , bool isShowStar, bool isSelect, CallBack<SoldierItem> clickCall)
         {
-            if (data1 != null)
+            if (leftData != null)
             {
                 // The first time, the item is created asynchronously. This path applies the data,
                 // the star state and the click handler, and selects it when it is the only path in
@@ -403,7 +403,7 @@ namespace GameLib
                     CreatSoldierItem(m_InfoContent, (item) =>
                     {
                         m_LeftItem = item;
-                        item.Data = data1;
+                        item.Data = leftData;
                         if (isShowStar)
                         {                            
                             item.ShowStar();
@@ -413,7 +413,7 @@ namespace GameLib
                             item.HideStar();
                         }
                         m_LeftItem.SetBtnClickEvent(clickCall);
-                        if (isSelect && data2 == null)
+                        if (isSelect && rightData == null)
                         {
                             SelectSoldierEvent(item);
                         }
@@ -421,7 +421,7 @@ namespace GameLib
                 }
                 else
                 {
-                    m_LeftItem.Data = data1;
+                    m_LeftItem.Data = leftData;
                     if (isShowStar)
                     {
                         m_LeftItem.ShowStar();
@@ -445,14 +445,14 @@ namespace GameLib
                     m_LeftItem.gameObject.SetActive(true);
                 }
             }
-            if (data2 != null)
+            if (rightData != null)
             {
                 if (m_RightItem == null)
                 {
                     CreatSoldierItem(m_InfoContent, (item) =>
                     {
                         m_RightItem = item;
-                        item.Data = data2;
+                        item.Data = rightData;
                         if (isShowStar)
                         {
                             item.ShowStar();
@@ -466,7 +466,7 @@ namespace GameLib
                 }
                 else
                 {
-                    m_RightItem.Data = data2;
+                    m_RightItem.Data = rightData;
                     if (isShowStar)
                     {
                         m_RightItem.ShowStar();
@@ -545,9 +545,9 @@ namespace GameLib
             // Each awakening path is previewed at star 0 for the same hero. Up to two paths are
             // shown, and any ids past the second are not displayed.
             int[] ids = m_Data.config.AwakenSoldierID;
-            var data1 = ids.Length > 0 ? new SoldierData(ids[0], 0, m_Data.HeroSid, m_Data.HeroUID) : null;
-            var data2 = ids.Length > 1 ? new SoldierData(ids[1], 0, m_Data.HeroSid, m_Data.HeroUID) : null;
-            InitSoldierItem(data1, data2, false, true, new CallBack<SoldierItem>(SelectSoldierEvent));
+            var leftData = ids.Length > 0 ? new SoldierData(ids[0], 0, m_Data.HeroSid, m_Data.HeroUID) : null;
+            var rightData = ids.Length > 1 ? new SoldierData(ids[1], 0, m_Data.HeroSid, m_Data.HeroUID) : null;
+            InitSoldierItem(leftData, rightData, false, true, new CallBack<SoldierItem>(SelectSoldierEvent));
             // The description is read after InitSoldierItem has run. That call may already have
             // chosen the single path, and otherwise the prompt text is shown.
             m_DescribeText.text = m_ChooseItem != null ? m_ChooseItem.Data.config.desc : Lang.get("Soldier_14");
