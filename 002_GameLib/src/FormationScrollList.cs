@@ -410,17 +410,17 @@ namespace GameLib
                 {
 
                     //最后若是能显示完全的话这几句慎点
-                    int tampIndex = _Index + i - offest;
-                    int _index1 = tampIndex % loopcount;
-                    SetItem(tampIndex, _index1, prefPath);
+                    int dataIndex = _Index + i - offest;
+                    int slotIndex = dataIndex % loopcount;
+                    SetItem(dataIndex, slotIndex, prefPath);
                     // Single fades each new cell in over one second, one cell per frame; a cell
                     // still loading from a prefab path is not faded. Line
-                    // yields a frame after the last cell of each row (tampIndex % wcount == wcount
+                    // yields a frame after the last cell of each row (dataIndex % wcount == wcount
                     // - 1).
                     switch (ItemLoadType)
                     {
                         case ScrollItemLoadType.Single:
-                            CanvasGroup cg = Items[_index1] != null ? Items[_index1].GetComponent<CanvasGroup>() : null;
+                            CanvasGroup cg = Items[slotIndex] != null ? Items[slotIndex].GetComponent<CanvasGroup>() : null;
                             if (cg != null)
                             {
                                 cg.alpha = 0;
@@ -429,7 +429,7 @@ namespace GameLib
                             yield return null;
                             break;
                         case ScrollItemLoadType.Line:
-                            if (tampIndex != 0 && tampIndex % wcount == wcount - 1)
+                            if (dataIndex != 0 && dataIndex % wcount == wcount - 1)
                             {
                                 yield return null;
                             }
@@ -447,9 +447,9 @@ namespace GameLib
                 for (int i = 0; i < loopcount; i++)
                 {
                     //最后若是能显示完全的话这几句慎点
-                    int tampIndex = _Index + i - offest;
-                    int _index1 = tampIndex % loopcount;
-                    SetItem(tampIndex, _index1, prefPath);
+                    int dataIndex = _Index + i - offest;
+                    int slotIndex = dataIndex % loopcount;
+                    SetItem(dataIndex, slotIndex, prefPath);
                 }
             }
             
@@ -471,9 +471,9 @@ namespace GameLib
             yield return null;
         }
 
-        void SetItem(int tampIndex, int _index1, string prefPath)
+        void SetItem(int dataIndex, int slotIndex, string prefPath)
         {
-            if (Items[tampIndex % loopcount] == null)
+            if (Items[dataIndex % loopcount] == null)
             {
                 if (!String.IsNullOrEmpty(prefPath))
                 {
@@ -492,20 +492,20 @@ namespace GameLib
                         go.GetComponent<RectTransform>().anchorMin = new Vector2(0, 1);
                         go.GetComponent<RectTransform>().anchorMax = new Vector2(0, 1);
                         go.GetComponent<RectTransform>().sizeDelta = new Vector2(Grid.cellSize.x, Grid.cellSize.y);
-                        Items[_index1] = (go);
+                        Items[slotIndex] = (go);
                         if (go.GetComponent<CanvasGroup>() == null)
                         {
                             go.AddComponent<CanvasGroup>();
                         }
-                        CanvasList[_index1] = (go.GetComponent<CanvasGroup>());
+                        CanvasList[slotIndex] = (go.GetComponent<CanvasGroup>());
 
                         // The cell's name holds its data index. RefreshItem and UpdateCirclePos
                         // parse it back, so it must stay a plain integer.
-                        go.name = tampIndex.ToString();
-                        go.SetActive(tampIndex < DataCount);
-                        if (tampIndex < DataCount)
-                            UpItem(Items[_index1].transform, tampIndex);
-                        SetItemPosition(Items[_index1].transform, tampIndex);
+                        go.name = dataIndex.ToString();
+                        go.SetActive(dataIndex < DataCount);
+                        if (dataIndex < DataCount)
+                            UpItem(Items[slotIndex].transform, dataIndex);
+                        SetItemPosition(Items[slotIndex].transform, dataIndex);
 
                         // m_currentCount only grows in this async branch. FirstInitItemFinish
                         // therefore fires only for prefab paths, and only once every first-page
@@ -531,32 +531,32 @@ namespace GameLib
                     }
 
                     //这里修改逻辑给canvasValue赋值时其中一个值进不去，先采用笨方法解决
-                    if (_index1 + 1 > Items.Count)
+                    if (slotIndex + 1 > Items.Count)
                     {
                         CanvasList.Add(go.GetComponent<CanvasGroup>());
                         Items.Add(go);
                     }
                     else
                     {
-                        CanvasList[_index1] = go.GetComponent<CanvasGroup>();
-                        Items[_index1] = go;
+                        CanvasList[slotIndex] = go.GetComponent<CanvasGroup>();
+                        Items[slotIndex] = go;
                     }
 
-                    go.name = tampIndex.ToString();
-                    go.SetActive(tampIndex < DataCount);
-                    if (tampIndex < DataCount)
-                        UpItem(Items[_index1].transform, tampIndex);
-                    SetItemPosition(Items[_index1].transform, tampIndex);
+                    go.name = dataIndex.ToString();
+                    go.SetActive(dataIndex < DataCount);
+                    if (dataIndex < DataCount)
+                        UpItem(Items[slotIndex].transform, dataIndex);
+                    SetItemPosition(Items[slotIndex].transform, dataIndex);
                 }
             }
             else
             {
-                Items[_index1].SetActive(true);
-                Items[_index1].name = tampIndex.ToString();
-                Items[_index1].SetActive(tampIndex < DataCount);
-                if (tampIndex < DataCount)
-                    UpItem(Items[_index1].transform, tampIndex);
-                SetItemPosition(Items[_index1].transform, tampIndex);
+                Items[slotIndex].SetActive(true);
+                Items[slotIndex].name = dataIndex.ToString();
+                Items[slotIndex].SetActive(dataIndex < DataCount);
+                if (dataIndex < DataCount)
+                    UpItem(Items[slotIndex].transform, dataIndex);
+                SetItemPosition(Items[slotIndex].transform, dataIndex);
             }
         }
 
@@ -581,15 +581,15 @@ namespace GameLib
         public Vector3 GetItemPosition(float value)
         {
             var sp = View.horizontal ? Grid.spacing.x : Grid.spacing.y;
-            var sp2 = View.horizontal ? Grid.spacing.y : Grid.spacing.x;
+            var crossSpacing = View.horizontal ? Grid.spacing.y : Grid.spacing.x;
             Vector3 v = (value * (View.horizontal ? weight : high) - sp) * move;
             v.x -= weight / 2;
             v.x -= weight;
-            Vector3 v1 = (value * (View.horizontal ? high : weight) - sp2) * cellmove;
-            v1.y -= high / 2;//以居中顺方向为准
+            Vector3 crossOffset = (value * (View.horizontal ? high : weight) - crossSpacing) * cellmove;
+            crossOffset.y -= high / 2;//以居中顺方向为准
             v.x -= sp / 2;
-            v1.y -= sp2 / 2;
-            return -v + v1;
+            crossOffset.y -= crossSpacing / 2;
+            return -v + crossOffset;
         }
 
         bool isSetPos;
@@ -693,9 +693,9 @@ namespace GameLib
                 {
                     for (int j = -1; j < 1 && j < Items.Count; j++)
                     {
-                        int tampIndex = index + j + loopcount;
+                        int dataIndex = index + j + loopcount;
 
-                        int _index = tampIndex % loopcount;
+                        int _index = dataIndex % loopcount;
                         if (_index < Items.Count && _index >= 0)
                         {
                             if (Items == null)
@@ -710,11 +710,11 @@ namespace GameLib
                             {
                                 return;
                             }
-                            SetItemPosition(Items[_index].transform, tampIndex);
-                            Items[_index].name = tampIndex.ToString();
-                            Items[_index].SetActive(tampIndex < DataCount);
-                            if (tampIndex < DataCount)
-                                UpItem(Items[_index].transform, tampIndex);
+                            SetItemPosition(Items[_index].transform, dataIndex);
+                            Items[_index].name = dataIndex.ToString();
+                            Items[_index].SetActive(dataIndex < DataCount);
+                            if (dataIndex < DataCount)
+                                UpItem(Items[_index].transform, dataIndex);
                         }
                     }
                     index++;
@@ -727,8 +727,8 @@ namespace GameLib
                 {
                     for (int i = -1; i < 1 && i < Items.Count; i++)
                     {
-                        int tampIndex = index + i - 1;
-                        int _index = tampIndex % loopcount;
+                        int dataIndex = index + i - 1;
+                        int _index = dataIndex % loopcount;
                         if (_index < Items.Count && _index >= 0)
                         {
                             if (Items == null)
@@ -743,11 +743,11 @@ namespace GameLib
                             {
                                 return;
                             }
-                            SetItemPosition(Items[_index].transform, tampIndex);
-                            Items[_index].name = tampIndex.ToString();
-                            Items[_index].SetActive(tampIndex < DataCount);
-                            if (tampIndex < DataCount)
-                                UpItem(Items[_index].transform, tampIndex);
+                            SetItemPosition(Items[_index].transform, dataIndex);
+                            Items[_index].name = dataIndex.ToString();
+                            Items[_index].SetActive(dataIndex < DataCount);
+                            if (dataIndex < DataCount)
+                                UpItem(Items[_index].transform, dataIndex);
                         }
                     }
                     index--;
