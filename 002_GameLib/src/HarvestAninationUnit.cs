@@ -64,36 +64,36 @@ namespace GameLib
                 return;
             }
 
-            Vector2 pos1 = mMoveElement.anchoredPosition;
-            pos1.x += UnityEngine.Random.Range(-30, 30);
-            pos1.y += UnityEngine.Random.Range(0, 10);
-            mMoveElement.anchoredPosition = pos1;
+            Vector2 startPos = mMoveElement.anchoredPosition;
+            startPos.x += UnityEngine.Random.Range(-30, 30);
+            startPos.y += UnityEngine.Random.Range(0, 10);
+            mMoveElement.anchoredPosition = startPos;
 
-            Sequence s1 = DOTween.Sequence();
+            Sequence flipSequence = DOTween.Sequence();
             // Zero-length turns flip the icon between 0 and 180 degrees every 0.25 s, looping
             // forever.
-            s1.Append(transform.DORotateQuaternion(Quaternion.Euler(0, 0, 0), 0));
+            flipSequence.Append(transform.DORotateQuaternion(Quaternion.Euler(0, 0, 0), 0));
 
-            s1.AppendInterval(0.25f);
-            s1.Append(transform.DORotateQuaternion(Quaternion.Euler(0, 180, 0), 0));
+            flipSequence.AppendInterval(0.25f);
+            flipSequence.Append(transform.DORotateQuaternion(Quaternion.Euler(0, 180, 0), 0));
 
-            s1.AppendInterval(0.25f);
-            s1.SetLoops(-1, LoopType.Restart).SetEase(Ease.Linear);
+            flipSequence.AppendInterval(0.25f);
+            flipSequence.SetLoops(-1, LoopType.Restart).SetEase(Ease.Linear);
 
-            s1.Play();
+            flipSequence.Play();
 
-            Vector2 pos2 = Vector3.Lerp(mMoveElement.anchoredPosition, pos, 0.8f);
-            if (pos1.x < mMoveElement.anchoredPosition.x)
+            Vector2 midPos = Vector3.Lerp(mMoveElement.anchoredPosition, pos, 0.8f);
+            if (startPos.x < mMoveElement.anchoredPosition.x)
             {
-                pos2.x += UnityEngine.Random.Range(-70, 0);
+                midPos.x += UnityEngine.Random.Range(-70, 0);
             }
             else
             {
                 // Unity's int Range treats reversed bounds as a range, giving 1 to 70 here.
-                pos2.x += UnityEngine.Random.Range(70, 0);
+                midPos.x += UnityEngine.Random.Range(70, 0);
             }
             Sequence seq = DOTween.Sequence();
-            seq.Append(mMoveElement.DOAnchorPos(pos2, 0.2f, false).SetEase(Ease.Linear));
+            seq.Append(mMoveElement.DOAnchorPos(midPos, 0.2f, false).SetEase(Ease.Linear));
             seq.Append(mMoveElement.DOAnchorPos(pos, 0.6f, false).SetEase(Ease.Linear));
             // At 0.98 s, just before the 1.0 s flight would end, the icon is turned back to face
             // forward.
