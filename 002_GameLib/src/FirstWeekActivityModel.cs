@@ -125,7 +125,7 @@ namespace GameLib
             // finished.
             List<long> toOnServerList = new List<long>();
             // Holds flat pairs of SID then progress value, e.g. [101, 5, 102, 3].
-            List<long> toOnServerList2 = new List<long>();
+            List<long> progressList = new List<long>();
             for (int i = 0; i < allTaskDataForServer.Count; i++)
             {
                 TaskItemData data = allTaskDataForServer[i];
@@ -137,8 +137,8 @@ namespace GameLib
                     // being sent again.
                     if (data.IsTaskEnd() && data.ServerProgress2 == -1 && data.ServerProgress == 0)
                     {
-                        toOnServerList2.Add(data.SID);
-                        toOnServerList2.Add(data.CurrentProgressValue);
+                        progressList.Add(data.SID);
+                        progressList.Add(data.CurrentProgressValue);
                         data.ServerProgress2 = data.CurrentProgressValue;
                     }
                     if (data.State != data.StateForServer)
@@ -186,9 +186,9 @@ namespace GameLib
                 // for the server reply.
                 Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RefreshFirstWeeksTaskPanel);
             }
-            if (toOnServerList2.Count > 0)
+            if (progressList.Count > 0)
             {
-                GameNetBase.getNet<FirstWeekNet>().SetProgress(toOnServerList2, (ErlArray arr)=>
+                GameNetBase.getNet<FirstWeekNet>().SetProgress(progressList, (ErlArray arr)=>
                     {
                     });
             }
