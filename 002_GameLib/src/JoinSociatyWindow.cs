@@ -331,8 +331,8 @@ namespace GameLib
                     (ErlArray erlArray) =>
                     {
                         // An empty reply keeps the current list and the search flag unchanged.
-                        int length2 = erlArray.Value.Length;
-                        if (length2.Equals(0))
+                        int resultCount = erlArray.Value.Length;
+                        if (resultCount.Equals(0))
                         {
                             PopViewManager.Instance.ShowFloatView(Lang.get("JoinSociatyWindow_5"));
                             return;
@@ -342,7 +342,7 @@ namespace GameLib
                         // Set before RefreshListPanel so that refresh skips the recommendation
                         // fetch and shows these results.
                         _isClickedSearchBtn = true;
-                        for (int i = 0; i < length2; i++)
+                        for (int i = 0; i < resultCount; i++)
                         {
                             ErlArray data = (ErlArray) erlArray.Value[i];
                             SociatyData sociatyData = new SociatyData(true);
