@@ -189,14 +189,14 @@ namespace GameLib
                 return attr;
             }
 
-            EquipStrengthConfig config3 = ConfigManager.Instance.GetConfigFromDic<EquipStrengthConfig>(data.baseData.id);
+            EquipStrengthConfig strengthConfig = ConfigManager.Instance.GetConfigFromDic<EquipStrengthConfig>(data.baseData.id);
             for (int i = 0; i < config.Attribute.Length; i++)
             {
                 if (config.Attribute[i][0] == attributeName)
                 {
                     // The amount always comes from the first strength row, whatever name is asked
                     // for. The int cast truncates, so 2.5 per level at level 3 gives 7.
-                    attr = (int)(GameUtils.GetValue(config3.Attribute[0][1]) * lv);
+                    attr = (int)(GameUtils.GetValue(strengthConfig.Attribute[0][1]) * lv);
                 }
             }
 
