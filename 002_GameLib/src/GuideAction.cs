@@ -156,8 +156,8 @@ namespace GameLib
                 conditions = new List<GuideConditionAction>();
                 for (int i = 0; i < m_Config.ConditionId.Length; i++)
                 {
-                    GuideActionConfig config1 = ConfigManager.Instance.GetConfigFromDic<GuideActionConfig>(m_Config.ConditionId[i]);
-                    if (config1 != null && config1.Action == "condition")
+                    GuideActionConfig conditionConfig = ConfigManager.Instance.GetConfigFromDic<GuideActionConfig>(m_Config.ConditionId[i]);
+                    if (conditionConfig != null && conditionConfig.Action == "condition")
                     {
                         // Each sub-condition is built by Creat and so gets no GuideSteps, which
                         // means it never sends analytics steps.
