@@ -488,7 +488,7 @@ namespace GameLib
                     int stage = StringUtils.ToInt(val.Value[0].GetValueString());
                     ErlArray prop = val.Value[1] as ErlArray;
                     ResourceUtils.RefreshResource(prop);
-                    CallBack callBack1 = new CallBack(() =>
+                    CallBack onConfirm = new CallBack(() =>
                     {
                         if (this == null)
                         {
@@ -500,7 +500,7 @@ namespace GameLib
                         if (callBack != null)
                         {
                             // Cleared after the first call so the caller's completion runs at most
-                            // once even if the success window invokes callBack1 again.
+                            // once even if the success window invokes onConfirm again.
                             callBack.Invoke();
                             callBack = null;
                         }
@@ -512,7 +512,7 @@ namespace GameLib
                     });
                     ShowEffect();
 
-                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroUpStageSuccessShowWindow,ELoadType.Default, m_RoleData, callBack1);
+                    ShowWindowManager.Instance.OpenUI(Def.eWindowType.HeroUpStageSuccessShowWindow,ELoadType.Default, m_RoleData, onConfirm);
                     
                 });
             };
