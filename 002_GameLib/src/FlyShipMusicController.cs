@@ -211,9 +211,9 @@ namespace GameLib
                 // Volume falls off linearly from the screen centre to a corner pushed out by the
                 // margin. On a 1000×600 screen with no margin, a point 200 pixels right of centre
                 // gives 1 − 200/583 ≈ 0.66.
-                var dis1 = Math.Pow(width / 2f - pos.x, 2) + Math.Pow(height / 2f - pos.y, 2);
-                var dis2 = Math.Pow(height / 2f + disNear, 2) + Math.Pow(width / 2f + disNear, 2);
-                d = 1 - (float)(Math.Sqrt(dis1) / Math.Sqrt(dis2));
+                var distanceSq = Math.Pow(width / 2f - pos.x, 2) + Math.Pow(height / 2f - pos.y, 2);
+                var maxDistanceSq = Math.Pow(height / 2f + disNear, 2) + Math.Pow(width / 2f + disNear, 2);
+                d = 1 - (float)(Math.Sqrt(distanceSq) / Math.Sqrt(maxDistanceSq));
             }
             // The clamped result is discarded, but the branches above already keep d between 0 and
             // 1.
