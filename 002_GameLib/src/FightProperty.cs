@@ -189,10 +189,10 @@ namespace GameLib
 
         /// <summary>
         /// tagType 1 gives value + name, with a localized suffix added to a non-percent value.
-        /// tagType 2 gives "name+value", 3 gives the name only, and 4 gives name + st + value +
-        /// st1. Any other tagType gives value + name with no suffix.
+        /// tagType 2 gives "name+value", 3 gives the name only, and 4 gives name + separator + value +
+        /// suffix. Any other tagType gives value + name with no suffix.
         /// </summary>
-        public static string ProTypeToDes(BasePropertyType type, float value, int tagType, string st = "",string st1 = "")
+        public static string ProTypeToDes(BasePropertyType type, float value, int tagType, string separator = "",string suffix = "")
         {
             string propertyName = GetPropertyName(type);
             string propertyValue = GetPropertyValue(type, value);
@@ -214,7 +214,7 @@ namespace GameLib
             }
             else if (4 == tagType)
             {
-                return propertyName + st + propertyValue + st1;
+                return propertyName + separator + propertyValue + suffix;
             }
 
             return propertyValue + propertyName;
@@ -224,7 +224,7 @@ namespace GameLib
         /// The same formatting rules as the string overload, but the name and value go to two
         /// separate labels. tagType 3 is not special here. Both labels must be non-null.
         /// </summary>
-        public static void ProTypeToDes(BasePropertyType propertyType, float value , int tagType, Text label0, Text label1)
+        public static void ProTypeToDes(BasePropertyType propertyType, float value , int tagType, Text nameLabel, Text valueLabel)
         {
             string propertyName = GetPropertyName(propertyType);
             string propertyValue = GetPropertyValue(propertyType, value);
@@ -244,8 +244,8 @@ namespace GameLib
                 propertyName = propertyName +":";
             }
 
-            label0.text = propertyName;
-            label1.text = propertyValue;
+            nameLabel.text = propertyName;
+            valueLabel.text = propertyValue;
         }
 
         /// <summary>
