@@ -205,8 +205,8 @@ namespace GameLib
                     {
                         return;
                     }
-                    MapTileTownData _data2 = new MapTileTownData(_mapAreaTown);
-                    mPosNameText.text = Lang.get("SelectFormationView_Destination4", _data2.Lv, _data2.Name);
+                    MapTileTownData _townData = new MapTileTownData(_mapAreaTown);
+                    mPosNameText.text = Lang.get("SelectFormationView_Destination4", _townData.Lv, _townData.Name);
                     // The handler is replaced, not added to, so repeated refreshes do not stack
                     // jump-and-close calls.
                     UIUtils.JustAddOneButtonEvent(mPosBtn, delegate ()
