@@ -71,16 +71,16 @@ namespace GameLib
                 nowEquipPanel = _panel.GetComponent<EquipInfoPanel>();
                 // The second panel is loaded only after the first has arrived. This ensures both
                 // panels exist before the first RefreshView.
-                ResourceTool.CreatObj("TSUprefabs/HeroEquipView/HeroSelectEquipInfo", (_panel2) =>
+                ResourceTool.CreatObj("TSUprefabs/HeroEquipView/HeroSelectEquipInfo", (_panel) =>
                 {
                     if (this == null || gameObject == null)
                     {
-                        UnityEngine.Object.Destroy(_panel2);
+                        UnityEngine.Object.Destroy(_panel);
                         return;
                     }
-                    _panel2.transform.SetParent(m_objEquipSelect.transform, false);
-                    _panel2.transform.SetSiblingIndex(2);
-                    showEquipPanel = _panel2.GetComponent<EquipInfoPanel>();
+                    _panel.transform.SetParent(m_objEquipSelect.transform, false);
+                    _panel.transform.SetSiblingIndex(2);
+                    showEquipPanel = _panel.GetComponent<EquipInfoPanel>();
                     m_currentIndex = 0;
                     RefreshView(mHeroEquipWindow);
                 });
