@@ -72,21 +72,21 @@ namespace Game
         private void BattleHeroDebugerOnBehaviorStart(params object[] args)
         {
             Behavior behavior = (Behavior)args[1];
-            BattleRole role2 = (BattleRole)args[0];
-            if (behavior == role2.behaviors[EBehaviorType.Attack] && role2==role)
+            BattleRole eventRole = (BattleRole)args[0];
+            if (behavior == eventRole.behaviors[EBehaviorType.Attack] && eventRole==role)
             {
                 // The damage-per-second clock starts at the first Attack behavior, and the handler
                 // then unsubscribes so later attacks do not restart it.
                 starTime = Time.time;
-                role2.RemoveEvent(ERoleEvent.BehaviorStart, BattleHeroDebugerOnBehaviorStart);
+                eventRole.RemoveEvent(ERoleEvent.BehaviorStart, BattleHeroDebugerOnBehaviorStart);
             }
         }
 
 
         private void _OnRoleDeath(params object[] args)
         {
-            BattleRole role2 = (BattleRole)args[0];
-            if (role2==role)
+            BattleRole eventRole = (BattleRole)args[0];
+            if (eventRole==role)
             {
                 // Freezes the lifetime and the damage-rate denominator at the moment of death.
                 roleDeathFrame = role.battle.Frame;
