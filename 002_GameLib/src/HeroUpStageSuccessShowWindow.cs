@@ -166,13 +166,13 @@ namespace GameLib
             if (!isMaxStage)
             {
                 RiseStageConfig newConfig = mRoleData.GetCurRiseStageConfig(mRoleData.Stage);
-                string[][] att1 = newConfig.Attribute;
+                string[][] attributes = newConfig.Attribute;
 
                 InitHead(mHeadItem2, mRoleData, mRoleData.Stage);
 
-                for (int i = 0; i < att1.Length; i++)
+                for (int i = 0; i < attributes.Length; i++)
                 {
-                    string[] item = att1[i];
+                    string[] item = attributes[i];
                     GameObject itemObj = UIUtils.AddChild(mText.gameObject, mGrid1.transform);
 
                     AorText text = itemObj.transform.Find("Text1").GetComponent<AorText>();
