@@ -251,8 +251,8 @@ namespace GameLib {
                 // threshold keeps "c".
                 for (int i = 0; i < sorceArr.Length; i++)
                 {
-                    int[] arr1 = sorceArr[i];
-                    if (sorce < arr1[1])
+                    int[] threshold = sorceArr[i];
+                    if (sorce < threshold[1])
                     {
                         curRank = sorceRank[i];
                         break;
