@@ -140,10 +140,10 @@ namespace GameLib
                 return;
             }
 
-            AorImage unSelect2 = unSelect.GetComponent<AorImage>();
-            unSelect2.LoadImage("AtlasTest/FirstWeekActive/FirstWeekAtlas_RGB", "PageTag_3");
-            AorImage select2 = _tran.transform.Find("Select").GetComponent<AorImage>();
-            select2.LoadImage("AtlasTest/FirstWeekActive/FirstWeekAtlas_RGB", "PageTag_3");
+            AorImage unSelectImage = unSelect.GetComponent<AorImage>();
+            unSelectImage.LoadImage("AtlasTest/FirstWeekActive/FirstWeekAtlas_RGB", "PageTag_3");
+            AorImage selectImage = _tran.transform.Find("Select").GetComponent<AorImage>();
+            selectImage.LoadImage("AtlasTest/FirstWeekActive/FirstWeekAtlas_RGB", "PageTag_3");
 
         }
 
