@@ -307,8 +307,8 @@ namespace GameLib
                 var oldIndex = Array.IndexOf(mData.mRoleArr, StringUtils.ToLong(id));
                 mData.mRoleArr[oldIndex] = 0;
                 mDropItems[oldIndex].InitData(oldIndex, mData, (RoleData)null);
-                var id2 = mData.mRoleArr[index];
-                Main.Inst.GlobalEvent.DispatchEvent(eNameUI.HeroPalaceItemDropDown, id2.ToString());
+                var replacedId = mData.mRoleArr[index];
+                Main.Inst.GlobalEvent.DispatchEvent(eNameUI.HeroPalaceItemDropDown, replacedId.ToString());
                 mData.mRoleArr[index] = StringUtils.ToLong(id);
             } else {
                 mData.mRoleArr[index] = StringUtils.ToLong(id);
