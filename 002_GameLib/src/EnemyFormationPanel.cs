@@ -135,7 +135,7 @@ namespace GameLib
             {
                 if(null != formationData.PositionDataArray[i].roleData)
                 {
-                    itemList[i].Init((int)formationData.PositionDataArray[i].roleData.baseConfig.commanderType);
+                    itemList[i].Init(formationData.PositionDataArray[i].roleData.baseConfig.commanderType);
                 }
                 else{
                     itemList[i].Init(0);
