@@ -52,7 +52,7 @@ namespace GameLib
                 // since a missing value would throw here.
                 if (state != NetDef.ReceiveFunState.Succeed)
                 {
-                    ErlType type = m.GetValue("msg") as ErlType;
+                    ErlType type = m.GetValue("msg");
                     // The formation was rejected, so local formation data is refreshed from the
                     // server; the caller's callback is not invoked on any failure.
                     if (type.GetValueString().Equals("garray_error"))
