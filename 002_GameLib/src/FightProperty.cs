@@ -39,7 +39,7 @@ namespace GameLib
             {
                 if (property[i] != 0)
                 {
-                    resultList.Add((int) i);
+                    resultList.Add(i);
                 }
             }
             return resultList;
@@ -143,33 +143,33 @@ namespace GameLib
                 case BasePropertyType.hp:
                     // value * 5 is evaluated before / 10, so 7 hp gives 35 / 10 = 3. Very large
                     // values can overflow int before the division.
-                    result = (int)(value * 5/10);
+                    result = (value * 5/10);
                     break;
                 case BasePropertyType.attack:
-                    result = (int) (value*5);
+                    result = (value*5);
                     break;
                 case BasePropertyType.per_Crit:
                     // 1000 crit gives 65000 / 1000 = 65, and 15 crit gives 975 / 1000 = 0. Small
                     // rate stats therefore add no power at all.
-                    result = (int)(value * 65 / 1000);
+                    result = (value * 65 / 1000);
                     break;
                 case BasePropertyType.per_Hit:
-                    result = (int) (value*65/1000);
+                    result = (value*65/1000);
                     break;
                 case BasePropertyType.per_Dodge:
-                    result = (int) (value*65/1000);
+                    result = (value*65/1000);
                     break;
                 case BasePropertyType.per_antiCrit:
-                    result  = (int) (value*65/1000);
+                    result  = (value*65/1000);
                     break;
                 case BasePropertyType.hurt_Reduce:
-                    result = (int) (value*10);
+                    result = (value*10);
                     break;
                 case BasePropertyType.per_antiHurt:
-                    result = (int) (value);
+                    result = (value);
                     break;
                 case BasePropertyType.per_AddHurt:
-                    result = (int)( value);
+                    result = ( value);
                     break;
                 // These types deliberately add zero power, the same as any type with no case here.
                 case BasePropertyType.max_Hp:
