@@ -91,7 +91,7 @@ namespace GameLib
 
         private void OnOpen()
         {
-            object[] obj = (object[])m_kWindow.StartArgs;
+            object[] obj = m_kWindow.StartArgs;
 
             FloatInfo info = (FloatInfo)obj[0];
             SpecFloatItem item = null;
