@@ -650,8 +650,7 @@ namespace GameLib
 
         public int GetCurrentSoilderCount()
         {
-            int ret = GetSoldierInFormation();
-            return ret;
+            return GetSoldierInFormation();
         }
         /// <summary>check soldier full or not</summary>
         public bool IsFullSoldier()
