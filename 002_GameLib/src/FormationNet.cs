@@ -281,7 +281,7 @@ namespace GameLib
                 // either way.
                 if (state != NetDef.ReceiveFunState.Succeed)
                 {
-                    var errorCode = kv.GetValue("msg") as ErlType;
+                    var errorCode = kv.GetValue("msg");
                     if (errorCode.GetValueString().Equals("garray_error"))
                     {
                         FormationManager.Instance.UpdateFormationDataForServer(teamIndex);
@@ -495,7 +495,7 @@ namespace GameLib
             {
                 // GetValueString is read through ErlType, so this accepts either an atom or a
                 // string reply.
-                string result = (kv.GetValue("msg") as ErlType).GetValueString();
+                string result = kv.GetValue("msg").GetValueString();
                 if (result.Equals("ok") && pveExchangeCallBack!=null)
                 {
                     pveExchangeCallBack();
@@ -519,7 +519,7 @@ namespace GameLib
             var kv = obj as ErlKVMessage;
             if (_fun == NetDef.ReceiveFunState.Succeed)
             {
-                string result = (kv.GetValue("msg") as ErlType).GetValueString();
+                string result = kv.GetValue("msg").GetValueString();
                 if (result.Equals("ok") && pveChangeCallBack != null)
                 {
                     pveChangeCallBack();
