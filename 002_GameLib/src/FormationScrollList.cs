@@ -130,7 +130,7 @@ namespace GameLib
             {
                 return false;
             }
-            grid = (GridLayoutGroup)_tran.gameObject.GetComponent<GridLayoutGroup>();
+            grid = _tran.gameObject.GetComponent<GridLayoutGroup>();
 
             return true;
         }
