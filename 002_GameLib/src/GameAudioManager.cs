@@ -183,7 +183,7 @@ namespace GameLib
         {
             // Every ID-based method returns false, or does nothing, for unknown IDs or configs
             // with an empty path, and also before Init has set mAudioManager.
-            AudioConfig curConfig = ConfigManager.Instance.GetConfigFromDic<AudioConfig>(_ID) as AudioConfig;
+            AudioConfig curConfig = ConfigManager.Instance.GetConfigFromDic<AudioConfig>(_ID);
             if (curConfig == null || string.IsNullOrEmpty(curConfig.path))
                 return false;
             if (mAudioManager == null)
@@ -199,7 +199,7 @@ namespace GameLib
         /// <returns></returns>
         public bool StopAudioByID(long _ID, bool isLoop = false)
         {
-            AudioConfig curConfig = ConfigManager.Instance.GetConfigFromDic<AudioConfig>(_ID) as AudioConfig;
+            AudioConfig curConfig = ConfigManager.Instance.GetConfigFromDic<AudioConfig>(_ID);
             if (curConfig == null || string.IsNullOrEmpty(curConfig.path))
                 return false;
             if (mAudioManager == null)
@@ -212,7 +212,7 @@ namespace GameLib
         /// <param name="sid"></param>
         public void CacheAudioById(long sid)
         {
-            AudioConfig curConfig = ConfigManager.Instance.GetConfigFromDic<AudioConfig>(sid) as AudioConfig;
+            AudioConfig curConfig = ConfigManager.Instance.GetConfigFromDic<AudioConfig>(sid);
             if (curConfig != null && !string.IsNullOrEmpty(curConfig.path))
             {
                 ResourceTool.LoadObj(curConfig.path, ELoadType.Default);
@@ -224,7 +224,7 @@ namespace GameLib
         /// <param name="sid"></param>
         public void ReleaseAudioById(long sid)
         {
-            AudioConfig curConfig = ConfigManager.Instance.GetConfigFromDic<AudioConfig>(sid) as AudioConfig;
+            AudioConfig curConfig = ConfigManager.Instance.GetConfigFromDic<AudioConfig>(sid);
             if (curConfig != null && !string.IsNullOrEmpty(curConfig.path))
             {
                 ResourceTool.ReleaseObj(curConfig.path);
@@ -276,7 +276,7 @@ namespace GameLib
         /// <returns></returns>
         public bool FadeChangeAudioById(long sid,bool isLoop,float changePer, float changeTime) 
         {
-            AudioConfig curConfig = ConfigManager.Instance.GetConfigFromDic<AudioConfig>(sid) as AudioConfig;
+            AudioConfig curConfig = ConfigManager.Instance.GetConfigFromDic<AudioConfig>(sid);
             if (curConfig == null || string.IsNullOrEmpty(curConfig.path))
                 return false;
             if (mAudioManager == null)
@@ -291,7 +291,7 @@ namespace GameLib
         /// <returns></returns>
         public bool FadeResetAudioById(long sid,bool isLoop, float changeTime) 
         {
-            AudioConfig curConfig = ConfigManager.Instance.GetConfigFromDic<AudioConfig>(sid) as AudioConfig;
+            AudioConfig curConfig = ConfigManager.Instance.GetConfigFromDic<AudioConfig>(sid);
             if (curConfig == null || string.IsNullOrEmpty(curConfig.path))
                 return false;
             if (mAudioManager == null)
