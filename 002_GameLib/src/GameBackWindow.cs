@@ -20,12 +20,12 @@ namespace GameLib
             base.OnStart();
             var root = base.GetComponent<AorWindowBase>();
             // If the first argument is not a bool, the window treats the battle as lost.
-            if ((root.StartArgs as object[])[0] is bool)
+            if (root.StartArgs[0] is bool)
             {
-                iswin = ((bool)(root.StartArgs as object[])[0]);
+                iswin = ((bool)root.StartArgs[0]);
             }
             // The second start argument must be the battle controller; a wrong type throws here.
-            _controller = (BattleController)((root.StartArgs as object[])[1]);
+            _controller = (BattleController)root.StartArgs[1];
             _battleManager = _controller.m_BattleManager;
             replayShow(iswin, _battleManager);
         }
@@ -38,7 +38,7 @@ namespace GameLib
             if (isWin)
             {
                 ((Text)Root.Find("Top/time/text").GetComponent<AorText>()).text =
-                TimeUtils.GetTimeDesc((long)(((_battleManager.Battle as Battle).Frame - 90) * 0.03333333333333333), 2);
+                TimeUtils.GetTimeDesc((long)((_battleManager.Battle.Frame - 90) * 0.03333333333333333), 2);
             }
 
             AorButton Btn_replay = Root.Find("replay").GetComponent<AorButton>();
