@@ -29,10 +29,10 @@ namespace GameLib
             _aorWindowBase = base.GetComponent<AorWindowBase>();
             // Start arguments 1 to 4 are used by position; argument 2 must be a boxed long or the
             // cast throws.
-            _myRoleList = (_aorWindowBase.StartArgs as object[])[1] as Dictionary<long, bool>;
-            _DragonSid = (long)(_aorWindowBase.StartArgs as object[])[2];
-            _battleRecordDic = (_aorWindowBase.StartArgs as object[])[3] as Dictionary<BattleRole, BattleSystem.SLGBattle.RoleBattleRecord>;
-            _battleController = (_aorWindowBase.StartArgs as object[])[4] as BattleController;
+            _myRoleList = _aorWindowBase.StartArgs[1] as Dictionary<long, bool>;
+            _DragonSid = (long)_aorWindowBase.StartArgs[2];
+            _battleRecordDic = _aorWindowBase.StartArgs[3] as Dictionary<BattleRole, BattleSystem.SLGBattle.RoleBattleRecord>;
+            _battleController = _aorWindowBase.StartArgs[4] as BattleController;
 
             _InitiView();
         }
