@@ -53,7 +53,7 @@ namespace GameLib
             isError = false;
             GameNetBase.isReCounecting = false;
             mAccessMsgCount = 0;
-            (ConnectManager.Instance().factory as ConnectFactory).DisposeAllConnects();  // 销毁所有socket连接
+            ConnectManager.Instance().factory.DisposeAllConnects();  // 销毁所有socket连接
             HonorCore.Net.DataAccess.getInstance().clear(); //清空访问队列
             ShowLoading(true);
         }
@@ -147,7 +147,7 @@ namespace GameLib
         void LoginError()
         {
             mAccessMsgCount = 0;
-            (ConnectManager.Instance().factory as ConnectFactory).DisposeAllConnects();  // 销毁所有socket连接
+            ConnectManager.Instance().factory.DisposeAllConnects();  // 销毁所有socket连接
 
             ShowLoading(true);
             GameNetBase.isReCounecting = true;
@@ -171,7 +171,7 @@ namespace GameLib
             // Set first so that OnAccessMsg and OnReConnet stay inactive until the player picks an
             // option.
             isError = true;
-            (ConnectManager.Instance().factory as ConnectFactory).DisposeAllConnects();  // 销毁所有socket连接
+            ConnectManager.Instance().factory.DisposeAllConnects();  // 销毁所有socket连接
 
             Main.Inst.GlobalEvent.DispatchEvent(eName.OnConnectOut);
 
