@@ -54,7 +54,7 @@ namespace GameLib
                 AppMain.Instance.GetManager<AorUIManager>().GetUI(path,
                     (obj) =>
                     {
-                        AorWindowBase window = obj as AorWindowBase;
+                        AorWindowBase window = obj;
                         if (window != null)
                         {
                             AorUIManager uiManager = AppMain.Instance.GetManager<AorUIManager>();
@@ -189,7 +189,7 @@ namespace GameLib
                     AppMain.Instance.GetManager<AorUIManager>().GetUI(config.MainUIPath,
                     (UI) =>
                     {
-                        AorWindowBase _window = UI as AorWindowBase;
+                        AorWindowBase _window = UI;
                         if (_window != null)
                         {
                             var window = _window.GetComponent<AorWindowBase>();
