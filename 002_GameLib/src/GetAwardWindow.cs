@@ -24,7 +24,7 @@ namespace GameLib
         protected override void OnStart()
         {
             base.OnStart();
-            object[] args = StartArgs as object[];
+            object[] args = StartArgs;
             m_itemList = args[0] as List<ItemData>;
             AwardCloseType closeType = (AwardCloseType)args[1];
             string title = args[2] as string;
