@@ -28,7 +28,7 @@ namespace GameLib
 				}
 				GameNetBase.getNet<ActivityNet>().GetGiftPack(this.m_InputField.text, delegate(ErlArray erlArray)
 				{
-					GetAwardManager.Instance.ShowGetAwardWindow(PlayerModel.Inst.ParseAward(erlArray, 2), AwardCloseType.AutoClose, (string)null, (CallBack)null, false);
+					GetAwardManager.Instance.ShowGetAwardWindow(PlayerModel.Inst.ParseAward(erlArray, 2), AwardCloseType.AutoClose, null, null, false);
 				});
 			});
 		}
