@@ -26,7 +26,7 @@ namespace GameLib
                 ErlKVMessage kv = obj as ErlKVMessage;
                 if(state!= NetDef.ReceiveFunState.Succeed)
                 {
-                    ErlType et = kv.GetValue("msg") as ErlType;
+                    ErlType et = kv.GetValue("msg");
                     if(et.GetValueString().Equals(CommonModel.NET_ERROR_TIP_NEED_RELOGIN))
                     {
                         Main.Inst.ReConnectAndAccess();
@@ -45,7 +45,7 @@ namespace GameLib
                 ErlKVMessage kv = obj as ErlKVMessage;
                 if(state!= NetDef.ReceiveFunState.Succeed)
                 {
-                    ErlType et = kv.GetValue("msg") as ErlType;
+                    ErlType et = kv.GetValue("msg");
                     if(et.GetValueString().Equals(CommonModel.NET_ERROR_TIP_NEED_RELOGIN))
                     {
                         Main.Inst.ReConnectAndAccess();
