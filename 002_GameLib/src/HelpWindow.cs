@@ -71,8 +71,8 @@ public class HelpWindow:AorWindowBase {
         _vector2 = new Vector2(0, 0);
         ResetPoint(0, 0f);
         // 10000 is above any row index, so every open row closes.
-        Main.Inst.GlobalEvent.DispatchEvent(eNameUI.CloseItemMessageView, (int)10000);//关闭打开的说明,传入一个较大值即可
-        HelpItem oldCache = (HelpItem)newobj.GetComponent<HelpItem>();
+        Main.Inst.GlobalEvent.DispatchEvent(eNameUI.CloseItemMessageView, 10000);//关闭打开的说明,传入一个较大值即可
+        HelpItem oldCache = newobj.GetComponent<HelpItem>();
         mScrollList.ListDataClear();
         ChangeConfig(mHelpConfigs, index);
         long[] items = mCurrentHelpConfig.Items;
