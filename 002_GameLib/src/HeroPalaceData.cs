@@ -78,8 +78,7 @@ namespace GameLib
         /// </summary>
         public HeroPalaceUpLevelCostConfig GetCostConfig(int level)
         {
-            HeroPalaceUpLevelCostConfig heroPalaceUpLevelCostConfig = ConfigManager.Instance.GetConfigFromDic<HeroPalaceUpLevelCostConfig>(mBaseConfig.upgradeCostIDs[ level]);
-            return heroPalaceUpLevelCostConfig;
+            return ConfigManager.Instance.GetConfigFromDic<HeroPalaceUpLevelCostConfig>(mBaseConfig.upgradeCostIDs[ level]);
         }
 
         /// <summary>
