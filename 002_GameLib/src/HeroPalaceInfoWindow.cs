@@ -306,7 +306,7 @@ namespace GameLib
             if (mData.mRoleArr.Contains(StringUtils.ToLong(id))) {
                 var oldIndex = Array.IndexOf(mData.mRoleArr, StringUtils.ToLong(id));
                 mData.mRoleArr[oldIndex] = 0;
-                mDropItems[oldIndex].InitData(oldIndex, mData, (RoleData)null);
+                mDropItems[oldIndex].InitData(oldIndex, mData, null);
                 var replacedId = mData.mRoleArr[index];
                 Main.Inst.GlobalEvent.DispatchEvent(eNameUI.HeroPalaceItemDropDown, replacedId.ToString());
                 mData.mRoleArr[index] = StringUtils.ToLong(id);
