@@ -23,7 +23,7 @@ namespace GameLib
                     return;
                 }
                 ErlKVMessage rec = obj as ErlKVMessage;
-                ErlType et = rec.GetValue("msg") as ErlType;
+                ErlType et = rec.GetValue("msg");
                 // An array reply carries resource changes, which are applied before the callback.
                 if (et.GetType() == typeof(ErlArray))
                 {
@@ -51,7 +51,7 @@ namespace GameLib
                     return;
                 }
                 ErlKVMessage rec = obj as ErlKVMessage;
-                ErlType et = rec.GetValue("msg") as ErlType;
+                ErlType et = rec.GetValue("msg");
                 // A reply of "ok" confirms the change; any other reply skips the callback, so the
                 // caller's state stays as it was.
                 if (et.GetValueString() == "ok")
@@ -77,7 +77,7 @@ namespace GameLib
                     return;
                 }
                 ErlKVMessage rec = obj as ErlKVMessage;
-                ErlType et = rec.GetValue("msg") as ErlType;
+                ErlType et = rec.GetValue("msg");
                 if (et.GetType() == typeof(ErlArray))
                 {
                     var arr = et as ErlArray;
@@ -101,7 +101,7 @@ namespace GameLib
                     return;
                 }
                 ErlKVMessage rec = obj as ErlKVMessage;
-                ErlType et = rec.GetValue("msg") as ErlType;
+                ErlType et = rec.GetValue("msg");
                 // The reply is [resource changes, new group data]. The parsed group is appended to
                 // the model's group list before the callback runs.
                 if (et.GetType() == typeof(ErlArray))
@@ -135,7 +135,7 @@ namespace GameLib
                     return;
                 }
                 ErlKVMessage rec = obj as ErlKVMessage;
-                ErlType et = rec.GetValue("msg") as ErlType;
+                ErlType et = rec.GetValue("msg");
                 if (et.GetValueString() == "ok")
                 {
                     if (callback != null)
@@ -161,7 +161,7 @@ namespace GameLib
                     return;
                 }
                 ErlKVMessage rec = obj as ErlKVMessage;
-                ErlType et = rec.GetValue("msg") as ErlType;
+                ErlType et = rec.GetValue("msg");
 
                 if (et.GetType() == typeof(ErlArray))
                 {
@@ -189,7 +189,7 @@ namespace GameLib
                     return;
                 }
                 ErlKVMessage rec = obj as ErlKVMessage;
-                ErlType et = rec.GetValue("msg") as ErlType;
+                ErlType et = rec.GetValue("msg");
                 if (et.GetValueString() == "ok")
                 {
                     if (callback != null)
@@ -214,7 +214,7 @@ namespace GameLib
                     return;
                 }
                 ErlKVMessage rec = obj as ErlKVMessage;
-                ErlType et = rec.GetValue("msg") as ErlType;
+                ErlType et = rec.GetValue("msg");
                 if (et.GetValueString() == "ok")
                 {
                     if (callback != null)
