@@ -56,8 +56,8 @@ namespace GameLib
             m_kAorWindow = GetComponent<AorWindowBase>();
             // StartArgs must be an object array holding the RoleConfig at index 0 and the close
             // callback at index 1; a shorter array throws here, and a wrong type yields null.
-            m_RoleConfig = ((object[])m_kAorWindow.StartArgs)[0] as RoleConfig;
-            mCloseCall = ((object[])m_kAorWindow.StartArgs)[1] as CallBack;
+            m_RoleConfig = m_kAorWindow.StartArgs[0] as RoleConfig;
+            mCloseCall = m_kAorWindow.StartArgs[1] as CallBack;
             m_txtName = mTran.GetChild<AorText>("Window#/HeroDesc/Name");
             m_txtAmpitude = mTran.GetChild<AorText>("Window#/HeroDesc/Ampitube/Text");
             m_txtArmy = mTran.GetChild<AorText>("Window#/HeroDesc/Army/Text");
