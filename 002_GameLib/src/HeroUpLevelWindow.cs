@@ -65,7 +65,7 @@ namespace GameLib
 
             // StartArgs must be an object array whose first element is the RoleData; every later
             // step reads m_RoleData without a null check.
-            m_RoleData = (StartArgs as object[])[0] as RoleData;
+            m_RoleData = StartArgs[0] as RoleData;
 
             HonorFore.Asset.ResourceTool.CreatObj("Effect/uiEffect/jindutiao_Effect/jindutiao_Effect", (game) => {
                 game.transform.SetParent(mEffect, false);
