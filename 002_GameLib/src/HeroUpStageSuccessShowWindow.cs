@@ -60,8 +60,8 @@ namespace GameLib
             base.OnStart();
 
             // StartArgs holds the RoleData at index 0 and an optional close callback at index 1.
-            RoleData mRoleData = (StartArgs as object[])[0] as RoleData;
-            ca = (StartArgs as object[])[1] as CallBack;
+            RoleData mRoleData = StartArgs[0] as RoleData;
+            ca = StartArgs[1] as CallBack;
 
             InitData(mRoleData);
         }
