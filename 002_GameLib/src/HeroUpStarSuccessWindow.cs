@@ -78,8 +78,8 @@ namespace GameLib
             base.OnStart();
 
             // StartArgs holds the RoleData at index 0 and the close callback at index 1.
-            mRoleData = (StartArgs as object[])[0] as RoleData;
-            closeCallBack = ((StartArgs)as object[])[1] as CallBack;
+            mRoleData = StartArgs[0] as RoleData;
+            closeCallBack = StartArgs[1] as CallBack;
 
             OnShowRole();
             InitRoleModelPrefab(mRoleData.baseConfig, null);
