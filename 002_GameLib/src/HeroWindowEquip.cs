@@ -139,7 +139,7 @@ namespace GameLib
                     // if equipPart is itself an int.
                     if (equipConfig.equipPart.Equals(i + 1))
                     {
-                        equipData = new EquipData((long)equips[t][0], equips[t][1].ToString(), (int)equips[t][2]);
+                        equipData = new EquipData(equips[t][0], equips[t][1].ToString(), (int)equips[t][2]);
                         // The last flag plays the upgrade effect only for items planned in the
                         // latest one-key pass, which is why the dictionary must still be filled
                         // here and cleared only afterwards.
