@@ -304,11 +304,11 @@ namespace GameLib
             // Level 1 has no previous threshold, so progress counts from 0.
             if (m_RoleData.Lv > 1)
             {
-                RoleExpConfig oldConfig = ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>((int)m_RoleData.Lv - 1);
+                RoleExpConfig oldConfig = ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>(m_RoleData.Lv - 1);
                 expOld = oldConfig.Exp;
             }
 
-            RoleExpConfig expConfig = ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>((int)m_RoleData.Lv);
+            RoleExpConfig expConfig = ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>(m_RoleData.Lv);
             _lvExp.text = (m_RoleData.Exp - expOld) + "/" + (expConfig.Exp - expOld);
             // The bar shows progress within the current level only. Exp is counted from the
             // previous level's threshold, so at Lv 3 with thresholds 300 (Lv 2) and 700 (Lv 3) and
