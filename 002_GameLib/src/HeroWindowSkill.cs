@@ -135,8 +135,8 @@ namespace GameLib
             base.OnStart();
 
             // StartArgs is expected to be [SkillData, RoleData], in that order.
-            mSkillData = ((object[])StartArgs)[0] as SkillData;
-            mRoleData = ((object[])StartArgs)[1] as RoleData;
+            mSkillData = StartArgs[0] as SkillData;
+            mRoleData = StartArgs[1] as RoleData;
 
             Init(mSkillData);
 
