@@ -46,7 +46,7 @@ namespace GameLib
             object[] objArray = ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.HornWindow, null);
             this.m_nItemId = (long) objArray[0];
             ItemConfig fromDic = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(this.m_nItemId, null);
-            int itemDataCountBySid = BagManager.Inst.GetItemDataCountBySid((long) fromDic.id);
+            int itemDataCountBySid = BagManager.Inst.GetItemDataCountBySid(fromDic.id);
             // Shows the cost of one item against the amount owned, for example "name:1/5".
             this.m_txtItemNum.text = string.Format("{0}:{1}/{2}", fromDic.name, 1, itemDataCountBySid);
         }
