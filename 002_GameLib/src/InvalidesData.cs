@@ -184,7 +184,7 @@ namespace GameLib
 				// Estimates the troops this item can pay for, minus 2 as a margin for rounding,
 				// floored at 0. Example: 99 owned at 5000 per 10000 gives (99+1)*10000/5000 = 200,
 				// so 198.
-				storeNum = (int) Mathf.Min(Mathf.Clamp(storeCount - 2, 0, storeCount), storeNum);
+				storeNum = Mathf.Min(Mathf.Clamp(storeCount - 2, 0, storeCount), storeNum);
 			}
 
 			var itemDataCountList = InvalidesModel.Inst.Data.CalcCostItemWithNum(storeNum);
