@@ -1188,7 +1188,7 @@ namespace GameLib
         {
             if (mStageTran != null)
             {
-                ((GameObject)mStageTran.gameObject).SetActive(show);
+                mStageTran.gameObject.SetActive(show);
                 // The stage count is clamped to the number of badge slots. For example, 5 slots
                 // and stage 7 show all 5.
                 if(mStageTran.childCount < star)
