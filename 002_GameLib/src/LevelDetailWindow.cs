@@ -561,7 +561,7 @@ namespace GameLib
             GameNetBase.getNet<FightNet>()
                       .PveFight(0, (int)LevelModel.Instance.CurrentLevelItemData.config.id, (array) =>
                       {
-                          StageManager _stageManager = AppMain.Instance.GetManager<StageManager>() as StageManager;
+                          StageManager _stageManager = AppMain.Instance.GetManager<StageManager>();
                           _stageManager.currentStage.ShowLoading(() =>
                           {
                               SGGame.isBattleReport = false;
