@@ -23,8 +23,7 @@ namespace GameLib
             get
             {
                 // One star is enough to allow sweeping; zero stars blocks it.
-                var result = this.GotStarCount >= 1;
-                return result;
+                return this.GotStarCount >= 1;
             }
         }
 
