@@ -110,8 +110,7 @@ namespace GameLib
         {
             // GlobalConfig 64 must hold an integer; int.Parse throws otherwise.
             string value = ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(64L, null).value;
-            int num = int.Parse(value);
-            return num;
+            return int.Parse(value);
         }
 
         public LevelItemData DestinationItemData
@@ -190,8 +189,7 @@ namespace GameLib
         {
             get
             {
-                ChapterConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(this.m_currentChapter.lastCId, null);
-                return configFromDic;
+                return ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(this.m_currentChapter.lastCId, null);
             }
         }
 
@@ -512,8 +510,7 @@ namespace GameLib
         {
             // Chapter ids are compared as numbers against the chapter of DestinationItemData in
             // the current difficulty.
-            bool result = DestinationItemData.config.chapterId >= chapterId;
-            return result;
+            return DestinationItemData.config.chapterId >= chapterId;
         }
 
         /// <summary>
@@ -522,8 +519,7 @@ namespace GameLib
         public bool IsThisChapterOpen(long chapterId)
         {
             // Compares the open level of the chapter after CurrentChapter with the player's level.
-            bool result = NextChapter.openLevel <= PlayerModel.Inst.Lv;
-            return result;
+            return NextChapter.openLevel <= PlayerModel.Inst.Lv;
         }
         /// <summary>
         /// 判断该关卡是否已经开启
