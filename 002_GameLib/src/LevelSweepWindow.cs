@@ -170,7 +170,7 @@ namespace GameLib
             this.m_SelectText.text = (int)m_currentTimes + "/" + m_remainTimes;
             if (isUpdateSlider)
             {
-                this.m_Slider.value = m_currentTimes / (float)m_remainTimes;
+                this.m_Slider.value = m_currentTimes / m_remainTimes;
             }
             // Cost = stamina per run × runs, e.g. 6 × 3 = 18; the player's stamina shows in red
             // when it is below the cost.
