@@ -61,10 +61,10 @@ namespace GameLib
             // Only one callback is kept, so overlapping calls make both replies invoke the latest
             // callback.
             Access(msg, OnGetStepCallBack, NetDef.SendType.NoWaiting);
-            callBack0 = callBack;
+            getStepCallBack = callBack;
         }
 
-        private CallBack callBack0;
+        private CallBack getStepCallBack;
 
         void OnGetStepCallBack(Connect c, object obj, NetDef.ReceiveFunState state)
         {
@@ -88,7 +88,7 @@ namespace GameLib
                             PlayerModel.Inst.guideStep = id;
                         }
                     }
-                    callBack0();
+                    getStepCallBack();
                 }
             }
         }
@@ -98,10 +98,10 @@ namespace GameLib
         {
             ErlKVMessage msg = new ErlKVMessage("/game/drama/get_award");
             Access(msg, OnGuideAward, NetDef.SendType.NoWaiting);
-            callBack1 = callback;
+            guideAwardCallBack = callback;
         }
 
-        private CallBack<List<AwardData>> callBack1;
+        private CallBack<List<AwardData>> guideAwardCallBack;
 
         /// <summary>
         /// Failure, or a reply with no awards, passes null to the callback, so callers must handle
@@ -111,9 +111,9 @@ namespace GameLib
         {
             if(state!= NetDef.ReceiveFunState.Succeed)
             {
-                if(callBack1 != null)
+                if(guideAwardCallBack != null)
                 {
-                    callBack1(null);
+                    guideAwardCallBack(null);
                 }
                 return;
             }
@@ -129,11 +129,11 @@ namespace GameLib
                     List<AwardData> awards = PlayerModel.Inst.ParseAward(awardData, 2);
                     if(awards.Count > 0)
                     {
-                        callBack1(awards);
+                        guideAwardCallBack(awards);
                     }
                     else
                     {
-                        callBack1(null);
+                        guideAwardCallBack(null);
                     }
                 }
             }
