@@ -24,7 +24,7 @@ namespace GameLib
         private Transform mMax;
         private RoleData m_RoleData;
 
-        private GridLayoutGroup attribute1;
+        private GridLayoutGroup mainAttrGrid;
         private Transform attribute_Hero;
         private Transform attribute_Soldier;
         private AorButton mHideBtn;
@@ -45,8 +45,8 @@ namespace GameLib
 
         private int m_oldFighting;
 
-        private List<PropType> prop1 = new List<PropType>() { PropType.attack, PropType.hp, PropType.defence, PropType.soldier_num };
-        private List<PropType> prop2 = new List<PropType> {
+        private List<PropType> mainProps = new List<PropType>() { PropType.attack, PropType.hp, PropType.defence, PropType.soldier_num };
+        private List<PropType> allProps = new List<PropType> {
             PropType.attack,
             PropType.hp,
             PropType.defence,
@@ -112,7 +112,7 @@ namespace GameLib
             _lv = m_objWgt.transform.Find("Level/Lbl_Level").GetComponent<AorText>();
             _expSlider = m_objWgt.transform.Find("Level/Sld_Exp").GetComponent<Slider>();
             _lvExp = m_objWgt.transform.Find("Level/Sld_Exp/Lbl_Exp").GetComponent<AorText>();
-            attribute1 = UIUtils.GetChild<GridLayoutGroup>(m_objWgt, "Attr/Mask/Content/Grid_Attr");
+            mainAttrGrid = UIUtils.GetChild<GridLayoutGroup>(m_objWgt, "Attr/Mask/Content/Grid_Attr");
             attribute_Hero = UIUtils.GetChild(m_objWgt.transform, "Attr/AttInfo/Content/ScrollList/Content/Grid_Attr_Hero");
             attribute_Soldier = UIUtils.GetChild(m_objWgt.transform, "Attr/AttInfo/Content/ScrollList/Content/Grid_Attr_Soldier");
             mHideBtn = UIUtils.GetChild<AorButton>(m_objWgt, "Attr/Mask/Content/hideBtn");
@@ -192,27 +192,27 @@ namespace GameLib
         {
             GameObject go;
             int i;
-            for (i = 0; i < prop1.Count; i++)
+            for (i = 0; i < mainProps.Count; i++)
             {
                 // Item objects are pooled. Existing ones are reused by index, and a new one is
                 // created only when the index reaches the pool size. The pool never shrinks.
-                if (i == propList1.Count)
+                if (i == mainPropItems.Count)
                 {
-                    go = UIUtils.AddChild(mAttributeItem.gameObject, attribute1.transform);
-                    propList1.Add(go);
+                    go = UIUtils.AddChild(mAttributeItem.gameObject, mainAttrGrid.transform);
+                    mainPropItems.Add(go);
                 }
                 else
                 {
-                    go = propList1[i];
+                    go = mainPropItems[i];
                 }
                 Text t_text = go.transform.Find("Value").GetComponent<AorText>();
                 AorImage t_icon = go.transform.Find("Icon").GetComponent<AorImage>();
-                t_icon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + prop1[i].ToString(), (icon) =>
+                t_icon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + mainProps[i].ToString(), (icon) =>
                 {
                     icon.SetNativeSize();
                 });
 
-                double value = m_RoleData.GetPropByType(prop1[i]);
+                double value = m_RoleData.GetPropByType(mainProps[i]);
                 string valueStr = value.ToString();
                 if (value>=1000)
                 {
@@ -232,15 +232,15 @@ namespace GameLib
 
             // Splits the full stat list into two groups. s_attack and s_defence go to the soldier
             // grid, and every other stat goes to the hero grid.
-            for (i = 0; i < prop2.Count; i++)
+            for (i = 0; i < allProps.Count; i++)
             {
-                if (IsHeroType(prop2[i]))
+                if (IsHeroType(allProps[i]))
                 {
-                    PropType_Hero.Add(prop2[i]);
+                    PropType_Hero.Add(allProps[i]);
                 }
                 else
                 {
-                    PropTyep_Malison.Add(prop2[i]);
+                    PropTyep_Malison.Add(allProps[i]);
                 }
             }
 
@@ -382,7 +382,7 @@ namespace GameLib
         }
 
 
-        private List<GameObject> propList1 = new List<GameObject>();
+        private List<GameObject> mainPropItems = new List<GameObject>();
         private List<GameObject> propList_Hero = new List<GameObject>();
         private List<GameObject> propList_Soldier = new List<GameObject>();
 
