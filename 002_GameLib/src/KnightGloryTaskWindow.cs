@@ -133,7 +133,7 @@ namespace GameLib
         }
 
 
-        void OnChangeTagIndex(int index, GameObject o1, GameObject o2)
+        void OnChangeTagIndex(int index, GameObject selectedTag, GameObject lastSelectedTag)
         {
             switch (m_selectedIconNameList[index])
             {
