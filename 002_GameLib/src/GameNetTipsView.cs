@@ -251,7 +251,7 @@ namespace GameLib
             if (txt == "no_login")
             {
                 GameNetBase.isReCounecting = true;
-                PopViewManager.Instance.ShowPopView(txt, "", "", "", (args1) =>
+                PopViewManager.Instance.ShowPopView(txt, "", "", "", (popArgs) =>
                 {
                     isError = false;
                     GameNetBase.isReCounecting = false;
