@@ -133,9 +133,9 @@ namespace GameLib {
 				// The bonus is only looked up when enhancement is above 0. Attributes are matched
 				// by key.
 				if(_equip.intersify > 0) {
-					for(int _index2 = 0; _index2 < _curAttrList.Count; _index2++) {
-						if(_curAttrList[_index2].Key == _originAttrList[_nIndex].Key) {
-							_addValue = _curAttrList[_index2].Value;
+					for(int _curIndex = 0; _curIndex < _curAttrList.Count; _curIndex++) {
+						if(_curAttrList[_curIndex].Key == _originAttrList[_nIndex].Key) {
+							_addValue = _curAttrList[_curIndex].Value;
 							break;
 						}
 					}
