@@ -244,7 +244,7 @@ namespace GameLib
         {
             // The callback is stored in a shared field, not captured, so a second call before the
             // reply arrives replaces the first caller's callback and only the latest one runs.
-            m_callBack2 = callBack;
+            m_garrisonInfoCallBack = callBack;
             ErlKVMessage msg = new ErlKVMessage("/game/garrison_port/get_garrison");
             this.Access(msg, OnGetGarrisonInfoBack, NetDef.SendType.NORMAL);
         }
@@ -263,9 +263,9 @@ namespace GameLib
             {
                 var arrayData = kv.GetValue("msg") as ErlArray;
                 FormationManager.Instance.InitGarrisonData(arrayData);
-                if (m_callBack2!=null)
+                if (m_garrisonInfoCallBack!=null)
                 {
-                    m_callBack2();
+                    m_garrisonInfoCallBack();
                 }
             }
         }
@@ -299,15 +299,15 @@ namespace GameLib
                 }
             }, NetDef.SendType.NORMAL);
         }
-        CallBack m_callBack1;
-        CallBack m_callBack2;
+        CallBack m_garrisonTeamCallBack;
+        CallBack m_garrisonInfoCallBack;
 
         public void SendCancelGarrisonTeam(CallBack back)
         { 
             ErlKVMessage msg = new ErlKVMessage("/game/garrison_port/down_garray");
-            // m_callBack1 is shared with repatriate and auto-supply requests; overlapping calls of
+            // m_garrisonTeamCallBack is shared with repatriate and auto-supply requests; overlapping calls of
             // any of these three overwrite each other's callback.
-            m_callBack1 = back;
+            m_garrisonTeamCallBack = back;
             this.Access(msg, OnReceiveCancelGarrisonTeamBack, NetDef.SendType.NORMAL);
         }
 
@@ -323,9 +323,9 @@ namespace GameLib
             var kv = obj as ErlKVMessage;
             if (kv != null)
             {
-                if (m_callBack1!=null)
+                if (m_garrisonTeamCallBack!=null)
                 {
-                    m_callBack1();
+                    m_garrisonTeamCallBack();
                 }
             }
         }
@@ -336,9 +336,9 @@ namespace GameLib
             msg.AddValue("ruid", new ErlString(uid));
             msg.AddValue("gid", new ErlInt(teamIndex));
             msg.AddValue("puid", new ErlString(pos));
-            // Shares m_callBack1 with cancel and auto-supply, so only the most recently issued of
+            // Shares m_garrisonTeamCallBack with cancel and auto-supply, so only the most recently issued of
             // those requests gets its callback.
-            m_callBack1 = back;
+            m_garrisonTeamCallBack = back;
             this.Access(msg, OnReceiveRepatriatelGarrisonTeamBack, NetDef.SendType.NORMAL);
         }
 
@@ -352,9 +352,9 @@ namespace GameLib
             var kv = obj as ErlKVMessage;
             if (kv != null)
             {
-                if (m_callBack1!=null)
+                if (m_garrisonTeamCallBack!=null)
                 {
-                    m_callBack1();
+                    m_garrisonTeamCallBack();
                 }
             }
         }
@@ -364,12 +364,12 @@ namespace GameLib
             ErlKVMessage msg = new ErlKVMessage("/game/garrison_port/change_pos");
             msg.AddValue("pos1", new ErlInt(pos1));
             msg.AddValue("pos2", new ErlInt(pos2));
-            // m_callBack3 is used only by this request, but a second swap before the first reply
+            // m_teamPosCallBack is used only by this request, but a second swap before the first reply
             // still replaces the pending callback.
-            m_callBack3 = back;
+            m_teamPosCallBack = back;
             this.Access(msg, OnReceiveChangeGarrisonTeamPos, NetDef.SendType.NORMAL);
         }
-        CallBack m_callBack3;
+        CallBack m_teamPosCallBack;
         void OnReceiveChangeGarrisonTeamPos(Connect c, object obj, NetDef.ReceiveFunState state)
         {
             if (state != NetDef.ReceiveFunState.Succeed)
@@ -380,9 +380,9 @@ namespace GameLib
             var kv = obj as ErlKVMessage;
             if (kv != null)
             {
-                if (m_callBack3 != null)
+                if (m_teamPosCallBack != null)
                 {
-                    m_callBack3();
+                    m_teamPosCallBack();
                 }
             }
         }
@@ -393,9 +393,9 @@ namespace GameLib
             // The flag is sent as an integer, 1 for on and 0 for off.
             msg.AddValue("v", new ErlInt(bAuto ? 1 : 0));
             msg.AddValue("gid", new ErlInt(formationID));
-            // Shares m_callBack1 with cancel and repatriate; issuing one while another is pending
+            // Shares m_garrisonTeamCallBack with cancel and repatriate; issuing one while another is pending
             // redirects the earlier reply to this callback.
-            m_callBack1 = back;
+            m_garrisonTeamCallBack = back;
             this.Access(msg, OnReceiveGarrisonSetAutoSupplyBack, NetDef.SendType.NORMAL);
         }
 
@@ -409,9 +409,9 @@ namespace GameLib
             var kv = obj as ErlKVMessage;
             if (kv != null)
             {
-                if (m_callBack1!=null)
+                if (m_garrisonTeamCallBack!=null)
                 {
-                    m_callBack1();
+                    m_garrisonTeamCallBack();
                 }
             }
         }
