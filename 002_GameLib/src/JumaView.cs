@@ -21,9 +21,9 @@ namespace GameLib
         public static readonly string effect1 = "Effect/scenesEffect/Juma_effect/Juma_Fire_EFFECT_best_low";
         public static readonly string effect2 = "Effect/scenesEffect/Juma_effect/Juma_Fire_EFFECT_low";
         public static readonly string effect3 = "Effect/scenesEffect/Juma_effect/Juma_Fire_EFFECT_more";
-        GameObject e1;
-        GameObject e2;
-        GameObject e3;
+        GameObject step1Effect;
+        GameObject step2Effect;
+        GameObject step3Effect;
         BattleManager _BattleManager;
         /// <summary>
         /// 创建攻城器械view
@@ -115,7 +115,7 @@ namespace GameLib
             {
                 _BattleManager.CreateEffectObj(effect1, (obj) =>
                 {
-                    e1 = obj;
+                    step1Effect = obj;
                     SetTrans(obj.transform);
                 });
             }
@@ -126,11 +126,11 @@ namespace GameLib
                     // Each stage replaces the previous one: the 0.5 effect removes the 0.8 effect,
                     // and the 0.2 effect removes the 0.5 effect, so at most one fire effect stays
                     // alive once the loads complete.
-                    if (e1 != null)
+                    if (step1Effect != null)
                     {
-                        Destroy(e1);
+                        Destroy(step1Effect);
                     }
-                    e2 = obj;
+                    step2Effect = obj;
                     SetTrans(obj.transform);
                 });
             }
@@ -138,11 +138,11 @@ namespace GameLib
             {
                 _BattleManager.CreateEffectObj(effect3, (obj) =>
                 {
-					if (e2 != null)
+					if (step2Effect != null)
                     {
-                        Destroy(e2);
+                        Destroy(step2Effect);
                     }
-                    e3 = obj;
+                    step3Effect = obj;
                     SetTrans(obj.transform);
                 });
             }
@@ -207,9 +207,9 @@ namespace GameLib
             transform.Find("root/deathEffect").gameObject.SetActive(!isFadeIn);
             // The last fire stage is removed in both directions, so the heaviest fire never
             // persists past a fade.
-            if (e3 != null)
+            if (step3Effect != null)
             {
-                Destroy(e3);
+                Destroy(step3Effect);
             }
             
 
