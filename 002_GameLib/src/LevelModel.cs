@@ -210,9 +210,9 @@ namespace GameLib
             for (int i = 0; i < erlArray.Value.Length; i++)
             {
                 ErlArray entry = erlArray.Value[i] as ErlArray;
-                int num = 0;
+                int fieldIndex = 0;
                 LevelItemData _data = new LevelItemData();
-                string valueString = entry.Value[num++].GetValueString();
+                string valueString = entry.Value[fieldIndex++].GetValueString();
                 LevelConfig levelConfig = ConfigManager.Instance.GetConfigFromDic<LevelConfig>(long.Parse(valueString), null);
                 if (levelConfig != null)
                 {
@@ -220,10 +220,10 @@ namespace GameLib
                     // The second field of each entry is skipped. The fields read are, in order:
                     // level id, one skipped field, fight count, reset count and star count. Moving
                     // this increment shifts every later field.
-                    num++;
-                    _data.AllFightTimes = int.Parse(entry.Value[num++].GetValueString());
-                    _data.resetTimes = int.Parse(entry.Value[num++].GetValueString());
-                    _data.GotStarCount = int.Parse(entry.Value[num++].GetValueString());
+                    fieldIndex++;
+                    _data.AllFightTimes = int.Parse(entry.Value[fieldIndex++].GetValueString());
+                    _data.resetTimes = int.Parse(entry.Value[fieldIndex++].GetValueString());
+                    _data.GotStarCount = int.Parse(entry.Value[fieldIndex++].GetValueString());
                     ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(_data.config.chapterId, null);
                     LevelDifficultyType levelDifficultyType = LevelDifficultyType.end;
                     // "PT" maps to Normal and "JY" to Difficulty. Any other style leaves the key
@@ -687,12 +687,12 @@ namespace GameLib
             {
                 levelDifficultyType = LevelDifficultyType.Difficulty;
             }
-            int num = 0;
+            int starCount = 0;
             // A style other than PT or JY maps to end, which normally has no entry, so the sum is
             // 0.
             if (!this.PassedLevelDic.ContainsKey(levelDifficultyType))
             {
-                return num;
+                return starCount;
             }
             List<LevelItemData> list = this.PassedLevelDic[levelDifficultyType];
             for (int i = 0; i < list.Count; i++)
@@ -701,10 +701,10 @@ namespace GameLib
                 // passed add nothing.
                 if (list[i].config.chapterId.Equals(chapterId))
                 {
-                    num += list[i].GotStarCount;
+                    starCount += list[i].GotStarCount;
                 }
             }
-            return num;
+            return starCount;
         }
 
         /// <summary>
@@ -954,9 +954,9 @@ namespace GameLib
             List<long> passChapterListByDifficultType = this.GetPassChapterListByDifficultType(type);
             for (int i = 0; i < passChapterListByDifficultType.Count; i++)
             {
-                long num = passChapterListByDifficultType[i];
+                long passedChapterId = passChapterListByDifficultType[i];
                 // Only chapters whose own style matches the requested type count.
-                if (type == this.GetDifficultType(num) && this.CheckChapterAwardEnableGet(num))
+                if (type == this.GetDifficultType(passedChapterId) && this.CheckChapterAwardEnableGet(passedChapterId))
                 {
                     return true;
                 }
@@ -970,9 +970,9 @@ namespace GameLib
             List<long> passChapterListByDifficultType = this.GetPassChapterListByDifficultType(difficultType);
             for (int i = 0; i < passChapterListByDifficultType.Count; i++)
             {
-                long num = passChapterListByDifficultType[i];
+                long passedChapterId = passChapterListByDifficultType[i];
                 // Chapter ids are compared as numbers, so "before" means a smaller id.
-                if (difficultType == this.GetDifficultType(chapterId) && num < chapterId && this.CheckChapterAwardEnableGet(num))
+                if (difficultType == this.GetDifficultType(chapterId) && passedChapterId < chapterId && this.CheckChapterAwardEnableGet(passedChapterId))
                 {
                     return true;
                 }
@@ -986,8 +986,8 @@ namespace GameLib
             List<long> passChapterListByDifficultType = this.GetPassChapterListByDifficultType(difficultType);
             for (int i = 0; i < passChapterListByDifficultType.Count; i++)
             {
-                long num = passChapterListByDifficultType[i];
-                if (difficultType == this.GetDifficultType(chapterId) && num > chapterId && this.CheckChapterAwardEnableGet(num))
+                long passedChapterId = passChapterListByDifficultType[i];
+                if (difficultType == this.GetDifficultType(chapterId) && passedChapterId > chapterId && this.CheckChapterAwardEnableGet(passedChapterId))
                 {
                     return true;
                 }
@@ -1001,11 +1001,11 @@ namespace GameLib
             {
                 return false;
             }
-            int num = this.OnGetCurrentChapterStarCount(chapterId);
-            ChapterConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(chapterId, null);
+            int starCount = this.OnGetCurrentChapterStarCount(chapterId);
+            ChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<ChapterConfig>(chapterId, null);
             // Index is counted from 1, so StarCountArray[index - 1] is its threshold. For example,
             // with {10, 20, 30} and 22 stars, index 2 passes (22 >= 20) and index 3 does not.
-            return num >= configFromDic.StarCountArray[index - 1];
+            return starCount >= chapterConfig.StarCountArray[index - 1];
         }
 
         public bool CheckChapterAwardEnableGet(long chapterId)
