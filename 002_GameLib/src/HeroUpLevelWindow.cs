@@ -51,7 +51,7 @@ namespace GameLib
         private int m_DomainThreshold = 10;
         private long tempExp;
         private int tempLv;
-        private float temp;
+        private float expRate;
         private bool m_ExpAccessing;
         private long m_useExpTime = 0;
 
@@ -172,7 +172,7 @@ namespace GameLib
 
         /// <summary>
         /// Plays one full-bar fill per gained level, recursing from each fill's completion
-        /// callback, then animates to the fractional value stored in temp.
+        /// callback, then animates to the fractional value stored in expRate.
         /// </summary>
         private void TweenExp(int count)
         {
@@ -198,12 +198,12 @@ namespace GameLib
             {
                 // The progress effect is shown only when there is partial progress left to animate
                 // into.
-                if (temp > 0)
+                if (expRate > 0)
                 {
                     mEffect.gameObject.SetActive(true);
                 }
 
-                _expSlider.DOValue(temp, 0.5f).OnComplete(() =>
+                _expSlider.DOValue(expRate, 0.5f).OnComplete(() =>
                 {
                     mEffect.gameObject.SetActive(false);
                 });
@@ -241,12 +241,12 @@ namespace GameLib
             // Fraction of the current level completed, fed to the slider. A level whose span is
             // zero would divide by zero here.
             float value = (float)(m_RoleData.Exp - lastExp) / (float)(curConfig.Exp - lastExp);
-            temp = value;
+            expRate = value;
 
             if (init)
             {
                 mEffect.gameObject.SetActive(false);
-                _expSlider.value = temp;
+                _expSlider.value = expRate;
             }
             else
             {
