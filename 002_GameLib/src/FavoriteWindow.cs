@@ -212,10 +212,10 @@ namespace GameLib
                 Array value = Enum.GetValues(typeof(FavoriteType));
                 for (int i = 0; i < value.Length; i++)
                 {
-                    FavoriteType temp = (FavoriteType)value.GetValue(i);
-                    if (temp != FavoriteType.Other && temp != FavoriteType.Null)
+                    FavoriteType favoriteType = (FavoriteType)value.GetValue(i);
+                    if (favoriteType != FavoriteType.Other && favoriteType != FavoriteType.Null)
                     {
-                        list.Add(GetTypeName(temp));
+                        list.Add(GetTypeName(favoriteType));
                     }
                 }
                 return list;
