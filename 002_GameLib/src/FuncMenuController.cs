@@ -189,7 +189,7 @@ namespace GameLib
 
             for (int i = 0; i < btnNames.Count; i++)
             {
-                int temp = i;
+                int btnIndex = i;
                 Transform itemTrans;
 
                 // Button objects are pooled in the layout. A new one is made only when the index
@@ -223,12 +223,12 @@ namespace GameLib
                 var makeRP = itemTrans.Find("Icon/RedPointPref").GetComponent<RedPointPref>();
                 // The red dot is matched by the button's display name. The town-buildings hint
                 // shows only when the player owns the town.
-                if (btnNames[temp].Equals(MapFuncMenuManage.Inst.GetFuncNameWithType(PlayerMapFunc.XuanZe_DiTuJianZhu)) && data is MapTileTownData && (data as MapTileTownData).IsCityOwner())
+                if (btnNames[btnIndex].Equals(MapFuncMenuManage.Inst.GetFuncNameWithType(PlayerMapFunc.XuanZe_DiTuJianZhu)) && data is MapTileTownData && (data as MapTileTownData).IsCityOwner())
                 {
                     makeRP.Init(RedPointType.TownAllBuildingsState, data);
                 }
-                else if (btnNames[temp].Equals(MapFuncMenuManage.Inst.GetFuncNameWithType(PlayerMapFunc.Rebuild_MapBuilding)) ||
-                       btnNames[temp].Equals(MapFuncMenuManage.Inst.GetFuncNameWithType(PlayerMapFunc.Repair_MapBuilding)))
+                else if (btnNames[btnIndex].Equals(MapFuncMenuManage.Inst.GetFuncNameWithType(PlayerMapFunc.Rebuild_MapBuilding)) ||
+                       btnNames[btnIndex].Equals(MapFuncMenuManage.Inst.GetFuncNameWithType(PlayerMapFunc.Repair_MapBuilding)))
                 {
                     // For rebuild and repair, the owner check goes through the parent town of the
                     // building tile.
@@ -251,9 +251,9 @@ namespace GameLib
                 button.onClick = new Button.ButtonClickedEvent();
                 button.onClick.AddListener(() =>
                 {
-                    // The click reports the button's index, which was captured as temp so each
+                    // The click reports the button's index, which was captured as btnIndex so each
                     // closure keeps its own value.
-                    callback?.Invoke(temp, itemTrans);
+                    callback?.Invoke(btnIndex, itemTrans);
                 });
                 // When CanClick is false, the buttons are still shown but are grayed and cannot be
                 // pressed.
