@@ -90,11 +90,11 @@ namespace GameLib
             // are hidden; rewards beyond the slot count are not shown.
             for (int i = 0; i < itmpanel.childCount; i++)
             {
-                Transform tmp = itmpanel.Find((i + 1).ToString());
-                tmp.gameObject.SetActive(i < items.Count);
+                Transform slot = itmpanel.Find((i + 1).ToString());
+                slot.gameObject.SetActive(i < items.Count);
                 if (i < items.Count)
                 {
-                    ItemPref itemPref = tmp.GetComponent<ItemPref>();
+                    ItemPref itemPref = slot.GetComponent<ItemPref>();
                     itemPref.SetData(items[i]);
                     itemPref.ShowName(false, false);
                 }
