@@ -109,16 +109,16 @@ namespace GameLib
             for (int i = 0; i < config.Attribute.Length; i++)
             {
                 string attributeName = config.Attribute[i][0];
-                bool xx = false;
+                bool inBaseTable = false;
                 for (int j = 0; j < configEquipment.Attribute.Length; j++)
                 {
                     if (configEquipment.Attribute[j][0] == attributeName)
                     {
-                        xx = true;
+                        inBaseTable = true;
                         attr = GameUtils.GetValue(configEquipment.Attribute[j][1]);
                     }
                 }
-                if (!xx)
+                if (!inBaseTable)
                 {
                     kpv.Add(new KeyValuePair<string, string>(attributeName, attr.ToString()));
                 }
