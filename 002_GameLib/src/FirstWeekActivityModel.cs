@@ -365,13 +365,13 @@ namespace GameLib
         /// </summary>
         public int GetNowTimeWithTargetTime(int day)
         {
-            int c = 24 * 3600;
+            int secondsPerDay = 24 * GameUtils.ONE_HOUR_SECOND;
             int createTime = PlayerModel.Inst.createTime;
-            DateTime createStart = HonorCore.Time.TimeKit.GetDateTime(createTime + day * c);
+            DateTime createStart = HonorCore.Time.TimeKit.GetDateTime(createTime + day * secondsPerDay);
             DateTime targetStart = new DateTime(createStart.Year, createStart.Month, createStart.Day);
             DateTime now = HonorCore.Time.TimeKit.GetNowDateTime();
-            TimeSpan ss = targetStart.Subtract(now).Duration();
-            int toltalSeconds = (int)ss.TotalSeconds;
+            TimeSpan timeSpan = targetStart.Subtract(now).Duration();
+            int toltalSeconds = (int)timeSpan.TotalSeconds;
             if (targetStart < now)
             {
                 // Duration() drops the sign, so it is restored here from the comparison.
