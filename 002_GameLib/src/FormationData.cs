@@ -930,14 +930,14 @@ namespace GameLib
 
         public static bool CheckFormationState(int armyid, FormationState formationState)
         {
-            MSGQueueItemData o = MSGQuequeManager.Inst.GetMSGQueue(armyid, MSGQueueType.Formation);
-            if (o == null)
+            MSGQueueItemData queueItem = MSGQuequeManager.Inst.GetMSGQueue(armyid, MSGQueueType.Formation);
+            if (queueItem == null)
             {
                 return false;
             }
             // The direct cast throws if the queued item's Arg is not a MapArmyData.
-            MapArmyData q = (MapArmyData)o.Arg;
-            return q.State == formationState;
+            MapArmyData armyData = (MapArmyData)queueItem.Arg;
+            return armyData.State == formationState;
         }
     }
 
