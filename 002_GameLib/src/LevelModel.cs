@@ -448,26 +448,26 @@ namespace GameLib
 
         public long OnGetCurrentChapterId(LevelDifficultyType type)
         {
-            string s = "";
+            string savedChapterId = "";
             if (type == LevelDifficultyType.Normal)
             {
-                s = PlayerPrefsManager.Instance.GetNormalLevel();
+                savedChapterId = PlayerPrefsManager.Instance.GetNormalLevel();
                 // An empty saved value falls back to the same GlobalConfig entries the constructor
                 // uses.
-                if (string.IsNullOrEmpty(s))
+                if (string.IsNullOrEmpty(savedChapterId))
                 {
                     return StringUtils.Str2Long(ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(112L, null).value);
                 }
             }
             else if (type == LevelDifficultyType.Difficulty)
             {
-                s = PlayerPrefsManager.Instance.GetEliteLevel();
-                if (string.IsNullOrEmpty(s))
+                savedChapterId = PlayerPrefsManager.Instance.GetEliteLevel();
+                if (string.IsNullOrEmpty(savedChapterId))
                 {
                     return StringUtils.Str2Long(ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(113L, null).value);
                 }
             }
-            return long.Parse(s);
+            return long.Parse(savedChapterId);
         }
 
         /// <summary>
