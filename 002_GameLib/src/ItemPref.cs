@@ -1126,10 +1126,10 @@ namespace GameLib
             if (null != nameText)
             {
                 
-                Outline bg = nameText.transform.GetComponent<Outline>();
-                if (null != bg)
+                Outline outline = nameText.transform.GetComponent<Outline>();
+                if (null != outline)
                 {
-                    bg.effectColor = color;
+                    outline.effectColor = color;
                 }
             }
         }
