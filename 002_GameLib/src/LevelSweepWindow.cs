@@ -217,13 +217,13 @@ namespace GameLib
         /// </summary>
         private void Sweep(LevelItemData data, int formationIndex, int number)
         {
-            GameNetBase.getNet<LevelNet>().Sweep((int)data.config.id, formationIndex, number, (object erlArray) =>
+            GameNetBase.getNet<LevelNet>().Sweep((int)data.config.id, formationIndex, number, (object result) =>
             {
                 PopViewManager.Instance.ShowFloatView(Lang.get("LevelDetailWindow_4", number));
-                ErlArray ea = erlArray as ErlArray;
+                ErlArray reply = result as ErlArray;
                 // Index 0 of the reply holds the award list; the 2 is passed through to
                 // ParseAward.
-                List<AwardData> showAwards = PlayerModel.Inst.ParseAward(ea.Value[0] as ErlArray, 2);
+                List<AwardData> showAwards = PlayerModel.Inst.ParseAward(reply.Value[0] as ErlArray, 2);
                 GetAwardManager.Instance.ShowGetAwardWindow(showAwards);
                 // Adds the runs here and deducts the stamina locally so InitView shows the new
                 // remaining runs and cost without another fetch.
