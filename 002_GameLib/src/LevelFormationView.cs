@@ -172,42 +172,42 @@ namespace GameLib
                         // pveShowEnemy is a static list shared by every instance, so the
                         // UpdateList and StartCall assigned below replace whatever an earlier
                         // switch put on the same entries.
-                        List<AnimationInfo> dic = ShowFormationPanelView.pveShowEnemy;
-                        List<AnimationUpdateCall> disc = new List<AnimationUpdateCall>();
+                        List<AnimationInfo> enemyAnimInfos = ShowFormationPanelView.pveShowEnemy;
+                        List<AnimationUpdateCall> enemyHeroCalls = new List<AnimationUpdateCall>();
                         // The four hero batches cover slot ranges in steps of four, from 12..15
                         // down to 0..3, each fired at its own TriggerValue between 1 and 0.4.
-                        disc.Add(new AnimationUpdateCall(() =>
+                        enemyHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.InitEnemyShowHeroInfo(4 * 3, 4);
                         }, 1f));
-                        disc.Add(new AnimationUpdateCall(() =>
+                        enemyHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.InitEnemyShowHeroInfo(4 * 2, 4);
                         }, 0.8f));
-                        disc.Add(new AnimationUpdateCall(() =>
+                        enemyHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.InitEnemyShowHeroInfo(4 * 1, 4);
                         }, 0.6f));
-                        disc.Add(new AnimationUpdateCall(() =>
+                        enemyHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.InitEnemyShowHeroInfo(0, 4);
                         }, 0.4f));
 
                         // These calls hide model and model UI by slot range in steps of four, from
                         // 16..12 down to 4..0, at TriggerValue 0, 0.2, 0.4 and 0.6.
-                        disc.Add(new AnimationUpdateCall(() =>
+                        enemyHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.SetModelAndModelUIState(false, 16, 12);
                         }, 0f));
-                        disc.Add(new AnimationUpdateCall(() =>
+                        enemyHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.SetModelAndModelUIState(false, 12, 8);
                         }, 0.2f));
-                        disc.Add(new AnimationUpdateCall(() =>
+                        enemyHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.SetModelAndModelUIState(false, 8, 4);
                         }, 0.4f));
-                        disc.Add(new AnimationUpdateCall(() =>
+                        enemyHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.SetModelAndModelUIState(false, 4, 0);
                         }, 0.6f));
@@ -215,7 +215,7 @@ namespace GameLib
                         // The comparer returns 1 when a's TriggerValue is smaller and -1
                         // otherwise, so the list ends up ordered from the highest TriggerValue to
                         // the lowest; it never returns 0, even for equal values.
-                        disc.Sort((a, b) =>
+                        enemyHeroCalls.Sort((a, b) =>
                         {
                             int value = -1;
                             if (a.TriggerValue < b.TriggerValue)
@@ -229,8 +229,8 @@ namespace GameLib
                         // the same amount only when the switch back to the user view finishes, so
                         // the two branches must stay paired or the strip drifts.
                         this.m_BottomMoveRoot.DOLocalMoveY(m_BottomMoveRoot.localPosition.y - moveYDistance, 0.5f);
-                        List<AnimationUpdateCall> discDragon = new List<AnimationUpdateCall>();
-                        discDragon.Add(new AnimationUpdateCall(() =>
+                        List<AnimationUpdateCall> enemyDragonCalls = new List<AnimationUpdateCall>();
+                        enemyDragonCalls.Add(new AnimationUpdateCall(() =>
                         {
                             // The glow effect event is sent twice with the same path, first with
                             // true as the last argument and then with false.
@@ -240,14 +240,14 @@ namespace GameLib
 
                         // Each AnimationInfo is looked up by its type, and its step is only hooked
                         // up when that type is present in the shared list.
-                        AnimationInfo animationInfo = dic.Find(v => v.Type == ShowFormationAnimationType.TakeRD);
-                        if (animationInfo != null)
-                            animationInfo.UpdateList = discDragon;
+                        AnimationInfo enemyTakeRD = enemyAnimInfos.Find(v => v.Type == ShowFormationAnimationType.TakeRD);
+                        if (enemyTakeRD != null)
+                            enemyTakeRD.UpdateList = enemyDragonCalls;
 
-                        AnimationInfo animationInfo2 = dic.Find(v => v.Type == ShowFormationAnimationType.TakeLU);
-                        if (animationInfo2 != null)
+                        AnimationInfo enemyTakeLU = enemyAnimInfos.Find(v => v.Type == ShowFormationAnimationType.TakeLU);
+                        if (enemyTakeLU != null)
                         {
-                            animationInfo2.StartCall = () =>
+                            enemyTakeLU.StartCall = () =>
                             {
                                 this.mShowFormationPanel.RotateScenePoint();
                                 mShowFormationPanel.InitEnemyShowDragonInfo();
@@ -259,10 +259,10 @@ namespace GameLib
                                 }
                             };
                         }
-                        AnimationInfo animationInfoXR = dic.Find(v => v.Type == ShowFormationAnimationType.TakeXR);
-                        if (animationInfoXR != null)
-                            animationInfoXR.UpdateList = disc;
-                        mShowFormationPanel.PlaySwitchAnimation(dic, () =>
+                        AnimationInfo enemyTakeXR = enemyAnimInfos.Find(v => v.Type == ShowFormationAnimationType.TakeXR);
+                        if (enemyTakeXR != null)
+                            enemyTakeXR.UpdateList = enemyHeroCalls;
+                        mShowFormationPanel.PlaySwitchAnimation(enemyAnimInfos, () =>
                         {
                             enemyFormationPanel.RefreshView(m_Data);
                             enemyFormationPanel.SetShowUIState(true);
@@ -285,46 +285,46 @@ namespace GameLib
                     Mask.SetActive(true);
                     // pveShowUser is a static shared list as well; the hooks set below overwrite
                     // the ones from any earlier switch.
-                    List<AnimationInfo> t = ShowFormationPanelView.pveShowUser;
-                        List<AnimationUpdateCall> tc = new List<AnimationUpdateCall>();
+                    List<AnimationInfo> userAnimInfos = ShowFormationPanelView.pveShowUser;
+                        List<AnimationUpdateCall> userHeroCalls = new List<AnimationUpdateCall>();
                         // These hero batches refresh slots in the order 0..3, 4..7, 8..11, 12..15,
                         // at TriggerValue 1, 0.8, 0.6 and 0.4. This is the reverse of the enemy
                         // order.
-                        tc.Add(new AnimationUpdateCall(() =>
+                        userHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.RefreshShowHeroPositionInfo((int)m_Data.id, 4 * 0, 4);
                         }, 1f));
-                        tc.Add(new AnimationUpdateCall(() =>
+                        userHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.RefreshShowHeroPositionInfo((int)m_Data.id, 4, 4);
                         }, 0.8f));
-                        tc.Add(new AnimationUpdateCall(() =>
+                        userHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.RefreshShowHeroPositionInfo((int)m_Data.id, 4 * 2, 4);
                         }, 0.6f));
-                        tc.Add(new AnimationUpdateCall(() =>
+                        userHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.RefreshShowHeroPositionInfo((int)m_Data.id, 4 * 3, 4);
                         }, 0.4f));
 
-                        tc.Add(new AnimationUpdateCall(() =>
+                        userHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.SetModelAndModelUIState(false, 16, 12);
                         }, 0f));
-                        tc.Add(new AnimationUpdateCall(() =>
+                        userHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.SetModelAndModelUIState(false, 12, 8);
                         }, 0.2f));
-                        tc.Add(new AnimationUpdateCall(() =>
+                        userHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.SetModelAndModelUIState(false, 8, 4);
                         }, 0.4f));
-                        tc.Add(new AnimationUpdateCall(() =>
+                        userHeroCalls.Add(new AnimationUpdateCall(() =>
                         {
                             mShowFormationPanel.SetModelAndModelUIState(false, 4, 0);
                         }, 0.6f));
 
-                        tc.Sort((a, b) =>
+                        userHeroCalls.Sort((a, b) =>
                         {
                             int value = -1;
                             if (a.TriggerValue < b.TriggerValue)
@@ -337,29 +337,29 @@ namespace GameLib
                         mShowFormationPanel.IsLeft = true;
                         enemyFormationPanel.SetShowUIState(false);
 
-                        List<AnimationUpdateCall> disctt = new List<AnimationUpdateCall>();
-                        disctt.Add(new AnimationUpdateCall(() =>
+                        List<AnimationUpdateCall> userDragonCalls = new List<AnimationUpdateCall>();
+                        userDragonCalls.Add(new AnimationUpdateCall(() =>
                         {
                             Main.Inst.GlobalEvent.DispatchEvent(eNameUI.ShowFormationDragonEffect, true, "Effect/uiEffect/UI_buzhen/UI_buzhen_glow", true);
                             Main.Inst.GlobalEvent.DispatchEvent(eNameUI.ShowFormationDragonEffect, true, "Effect/uiEffect/UI_buzhen/UI_buzhen_glow", false);
                         }, 0.5f));
 
-                        AnimationInfo animationInfo3 = t.Find(v => v.Type == ShowFormationAnimationType.TakeLD);
-                        if (animationInfo3 != null)
+                        AnimationInfo userTakeLD = userAnimInfos.Find(v => v.Type == ShowFormationAnimationType.TakeLD);
+                        if (userTakeLD != null)
                         {
-                            animationInfo3.UpdateList = disctt;
+                            userTakeLD.UpdateList = userDragonCalls;
                             // Before the user lineup becomes visible again, hero input events on
                             // the panel are turned back on.
-                            animationInfo3.StartCall = () =>
+                            userTakeLD.StartCall = () =>
                             {
                                 mShowFormationPanel.isEnableInitEvent = true;
                                 mShowFormationPanel.InitEvent();
                             };
                         }
-                        AnimationInfo animationInfo4 = t.Find(v => v.Type == ShowFormationAnimationType.TakeRU);
-                        if (animationInfo4 != null)
+                        AnimationInfo userTakeRU = userAnimInfos.Find(v => v.Type == ShowFormationAnimationType.TakeRU);
+                        if (userTakeRU != null)
                         {
-                            animationInfo4.StartCall = () =>
+                            userTakeRU.StartCall = () =>
                             {
                                 this.mShowFormationPanel.RotateScenePoint();
                                 Main.Inst.GlobalEvent.DispatchEvent(eNameUI.ShowFormationViewDragonOnRefresh, (int)m_Data.id);
@@ -369,11 +369,11 @@ namespace GameLib
                                 }
                             };
                         }
-                        AnimationInfo animationInfo5 = t.Find(v => v.Type == ShowFormationAnimationType.TakeXR);
-                        if (animationInfo5 != null)
-                            animationInfo5.UpdateList = tc;
+                        AnimationInfo userTakeXR = userAnimInfos.Find(v => v.Type == ShowFormationAnimationType.TakeXR);
+                        if (userTakeXR != null)
+                            userTakeXR.UpdateList = userHeroCalls;
 
-                        mShowFormationPanel.PlaySwitchAnimation(t, () =>
+                        mShowFormationPanel.PlaySwitchAnimation(userAnimInfos, () =>
                         {
                             mShowFormationPanel.RefreshView((int)m_Data.id);
                             enemyFormationPanel.RefreshView(m_EnemyList);
