@@ -29,7 +29,7 @@ namespace GameLib
         /// <summary>
         /// 他人布阵信息存储
         /// </summary>
-        private List<OtherFormationData> m_FriendFormationDic = new List<OtherFormationData>();
+        private List<OtherFormationData> m_FriendFormationList = new List<OtherFormationData>();
         public Dictionary<int, FormationData> FormationDic
         {
             get
@@ -41,7 +41,7 @@ namespace GameLib
         {
             get
             {
-                return m_FriendFormationDic;
+                return m_FriendFormationList;
             }
         }
 
@@ -635,7 +635,7 @@ namespace GameLib
         /// </summary>
         public void InitGarrisonData(ErlArray array)
         {
-            m_FriendFormationDic.Clear();
+            m_FriendFormationList.Clear();
             int index = 0;
             int teamId = StringUtils.Str2Int(array.Value[index++].GetValueString());
             var friendArray = array.Value[index++] as ErlArray;
@@ -647,7 +647,7 @@ namespace GameLib
                 int teamIndex = StringUtils.Str2Int(infoArray.Value[2].GetValueString());
                 int state = StringUtils.Str2Int(infoArray.Value[3].GetValueString());
                 OtherFormationData data = new OtherFormationData(roleUid, roleName, teamIndex, state);
-                m_FriendFormationDic.Add(data);
+                m_FriendFormationList.Add(data);
             }
             //这边需要CheckNeedShopFriendTeamComing 来判断新好友到来
             CheckNeedShopFriendTeamComing();
@@ -666,17 +666,17 @@ namespace GameLib
             {
                 OtherFormationData originData = GetFriendData(originPos);
                 OtherFormationData resultData = GetFriendData(resultPos);
-                int originIndex = m_FriendFormationDic.IndexOf(originData);
-                int resultIndex = m_FriendFormationDic.IndexOf(resultData);
+                int originIndex = m_FriendFormationList.IndexOf(originData);
+                int resultIndex = m_FriendFormationList.IndexOf(resultData);
                 if (originData != null && resultData != null)
                 {
-                    m_FriendFormationDic[originIndex] = resultData;
-                    m_FriendFormationDic[resultIndex] = originData;
+                    m_FriendFormationList[originIndex] = resultData;
+                    m_FriendFormationList[resultIndex] = originData;
                 }
                 else if (originData != null)
                 {
-                    m_FriendFormationDic.RemoveAt(originIndex);
-                    m_FriendFormationDic.Add(originData);
+                    m_FriendFormationList.RemoveAt(originIndex);
+                    m_FriendFormationList.Add(originData);
                 }
                 else
                 {
@@ -696,7 +696,7 @@ namespace GameLib
         public bool IsExistFriendTeam(int teamIndex)
         {
             int index = teamIndex - FormationDic.Count - 1;
-            if (m_FriendFormationDic.Count > index) return true;
+            if (m_FriendFormationList.Count > index) return true;
             return false;
         }
 
@@ -705,13 +705,13 @@ namespace GameLib
         /// </summary>
         public void CheckNeedShopFriendTeamComing()
         {
-            if (m_FriendFormationDic.Count > 0)
+            if (m_FriendFormationList.Count > 0)
             {
                 List<KeyValuePair<string, int>> openedPairList = PlayerPrefsManager.Instance.GetGarrisonOpenLastTime();
                 bool bNew = false;
-                for (int i = 0; i < m_FriendFormationDic.Count; i++)
+                for (int i = 0; i < m_FriendFormationList.Count; i++)
                 {
-                    OtherFormationData curFriendData = m_FriendFormationDic[i];
+                    OtherFormationData curFriendData = m_FriendFormationList[i];
                     bNew = false;
                     for (int openedPairIndex = 0; openedPairIndex < openedPairList.Count; openedPairIndex++)
                     {
@@ -783,9 +783,9 @@ namespace GameLib
         public void GetGarrisonFriendArmy(int teamIndex, CallBack<object> back)
         {
             int index = teamIndex - 1;
-            if (m_FriendFormationDic.Count > index)
+            if (m_FriendFormationList.Count > index)
             {
-                OtherFormationData data = m_FriendFormationDic[index];
+                OtherFormationData data = m_FriendFormationList[index];
                 if (data.IfGetData && !data.needRefresh)
                 {
                     if (back != null)
@@ -814,9 +814,9 @@ namespace GameLib
         /// </summary>
         public OtherFormationData GetFriendData(int teamIndex)
         {
-            if (m_FriendFormationDic.Count >= teamIndex && teamIndex > 0)
+            if (m_FriendFormationList.Count >= teamIndex && teamIndex > 0)
             {
-                return m_FriendFormationDic[teamIndex - 1];
+                return m_FriendFormationList[teamIndex - 1];
             }
             return null;
         }
@@ -827,10 +827,10 @@ namespace GameLib
         /// </summary>
         public OtherFormationData GetFriendData(string roleUid, int teamIndex)
         {
-            for (int i = 0; i < m_FriendFormationDic.Count; i++)
+            for (int i = 0; i < m_FriendFormationList.Count; i++)
             {
-                if (m_FriendFormationDic[i].RoleUid == roleUid && m_FriendFormationDic[i].TeamId == teamIndex)
-                    return m_FriendFormationDic[i];
+                if (m_FriendFormationList[i].RoleUid == roleUid && m_FriendFormationList[i].TeamId == teamIndex)
+                    return m_FriendFormationList[i];
             }
             return null;
         }
@@ -892,9 +892,9 @@ namespace GameLib
                 if (kv.Value.CurrentState == FormationState.Garrison)
                     return true;
             }
-            for(int i=0;i<m_FriendFormationDic.Count;i++)
+            for(int i=0;i<m_FriendFormationList.Count;i++)
             {
-                if (m_FriendFormationDic[i].CurrentState == FormationState.Garrison)
+                if (m_FriendFormationList[i].CurrentState == FormationState.Garrison)
                     return true;
             }
             return false;
@@ -978,7 +978,7 @@ namespace GameLib
         /// </summary>
         public void RemoveAllFriendTeam()
         {
-            m_FriendFormationDic.Clear();
+            m_FriendFormationList.Clear();
             IfNeedShowFriendArmyCome = false;
             AppMain.Instance.GlobalEvent.DispatchEvent(eName.Garrison_RemoveFriend);
         }
@@ -998,8 +998,8 @@ namespace GameLib
         public void OnReceiveGarrisonSendBackTeamBack(string roleUid, int teamIndex, CallBack back)
         {
             OtherFormationData data = GetFriendData(roleUid, teamIndex);
-            int dataIndex = m_FriendFormationDic.IndexOf(data);
-            m_FriendFormationDic.Remove(data);
+            int dataIndex = m_FriendFormationList.IndexOf(data);
+            m_FriendFormationList.Remove(data);
             PopViewManager.Instance.ShowFloatView(Lang.get("Formation_Tip8"), 0.5f);
             if (back != null)
                 back();
@@ -1091,7 +1091,7 @@ namespace GameLib
                 int teamIndex = StringUtils.Str2Int(infoArray.Value[2].GetValueString());
                 int state = StringUtils.Str2Int(infoArray.Value[3].GetValueString());
                 OtherFormationData data = new OtherFormationData(roleUid, roleName, teamIndex, state);
-                m_FriendFormationDic.Add(data);
+                m_FriendFormationList.Add(data);
             }
 
             //增加好友驻防队伍之后，应该需要标记一下等级开放了，刚开放就马上消失很奇怪
@@ -1109,8 +1109,8 @@ namespace GameLib
             string roleUid = arr.Value[0].GetValueString();
             int teamPos = StringUtils.Str2Int(arr.Value[1].GetValueString());
             OtherFormationData data = GetFriendData(roleUid, teamPos);
-            int index = m_FriendFormationDic.IndexOf(data);
-            m_FriendFormationDic.Remove(data);
+            int index = m_FriendFormationList.IndexOf(data);
+            m_FriendFormationList.Remove(data);
             if (m_bIfNeedShowFriendArmyCome) 
             {
                 CheckNeedShopFriendTeamComing();
@@ -1202,7 +1202,7 @@ namespace GameLib
         public void SetOpenGarrisonRecord()
         {
             IfNeedShowFriendArmyCome = false;
-            PlayerPrefsManager.Instance.SetGarrisonOpenLastTime(m_FriendFormationDic);
+            PlayerPrefsManager.Instance.SetGarrisonOpenLastTime(m_FriendFormationList);
         }
 
         #endregion
@@ -1634,7 +1634,7 @@ namespace GameLib
         {
             base.Dispose();
             m_FormationDic.Clear();
-            m_FriendFormationDic.Clear();
+            m_FriendFormationList.Clear();
         }
 
         /// <summary>
