@@ -12,7 +12,7 @@ public class HelpWindow:AorWindowBase {
     AorButton mCloseBtn;
     ScrollList mScrollList;
     RectTransform contentTrans;
-    Vector2 _vector2;
+    Vector2 _baseContentSize;
 
     List<HelpConfig> mHelpConfigs = new List<HelpConfig>();
     HelpConfig mCurrentHelpConfig;
@@ -68,7 +68,7 @@ public class HelpWindow:AorWindowBase {
     {
         // Clearing the saved size makes the next item click record the content's original height
         // again.
-        _vector2 = new Vector2(0, 0);
+        _baseContentSize = new Vector2(0, 0);
         ResetPoint(0, 0f);
         // 10000 is above any row index, so every open row closes.
         Main.Inst.GlobalEvent.DispatchEvent(eNameUI.CloseItemMessageView, 10000);//关闭打开的说明,传入一个较大值即可
@@ -103,13 +103,13 @@ public class HelpWindow:AorWindowBase {
         mScrollList.CheckItemSize(_HelpItemData._index_id, _CheckItemHeight, true);
         // The base content height is captured only once per tab, so repeated opens are measured
         // from the same starting size.
-        if (_vector2.y == 0)
+        if (_baseContentSize.y == 0)
         {
-            _vector2 = new Vector2(contentTrans.sizeDelta.x, contentTrans.sizeDelta.y);
+            _baseContentSize = new Vector2(contentTrans.sizeDelta.x, contentTrans.sizeDelta.y);
         }
         // _CheckItemHeight arrives negative, so with a base of 800 and an item of -300 the content
         // becomes 1100.
-        contentTrans.sizeDelta = new Vector2(contentTrans.sizeDelta.x, _vector2.y - _CheckItemHeight);
+        contentTrans.sizeDelta = new Vector2(contentTrans.sizeDelta.x, _baseContentSize.y - _CheckItemHeight);
     }
 
     void ResetPoint(params object[] args)
@@ -120,7 +120,7 @@ public class HelpWindow:AorWindowBase {
         // A zero height means a tab reset, so the saved size is not restored (it was just zeroed).
         if (_CheckItemHeight != 0f)
         {
-            contentTrans.sizeDelta = _vector2;
+            contentTrans.sizeDelta = _baseContentSize;
         }
     }
     void OnCloseClick()
