@@ -193,20 +193,20 @@ namespace GameLib
         /// </summary>
         public Vector2 GetResFlyScreenPosition(ResType _ResType)
         {
-            Vector2 _Vector2 = Vector2.zero;
+            Vector2 anchorPoint = Vector2.zero;
             if(mHeadResType.Contains(_ResType))
             {
-                _Vector2 = HeadEffectAnchorPoint;
+                anchorPoint = HeadEffectAnchorPoint;
             }
             else if(mResResType.Contains(_ResType))
             {
-                _Vector2 = ResEffectAnchorPoint[_ResType];
+                anchorPoint = ResEffectAnchorPoint[_ResType];
             }
             else
             {
-                _Vector2 = BagEffectAnchorPoint;
+                anchorPoint = BagEffectAnchorPoint;
             }
-            return _Vector2;
+            return anchorPoint;
         }
 
         /// <summary>
