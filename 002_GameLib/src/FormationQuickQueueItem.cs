@@ -273,9 +273,9 @@ namespace GameLib
         /// <summary>
         /// Prints the raw float components, e.g. (12, 34) becomes "12,34".
         /// </summary>
-        string GetXYShowString(Vector2 _ShowVector2)
+        string GetXYShowString(Vector2 pos)
         {
-            return _ShowVector2.x + "," + _ShowVector2.y;
+            return pos.x + "," + pos.y;
         }
 
         void SetIdleState()
