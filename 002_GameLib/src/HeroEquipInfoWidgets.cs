@@ -113,31 +113,31 @@ namespace GameLib
         }
 
         //单个Item的刷新
-        public void RefreshItem(Transform Trns, int Index)
+        public void RefreshItem(Transform itemTrans, int index)
         {
-            var mItemOne = Trns.GetComponent<ItemPref>();
-            ItemData mCData = HeroEquipModel.Inst.ShowList[Index];
+            var itemPref = itemTrans.GetComponent<ItemPref>();
+            ItemData itemData = HeroEquipModel.Inst.ShowList[index];
             if (CurrentItem != null)
             {
-                mItemOne.SetSelect(mCData.uid == CurrentItem.uid);
+                itemPref.SetSelect(itemData.uid == CurrentItem.uid);
             }
             else
             {
-                mItemOne.SetSelect(false);
+                itemPref.SetSelect(false);
             }
-            mItemOne.SetData(mCData);
-            mItemOne.SetScale(m_nItemScale);
-            mItemOne.SetClick(OnItemClick);
-            var objg = Trns.gameObject.GetChild("RedPointPref");
+            itemPref.SetData(itemData);
+            itemPref.SetScale(m_nItemScale);
+            itemPref.SetClick(OnItemClick);
+            var redPoint = itemTrans.gameObject.GetChild("RedPointPref");
             // Only the first entry of ShowList can show the upgrade red dot.
-            if (Index == 0)
+            if (index == 0)
             {
-                EquipData newEquipData = mCData as EquipData;
+                EquipData newEquipData = itemData as EquipData;
                 EquipConfig newEquipConfig = newEquipData.GetBaseData<EquipConfig>();
                 if (HeroEquipModel.Inst.NowEquipData == null)
                 {
                     //说明装备位为空
-                    objg.SetActive(newEquipConfig.limitLevel <= HeroEquipModel.Inst.roleData.Lv);
+                    redPoint.SetActive(newEquipConfig.limitLevel <= HeroEquipModel.Inst.roleData.Lv);
                 }
                 else
                 {
@@ -173,12 +173,12 @@ namespace GameLib
                             }
                         }
                     }
-                    objg.SetActive(isUp);
+                    redPoint.SetActive(isUp);
                 }
             }
             else
             {
-                objg.SetActive(false);
+                redPoint.SetActive(false);
             }
 
         }
