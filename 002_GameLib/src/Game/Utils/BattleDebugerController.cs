@@ -47,8 +47,8 @@ namespace Game.Utils
                 {
                     // Hidden rows are reactivated; each row's Start then hides it again if it has
                     // no hero.
-                    BattleHeroDebuger[] bhds= transform.GetComponentsInChildren<BattleHeroDebuger>();
-                    foreach (var item in bhds)
+                    BattleHeroDebuger[] debugers= transform.GetComponentsInChildren<BattleHeroDebuger>();
+                    foreach (var item in debugers)
                     {
                         item.gameObject.SetActive(true);
                     }
