@@ -344,12 +344,12 @@ namespace GameLib
         /// </summary>
         public List<string> GetTitleList()
         {
-            List<string> lst = new List<string>();
+            List<string> titles = new List<string>();
             for (int i = 0;i<FirstWeekConfigs.Count;i++)
             {
-                lst.Add(FirstWeekConfigs[i].title);
+                titles.Add(FirstWeekConfigs[i].title);
             }
-            return lst;
+            return titles;
         }
 
         public string GetShowPanelName(ShowPanelType type)
