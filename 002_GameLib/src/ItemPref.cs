@@ -983,13 +983,13 @@ namespace GameLib
             }
         }
 
-        public void SetCountColor(Color _cr)
+        public void SetCountColor(Color _color)
         {
             if (bottonRightTextBg != null)
             {
                 // Setting the color also makes the count background visible.
                 bottonRightTextBg.gameObject.SetActive(true);
-                bottonRightText.color = _cr;
+                bottonRightText.color = _color;
             }
         }
 
