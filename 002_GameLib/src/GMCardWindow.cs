@@ -66,10 +66,10 @@ namespace GameLib
                 // Slot children are named "0" to "3" under EquipList. The part passed is
                 // one-based.
                 GameObject item = UIUtils.GetChild(m_EquipListRoot, i.ToString()).gameObject;
-                EquipDataItem ldi = new EquipDataItem(item, i + 1);
+                EquipDataItem equipItem = new EquipDataItem(item, i + 1);
                 RedPointPref cRedPoint = UIUtils.GetChild<RedPointPref>(m_EquipListRoot, i + "/RedPointPref");
                 item.transform.localScale = Vector3.one;
-                m_kEquipList.Add(ldi);
+                m_kEquipList.Add(equipItem);
             }
 
             InitRoleEquip();
@@ -79,9 +79,9 @@ namespace GameLib
             {
                 // An argument of 2 opens directly on the strengthen tab. Any other value, or no
                 // argument, opens the replace tab.
-                var t = (int)StartArgs[0];
+                var tabIndex = (int)StartArgs[0];
 
-                if (t == 2)
+                if (tabIndex == 2)
                 {
                     TabStrengthClick();
                 }
@@ -568,31 +568,31 @@ namespace GameLib
             UIUtils.ClearChildren(_grid.transform);
             for (int i = 0; i < m_nConfig.CostPropArray.Length; i++)
             {
-                GameObject temp = UIUtils.AddChild(_prefab, _grid.transform);
-                ItemData tempItem =
+                GameObject costCell = UIUtils.AddChild(_prefab, _grid.transform);
+                ItemData costItem =
                     BagManager.Inst.GetItemDataBySid(m_nConfig.CostPropArray[i][0]);
 
-                ItemPref tempItemPref = temp.transform.Find("ItemPref").GetComponent<ItemPref>();
-                Text itemName = temp.transform.Find("name").GetComponent<Text>();
+                ItemPref costItemPref = costCell.transform.Find("ItemPref").GetComponent<ItemPref>();
+                Text itemName = costCell.transform.Find("name").GetComponent<Text>();
                 int itemHaveCount = 0;
                 // CostPropArray rows are item id followed by required count.
                 int needCount = (int)m_nConfig.CostPropArray[i][1];
-                if (tempItem != null)
+                if (costItem != null)
                 {
-                    itemName.text = tempItem.name;
-                    tempItemPref.SetData(tempItem.baseData);
-                    itemHaveCount = tempItem.count;
+                    itemName.text = costItem.name;
+                    costItemPref.SetData(costItem.baseData);
+                    itemHaveCount = costItem.count;
 
                     if (itemHaveCount < m_nConfig.CostPropArray[i][1])
                     {
                         // Only short items get a click that opens the drop source info, with the
                         // missing requirement passed along.
-                        tempItemPref.SetClick(_ClickObject =>
+                        costItemPref.SetClick(_ClickObject =>
                         {
 
                             DropSourceModel.Instance.NeedCount = needCount;
-                            DropSourceModel.Instance.ShowItemID = tempItem.baseData.id;
-                            DropSourceModel.Instance.ShowDropSourceInfo(tempItem);
+                            DropSourceModel.Instance.ShowItemID = costItem.baseData.id;
+                            DropSourceModel.Instance.ShowDropSourceInfo(costItem);
                         }, true);
                     }
                 }
@@ -601,8 +601,8 @@ namespace GameLib
                     // An item absent from the bag is shown from its config with a count of 0, so
                     // it always counts as short.
                     ItemConfig _ItemConfig = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(m_nConfig.CostPropArray[i][0]);
-                    tempItemPref.SetData(_ItemConfig);
-                    tempItemPref.SetClick(_ClickObject =>
+                    costItemPref.SetData(_ItemConfig);
+                    costItemPref.SetClick(_ClickObject =>
                     {
 
                         DropSourceModel.Instance.NeedCount = needCount;
@@ -627,7 +627,7 @@ namespace GameLib
                     _ItemNum = itemHaveCount + "/" + m_nConfig.CostPropArray[i][1];
                 }
 
-                temp.transform.Find("num").GetComponent<Text>().text = _ItemNum;
+                costCell.transform.Find("num").GetComponent<Text>().text = _ItemNum;
             }
         }
 
