@@ -351,23 +351,23 @@ namespace GameLib
 
 
                     //旧属性
-                    AorText oldAttrName1 = m_objMaxLevel.transform.Find("Attr/AttrItem/Old").GetComponent<AorText>();
-                    oldAttrName1.text = Lang.get("Map_Info_Lv", curLv);
+                    AorText maxOldAttrName = m_objMaxLevel.transform.Find("Attr/AttrItem/Old").GetComponent<AorText>();
+                    maxOldAttrName.text = Lang.get("Map_Info_Lv", curLv);
 
                     //增加属性
-                    AorImage addAttrIcon1 = m_objMaxLevel.transform.Find("Attr/Attr/icon").GetComponent<AorImage>();
-                    AorText addAttrValue1 = m_objMaxLevel.transform.Find("Attr/Attr/Num").GetComponent<AorText>();
-                    addAttrIcon1.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + nextStr[0].Key);
-                    addAttrValue1.text = curStr[0].Value;
+                    AorImage maxAttrIcon = m_objMaxLevel.transform.Find("Attr/Attr/icon").GetComponent<AorImage>();
+                    AorText maxAttrValue = m_objMaxLevel.transform.Find("Attr/Attr/Num").GetComponent<AorText>();
+                    maxAttrIcon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + nextStr[0].Key);
+                    maxAttrValue.text = curStr[0].Value;
                 }
                 else
                 {
-                    AorText oldAttrName1 = mMaxObjectAttr.transform.Find("AttrItem/Old").GetComponent<AorText>();
-                    oldAttrName1.text = Lang.get("Map_Info_Lv", curLv);
-                    AorImage addAttrIcon1 = mMaxObjectAttr.transform.Find("Attr/icon").GetComponent<AorImage>();
-                    AorText addAttrValue1 = mMaxObjectAttr.transform.Find("Attr/Num").GetComponent<AorText>();
-                    addAttrIcon1.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + curStr[0].Key);
-                    addAttrValue1.text = curStr[0].Value;
+                    AorText maxOldAttrName = mMaxObjectAttr.transform.Find("AttrItem/Old").GetComponent<AorText>();
+                    maxOldAttrName.text = Lang.get("Map_Info_Lv", curLv);
+                    AorImage maxAttrIcon = mMaxObjectAttr.transform.Find("Attr/icon").GetComponent<AorImage>();
+                    AorText maxAttrValue = mMaxObjectAttr.transform.Find("Attr/Num").GetComponent<AorText>();
+                    maxAttrIcon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + curStr[0].Key);
+                    maxAttrValue.text = curStr[0].Value;
 
                     m_objMaxLevel.gameObject.SetActive(false);
                     UIUtils.ClearChildren(m_objMaxObjectAttr);
@@ -779,12 +779,12 @@ namespace GameLib
             List<ItemData> equipment = BagManager.Inst.GetBag(ItemBagType.equipment).GetAllList;
 
             // Only bag equipment of the same part as the shown item is offered for replacement.
-            List<ItemData> lit = equipment.FindAll(delegate(ItemData equ)
+            List<ItemData> candidates = equipment.FindAll(delegate(ItemData equ)
             {
                 return equ != null && ((EquipData)equ).GetBaseData<EquipConfig>().equipPart == curEquipType;
             });
 
-            HeroEquipModel.Inst.OpenPanel(lit, m_RoleData, m_EquipData, (EquipPart)curEquipType, RefreshViewAfterReplace, null);
+            HeroEquipModel.Inst.OpenPanel(candidates, m_RoleData, m_EquipData, (EquipPart)curEquipType, RefreshViewAfterReplace, null);
         }
 
         //某位置穿装备
@@ -793,7 +793,7 @@ namespace GameLib
             List<ItemData> equipment = BagManager.Inst.GetBag(ItemBagType.equipment).GetAllList;
 
             // This filters the bag to equipment whose config part equals the clicked part.
-            List<ItemData> lit = equipment.FindAll(delegate(ItemData equ)
+            List<ItemData> candidates = equipment.FindAll(delegate(ItemData equ)
             {
                 return equ != null && (equ as EquipData).GetBaseData<EquipConfig>().equipPart == part;
             });
@@ -801,7 +801,7 @@ namespace GameLib
             if (equipment != null && equipment.Count > 0)
             {
                 EquipData curEquipData = m_RoleData.FindEquipmentWithPart((EquipPart)part);
-                HeroEquipModel.Inst.OpenPanel(lit, m_RoleData, curEquipData, (EquipPart)part, (item) => { }, null);
+                HeroEquipModel.Inst.OpenPanel(candidates, m_RoleData, curEquipData, (EquipPart)part, (item) => { }, null);
             }
             else
             {
