@@ -239,8 +239,8 @@ namespace GameLib
             // slot index; _IsLocal is not read.
             for (int i = 0; i < m_roleDataList.Count; i++)
             {
-                ErlType lt = arr.Value[m_roleDataList[i].CurrentPositionIndex];
-                int lostCount = StringUtils.Str2Int(lt.GetValueString());
+                ErlType lostValue = arr.Value[m_roleDataList[i].CurrentPositionIndex];
+                int lostCount = StringUtils.Str2Int(lostValue.GetValueString());
                 m_roleDataList[i].CurrentInjureSoldierCount = lostCount;
             }
             Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RefreshSoliderNum);
