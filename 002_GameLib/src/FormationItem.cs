@@ -169,8 +169,8 @@ namespace GameLib
                 // When the flag is false both requirements apply and the "multi" text is used;
                 // otherwise border picks the text key and which value is shown, 0 meaning netTpe
                 // and anything else role_lv.
-                var b = mConfig.GetLimitType(out netTpe, out role_lv, out border);
-                var tip = !b
+                var singleLimit = mConfig.GetLimitType(out netTpe, out role_lv, out border);
+                var tip = !singleLimit
                     ? Lang.get("Formation_Tip18_multi", netTpe, role_lv)
                     : Lang.get("Formation_Tip18_" + border, border == 0 ? netTpe : role_lv);
                 mLockText.text = tip;
@@ -182,8 +182,8 @@ namespace GameLib
                     int _border;
                     // Reads the limits again at click time rather than reusing the values captured
                     // during this refresh.
-                    var _b = mConfig.GetLimitType(out _netTpe, out _role_lv, out _border);
-                    var _tip = !_b
+                    var _singleLimit = mConfig.GetLimitType(out _netTpe, out _role_lv, out _border);
+                    var _tip = !_singleLimit
                         ? Lang.get("Formation_Tip11_multi",  _netTpe, _role_lv)
                         : Lang.get("Formation_Tip11_"+_border, _border == 0 ? _netTpe : _role_lv);
                     PopViewManager.Instance.ShowFloatView(_tip, 0.5f, 0, false);
