@@ -470,8 +470,7 @@ namespace GameLib
             GlobalNet.addEvent("garray_change",
                 (ErlKVMessage msg) =>
                 {
-                    ErlArray wMsg = (ErlArray)msg.GetValue("msg");
-                    FormationManager.Instance.OnReceiveGarrisonChange(wMsg);
+                    FormationManager.Instance.OnReceiveGarrisonChange((ErlArray)msg.GetValue("msg"));
                 }, false);
         }
         #endregion
