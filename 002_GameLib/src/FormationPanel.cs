@@ -195,14 +195,12 @@ namespace GameLib
             // int.
             if (args[0] is int)
             {
-                int a = (int) args[0];
-                OnRefresh(a);
+                OnRefresh((int) args[0]);
             }
 
             if (args[0] is long)
             {
-                long a = (long) args[0];
-                OnRefresh((int)a);
+                OnRefresh((int)(long) args[0]);
             }
         }
 
