@@ -227,11 +227,11 @@ namespace GameLib
             // background by preferredWidth - 90, e.g. a 250 wide name adds 160, capped at 430.
             if (_roleName.preferredWidth > 190)
             {
-                float dtaWdith = _roleName.preferredWidth - 90;
-                if (mNameBG.preferredWidth + dtaWdith < 430)
+                float extraWidth = _roleName.preferredWidth - 90;
+                if (mNameBG.preferredWidth + extraWidth < 430)
                 {
                     RectTransform rect = mNameBG.transform as RectTransform;
-                    rect.sizeDelta = new Vector2(mNameBG.preferredWidth + dtaWdith, rect.sizeDelta.y);
+                    rect.sizeDelta = new Vector2(mNameBG.preferredWidth + extraWidth, rect.sizeDelta.y);
                 }
                 else
                 {
