@@ -66,8 +66,8 @@ namespace GameLib
 
         private void OnChange(string content)
         {
-            int num = StringUtils.CharacterLength(this.m_kInputField.text);
-            if (num > (this.m_nMaxCount * 2))
+            int inputLength = StringUtils.CharacterLength(this.m_kInputField.text);
+            if (inputLength > (this.m_nMaxCount * 2))
             {
                 // Over-long text is cut to m_nMaxCount characters, not m_nMaxCount*2.
                 this.m_kInputField.text = this.m_kInputField.text.Substring(0, this.m_nMaxCount);
