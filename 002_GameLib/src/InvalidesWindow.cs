@@ -460,8 +460,8 @@ namespace GameLib
 			var cost = GameUtils.GetTimeAndResChangeRmb(data.LeftTime);
 			surplusTimeCostLabel.text = ColorTools.HandlerTextAddColor(PlayerModel.Inst.CheckCoinEnough(ResType.Res_Rmb, cost, false) ? ColorTools.Color_NewPurple : ColorTools.Color_NewRed, cost.ToString());
 			BriefTextPicHandler.ShowLabel(surplusTimeCostLabel);
-			var num = ColorTools.HandlerTextAddColor(_color, data.SID.ToString());
-			recruitingTip.text = Lang.get("Invalides_RecruitingTip", num);
+			var coloredSid = ColorTools.HandlerTextAddColor(_color, data.SID.ToString());
+			recruitingTip.text = Lang.get("Invalides_RecruitingTip", coloredSid);
 		}
 		
 		protected override void OnDestroy()
