@@ -129,8 +129,8 @@ namespace GameLib
         void ResUpdate(params object[] args)
         {
             // Expects the first argument to be a ResType; any other resource change is ignored.
-            var res = (ResType)args[0];
-            if (res == ResType.Res_Feats)
+            var resType = (ResType)args[0];
+            if (resType == ResType.Res_Feats)
             {
                 RefreshSelfOffcialIndex();
                 InitInfo();
