@@ -720,8 +720,7 @@ namespace GameLib
             int currentStar = this.OnGetCurrentChapterStarCount(chapterId);
             // Float division: 18 of 30 stars gives 0.6. A needStarCount of 0 yields Infinity, or
             // NaN with 0 stars, instead of throwing.
-            float result = (float)currentStar / (float)this.OnChapterNeedStarCount(chapterId);
-            return result;
+            return (float)currentStar / (float)this.OnChapterNeedStarCount(chapterId);
         }
 
         /// <summary>
