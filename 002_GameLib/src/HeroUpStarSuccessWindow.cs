@@ -19,7 +19,7 @@ namespace GameLib
          private AorButton mCloseBtn;
         private RenderTXView mRoleTex;
         private Transform mStarGrid;
-        private Transform mStarGrid1;
+        private Transform mNextStarGrid;
         private Transform mAttItem;
         private AorText mSkillTips;
         private Transform mAttGrid;
@@ -36,7 +36,7 @@ namespace GameLib
             mEffect = UIUtils.GetChild(transform, "Effect", true);
             mRoleTex = UIUtils.GetChild<RenderTXView>(transform, "Root/Card/Image", true);
             mStarGrid = UIUtils.GetChild(transform, "Root/StarGrid/Star", true);
-            mStarGrid1 = UIUtils.GetChild(transform, "Root/StarGrid1/Star", true);
+            mNextStarGrid = UIUtils.GetChild(transform, "Root/StarGrid1/Star", true);
             mAttItem = UIUtils.GetChild(transform, "Root/Prefab/Text", true);
             mAttGrid = UIUtils.GetChild(transform, "Root/AttributeGrid", true);
             mSkillTips = UIUtils.GetChild<AorText>(transform, "Root/SkillTips", true);
@@ -139,7 +139,7 @@ namespace GameLib
             ShowStar(mStarGrid, mRoleData.Star, false);
             // Only in the next-star row does the slot at index Star, the newly earned star, get
             // the upgrade effect.
-            ShowStar(mStarGrid1, mRoleData.Star + 1, true);
+            ShowStar(mNextStarGrid, mRoleData.Star + 1, true);
 
             mSkillTips.text = Lang.get("skill_level_is_Max", config.addSkilLMaxLv);
         }
