@@ -179,8 +179,8 @@ namespace GameLib
             // A slot with no Image gets a fully transparent one. It still receives UI raycasts, so
             // the whole slot area stays tappable without drawing anything.
             Image img = cacheTrans.GetComponent<Image>();
-            Image img2 = cacheTrans.GetComponent<AorImage>();
-            if (null == img && null == img2)
+            Image aorImage = cacheTrans.GetComponent<AorImage>();
+            if (null == img && null == aorImage)
             {
                 img = gameObject.AddComponent<Image>();
                 img.color = new Color(0, 0, 0, 0);
