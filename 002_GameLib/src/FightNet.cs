@@ -139,7 +139,7 @@ namespace GameLib
 						// Replays the server battle locally; if this throws, the server is told
 						// the check failed (result 0), but the code below still runs with a null
 						// record dictionary.
-						_recordDic = GameUtils.GenerateBattleRecord2(data, out orders);
+						_recordDic = GameUtils.GenerateBattleRecordWithOrders(data, out orders);
 					} catch (System.Exception) {
 						ErlKVMessage errorReport = new ErlKVMessage("/game/match_port/fight_error");
 						errorReport.AddValue("fight_result", new ErlInt(0));

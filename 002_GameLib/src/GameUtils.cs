@@ -1218,13 +1218,13 @@ namespace GameLib
         public static Dictionary<BattleRole, RoleBattleRecord> GenerateBattleRecord(BattleData data)
         {
             List<string> orders;
-            return GenerateBattleRecord2(data, out orders);
+            return GenerateBattleRecordWithOrders(data, out orders);
         }
 
         /// <summary>
         /// As GenerateBattleRecord; orders gets the battle's commands as text.
         /// </summary>
-        public static Dictionary<BattleRole, RoleBattleRecord> GenerateBattleRecord2(BattleData data, out List<string> orders)
+        public static Dictionary<BattleRole, RoleBattleRecord> GenerateBattleRecordWithOrders(BattleData data, out List<string> orders)
         {
             SLGBattle battle = BattleAPI.Create(new BattleScene(), data) as SLGBattle;
             AddRecord(battle);
