@@ -19,12 +19,12 @@ namespace GameLib
     public class FightNet : GameNetBase
     {
         /// <summary>
-        /// Upper bound on automated TestFight1 rounds; at int.MaxValue the loop keeps going until a
+        /// Upper bound on automated TestVerifyFight rounds; at int.MaxValue the loop keeps going until a
         /// check fails or a request fails.
         /// </summary>
         private int maxCount = int.MaxValue;
         /// <summary>
-        /// Counts TestFight1 replies, including failed ones, and is never reset, so repeated starts
+        /// Counts TestVerifyFight replies, including failed ones, and is never reset, so repeated starts
         /// continue the numbering.
         /// </summary>
         private int testCount;
@@ -93,7 +93,7 @@ namespace GameLib
             });
         }
 
-		public void TestFight0()
+		public void TestErrorFight()
 		{
 			ErlKVMessage msg = new ErlKVMessage("/game/match_port/error_fight");
 
@@ -115,7 +115,7 @@ namespace GameLib
 		}
 
 		
-		public void TestFight1()
+		public void TestVerifyFight()
 		{
 			ErlKVMessage msg = new ErlKVMessage("/game/match_port/fighter_test");
 			msg.AddValue("role_card", new ErlInt(8));
@@ -215,7 +215,7 @@ namespace GameLib
 										// maxCount.
 										if (testCount < maxCount)
 										{
-											TestFight1();
+											TestVerifyFight();
 										}
 									}
 								});

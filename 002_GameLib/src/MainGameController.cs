@@ -631,13 +631,13 @@ namespace GameLib
                     btnmy.onClick.RemoveAllListeners();
                     btnmy.onClick.AddListener(() =>
                     {
-                        GameNetBase.getNet<FightNet>().TestFight1();
+                        GameNetBase.getNet<FightNet>().TestVerifyFight();
                     });
                     Button btn2 = transform.Find("battletest/Button1").GetComponent<Button>();
                     btn2.onClick.RemoveAllListeners();
                     btn2.onClick.AddListener(() =>
                     {
-                        GameNetBase.getNet<FightNet>().TestFight0();
+                        GameNetBase.getNet<FightNet>().TestErrorFight();
                     });
                 }
             }
