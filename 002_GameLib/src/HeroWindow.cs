@@ -177,17 +177,17 @@ public class HeroWindow : AorWindowBase
          InitResTittle();
 
         // If the hero is not found in the sorted list, paging starts from index 0.
-        int tempIndex = 0;
+        int roleIndex = 0;
         for (int i = 0; i < m_roleList.Count; i++)
         {
             if (m_roleList[i].uid.Equals(m_RoleData.uid))
             {
-                tempIndex = i;
+                roleIndex = i;
                 break;
             }
         }
 
-        m_currentIndex = tempIndex;
+        m_currentIndex = roleIndex;
         m_objRiseStarEffectRoot = UIUtils.GetChild(this.gameObject, "RiseStarEffectRoot");
         // Seven slots are laid out 26.5 units apart along x, e.g. slot 6 sits at 159.
         for (int i = 0; i < 7; i++)
@@ -400,29 +400,29 @@ public class HeroWindow : AorWindowBase
     {
         // Tag objects are returned in the same order as m_TagList, so index i pairs each tag with
         // its own red dot. A tag that is absent leaves its red-dot field untouched.
-        List<GameObject> tempData = m_PageTagManager.GetTagObjects();
+        List<GameObject> tagObjects = m_PageTagManager.GetTagObjects();
 
         for (int i = 0; i < m_TagList.Count; i++)
         {
             switch (m_TagList[i])
             {
                 case TagIconType.UpLevel:
-                    m_kRedPoint_UpLevel = UIUtils.GetChild<RedPointPref>(tempData[i], "RedPointPref");
+                    m_kRedPoint_UpLevel = UIUtils.GetChild<RedPointPref>(tagObjects[i], "RedPointPref");
                     break;
                 case TagIconType.UpStage:
-                    m_kRedPoint_RiseStage = UIUtils.GetChild<RedPointPref>(tempData[i], "RedPointPref");
+                    m_kRedPoint_RiseStage = UIUtils.GetChild<RedPointPref>(tagObjects[i], "RedPointPref");
                     break;
                 case TagIconType.UpStar:
-                    m_kRedPoint_RiseStar = UIUtils.GetChild<RedPointPref>(tempData[i], "RedPointPref");
+                    m_kRedPoint_RiseStar = UIUtils.GetChild<RedPointPref>(tagObjects[i], "RedPointPref");
                     break;
                 case TagIconType.Skill:
-                    m_kRedPoint_Skill = UIUtils.GetChild<RedPointPref>(tempData[i], "RedPointPref");
+                    m_kRedPoint_Skill = UIUtils.GetChild<RedPointPref>(tagObjects[i], "RedPointPref");
                     break;
                 case TagIconType.Equip:
-                    m_kRedPoint_Equip = UIUtils.GetChild<RedPointPref>(tempData[i], "RedPointPref");
+                    m_kRedPoint_Equip = UIUtils.GetChild<RedPointPref>(tagObjects[i], "RedPointPref");
                     break;
                 case TagIconType.Soldier:
-                    m_kRedPoint_Soldier = UIUtils.GetChild<RedPointPref>(tempData[i], "RedPointPref");
+                    m_kRedPoint_Soldier = UIUtils.GetChild<RedPointPref>(tagObjects[i], "RedPointPref");
                     break;
                 default:
                     break;
