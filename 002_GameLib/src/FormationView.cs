@@ -142,38 +142,38 @@ namespace GameLib
             InitEvent();
             InitBtnOnClick();
             mAutoSupplyCheckMark.SetActive(FormationManager.Instance.FormationDic[m_currentFormationIndex].IsAutoSupply);
-            CallBack<int> _tempCall = (i) => {
+            CallBack<int> _switchFormation = (i) => {
                 if (m_currentFormationIndex == i) { return; }
                 GameAudioManager.Inst.PlayAudioByID(110);
                 var anis = ShowFormationPanelView.slgSwitchFormation;
-                var _tu = new List<AnimationUpdateCall>();
-                _tu.Add(new AnimationUpdateCall(() => {mShowFormationPanel.RefreshShowHeroPositionInfo(i, 0, 4);}, 1));
-                _tu.Add(new AnimationUpdateCall(() => {mShowFormationPanel.RefreshShowHeroPositionInfo(i, 4, 4);}, 0.8f));
-                _tu.Add(new AnimationUpdateCall(() => {mShowFormationPanel.RefreshShowHeroPositionInfo(i, 8, 4);}, 0.6f));
-                _tu.Add(new AnimationUpdateCall(() => {mShowFormationPanel.RefreshShowHeroPositionInfo(i, 12, 4);}, 0.4f));
+                var _heroCalls = new List<AnimationUpdateCall>();
+                _heroCalls.Add(new AnimationUpdateCall(() => {mShowFormationPanel.RefreshShowHeroPositionInfo(i, 0, 4);}, 1));
+                _heroCalls.Add(new AnimationUpdateCall(() => {mShowFormationPanel.RefreshShowHeroPositionInfo(i, 4, 4);}, 0.8f));
+                _heroCalls.Add(new AnimationUpdateCall(() => {mShowFormationPanel.RefreshShowHeroPositionInfo(i, 8, 4);}, 0.6f));
+                _heroCalls.Add(new AnimationUpdateCall(() => {mShowFormationPanel.RefreshShowHeroPositionInfo(i, 12, 4);}, 0.4f));
                
                 //隐藏
-                _tu.Add(new AnimationUpdateCall(() =>
+                _heroCalls.Add(new AnimationUpdateCall(() =>
                 {
                     mShowFormationPanel.SetModelAndModelUIState(false, 16, 12);
                 } , 0));
 
-                _tu.Add(new AnimationUpdateCall(() =>
+                _heroCalls.Add(new AnimationUpdateCall(() =>
                 {
                     mShowFormationPanel.SetModelAndModelUIState(false, 12, 8);
                 }, 0.2f));
 
-                _tu.Add(new AnimationUpdateCall(() =>
+                _heroCalls.Add(new AnimationUpdateCall(() =>
                 {
                     mShowFormationPanel.SetModelAndModelUIState(false, 8, 4);
                 }, 0.4f));
 
-                _tu.Add(new AnimationUpdateCall(() =>
+                _heroCalls.Add(new AnimationUpdateCall(() =>
                 {
                     mShowFormationPanel.SetModelAndModelUIState(false, 4, 0);
                 }, 0.6f));
                 
-                _tu.Sort((AnimationUpdateCall a, AnimationUpdateCall b) => {
+                _heroCalls.Sort((AnimationUpdateCall a, AnimationUpdateCall b) => {
                     int diff = -1;
                     if (a.TriggerValue < b.TriggerValue) { diff = 1; }else { }
                     return diff;
@@ -208,7 +208,7 @@ namespace GameLib
                 });
                 if (_xrInfo != null)
                 {
-                    _xrInfo.UpdateList = _tu;
+                    _xrInfo.UpdateList = _heroCalls;
                 }
 
                 mShowFormationPanel.PlaySwitchAnimation(anis, ()=> {
@@ -234,7 +234,7 @@ namespace GameLib
                     var index = m_currentFormationIndex;
                     m_currentFormationIndex = 0;
                     GameAudioManager.Inst.PlayAudioByID(110);
-                    _tempCall(index);
+                    _switchFormation(index);
                     RefreshView(index, true, false);
                 }
                 
@@ -283,11 +283,11 @@ namespace GameLib
 
                 if (!FormationListPanel.IsInit)
                 {
-                    FormationListPanel.Init(_tempCall, m_currentFormationIndex, mShowFormationPanel.FormationPanelSceneUIItem, mShowFormationPanel.SceneCamera);
+                    FormationListPanel.Init(_switchFormation, m_currentFormationIndex, mShowFormationPanel.FormationPanelSceneUIItem, mShowFormationPanel.SceneCamera);
                 }
                 else
                 {
-                    FormationListPanel.SetAllBtnCallBack(_tempCall);
+                    FormationListPanel.SetAllBtnCallBack(_switchFormation);
                 }
 
                 AorLoadObj(FormationWindow.showFormationViewSkyPath, (UnityEngine.Object texture) => 
