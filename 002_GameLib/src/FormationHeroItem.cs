@@ -76,7 +76,7 @@ namespace GameLib
             m_Rect = GetComponent<RectTransform>();
         }
 
-        int noteInt;
+        int savedPosThreshold;
         bool isInitEvent;
         /// <summary>
         /// Safe to call on every reuse of the item, because each listener list is cleared before
@@ -387,10 +387,10 @@ namespace GameLib
 
             isDraged = false;
             isAbleDrag = true;
-            noteInt = AorUIEventConfig.PosThreshold;
+            savedPosThreshold = AorUIEventConfig.PosThreshold;
 
-            // PosThreshold is a shared static; the previous value is saved into noteInt just above
-            // and restored on pointer up. If a second down arrives before the up, noteInt is
+            // PosThreshold is a shared static; the previous value is saved into savedPosThreshold just above
+            // and restored on pointer up. If a second down arrives before the up, savedPosThreshold is
             // overwritten with 10 and the original threshold is lost.
             AorUIEventConfig.PosThreshold = 10;
             m_DragScroll.OnBeginDrag(pointerEventData);
@@ -687,7 +687,7 @@ namespace GameLib
             m_Draging = false;
             m_DragScroll.OnEndDrag(pointerEvenetData);
 
-            AorUIEventConfig.PosThreshold = noteInt;
+            AorUIEventConfig.PosThreshold = savedPosThreshold;
 
             m_SelectBG.SetActive(false);
 
