@@ -265,8 +265,8 @@ namespace GameLib
             {
                 // The balance is checked only after the player confirms, so it reflects any change
                 // that happened while the dialog was open.
-                long testCount = PlayerModel.Inst.GetCoinCount(ResType.Res_Rmb);
-                if (testCount < cost)
+                long rmbCount = PlayerModel.Inst.GetCoinCount(ResType.Res_Rmb);
+                if (rmbCount < cost)
                 {
                     PopViewManager.Instance.ShowFloatView(Lang.get("ChangeNickName_Tip5"), .5f);
                     return;
