@@ -361,32 +361,32 @@ namespace GameLib
             {
                 // Buttons appear in list order, each 0.15 s after the previous one; e.g. the
                 // fourth starts at 0.45 s.
-                int att = 0;
+                int step = 0;
                 for (int j = 0; j < _showBtnNum; j++)
                 {
                     Transform _tran = GetChild(j);
-                    _delay = delay * att;
+                    _delay = delay * step;
                     mySequence.Insert(_delay, _tran.DOScale(_EndValue, _Duration).OnStart(delegate()
                     {
                         _tran.gameObject.SetActive(true);
                     }));
-                    att++;
+                    step++;
                 }
             }
             else
             {
-                int att = 0;
+                int step = 0;
                 // Buttons disappear in reverse order, so the last one shown is the first one to
                 // go.
                 for (int j = _showBtnNum - 1; j >= 0; j--)
                 {
                     Transform _tran = GetChild(j);
-                    _delay = delay * att;
+                    _delay = delay * step;
                     mySequence.Insert(_delay, _tran.DOScale(_EndValue, _Duration).OnComplete(delegate()
                     {
                         _tran.gameObject.SetActive(false);
                     }));
-                    att++;
+                    step++;
                 }
             }
 
