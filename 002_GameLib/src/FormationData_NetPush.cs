@@ -95,9 +95,9 @@ namespace GameLib
                     // back toward the city.
                     if (cArmyData.State == FormationState.March_GoBack)
                     {
-                        Vector2 tmp = cArmyData.startPos;
+                        Vector2 oldStartPos = cArmyData.startPos;
                         cArmyData.startPos = cArmyData.originalEndPos;
-                        cArmyData.originalEndPos = tmp;
+                        cArmyData.originalEndPos = oldStartPos;
                     }
                     cArmyData.endPos = cArmyData.originalEndPos;
                     MapModel.Instance.UpdataMapArmyData(cArmyData);
@@ -256,19 +256,19 @@ namespace GameLib
             for (int i = 0; i < positionArr.Value.Length; i++)
             {
                 //服务器数值
-                long tmpValue = StringUtils.Str2Long(positionArr.Value[i].GetValueString());
+                long roleUid = StringUtils.Str2Long(positionArr.Value[i].GetValueString());
                 // PVE slots send only a hero uid; 0 marks an open slot, and unlike SLG slots it is
                 // never marked locked.
-                if (tmpValue.Equals(0))
+                if (roleUid.Equals(0))
                 {
                     PositionDataArray[i] = new PositionData() { State = 0, Index = i };
                 }
                 else
                 {
-                    RoleData role = BagManager.Inst.GetRoleDataByUid(tmpValue.ToString());
+                    RoleData role = BagManager.Inst.GetRoleDataByUid(roleUid.ToString());
                     if (role == null)
                     {
-                        HonorCore.Log.Warning("The role in formation is not exist, roleUid: " + tmpValue + "   formationId :" + this.id);
+                        HonorCore.Log.Warning("The role in formation is not exist, roleUid: " + roleUid + "   formationId :" + this.id);
                         continue;
                     }
                     else
