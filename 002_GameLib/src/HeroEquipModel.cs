@@ -89,8 +89,8 @@ namespace GameLib
         {
             // Rebuilds the list from the whole equipment bag, so role and close callback keep
             // their values from the last OpenPanel.
-            List<ItemData> _temp = BagManager.Inst.GetBag(ItemBagType.equipment).GetAllList;
-                List<ItemData> equipList = _temp.FindAll(equ => 
+            List<ItemData> _allEquips = BagManager.Inst.GetBag(ItemBagType.equipment).GetAllList;
+                List<ItemData> equipList = _allEquips.FindAll(equ => 
                     {
                      // Null entries are skipped; every other entry is cast to EquipData, so a
                      // non-equip item here would throw.
