@@ -85,11 +85,11 @@ namespace GameLib
         void RiseStage(params object[] args)
         {
 
-            var temp = args[0] as RoleData;
+            var changedRole = args[0] as RoleData;
 
             // Only the tile showing the role that changed is redrawn; piece tiles have a null role
             // and are skipped.
-            if (temp != null && temp == m_roleData)
+            if (changedRole != null && changedRole == m_roleData)
             {
                m_ItemPref.SetData(m_roleData.Stage, m_roleData.baseConfig.IconBig);
                 m_name.text = GameUtils.CommonRoleNameFormat(m_roleData, false);
