@@ -92,10 +92,10 @@ namespace GameLib
             long[] ids = ConfigManager.Instance.GetConfigSidDic<GrowUpFundsConfig>();
             for (int i = 0; i < ids.Length; i++)
             {
-                GrowUpFundsConfig p = ConfigManager.Instance.GetConfigFromDic<GrowUpFundsConfig>(ids[i]);
+                GrowUpFundsConfig fundsConfig = ConfigManager.Instance.GetConfigFromDic<GrowUpFundsConfig>(ids[i]);
                 GrowUpFundData data = new GrowUpFundData();
-                data.mGrowUpFundsConfig = p;
-                data.Got = GotList.Contains(p.id);
+                data.mGrowUpFundsConfig = fundsConfig;
+                data.Got = GotList.Contains(fundsConfig.id);
 
                 // Only type 0 rewards of prop 90101 count toward the diamond totals; type 1
                 // rewards are left out.
