@@ -295,7 +295,7 @@ namespace GameLib
                 AorText text = item.transform.Find("Text").GetComponent<AorText>();
                 text.text = GameUtils.GetValueDes(str[1]);
 
-                icon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + str[0], (AorImage icon1) => { icon1.SetNativeSize(); });
+                icon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + str[0], (AorImage loadedIcon) => { loadedIcon.SetNativeSize(); });
             }
         }
 
