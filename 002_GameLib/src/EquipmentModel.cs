@@ -109,16 +109,16 @@ namespace GameLib
             for (int i = 0; i < config.Attribute.Length; i++)
             {
                 string attributeName = config.Attribute[i][0];
-                bool xx = false;
+                bool inBaseTable = false;
                 for (int j = 0; j < configEquipment.Attribute.Length; j++)
                 {
                     if (configEquipment.Attribute[j][0] == attributeName)
                     {
-                        xx = true;
+                        inBaseTable = true;
                         attr = GameUtils.GetValue(configEquipment.Attribute[j][1]);
                     }
                 }
-                if (!xx)
+                if (!inBaseTable)
                 {
                     kpv.Add(new KeyValuePair<string, string>(attributeName, attr.ToString()));
                 }
@@ -189,14 +189,14 @@ namespace GameLib
                 return attr;
             }
 
-            EquipStrengthConfig config3 = ConfigManager.Instance.GetConfigFromDic<EquipStrengthConfig>(data.baseData.id);
+            EquipStrengthConfig strengthConfig = ConfigManager.Instance.GetConfigFromDic<EquipStrengthConfig>(data.baseData.id);
             for (int i = 0; i < config.Attribute.Length; i++)
             {
                 if (config.Attribute[i][0] == attributeName)
                 {
                     // The amount always comes from the first strength row, whatever name is asked
                     // for. The int cast truncates, so 2.5 per level at level 3 gives 7.
-                    attr = (int)(GameUtils.GetValue(config3.Attribute[0][1]) * lv);
+                    attr = (int)(GameUtils.GetValue(strengthConfig.Attribute[0][1]) * lv);
                 }
             }
 

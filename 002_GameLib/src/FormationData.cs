@@ -239,8 +239,8 @@ namespace GameLib
             // slot index; _IsLocal is not read.
             for (int i = 0; i < m_roleDataList.Count; i++)
             {
-                ErlType lt = arr.Value[m_roleDataList[i].CurrentPositionIndex];
-                int lostCount = StringUtils.Str2Int(lt.GetValueString());
+                ErlType lostValue = arr.Value[m_roleDataList[i].CurrentPositionIndex];
+                int lostCount = StringUtils.Str2Int(lostValue.GetValueString());
                 m_roleDataList[i].CurrentInjureSoldierCount = lostCount;
             }
             Main.Inst.GlobalEvent.DispatchEvent(eNameUI.RefreshSoliderNum);
@@ -650,8 +650,7 @@ namespace GameLib
 
         public int GetCurrentSoilderCount()
         {
-            int ret = GetSoldierInFormation();
-            return ret;
+            return GetSoldierInFormation();
         }
         /// <summary>check soldier full or not</summary>
         public bool IsFullSoldier()
@@ -931,14 +930,14 @@ namespace GameLib
 
         public static bool CheckFormationState(int armyid, FormationState formationState)
         {
-            MSGQueueItemData o = MSGQuequeManager.Inst.GetMSGQueue(armyid, MSGQueueType.Formation);
-            if (o == null)
+            MSGQueueItemData queueItem = MSGQuequeManager.Inst.GetMSGQueue(armyid, MSGQueueType.Formation);
+            if (queueItem == null)
             {
                 return false;
             }
             // The direct cast throws if the queued item's Arg is not a MapArmyData.
-            MapArmyData q = (MapArmyData)o.Arg;
-            return q.State == formationState;
+            MapArmyData armyData = (MapArmyData)queueItem.Arg;
+            return armyData.State == formationState;
         }
     }
 

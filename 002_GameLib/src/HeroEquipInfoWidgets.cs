@@ -71,16 +71,16 @@ namespace GameLib
                 nowEquipPanel = _panel.GetComponent<EquipInfoPanel>();
                 // The second panel is loaded only after the first has arrived. This ensures both
                 // panels exist before the first RefreshView.
-                ResourceTool.CreatObj("TSUprefabs/HeroEquipView/HeroSelectEquipInfo", (_panel2) =>
+                ResourceTool.CreatObj("TSUprefabs/HeroEquipView/HeroSelectEquipInfo", (_panel) =>
                 {
                     if (this == null || gameObject == null)
                     {
-                        UnityEngine.Object.Destroy(_panel2);
+                        UnityEngine.Object.Destroy(_panel);
                         return;
                     }
-                    _panel2.transform.SetParent(m_objEquipSelect.transform, false);
-                    _panel2.transform.SetSiblingIndex(2);
-                    showEquipPanel = _panel2.GetComponent<EquipInfoPanel>();
+                    _panel.transform.SetParent(m_objEquipSelect.transform, false);
+                    _panel.transform.SetSiblingIndex(2);
+                    showEquipPanel = _panel.GetComponent<EquipInfoPanel>();
                     m_currentIndex = 0;
                     RefreshView(mHeroEquipWindow);
                 });
@@ -113,31 +113,31 @@ namespace GameLib
         }
 
         //单个Item的刷新
-        public void RefreshItem(Transform Trns, int Index)
+        public void RefreshItem(Transform itemTrans, int index)
         {
-            var mItemOne = Trns.GetComponent<ItemPref>();
-            ItemData mCData = HeroEquipModel.Inst.ShowList[Index];
+            var itemPref = itemTrans.GetComponent<ItemPref>();
+            ItemData itemData = HeroEquipModel.Inst.ShowList[index];
             if (CurrentItem != null)
             {
-                mItemOne.SetSelect(mCData.uid == CurrentItem.uid);
+                itemPref.SetSelect(itemData.uid == CurrentItem.uid);
             }
             else
             {
-                mItemOne.SetSelect(false);
+                itemPref.SetSelect(false);
             }
-            mItemOne.SetData(mCData);
-            mItemOne.SetScale(m_nItemScale);
-            mItemOne.SetClick(OnItemClick);
-            var objg = Trns.gameObject.GetChild("RedPointPref");
+            itemPref.SetData(itemData);
+            itemPref.SetScale(m_nItemScale);
+            itemPref.SetClick(OnItemClick);
+            var redPoint = itemTrans.gameObject.GetChild("RedPointPref");
             // Only the first entry of ShowList can show the upgrade red dot.
-            if (Index == 0)
+            if (index == 0)
             {
-                EquipData newEquipData = mCData as EquipData;
+                EquipData newEquipData = itemData as EquipData;
                 EquipConfig newEquipConfig = newEquipData.GetBaseData<EquipConfig>();
                 if (HeroEquipModel.Inst.NowEquipData == null)
                 {
                     //说明装备位为空
-                    objg.SetActive(newEquipConfig.limitLevel <= HeroEquipModel.Inst.roleData.Lv);
+                    redPoint.SetActive(newEquipConfig.limitLevel <= HeroEquipModel.Inst.roleData.Lv);
                 }
                 else
                 {
@@ -173,12 +173,12 @@ namespace GameLib
                             }
                         }
                     }
-                    objg.SetActive(isUp);
+                    redPoint.SetActive(isUp);
                 }
             }
             else
             {
-                objg.SetActive(false);
+                redPoint.SetActive(false);
             }
 
         }

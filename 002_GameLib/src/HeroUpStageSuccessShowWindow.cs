@@ -60,8 +60,8 @@ namespace GameLib
             base.OnStart();
 
             // StartArgs holds the RoleData at index 0 and an optional close callback at index 1.
-            RoleData mRoleData = (StartArgs as object[])[0] as RoleData;
-            ca = (StartArgs as object[])[1] as CallBack;
+            RoleData mRoleData = StartArgs[0] as RoleData;
+            ca = StartArgs[1] as CallBack;
 
             InitData(mRoleData);
         }
@@ -166,13 +166,13 @@ namespace GameLib
             if (!isMaxStage)
             {
                 RiseStageConfig newConfig = mRoleData.GetCurRiseStageConfig(mRoleData.Stage);
-                string[][] att1 = newConfig.Attribute;
+                string[][] attributes = newConfig.Attribute;
 
                 InitHead(mHeadItem2, mRoleData, mRoleData.Stage);
 
-                for (int i = 0; i < att1.Length; i++)
+                for (int i = 0; i < attributes.Length; i++)
                 {
-                    string[] item = att1[i];
+                    string[] item = attributes[i];
                     GameObject itemObj = UIUtils.AddChild(mText.gameObject, mGrid1.transform);
 
                     AorText text = itemObj.transform.Find("Text1").GetComponent<AorText>();

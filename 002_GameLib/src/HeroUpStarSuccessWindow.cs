@@ -19,7 +19,7 @@ namespace GameLib
          private AorButton mCloseBtn;
         private RenderTXView mRoleTex;
         private Transform mStarGrid;
-        private Transform mStarGrid1;
+        private Transform mNextStarGrid;
         private Transform mAttItem;
         private AorText mSkillTips;
         private Transform mAttGrid;
@@ -36,7 +36,7 @@ namespace GameLib
             mEffect = UIUtils.GetChild(transform, "Effect", true);
             mRoleTex = UIUtils.GetChild<RenderTXView>(transform, "Root/Card/Image", true);
             mStarGrid = UIUtils.GetChild(transform, "Root/StarGrid/Star", true);
-            mStarGrid1 = UIUtils.GetChild(transform, "Root/StarGrid1/Star", true);
+            mNextStarGrid = UIUtils.GetChild(transform, "Root/StarGrid1/Star", true);
             mAttItem = UIUtils.GetChild(transform, "Root/Prefab/Text", true);
             mAttGrid = UIUtils.GetChild(transform, "Root/AttributeGrid", true);
             mSkillTips = UIUtils.GetChild<AorText>(transform, "Root/SkillTips", true);
@@ -78,8 +78,8 @@ namespace GameLib
             base.OnStart();
 
             // StartArgs holds the RoleData at index 0 and the close callback at index 1.
-            mRoleData = (StartArgs as object[])[0] as RoleData;
-            closeCallBack = ((StartArgs)as object[])[1] as CallBack;
+            mRoleData = StartArgs[0] as RoleData;
+            closeCallBack = StartArgs[1] as CallBack;
 
             OnShowRole();
             InitRoleModelPrefab(mRoleData.baseConfig, null);
@@ -101,16 +101,16 @@ namespace GameLib
             base.Close();
         }
 
-        private void InitAttItem(string type, double att1, double att2)
+        private void InitAttItem(string type, double curValue, double nextValue)
         {
             GameObject itemObj = UIUtils.AddChild(mAttItem.gameObject, mAttGrid);
 
             AorText name = itemObj.transform.Find("attributeName").GetComponent<AorText>();
-            AorText text = itemObj.transform.Find("Text").GetComponent<AorText>();
-            AorText text1 = itemObj.transform.Find("Text1").GetComponent<AorText>();
+            AorText curText = itemObj.transform.Find("Text").GetComponent<AorText>();
+            AorText nextText = itemObj.transform.Find("Text1").GetComponent<AorText>();
 
-            text.text = att1.ToString("f2");
-            text1.text = att2.ToString("f2");
+            curText.text = curValue.ToString("f2");
+            nextText.text = nextValue.ToString("f2");
             name.text = Lang.get("UP_" + type);
 
         }
@@ -134,13 +134,12 @@ namespace GameLib
             double curStarHp = GameUtils.GetValue(mRoleData.baseConfig.HPGrowUpValue[mRoleData.Star - 1].ToString()); ;
             double nextStarHp = GameUtils.GetValue(mRoleData.baseConfig.HPGrowUpValue[mRoleData.Star].ToString());
             InitAttItem("hp", curStarHp, nextStarHp);
-            long l = StringUtils.ToLong(id);
-            RiseStarConfig config = ConfigManager.Instance.GetConfigFromDic<RiseStarConfig>(l);
+            RiseStarConfig config = ConfigManager.Instance.GetConfigFromDic<RiseStarConfig>(StringUtils.ToLong(id));
 
             ShowStar(mStarGrid, mRoleData.Star, false);
             // Only in the next-star row does the slot at index Star, the newly earned star, get
             // the upgrade effect.
-            ShowStar(mStarGrid1, mRoleData.Star + 1, true);
+            ShowStar(mNextStarGrid, mRoleData.Star + 1, true);
 
             mSkillTips.text = Lang.get("skill_level_is_Max", config.addSkilLMaxLv);
         }

@@ -46,7 +46,7 @@ namespace GameLib
             object[] objArray = ShowWindowManager.Instance.GetStartArgs(Def.eWindowType.HornWindow, null);
             this.m_nItemId = (long) objArray[0];
             ItemConfig fromDic = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(this.m_nItemId, null);
-            int itemDataCountBySid = BagManager.Inst.GetItemDataCountBySid((long) fromDic.id);
+            int itemDataCountBySid = BagManager.Inst.GetItemDataCountBySid(fromDic.id);
             // Shows the cost of one item against the amount owned, for example "name:1/5".
             this.m_txtItemNum.text = string.Format("{0}:{1}/{2}", fromDic.name, 1, itemDataCountBySid);
         }
@@ -66,8 +66,8 @@ namespace GameLib
 
         private void OnChange(string content)
         {
-            int num = StringUtils.CharacterLength(this.m_kInputField.text);
-            if (num > (this.m_nMaxCount * 2))
+            int inputLength = StringUtils.CharacterLength(this.m_kInputField.text);
+            if (inputLength > (this.m_nMaxCount * 2))
             {
                 // Over-long text is cut to m_nMaxCount characters, not m_nMaxCount*2.
                 this.m_kInputField.text = this.m_kInputField.text.Substring(0, this.m_nMaxCount);
@@ -76,9 +76,9 @@ namespace GameLib
             {
                 // Remaining words equal the maximum minus half the units used, rounded up. For
                 // example, 20 words with 7 units used gives 20-4=16.
-                int num2 = Mathf.CeilToInt(((float) StringUtils.CharacterLength(this.m_kInputField.text)) * 0.5f);
-                int num3 = this.m_nMaxCount - num2;
-                this.m_txtWordNum.text = Lang.get("Horn_WordLimit", new object[] { num3 });
+                int usedWords = Mathf.CeilToInt(((float) StringUtils.CharacterLength(this.m_kInputField.text)) * 0.5f);
+                int remainingWords = this.m_nMaxCount - usedWords;
+                this.m_txtWordNum.text = Lang.get("Horn_WordLimit", new object[] { remainingWords });
             }
         }
     }

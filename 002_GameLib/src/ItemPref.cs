@@ -179,8 +179,8 @@ namespace GameLib
             // A slot with no Image gets a fully transparent one. It still receives UI raycasts, so
             // the whole slot area stays tappable without drawing anything.
             Image img = cacheTrans.GetComponent<Image>();
-            Image img2 = cacheTrans.GetComponent<AorImage>();
-            if (null == img && null == img2)
+            Image aorImage = cacheTrans.GetComponent<AorImage>();
+            if (null == img && null == aorImage)
             {
                 img = gameObject.AddComponent<Image>();
                 img.color = new Color(0, 0, 0, 0);
@@ -983,13 +983,13 @@ namespace GameLib
             }
         }
 
-        public void SetCountColor(Color _cr)
+        public void SetCountColor(Color _color)
         {
             if (bottonRightTextBg != null)
             {
                 // Setting the color also makes the count background visible.
                 bottonRightTextBg.gameObject.SetActive(true);
-                bottonRightText.color = _cr;
+                bottonRightText.color = _color;
             }
         }
 
@@ -1126,10 +1126,10 @@ namespace GameLib
             if (null != nameText)
             {
                 
-                Outline bg = nameText.transform.GetComponent<Outline>();
-                if (null != bg)
+                Outline outline = nameText.transform.GetComponent<Outline>();
+                if (null != outline)
                 {
-                    bg.effectColor = color;
+                    outline.effectColor = color;
                 }
             }
         }
@@ -1188,7 +1188,7 @@ namespace GameLib
         {
             if (mStageTran != null)
             {
-                ((GameObject)mStageTran.gameObject).SetActive(show);
+                mStageTran.gameObject.SetActive(show);
                 // The stage count is clamped to the number of badge slots. For example, 5 slots
                 // and stage 7 show all 5.
                 if(mStageTran.childCount < star)

@@ -129,8 +129,8 @@ namespace GameLib
         void ResUpdate(params object[] args)
         {
             // Expects the first argument to be a ResType; any other resource change is ignored.
-            var res = (ResType)args[0];
-            if (res == ResType.Res_Feats)
+            var resType = (ResType)args[0];
+            if (resType == ResType.Res_Feats)
             {
                 RefreshSelfOffcialIndex();
                 InitInfo();
@@ -295,7 +295,7 @@ namespace GameLib
                 AorText text = item.transform.Find("Text").GetComponent<AorText>();
                 text.text = GameUtils.GetValueDes(str[1]);
 
-                icon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + str[0], (AorImage icon1) => { icon1.SetNativeSize(); });
+                icon.LoadImage("Atlas/Common/RGB/Common_RGB", "icon_" + str[0], (AorImage loadedIcon) => { loadedIcon.SetNativeSize(); });
             }
         }
 
