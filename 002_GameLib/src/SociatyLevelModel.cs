@@ -18,8 +18,7 @@ namespace GameLib
             get
             {
                 // One day in seconds.
-                long result = 86400L;
-                return result;
+                return 86400L;
             }
         }
         public int RemainFightCount
@@ -43,69 +42,69 @@ namespace GameLib
         public void ParseData(ErlArray erlArray)
         {
             this.LevelList.Clear();
-            int num = 0;
+            int index = 0;
             // Record layout: chapter id, then a list of [level id, progress] pairs, then the fight
             // count, read in that order by the running index.
-            long num2 = StringUtils.Str2Long(erlArray.Value[num++].GetValueString());
-            this.CurrentSociatyChapterConfig = ConfigManager.Instance.GetConfigFromDic<SociatyChapterConfig>(num2, null);
-            ErlArray erlArray2 = erlArray.Value[num++] as ErlArray;
-            List<SociatyLevelData> list = new List<SociatyLevelData>();
-            for (int i = 0; i < erlArray2.Value.Length; i++)
+            long chapterId = StringUtils.Str2Long(erlArray.Value[index++].GetValueString());
+            this.CurrentSociatyChapterConfig = ConfigManager.Instance.GetConfigFromDic<SociatyChapterConfig>(chapterId, null);
+            ErlArray levelArray = erlArray.Value[index++] as ErlArray;
+            List<SociatyLevelData> recordedLevels = new List<SociatyLevelData>();
+            for (int i = 0; i < levelArray.Value.Length; i++)
             {
                 SociatyLevelData item = new SociatyLevelData();
-                ErlArray erlArray3 = erlArray2.Value[i] as ErlArray;
-                item.config = ConfigManager.Instance.GetConfigFromDic<LevelConfig>(StringUtils.Str2Long(erlArray3.Value[0].GetValueString()), null);
-                int num3 = StringUtils.Str2Int(erlArray3.Value[1].GetValueString());
+                ErlArray levelPair = levelArray.Value[i] as ErlArray;
+                item.config = ConfigManager.Instance.GetConfigFromDic<LevelConfig>(StringUtils.Str2Long(levelPair.Value[0].GetValueString()), null);
+                int progress = StringUtils.Str2Int(levelPair.Value[1].GetValueString());
                 // A progress of -1 means the level is finished, so it is stored as the level's
                 // full progress.
-                if (num3.Equals(-1))
+                if (progress.Equals(-1))
                 {
                     item.CurrentProgress = item.AllProgress;
                 }
                 else
                 {
-                    item.CurrentProgress = (float)num3;
+                    item.CurrentProgress = progress;
                 }
-                list.Add(item);
+                recordedLevels.Add(item);
             }
-            this.FightCount = StringUtils.Str2Int(erlArray.Value[num++].GetValueString());
-            SociatyLevelData sociatyLevelData = null;
+            this.FightCount = StringUtils.Str2Int(erlArray.Value[index++].GetValueString());
+            SociatyLevelData firstRecordedLevel = null;
             // Empty level list leaves this null, which turns off the backfill of earlier chapters
             // below.
-            if (list.Count > 0)
+            if (recordedLevels.Count > 0)
             {
-                sociatyLevelData = list[0];
+                firstRecordedLevel = recordedLevels[0];
             }
             // LevelList gets one entry per level of every configured chapter, in config order, so
             // lookups by id work for all chapters.
-            long[] configSidDic = ConfigManager.Instance.GetConfigSidDic<SociatyChapterConfig>();
-            for (int j = 0; j < configSidDic.Length; j++)
+            long[] chapterIds = ConfigManager.Instance.GetConfigSidDic<SociatyChapterConfig>();
+            for (int j = 0; j < chapterIds.Length; j++)
             {
-                SociatyChapterConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<SociatyChapterConfig>(configSidDic[j], null);
-                for (int k = 0; k < configFromDic.levels.Length; k++)
+                SociatyChapterConfig chapterConfig = ConfigManager.Instance.GetConfigFromDic<SociatyChapterConfig>(chapterIds[j], null);
+                for (int k = 0; k < chapterConfig.levels.Length; k++)
                 {
-                    long num4 = configFromDic.levels[k];
-                    LevelConfig configFromDic2 = ConfigManager.Instance.GetConfigFromDic<LevelConfig>(num4, null);
-                    SociatyLevelData sociatyLevelData2 = new SociatyLevelData();
-                    sociatyLevelData2.config = configFromDic2;
-                    for (int l = 0; l < list.Count; l++)
+                    long levelId = chapterConfig.levels[k];
+                    LevelConfig levelConfig = ConfigManager.Instance.GetConfigFromDic<LevelConfig>(levelId, null);
+                    SociatyLevelData levelData = new SociatyLevelData();
+                    levelData.config = levelConfig;
+                    for (int l = 0; l < recordedLevels.Count; l++)
                     {
                         // A level from the record replaces the fresh entry, keeping the server's
                         // progress.
-                        if (num4.Equals(list[l].config.id))
+                        if (levelId.Equals(recordedLevels[l].config.id))
                         {
-                            sociatyLevelData2 = null;
-                            sociatyLevelData2 = list[l];
+                            levelData = null;
+                            levelData = recordedLevels[l];
                             break;
                         }
                     }
                     // Levels with an id below the first recorded level, in chapters before the
                     // current one, count as completed even when the record left them out.
-                    if (sociatyLevelData != null && num4 < sociatyLevelData.config.id && configFromDic.id < this.CurrentSociatyChapterConfig.id)
+                    if (firstRecordedLevel != null && levelId < firstRecordedLevel.config.id && chapterConfig.id < this.CurrentSociatyChapterConfig.id)
                     {
-                        sociatyLevelData2.CurrentProgress = sociatyLevelData2.AllProgress;
+                        levelData.CurrentProgress = levelData.AllProgress;
                     }
-                    this.LevelList.Add(sociatyLevelData2);
+                    this.LevelList.Add(levelData);
                 }
             }
         }
@@ -134,10 +133,10 @@ namespace GameLib
             List<SociatyLevelData> list = new List<SociatyLevelData>();
             for (int i = 0; i < config.levels.Length; i++)
             {
-                long _id = config.levels[i];
+                long levelId = config.levels[i];
                 // A level missing from LevelList is added as null, so the list always matches
                 // config.levels in length and order.
-                SociatyLevelData item = this.LevelList.Find((SociatyLevelData v) => v.config.id.Equals(_id));
+                SociatyLevelData item = this.LevelList.Find((SociatyLevelData v) => v.config.id.Equals(levelId));
                 list.Add(item);
             }
             return list;
