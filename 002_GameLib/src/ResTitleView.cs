@@ -291,7 +291,7 @@ namespace GameLib
             // scale and then rolls.
             if (num == oldResNumber[index] || !gameObject.activeInHierarchy)
             {
-                string num2 = GameUtils.NumToFormatString(num);
+                string countText = GameUtils.NumToFormatString(num);
                 Color32 textTintColor = mNormalColor;
                 if (index is ResType)
                 {
@@ -313,7 +313,7 @@ namespace GameLib
                         }
                     }
                 }
-                showResTrans[index].text = ColorTools.HandlerTextAddColor(textTintColor, num2);
+                showResTrans[index].text = ColorTools.HandlerTextAddColor(textTintColor, countText);
                 oldResNumber[index] = num;
                 showResTrans[index].transform.localScale = Vector3.one;
             }
@@ -451,7 +451,7 @@ namespace GameLib
                         oldV = nowV;
                     }
 
-                    string num3 = GameUtils.NumToFormatString(oldV);
+                    string countText = GameUtils.NumToFormatString(oldV);
                     Color32 textTintColor = mNormalColor;
                     if (type != ResType.Res_Rmb && type != ResType.Res_Money)
                     {
@@ -468,7 +468,7 @@ namespace GameLib
                             textTintColor = mNormalColor;
                         }
                     }
-                    showResTrans[type].text = ColorTools.HandlerTextAddColor(textTintColor, num3);
+                    showResTrans[type].text = ColorTools.HandlerTextAddColor(textTintColor, countText);
                 }
                 yield return 0;
             }
