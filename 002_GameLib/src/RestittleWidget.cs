@@ -408,9 +408,7 @@ namespace GameLib
               return  new Vector2(-10000f,-10000f);
              if(showResTrans[_ResType].transform == null)
                  return  new Vector2(-10000f,-10000f);
-             Vector2 vector2;
-            vector2 = (Vector2) AppMain.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(showResTrans[_ResType].transform.Find("Image").position);  
-            return vector2;
+            return (Vector2) AppMain.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(showResTrans[_ResType].transform.Find("Image").position);  
         }
 
         public void ShiningResIcon(ResType _ResType)
