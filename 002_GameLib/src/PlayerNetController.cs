@@ -80,9 +80,9 @@ namespace GameLib
         {
             // The VIP shop request waits for the Mall reply, so both shops are loaded before the
             // guild city request is sent.
-            ShopModel.Instance.OnGetShopInfoFromServer(Def.ShopType.Mall, delegate (ShopData obj)
+            ShopModel.Instance.OnGetShopInfoFromServer(Def.ShopType.Mall, delegate (ShopData mallShop)
             {
-                ShopModel.Instance.OnGetShopInfoFromServer(Def.ShopType.VIP, delegate (ShopData obj2)
+                ShopModel.Instance.OnGetShopInfoFromServer(Def.ShopType.VIP, delegate (ShopData vipShop)
                 {
                     this.GetSociatyCity();
                 });

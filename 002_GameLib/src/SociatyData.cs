@@ -1237,14 +1237,14 @@ namespace GameLib
 
 		}
 
-		public static string CombinateLog(String str0, String str1, String str2)
+		public static string CombinateLog(String grayText, String greenText, String pinkText)
 		{
 			string tempStr = "";
 			// Three fixed colours given as 0–255 components scaled to 0–1. For example, 0xdb/0xff
 			// is about 0.86 and gives light grey.
-			tempStr = ColorTools.HandlerTextAddColor(new Color((float)0xdb / (float)0xff, (float)0xdb / (float)0xff, (float)0xdb / (float)0xff), str0) //灰色名字
-				+ ColorTools.HandlerTextAddColor(new Color((float)0x7f / (float)0xff, (float)0xb0 / (float)0xff, (float)0x5e / (float)0xff), str1)
-					+ ColorTools.HandlerTextAddColor(new Color((float)0xff / (float)0xff, (float)0xdb / (float)0xff, (float)0xdb / (float)0xff), str2);
+			tempStr = ColorTools.HandlerTextAddColor(new Color((float)0xdb / (float)0xff, (float)0xdb / (float)0xff, (float)0xdb / (float)0xff), grayText) //灰色名字
+				+ ColorTools.HandlerTextAddColor(new Color((float)0x7f / (float)0xff, (float)0xb0 / (float)0xff, (float)0x5e / (float)0xff), greenText)
+					+ ColorTools.HandlerTextAddColor(new Color((float)0xff / (float)0xff, (float)0xdb / (float)0xff, (float)0xdb / (float)0xff), pinkText);
 			return tempStr;
 		}
 		#endregion
