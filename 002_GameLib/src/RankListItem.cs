@@ -18,7 +18,7 @@ namespace GameLib
 	/// </summary>
 	public class RankListItem : MonoSwitch
 	{
-		AorImage mRank123;
+		AorImage mRankOrderIcon;
 		Text mFirstWriting;
 		Text mSecondWriting;
 		Text mFourthWriting;
@@ -36,7 +36,7 @@ namespace GameLib
 			// match.
 			mMergeJudgeString = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<GlobalConfig>((long)0x45L).value;
 			mBG = this.transform.Find("BG").GetComponent<Image>();
-			mRank123 = this.transform.Find("Rank123").GetComponent<AorImage>();
+			mRankOrderIcon = this.transform.Find("Rank123").GetComponent<AorImage>();
 			mFirstWriting = this.transform.Find("FirstWriting").GetComponent<Text>();
 			mSecondWriting = this.transform.Find("SecondWriting").GetComponent<Text>();
 			mFourthWriting = this.transform.Find("FourthWriting").GetComponent<Text>();
@@ -145,17 +145,17 @@ namespace GameLib
 			{
 				mFirstWriting.text = mRankItemData.Order.ToString();
 				mFirstWriting.color = Color.white;
-				mRank123.LoadImage ("Atlas/NewTagIcon/NewTagIconAtlas_RGB", "RankOrder_" + mRankItemData.Order);
+				mRankOrderIcon.LoadImage ("Atlas/NewTagIcon/NewTagIconAtlas_RGB", "RankOrder_" + mRankItemData.Order);
 			}
 			else
 			{
 				mFirstWriting.text = mRankItemData.Order.ToString();
 				mFirstWriting.color = color;
-				mRank123.LoadImage("Atlas/NewTagIcon/NewTagIconAtlas_RGB", "RankOrder");
+				mRankOrderIcon.LoadImage("Atlas/NewTagIcon/NewTagIconAtlas_RGB", "RankOrder");
 			}
 			// Called after either load so the image takes the size of the sprite just chosen,
 			// since medal and plain sprites may differ.
-			mRank123.SetNativeSize();
+			mRankOrderIcon.SetNativeSize();
 		}
 
 		void OnListItemClick()
