@@ -124,17 +124,17 @@ namespace GameLib
             m_btnAdd = UIUtils.GetChild<AorButton>(m_objNumAdjust, "Btn_Add", true);
             m_btnAdd.onClick.AddListener(OnBtnAddClick);
             //调整按钮设置抬起事件
-            AorUIEventListener krgylEventLis = m_btnAdd.GetComponent<AorUIEventListener>();
-            krgylEventLis.LongPress = false;
-            krgylEventLis.Up = true;
-            krgylEventLis.onEventUp.AddListener((go, data) => { OnAddUp(); });
+            AorUIEventListener addListener = m_btnAdd.GetComponent<AorUIEventListener>();
+            addListener.LongPress = false;
+            addListener.Up = true;
+            addListener.onEventUp.AddListener((go, data) => { OnAddUp(); });
 
             m_btnSub = UIUtils.GetChild<AorButton>(m_objNumAdjust, "Btn_Sub", true);
             m_btnSub.onClick.AddListener(OnBtnSubClick);
-            AorUIEventListener krgylEventLis2 = m_btnSub.GetComponent<AorUIEventListener>();
-            krgylEventLis2.LongPress = false;
-            krgylEventLis2.Up = true;
-            krgylEventLis2.onEventUp.AddListener((go, data) => { OnSubUp(); });
+            AorUIEventListener subListener = m_btnSub.GetComponent<AorUIEventListener>();
+            subListener.LongPress = false;
+            subListener.Up = true;
+            subListener.onEventUp.AddListener((go, data) => { OnSubUp(); });
 
             m_btnMax = UIUtils.GetChild<AorButton>(m_objNumAdjust, "Btn_Max", true);
             m_btnMax.onClick.AddListener(OnBtnMaxClick);
@@ -148,13 +148,13 @@ namespace GameLib
             m_btnNumAdd.onClick.AddListener(OnBtnAddClick);
             m_btnNumSub = UIUtils.GetChild<AorButton>(m_objNumSlider, "Btn_Sub", true);
             m_btnNumSub.onClick.AddListener(OnBtnSubClick);
-            AorUIEventListener krgylEventLis3 = m_btnNumAdd.GetComponent<AorUIEventListener>();
-            krgylEventLis3.Up = true;
-            krgylEventLis3.onEventUp.AddListener((go, data) => { OnAddUp(); });
+            AorUIEventListener numAddListener = m_btnNumAdd.GetComponent<AorUIEventListener>();
+            numAddListener.Up = true;
+            numAddListener.onEventUp.AddListener((go, data) => { OnAddUp(); });
 
-            AorUIEventListener krgylEventLis4 = m_btnNumSub.GetComponent<AorUIEventListener>();
-            krgylEventLis4.Up = true;
-            krgylEventLis4.onEventUp.AddListener((go, data) => { OnSubUp(); });
+            AorUIEventListener numSubListener = m_btnNumSub.GetComponent<AorUIEventListener>();
+            numSubListener.Up = true;
+            numSubListener.onEventUp.AddListener((go, data) => { OnSubUp(); });
         }
         #region common
         protected override void OnStart()
@@ -680,19 +680,19 @@ namespace GameLib
             {
                 // These branches expect the item to be a ShopGoodsConfig and the shop type to be
                 // in ShopDic.
-                m_nCurCostNum = (int)ShopModel.Instance.ShopDic[Def.ShopType.Mall].OnNeedToCost((m_curInfo.m_ItemData as ShopGoodsConfig).id, true, m_nCurBuyNum);
+                m_nCurCostNum = ShopModel.Instance.ShopDic[Def.ShopType.Mall].OnNeedToCost((m_curInfo.m_ItemData as ShopGoodsConfig).id, true, m_nCurBuyNum);
             }
             else if (m_curInfo.m_BuyType == BuyPopType.ArmyGroup)
             {
-                m_nCurCostNum = (int)ShopModel.Instance.ShopDic[Def.ShopType.ArmyGroup].OnNeedToCost((m_curInfo.m_ItemData as ShopGoodsConfig).id, true, m_nCurBuyNum);
+                m_nCurCostNum = ShopModel.Instance.ShopDic[Def.ShopType.ArmyGroup].OnNeedToCost((m_curInfo.m_ItemData as ShopGoodsConfig).id, true, m_nCurBuyNum);
             }
             else if (m_curInfo.m_BuyType == BuyPopType.TownSpecialty)
             {
-                m_nCurCostNum = (int)ShopModel.Instance.ShopDic[Def.ShopType.TownSpecialty].OnNeedToCost((m_curInfo.m_ItemData as ShopGoodsConfig).id, true, m_nCurBuyNum);
+                m_nCurCostNum = ShopModel.Instance.ShopDic[Def.ShopType.TownSpecialty].OnNeedToCost((m_curInfo.m_ItemData as ShopGoodsConfig).id, true, m_nCurBuyNum);
             }
             else if (m_curInfo.m_BuyType == BuyPopType.MagicDragon)
             {
-                m_nCurCostNum = (int)ShopModel.Instance.ShopDic[Def.ShopType.MagicDragonHole].OnNeedToCost((m_curInfo.m_ItemData as ShopGoodsConfig).id, true, m_nCurBuyNum);
+                m_nCurCostNum = ShopModel.Instance.ShopDic[Def.ShopType.MagicDragonHole].OnNeedToCost((m_curInfo.m_ItemData as ShopGoodsConfig).id, true, m_nCurBuyNum);
             }
 
             long couldCost = PlayerModel.Inst.GetCoinCount(m_curInfo.m_nCostType);
@@ -747,7 +747,7 @@ namespace GameLib
                     // Past 3 seconds a limited count moves a tenth of the remaining gap per tick:
                     // at 40 of 100 it goes to 46. Once the gap is under 10 the step is 0 and the
                     // count stops below the max.
-                    m_nCurBuyNum = m_nCurBuyNum + (int)(m_curInfo.m_nMaxNum - m_nCurBuyNum) / 10;
+                    m_nCurBuyNum = m_nCurBuyNum + (m_curInfo.m_nMaxNum - m_nCurBuyNum) / 10;
                     m_nCurBuyNum = Mathf.Max(0, Mathf.Min(m_nCurBuyNum, m_curInfo.m_nMaxNum));
                 }
                 else
