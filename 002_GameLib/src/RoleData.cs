@@ -858,11 +858,11 @@ namespace GameLib
                 for (int i = 0; i < m_stageCellList.Count; i++)
                 {
                     RiseStageCellConfig config = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RiseStageCellConfig>(m_stageCellList[i]);
-                    string[][] attr2 = config.Attribute;
-                    for (int j = 0; j < attr2.Length; j++)
+                    string[][] cellAttr = config.Attribute;
+                    for (int j = 0; j < cellAttr.Length; j++)
                     {
-                        PropType type = (PropType)Enum.Parse(typeof(PropType), attr2[j][0]);
-                        m_propStageDic[type] += GameUtils.GetValue(attr2[j][1]);
+                        PropType type = (PropType)Enum.Parse(typeof(PropType), cellAttr[j][0]);
+                        m_propStageDic[type] += GameUtils.GetValue(cellAttr[j][1]);
                     }
                 }
             }
@@ -872,11 +872,11 @@ namespace GameLib
                 for (int i = 0; i < m_stageCellList.Count; i++)
                 {
                     RiseStageCellConfig config = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RiseStageCellConfig>(m_stageCellList[i]);
-                    string[][] attr2 = config.Attribute;
-                    for (int j = 0; j < attr2.Length; j++)
+                    string[][] cellAttr = config.Attribute;
+                    for (int j = 0; j < cellAttr.Length; j++)
                     {
-                        PropType type = (PropType)Enum.Parse(typeof(PropType), attr2[j][0]);
-                        m_propStageDic[type] += GameUtils.GetValue(attr2[j][1]);
+                        PropType type = (PropType)Enum.Parse(typeof(PropType), cellAttr[j][0]);
+                        m_propStageDic[type] += GameUtils.GetValue(cellAttr[j][1]);
                     }
                 }
             }
@@ -927,13 +927,13 @@ namespace GameLib
 
                 //强化属性
                 EquipStrengthConfig _strengthConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<EquipStrengthConfig>(EquipList[k][0]);
-                string[][] attr2 = _strengthConfig.Attribute;
-                for (int i = 0; i < attr2.Length; i++)
+                string[][] strengthAttr = _strengthConfig.Attribute;
+                for (int i = 0; i < strengthAttr.Length; i++)
                 {
-                    PropType type = (PropType)Enum.Parse(typeof(PropType), attr2[i][0]);
+                    PropType type = (PropType)Enum.Parse(typeof(PropType), strengthAttr[i][0]);
                     // Strengthening attributes are per level, so they are multiplied by the
                     // strengthening level stored in slot 2.
-                    m_propEquipmentDic[type] += GameUtils.GetValue(attr2[i][1]) * EquipList[k][2];
+                    m_propEquipmentDic[type] += GameUtils.GetValue(strengthAttr[i][1]) * EquipList[k][2];
                 }
             }
             //计算套装
@@ -1436,11 +1436,11 @@ namespace GameLib
         /// </summary>
         void UpdateFighting()
         {
-            int para1 = StringUtils.ToInt(GameUtils.GetGlobalDef(GlobalDef.FightCoefficient1));
+            int statCoefficient = StringUtils.ToInt(GameUtils.GetGlobalDef(GlobalDef.FightCoefficient1));
 
-            int para2 = StringUtils.ToInt(GameUtils.GetGlobalDef(GlobalDef.FightCoefficient2));
+            int damageCoefficient = StringUtils.ToInt(GameUtils.GetGlobalDef(GlobalDef.FightCoefficient2));
 
-            int para3 = StringUtils.ToInt(GameUtils.GetGlobalDef(GlobalDef.FightCoefficient3));
+            int critRateCoefficient = StringUtils.ToInt(GameUtils.GetGlobalDef(GlobalDef.FightCoefficient3));
              
             // Fighting weights: 0.035 per HP, 1.6 per attack times attack speed, and defence
             // scaled by HP over the battle defence constant.
@@ -1460,10 +1460,10 @@ namespace GameLib
 
             double total = hpFight + roleAttackFight + roleDefenceFight + SoldierCountFight + SoldierAttackFight + SoldierDefenceFight + SkillFighting;
             // The summed base power is scaled by the secondary stats divided by the global
-            // coefficients. For example, with a para1 of 1000 and hit, dodge, crit and tenacity
-            // totalling 200, the factor gains 0.2. The para values are parsed as ints from the
+            // coefficients. For example, with a statCoefficient of 1000 and hit, dodge, crit and tenacity
+            // totalling 200, the factor gains 0.2. The coefficients are parsed as ints from the
             // global table.
-            double fight = total * ( 1 + (Hit + Dodge + Crit + Tenacity) / para1 + (PugongReduction + PugongRate + SkillReduction + SkillRate) / para2 + (CritRate + CritRateDefence) / para3);
+            double fight = total * ( 1 + (Hit + Dodge + Crit + Tenacity) / statCoefficient + (PugongReduction + PugongRate + SkillReduction + SkillRate) / damageCoefficient + (CritRate + CritRateDefence) / critRateCoefficient);
             m_fighting = Mathf.RoundToInt((float)fight);
 
             AppMain.Instance.GlobalEvent.DispatchEvent(eName.RoleFightingUpdate, m_fighting, uid);
@@ -1473,11 +1473,11 @@ namespace GameLib
         /// </summary>
         void UpdateFormationFighing()
         {
-            int para1 = StringUtils.ToInt(GameUtils.GetGlobalDef(GlobalDef.FightCoefficient1));
+            int statCoefficient = StringUtils.ToInt(GameUtils.GetGlobalDef(GlobalDef.FightCoefficient1));
 
-            int para2 = StringUtils.ToInt(GameUtils.GetGlobalDef(GlobalDef.FightCoefficient2));
+            int damageCoefficient = StringUtils.ToInt(GameUtils.GetGlobalDef(GlobalDef.FightCoefficient2));
 
-            int para3 = StringUtils.ToInt(GameUtils.GetGlobalDef(GlobalDef.FightCoefficient3));
+            int critRateCoefficient = StringUtils.ToInt(GameUtils.GetGlobalDef(GlobalDef.FightCoefficient3));
             //战场变化的属性
             double hpFight = (0.035 * CurrentHP_Battle);
             double roleAttackFight = (1.6 * RoleAttack_Battle * AttackSpeed);
@@ -1493,7 +1493,7 @@ namespace GameLib
             double total = (hpFight + roleAttackFight + roleDefenceFight + SoldierCountFight + SoldierAttackFight + SoldierDefenceFight + SkillFighting);
             // Same formula as UpdateFighting but built from the _Battle values, which include the
             // formation's battle bonuses.
-            double fight = total * (1 + (Hit_Battle + Dodge_Battle + Crit_Battle + Tenacity_Battle) / para1 + (PugongReduction_Battle + PugongRate_Battle + SkillReduction_Battle + SkillRate_Battle) / para2 + (CritRate_Battle + CritRateDefence_Battle) / para3);
+            double fight = total * (1 + (Hit_Battle + Dodge_Battle + Crit_Battle + Tenacity_Battle) / statCoefficient + (PugongReduction_Battle + PugongRate_Battle + SkillReduction_Battle + SkillRate_Battle) / damageCoefficient + (CritRate_Battle + CritRateDefence_Battle) / critRateCoefficient);
 
             m_formationFighting = Mathf.RoundToInt((float)fight);
 
@@ -1508,8 +1508,8 @@ namespace GameLib
         /// <returns></returns>
         public int SkillFight()
         {
-            HeroSkillFightConfig config2 = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<HeroSkillFightConfig>(1);
-            HeroSkillFightConfig config3 = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<HeroSkillFightConfig>(2);
+            HeroSkillFightConfig typeTwoConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<HeroSkillFightConfig>(1);
+            HeroSkillFightConfig otherTypeConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<HeroSkillFightConfig>(2);
             int fight = 0;
             for (int i = 0; i < mSkillDatas.Length; i++)
             {
@@ -1519,11 +1519,11 @@ namespace GameLib
                     {
                         // Config sid 1 scores skills of type 2 and config sid 2 scores every other
                         // type. The score is indexed by skill level minus one.
-                        fight = fight + config2.sorce[mSkillDatas[i].Lv - 1];
+                        fight = fight + typeTwoConfig.sorce[mSkillDatas[i].Lv - 1];
                     }
                     else
                     {
-                        fight = fight + config3.sorce[mSkillDatas[i].Lv - 1];
+                        fight = fight + otherTypeConfig.sorce[mSkillDatas[i].Lv - 1];
                     }
                 }
             }
@@ -1572,20 +1572,20 @@ namespace GameLib
                 m_exp = value;
                 //计算当前等级配置表中可配表的最大经验
                 long[] sids = HonorCore.Config.ConfigManager.Instance.GetConfigSidDic<RoleExpConfig>();
-                RoleExpConfig config1 = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>(sids[sids.Length - 2]);
+                RoleExpConfig maxExpConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>(sids[sids.Length - 2]);
                 // Experience is capped at the Exp of the second-to-last level row, so the level
                 // can never pass MaxLv, which is the row count minus one.
-                if (m_exp >= config1.Exp)
+                if (m_exp >= maxExpConfig.Exp)
                 {
-                    m_exp = config1.Exp;
+                    m_exp = maxExpConfig.Exp;
                 }
                 m_Lv = GameUtils.ExpToLv<RoleExpConfig>(HonorCore.Config.ConfigManager.Instance.GetConfigSidDic<RoleExpConfig>(), m_exp);
                 
 				//玩家等级限制武将等级上限
 				if(IsLevelLimit)
 				{
-                    RoleExpConfig config2 = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>(PlayerModel.Inst.Lv - 1);
-					m_exp = config2.Exp;
+                    RoleExpConfig levelLimitConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RoleExpConfig>(PlayerModel.Inst.Lv - 1);
+					m_exp = levelLimitConfig.Exp;
 				}
                 m_Lv = GameUtils.ExpToLv<RoleExpConfig>(HonorCore.Config.ConfigManager.Instance.GetConfigSidDic<RoleExpConfig>(), m_exp);
 
@@ -2902,14 +2902,14 @@ namespace GameLib
             //叠加资源记录
             Dictionary<long, long> recordDic = new Dictionary<long, long>();
             //叠加资源使用
-            long changed3 = PlayerModel.Inst.GetCoinCount(ResType.Res_Money);
+            long remainingMoney = PlayerModel.Inst.GetCoinCount(ResType.Res_Money);
             for (int i = 0; i < list.Count; i++)
             {
                 RiseStageCellConfig cConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RiseStageCellConfig>(list[i]);
                 int needMoney = (int)cConfig.Money;
                 // The running money total starts from the player's coins, and each cell tried
                 // subtracts its money in order.
-                changed3 = changed3 - needMoney;
+                remainingMoney = remainingMoney - needMoney;
 
                 bool fail = false;
                 for (int j = 0; j < cConfig.CostPropArray.Length; j++)
@@ -2948,7 +2948,7 @@ namespace GameLib
                 }
                 // Only cells that fit are reserved and returned, so the list can be activated in
                 // order.
-                if (changed3 >= 0 && !fail)
+                if (remainingMoney >= 0 && !fail)
                 {
                     //累加计算资源记录
                     for (int j = 0; j < cConfig.CostPropArray.Length; j++)
@@ -3239,12 +3239,12 @@ namespace GameLib
                 totalNeedMoney += cConfig.Money;
                 for (int j = 0; j < cConfig.Condition.Length; j++)
                 {
-                    RiseStageCellConfig cConfig1 = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RiseStageCellConfig>(cConfig.Condition[j]);
-                    totalNeedMoney += cConfig1.Money;
-                    for (int k = 0; k < cConfig1.CostPropArray.Length; k++)
+                    RiseStageCellConfig cellConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RiseStageCellConfig>(cConfig.Condition[j]);
+                    totalNeedMoney += cellConfig.Money;
+                    for (int k = 0; k < cellConfig.CostPropArray.Length; k++)
                     {
-                        long targetSid = cConfig1.CostPropArray[k][0];
-                        int count = (int)cConfig1.CostPropArray[k][1];
+                        long targetSid = cellConfig.CostPropArray[k][0];
+                        int count = (int)cellConfig.CostPropArray[k][1];
                         AddToNeedList(resolveRes, targetSid, count);
                     }
                 }
@@ -3316,12 +3316,12 @@ namespace GameLib
                 totalNeedMoney += cConfig.Money;
                 for (int j = 0; j < cConfig.Condition.Length; j++)
                 {
-                    RiseStageCellConfig cConfig1 = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RiseStageCellConfig>(cConfig.Condition[j]);
-                    totalNeedMoney += cConfig1.Money;
-                    for (int k = 0; k < cConfig1.CostPropArray.Length; k++)
+                    RiseStageCellConfig cellConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RiseStageCellConfig>(cConfig.Condition[j]);
+                    totalNeedMoney += cellConfig.Money;
+                    for (int k = 0; k < cellConfig.CostPropArray.Length; k++)
                     {
-                        long targetSid = cConfig1.CostPropArray[k][0];
-                        int count = (int)cConfig1.CostPropArray[k][1];
+                        long targetSid = cellConfig.CostPropArray[k][0];
+                        int count = (int)cellConfig.CostPropArray[k][1];
                         AddToNeedList(resolveRes, targetSid, count);
                     }
                 }
@@ -3440,8 +3440,8 @@ namespace GameLib
         int skillSorce;
         void SkillSorce()
         {
-            HeroSkillSorceConfig config2 = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<HeroSkillSorceConfig>(1);
-            HeroSkillSorceConfig config3 = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<HeroSkillSorceConfig>(2);
+            HeroSkillSorceConfig typeTwoConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<HeroSkillSorceConfig>(1);
+            HeroSkillSorceConfig otherTypeConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<HeroSkillSorceConfig>(2);
             int sorce = 0;
             for (int i = 0; i < mSkillDatas.Length; i++)
             {
@@ -3454,16 +3454,16 @@ namespace GameLib
                             // Levels beyond the score table reuse its last entry. For example, a
                             // 5-entry table with skill level 7 uses index 4, and level 3 uses
                             // index 2.
-                            int index = mSkillDatas[i].Lv >= config2.sorce.Length ? config2.sorce.Length - 1 : mSkillDatas[i].Lv - 1;
-                            sorce = sorce + config2.sorce[index];
+                            int index = mSkillDatas[i].Lv >= typeTwoConfig.sorce.Length ? typeTwoConfig.sorce.Length - 1 : mSkillDatas[i].Lv - 1;
+                            sorce = sorce + typeTwoConfig.sorce[index];
                         }
                     }
                     else
                     {
                         if (mSkillDatas[i].Lv > 0)
                         {
-                            int index = mSkillDatas[i].Lv >= config3.sorce.Length ? config3.sorce.Length - 1 : mSkillDatas[i].Lv - 1;
-                            sorce = sorce + config3.sorce[index];
+                            int index = mSkillDatas[i].Lv >= otherTypeConfig.sorce.Length ? otherTypeConfig.sorce.Length - 1 : mSkillDatas[i].Lv - 1;
+                            sorce = sorce + otherTypeConfig.sorce[index];
                         }
                     }
                 }
