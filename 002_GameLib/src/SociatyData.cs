@@ -947,9 +947,9 @@ namespace GameLib
                 // The donate sid's position in DonateSids picks the matching resource type and
                 // amount. If the sid is not in the list, IndexOf returns -1 and the array access
                 // throws.
-                var index2 = new List<int>(townLvConfig.DonateSids).IndexOf(donateSid);
-                long resType = townLvConfig.DonateResType[index2];
-                int value = townLvConfig.DonateResNum[index2];
+                var donateIndex = new List<int>(townLvConfig.DonateSids).IndexOf(donateSid);
+                long resType = townLvConfig.DonateResType[donateIndex];
+                int value = townLvConfig.DonateResNum[donateIndex];
                 string resName = Lang.@get("Resource_name" + resType);
                 string time = erlArray.Value[5].GetValueString();
                  string townName = MapTownModel.Instance.GetTownName(townSid);
@@ -1063,25 +1063,25 @@ namespace GameLib
                 string name = erlArray.Value[1].GetValueString();
                 string postion = SociatySystemModel.Inst.GetPositionName((SociatyPositionType)StringUtils.Str2Int(erlArray.Value[2].GetValueString()));
                 int onePermission = StringUtils.Str2Int(erlArray.Value[3].GetValueString());
-                int combin1 = StringUtils.Str2Int(erlArray.Value[4].GetValueString());
-                int combin2 = StringUtils.Str2Int(erlArray.Value[5].GetValueString());
+                int firstCombination = StringUtils.Str2Int(erlArray.Value[4].GetValueString());
+                int secondCombination = StringUtils.Str2Int(erlArray.Value[5].GetValueString());
                 string time = erlArray.Value[6].GetValueString();
                 string tips = "";
                 if (onePermission == 0)
                 {
                     tips = Lang.@get("SociatyData_18", postion, name);
                 }
-                else if (combin1 > 0 && combin2 > 0)
+                else if (firstCombination > 0 && secondCombination > 0)
                 {
-                    tips = Lang.@get("SociatyData_19", postion, name, combin1, combin2);
+                    tips = Lang.@get("SociatyData_19", postion, name, firstCombination, secondCombination);
                 }
-                else if (combin1 > 0)
+                else if (firstCombination > 0)
                 {
-                    tips = Lang.@get("SociatyData_20", postion, name, combin1);
+                    tips = Lang.@get("SociatyData_20", postion, name, firstCombination);
                 }
-                else if (combin2 > 0)
+                else if (secondCombination > 0)
                 {
-                    tips = Lang.@get("SociatyData_21", postion, name, combin2);
+                    tips = Lang.@get("SociatyData_21", postion, name, secondCombination);
                 }
                 else
                 {
@@ -1111,12 +1111,12 @@ namespace GameLib
                 string level = Lang.@get("Common_Level_4", erlArray.Value[4].GetValueString());
                 string stlevel = stname + level;
                 string time = erlArray.Value[5].GetValueString();
-                string time2 = erlArray.Value[6].GetValueString();
+                string logTime = erlArray.Value[6].GetValueString();
                 string tips = "";
                 // name is always empty here. The first time field goes into the text, and the
                 // second one follows the "$".
                 tips = Lang.@get("SociatyData_27", name, actor, stlevel, time);
-                log = tips + "$" + time2;
+                log = tips + "$" + logTime;
             }
             else if (type.Equals(505))//后台提升阶段完成日志
             {
@@ -1153,14 +1153,14 @@ namespace GameLib
                 string uidtips = "";
                 if (uidArr.Value.Length > 0)
                 {
-                    string uidtips2 = "";
+                    string uidList = "";
                     for (int i = 0; i < uidArr.Value.Length; i++)
                     {
-                        uidtips2 +=  uidArr.Value[i].GetValueString() + ",";
+                        uidList +=  uidArr.Value[i].GetValueString() + ",";
                     }
                     // Drops the trailing comma. For example, uids a and b become "a,b".
-                    uidtips2 = uidtips2.Substring(0, uidtips2.Length - 1);
-                    uidtips = "," + Lang.@get("SociatyUpStageTips5", uidtips2);
+                    uidList = uidList.Substring(0, uidList.Length - 1);
+                    uidtips = "," + Lang.@get("SociatyUpStageTips5", uidList);
                 }
                 tips += uidtips;
 
@@ -1208,18 +1208,18 @@ namespace GameLib
                 long time = StringUtils.Str2Long(erlArray.Value[5].GetValueString());
                 MiniMapTownData cityData = MapTownModel.Instance.GetTownData(uid);
                 string tips = ""; 
-                ErlArray arr1 = erlArray.Value[1] as ErlArray;
+                ErlArray playerInfo = erlArray.Value[1] as ErlArray;
                 // Slot 1 is either a nested array (name, mark, copy position) or a non-array
                 // value. When it is not an array, the shorter text without a player is used.
-                if (arr1==null)
+                if (playerInfo==null)
                 {
                     tips = Lang.@get("SociatyData_30", cityData.config.name, occType, cityData.config.UVCoord[0], cityData.config.UVCoord[1], cityLv);
                 }
                 else
                 {
-                    string name = arr1.Value[0].GetValueString();
-                    int mark = StringUtils.Str2Int(arr1.Value[1].GetValueString());
-                    Vector2 copyPos = MapUtils.StrToUV(arr1.Value[2].GetValueString());
+                    string name = playerInfo.Value[0].GetValueString();
+                    int mark = StringUtils.Str2Int(playerInfo.Value[1].GetValueString());
+                    Vector2 copyPos = MapUtils.StrToUV(playerInfo.Value[2].GetValueString());
                     tips = Lang.@get("SociatyData_29", name,mark, copyPos.x, copyPos.y, cityData.config.name, occType, cityData.config.UVCoord[0], cityData.config.UVCoord[1], cityLv);
                 }
                 log = tips + "$" + time;
@@ -1805,19 +1805,19 @@ namespace GameLib
 				for (int i = 0; i < arr.Value.Length; i++)
 				{
 					ErlArray erlArray = arr.Value[i] as ErlArray;
-					var sid2 = StringUtils.ToLong(erlArray.Value[0].GetValueString());
+					var citySid = StringUtils.ToLong(erlArray.Value[0].GetValueString());
 					for (int j = 0; j < m_OccupatedCitySidList.Count; j++)
 					{
-						if (m_OccupatedCitySidList[j].SID == sid2)
+						if (m_OccupatedCitySidList[j].SID == citySid)
 						{
-							var erlArray2 = erlArray.Value[1] as ErlArray;
-							if (erlArray2.Value.Length == 0)
+							var storageArray = erlArray.Value[1] as ErlArray;
+							if (storageArray.Value.Length == 0)
 								break;
-							for (int k = 0; k < erlArray2.Value.Length; k++)
+							for (int k = 0; k < storageArray.Value.Length; k++)
 							{
-								var erlArray3 = erlArray2.Value[k] as ErlArray;
-								TownStorageGoodsConfig townStorageGoodsConfig = ConfigManager.Instance.GetConfigFromDic<TownStorageGoodsConfig>(StringUtils.Str2Int(erlArray3.Value[0].GetValueString()));
-								int num = StringUtils.Str2Int(erlArray3.Value[1].GetValueString());
+								var storageEntry = storageArray.Value[k] as ErlArray;
+								TownStorageGoodsConfig townStorageGoodsConfig = ConfigManager.Instance.GetConfigFromDic<TownStorageGoodsConfig>(StringUtils.Str2Int(storageEntry.Value[0].GetValueString()));
+								int num = StringUtils.Str2Int(storageEntry.Value[1].GetValueString());
 								m_OccupatedCitySidList[j].mStorageData.CurStorageResNumDic[townStorageGoodsConfig.StorageGoodsType] = num;
 							}
 							break;
