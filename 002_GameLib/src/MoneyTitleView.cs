@@ -78,16 +78,16 @@ namespace GameLib
         {
             // Only a shown type has a counter under its child, so a type that is not shown is
             // skipped.
-            var trans = showList.Contains(ResType.Res_Pvp) ? transform.Find("Res_Pvp").GetChild(0) : null;
-            if (trans != null)
+            var pvpTrans = showList.Contains(ResType.Res_Pvp) ? transform.Find("Res_Pvp").GetChild(0) : null;
+            if (pvpTrans != null)
             {
-                AorText mValue = trans.Find("Value").GetComponent<AorText>();
+                AorText mValue = pvpTrans.Find("Value").GetComponent<AorText>();
                 mValue.text = PlayerModel.Inst.GetCoinCount(ResType.Res_Pvp) + "/" + PlayerModel.Inst.GetMaxPvpPoint();
             }
-            var trans1 = showList.Contains(ResType.Res_Pve) ? transform.Find("Res_Pve").GetChild(0) : null;
-            if (trans1 != null)
+            var pveTrans = showList.Contains(ResType.Res_Pve) ? transform.Find("Res_Pve").GetChild(0) : null;
+            if (pveTrans != null)
             {
-                AorText mValue = trans1.Find("Value").GetComponent<AorText>();
+                AorText mValue = pveTrans.Find("Value").GetComponent<AorText>();
                 mValue.text = PlayerModel.Inst.GetCoinCount(ResType.Res_Pve) + "/" + PlayerModel.Inst.GetMaxPvePoint();
             }
         }
