@@ -69,7 +69,7 @@ namespace GameLib
 
                 // The key is taken from the data, not from the loop position. Two entries with the
                 // same session number make the Add below throw.
-                int index2 = StringUtils.Str2Int(defultTeamInfo.Value[0].GetValueString());
+                int sessionIndex = StringUtils.Str2Int(defultTeamInfo.Value[0].GetValueString());
                 data.ParseTeamErlArray(defultTeamInfo.Value[1] as ErlArray);
 
                 switch (battleType)
@@ -81,7 +81,7 @@ namespace GameLib
                     case GameBattleType.MagicDragonHoleArmy:
                         // Only MagicDragonHoleArmy sessions get a title. For the other types
                         // m_Title stays null.
-                        data.m_Title = Lang.get("MailData_Qs_40", new object[] { StringUtils.GetChineseNumDesc(index2) });
+                        data.m_Title = Lang.get("MailData_Qs_40", new object[] { StringUtils.GetChineseNumDesc(sessionIndex) });
                         break;
                     default:
                         break;
@@ -89,7 +89,7 @@ namespace GameLib
 
                 // Dictionary order is not guaranteed to be session order. Callers that need order
                 // sort the keys themselves.
-                mDataDic.Add(index2, data);
+                mDataDic.Add(sessionIndex, data);
             }
 
             TeamBattleReport[] DataList = new TeamBattleReport[mDataDic.Values.Count];
