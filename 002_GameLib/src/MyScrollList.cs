@@ -398,10 +398,10 @@ namespace GameLib
             for (int i = 0; i < loopcount; i++)
             {
                 int tampIndex = _Index + i - offest;
-                int _index1 = tampIndex % loopcount;
-                SetItem(tampIndex, _index1, prefPath);
+                int poolIndex = tampIndex % loopcount;
+                SetItem(tampIndex, poolIndex, prefPath);
 
-                if (Items[_index1] != null)
+                if (Items[poolIndex] != null)
                 {
                     SortItemSiblingIndex(tampIndex);
                 }
@@ -438,10 +438,10 @@ namespace GameLib
         }
 
         /// <summary>
-        /// tampIndex is the data index and _index1 is its pool slot. Every item's name is set to
+        /// tampIndex is the data index and poolIndex is its pool slot. Every item's name is set to
         /// its data index, and RefreshItem and UpdateItemSort read that name back.
         /// </summary>
-        private void SetItem(int tampIndex, int _index1, string prefPath)
+        private void SetItem(int tampIndex, int poolIndex, string prefPath)
         {
             if (Items[tampIndex % loopcount] == null)
             {
@@ -468,7 +468,7 @@ namespace GameLib
                         go.GetComponent<RectTransform>().anchorMin = new Vector2(0, 1);
                         go.GetComponent<RectTransform>().anchorMax = new Vector2(0, 1);
                         go.GetComponent<RectTransform>().sizeDelta = new Vector2(Grid.cellSize.x, Grid.cellSize.y);
-                        Items[_index1] = go;
+                        Items[poolIndex] = go;
 
                         go.name = tampIndex.ToString();
                         // Slots beyond the data stay in the pool but are hidden. UpItem is called
@@ -478,10 +478,10 @@ namespace GameLib
                         if (tampIndex < DataCount)
                         {
                             //更新Item信息
-                            UpItem(Items[_index1].transform, tampIndex);
+                            UpItem(Items[poolIndex].transform, tampIndex);
                         }
                         //setModelPos
-                        SetItemPosition(Items[_index1].transform, tampIndex);
+                        SetItemPosition(Items[poolIndex].transform, tampIndex);
                         SortItemSiblingIndex(tampIndex);
 
                         m_currentCount++;
@@ -502,39 +502,39 @@ namespace GameLib
                     go.GetComponent<RectTransform>().sizeDelta = new Vector2(Grid.cellSize.x, Grid.cellSize.y);
                     // Here the slot may not exist yet, so the list grows instead of being indexed
                     // past its end.
-                    if (_index1 + 1 > Items.Count)
+                    if (poolIndex + 1 > Items.Count)
                     {
                         Items.Add(go);
                     }
                     else
                     {
-                        Items[_index1] = go;
+                        Items[poolIndex] = go;
                     }
                     go.name = tampIndex.ToString();
                     go.SetActive(tampIndex < DataCount);
                     if (tampIndex < DataCount)
                     {
                         //更新Item信息
-                        UpItem(Items[_index1].transform, tampIndex);
+                        UpItem(Items[poolIndex].transform, tampIndex);
                     }
                     //setModelPos
-                    SetItemPosition(Items[_index1].transform, tampIndex);
+                    SetItemPosition(Items[poolIndex].transform, tampIndex);
                 }
             }
             else
             {
                 // The object is activated before its final state is set, so it leaves the block
                 // active only if it holds a real entry.
-                Items[_index1].SetActive(true);
-                Items[_index1].name = tampIndex.ToString();
-                Items[_index1].SetActive(tampIndex < DataCount);
+                Items[poolIndex].SetActive(true);
+                Items[poolIndex].name = tampIndex.ToString();
+                Items[poolIndex].SetActive(tampIndex < DataCount);
                 if (tampIndex < DataCount)
                 {
                     //更新Item信息
-                    UpItem(Items[_index1].transform, tampIndex);
+                    UpItem(Items[poolIndex].transform, tampIndex);
                 }
                 //setModelPos
-                SetItemPosition(Items[_index1].transform, tampIndex);
+                SetItemPosition(Items[poolIndex].transform, tampIndex);
             }
         }
 
@@ -632,25 +632,25 @@ namespace GameLib
                 {
                     for (int i = 0; i < wcount && i < Items.Count; i++)
                     {
-                        int _index1 = index + i + loopcount;
-                        int _trueIndex1 = _index1 % loopcount;
+                        int dataIndex = index + i + loopcount;
+                        int poolIndex = dataIndex % loopcount;
 
-                        if (Items == null || Items.Count <= _trueIndex1 || Items[_trueIndex1] == null)
+                        if (Items == null || Items.Count <= poolIndex || Items[poolIndex] == null)
                         {
                             return;
                         }
 
                         //upgridItem
-                        SetItemPosition(Items[_trueIndex1].transform, _index1);
+                        SetItemPosition(Items[poolIndex].transform, dataIndex);
 
-                        Items[_trueIndex1].name = _index1.ToString();
-                        Items[_trueIndex1].SetActive(_index1 < DataCount);
+                        Items[poolIndex].name = dataIndex.ToString();
+                        Items[poolIndex].SetActive(dataIndex < DataCount);
 
-                        SortItemSiblingIndex(_index1);
+                        SortItemSiblingIndex(dataIndex);
 
-                        if (_index1 < DataCount)
+                        if (dataIndex < DataCount)
                         {
-                            UpItem(Items[_trueIndex1].transform, _index1);
+                            UpItem(Items[poolIndex].transform, dataIndex);
                         }
                     }
 
@@ -664,24 +664,24 @@ namespace GameLib
                 {
                     for (int i = 0; i < wcount && i < Items.Count; i++)
                     {
-                        int _index1 = index + i - wcount;
-                        int _trueIndex1 = _index1 % loopcount;
+                        int dataIndex = index + i - wcount;
+                        int poolIndex = dataIndex % loopcount;
 
-                        if (Items == null || Items.Count <= _trueIndex1 || Items[_trueIndex1] == null)
+                        if (Items == null || Items.Count <= poolIndex || Items[poolIndex] == null)
                         {
                             return;
                         }
 
                         //upgridItem
-                        SetItemPosition(Items[_trueIndex1].transform, _index1);
+                        SetItemPosition(Items[poolIndex].transform, dataIndex);
 
-                        Items[_trueIndex1].name = _index1.ToString();
-                        Items[_trueIndex1].SetActive(_index1 < DataCount);
+                        Items[poolIndex].name = dataIndex.ToString();
+                        Items[poolIndex].SetActive(dataIndex < DataCount);
 
-                        SortItemSiblingIndex(_index1);
-                        if (_index1 < DataCount)
+                        SortItemSiblingIndex(dataIndex);
+                        if (dataIndex < DataCount)
                         {
-                            UpItem(Items[_trueIndex1].transform, _index1);
+                            UpItem(Items[poolIndex].transform, dataIndex);
                         }
                     }
 
@@ -785,12 +785,12 @@ namespace GameLib
 
         public void SortItemSiblingIndex(int nowItemIdex)
         {
-            int _index1 = nowItemIdex % loopcount;
+            int poolIndex = nowItemIdex % loopcount;
             if (!ItemSortIsInverse)
             {
                 return;
             }
-            GameObject go = Items[_index1];
+            GameObject go = Items[poolIndex];
             // Only applies when ItemSortIsInverse is set. Items further from NowIndex get lower
             // sibling indices, so earlier entries draw on top.
             int sort = loopcount - (nowItemIdex - NowIndex);
