@@ -191,22 +191,22 @@ namespace GameLib
                         List<MapTileData> mapTileDatas = MapNet.HandleMapInfo(Erls, true);
                         for (int i = 0; i < mapTileDatas.Count; i++)
                         {
-                            MapInfoType type1 = MapModel.Instance.GetSameMapInfoType(mapTileDatas[i].Type);
-                            if (!localCacheDatas.ContainsKey(type1))
+                            MapInfoType sameType = MapModel.Instance.GetSameMapInfoType(mapTileDatas[i].Type);
+                            if (!localCacheDatas.ContainsKey(sameType))
                             {
-                                localCacheDatas.Add(type1, new List<MapTileData>());
+                                localCacheDatas.Add(sameType, new List<MapTileData>());
                             }
                             // Role tiles that belong to the current player are left out, so the
                             // own city never shows in the list.
                             if (mapTileDatas[i].Type != MapInfoType.role_show || (mapTileDatas[i].Type == MapInfoType.role_show && !((MapTileRoleData)mapTileDatas[i]).OtherplayerInfo.uid.Equals(PlayerModel.Inst.Uid)))
                             {
-                                if (localCacheDatas.ContainsKey(type1))
+                                if (localCacheDatas.ContainsKey(sameType))
                                 {
-                                    localCacheDatas[type1].Add(mapTileDatas[i]);
+                                    localCacheDatas[sameType].Add(mapTileDatas[i]);
                                 }
                                 else
                                 {
-                                    localCacheDatas.Add(type1, new List<MapTileData>() { mapTileDatas[i] });
+                                    localCacheDatas.Add(sameType, new List<MapTileData>() { mapTileDatas[i] });
                                 }
                             }
                         }
@@ -452,9 +452,9 @@ namespace GameLib
             {
                 for (int j = 0; j < blist.Count; j++)
                 {
-                    MapTileData mapTileData = blist[j];
-                    MapTileData mapTileData1 = returnList[i];
-                    if (mapTileData.u == mapTileData1.u && mapTileData.v == mapTileData1.v)
+                    MapTileData excludedTile = blist[j];
+                    MapTileData returnedTile = returnList[i];
+                    if (excludedTile.u == returnedTile.u && excludedTile.v == returnedTile.v)
                     {
                         returnList.RemoveAt(i);
                         break;
