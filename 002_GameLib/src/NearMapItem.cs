@@ -23,7 +23,7 @@ namespace GameLib
         Transform info;
         AorText lvText;
         AorButton checkBtn;
-        AorButton jummBtn;
+        AorButton posBtn;
         AorButton collectBtn;
 
         public override void OnAwake()
@@ -35,7 +35,7 @@ namespace GameLib
             gotobtn = info.Find("Btn_Goto").GetComponent<AorButton>();
             lvText = mTran.Find("Lv/text").GetComponent<AorText>();
             checkBtn = info.Find("CheckBtn").GetComponent<AorButton>();
-            jummBtn = info.Find("PosBtn").GetComponent<AorButton>();
+            posBtn = info.Find("PosBtn").GetComponent<AorButton>();
             collectBtn = info.Find("CollectBtn").GetComponent<AorButton>();
         }
 
@@ -125,10 +125,10 @@ namespace GameLib
             });
 
             //显示坐标
-            var posText = jummBtn.transform.Find("Text").GetComponent<UnityEngine.UI.Text>();
+            var posText = posBtn.transform.Find("Text").GetComponent<UnityEngine.UI.Text>();
             posText.text = Lang.get("Common_PositionShow", data.u, data.v);
-            jummBtn.onClick = new Button.ButtonClickedEvent();
-            jummBtn.onClick.AddListener(() =>
+            posBtn.onClick = new Button.ButtonClickedEvent();
+            posBtn.onClick.AddListener(() =>
             {
                 ShowWindowManager.Instance.CloseUI(Def.eWindowType.NearMapWindow);
                 MapViewController.JumpMapPoint(data.u,data.v, MapJumpType.JustShowSelect);
