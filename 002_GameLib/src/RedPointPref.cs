@@ -499,7 +499,7 @@ namespace GameLib
             if (type == RedPointType.Activity && args.Length > 1)
             {
                 string s = (string)args[1];
-                if (m_Data is string s2 && s2 == s)
+                if (m_Data is string dataString && dataString == s)
                 {
                     UpdateData(type);
                 }
