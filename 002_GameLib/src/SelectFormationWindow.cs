@@ -428,7 +428,7 @@ namespace GameLib
             {
                 PopViewManager.Instance.ShowConfirmView(Lang.get("Map_Army_Tip28", 
                     Lang.get("Num_" + m_currentFormationIndex.ToString()),_townData.Config.name),
-                    Lang.get("Common_Title"), "", (args2) =>
+                    Lang.get("Common_Title"), "", (args) =>
                     {
                         if(_call!=null)
                         {
@@ -812,7 +812,7 @@ namespace GameLib
         {
             string _pos = "";
             string _placeName = "";
-            string matchTimeDesc1 = "";
+            string marchTimeText = "";
             string _cost = "";
 
             // Dragon hole teams show no destination block and update only the auto-supply check.
@@ -839,7 +839,7 @@ namespace GameLib
                     _speedRate = m_formationData.GetNowSpeed(MapUtils.GetMapInfoTypeByUV(new Vector2(m_TeamInfo.Target.u, m_TeamInfo.Target.v)));
                     mFormationWindow.SpeedText.text = Lang.get("VisitRecallView_4", ((int)_speedRate) / 100);
                     matchTimeDesc = TimeUtils.GetMatchTimeDesc(_costTime);
-                    matchTimeDesc1 = matchTimeDesc;
+                    marchTimeText = matchTimeDesc;
                     _cost = Lang.get("SelectFormationView_Destination5", m_TeamInfo.Sample.CostNum, PlayerModel.Inst.GetCoinCount(ResType.Res_Pvp));
                     costNum = m_TeamInfo.Sample.CostNum;
                     break;
@@ -852,7 +852,7 @@ namespace GameLib
 
                         _speedRate = m_formationData.GetNowSpeed(MapUtils.GetMapInfoTypeByUV(new Vector2(m_TeamInfo.GetCaptainUV.x, m_TeamInfo.GetCaptainUV.y)));
                         matchTimeDesc = TimeUtils.GetMatchTimeDesc(_costTime);
-                        matchTimeDesc1 = matchTimeDesc;
+                        marchTimeText = matchTimeDesc;
                         _cost = Lang.get("SelectFormationView_Destination5", m_TeamInfo.Sample.CostNum, PlayerModel.Inst.GetCoinCount(ResType.Res_Pvp));
                         costNum = m_TeamInfo.Sample.CostNum;
                     }
@@ -865,7 +865,7 @@ namespace GameLib
             m_costIcon.LoadImage("Atlas/Common/RGB/Common_RGB", GameUtils.GetResSpriteNameByType_2(ResType.Res_Pvp));
             text_otherStrength.transform.parent.gameObject.SetActive(false);
 
-            marchTime.text = matchTimeDesc1;
+            marchTime.text = marchTimeText;
             m_cost.text = _cost;
             autoSupplyObj.SetActive(m_formationData.IsAutoSupply);
         }
