@@ -176,19 +176,19 @@ namespace GameLib
     private void InitPanelInfo(Transform root, int index)
     {
       var _resType = (ResType)(int)configArr[index].ResId;
-      var root1 = root.Find("DesRoot");
-      root1.ClearChildren();
-      AorButton root2;
+      var desRoot = root.Find("DesRoot");
+      desRoot.ClearChildren();
+      AorButton desButton;
       for (var i = 0; i < configArr[index].getReward.GetLength(0); i++)
       {
         var item = ItemData.GetNewItemData(configArr[index].getReward[i][0], "", (int)configArr[index].getReward[i][1]);
-        var go = awardItem.AddChild(root1);
+        var go = awardItem.AddChild(desRoot);
         go.SetActive(true);
         go.transform.Find("Des").GetComponent<Text>().text = item.count.ToString();
         go.transform.Find("RawImage").GetComponent<AorRawImage>().LoadImage(item.baseData.alphaIcon);
       }
-      root2 = root1.GetComponent<AorButton>();
-      UIUtils.JustAddOneButtonEvent(root2, () =>
+      desButton = desRoot.GetComponent<AorButton>();
+      UIUtils.JustAddOneButtonEvent(desButton, () =>
       {
         mAwardDesPanel.SetActive(true);
       });
