@@ -194,20 +194,20 @@ namespace GameLib
 
         }
 
-        private List<SociatySystemIconFigureConfig> _array1;
-        private List<SociatySystemIconConfig> _array2;
+        private List<SociatySystemIconFigureConfig> _bgConfigs;
+        private List<SociatySystemIconConfig> _logoConfigs;
         void _InitScrollList()
         {
 
-            if (_array1 == null)
+            if (_bgConfigs == null)
             {
-                _array1 = new List<SociatySystemIconFigureConfig>();
-                ConfigManager.Instance.GetConfigDic(_array1);
+                _bgConfigs = new List<SociatySystemIconFigureConfig>();
+                ConfigManager.Instance.GetConfigDic(_bgConfigs);
             }
 
             // The row callback writes the static index and _iconInfo.bg together so the highlight
             // and the flag data stay the same.
-            bgScrollList.StartUpdataDragInfo(_array1.Count, (item, _index) =>
+            bgScrollList.StartUpdataDragInfo(_bgConfigs.Count, (item, _index) =>
             {
                 CallBack<long> call = (selectID) =>
                 {
@@ -217,18 +217,18 @@ namespace GameLib
                 };
                 // Rows are reused while scrolling; GameUtils.AddComponent is used here and in the
                 // emblem list.
-                GameUtils.AddComponent<FlagEditItem>(item.gameObject).InitData(_array1[_index], FlagType.Bg, bgSelectIndex, call);
+                GameUtils.AddComponent<FlagEditItem>(item.gameObject).InitData(_bgConfigs[_index], FlagType.Bg, bgSelectIndex, call);
             });
             // Scrolls to the selected shape by using its config id as a list index, which holds
             // only when ids match list positions.
             bgScrollList.ResetItemListShow((int)bgSelectIndex);
-            if (_array2 == null)
+            if (_logoConfigs == null)
             {
-                _array2 = new List<SociatySystemIconConfig>();
-                ConfigManager.Instance.GetConfigDic(_array2);
+                _logoConfigs = new List<SociatySystemIconConfig>();
+                ConfigManager.Instance.GetConfigDic(_logoConfigs);
             }
 
-            logoScrollList.StartUpdataDragInfo(_array2.Count, (item, _index) =>
+            logoScrollList.StartUpdataDragInfo(_logoConfigs.Count, (item, _index) =>
             {
                 CallBack<long> call = (selectID) =>
                 {
@@ -236,7 +236,7 @@ namespace GameLib
                     _iconInfo.logo = (int)selectID;
                     SociatyData.SetFlag(_currentSociatyFlag, _iconInfo, true, true);
                 };
-                GameUtils.AddComponent<FlagEditItem>(item.gameObject).InitData(_array2[_index], FlagType.Logo, logoSelectIndex, call);
+                GameUtils.AddComponent<FlagEditItem>(item.gameObject).InitData(_logoConfigs[_index], FlagType.Logo, logoSelectIndex, call);
             });
             logoScrollList.ResetItemListShow((int)logoSelectIndex);
         }
