@@ -101,22 +101,22 @@ namespace GameLib
             editCountryBtn = transform.Find("root/EditPanel/editCountry/Btn").GetComponent<AorButton>();
             // Passed to the country picker, which runs it after a change so this screen reloads
             // the icon from the model.
-            CallBack _call = new CallBack(() => {
+            CallBack countryCallback = new CallBack(() => {
                 CountryModel.Inst.LoadCountry(mCountry, SociatySystemModel.Inst.MySociatyData.Country);
             });
             UIUtils.JustAddOneButtonEvent(editCountryBtn, () => {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditCountryWindow, ELoadType.Default, _call);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditCountryWindow, ELoadType.Default, countryCallback);
             });
 
             editFlagBtn = transform.Find("root/EditPanel/editIcon/Btn").GetComponent<AorButton>();
             // Passed to the flag editor, which runs it after a change so the flag is rebuilt from
             // the model's IconInfoData.
-            CallBack _call2 = new CallBack(() => {
+            CallBack flagCallback = new CallBack(() => {
                 SociatyData.SetFlag(iconRoot, SociatySystemModel.Inst.MySociatyData.IconInfoData, true, true);
             });
             SociatyData.SetFlag(iconRoot, SociatySystemModel.Inst.MySociatyData.IconInfoData, true, true);
             UIUtils.JustAddOneButtonEvent(editFlagBtn, () => {
-                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditFlagWindow, ELoadType.Default, _call2);
+                ShowWindowManager.Instance.OpenUI(Def.eWindowType.SociatyEditFlagWindow, ELoadType.Default, flagCallback);
             });
 
             this.mPlaceholderSX.text = SociatySystemModel.Inst.MySociatyData.NameSX;
