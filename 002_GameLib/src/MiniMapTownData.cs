@@ -115,7 +115,7 @@ namespace GameLib
                 level = GetLvByExp(exp);
                 if (_oldLv != level)
                 {
-                    Main.Inst.GlobalEvent.DispatchEvent((Enum)eName.OnCityLvUp, _oldLv, level, this);
+                    Main.Inst.GlobalEvent.DispatchEvent(eName.OnCityLvUp, _oldLv, level, this);
                     // An old level of 0 means the level was never computed, so the buildings are
                     // only pushed to the new level on a real upgrade.
                     if (_oldLv != 0)
@@ -317,7 +317,7 @@ namespace GameLib
         {
             if (!NaarCityPosList.ContainsKey(_size))
             {
-                var _furnacePos = MapUtils.GetMapInfoAreaPosList(config.UVCoord[0],config.UVCoord[1], (int)_size, this.config.type);
+                var _furnacePos = MapUtils.GetMapInfoAreaPosList(config.UVCoord[0],config.UVCoord[1], _size, this.config.type);
                 NaarCityPosList.Add(_size, _furnacePos);
             }
             return NaarCityPosList[_size];
