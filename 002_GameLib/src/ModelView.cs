@@ -231,7 +231,7 @@ namespace GameLib
                     modelAnimator.Play(aniName, 0, startTime);
                 else
                 {
-                    Log.Warning(new string[]{ gameObject.name, "默认层不存在此动画或模型未激活",aniName,(bool)modelAnimator.gameObject.activeInHierarchy+"" });
+                    Log.Warning(new string[]{ gameObject.name, "默认层不存在此动画或模型未激活",aniName,modelAnimator.gameObject.activeInHierarchy+"" });
                     return;
                 }
 
@@ -285,7 +285,7 @@ namespace GameLib
                     modelAnimator.CrossFade(aniName, transitionDuration);
                 else
                 {
-                    Log.Warning(new string[] { modelAnimator.name, "默认层不存在此动画或模型未激活", aniName, (bool)modelAnimator.gameObject.activeInHierarchy + "" });
+                    Log.Warning(new string[] { modelAnimator.name, "默认层不存在此动画或模型未激活", aniName, modelAnimator.gameObject.activeInHierarchy + "" });
                     return;
                 }
 
