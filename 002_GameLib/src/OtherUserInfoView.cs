@@ -64,24 +64,24 @@ namespace GameLib
 
             // StartArgs must be a non-empty object array with a UserData first; every later read
             // assumes m_nData is set.
-            m_nData = (m_kAorWindow.StartArgs as object[])[0] as UserData;
+            m_nData = m_kAorWindow.StartArgs[0] as UserData;
             // Each flag is read only when the array reaches its index, so a caller may pass one to
             // five entries and any missing flag keeps its default.
-            if ((m_kAorWindow.StartArgs as object[]).Length > 1)
+            if (m_kAorWindow.StartArgs.Length > 1)
             {
-                m_bShowShieldBtn = (bool)(m_kAorWindow.StartArgs as object[])[1];
+                m_bShowShieldBtn = (bool)m_kAorWindow.StartArgs[1];
             }
-            if ((m_kAorWindow.StartArgs as object[]).Length > 2)
+            if (m_kAorWindow.StartArgs.Length > 2)
             {
-                m_bShowInviteBtn = (bool)(m_kAorWindow.StartArgs as object[])[2];
+                m_bShowInviteBtn = (bool)m_kAorWindow.StartArgs[2];
             }
-            if ((m_kAorWindow.StartArgs as object[]).Length > 3)
+            if (m_kAorWindow.StartArgs.Length > 3)
             {
-                m_bShowContactBtn = (bool)(m_kAorWindow.StartArgs as object[])[3];
+                m_bShowContactBtn = (bool)m_kAorWindow.StartArgs[3];
             }
-            if ((m_kAorWindow.StartArgs as object[]).Length > 4)
+            if (m_kAorWindow.StartArgs.Length > 4)
             {
-                m_bShowReportBtn = (bool)(m_kAorWindow.StartArgs as object[])[4];
+                m_bShowReportBtn = (bool)m_kAorWindow.StartArgs[4];
             }
 
             m_ItemRoot = transform.Find("Info/root/ItemRoot");
