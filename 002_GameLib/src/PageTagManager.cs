@@ -216,7 +216,7 @@ namespace GameLib
 
                 if (OnInitTagCallback != null)
                 {
-                    OnInitTagCallback((int)i, itemCell);
+                    OnInitTagCallback(i, itemCell);
                 }
             }
             // Cells past the new tag count stay cached but are hidden, so a later call with more
