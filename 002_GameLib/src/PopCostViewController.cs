@@ -48,7 +48,7 @@ namespace GameLib
             m_kAorWindow = this.GetComponent<HonorFore.GUI.AorUI.layout.AorWindowBase>();
             // StartArgs must be an object[] whose first element is the PopViewInfo; a null info
             // fails in InitData.
-            m_curShowInfo = (m_kAorWindow.StartArgs as object[])[0] as PopViewInfo;
+            m_curShowInfo = m_kAorWindow.StartArgs[0] as PopViewInfo;
 
             InitData();
         }
