@@ -191,7 +191,7 @@ namespace GameLib
         {
             // StartArgs must be an object array whose first entry is a PopViewInfo; anything else
             // fails here with a null reference.
-            m_curShowInfo = (m_kAorWindow.StartArgs as object[])[0] as PopViewInfo;
+            m_curShowInfo = m_kAorWindow.StartArgs[0] as PopViewInfo;
             InitData();
         }
         private void InitData()
@@ -754,7 +754,7 @@ namespace GameLib
                 {
                     // Unlimited steps grow tenfold every 3 seconds of holding: 1 from 3 to 6 s, 10
                     // from 6 to 9 s, 100 after that. No upper clamp applies.
-                    m_nCurBuyNum = m_nCurBuyNum + (int)Mathf.Pow((long)10, ((int)pressTime - 3) / 3);
+                    m_nCurBuyNum = m_nCurBuyNum + (int)Mathf.Pow(10, ((int)pressTime - 3) / 3);
                 }
                
             }
