@@ -35,7 +35,7 @@ namespace GameLib
         {
             // StartArgs must be an object array whose first element is a string; anything else
             // throws here.
-            string param = (string)((object[])m_kAorWindow.StartArgs)[0];
+            string param = (string)m_kAorWindow.StartArgs[0];
 
             m_txtContent.text = param;
         }
