@@ -84,7 +84,7 @@ namespace GameLib
 
         void OnOpen()
         {
-            m_curShowInfo = (m_kAorWindow.StartArgs as object[])[0] as PopViewInfo;
+            m_curShowInfo = m_kAorWindow.StartArgs[0] as PopViewInfo;
             InitData();
         }
 
