@@ -183,7 +183,7 @@ namespace GameLib
                 // matches this building's SID, or when the building SID equals the event's action
                 // type, as for function queues.
                 if ((actionType == (int)MSGQueueType.BuildingUpgrade || actionType == (int)MSGQueueType.BuildingDismantle)
-                    && sid == curBuildingItemData.SID || curBuildingItemData.SID == (int)actionType)
+                    && sid == curBuildingItemData.SID || curBuildingItemData.SID == actionType)
                     RefreshView();
             }
         }
@@ -195,7 +195,7 @@ namespace GameLib
             {
                 // The window closes when the finished city-defence build matches this building's
                 // SID.
-                if (curBuildingItemData.SID == (int)actionType)
+                if (curBuildingItemData.SID == actionType)
                     OnClose();
             }
         }
