@@ -34,7 +34,7 @@ namespace GameLib
 			// The separator is read from global config on every bind; until then it is empty, and
 			// IndexOf of an empty string returns 0, which the "> 0" checks below treat as no
 			// match.
-			mMergeJudgeString = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<GlobalConfig>((long)0x45L).value;
+			mMergeJudgeString = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<GlobalConfig>(0x45L).value;
 			mBG = this.transform.Find("BG").GetComponent<Image>();
 			mRankOrderIcon = this.transform.Find("Rank123").GetComponent<AorImage>();
 			mFirstWriting = this.transform.Find("FirstWriting").GetComponent<Text>();
