@@ -227,7 +227,7 @@ namespace GameLib
 
                                 MailModel.Instance.GetAllUnreadOrUnattachCount();
 
-                                ErlArray ea = (ErlType)erlArray.Value[0] as ErlArray;
+                                ErlArray ea = erlArray.Value[0] as ErlArray;
 
                                 GetAwardManager.Instance.ShowGetAwardWindow(PlayerModel.Inst.ParseAward(ea, 2), AwardCloseType.AutoClose);
                                 Close();
