@@ -2582,7 +2582,7 @@ namespace GameLib
             }
             RiseStageCellConfig cConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RiseStageCellConfig>(sid);
             // Money is cast to int for the check, so costs are expected to fit in an int.
-            if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Money, (int)cConfig.Money))
+            if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Money, cConfig.Money))
             {
                 ret = false;
                 return ret;
@@ -2657,7 +2657,7 @@ namespace GameLib
                 }
             }
 
-            if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Money, (int)config.Money))
+            if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Money, config.Money))
             {
                 if (bNeedLog)
                 {
@@ -2704,7 +2704,7 @@ namespace GameLib
                 }
             }
 
-            if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Money, (int)config.Money))
+            if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Money, config.Money))
             {
                 return RiseStageLimitType.Material;
             }
@@ -2726,7 +2726,7 @@ namespace GameLib
             for (int id = 0; id < idArray.Count; id++)
             {
                 RiseStageCellConfig cConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RiseStageCellConfig>(idArray[id]);
-                if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Money, (int)cConfig.Money))
+                if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Money, cConfig.Money))
                 {
                     ret = false;
                     return ret;
@@ -2762,7 +2762,7 @@ namespace GameLib
             nStage = nStage > this.MaxStage ? this.MaxStage : nStage;
             // At max stage there is no next stage to reach, so one-key rising is refused before
             // any config is loaded.
-            if (nStage >= (int)MaxStage)
+            if (nStage >= MaxStage)
             {
                 return false;
             }
@@ -2839,7 +2839,7 @@ namespace GameLib
             int nStage = Stage;
 
             nStage = nStage > this.MaxStage ? this.MaxStage : nStage;
-            if (nStage >= (int)MaxStage)
+            if (nStage >= MaxStage)
             {
                 return false;
             }
@@ -2849,7 +2849,7 @@ namespace GameLib
                 return false;
             }
             int allMoney = config.Money;
-            if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Money, (int)allMoney))
+            if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Money, allMoney))
             {
                 return false;
             }
@@ -2906,7 +2906,7 @@ namespace GameLib
             for (int i = 0; i < list.Count; i++)
             {
                 RiseStageCellConfig cConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RiseStageCellConfig>(list[i]);
-                int needMoney = (int)cConfig.Money;
+                int needMoney = cConfig.Money;
                 // The running money total starts from the player's coins, and each cell tried
                 // subtracts its money in order.
                 remainingMoney = remainingMoney - needMoney;
@@ -3115,7 +3115,7 @@ namespace GameLib
             }
 
             // Money is checked only once all ten cells are lit.
-            if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Money, (int)config.Money))
+            if (!PlayerModel.Inst.CheckCoinEnough(ResType.Res_Money, config.Money))
             {
                 if (bNeedLog)
                 {
