@@ -60,7 +60,7 @@ namespace GameLib
 		
 		public override ItemConfig NewBasdData (long sid)
 		{
-			return ConfigManager.Instance.GetConfigFromDic<RoleConfig>(sid) as ItemConfig;
+			return ConfigManager.Instance.GetConfigFromDic<RoleConfig>(sid);
 		}
 
 		/// <summary>
