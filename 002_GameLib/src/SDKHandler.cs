@@ -528,11 +528,11 @@ public class SDKHandler
 	{
 		if(Application.platform==RuntimePlatform.IPhonePlayer)
 		{
-			SendSDKMsg(SEND_START_RECORD_VEDIO,((object)iurl).ToString(), quality.ToString(), vedioMaxTime.ToString());
+			SendSDKMsg(SEND_START_RECORD_VEDIO,iurl.ToString(), quality.ToString(), vedioMaxTime.ToString());
 		}
 		else if(Application.platform==RuntimePlatform.Android)
 		{
-			SendSDKMsg(SEND_START_RECORD_VEDIO,((object)aurl).ToString(), quality.ToString(), vedioMaxTime.ToString());
+			SendSDKMsg(SEND_START_RECORD_VEDIO,aurl.ToString(), quality.ToString(), vedioMaxTime.ToString());
 		}
 	}
 
