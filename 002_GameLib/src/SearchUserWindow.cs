@@ -41,13 +41,13 @@ namespace GameLib
 
             // Both args are optional; if absent, m_kOp keeps its enum default and m_kArg stays
             // null, which every use checks for.
-            if ((m_kAorWindow.StartArgs as object[]).Length >= 1)
+            if (m_kAorWindow.StartArgs.Length >= 1)
             {
-                m_kOp = (SearchUserOp)(m_kAorWindow.StartArgs as object[])[0];
+                m_kOp = (SearchUserOp)m_kAorWindow.StartArgs[0];
             }
-            if ((m_kAorWindow.StartArgs as object[]).Length >= 2)
+            if (m_kAorWindow.StartArgs.Length >= 2)
             {
-                m_kArg = (m_kAorWindow.StartArgs as object[])[1] as SearchUserOpArg;
+                m_kArg = m_kAorWindow.StartArgs[1] as SearchUserOpArg;
             }
         }
 
