@@ -86,9 +86,9 @@ namespace GameLib
                 {
                     return;
                 }
-                ErlArray type1 = m.GetValue("msg") as ErlArray;
+                ErlArray replyArray = m.GetValue("msg") as ErlArray;
                 if (callback != null) {
-                    callback.Invoke(type1 );
+                    callback.Invoke(replyArray );
                 }
             });
         }
@@ -106,9 +106,9 @@ namespace GameLib
                 {
                     return;
                 }
-                ErlArray type1 = m.GetValue("msg") as ErlArray;
+                ErlArray replyArray = m.GetValue("msg") as ErlArray;
                 if (callback != null) {
-                    callback.Invoke(type1 );
+                    callback.Invoke(replyArray );
                 }
             });
         }
@@ -124,10 +124,10 @@ namespace GameLib
                 {
                     return;
                 }
-                ErlArray type1 = m.GetValue("msg") as ErlArray;
+                ErlArray replyArray = m.GetValue("msg") as ErlArray;
                 if (callback != null) 
                 {
-                    callback.Invoke(type1 );
+                    callback.Invoke(replyArray );
                 }
             });
         }
@@ -150,9 +150,9 @@ namespace GameLib
                 }
                 // The reply is treated as a bag item-use reply, so inventory changes are applied
                 // before the callback runs.
-                ErlArray type1 = getNet<BagNet>().HandleBagItemUse(m, null) as ErlArray;
+                ErlArray replyArray = getNet<BagNet>().HandleBagItemUse(m, null);
                 if (callback != null) {
-                    callback.Invoke(type1 );
+                    callback.Invoke(replyArray );
                 }
             });
         }
@@ -163,7 +163,7 @@ namespace GameLib
                 {
                     // A direct cast, so a "msg" that is not an ErlType throws here rather than
                     // reaching the null check.
-                    ErlType type = (ErlType)msg.GetValue("msg");
+                    ErlType type = msg.GetValue("msg");
                     if (type == null)
                     {
                         return;
