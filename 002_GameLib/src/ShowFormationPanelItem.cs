@@ -1255,7 +1255,7 @@ namespace GameLib
                             }
                             else
                             {
-                                bool isLock = (bool)(formationData.PositionDataArray[i].State == -1);
+                                bool isLock = (formationData.PositionDataArray[i].State == -1);
                                 // The child named after formationHeroMaxCount is the dragon mount
                                 // and is never a hero drop target; locked slots are skipped too.
                                 if (!_t.name.Equals(FormationData.formationHeroMaxCount.ToString()) && !isLock)
