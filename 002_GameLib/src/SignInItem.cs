@@ -29,19 +29,19 @@ namespace GameLib
             m_callBack = callBack;
             m_Transform = transform;
             m_Double = m_Transform.Find("Double");
-            ((Component) m_Double).gameObject.SetActive(false);
+            m_Double.gameObject.SetActive(false);
             m_KeepOn = m_Transform.Find("KeepOn");
-            ((Component) m_KeepOn).gameObject.SetActive(false);
+            m_KeepOn.gameObject.SetActive(false);
             m_Signed = m_Transform.Find("Signed");
-            m_ItemPref = ((Component) m_Transform.Find("BagItem")).GetComponent<ItemPref>();
-            ((Component) m_Signed).gameObject.SetActive(false);
+            m_ItemPref = m_Transform.Find("BagItem").GetComponent<ItemPref>();
+            m_Signed.gameObject.SetActive(false);
             OnRefresh();
             m_ItemPref.SetData(currentSignInData.Data, false, false);
             // A Times above 1 marks a day with a VIP multiple reward, so its badge shows the VIP
             // level it needs.
             if (currentSignInData.mSignInConfig.Times > 1)
             {
-                ((Component) m_Double).gameObject.SetActive(true);
+                m_Double.gameObject.SetActive(true);
                 Text text = m_Double.Find("Text").GetComponent<Text>();
                 text.text = "VIP" + data.mSignInConfig.VipLevel + Lang.get("SignInItem_1");
             }
@@ -78,7 +78,7 @@ namespace GameLib
                         m_ItemPref.AddEffect("Effect/uiEffect/UI_meiriqiandao_effect/ui_qiandao_effect",
                             Def.eWindowType.SignInWindow);
                     }
-                    ((Component) m_KeepOn).gameObject.SetActive(true);
+                    m_KeepOn.gameObject.SetActive(true);
 
                     // A player below the needed VIP level gets a recharge prompt instead of the
                     // claim callback.
@@ -109,14 +109,14 @@ namespace GameLib
 
                 m_ItemPref.ShowEffect(false);
             }
-            ((Component) m_KeepOn).gameObject.SetActive(false);
+            m_KeepOn.gameObject.SetActive(false);
 
             // The keep-on mark was cleared just above, so only this block decides its final state.
             if (currentSignInData.mSignInConfig.Times > 1)
             {
                 if (currentSignInData == SignInModel.Instance.TodaySignInData)
                 {
-                    ((Component) m_KeepOn).gameObject.SetActive(
+                    m_KeepOn.gameObject.SetActive(
                         (SignInModel.Instance.TodaySignInData == currentSignInData) && currentSignInData.Signed &&
                         !(2 == SignInModel.Instance.SignedFlag));
 
@@ -125,18 +125,18 @@ namespace GameLib
                     bool signed = currentSignInData.Signed &&
                                   currentSignInData.mSignInConfig.VipLevel <= PlayerModel.Inst.VipLv &&
                                   !SignInModel.Instance.CanKeepOn;
-                    ((Component) m_Signed).gameObject.SetActive(signed);
+                    m_Signed.gameObject.SetActive(signed);
                     m_ItemPref.SetItemGray(signed);
                 }
                 else
                 {
-                    ((Component) m_Signed).gameObject.SetActive(currentSignInData.Signed);
+                    m_Signed.gameObject.SetActive(currentSignInData.Signed);
                     m_ItemPref.SetItemGray(currentSignInData.Signed);
                 }
             }
             else
             {
-                ((Component) m_Signed).gameObject.SetActive(currentSignInData.Signed);
+                m_Signed.gameObject.SetActive(currentSignInData.Signed);
                 m_ItemPref.SetItemGray(currentSignInData.Signed);
             }
         }
