@@ -84,7 +84,7 @@ namespace GameLib
             {
                 // Stored resources must cover the exp still missing for the current level, e.g.
                 // 1000 needed and 700 held leaves 300 to price.
-                int value = (int)(GetMiniData().GetExpByLv(GetMiniData().Lv) - GetMiniData().Exp);
+                int value = GetMiniData().GetExpByLv(GetMiniData().Lv) - GetMiniData().Exp;
                 Dictionary<ResType, long> resourceType = LvConfig.GetUpgradeResCost(GetMiniData().TownType, value);
                 foreach (var res in resourceType)
                 {
