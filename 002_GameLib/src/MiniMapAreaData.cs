@@ -51,8 +51,7 @@ namespace GameLib
                     return Color.white;
                 }
                 SociatyInfluenceColorConfig colorConfig = ConfigManager.Instance.GetConfigFromDic<SociatyInfluenceColorConfig>(OccupySociatyColorId);
-                Color temp = (Color)colorConfig.ShowColor;
-                return temp;
+                return (Color)colorConfig.ShowColor;
             }
         }
 
