@@ -251,9 +251,7 @@ namespace GameLib
                 _sumValue = _lvConfig.GetTownLvAttrValue(TownType, TownLvAttrType.InsideWallHp);
                 double _initData = _sumValue;
                 _initData = MapTownModel.Instance.CaleBaseHpForTownCycle(SID, _initData);
-                int _int_sumValue = (int)Math.Ceiling(_initData);
-
-                return _int_sumValue;
+                return (int)Math.Ceiling(_initData);
             }
         }
 
@@ -285,9 +283,7 @@ namespace GameLib
                 _sumValue = _lvConfig.GetTownLvAttrValue(TownType, TownLvAttrType.BarracksCapacity);
                 double _initData = _sumValue;
                 _initData = MapTownModel.Instance.CaleBaseHpForTownCycle(SID, _initData);
-                int _int_sumValue = (int)Math.Ceiling(_initData);
-
-                return _int_sumValue;
+                return (int)Math.Ceiling(_initData);
             }
         }
 
