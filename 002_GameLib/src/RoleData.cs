@@ -552,8 +552,7 @@ namespace GameLib
         /// <returns></returns>
         public double GetAddBattleFixedPropValue(PropType type)
         {
-            double fValue = m_propMagicDragonBattleDic[type];
-            return fValue;
+            return m_propMagicDragonBattleDic[type];
         }
         /// <summary>
         /// 获取最终百分比乘数(战场使用)
@@ -1117,8 +1116,7 @@ namespace GameLib
         /// <returns></returns>
         public bool CanWearEquipment(long sid)
         {
-            bool ret = true;
-            return ret;
+            return true;
         }
 
         public bool IsWearingDecoration(long sid)
@@ -2111,8 +2109,7 @@ namespace GameLib
             get
             {
                 PropType type = PropType.SkillReduction;
-                double value = GetAllPercentValue(type) + GetAddBattlePercentValue(type);
-                return value;
+                return GetAllPercentValue(type) + GetAddBattlePercentValue(type);
             }
         }
         /// <summary>
@@ -2123,8 +2120,7 @@ namespace GameLib
             get
             {
                 PropType type = PropType.SkillRate;
-                double value = GetAllPercentValue(type) + GetAddBattlePercentValue(type);
-                return value;
+                return GetAllPercentValue(type) + GetAddBattlePercentValue(type);
             }
         }
         /// <summary>
@@ -2998,8 +2994,7 @@ namespace GameLib
             string id = (baseConfig.commanderType.ToString() + baseConfig.aptitude.ToString() + stage.ToString());
 
             long sid = StringUtils.Str2Long(id);
-            RiseStageConfig cConfig = HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RiseStageConfig>(sid);
-            return cConfig;
+            return HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<RiseStageConfig>(sid);
         }
         #endregion
 
