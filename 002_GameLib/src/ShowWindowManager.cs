@@ -103,8 +103,7 @@ namespace GameLib
 
         public bool IsWindowExist(string windowName)
         {
-            bool result = _windowDic.ContainsKey(windowName);
-            return result;
+            return _windowDic.ContainsKey(windowName);
         }
 
         private void OnUIOpened(params object[] args)
@@ -936,8 +935,7 @@ namespace GameLib
                 HonorCore.Log.Error("StageConfig中未找到名为" + ParentComponent + "的界面!!!");
                 return null;
             }
-            StageConfig tConfig = _stageConfigDic[ParentComponent];
-            return tConfig;
+            return _stageConfigDic[ParentComponent];
         }
         
         //获取当前阶段窗口信息
