@@ -256,8 +256,7 @@ namespace GameLib
                 // the lookup result is null and the next line throws.
                 if (m_InfluenceColorId == -1) return Color.white;
                 SociatyInfluenceColorConfig mSociatyInfluenceColorConfig = ConfigManager.Instance.GetConfigFromDic < SociatyInfluenceColorConfig>(m_InfluenceColorId);
-                Color color = mSociatyInfluenceColorConfig.ShowColor;
-                return color;
+                return mSociatyInfluenceColorConfig.ShowColor;
             }
         }
 
@@ -1394,8 +1393,7 @@ namespace GameLib
 		/// <returns></returns>
 		public static string GetCountryIconPath(int countryNum)
 		{
-			string path = "";
-			return path;
+			return "";
 		}
 		private static CountryConfig GetCountryData(int countryNum)
 		{
@@ -1723,8 +1721,7 @@ namespace GameLib
 		/// </summary>
 		public SociatyTecData GetTecData(long sid)
 		{
-			SociatyTecData data = SociatyTecDataList.Find(v => v.config.id == sid);
-			return data;
+			return SociatyTecDataList.Find(v => v.config.id == sid);
 		}
 
 		#region 占领城池数据  interface
