@@ -188,10 +188,10 @@ namespace GameLib
 				}
 				else
 				{
-					ErlArray _data2 = _rankers[i-1] as ErlArray;
+					ErlArray rankerData = _rankers[i-1] as ErlArray;
 					rank.text = i.ToString();
-					name.text = _data2.Value[0].GetValueString();
-					score.text = _data2.Value[1].GetValueString();
+					name.text = rankerData.Value[0].GetValueString();
+					score.text = rankerData.Value[1].GetValueString();
 					awardNum.text = ActivityModel.Inst.GetDarkSoulAwardBoxNum(true, i)[0].num.ToString();
 				}
 			}
