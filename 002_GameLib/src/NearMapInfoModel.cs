@@ -355,9 +355,9 @@ namespace GameLib
         }
 
 
-        private bool InCircle(Vector2 circlePoint, Vector2 point2, float radius)
+        private bool InCircle(Vector2 circlePoint, Vector2 point, float radius)
         {
-            float distance = Vector2.Distance(circlePoint, point2);
+            float distance = Vector2.Distance(circlePoint, point);
 
             return distance <= radius;
         }
