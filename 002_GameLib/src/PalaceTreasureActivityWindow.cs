@@ -654,7 +654,7 @@ namespace GameLib
                     {
                         //当走到当前状态时， 计算出当前获得的物品
                         //第几轮显示获得的物品
-                        var curRollIndex = (curWalkStep - 1) / 20;
+                        var curRollIndex = (curWalkStep - 1) / TotalCellsNum;
                         var curRollData = (curRollIndex + 1) * 3;
                         curRollData = curRollData > mCurDrawGetCellIndex.Count || curWalkStep >= mTotalRollSteps ? mCurDrawGetCellIndex.Count : curRollData;
                         for (int i = curRollIndex * 3; i < curRollData; i++)
