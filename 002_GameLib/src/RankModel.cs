@@ -229,7 +229,7 @@ namespace GameLib
             List<RankData> rankDatas = new List<RankData>();
 
             // The end index is capped at 300, the most rows the cache holds.
-            _EndIndex = Mathf.Min(_EndIndex, 300);
+            _EndIndex = Mathf.Min(_EndIndex, cMaxCount);
 
             List<RankData> rankList;
             if (mRankListData.TryGetValue(_Type, out rankList))
