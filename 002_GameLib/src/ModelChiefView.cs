@@ -38,9 +38,9 @@ namespace GameLib
             var go = new GameObject(name);
             // Parked far below the scene until the model has finished loading.
             go.transform.position = new Vector3(0,-99999f, 0);
-            var rvb = go.AddComponent<ModelChiefView>();
-            rvb.config = roleCfg;
-            rvb.camp = camp;
+            var chiefView = go.AddComponent<ModelChiefView>();
+            chiefView.config = roleCfg;
+            chiefView.camp = camp;
             AppMain.Instance.GetManager<SceneManager>().AddGameObject(null, roleCfg.GetModelPath(camp,level), model =>
             {
                 model.transform.localScale = new Vector3(roleCfg.scale, roleCfg.scale, roleCfg.scale);
@@ -49,83 +49,83 @@ namespace GameLib
                 model.name = "root";
                 // The view may be destroyed before the load finishes; the model is then dropped,
                 // but the callback still fires.
-                if (rvb == null)
+                if (chiefView == null)
                 {
                     Destroy(model);
                     if (finishCallBack != null) finishCallBack();
                     return;
                 }
                 // 装入根节点
-                model.transform.SetParent(rvb.transform, false);
+                model.transform.SetParent(chiefView.transform, false);
 
                 // 加载角色动画
-                rvb.modelAnimator = model.gameObject.GetComponent<Animator>();
-                rvb.modelAnimation = model.gameObject.GetComponent<Animation>();
+                chiefView.modelAnimator = model.gameObject.GetComponent<Animator>();
+                chiefView.modelAnimation = model.gameObject.GetComponent<Animation>();
 
                 // Uses the first renderer only, and .material gives this instance its own copy of
                 // the material.
-                rvb._material = model.GetComponentInChildren<Renderer>().material;
-                if(!chiefLight.TryGetValue(roleCfg.id, out rvb._originalLight))
+                chiefView._material = model.GetComponentInChildren<Renderer>().material;
+                if(!chiefLight.TryGetValue(roleCfg.id, out chiefView._originalLight))
                 {
-                    rvb._originalLight = rvb._material.GetFloat(Uniforms._Lighting);
-                    chiefLight.Add(roleCfg.id, rvb._originalLight);
+                    chiefView._originalLight = chiefView._material.GetFloat(Uniforms._Lighting);
+                    chiefLight.Add(roleCfg.id, chiefView._originalLight);
                 }
-                rvb.changLight = light;
+                chiefView.changLight = light;
                 // Example: a base of 0.8 and a light of 1.25 gives 1.0.
-                rvb._material.SetFloat(Uniforms._Lighting, rvb._originalLight * rvb.changLight);
+                chiefView._material.SetFloat(Uniforms._Lighting, chiefView._originalLight * chiefView.changLight);
 
                 // 加影子
                 ModelView.CreateShadowPlane(model, roleCfg.shadowscale);
 
                 // 加挂载点
-                ModelView.CreateModelPoint(rvb, model);
+                ModelView.CreateModelPoint(chiefView, model);
 
                 if (finishCallBack != null) finishCallBack();
             }
             ,customCreate);
-            return rvb;
+            return chiefView;
         }
 
         public static ModelChiefView Create(string path, CallBack finishCallBack = null, System.Action<string, System.Action<GameObject>, ELoadType> customCreate = null)
         {
             var go = new GameObject(path);
             go.transform.position = new Vector3(0, -99999f, 0);
-            var rvb = go.AddComponent<ModelChiefView>();
+            var chiefView = go.AddComponent<ModelChiefView>();
             AppMain.Instance.GetManager<SceneManager>().AddGameObject(null, path, model =>
             {
                 model.transform.localScale = Vector3.one;
                 model.transform.localRotation = Quaternion.identity;
                 model.transform.localPosition = Vector3.zero;
                 model.name = "root";
-                if (rvb == null)
+                if (chiefView == null)
                 {
                     Destroy(model);
                     if (finishCallBack != null) finishCallBack();
                     return;
                 }
                 // 装入根节点
-                model.transform.SetParent(rvb.transform, false);
+                model.transform.SetParent(chiefView.transform, false);
 
                 // 加载角色动画
-                rvb.modelAnimator = model.gameObject.GetComponent<Animator>();
-                rvb.modelAnimation = model.gameObject.GetComponent<Animation>();
+                chiefView.modelAnimator = model.gameObject.GetComponent<Animator>();
+                chiefView.modelAnimation = model.gameObject.GetComponent<Animation>();
 
-                rvb._material = model.GetComponentInChildren<Renderer>().material;
+                chiefView._material = model.GetComponentInChildren<Renderer>().material;
                 // The lighting value defaults to 1 when the shader has no _Lighting property; this
                 // overload does not use the cache.
-                rvb._originalLight = rvb._material.HasProperty(Uniforms._Lighting)? rvb._material.GetFloat(Uniforms._Lighting) : 1;
-                rvb.changLight = 1;
+                chiefView._originalLight = chiefView._material.HasProperty(Uniforms._Lighting)? chiefView._material.GetFloat(Uniforms._Lighting) : 1;
+                chiefView.changLight = 1;
 
                 // 加影子
                 AppMain.Instance.GetManager<HonorFore.Graphics.GraphicsManager>().AddShadow(model);
 
                 // 加挂载点
-                ModelView.CreateModelPoint(rvb, model);
+                ModelView.CreateModelPoint(chiefView, model);
 
                 if (finishCallBack != null) finishCallBack();
             }
             , customCreate);
-            return rvb;
+            return chiefView;
         }
 
         public override void SetModelLight(bool isLight)
