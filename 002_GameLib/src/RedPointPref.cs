@@ -1500,9 +1500,9 @@ namespace GameLib
         /// </summary>
         private void CheckSociatyBuildingBubble_OneKeyHelp()
         {
-            int tyep = RedPointModel.Instance.CheckMainSociatySupport();
+            int bubbleState = RedPointModel.Instance.CheckMainSociatySupport();
 
-            if (tyep == 3)
+            if (bubbleState == 3)
             {
                 isPlayAnimation = true;
                 m_imgBuildingFunctionHintIcon.LoadImage("Atlas/MainBuildingBubbleIcon/RGBA/MainBuildingBubbleIconAtlas_RGBA", GameUtils.GetBuildingBubbleIconNameBy(BuildingBubbleState.OnceKeySociatyHelp), (_ReturnImage) =>
@@ -1516,7 +1516,7 @@ namespace GameLib
                 });
             }
 
-            UpdateView(tyep != 0);
+            UpdateView(bubbleState != 0);
         }
 
         /// <summary>
@@ -1525,8 +1525,8 @@ namespace GameLib
         /// </summary>
         private void CheckBuildingBubble_Altar()
         {
-            int tyep = RedPointModel.Instance.CheckBuildingBubbleAltar();
-            if (tyep == 3)
+            int bubbleState = RedPointModel.Instance.CheckBuildingBubbleAltar();
+            if (bubbleState == 3)
             {
                 isPlayAnimation = true;
                 m_imgBuildingFunctionHintIcon.LoadImage("Atlas/MainBuildingBubbleIcon/RGBA/MainBuildingBubbleIconAtlas_RGBA", GameUtils.GetBuildingBubbleIconNameBy(BuildingBubbleState.CanFreeFete), (_ReturnImage) =>
@@ -1540,7 +1540,7 @@ namespace GameLib
                     FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Altar, ELoadType.Default);
                 });
             }
-            UpdateView(tyep != 0);
+            UpdateView(bubbleState != 0);
         }
 
         /// <summary>
@@ -1552,12 +1552,12 @@ namespace GameLib
         /// </summary>
         private void CheckBuildingBubble_Barrack()
         {
-            int tyep = RedPointModel.Instance.CheckBuildingBubbleBarrack();
+            int bubbleState = RedPointModel.Instance.CheckBuildingBubbleBarrack();
             // The child "BarrackRecruiting" must exist under the hint button, because GetComponent
             // is called on the Find result without a check. It is fetched on every refresh, not
             // only for code 3, because its visibility is reset after the switch.
             TextBounceEffect FunctionHint = m_btnBuildingFunctionHintBtn.transform.Find("BarrackRecruiting").GetComponent<TextBounceEffect>();
-            switch (tyep)
+            switch (bubbleState)
             {
                 case 0:
                     break;
@@ -1640,10 +1640,10 @@ namespace GameLib
 
             // Code 3 shows the text effect in place of the bubble background and icon. Every other
             // code, including 0, restores background and icon and hides the text effect.
-            FunctionHint.gameObject.SetActive(tyep == 3);
-            m_imgBuildingFunctionHintBg.enabled = !(tyep == 3);
-            m_imgBuildingFunctionHintIcon.gameObject.SetActive(!(tyep == 3));
-            UpdateView(tyep != 0);
+            FunctionHint.gameObject.SetActive(bubbleState == 3);
+            m_imgBuildingFunctionHintBg.enabled = !(bubbleState == 3);
+            m_imgBuildingFunctionHintIcon.gameObject.SetActive(!(bubbleState == 3));
+            UpdateView(bubbleState != 0);
         }
 
         /// <summary>
@@ -1678,9 +1678,9 @@ namespace GameLib
 
         private void CheckBuildingBubble_DrillGround()
         {
-            int tyep = RedPointModel.Instance.CheckBuildingBubbleDrillGround();
+            int bubbleState = RedPointModel.Instance.CheckBuildingBubbleDrillGround();
 
-            switch (tyep)
+            switch (bubbleState)
             {
                 case 0:
                     break;
@@ -1713,14 +1713,14 @@ namespace GameLib
                     break;
             }
 
-            UpdateView(tyep != 0);
+            UpdateView(bubbleState != 0);
         }
 
         private void CheckBuildingBubble_WarHall()
         {
-            int tyep = RedPointModel.Instance.CheckBuildingBubbleWarHall();
+            int bubbleState = RedPointModel.Instance.CheckBuildingBubbleWarHall();
 
-            switch (tyep)
+            switch (bubbleState)
             {
                 case 0:
                     break;
@@ -1772,14 +1772,14 @@ namespace GameLib
                     break;
             }
 
-            UpdateView(tyep != 0);
+            UpdateView(bubbleState != 0);
         }
 
         private void CheckBuildingBubble_TradeDock()
         {
-            int tyep = RedPointModel.Instance.CheckBuildingBubble_TradeDock();
+            int bubbleState = RedPointModel.Instance.CheckBuildingBubble_TradeDock();
 
-            switch (tyep)
+            switch (bubbleState)
             {
                 case 0:
                     break;
@@ -1853,13 +1853,13 @@ namespace GameLib
                     break;
             }
 
-            UpdateView(tyep != 0);
+            UpdateView(bubbleState != 0);
         }
 
         private void CheckBuildingBubble_DefensiveWall()
         {
-            int tyep = RedPointModel.Instance.CheckBuildingBubbleDefensiveWall();
-            switch (tyep)
+            int bubbleState = RedPointModel.Instance.CheckBuildingBubbleDefensiveWall();
+            switch (bubbleState)
             {
                 case 0:
                     break;
@@ -1924,7 +1924,7 @@ namespace GameLib
                     break;
             }
 
-            UpdateView(tyep != 0);
+            UpdateView(bubbleState != 0);
         }
 
         private void CheckBuildingBubble_Invalides()
@@ -2057,8 +2057,8 @@ namespace GameLib
         /// </summary>
         private void CheckBuildingBubble_Market()
         {
-            int tyep = RedPointModel.Instance.CheckBuildingBubbleMarket();
-            UpdateView(tyep != 0);
+            int bubbleState = RedPointModel.Instance.CheckBuildingBubbleMarket();
+            UpdateView(bubbleState != 0);
         }
         private void CheckBuildingBubble_Technology()
         {
@@ -2273,8 +2273,8 @@ namespace GameLib
         /// </summary>
         private void CheckBuildingBubble_WineShop()
         {
-            int tyep = RedPointModel.Instance.CheckBuildingBubbleWineShop();
-            if (tyep == 3)
+            int bubbleState = RedPointModel.Instance.CheckBuildingBubbleWineShop();
+            if (bubbleState == 3)
             {
 
                 isPlayAnimation = true;
@@ -2289,7 +2289,7 @@ namespace GameLib
                     FunctionGuide.Instance.GuideBuildingFunction_NoTween(BuildingSID.Lottery, ELoadType.Default);
                 });
             }
-            UpdateView(tyep != 0);
+            UpdateView(bubbleState != 0);
         }
         private void CheckBuildingBubble_EagleTower()
         {
@@ -2478,10 +2478,10 @@ namespace GameLib
         /// </summary>
         public void CheckHeroPalaceMainRed()
         {
-            int tyep = 0;
+            int bubbleState = 0;
             if (HeroPalaceModel.Instance.PalaceIsCanUpLevel())
             {
-                tyep = 2;
+                bubbleState = 2;
                 isPlayAnimation = true;
                 m_imgBuildingFunctionHintIcon.LoadImage("Atlas/MainBuildingBubbleIcon/RGBA/MainBuildingBubbleIconAtlas_RGBA", GameUtils.GetBuildingBubbleIconNameBy(BuildingBubbleState.CanUpgrade), (_ReturnImage) =>
                 {
@@ -2494,7 +2494,7 @@ namespace GameLib
             }
             else if (HeroPalaceModel.Instance.GroupIsCanSetHero())
             {
-                tyep = 1;
+                bubbleState = 1;
                 isPlayAnimation = true;
                 m_imgBuildingFunctionHintIcon.LoadImage("Atlas/MainBuildingBubbleIcon/RGBA/MainBuildingBubbleIconAtlas_RGBA", GameUtils.GetBuildingBubbleIconNameBy(BuildingBubbleState.CanGoFormation), (_ReturnImage) =>
                 {
@@ -2509,13 +2509,13 @@ namespace GameLib
             // found above.
             if (BuildingManager.Inst.IsLock(BuildingSID.HeroPalace))
             {
-                tyep = 0;
+                bubbleState = 0;
             }
             if (!FunctionModel.Instance.IsOpen(FUNCTION_ID.HeroPalace))
             {
-                tyep = 0;
+                bubbleState = 0;
             }
-            UpdateView(tyep != 0);
+            UpdateView(bubbleState != 0);
         }
 
         private void CheckFirstWeekActivity_All()
