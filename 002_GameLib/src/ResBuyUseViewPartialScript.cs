@@ -148,14 +148,14 @@ namespace GameLib
                               nShowViewType, false, 
                     "Atlas/ResBuyUseViewAtlas/RGB/ResBuyUseViewAtlas_RGB");
 
-                int indexx = 0;
+                int typeIndex = 0;
                 // The loop skips the first two children of the tag manager; after that, each child
                 // is matched in order to a type from m_nShowType.
                 for (int i = 2; i < m_kPageTagManager.transform.childCount; i++)
                 {
                     GameObject tempObj = m_kPageTagManager.transform.GetChild(i).Find("StuffUp").gameObject;
-                    m_stuffIcon.Add(m_nShowType[indexx], tempObj);
-                    indexx++;
+                    m_stuffIcon.Add(m_nShowType[typeIndex], tempObj);
+                    typeIndex++;
                 }
                 
                 ShowStuffUpIcon();
