@@ -371,11 +371,11 @@ namespace GameLib
             {
                 return;
             }
-            int haaNum = BagManager.Inst.GetItemDataCountBySid(m_goodsData.Config.goodsId);
+            int ownedCount = BagManager.Inst.GetItemDataCountBySid(m_goodsData.Config.goodsId);
             ResType _ResType = (ResType)m_goodsData.Config.priceType;
             int _cost = m_shopData.OnNeedToCost(m_goodsData.Config.id, true, 1, ShopBoughtGoodsData.BuyTimesType.day);
 
-            PopViewManager.Instance.ShowBuyPopView(m_goodsData.Config, haaNum, _itemData.baseData.name, _BuyPopType, m_shopData.CanBuyCount(m_goodsData.id, 99), _ResType, _cost, true, Lang.get("Shop_Buy"), (num, array) =>
+            PopViewManager.Instance.ShowBuyPopView(m_goodsData.Config, ownedCount, _itemData.baseData.name, _BuyPopType, m_shopData.CanBuyCount(m_goodsData.id, 99), _ResType, _cost, true, Lang.get("Shop_Buy"), (num, array) =>
             {
                 // Recomputed for the quantity picked in the popup, since OnNeedToCost may depend
                 // on how many are bought.
