@@ -58,11 +58,11 @@ namespace GameLib
         /// </summary>
         void SetBtnClick()
         {
-            CallBack eidor = () => {
+            CallBack onEdited = () => {
                 isSelect = !isSelect;
                 mSelect.SetActive(isSelect);
             };
-            mAddMemberWidget.EditorMember(mCurData,eidor);
+            mAddMemberWidget.EditorMember(mCurData,onEdited);
         }
     }
 }
