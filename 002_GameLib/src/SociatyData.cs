@@ -2420,14 +2420,14 @@ namespace GameLib
 		/// <returns></returns>
 		public List<MapBuildingConfig> GetOpenBuildingList()
 		{
-			List<MapBuildingConfig> rlt = new List<MapBuildingConfig>();
+			List<MapBuildingConfig> buildings = new List<MapBuildingConfig>();
 			Dictionary<long, int> dic = GetCanBuildDicByLv(MaxLevel);
 			List<long> keyList = new List<long>(dic.Keys);
 			for (int i = 0; i < keyList.Count; i++)
 			{
-				rlt.Add(ConfigManager.Instance.GetConfigFromDic<MapBuildingConfig>(keyList[i]));
+				buildings.Add(ConfigManager.Instance.GetConfigFromDic<MapBuildingConfig>(keyList[i]));
 			}
-			return rlt;
+			return buildings;
 		}
 
 		#endregion
