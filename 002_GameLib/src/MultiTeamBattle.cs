@@ -261,18 +261,18 @@ namespace GameLib
             {
                 for (int i = 0; i < awardList.Count; i++)
                 {
-                    ItemData id = awardList[i].GetItemData;
-                    if (id != null)
+                    ItemData itemData = awardList[i].GetItemData;
+                    if (itemData != null)
                     {
                         // Awards are split into resources and other items. An award whose item
                         // data is null is dropped.
-                        if (id.IsResType)
+                        if (itemData.IsResType)
                         {
-                            ZiYuna.Add(id);
+                            ZiYuna.Add(itemData);
                         }
                         else
                         {
-                            Zhanliping.Add(id);
+                            Zhanliping.Add(itemData);
                         }
                     }
                 }
@@ -440,18 +440,18 @@ namespace GameLib
             {
                 for (int i = 0; i < awardList.Count; i++)
                 {
-                    ItemData id = awardList[i].GetItemData;
+                    ItemData itemData = awardList[i].GetItemData;
                     // Zero-count awards are skipped. Unlike the report-level ParseAward, a null
                     // item data throws here instead of being dropped.
-                    if (id.count != 0)
+                    if (itemData.count != 0)
                     {
-                        if (id.IsResType)
+                        if (itemData.IsResType)
                         {
-                            ZiYuna.Add(id);
+                            ZiYuna.Add(itemData);
                         }
                         else
                         {
-                            Zhanliping.Add(id);
+                            Zhanliping.Add(itemData);
                         }
                     }
                 }
