@@ -420,14 +420,14 @@ namespace GameLib
             });
 
             //兑换信息
-            ItemConfig bl = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(mCurAcitvityData.mExchageLeftDataSID);
-            mExchangeLeftItem.SetData(bl);
+            ItemConfig exchangeItemConfig = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(mCurAcitvityData.mExchageLeftDataSID);
+            mExchangeLeftItem.SetData(exchangeItemConfig);
             mExchangeLeftItem.ShowName(false);
 
             mExchangeRightItem.SetData(mPalaceCoinConfig);
             mExchangeRightItem.ShowName(false);
 
-            mExchangeDesc.text = Lang.get("TreasurePalace_Tip5", ColorTools.HandlerTextAddColorForquality(bl.quality, bl.name));
+            mExchangeDesc.text = Lang.get("TreasurePalace_Tip5", ColorTools.HandlerTextAddColorForquality(exchangeItemConfig.quality, exchangeItemConfig.name));
 
             //购买框内容
 
