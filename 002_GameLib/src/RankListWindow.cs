@@ -327,10 +327,10 @@ namespace GameLib {
 			System.Array array = System.Enum.GetValues(typeof(RankType));
 			for (int i = 0; i < array.Length; i++)
 			{
-				RankType temp = (RankType)array.GetValue(i);
-				if (IsNeedShowType(temp))
+				RankType rankType = (RankType)array.GetValue(i);
+				if (IsNeedShowType(rankType))
 				{
-					mALLShowRankType.Add(temp);
+					mALLShowRankType.Add(rankType);
 				}
 			}
 			List<string> tagsName = new List<string>();
@@ -488,8 +488,7 @@ namespace GameLib {
 
 		void RefreshItem (Transform Trns, int index)
 		{
-			RankListItem temp = Trns.GetComponent<RankListItem> ();
-			temp.Init (mCurRankData [index]);
+			Trns.GetComponent<RankListItem> ().Init (mCurRankData [index]);
 		}
 		#endregion
 		#region unity Panle要处理的事件
