@@ -132,8 +132,8 @@ namespace GameLib
         {
             // A highlight is 1.5 times the current light, and turning it off restores base times
             // changLight.
-            var l = isLight ? _originalLight * this.changLight *1.5f: _originalLight * this.changLight;
-            _material.SetFloat(Uniforms._Lighting, l);
+            var lighting = isLight ? _originalLight * this.changLight *1.5f: _originalLight * this.changLight;
+            _material.SetFloat(Uniforms._Lighting, lighting);
         }
 
         public override void OnParade()
