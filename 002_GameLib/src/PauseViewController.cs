@@ -91,8 +91,8 @@ namespace GameLib
         /// </summary>
         private void starSet()
         {
-            var bm = AppMain.Instance.GetManager<BattleManager>();
-            var battle = bm.Battle;
+            var battleManager = AppMain.Instance.GetManager<BattleManager>();
+            var battle = battleManager.Battle;
             //一类星
             bool oneStar = battle.Frame <= 1890;
             //二类星
