@@ -80,8 +80,7 @@ namespace GameLib
             CallBack<long> callback = (selectID) => {
                 mSelectID = selectID;
             };
-            CountryItem cc = trans.GetComponent<CountryItem>();
-            cc.InitData(_dataList[index], SociatySystemModel.Inst.MySociatyData.Country, callback);
+            trans.GetComponent<CountryItem>().InitData(_dataList[index], SociatySystemModel.Inst.MySociatyData.Country, callback);
         }
 
         private void _SureBtnOnClick()
