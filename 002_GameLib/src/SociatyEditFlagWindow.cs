@@ -44,8 +44,8 @@ namespace GameLib
             base.OnStart();
             _flagType = FlagType.Bg;
             _aorWindowBase = GetComponent<HonorFore.GUI.AorUI.layout.AorWindowBase>();
-            AorButton cb = transform.Find("Window#/Background/closeBtn/close").GetComponent<AorButton>();
-            UIUtils.JustAddOneButtonEvent(cb, () => {
+            AorButton closeBtn = transform.Find("Window#/Background/closeBtn/close").GetComponent<AorButton>();
+            UIUtils.JustAddOneButtonEvent(closeBtn, () => {
                 ShowWindowManager.Instance.CloseUI(Def.eWindowType.SociatyEditFlagWindow);
             });
             if (_aorWindowBase.StartArgs != null && _aorWindowBase.StartArgs.Length != 0)
