@@ -11,12 +11,10 @@ namespace GameLib
         {
             get
             {
-                float num = 0f;
                 // Progress total comes from the progress config keyed by the same id as the level
                 // config; config must be set before this is read.
-                SociatyLevelProgressConfig configFromDic = ConfigManager.Instance.GetConfigFromDic<SociatyLevelProgressConfig>(this.config.id, null);
-                num = configFromDic.AllProgress;
-                return num;
+                SociatyLevelProgressConfig progressConfig = ConfigManager.Instance.GetConfigFromDic<SociatyLevelProgressConfig>(this.config.id, null);
+                return progressConfig.AllProgress;
             }
         }
         public LevelState State
