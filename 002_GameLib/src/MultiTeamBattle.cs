@@ -185,9 +185,9 @@ namespace GameLib
                     int count = 0;
                     for (int j = 0; j < mDataDic[DataIndexList[i]].TeamGroupInfoList.Count; j++)
                     {
-                        TeamGroupInfo tfi = mDataDic[DataIndexList[i]].TeamGroupInfoList[j];
-                        if (tfi.LeftInfo.Name == PlayerModel.Inst.Nickname ||
-                            tfi.RightInfo.Name == PlayerModel.Inst.Nickname)
+                        TeamGroupInfo groupInfo = mDataDic[DataIndexList[i]].TeamGroupInfoList[j];
+                        if (groupInfo.LeftInfo.Name == PlayerModel.Inst.Nickname ||
+                            groupInfo.RightInfo.Name == PlayerModel.Inst.Nickname)
                         {
                             count += 1;
                         }
@@ -385,8 +385,8 @@ namespace GameLib
                 // creates it.
                 for (int i = 0; i < TeamGroupInfoList.Count; i++)
                 {
-                    TeamGroupInfo tgi = TeamGroupInfoList[i];
-                    if (tgi.IsWin)
+                    TeamGroupInfo groupInfo = TeamGroupInfoList[i];
+                    if (groupInfo.IsWin)
                     {
                         return true;
                     }
