@@ -15,7 +15,7 @@ namespace GameLib
     {
         #region 变量
         //页签的资源数组
-        private List<GameObject> tpyeArry = new List<GameObject>();
+        private List<GameObject> tagObjects = new List<GameObject>();
         #endregion
 
         //页签的间隔值 负值为往左挪 正值为往右
@@ -124,25 +124,25 @@ namespace GameLib
             {
                 // Cells are cached by position and reused; a slot is rebuilt only when the list is
                 // too short or the cached object was destroyed.
-                if (i + 1 > tpyeArry.Count || tpyeArry[i] == null)//如果缓存里面的不存在
+                if (i + 1 > tagObjects.Count || tagObjects[i] == null)//如果缓存里面的不存在
                 {
                     GameObject _obj = UIUtils.AddChild(tagPref, null, true);
                     _obj.SetActive(true);
                     _obj.name = i.ToString();
                     _obj.transform.SetParent(this.transform);
                     _obj.transform.localRotation = Quaternion.Euler(Vector3.zero);
-                    if (i + 1 > tpyeArry.Count)
+                    if (i + 1 > tagObjects.Count)
                     {
-                        tpyeArry.Add(_obj);
+                        tagObjects.Add(_obj);
                     }
                     else
                     {
-                        tpyeArry[i] = _obj;
+                        tagObjects[i] = _obj;
                     }
                     
 
                 }
-                GameObject itemCell = tpyeArry[i];
+                GameObject itemCell = tagObjects[i];
                 if (!itemCell.activeSelf)
                 {
                     itemCell.SetActive(true);
@@ -221,9 +221,9 @@ namespace GameLib
             }
             // Cells past the new tag count stay cached but are hidden, so a later call with more
             // tags can reuse them.
-            for (; i < tpyeArry.Count; i++)//把没用的是设置成不激活
+            for (; i < tagObjects.Count; i++)//把没用的是设置成不激活
             {
-                tpyeArry[i].SetActive(false);
+                tagObjects[i].SetActive(false);
             }
             ReSetTagPos();
         }
@@ -303,7 +303,7 @@ namespace GameLib
             {
                 if (isCanRepetClick)
                 {
-                    GameObject unOnTag = tpyeArry[nowselectIndex];
+                    GameObject unOnTag = tagObjects[nowselectIndex];
                     SetTagShow(unOnTag, false);
 
                     if (callback != null)
@@ -315,12 +315,12 @@ namespace GameLib
             }
             int lastSelectIndex = nowselectIndex;//先保存上一个选中的对象
             // A negative or out-of-range previous index yields null, which SetTagShow ignores.
-            GameObject lastUnSelectObj = lastSelectIndex >= 0 && lastSelectIndex < tpyeArry.Count ? tpyeArry[lastSelectIndex] : null;
+            GameObject lastUnSelectObj = lastSelectIndex >= 0 && lastSelectIndex < tagObjects.Count ? tagObjects[lastSelectIndex] : null;
             SetTagShow(lastUnSelectObj, false);
 
             nowselectIndex = dex;
             // The index is not range-checked here, so dex must refer to a cached cell.
-            GameObject _selectObj = tpyeArry[nowselectIndex];
+            GameObject _selectObj = tagObjects[nowselectIndex];
             SetTagShow(_selectObj, true);
 
             // Selected and unselected visuals can differ in size, so spaced layouts are recomputed
@@ -369,9 +369,9 @@ namespace GameLib
 
             // Hidden cached cells are looped over too, so their sizes still add to the offset of
             // cells after them, but as they sit at the end the visible ones are unaffected.
-            for (int i = 0; i < tpyeArry.Count; i++)
+            for (int i = 0; i < tagObjects.Count; i++)
             {
-                RectTransform _obj = tpyeArry[i].GetComponent<RectTransform>();
+                RectTransform _obj = tagObjects[i].GetComponent<RectTransform>();
                 _obj.localScale = Vector3.one;
                 RectTransform _tr;
                 //获取Select 或者 UnSelect对象 一定是互斥的
@@ -432,7 +432,7 @@ namespace GameLib
         public List<GameObject> GetTagObjects()
         {
             // This returns the cache itself, including hidden cells past the current tag count.
-            return tpyeArry;
+            return tagObjects;
         }
         
         /// <summary>
@@ -443,9 +443,9 @@ namespace GameLib
         public void SetTagEvent(int tagIndex,System.Action action)
         {
             // Only an index beyond the cache is rejected; a negative index is not checked.
-            if(tpyeArry.Count <= tagIndex)
+            if(tagObjects.Count <= tagIndex)
                 return;
-            GameObject go = tpyeArry[tagIndex];
+            GameObject go = tagObjects[tagIndex];
             var btn = UIUtils.GetChild<AorButton>(go, "UnSelect", true);
             // This replaces the click sound and TagClick handler set in InitData, so that tag no
             // longer changes selection until InitData runs again.
