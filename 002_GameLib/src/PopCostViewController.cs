@@ -85,12 +85,12 @@ namespace GameLib
             {
                 ItemData itemData = ItemData.GetNewItemData(info.NeedItemList[i].sid);
 
-                GameObject gb_Item = UIUtils.AddChild(m_itemPrefab, m_Grid.transform);
-                gb_Item.transform.localScale = Vector3.one * 0.7f;
+                GameObject itemGo = UIUtils.AddChild(m_itemPrefab, m_Grid.transform);
+                itemGo.transform.localScale = Vector3.one * 0.7f;
 
-                ItemPref pref = gb_Item.transform.Find("ItemPref").GetComponent<ItemPref>();
+                ItemPref pref = itemGo.transform.Find("ItemPref").GetComponent<ItemPref>();
                 pref.SetData(itemData);
-                Text countText = gb_Item.transform.Find("Lbl_Content_3").GetComponent<Text>();
+                Text countText = itemGo.transform.Find("Lbl_Content_3").GetComponent<Text>();
                 int hasCount = 0;
                 // Ids that are ResType values are counted from the player's currency; all other
                 // ids are looked up in the bag, and a missing entry counts as zero owned.
@@ -116,7 +116,7 @@ namespace GameLib
                 bool isEnough = hasCount < info.NeedItemList[i].NeedCount;
                 if (_canClickOKBtn & isEnough) _canClickOKBtn = false;
 
-                AorButton btnAdd = gb_Item.transform.Find("Btn_Add").GetComponent<AorButton>();
+                AorButton btnAdd = itemGo.transform.Find("Btn_Add").GetComponent<AorButton>();
                 btnAdd.onClick.RemoveAllListeners();
                 btnAdd.onClick.AddListener(() =>
                 {
