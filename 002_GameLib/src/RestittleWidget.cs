@@ -297,8 +297,7 @@ namespace GameLib
                 if (item.useResult[0][0] != ((int)type).ToString())
                     continue;
                 
-                var _itemd = ItemData.GetNewItemData(user[i].Config.goodsId, null, 1);
-                long buffId = _itemd.baseData.buffId;
+                long buffId = ItemData.GetNewItemData(user[i].Config.goodsId, null, 1).baseData.buffId;
                 var buffItem = GetItemByBuffId(buffId, buffs);
                 if (buffItem != null)
                 {
