@@ -586,15 +586,15 @@ namespace GameLib
             }
             float nowShow = View.horizontal ? -Grid.transform.localPosition.x : Grid.transform.localPosition.y;
             Vector3 endPos = Grid.transform.localPosition + moveDis * (View.horizontal ? Vector3.right : Vector3.up);
-            Vector3 vp = Vector3.Lerp(Grid.transform.localPosition, endPos, (dTime / (moveTime * 1000f)));
+            Vector3 nextPos = Vector3.Lerp(Grid.transform.localPosition, endPos, (dTime / (moveTime * 1000f)));
             // The glide stops as soon as the content would cross the start edge.
-            if ((View.horizontal && vp.x <= 0) || (View.vertical && vp.y <= 0))
+            if ((View.horizontal && nextPos.x <= 0) || (View.vertical && nextPos.y <= 0))
             {
                 moveDis = 0;
                 moveTime = 0;
                 return;
             }
-            Grid.transform.localPosition = vp;
+            Grid.transform.localPosition = nextPos;
             moveDis = View.horizontal ? endPos.x - Grid.transform.localPosition.x : endPos.y - Grid.transform.localPosition.y;
             moveTime -= dTime / 1000f;
         }
