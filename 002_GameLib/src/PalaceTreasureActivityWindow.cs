@@ -325,8 +325,8 @@ namespace GameLib
             ItemData idata = mRecordlistData[_Index].GetAward;
 
             // Even rows are transparent and odd rows are tinted, which gives alternating stripes.
-            bool b = _Index % 2 == 0;
-            if (b)
+            bool isEvenRow = _Index % 2 == 0;
+            if (isEvenRow)
             {
                 _Tran.GetComponent<Image>().color = new Color(0, 0, 0, 0);
 
