@@ -88,9 +88,9 @@ namespace GameLib
         public void GetDuplicateRankReplay(int sid, int type)
         {
             // 0代表查看第一名  1代表查看自己
-            long lid = LevelModel.Instance.CurrentLevelItemData.config.id;
+            long levelId = LevelModel.Instance.CurrentLevelItemData.config.id;
             ErlKVMessage msg = new ErlKVMessage("/game/duplicate_port/get_duplicate_rank_replay");
-            msg.AddValue("sid", new ErlInt((int)lid));
+            msg.AddValue("sid", new ErlInt((int)levelId));
             msg.AddValue("type", new ErlInt(type));
             Access(msg, delegate(Connect _Connect, object _ReturnMessage, NetDef.ReceiveFunState _ReceiveState)
             {
