@@ -111,9 +111,9 @@ namespace GameLib {
             long[] roleConfigGetArray = ConfigManager.Instance.GetConfigSidDic<UserIconConfig>();
             for (int i = 0; i < roleConfigGetArray.Length; i++)
             {
-                UserIconConfig con = ConfigManager.Instance.GetConfigFromDic<UserIconConfig>(roleConfigGetArray[i]);
-                if (!con.isCard) 
-                    ConfigArray.Add(con);
+                UserIconConfig iconConfig = ConfigManager.Instance.GetConfigFromDic<UserIconConfig>(roleConfigGetArray[i]);
+                if (!iconConfig.isCard) 
+                    ConfigArray.Add(iconConfig);
             }
 
             // Any count other than two would break the two-way toggle in curSelectRoleConfig, so
