@@ -254,10 +254,9 @@ namespace GameLib
         /// </summary>
         private void RefreshTechQuickQueueBtnDesc(Text _Desc)
         {
-            int _B = MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.Technology).Count;
-            int _A = TechnologyModel.Instance.GetBuildingUpgradeQueueCount();
-            string _Result = _B.ToString() + "/" + _A.ToString();
-            _Desc.text = _Result;
+            int _Busy = MSGQuequeManager.Inst.GetMSGQueueListByType(MSGQueueType.Technology).Count;
+            int _Total = TechnologyModel.Instance.GetBuildingUpgradeQueueCount();
+            _Desc.text = _Busy.ToString() + "/" + _Total.ToString();
         }
 
         /// <summary>
@@ -271,11 +270,10 @@ namespace GameLib
             mNameList.Add(MSGQueueType.BuildingUpgrade);
             mNameList.Add(MSGQueueType.BuildingDismantle);
 
-            int _B = MSGQuequeManager.Inst.GetMSGQueueListByType(mNameList).Count;
+            int _Busy = MSGQuequeManager.Inst.GetMSGQueueListByType(mNameList).Count;
 
-            int _A = BuildingManager.Inst.GetBuildingUpgradeQueueCount();
-            string _Result = _B.ToString() + "/" + _A.ToString();
-            _Desc.text = _Result;
+            int _Total = BuildingManager.Inst.GetBuildingUpgradeQueueCount();
+            _Desc.text = _Busy.ToString() + "/" + _Total.ToString();
         }
 
         /// <summary>
@@ -287,22 +285,21 @@ namespace GameLib
             List<FormationData> mAllFormationData = new List<FormationData>(FormationManager.Instance.FormationDic.Values);
 
             
-            int _A = 0;
-            int _B = 0;
+            int _Busy = 0;
+            int _Total = 0;
             for (int i = 0; i < mAllFormationData.Count; i++)
             {
                 if (mAllFormationData[i].IsLocked() == false && mAllFormationData[i].CurrentState != FormationState.NotEdited && mAllFormationData[i].GetRoleList().Count > 0)
                 {
-                    _B++;
+                    _Total++;
                     if(mAllFormationData[i].CurrentState != FormationState.Idle)
                     {
-                        _A++;
+                        _Busy++;
                     }
                 }
             }
 
-            string _Result = _A.ToString() + "/" + _B.ToString();
-            _Desc.text = _Result;
+            _Desc.text = _Busy.ToString() + "/" + _Total.ToString();
         }
 
         /// <summary>
