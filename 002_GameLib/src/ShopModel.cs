@@ -228,18 +228,18 @@ namespace GameLib
             // below.
             for (int i = 0; i < cfg.refreshTime.Length; ++i)
             {
-                int _s = StringUtils.Str2Int(cfg.refreshTime[i]);
-                nextSecond = _s;
-                if (_s > currSecond)
+                int _refreshSecond = StringUtils.Str2Int(cfg.refreshTime[i]);
+                nextSecond = _refreshSecond;
+                if (_refreshSecond > currSecond)
                     break;
             }
 
             //当前时间已超过最后的刷新时间 则取下一个刷新时间
             if (nextSecond <= currSecond)
             {
-                int _s = 0;
-                if (cfg.refreshTime.Length != 0) _s = StringUtils.Str2Int(cfg.refreshTime[0]);
-                return 86400 - currSecond + _s;
+                int _refreshSecond = 0;
+                if (cfg.refreshTime.Length != 0) _refreshSecond = StringUtils.Str2Int(cfg.refreshTime[0]);
+                return 86400 - currSecond + _refreshSecond;
             }
             else
             {
@@ -331,19 +331,19 @@ namespace GameLib
         public void ShowBuyGoodsView(ShopData m_shopData, ShopGoodsData m_goodsData, CallBack _call = null)
         {
             ItemData itemData = ItemData.GetNewItemData(m_goodsData.Config.goodsId);
-            BuyPopType bo = BuyPopType.Mall;
+            BuyPopType popType = BuyPopType.Mall;
             // TownSpecialty reuses the ArmyGroup pop-up style, and shop types not listed keep the
             // Mall style.
             switch (m_shopData.shopType)
             {
                 case GameLib.Def.ShopType.Mall:
-                    bo = BuyPopType.Mall;
+                    popType = BuyPopType.Mall;
                     break;
                 case GameLib.Def.ShopType.ArmyGroup:
-                    bo = BuyPopType.ArmyGroup;
+                    popType = BuyPopType.ArmyGroup;
                     break;
                 case GameLib.Def.ShopType.TownSpecialty:
-                    bo = BuyPopType.ArmyGroup;
+                    popType = BuyPopType.ArmyGroup;
                     break;
             }
             // The VIP level check comes first, so players below the required level get only the
@@ -360,7 +360,7 @@ namespace GameLib
             int propCount = BagManager.Inst.GetItemDataCountBySid(m_goodsData.Config.goodsId);
             ResType _ResType = (ResType)m_goodsData.Config.priceType;
             int _cost = m_shopData.OnNeedToCost(m_goodsData.Config.id, true);
-            PopViewManager.Instance.ShowBuyPopView(m_goodsData.Config, propCount, itemData.baseData.name, bo, m_shopData.CanBuyCount(m_goodsData.id), _ResType, _cost, true, Lang.get("Shop_Buy"), delegate(int num, object[] param)
+            PopViewManager.Instance.ShowBuyPopView(m_goodsData.Config, propCount, itemData.baseData.name, popType, m_shopData.CanBuyCount(m_goodsData.id), _ResType, _cost, true, Lang.get("Shop_Buy"), delegate(int num, object[] param)
             {
                 // The cost is recomputed for the quantity picked in the pop-up.
                 _cost = m_shopData.OnNeedToCost(m_goodsData.id, true, num);
