@@ -98,13 +98,13 @@ namespace GameLib
                 {
                     // The reply holds the queue start time at index 0 and the remaining seconds at
                     // index 1.
-                    int st = StringUtils.ToInt(arr.Value[0].GetValueString());
+                    int startTime = StringUtils.ToInt(arr.Value[0].GetValueString());
                     var leftTimer = StringUtils.ToInt(arr.Value[1].GetValueString());
                     // The item leaves the bag only after the server replies.
                     BagManager.Inst.RemoveItemData(costItemSid, costNum, true);
-                    if (queueItemData.StartTime != st)
+                    if (queueItemData.StartTime != startTime)
                     {
-                        queueItemData.StartTime = st;
+                        queueItemData.StartTime = startTime;
                     }
                     // Zero or less means the queue is finished, so NeedTime is zeroed and the VIP
                     // check is skipped.
