@@ -461,24 +461,24 @@ namespace GameLib
             for (int i = 0; i < sortArray.Value.Length; i++)
             {
                 var data = sortArray.Value[i] as ErlArray;
-                MapDragonHoleRankData temData = new MapDragonHoleRankData();
+                MapDragonHoleRankData rankData = new MapDragonHoleRankData();
                 // The rank comes from the page's start index plus the row's position, so appended
                 // pages keep their true ranks.
-                temData.Order = _StartIndex + i;
-                temData.Type = _Type;
+                rankData.Order = _StartIndex + i;
+                rankData.Type = _Type;
 
-                temData.UID = StringUtils.Str2Long(data.Value[0].GetValueString());
-                temData.Name = data.Value[1].GetValueString();
-                temData.SociatyName = data.Value[2].GetValueString();
+                rankData.UID = StringUtils.Str2Long(data.Value[0].GetValueString());
+                rankData.Name = data.Value[1].GetValueString();
+                rankData.SociatyName = data.Value[2].GetValueString();
                 // The fourth field is a nested tuple that holds the floor and then the point
                 // value.
                 ErlArray valueArray = data.Value[3] as ErlArray;
 
                 //探索值
-                temData.floor = StringUtils.Str2Int(valueArray.Value[0].GetValueString());
-                temData.point = StringUtils.Str2Int(valueArray.Value[1].GetValueString());
+                rankData.floor = StringUtils.Str2Int(valueArray.Value[0].GetValueString());
+                rankData.point = StringUtils.Str2Int(valueArray.Value[1].GetValueString());
 
-                rankDatas.Add(temData);
+                rankDatas.Add(rankData);
             }
 
             return rankDatas;
@@ -498,20 +498,20 @@ namespace GameLib
             for (int i = 0; i < sortArray.Value.Length; i++)
             {
                 var data = sortArray.Value[i] as ErlArray;
-                PersonalRankData temData = new PersonalRankData();
-                temData.Order = _StartIndex + i;
-                temData.Type = _Type;
+                PersonalRankData rankData = new PersonalRankData();
+                rankData.Order = _StartIndex + i;
+                rankData.Type = _Type;
 
-                temData.UID = StringUtils.Str2Long(data.Value[0].GetValueString());
-                temData.Name = data.Value[1].GetValueString();
+                rankData.UID = StringUtils.Str2Long(data.Value[0].GetValueString());
+                rankData.Name = data.Value[1].GetValueString();
 
-                temData.SociatyName = data.Value[2].GetValueString();
+                rankData.SociatyName = data.Value[2].GetValueString();
 
-                temData.ReferCount = StringUtils.Str2Long(data.Value[3].GetValueString());
+                rankData.ReferCount = StringUtils.Str2Long(data.Value[3].GetValueString());
                 // The fifth field is a numeric icon id used for the flag.
-                temData.Flag = new IconInfo(StringUtils.Str2Long(data.Value[4].GetValueString()));
+                rankData.Flag = new IconInfo(StringUtils.Str2Long(data.Value[4].GetValueString()));
 
-                rankDatas.Add(temData);
+                rankDatas.Add(rankData);
             }
 
             return rankDatas;
@@ -533,25 +533,25 @@ namespace GameLib
             for (int i = 0; i < sortArray.Value.Length; i++)
             {
                 var data = sortArray.Value[i] as ErlArray;
-                SociatyRankData temData = new SociatyRankData();
-                temData.Order = _StartIndex + i;
-                temData.Type = _Type;
+                SociatyRankData rankData = new SociatyRankData();
+                rankData.Order = _StartIndex + i;
+                rankData.Type = _Type;
 
-                temData.UID = StringUtils.Str2Long(data.Value[0].GetValueString());
-                temData.Name = data.Value[1].GetValueString();
+                rankData.UID = StringUtils.Str2Long(data.Value[0].GetValueString());
+                rankData.Name = data.Value[1].GetValueString();
 
-                temData.Flag = new IconInfo(StringUtils.Str2Long(data.Value[2].GetValueString()));
-                temData.Country = StringUtils.Str2Int(data.Value[3].GetValueString());
+                rankData.Flag = new IconInfo(StringUtils.Str2Long(data.Value[2].GetValueString()));
+                rankData.Country = StringUtils.Str2Int(data.Value[3].GetValueString());
 
-                temData.MemberCount = StringUtils.Str2Int(data.Value[4].GetValueString());
-                temData.Level = StringUtils.Str2Int(data.Value[5].GetValueString());
-                temData.AdvanceLv = StringUtils.Str2Int(data.Value[6].GetValueString());
-                temData.Power = StringUtils.Str2Int(data.Value[7].GetValueString());
+                rankData.MemberCount = StringUtils.Str2Int(data.Value[4].GetValueString());
+                rankData.Level = StringUtils.Str2Int(data.Value[5].GetValueString());
+                rankData.AdvanceLv = StringUtils.Str2Int(data.Value[6].GetValueString());
+                rankData.Power = StringUtils.Str2Int(data.Value[7].GetValueString());
 
-                temData.CommanderName = data.Value[8].GetValueString();
-                temData.CityCount = StringUtils.Str2Int(data.Value[9].GetValueString());
+                rankData.CommanderName = data.Value[8].GetValueString();
+                rankData.CityCount = StringUtils.Str2Int(data.Value[9].GetValueString());
 
-                rankDatas.Add(temData);
+                rankDatas.Add(rankData);
             }
 
             return rankDatas;
@@ -572,19 +572,19 @@ namespace GameLib
             {
                 int index = 0;
                 var data = sortArray.Value[i] as ErlArray;
-                PersonalRankData temData = new PersonalRankData();
+                PersonalRankData rankData = new PersonalRankData();
                 // Activity lists are not paged, so the rank is simply the row position plus one.
-                temData.Order = i + 1;
+                rankData.Order = i + 1;
 
-                temData.Uid = StringUtils.Str2Long(data.Value[index++].GetValueString());
-                temData.Name = data.Value[index++].GetValueString();
+                rankData.Uid = StringUtils.Str2Long(data.Value[index++].GetValueString());
+                rankData.Name = data.Value[index++].GetValueString();
 
-                temData.SociatyUid = StringUtils.Str2Long(data.Value[index++].GetValueString());
-                temData.SociatyName = data.Value[index++].GetValueString();
+                rankData.SociatyUid = StringUtils.Str2Long(data.Value[index++].GetValueString());
+                rankData.SociatyName = data.Value[index++].GetValueString();
 
-                temData.ReferCount = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankData.ReferCount = StringUtils.Str2Int(data.Value[index++].GetValueString());
 
-                rankDatas.Add(temData);
+                rankDatas.Add(rankData);
             }
 
             return rankDatas;
@@ -604,21 +604,21 @@ namespace GameLib
             {
                 int index = 0;
                 var data = sortArray.Value[i] as ErlArray;
-                PersonalRankData temData = new PersonalRankData();
-                temData.Order = i + 1;
+                PersonalRankData rankData = new PersonalRankData();
+                rankData.Order = i + 1;
 
-                temData.Uid = StringUtils.Str2Long(data.Value[index++].GetValueString());
-                temData.Name = data.Value[index++].GetValueString();
+                rankData.Uid = StringUtils.Str2Long(data.Value[index++].GetValueString());
+                rankData.Name = data.Value[index++].GetValueString();
 
-                temData.SociatyUid = StringUtils.Str2Long(data.Value[index++].GetValueString());
-                temData.SociatyName = data.Value[index++].GetValueString();
+                rankData.SociatyUid = StringUtils.Str2Long(data.Value[index++].GetValueString());
+                rankData.SociatyName = data.Value[index++].GetValueString();
                 // Skips one field of this row layout, which is not read.
                 index++;
 
-                temData.Flag = new IconInfo(StringUtils.Str2Long(data.Value[index++].GetValueString()));
-                temData.ReferCount = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankData.Flag = new IconInfo(StringUtils.Str2Long(data.Value[index++].GetValueString()));
+                rankData.ReferCount = StringUtils.Str2Int(data.Value[index++].GetValueString());
 
-                rankDatas.Add(temData);
+                rankDatas.Add(rankData);
             }
 
             return rankDatas;
@@ -638,20 +638,20 @@ namespace GameLib
             {
                 int index = 0;
                 var data = sortArray.Value[i] as ErlArray;
-                SociatyRankData temData = new SociatyRankData();
-                temData.Order = i + 1;
+                SociatyRankData rankData = new SociatyRankData();
+                rankData.Order = i + 1;
 
-                temData.UID = StringUtils.Str2Long(data.Value[index++].GetValueString());
-                temData.Name = data.Value[index++].GetValueString();
+                rankData.UID = StringUtils.Str2Long(data.Value[index++].GetValueString());
+                rankData.Name = data.Value[index++].GetValueString();
 
-                temData.Flag = new IconInfo(StringUtils.Str2Long(data.Value[index++].GetValueString()));
+                rankData.Flag = new IconInfo(StringUtils.Str2Long(data.Value[index++].GetValueString()));
 
-                temData.Level = StringUtils.Str2Int(data.Value[index++].GetValueString());
-                temData.AdvanceLv = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankData.Level = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankData.AdvanceLv = StringUtils.Str2Int(data.Value[index++].GetValueString());
 
-                temData.ReferCount = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankData.ReferCount = StringUtils.Str2Int(data.Value[index++].GetValueString());
 
-                rankDatas.Add(temData);
+                rankDatas.Add(rankData);
             }
 
             return rankDatas;
@@ -673,28 +673,28 @@ namespace GameLib
 
             for (int i = 0; i < rankArray.Value.Length; i++)
             {
-                SociatyRankData temData = new SociatyRankData();
-                temData.Order = StringUtils.Str2Int(rankArray.Value[i].GetValueString());
-                temData.Type = _Type;
+                SociatyRankData rankData = new SociatyRankData();
+                rankData.Order = StringUtils.Str2Int(rankArray.Value[i].GetValueString());
+                rankData.Type = _Type;
 
                 var data = sortArray.Value[i] as ErlArray;
                 int index = 0;
 
-                temData.UID = StringUtils.Str2Long(data.Value[index++].GetValueString());
-                temData.Name = data.Value[index++].GetValueString();
+                rankData.UID = StringUtils.Str2Long(data.Value[index++].GetValueString());
+                rankData.Name = data.Value[index++].GetValueString();
 
-                temData.Flag = new IconInfo(StringUtils.Str2Long(data.Value[index++].GetValueString()));
-                temData.Country = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankData.Flag = new IconInfo(StringUtils.Str2Long(data.Value[index++].GetValueString()));
+                rankData.Country = StringUtils.Str2Int(data.Value[index++].GetValueString());
 
-                temData.MemberCount = StringUtils.Str2Int(data.Value[index++].GetValueString());
-                temData.Level = StringUtils.Str2Int(data.Value[index++].GetValueString());
-                temData.AdvanceLv = StringUtils.Str2Int(data.Value[index++].GetValueString());
-                temData.Power = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankData.MemberCount = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankData.Level = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankData.AdvanceLv = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankData.Power = StringUtils.Str2Int(data.Value[index++].GetValueString());
 
-                temData.CommanderName = data.Value[index++].GetValueString();
-                temData.CityCount = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankData.CommanderName = data.Value[index++].GetValueString();
+                rankData.CityCount = StringUtils.Str2Int(data.Value[index++].GetValueString());
 
-                rankDatas.Add(temData);
+                rankDatas.Add(rankData);
             }
             // The rows are sorted by the rank numbers the server sent, because the arrays may
             // arrive in any order.
@@ -717,19 +717,19 @@ namespace GameLib
 
             for (int i = 0; i < sortArray.Value.Length; i++)
             {
-                MapBossRankData temData = new MapBossRankData();
-                temData.Order = i + 1;
-                temData.Type = _type;
+                MapBossRankData rankData = new MapBossRankData();
+                rankData.Order = i + 1;
+                rankData.Type = _type;
 
                 var data = sortArray.Value[i] as ErlArray;
                 int index = 0;
                 // The guild uid is kept as a string here, not parsed to a number.
-                temData.sociatyUid = data.Value[index++].GetValueString();
-                temData.sociatyName = data.Value[index++].GetValueString();
-                temData.sociatyFlag = StringUtils.Str2Int(data.Value[index++].GetValueString());
-                temData.sociatyLv = StringUtils.Str2Int(data.Value[index++].GetValueString());
-                temData.num = StringUtils.Str2Int(data.Value[index++].GetValueString());
-                rankDatas.Add(temData);
+                rankData.sociatyUid = data.Value[index++].GetValueString();
+                rankData.sociatyName = data.Value[index++].GetValueString();
+                rankData.sociatyFlag = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankData.sociatyLv = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankData.num = StringUtils.Str2Int(data.Value[index++].GetValueString());
+                rankDatas.Add(rankData);
             }
 
             return rankDatas;
@@ -745,21 +745,21 @@ namespace GameLib
             for (int i = 0; i < _datas.Value.Length; i++)
             {
                 ErlArray _data = _datas.Value[i] as ErlArray;
-                AtkCityAwardRankData temData = new AtkCityAwardRankData();
+                AtkCityAwardRankData rankData = new AtkCityAwardRankData();
                 int index = 0;
-                temData.UID = StringUtils.Str2Long(_data.Value[index++].GetValueString());
-                temData.Order = i + 1;
-                temData.PlayerName = _data.Value[index++].GetValueString();
-                temData.HurtValueRatio = StringUtils.Str2Int(_data.Value[index++].GetValueString());
-                temData.Type = type;
-                temData.RankType = RankType.AtkCityAwardMail;
+                rankData.UID = StringUtils.Str2Long(_data.Value[index++].GetValueString());
+                rankData.Order = i + 1;
+                rankData.PlayerName = _data.Value[index++].GetValueString();
+                rankData.HurtValueRatio = StringUtils.Str2Int(_data.Value[index++].GetValueString());
+                rankData.Type = type;
+                rankData.RankType = RankType.AtkCityAwardMail;
 
-                rankDatas.Add(temData);
+                rankDatas.Add(rankData);
                 // When the player's own uid matches, that row is also inserted at index 0, so it
                 // appears both there and at its rank. Otherwise index 0 holds a null placeholder.
-                if (temData.UID == StringUtils.Str2Long(PlayerModel.Inst.Uid))
+                if (rankData.UID == StringUtils.Str2Long(PlayerModel.Inst.Uid))
                 {
-                    rankDatas.Insert(0, temData);
+                    rankDatas.Insert(0, rankData);
                     hasSelf = true;
                 }
             }
@@ -787,18 +787,18 @@ namespace GameLib
             for (int i = 0; i < _datas.Value.Length; i++)
             {
                 var _data = _datas.Value[i] as ErlArray;
-                var temData = new AtkCityAwardRankData();
-                temData.UID = StringUtils.Str2Long(_data.Value[0].GetValueString());
-                temData.Order = i + 1;
-                temData.PlayerName = _data.Value[1].GetValueString();
-                temData.HurtValueRatio = StringUtils.Str2Int(_data.Value[2].GetValueString());
-                temData.Type = type;
-                temData.RankType = RankType.AtkCityAwardMail;
-                rankDatas.Add(temData);
+                var rankData = new AtkCityAwardRankData();
+                rankData.UID = StringUtils.Str2Long(_data.Value[0].GetValueString());
+                rankData.Order = i + 1;
+                rankData.PlayerName = _data.Value[1].GetValueString();
+                rankData.HurtValueRatio = StringUtils.Str2Int(_data.Value[2].GetValueString());
+                rankData.Type = type;
+                rankData.RankType = RankType.AtkCityAwardMail;
+                rankDatas.Add(rankData);
 
-                if (temData.UID == StringUtils.Str2Long(PlayerModel.Inst.Uid))
+                if (rankData.UID == StringUtils.Str2Long(PlayerModel.Inst.Uid))
                 {
-                    rankDatas.Insert(0, temData);
+                    rankDatas.Insert(0, rankData);
                     hasSelf = true;
                 }
             }
