@@ -674,12 +674,12 @@ namespace GameLib
                                 continue;
                             }
 
-                            bool b = mBigIndex.Contains(tempSelect);
+                            bool isBigCell = mBigIndex.Contains(tempSelect);
 
-                            GameObject go = b ? mBigEffect : mSmallEffect;
-                            var etemp = UIUtils.AddChild(go, mAllRollCells[tempSelect].transform);
-                            etemp.transform.localPosition = new Vector3(0, -5, 0);
-                            mHasGetCellDic.Add(tempSelect, new PalaceHasGetCellIndexPair(etemp.transform));
+                            GameObject go = isBigCell ? mBigEffect : mSmallEffect;
+                            var effectObj = UIUtils.AddChild(go, mAllRollCells[tempSelect].transform);
+                            effectObj.transform.localPosition = new Vector3(0, -5, 0);
+                            mHasGetCellDic.Add(tempSelect, new PalaceHasGetCellIndexPair(effectObj.transform));
 
                            
                         }
@@ -698,12 +698,12 @@ namespace GameLib
                             {
                                 HonorCore.Log.Error("palace data is error!");
                             }
-                            bool b = mBigIndex.Contains(tempSelect);
+                            bool isBigCell = mBigIndex.Contains(tempSelect);
 
-                            GameObject go = b ? mBigEffect : mSmallEffect;
-                            var etemp = UIUtils.AddChild(go, mAllRollCells[tempSelect].transform);
-                            etemp.transform.localPosition = new Vector3(0, -5, 0);
-                            mHasGetCellDic.Add(tempSelect, new PalaceHasGetCellIndexPair(etemp.transform));
+                            GameObject go = isBigCell ? mBigEffect : mSmallEffect;
+                            var effectObj = UIUtils.AddChild(go, mAllRollCells[tempSelect].transform);
+                            effectObj.transform.localPosition = new Vector3(0, -5, 0);
+                            mHasGetCellDic.Add(tempSelect, new PalaceHasGetCellIndexPair(effectObj.transform));
                         }
 
                         // First the result stays visible for 0.8 s, then the board is cleared and
