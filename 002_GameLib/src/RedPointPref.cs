@@ -1824,13 +1824,13 @@ namespace GameLib
                                 go.transform.localEulerAngles += new Vector3(0, 0, 20 * i);
                                 TradeDockModel.Inst.CurAwardBoxImgList.Add(go.GetComponent<AorButton>());
                             }
-                            var temp = TradeDockModel.Inst.CurAwardBoxImgList[i];
-                            temp.onClick.RemoveAllListeners();
-                            temp.onClick.AddListener(() =>
+                            var awardBoxBtn = TradeDockModel.Inst.CurAwardBoxImgList[i];
+                            awardBoxBtn.onClick.RemoveAllListeners();
+                            awardBoxBtn.onClick.AddListener(() =>
                             {
                                 TradeDockModel.Inst.GetAwardBox();
                             });
-                            temp.transform.Find("InnerIcon").GetComponent<AorImage>().LoadImage("Atlas/MainBuildingBubbleIcon/RGBA/MainBuildingBubbleIconAtlas_RGBA",
+                            awardBoxBtn.transform.Find("InnerIcon").GetComponent<AorImage>().LoadImage("Atlas/MainBuildingBubbleIcon/RGBA/MainBuildingBubbleIconAtlas_RGBA",
                                 GameUtils.GetBuildingBubbleIconNameBy(BuildingBubbleState.GetOnlineAward), (_ReturnImage) =>
                             {
                                 m_imgBuildingFunctionHintIcon.SetNativeSize();
