@@ -307,21 +307,20 @@ namespace GameLib
         /// </summary>
         private void RefreshMilitaryQuickQueueBtnDesc(Text _Desc)
         {
-            int _A = 0;
+            int _Busy = 0;
             if (BarracksModel.Inst.IsRecruit)
             {
-                _A++;
+                _Busy++;
             }
             if (InvalidesModel.Inst.IsTreatment)
             {
-                _A++;
+                _Busy++;
             }
 
             // The total is fixed at 2 because only two activities are counted: recruiting and
             // treatment.
-            int _B = 2;
-            string _Result = _A.ToString() + "/" + _B.ToString();
-            _Desc.text = _Result;
+            int _Total = 2;
+            _Desc.text = _Busy.ToString() + "/" + _Total.ToString();
         }
 
 
