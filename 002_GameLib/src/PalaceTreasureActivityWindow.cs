@@ -733,9 +733,9 @@ namespace GameLib
         {
             int index = 0;
 
-            bool b = mBigIndex.Contains(_Index);
+            bool isBigCell = mBigIndex.Contains(_Index);
 
-            index = (int)_LightType * 2 + (b ? 0 : 1);
+            index = (int)_LightType * 2 + (isBigCell ? 0 : 1);
 
             return mAllLight[index];
         }
