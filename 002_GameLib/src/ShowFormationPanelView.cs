@@ -815,10 +815,10 @@ namespace GameLib
                 {
                     //选中
                     string index = (string)args[0];
-                    Transform sel = itemList[StringUtils.ToInt(index)].transform;
-                    Vector2 size = sel.GetComponent<RectTransform>().sizeDelta;
+                    Transform selectedCell = itemList[StringUtils.ToInt(index)].transform;
+                    Vector2 size = selectedCell.GetComponent<RectTransform>().sizeDelta;
                     SelectCell.Find("image").GetComponent<RectTransform>().sizeDelta = size;
-                    SelectCell.SetParent(sel, false);
+                    SelectCell.SetParent(selectedCell, false);
                     SelectCell.localPosition = Vector3.zero;
                     SelectCell.gameObject.SetActive(true);
                 }
@@ -865,10 +865,10 @@ namespace GameLib
                                     (m_FormationData.GetRoleList().Count >= FormationData.maxInFormationCount && m_FormationData.GetToBallteByIndex(_index))) ;
                             if (_canSelect)
                             {
-                                Transform sel = itemList[_index].transform;
-                                Vector2 size = sel.GetComponent<RectTransform>().sizeDelta;
+                                Transform selectedCell = itemList[_index].transform;
+                                Vector2 size = selectedCell.GetComponent<RectTransform>().sizeDelta;
                                 SelectCell.Find("image").GetComponent<RectTransform>().sizeDelta = size;
-                                SelectCell.SetParent(sel, false);
+                                SelectCell.SetParent(selectedCell, false);
                                 SelectCell.localPosition = Vector3.zero;
                                 SelectCell.gameObject.SetActive(true);
                                 return;
@@ -996,7 +996,7 @@ namespace GameLib
                                 // The hero being replaced and the fighting value before the change
                                 // are read before local state changes, so the dispatched event can
                                 // report the gain.
-                                RoleData _rd = FormationManager.Instance.FormationDic[m_currentFormationIndex].GetRole(m_targetPositionData.Index);
+                                RoleData _replacedRole = FormationManager.Instance.FormationDic[m_currentFormationIndex].GetRole(m_targetPositionData.Index);
                                 int rankBefore = FormationManager.Instance.GetTheFightingOfForamtion(m_currentFormationIndex);
                                 FormationManager.Instance.SetRoleOutFormation(m_currentFormationIndex, m_targetPositionData.Index, false);
                                 // If the dragged hero already holds another slot, that slot is
@@ -1009,14 +1009,14 @@ namespace GameLib
                                 FormationManager.Instance.SetRoleInFormation(m_currentFormationIndex, m_targetPositionData.Index, _roleData);
 
                                 int upgrageHero = FormationManager.Instance.GetTheFightingOfForamtion(m_currentFormationIndex);
-                                if (_rd == null)
+                                if (_replacedRole == null)
                                 {
                                     Main.Inst.GlobalEvent.DispatchEvent(eName.OnFormationHeroStateUpdate, 1, _roleData, upgrageHero - rankBefore);
                                 }
                                 else
                                 {
                                     Main.Inst.GlobalEvent.DispatchEvent(eName.OnFormationHeroStateUpdate, 0, _roleData, upgrageHero - rankBefore);
-                                    Main.Inst.GlobalEvent.DispatchEvent(eNameUI.FormationViewOutEffect, _rd);
+                                    Main.Inst.GlobalEvent.DispatchEvent(eNameUI.FormationViewOutEffect, _replacedRole);
                                 }
                             });
                             break;
@@ -1024,18 +1024,18 @@ namespace GameLib
                             GameNetBase.getNet<FormationNet>().PveChangeCardInSameFormation(m_FocusHeroUid, m_targetPositionData.Index + 1, () => {
                                 // Level formations always use formation 0, whatever
                                 // m_currentFormationIndex holds.
-                                RoleData _rd = FormationManager.Instance.FormationDic[0].GetRole(m_targetPositionData.Index);
+                                RoleData _replacedRole = FormationManager.Instance.FormationDic[0].GetRole(m_targetPositionData.Index);
                                 int rankBefore = FormationManager.Instance.GetTheFightingOfForamtion(0);
                                 FormationManager.Instance.SetRoleOutFormation(0, m_targetPositionData.Index, false);
                                 FormationManager.Instance.SetRoleInFormation(0, m_targetPositionData.Index, _roleData);
                                 Main.Inst.GlobalEvent.DispatchEvent(eNameUI.FormationViewOnRefresh, 0);
                                 int upgrageHero = FormationManager.Instance.GetTheFightingOfForamtion(0);
-                                if (_rd == null)
+                                if (_replacedRole == null)
                                     Main.Inst.GlobalEvent.DispatchEvent(eName.OnFormationHeroStateUpdate, 1, _roleData, upgrageHero - rankBefore);
                                 else{
                                     GameAudioManager.Inst.PlayAudioByID(111);
                                     Main.Inst.GlobalEvent.DispatchEvent(eName.OnFormationHeroStateUpdate, 0, _roleData, upgrageHero - rankBefore);
-                                    Main.Inst.GlobalEvent.DispatchEvent(eNameUI.FormationViewOutEffect, _rd);
+                                    Main.Inst.GlobalEvent.DispatchEvent(eNameUI.FormationViewOutEffect, _replacedRole);
                                 }
                                 if (OnCheckPositionCall != null)
                                     OnCheckPositionCall.Invoke(true);
