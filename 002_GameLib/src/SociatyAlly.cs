@@ -532,18 +532,18 @@ namespace GameLib
 
         private void InitRed()
         {
-            List<GameObject> bts = m_PageTag.GetTagObjects();
+            List<GameObject> tagObjects = m_PageTag.GetTagObjects();
 
-            for (int i = 0; i < bts.Count; i++)
+            for (int i = 0; i < tagObjects.Count; i++)
             {
-                var red = UIUtils.GetChild<RedPointPref>(bts[i], "UnSelect/RedPointPref");
+                var red = UIUtils.GetChild<RedPointPref>(tagObjects[i], "UnSelect/RedPointPref");
                 // Each call appends again without clearing, so the list grows by one entry per tag
                 // every time InitRed runs.
                 m_RedPrefList.Add(red);
 
                 // Tag objects are named by their page index, so a tag whose name is not an integer
                 // makes int.Parse throw and stops the red-point setup for the remaining tags.
-                switch (int.Parse(bts[i].gameObject.name))
+                switch (int.Parse(tagObjects[i].gameObject.name))
                 {
                     case 1:
                         red.InitSociatyAllyInvite();
