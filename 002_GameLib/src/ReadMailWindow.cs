@@ -177,13 +177,13 @@ namespace GameLib
                     int _index = i;
                     ItemPref.LoadPref(delegate(GameObject go)
                     {
-                        ItemPref ip = go.GetComponent<ItemPref>();
-                        ip.ShowDebris(false);
-                        ip.ShowFavor(false);
-                        ip.SetData(awaerdlist[_index],true,false);
-                        ip.ShowCount(true);
-                        ip.SetCount(awaerdlist[_index].num.ToString(), TextAnchor.MiddleRight);
-                        ip.SetSelect(false, false);
+                        ItemPref itemPref = go.GetComponent<ItemPref>();
+                        itemPref.ShowDebris(false);
+                        itemPref.ShowFavor(false);
+                        itemPref.SetData(awaerdlist[_index],true,false);
+                        itemPref.ShowCount(true);
+                        itemPref.SetCount(awaerdlist[_index].num.ToString(), TextAnchor.MiddleRight);
+                        itemPref.SetSelect(false, false);
                     }
                         , trans, ItemPref.ItemPrefType.prop);
                     // Month-card rewards are left out of the bag-space check, since they do not
@@ -227,9 +227,9 @@ namespace GameLib
 
                                 MailModel.Instance.GetAllUnreadOrUnattachCount();
 
-                                ErlArray ea = erlArray.Value[0] as ErlArray;
+                                ErlArray awardArray = erlArray.Value[0] as ErlArray;
 
-                                GetAwardManager.Instance.ShowGetAwardWindow(PlayerModel.Inst.ParseAward(ea, 2), AwardCloseType.AutoClose);
+                                GetAwardManager.Instance.ShowGetAwardWindow(PlayerModel.Inst.ParseAward(awardArray, 2), AwardCloseType.AutoClose);
                                 Close();
                                 Main.Inst.GlobalEvent.DispatchEvent(eName.GetAttachment, m_currentMailData);
                             });
