@@ -77,15 +77,15 @@ namespace GameLib
                 Index = LoopCount;
             }
             Index = m_firstLoop ? Index : Index + LoopCount;
-            int angIndex = m_firstLoop ? 1 : (LoopCount + 1);
-            int angIndexMax = m_firstLoop ? LoopCount : (LoopCount * 2);
+            int dayIndex = m_firstLoop ? 1 : (LoopCount + 1);
+            int lastDayIndex = m_firstLoop ? LoopCount : (LoopCount * 2);
             // The list is only appended to here, so calling this again without clearing adds
             // another 28 entries.
-            for (; angIndex <= angIndexMax; angIndex++)
+            for (; dayIndex <= lastDayIndex; dayIndex++)
             {
                 SignInData data = new SignInData();
 
-                SignInConfig signInConfig = ConfigManager.Instance.GetConfigFromDic<SignInConfig>(angIndex);
+                SignInConfig signInConfig = ConfigManager.Instance.GetConfigFromDic<SignInConfig>(dayIndex);
                 data.mSignInConfig = signInConfig;
                 // Double is fixed when the data is parsed. A later VIP change leaves these entries
                 // as they are.
@@ -93,7 +93,7 @@ namespace GameLib
                 data.Data          = ItemData.GetNewItemData(signInConfig.propId[0], "", signInConfig.Count[0]);
                 // Earlier slots count as signed. Today's slot counts as signed only once the
                 // server flag is set.
-                if (angIndex < Index || (angIndex == Index && TodaySigned))
+                if (dayIndex < Index || (dayIndex == Index && TodaySigned))
                 {
                     data.Signed = true;
                 }
