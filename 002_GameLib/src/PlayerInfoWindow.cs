@@ -186,10 +186,10 @@ namespace GameLib
         {
             string limitName;
             int limitLevel;
-            BuildingAreaItemData IndexBuitlding = BuildingManager.Inst.GetMatchBuildingAreaModelByBuildingSID(34601);
+            BuildingAreaItemData knightGloryBuilding = BuildingManager.Inst.GetMatchBuildingAreaModelByBuildingSID(BuildingSID.KnightGlory);
             // When the gating building exists but is locked, the window shows the unmet
             // prerequisite and stays open instead of jumping.
-            if (!IndexBuitlding.IsEmptyArea() && !IndexBuitlding.BuildingItemData.IsCanUnlock(out limitName, out limitLevel))
+            if (!knightGloryBuilding.IsEmptyArea() && !knightGloryBuilding.BuildingItemData.IsCanUnlock(out limitName, out limitLevel))
             {
                 string content = Lang.@get("BuildingUpgrade_PreBuildingRequest", limitName, limitLevel);
                 PopViewManager.Instance.ShowFloatView(content, 0.5f, 0, false);
