@@ -238,7 +238,7 @@ namespace GameLib
             // the last change stamp to give the time the next rename becomes allowed. Example: 24
             // hours and a stamp of 1000 give 87400.
             int ChangeNickNameCost = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.ChangeNickNameCost));
-            int ChangeNickInterval = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.ChangeNickInterval)) * 3600 + PlayerModel.Inst.LastChangeNickNameStamp;
+            int ChangeNickInterval = StringUtils.Str2Int(GameUtils.GetGlobalDef(GlobalDef.ChangeNickInterval)) * GameUtils.ONE_HOUR_SECOND + PlayerModel.Inst.LastChangeNickNameStamp;
             int ShowCounts = PlayerModel.Inst.ChangeNickNameCount;
             ShowWindowManager.Instance.OpenUI(Def.eWindowType.ChangeNickNameWindow, ELoadType.Sync, args, ChangeNickNameCost, ChangeNickInterval, ShowCounts, 
                     new CallBack<string>(
