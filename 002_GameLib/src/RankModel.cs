@@ -120,7 +120,7 @@ namespace GameLib
                         // After the last time of the day, it wraps to the first time tomorrow. For
                         // example, with now = 82800 and a first time of 3600, the delay is 86400 -
                         // 82800 + 3600 = 7200 s.
-                        TimerManager.AddTimer((float)(24 * 3600 - currentTime + RankRefreshTimingS[0]), NatureRefreshRankModel);
+                        TimerManager.AddTimer((float)(24 * GameUtils.ONE_HOUR_SECOND - currentTime + RankRefreshTimingS[0]), NatureRefreshRankModel);
                     }
                     else
                     {
@@ -139,7 +139,7 @@ namespace GameLib
                     // Every time today has already passed, so wait until the first one tomorrow.
                     if (i == RankRefreshTimingS.Count - 1)
                     {
-                        TimerManager.AddTimer((float)(24 * 3600 - currentTime + RankRefreshTimingS[0]), NatureRefreshRankModel);
+                        TimerManager.AddTimer((float)(24 * GameUtils.ONE_HOUR_SECOND - currentTime + RankRefreshTimingS[0]), NatureRefreshRankModel);
                     }
                 }
             }
