@@ -286,10 +286,10 @@ namespace GameLib
             // far edge is skipped.
             List<MapTileData> datalist = new List<MapTileData>();
 
-            var MinX = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.x - _size, 0, 1000);
-            var MinY = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.y - _size, 0, 1000);
-            var MaxX = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.x + _size, 0, 1000);
-            var MaxY = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.y + _size, 0, 1000);
+            var MinX = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.x - _size, 0, MapModel.uvLength);
+            var MinY = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.y - _size, 0, MapModel.uvLength);
+            var MaxX = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.x + _size, 0, MapModel.uvLength);
+            var MaxY = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.y + _size, 0, MapModel.uvLength);
 
             Vector2 myPos = MapModel.Instance.myCityMapPos;
             for (int y = MinY; y < MaxY; y++)
