@@ -69,7 +69,7 @@ namespace GameLib
 
                 // The key is taken from the data, not from the loop position. Two entries with the
                 // same session number make the Add below throw.
-                int index2 = StringUtils.Str2Int(defultTeamInfo.Value[0].GetValueString());
+                int sessionIndex = StringUtils.Str2Int(defultTeamInfo.Value[0].GetValueString());
                 data.ParseTeamErlArray(defultTeamInfo.Value[1] as ErlArray);
 
                 switch (battleType)
@@ -81,7 +81,7 @@ namespace GameLib
                     case GameBattleType.MagicDragonHoleArmy:
                         // Only MagicDragonHoleArmy sessions get a title. For the other types
                         // m_Title stays null.
-                        data.m_Title = Lang.get("MailData_Qs_40", new object[] { StringUtils.GetChineseNumDesc(index2) });
+                        data.m_Title = Lang.get("MailData_Qs_40", new object[] { StringUtils.GetChineseNumDesc(sessionIndex) });
                         break;
                     default:
                         break;
@@ -89,7 +89,7 @@ namespace GameLib
 
                 // Dictionary order is not guaranteed to be session order. Callers that need order
                 // sort the keys themselves.
-                mDataDic.Add(index2, data);
+                mDataDic.Add(sessionIndex, data);
             }
 
             TeamBattleReport[] DataList = new TeamBattleReport[mDataDic.Values.Count];
@@ -185,9 +185,9 @@ namespace GameLib
                     int count = 0;
                     for (int j = 0; j < mDataDic[DataIndexList[i]].TeamGroupInfoList.Count; j++)
                     {
-                        TeamGroupInfo tfi = mDataDic[DataIndexList[i]].TeamGroupInfoList[j];
-                        if (tfi.LeftInfo.Name == PlayerModel.Inst.Nickname ||
-                            tfi.RightInfo.Name == PlayerModel.Inst.Nickname)
+                        TeamGroupInfo groupInfo = mDataDic[DataIndexList[i]].TeamGroupInfoList[j];
+                        if (groupInfo.LeftInfo.Name == PlayerModel.Inst.Nickname ||
+                            groupInfo.RightInfo.Name == PlayerModel.Inst.Nickname)
                         {
                             count += 1;
                         }
@@ -261,18 +261,18 @@ namespace GameLib
             {
                 for (int i = 0; i < awardList.Count; i++)
                 {
-                    ItemData id = awardList[i].GetItemData;
-                    if (id != null)
+                    ItemData itemData = awardList[i].GetItemData;
+                    if (itemData != null)
                     {
                         // Awards are split into resources and other items. An award whose item
                         // data is null is dropped.
-                        if (id.IsResType)
+                        if (itemData.IsResType)
                         {
-                            ZiYuna.Add(id);
+                            ZiYuna.Add(itemData);
                         }
                         else
                         {
-                            Zhanliping.Add(id);
+                            Zhanliping.Add(itemData);
                         }
                     }
                 }
@@ -385,8 +385,8 @@ namespace GameLib
                 // creates it.
                 for (int i = 0; i < TeamGroupInfoList.Count; i++)
                 {
-                    TeamGroupInfo tgi = TeamGroupInfoList[i];
-                    if (tgi.IsWin)
+                    TeamGroupInfo groupInfo = TeamGroupInfoList[i];
+                    if (groupInfo.IsWin)
                     {
                         return true;
                     }
@@ -440,18 +440,18 @@ namespace GameLib
             {
                 for (int i = 0; i < awardList.Count; i++)
                 {
-                    ItemData id = awardList[i].GetItemData;
+                    ItemData itemData = awardList[i].GetItemData;
                     // Zero-count awards are skipped. Unlike the report-level ParseAward, a null
                     // item data throws here instead of being dropped.
-                    if (id.count != 0)
+                    if (itemData.count != 0)
                     {
-                        if (id.IsResType)
+                        if (itemData.IsResType)
                         {
-                            ZiYuna.Add(id);
+                            ZiYuna.Add(itemData);
                         }
                         else
                         {
-                            Zhanliping.Add(id);
+                            Zhanliping.Add(itemData);
                         }
                     }
                 }

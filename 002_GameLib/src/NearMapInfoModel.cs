@@ -191,22 +191,22 @@ namespace GameLib
                         List<MapTileData> mapTileDatas = MapNet.HandleMapInfo(Erls, true);
                         for (int i = 0; i < mapTileDatas.Count; i++)
                         {
-                            MapInfoType type1 = MapModel.Instance.GetSameMapInfoType(mapTileDatas[i].Type);
-                            if (!localCacheDatas.ContainsKey(type1))
+                            MapInfoType sameType = MapModel.Instance.GetSameMapInfoType(mapTileDatas[i].Type);
+                            if (!localCacheDatas.ContainsKey(sameType))
                             {
-                                localCacheDatas.Add(type1, new List<MapTileData>());
+                                localCacheDatas.Add(sameType, new List<MapTileData>());
                             }
                             // Role tiles that belong to the current player are left out, so the
                             // own city never shows in the list.
                             if (mapTileDatas[i].Type != MapInfoType.role_show || (mapTileDatas[i].Type == MapInfoType.role_show && !((MapTileRoleData)mapTileDatas[i]).OtherplayerInfo.uid.Equals(PlayerModel.Inst.Uid)))
                             {
-                                if (localCacheDatas.ContainsKey(type1))
+                                if (localCacheDatas.ContainsKey(sameType))
                                 {
-                                    localCacheDatas[type1].Add(mapTileDatas[i]);
+                                    localCacheDatas[sameType].Add(mapTileDatas[i]);
                                 }
                                 else
                                 {
-                                    localCacheDatas.Add(type1, new List<MapTileData>() { mapTileDatas[i] });
+                                    localCacheDatas.Add(sameType, new List<MapTileData>() { mapTileDatas[i] });
                                 }
                             }
                         }
@@ -286,10 +286,10 @@ namespace GameLib
             // far edge is skipped.
             List<MapTileData> datalist = new List<MapTileData>();
 
-            var MinX = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.x - _size, 0, 1000);
-            var MinY = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.y - _size, 0, 1000);
-            var MaxX = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.x + _size, 0, 1000);
-            var MaxY = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.y + _size, 0, 1000);
+            var MinX = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.x - _size, 0, MapModel.uvLength);
+            var MinY = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.y - _size, 0, MapModel.uvLength);
+            var MaxX = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.x + _size, 0, MapModel.uvLength);
+            var MaxY = Mathf.Clamp((int)MapModel.Instance.myCityMapPos.y + _size, 0, MapModel.uvLength);
 
             Vector2 myPos = MapModel.Instance.myCityMapPos;
             for (int y = MinY; y < MaxY; y++)
@@ -355,9 +355,9 @@ namespace GameLib
         }
 
 
-        private bool InCircle(Vector2 circlePoint, Vector2 point2, float radius)
+        private bool InCircle(Vector2 circlePoint, Vector2 point, float radius)
         {
-            float distance = Vector2.Distance(circlePoint, point2);
+            float distance = Vector2.Distance(circlePoint, point);
 
             return distance <= radius;
         }
@@ -452,9 +452,9 @@ namespace GameLib
             {
                 for (int j = 0; j < blist.Count; j++)
                 {
-                    MapTileData mapTileData = blist[j];
-                    MapTileData mapTileData1 = returnList[i];
-                    if (mapTileData.u == mapTileData1.u && mapTileData.v == mapTileData1.v)
+                    MapTileData excludedTile = blist[j];
+                    MapTileData returnedTile = returnList[i];
+                    if (excludedTile.u == returnedTile.u && excludedTile.v == returnedTile.v)
                     {
                         returnList.RemoveAt(i);
                         break;

@@ -325,8 +325,8 @@ namespace GameLib
             ItemData idata = mRecordlistData[_Index].GetAward;
 
             // Even rows are transparent and odd rows are tinted, which gives alternating stripes.
-            bool b = _Index % 2 == 0;
-            if (b)
+            bool isEvenRow = _Index % 2 == 0;
+            if (isEvenRow)
             {
                 _Tran.GetComponent<Image>().color = new Color(0, 0, 0, 0);
 
@@ -420,14 +420,14 @@ namespace GameLib
             });
 
             //兑换信息
-            ItemConfig bl = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(mCurAcitvityData.mExchageLeftDataSID);
-            mExchangeLeftItem.SetData(bl);
+            ItemConfig exchangeItemConfig = ConfigManager.Instance.GetConfigFromDic<ItemConfig>(mCurAcitvityData.mExchageLeftDataSID);
+            mExchangeLeftItem.SetData(exchangeItemConfig);
             mExchangeLeftItem.ShowName(false);
 
             mExchangeRightItem.SetData(mPalaceCoinConfig);
             mExchangeRightItem.ShowName(false);
 
-            mExchangeDesc.text = Lang.get("TreasurePalace_Tip5", ColorTools.HandlerTextAddColorForquality(bl.quality, bl.name));
+            mExchangeDesc.text = Lang.get("TreasurePalace_Tip5", ColorTools.HandlerTextAddColorForquality(exchangeItemConfig.quality, exchangeItemConfig.name));
 
             //购买框内容
 
@@ -654,7 +654,7 @@ namespace GameLib
                     {
                         //当走到当前状态时， 计算出当前获得的物品
                         //第几轮显示获得的物品
-                        var curRollIndex = (curWalkStep - 1) / 20;
+                        var curRollIndex = (curWalkStep - 1) / TotalCellsNum;
                         var curRollData = (curRollIndex + 1) * 3;
                         curRollData = curRollData > mCurDrawGetCellIndex.Count || curWalkStep >= mTotalRollSteps ? mCurDrawGetCellIndex.Count : curRollData;
                         for (int i = curRollIndex * 3; i < curRollData; i++)
@@ -674,12 +674,12 @@ namespace GameLib
                                 continue;
                             }
 
-                            bool b = mBigIndex.Contains(tempSelect);
+                            bool isBigCell = mBigIndex.Contains(tempSelect);
 
-                            GameObject go = b ? mBigEffect : mSmallEffect;
-                            var etemp = UIUtils.AddChild(go, mAllRollCells[tempSelect].transform);
-                            etemp.transform.localPosition = new Vector3(0, -5, 0);
-                            mHasGetCellDic.Add(tempSelect, new PalaceHasGetCellIndexPair(etemp.transform));
+                            GameObject go = isBigCell ? mBigEffect : mSmallEffect;
+                            var effectObj = UIUtils.AddChild(go, mAllRollCells[tempSelect].transform);
+                            effectObj.transform.localPosition = new Vector3(0, -5, 0);
+                            mHasGetCellDic.Add(tempSelect, new PalaceHasGetCellIndexPair(effectObj.transform));
 
                            
                         }
@@ -698,12 +698,12 @@ namespace GameLib
                             {
                                 HonorCore.Log.Error("palace data is error!");
                             }
-                            bool b = mBigIndex.Contains(tempSelect);
+                            bool isBigCell = mBigIndex.Contains(tempSelect);
 
-                            GameObject go = b ? mBigEffect : mSmallEffect;
-                            var etemp = UIUtils.AddChild(go, mAllRollCells[tempSelect].transform);
-                            etemp.transform.localPosition = new Vector3(0, -5, 0);
-                            mHasGetCellDic.Add(tempSelect, new PalaceHasGetCellIndexPair(etemp.transform));
+                            GameObject go = isBigCell ? mBigEffect : mSmallEffect;
+                            var effectObj = UIUtils.AddChild(go, mAllRollCells[tempSelect].transform);
+                            effectObj.transform.localPosition = new Vector3(0, -5, 0);
+                            mHasGetCellDic.Add(tempSelect, new PalaceHasGetCellIndexPair(effectObj.transform));
                         }
 
                         // First the result stays visible for 0.8 s, then the board is cleared and
@@ -733,9 +733,9 @@ namespace GameLib
         {
             int index = 0;
 
-            bool b = mBigIndex.Contains(_Index);
+            bool isBigCell = mBigIndex.Contains(_Index);
 
-            index = (int)_LightType * 2 + (b ? 0 : 1);
+            index = (int)_LightType * 2 + (isBigCell ? 0 : 1);
 
             return mAllLight[index];
         }

@@ -297,8 +297,7 @@ namespace GameLib
                 if (item.useResult[0][0] != ((int)type).ToString())
                     continue;
                 
-                var _itemd = ItemData.GetNewItemData(user[i].Config.goodsId, null, 1);
-                long buffId = _itemd.baseData.buffId;
+                long buffId = ItemData.GetNewItemData(user[i].Config.goodsId, null, 1).baseData.buffId;
                 var buffItem = GetItemByBuffId(buffId, buffs);
                 if (buffItem != null)
                 {
@@ -408,9 +407,7 @@ namespace GameLib
               return  new Vector2(-10000f,-10000f);
              if(showResTrans[_ResType].transform == null)
                  return  new Vector2(-10000f,-10000f);
-             Vector2 vector2;
-            vector2 = (Vector2) AppMain.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(showResTrans[_ResType].transform.Find("Image").position);  
-            return vector2;
+            return (Vector2) AppMain.Instance.GetManager<AorUIManager>().UICamera.WorldToScreenPoint(showResTrans[_ResType].transform.Find("Image").position);  
         }
 
         public void ShiningResIcon(ResType _ResType)
