@@ -20,6 +20,8 @@ namespace BattleSystem
 
         public ESortOrderType sortOrder;
 
+        public ERoleProperty sortProperty;
+
         double _attackRangeSquared;
 
         /// <summary>
@@ -46,7 +48,7 @@ namespace BattleSystem
             // Range and position are measured from the caster's target when IsTarGet is set,
             // otherwise from the caster itself.
             BattleUtils.BattleTargetFilter(IsTarGet ? caster.Target : caster, _cache, _attackRangeSquared, targetPosLimit);
-            BattleUtils.BattleTargetSort(caster, _cache, relationType, sortStyle, sortOrder, ERoleProperty.None, maxHitCount, 0u);
+            BattleUtils.BattleTargetSort(caster, _cache, relationType, sortStyle, sortOrder, sortProperty, maxHitCount, 0u);
 
             if (_cache.Count != 0)
             {

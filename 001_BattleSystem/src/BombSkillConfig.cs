@@ -51,6 +51,7 @@ namespace BattleSystem
             destSkill.targetPosLimit = BattleUtils.CombineMask(TargetPosLimit);
             destSkill.sortStyle = SortStyle;
             destSkill.sortOrder = SortOrder;
+            destSkill.sortProperty = Property;
         }
     }
 }

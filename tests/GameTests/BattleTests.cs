@@ -237,6 +237,30 @@ namespace GameTests
         }
 
         [Fact]
+        public void ABombSkillHitsTheChiefWithTheMostOfItsSortProperty()
+        {
+            BattleFixture.Load();
+            ConfigManager.Instance.ImportStrInfo<BattleSkillConfig, BombSkillConfig>(
+                "id\tRelationType\tTargetPosLimit\tEffects\tBullets\tMaxHitCount\tAttackRange\tIsTarGet\tSortStyle\tSortOrder\tProperty\n" +
+                "3902\tEnemyChief\t[]\t[{\"$type\":\"damage\",\"Probability\":1,\"IsCover\":false,\"EffectStatus\":[],\"EffectTypes\":[],\"FixedDamage\":1000,\"SkillProperties\":[],\"SkillFactors\":[],\"TargetProperties\":[],\"TargetFactors\":[],\"SkillRateProperties\":[],\"SkillRateFactors\":[],\"SkillReductionProperties\":[],\"SkillReductionFactors\":[],\"AttackType\":\"Physics\"}]\t[]\t1\t100\tfalse\tPhalanxProperty\tDescending\tAttack\n");
+            ConfigManager.Instance.ImportStrInfo<BattleBehaviorConfig>(
+                "id\tBehaviorAnim\tEffectTimes\tEffectPoints\tBehaviorEffect\tDuration\tfirstCd\tCd\tTimes\tBattleSkills\tSkillAudios\tloongSkill\tRageCost\n" +
+                "2902\t[]\t[]\t[]\t[]\t1.5\t0\t0\t[0.5]\t[3902]\t[]\t\t50\n");
+            var data = new BattleData();
+            data.Init(BattleFixture.Message(42, true,
+                new[] { BattleFixture.Fighter(1001, 11, 0, 1500, 3000, 120, 290201, 60) },
+                new[] { BattleFixture.Fighter(1002, 0, 0, 1500, 5000, 60), BattleFixture.Fighter(1002, 0, 1, 1500, 5000, 90) }));
+            SLGBattle b = BattleFixture.Create(data);
+            BattleRole weaker = b.DefenserChiefs[0][0], stronger = b.DefenserChiefs[0][1];
+            b.Start();
+            b.Update();
+            b.DoCmdAction(new CastSkillCmdAction(b.AttackerChiefs[0].UUID));
+            BattleFixture.RunTo(b, b.Frame + 20);
+            Assert.True(stronger.Data[ERoleProperty.Hp] <= 4000);   // the bomb's 1000 fixed damage
+            Assert.True(weaker.Data[ERoleProperty.Hp] > 4000);
+        }
+
+        [Fact]
         public void StrategyCommandsCastTheLegionSkillOnlyInManualMode()
         {
             SLGBattle b = BattleFixture.Create(BattleFixture.Data(manual: true));
