@@ -164,19 +164,19 @@ namespace BattleSystem {
 				if (_battle.GetMagicValue(_caster.Camp) < mainInfo.Config.MagicCost) {
 					return;
 				}
-				// Magic is spent before a target is chosen, so if autoChoose returns null the cost
-				// is already paid.
-				if (_battle.CostMagic(mainInfo.Config.MagicCost, _caster.Camp) == false) return;
+				// Magic is spent only once a target is chosen, so a cast without a target costs
+				// nothing.
 				target = autoChoose(mainInfo.Config);
 				if (target == null) {
 					return;
 				}
+				if (_battle.CostMagic(mainInfo.Config.MagicCost, _caster.Camp) == false) return;
 				DoCastStratagems(_infos.FindIndex(p => p.behaviorid == mainInfo.behaviorid), BattleRole.GetPhalaxPos(target, needReallyPosition(mainInfo.Config.castType) == false));
 				return;
 			}
 			for (int i = SortInfos.Count - 1; i > -1; i--) {
 				info = SortInfos[i];
-				// Unlike the main-skill path, a target is found first and magic is spent only once
+				// As on the main-skill path, a target is found first and magic is spent only once
 				// one exists.
 				info.isCanCast = enable && _caster.CdManager.GetCd(info.behaviorid, info.behavior.cd) <= 0 && _battle.GetMagicValue(_caster.Camp) >= info.Config.MagicCost;
 				if (info.isCanCast == false) continue;

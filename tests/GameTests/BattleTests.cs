@@ -78,15 +78,15 @@ namespace GameTests
         }
 
         /// <summary>
-        /// The server's battle message: attackers with a legion (strategy 200301: behavior 2003 at
-        /// level 1) against one wave of defenders.
+        /// The server's battle message: attackers with a legion (strategy 200301 unless another is
+        /// given: behavior 2003 at level 1) against one wave of defenders.
         /// </summary>
-        public static ErlArray Message(int seed, bool manual, ErlArray[] attackers, ErlArray[] defenders)
+        public static ErlArray Message(int seed, bool manual, ErlArray[] attackers, ErlArray[] defenders, int strategy = 200301)
         {
             return T(
                 T(A("seed"), I(seed)),
                 T(A("auto"), I(manual ? 0 : 1)),
-                T(A("fight_role"), Field(0, "Red", T(I(7001), I(3), I(2)), new[] { 200301 }, attackers)),
+                T(A("fight_role"), Field(0, "Red", T(I(7001), I(3), I(2)), new[] { strategy }, attackers)),
                 T(A("fight_enemy"), new ErlList(new ErlType[] { Field(1, "Blue", null, new int[0], defenders) })),
                 T(A("duplicate_sid"), I(1)),
                 T(A("fight_type"), I(1)));
@@ -288,6 +288,32 @@ namespace GameTests
             b.Update();
             Assert.Single(casts);
             Assert.False(b.CastStratagems(5));
+        }
+
+        [Fact]
+        public void AMainLegionSkillWithNoTargetKeepsItsMagic()
+        {
+            BattleFixture.Load();
+            // The legion's main skill (power 500) aims at bowmen first; the enemy has none.
+            ConfigManager.Instance.ImportStrInfo<LoongSkillConfig>(
+                "id\tMagicCost\tSoldierOrder\tSortStyle\tSortOrder\tProperty\tRelationType\tTargetPosLimit\tSkillPower\tcastType\tAttackRange\n" +
+                "4902\t10\t[\"Shooter\"]\t[\"Random\"]\t[\"Ascending\"]\tNone\tEnemy\t[]\t500\tDefault\t100\n");
+            ConfigManager.Instance.ImportStrInfo<BattleBehaviorConfig>(
+                "id\tBehaviorAnim\tEffectTimes\tEffectPoints\tBehaviorEffect\tDuration\tfirstCd\tCd\tTimes\tBattleSkills\tSkillAudios\tloongSkill\tRageCost\n" +
+                "2903\t[]\t[]\t[]\t[]\t1\t0\t10\t[0.2]\t[3101]\t[]\t4902\t0\n");
+            var data = new BattleData();
+            data.Init(BattleFixture.Message(42, false,
+                new[] { BattleFixture.Fighter(1001, 11, 0, 1500, 3000, 120) },
+                new[] { BattleFixture.Fighter(1002, 0, 0, 1500, 2000, 60) }, 290301));
+            SLGBattle b = BattleFixture.Create(data);
+            var casts = new List<object[]>();
+            b.Scene.AddEvent(EBattleEvent.StrategySkillCast, a => casts.Add(a));
+            BattleFixture.RunTo(b, 150);
+            int magic = b.GetMagicValue(0);
+            Assert.True(magic >= 10);
+            BattleFixture.RunTo(b, 200);
+            Assert.Empty(casts);
+            Assert.True(b.GetMagicValue(0) >= magic);
         }
 
         [Fact]
