@@ -218,9 +218,9 @@ namespace GameLib
         }
 
         /// <summary>
-        /// Leaves the team. The reply comes in two shapes. A plain "ok", or any value that is not
-        /// an array, removes the team with Leave_01. An array starting with "ok" removes it with
-        /// Leave_03.
+        /// Leaves the team. The reply comes in two shapes. A plain "ok" removes the team with
+        /// Leave_01. An array starting with "ok" removes it with Leave_03. Any other reply leaves
+        /// the team as it is.
         /// </summary>
         public void TeamExit(string teamId, CallBack callBack)
         {
@@ -232,9 +232,7 @@ namespace GameLib
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlType val = msg.GetValue("msg");
-                // Any reply that is not an array counts as success here, even one that is not
-                // "ok".
-                if (!(val is ErlArray) || val.GetValueString()== "ok")
+                if (val != null && val.GetValueString()== "ok")
                 {
                     // teamInfo is looked up but never used after this line.
                     TeamInfo teamInfo = TeamMangement.Instance.GetTeamByTeamUID(teamId);

@@ -421,6 +421,20 @@ namespace GameTests
     
 
         [Fact]
+        public void ATeamWhoseLeavingTheServerRefusesIsKept()
+        {
+            const string R = "TeamRoomWindow/root/";
+            string log = StartFixture.Play("lingerer", MapBtn, NearBtn, "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle/BtnS/3/2",
+                "TeamCreatWindow/root/content/rightInfo/ScrollList/0/root/right/OkBtn", "SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure",
+                R + "downPanel/BtnPanel/DissolveBtn", "PopWindow/root/Op/Btn_Sure", "TeamRoomWindow?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            string refused = log.Substring(log.IndexOf("reply to /game/concentrate/exit"));
+            Assert.DoesNotContain("You are out of the team.", refused);
+            Assert.Contains(R + "title/Txt_Title: Team (2/5)", refused);
+        }
+
+        [Fact]
         public void TheDragonsHoleGivesTheFirstFloorsPassAwardAndRefusesALockedFloor()
         {
             const string V = "ChallengeMagicDragonHoleView/root/mChallengeRoot/";
