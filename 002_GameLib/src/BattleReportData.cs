@@ -295,20 +295,19 @@ namespace GameLib
             get
             {
                 int solderCount = 0;
+                // A wall assault reports wall durability, not troops. The after count is the
+                // remaining wall hp, and the before count is the wall maximum. A wall report has
+                // no defender line-ups, so this check comes before the empty-defenders check.
+                if (BattleType == GameBattleType.AttackCityWall)
+                {
+                    return m_WallRemainHp;
+                }
+
                 // defenseRoles is a list of line-ups, indexed by m_currentIndex. An empty list
                 // returns 0 before any indexing is done.
                 if (m_BattleData.defenseRoles.Count.Equals(0))
                 {
                     return solderCount;
-                }
-
-                // A wall assault reports wall durability, not troops. The after count is the
-                // remaining wall hp, and the before count is the wall maximum. This check comes
-                // after the empty-defenders check, so a wall report with no defender line-ups
-                // still returns 0.
-                if (BattleType == GameBattleType.AttackCityWall)
-                {
-                    return m_WallRemainHp;
                 }
 
                 // Same fallback as the attacker side: with no rounds, the after count equals the
@@ -344,13 +343,13 @@ namespace GameLib
             get
             {
                 int solderCount = 0;
-                if (m_BattleData.defenseRoles.Count.Equals(0))
-                {
-                    return solderCount;
-                }
                 if (BattleType == GameBattleType.AttackCityWall)
                 {
                     return m_WallMaxHp;
+                }
+                if (m_BattleData.defenseRoles.Count.Equals(0))
+                {
+                    return solderCount;
                 }
                 for (int i = 0; i < m_BattleData.defenseRoles[m_currentIndex].Count; i++)
                 {
@@ -838,6 +837,8 @@ namespace GameLib
                         CityHp[0] = StringUtils.Str2Int(_cityHp.Value[0].GetValueString());
                         CityHp[1] = StringUtils.Str2Int(_cityHp.Value[1].GetValueString());
                         CityHp[2] = StringUtils.Str2Int(_cityHp.Value[2].GetValueString());
+                        m_WallMaxHp = CityHp[0];
+                        m_WallRemainHp = CityHp[2];
 
                         //城墙类型
                         WallType = StringUtils.Str2Int(erlArray.Value[i++].GetValueString());
