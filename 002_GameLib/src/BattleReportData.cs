@@ -444,8 +444,8 @@ namespace GameLib
             get
             {
                 string name = "";
-                // A BuildingSid of 0 means no building was parsed, and the name stays empty. Only
-                // the public-resource branch of InitBattleData sets BuildingSid.
+                // A BuildingSid of 0 means no building was parsed, and the name stays empty. The
+                // building, tower and public-resource branches of InitBattleData set BuildingSid.
                 if (BuildingSid != 0)
                 {
                     MapBuildingConfig config = ConfigManager.Instance.GetConfigFromDic<MapBuildingConfig>(BuildingSid);
@@ -910,6 +910,7 @@ namespace GameLib
                         {
                             DefenserInfo = new BattleMemberInfo();
                             DefenserInfo.ParesBuilding(attackInfo);
+                            BuildingSid = DefenserInfo.BuildingSid;
                         }
 
                         attackInfo = battleData.Value[2] as ErlArray;
@@ -953,6 +954,7 @@ namespace GameLib
                         {
                             DefenserInfo = new BattleMemberInfo();
                             DefenserInfo.ParesBuilding(attackInfo);
+                            BuildingSid = DefenserInfo.BuildingSid;
                         }
 
                         attackInfo = battleData.Value[2] as ErlArray;
