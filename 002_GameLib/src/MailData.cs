@@ -2030,7 +2030,7 @@ namespace GameLib
                                 result = Lang.get("MailData_Qs_Title_32", m_defenserInfo.CityLv, m_defenserInfo.CityTypeName, m_defenserInfo.Name);
                                 break;
                             case 21://21攻击玩家建筑系
-                                result = Lang.get("MailData_Qs_Title_32", m_defenserInfo.BuildingName);
+                                result = Lang.get("MailData_Qs_Title_33", m_defenserInfo.BuildingName);
                                 break;
                             case 22://22玩家采集资源点
                                 result = Lang.get("MailData_Qs_Title_38");

@@ -294,6 +294,15 @@ namespace GameTests
         }
 
         [Fact]
+        public void AReportOfAnAttackOnAPlayersBuildingIsTitledWithTheBuilding()
+        {
+            string log = StartFixture.Play("raider", MailButton, "MailView?");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("MailView/Window#/Scroll/0/Root/Content/Text: Attack on Storehouse", log);
+        }
+
+        [Fact]
         public void TheRankListsGuildsTabRanksTheGuildsByLevelAndPowerAndOpensOne()
         {
             const string Rank = "RankListWindow/Window#/";
