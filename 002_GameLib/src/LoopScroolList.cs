@@ -331,8 +331,8 @@ namespace GameLib
 		{
             if (!gameObject.activeInHierarchy) return;
 
-			// FirstInitItemFinish fires when this many asynchronously created entries have
-			// arrived.
+			// FirstInitItemFinish fires when this many entries have been filled, whether loaded,
+			// made from the existing child or reused.
 			m_targetCount = Mathf.Min(datacount, loopcount);
 			m_currentCount = 0;
 
@@ -599,6 +599,9 @@ namespace GameLib
 						dataIndex = DataCount - Mathf.Abs(dataIndex) % DataCount;
 					}
 					UpItem(Items[slot].transform, Mathf.Abs(dataIndex) % DataCount);
+					m_currentCount++;
+					if (m_currentCount == m_targetCount && FirstInitItemFinish != null)
+						FirstInitItemFinish();
 					asyncHandle.Finish();
 				}
 			}
@@ -611,6 +614,9 @@ namespace GameLib
 					dataIndex = DataCount - Mathf.Abs(dataIndex) % DataCount;
 				}
 				UpItem(Items[slot].transform, Mathf.Abs(dataIndex) % DataCount);
+				m_currentCount++;
+				if (m_currentCount == m_targetCount && FirstInitItemFinish != null)
+					FirstInitItemFinish();
 				asyncHandle.Finish();
 			}
 		}
