@@ -144,7 +144,6 @@ namespace GameLib
             mCostItemRoot.gameObject.SetActive(enough);
 
             InitOtherInfo();
-            InitDiamondCost();
 
             int usePlayerPrefs = PlayerPrefsManager.Instance.GetMagicDragonUseDiamond();
 
@@ -159,6 +158,7 @@ namespace GameLib
             {
                 isUseItem = false;
             }
+            InitDiamondCost();
         }
 
         public void InitDiamondCost()
@@ -346,8 +346,8 @@ namespace GameLib
             }
 
             PlayerPrefsManager.Instance.SetMagicDragonUseDiamond(result);
-            // Set before InitCostInfo because InitDiamondCost inside it reads isUseItem.
-            // InitCostInfo may then clear it when items run short.
+            // InitCostInfo below sets it again from the preference and the items held (clearing
+            // it when items run short) before it prices the roll.
             isUseItem = result == 1;
             mSelectUseDiamond.gameObject.SetActive(result == 1);
 

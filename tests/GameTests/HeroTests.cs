@@ -468,6 +468,25 @@ namespace GameTests
         }
 
         [Fact]
+        public void ABadgeRollPaidWithSoulsIsPricedInDiamondsOnceTheSoulsAreExchanged()
+        {
+            const string W = DragonTabs + "Content/MagicDragonCrestWidgets/Content/";
+            const string B = DragonTabs + "Content/MagicDragonUpStarContent/rightInfoPanel/BtnPanl/";
+            const string X = "MagicDragonExchangeWindow/Confirm/";
+            string log = StartFixture.Play("hero", DragonBtn, "wait:6", "MagicDragonView/Content/Right/Root/cultivateBtn", DragonTabs + "TabBtnPanel/3/UnSelect",
+                W + "freeBtn", W + "Btns/sureBtn", W + "cost/CostItem/use/btn", "MagicDragonDevelopWindow?", DragonTabs + "TabBtnPanel/1/UnSelect",
+                B + "Btn_UpStar", B + "Btn_ExchangeRoot/Btn_Exchange", X + "Buy_Sld/Btn_Max", X + "Btn_Sure", "MagicDragonDevelopWindow?",
+                DragonTabs + "TabBtnPanel/3/UnSelect", "MagicDragonDevelopWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            // With the 60 souls a roll takes 5 of them; with none left it costs 50 diamonds again.
+            int exchanged = log.IndexOf("request /game/dragon_port/debris_change");
+            Assert.True(exchanged > 0, log);
+            Assert.Contains("cost/diamond/Cost: 0", log.Substring(0, exchanged));
+            Assert.Contains("cost/diamond/Cost: 50", log.Substring(exchanged));
+        }
+
+        [Fact]
         public void TheDragonNestsCrystalHatchesAndIsTakenOutTheFrostCrystalRefused()
         {
             const string W = "MagicDragonCrystalWindow/root/";
