@@ -362,9 +362,8 @@ namespace GameLib
             {
                 if (CurrentItem == null || HeroEquipModel.Inst.NowEquipData == null)
                 {
-                    // Reads nowDataList at m_currentIndex without checking that the list is
-                    // non-empty, which is only checked further down.
-                    CurrentItem = nowDataList[m_currentIndex];
+                    // With no fitting equipment listed, nothing is selected.
+                    CurrentItem = nowDataList.Count > 0 ? nowDataList[m_currentIndex] : null;
                 }
                 m_objEquipSelect.SetActive(true);
                 showEquipPanel.RefreshPanel(CurrentItem, HeroEquipModel.Inst.roleData);
