@@ -732,10 +732,10 @@ namespace GameLib
             mShadowObj.transform.localScale = new Vector3(4,4,4);
             positionIndex = FormationData.formationHeroMaxCount;
             mShowFormationType = FormationSelectType.Dragon;
+            parentView = _parentView;
             OnRefreshEnemyDragon(dragonSid);
             _infoRoot.gameObject.SetActive(true);
             _ItemRoot.SetHeroInfoState(false);
-            parentView = _parentView;
             InitSceneUIItem();
         }
         #endregion
