@@ -62,9 +62,7 @@ namespace GameLib
 
         private void InitItem(MagicDragonTalentEffectConfig config)
         {
-            // Read before the branch but only used once the item exists; the first load shows the
-            // passed config, later refreshes show the talent at the dragon's current star.
-            MagicDragonTalentEffectConfig curConfig = m_Data.GetTalent(m_Data.star);
+            // The first load and later refreshes both show the passed config.
             if (m_Item == null)
             {
                 // Loads asynchronously; m_Item stays null until the callback runs, so a second
@@ -90,7 +88,7 @@ namespace GameLib
             }
             else
             {
-                m_Item.SetData(curConfig.openStar, curConfig.icon, null);
+                m_Item.SetData(config.openStar, config.icon, null);
                 m_Item.HideQualityBg();
             }
         }
