@@ -113,13 +113,12 @@ namespace GameLib
             mReset = panel.Find("btn_Reset").GetComponent<AorButton>();
             mHintArrowBtn = panel.Find("HintArrowBtn").GetComponent<AorButton>();
 
-            // Every configured hero is listed, and each one is built with the locked flag set to
-            // true.
+            // Every configured hero is listed; a hero the player holds no card of is locked.
             long[] allHeroId = ConfigManager.Instance.GetConfigSidDic<ArHeroConfig>();
             for (int i = 0; i < allHeroId.Length; i++)
             {
                 ArHeroConfig configData = ConfigManager.Instance.GetConfigFromDic<ArHeroConfig>(allHeroId[i]);
-                bool isLock = true;
+                bool isLock = BagManager.Inst.GetRolesBySid(configData.id).Count == 0;
                 mNeedShowHero.Add(new ArHeroData(configData, isLock));
             }
 
