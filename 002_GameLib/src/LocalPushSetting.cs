@@ -210,23 +210,23 @@ namespace GameLib
 			}
 			// Hour is taken from the seconds since 1970 with no time zone conversion.
 			DateTime _date = new DateTime(1970, 1, 1, 0, 0, 0).AddSeconds(entryTime);
-			// Returns true inside the start..end hours inclusive; when start > end the window
-			// wraps midnight, e.g. 22..6 allows hours 22-23 and 0-6.
+			// Returns false inside the start..end hours inclusive; when start > end the window
+			// wraps midnight, e.g. 22..6 blocks hours 22-23 and 0-6.
 			if(shiledStartTime<=shiledEndTime)
 			{
 				if(_date.Hour >= shiledStartTime && _date.Hour <= shiledEndTime)
 				{//小时在开始和结束之间
-					return true;
+					return false;
 				}
-				return false;
+				return true;
 			}
 			else
 			{
 				if(_date.Hour < shiledStartTime && _date.Hour > shiledEndTime)
 				{//开始时间大于结束时间
-					return false;
+					return true;
 				}
-				return true;
+				return false;
 			}
 			
 		}
