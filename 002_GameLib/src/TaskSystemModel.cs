@@ -640,12 +640,10 @@ namespace GameLib
                 if (TaskList[i].TaskType == _Type && TaskList[i].State == _State)
                 {
                     TempArr.Add(TaskList[i]);
-                }
-                // This sits outside the type and state check, so step placeholders are added for
-                // every task in the list, matching or not.
-                if (_IsAddBeforeStepTask)
-                {
-                    TempArr.AddRange(GetAllBeforeStepTask(TaskList[i]));
+                    if (_IsAddBeforeStepTask)
+                    {
+                        TempArr.AddRange(GetAllBeforeStepTask(TaskList[i]));
+                    }
                 }
             }
 
