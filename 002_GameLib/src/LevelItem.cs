@@ -8,7 +8,7 @@ namespace GameLib
 {
     /// <summary>
     /// One campaign stage tile. It keeps a count of open windows so the prize preview stays hidden
-    /// until every window opened while rewards are on has closed again.
+    /// until every window opened has closed again.
     /// </summary>
     public class LevelItem : HonorFore.App.MonoSwitch
     {
@@ -173,11 +173,11 @@ namespace GameLib
             {
                 return;
             }
-            // Windows opened while rewards are turned off are not counted, and the matching close
-            // is skipped as well, which keeps the count balanced.
+            // Windows opened while rewards are turned off are counted as well, so the count stays
+            // balanced when the rewards are turned on or off between an open and its close.
+            this.m_uiCount++;
             if (this.m_ShowReward)
             {
-                this.m_uiCount++;
                 if (this.m_uiCount > 0)
                 {
                     this.m_rewardRoot.SetActive(false);
@@ -196,11 +196,11 @@ namespace GameLib
             {
                 return;
             }
+            this.m_uiCount--;
             if (this.m_ShowReward)
             {
                 // The preview only reappears when the count falls back to exactly zero. With two
                 // windows open, the first close leaves 1 and the preview stays hidden.
-                this.m_uiCount--;
                 if (this.m_uiCount.Equals(0))
                 {
                     this.m_rewardRoot.SetActive(true);
@@ -273,7 +273,7 @@ namespace GameLib
 
         public void OnHideReward()
         {
-            // This freezes the window counter, so later open and close events no longer change it.
+            // The window counter runs on, but later open and close events no longer show the preview.
             this.m_ShowReward = false;
             this.m_rewardRoot.SetActive(this.m_ShowReward);
         }

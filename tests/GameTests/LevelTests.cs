@@ -47,6 +47,17 @@ namespace GameTests
         }
 
         [Fact]
+        public void ALevelsPrizesTurnedOnUnderItsDetailStayHiddenWhenTheDetailOpensAgain()
+        {
+            // The prizes are off when the page opens; turned on while the detail is open, then the
+            // detail closed and opened again: it covers the prizes.
+            string log = Play(Levels + "302/icon", "LevelWindow/DownRight/check", Detail + "closeBtn/close", Levels + "302/icon", "LevelDetailWindow?");
+
+            Assert.Contains("window closed: LevelDetailWindow", log);
+            Assert.False(UnityEngine.GameObject.Find("LevelWindow").transform.Find("fbdi/lastRoot/levelRoot/302/rewardRoot").gameObject.activeSelf);
+        }
+
+        [Fact]
         public void ALevelWithoutFightsLeftIsResetOnceThenSwept()
         {
             string log = Play(Levels + "302/icon", "LevelDetailWindow?", Detail + "ResetBtn", "PopWindow/root/Op/Btn_Sure", "LevelDetailWindow?",
