@@ -422,6 +422,14 @@ namespace GameLib
             if (_isFirstPass)
                 _awardDataList = awardConfig.ParseAwardDataList(true);
             _awardDataList.AddRange(awardConfig.ParseAwardDataList(false));
+            // The drop activity's rewards for this stage follow the stage's own.
+            if (activityAwards != null)
+            {
+                for (int i = 0; i < activityAwards.Length; i++)
+                {
+                    _awardDataList.Add(new AwardData() { sid = StringUtils.Str2Long(activityAwards[i]), num = 1 });
+                }
+            }
 
             awardScrollList.StartUpdataDragInfo(_awardDataList.Count, (_transform, index) =>
             {
