@@ -25,6 +25,9 @@ namespace GameLib
             }
             SetMask();
             SetWait(true);
+            // The map goes to the guide's monster; the step then announces it and ends.
+            AppMain.Instance.GlobalEvent.DispatchEvent(eNameUI.MapLocateTo, (int)MapModel.Instance.DummyMonsterPoint.x, (int)MapModel.Instance.DummyMonsterPoint.y,
+                MapJumpType.None, new HonorCore.Misc.CallBack(delegate { OnMapToCall(); OnCompelete(); }));
             return true;
         }
         private void OnMapToCall()
