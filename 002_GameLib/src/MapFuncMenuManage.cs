@@ -271,9 +271,10 @@ public void ShowFuncMenu(int u,int v,CallBack callback=null)
             FormationManager.Instance.MonsterPower = monsterData.Config.RecommendSoliderNum;
         }
          TileMapData45R dataTile = null;
-        dataTile = _dataTile;
-        // This writes the town's u and v into the shared tile object itself, not into a copy, so
-        // _dataTile reflects the city position after any action is clicked.
+        // A copy takes the town's (or the tapped cell's) u and v, so _dataTile, which the bookmark
+        // and share buttons and the selection keep, stays as it is.
+        dataTile = new TileMapData45R();
+        dataTile.spriteId = _dataTile.spriteId;
         dataTile.u = u;
         dataTile.v = v;
         OnFuncClick(funcs[index], dataTile);

@@ -747,6 +747,21 @@ namespace GameTests
         }
 
         [Fact]
+        public void ACitysMenuFromAnotherOfItsCellsKeepsItsPositionAfterARefusedAction()
+        {
+            // The tap at 700,400 hits (105,98), a cell of Baron Wolf's city at (104,98); its scout
+            // is refused, and the city, among the enemies already, is not bookmarked again.
+            string log = StartFixture.Play("hero", MapBtn, Pos + "InputX=104", Pos + "InputY=98", Pos + "locateBtn", "FunctionCircle?", Tap, "Background/@700,400",
+                "FunctionCircle?", "FunctionCircle/BtnS/2/1", "FunctionCircle/InfoPanel/Collect", "CollectWindow/Confirm/Btn_Sure");
+
+            Assert.Equal(0, StartFixture.LastExit);
+            Assert.Contains("FunctionCircle/InfoPanel/PositionText: <color=#73fb3eff>X:104 Y:98</color>", log);
+            Assert.Contains("Lbl_Content(Clone): Build an eagle tower to scout.", log);
+            Assert.Contains("Lbl_Content(Clone): The point is among your enemies already.", log);
+            Assert.DoesNotContain("Exception", log);
+        }
+
+        [Fact]
         public void AResourcePointsGatheringBonusesAreListedByTheirSources()
         {
             const string T = "CommonPopTipWindow/Panel/BG/";
