@@ -45,8 +45,8 @@ public class CrystalItem : MonoSwitch
     private void RefreshUI()
     {
         InitItem();
-        // The lock shows only for non-null data with a positive countdown.
-        m_Lock.SetActive((m_Data != null)&&(m_Data.Countdown > 0));
+        // The lock shows only for non-null data with time left to hatch.
+        m_Lock.SetActive((m_Data != null)&&(m_Data.GetCountdown() > 0));
     }
 
     private void InitItem()

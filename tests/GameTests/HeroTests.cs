@@ -504,6 +504,19 @@ namespace GameTests
             Assert.DoesNotContain("Exception", log);
         }
 
+        [Fact]
+        public void TheDragonNestsHatchedCrystalIsShownUnlocked()
+        {
+            const string W = "MagicDragonCrystalWindow/root/";
+            const string Nest = "Background@zhucheng_scene_Combined(Clone)/devel/10202";
+            string log = StartFixture.Play("hero", Nest, "BuildingFunctionCircle/BtnS/3/Btn(Clone)", W + "CrystalPanel/0", "wait:3", W + "closeBtn",
+                Nest, "BuildingFunctionCircle/BtnS/3/Btn(Clone)", "MagicDragonCrystalWindow?");
+
+            Assert.True(StartFixture.LastExit == 0, log);
+            Assert.Contains("CountdownPanel/Text: The crystal has hatched: take it out.", log);
+            Assert.False(UnityEngine.GameObject.Find("MagicDragonCrystalWindow").transform.Find("root/CountdownPanel/crystalItem/Lock").gameObject.activeSelf);
+        }
+
         private const string Tavern = "Background@zhucheng_scene_Combined(Clone)/devel/10501";
         private const string Draws = "LotteryWindow/Bottom/LotteryBottomView/Info/";
 
