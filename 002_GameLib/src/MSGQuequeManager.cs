@@ -165,10 +165,9 @@ namespace GameLib
                 // Duration comes from start and finish times. Example: start 5000, finish 8600
                 // gives 3600 seconds.
                 int needTime = finishTime - startTime;
-                // Every temp entry from this list is created with SID 1; since AddToMSGQueue skips
-                // an entry with the same SID and type, entries after the first one with a null Arg
-                // are not added.
-                MSGQueueItemData itemData = new MSGQueueItemData(MSGQueueType.BuildingTempQueue, 1, startTime, needTime);
+                // As in OnReceiveAddTempQueueNotice, the SID is the queue slot index, so
+                // AddToMSGQueue keeps the entries of different slots apart.
+                MSGQueueItemData itemData = new MSGQueueItemData(MSGQueueType.BuildingTempQueue, int.Parse(dataArr.Value[0].GetValueString()), startTime, needTime);
                 itemData.BuildingQueuePosIndex = int.Parse(dataArr.Value[0].GetValueString());
                 for (int j = 0; j < upgradeList.Count; j++)
                 {
