@@ -89,6 +89,7 @@ namespace GameLib
                 case 23: sample = new CamRotateSample(); action = new CamRotateAction(); break;
                 case 24: sample = new CamMoveStorySample(); action = new CamMoveStoryAction(); break;
                 case 25: sample = new CamAppearStorySample(); action = new CamAppearAction(); break;
+                case 26: sample = new CamCCMStroySample(); action = new CamCCMAction(); break;
                 case 31: sample = new CamptionShowStorySample(); action = new CamptionShowSotryAction(); break;
                 case 32: sample = new TalkStorySample(); action = new TalkStoryAction(); break;
                 case 33: sample = new ScreenChangeAlphaStorySample(); action = new ScreenChangeAlphaStoryAction(); break;

@@ -700,6 +700,14 @@ namespace GameLib
         }
 
         /// <summary>
+        /// 获得Action的类型
+        /// </summary>
+        /// <returns>动作类型</returns>
+        public override int GetActionType()
+        {
+            return 26;
+        }
+        /// <summary>
         /// 序列化 成为字符串文件
         /// </summary>
         /// <returns></returns>

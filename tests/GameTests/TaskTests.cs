@@ -255,6 +255,19 @@ namespace GameTests
         }
 
         [Fact]
+        public void ACameraCullingMaskActionSavedAsARowReloadsAsItself()
+        {
+            // A story's culling-mask action (layers 0 and 5) written out is a StoryDataConfig row;
+            // read back, the row makes the same action.
+            CamCCMStroySample sample = new CamCCMStroySample();
+            sample.Parse(9101, "0.5|-1|0,5");
+            HonorCore.Config.ConfigManager.Instance.ImportStrInfo<StoryDataConfig>("id\tSampleType\tValue\n" + sample.Serialize());
+
+            StoryAction action = StoryPlayManager.CreateAction(HonorCore.Config.ConfigManager.Instance.GetConfigFromDic<StoryDataConfig>(9101));
+            Assert.IsType<CamCCMAction>(action);
+        }
+
+        [Fact]
         public void ARolesNoviceGuideTalksThroughItsStepsAndSavesEach()
         {
             // The guide runs where the game teaches (the host's --teach: Main.IsShowTeach, as its
