@@ -178,6 +178,10 @@ namespace GameLib
         public override void Dispose()
         {
             base.Dispose();
+            if (m_EffectObj != null)
+            {
+                GameObject.Destroy(m_EffectObj);
+            }
             if (m_Tweener != null)
             {
                 m_Tweener.Kill(false);

@@ -268,6 +268,30 @@ namespace GameTests
         }
 
         [Fact]
+        public void AFormationGuidesDragHintGoesWithTheGuide()
+        {
+            // The formation guide's step: its hint effect drags the guide's hero toward place 0;
+            // the guide ended before the hero is dropped takes the effect away.
+            string log = StartFixture.Play("hero", "Background@zhucheng_scene_Combined(Clone)/devel/10301", "LevelWindow/fbdi/lastRoot/levelRoot/302/icon",
+                "LevelDetailWindow/root/Window#/FightBtn", "LevelFormationView?");
+            Assert.Equal(0, StartFixture.LastExit);
+            ShowWindowManager.Instance.OpenUI(Def.eWindowType.TriggerGuideWindow);
+            Assert.True(StartFixture.RunUntil(() => TriggerGuideWindow.Instance != null));
+            // Hero 201 is the guide's hero (GlobalConfig 139); the step's effect and place 0.
+            HonorCore.Config.ConfigManager.Instance.ImportStrInfo<GlobalConfig>("id\tvalue\tdesc\n139\t201\tthe formation guide's hero");
+            HonorCore.Config.ConfigManager.Instance.ImportStrInfo<GuideActionConfig>("id\tConditionId\tAction\tParam\tIsForce\tIsTransparent\tNoteId\n"
+                + "9101\t[]\tUseHeroAction\t[[\"Effect/UI/guide_drag\"],[\"0\"]]\ttrue\ttrue\t0");
+            GuideAction action = GuideAction.Creat(9101);
+
+            Assert.True(action.Execute());
+            UnityEngine.EngineLoop.Frame();
+            Assert.NotNull(GameObject.Find("guide_drag"));
+            action.Dispose();
+            UnityEngine.EngineLoop.Frame();
+            Assert.Null(GameObject.Find("guide_drag"));
+        }
+
+        [Fact]
         public void ARolesNoviceGuideTalksThroughItsStepsAndSavesEach()
         {
             // The guide runs where the game teaches (the host's --teach: Main.IsShowTeach, as its
