@@ -255,8 +255,8 @@ namespace GameLib
 
         /// <summary>
         /// Kicks a member. The reply is expected as ["ok", removedRoleUid], and the role uid is
-        /// taken from the reply rather than from the argument. A reply that is not an array makes
-        /// val null here.
+        /// taken from the reply rather than from the argument. A reply that is not an array keeps
+        /// the member.
         /// </summary>
         public void TeamKick(string teamId,string roleUid, CallBack callBack)
         {
@@ -269,7 +269,7 @@ namespace GameLib
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlArray val = msg.GetValue("msg") as ErlArray;
-                if (val.Value[0].GetValueString()== "ok")
+                if (val != null && val.Value[0].GetValueString()== "ok")
                 {
                     TeamMangement.Instance.RemoveTeamMate(teamId, val.Value[1].GetValueString());
                     callBack?.Invoke();

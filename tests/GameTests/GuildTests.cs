@@ -657,5 +657,31 @@ namespace GameTests
             Assert.Equal(1, log.Split("request /game/corps/format_town_award").Length - 1);
             Assert.Equal(1, log.Split("window open: SociatyCityAwardWindow").Length - 1);
         }
+        [Fact]
+        public void ATeamKickTheServerRefusesKeepsTheMember()
+        {
+            // "stubborn" is refused the kick (an error code, not a list); script errors go to the standard error.
+            const string R = "TeamRoomWindow/root/";
+            System.IO.TextWriter console = System.Console.Error;
+            System.IO.StringWriter errors = new System.IO.StringWriter();
+            System.Console.SetError(errors);
+            string log;
+            try
+            {
+                log = StartFixture.Play("stubborn", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn", "MapViewPage/MainView_HideNode/UpMoveNode/nearBtn",
+                    "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle/BtnS/3/2", "TeamCreatWindow/root/content/leftInfo/CreatBtn", "SelectFormationWindow/Window#/Btn_Go",
+                    "PopWindow/root/Op/Btn_Sure", R + "content/leftInfo/InvitationBtn", "TeamRoomWindow?", R + "content/rightInfo/ScrollList/0/RemoveBtn", "PopWindow/root/Op/Btn_Sure", "TeamRoomWindow?");
+            }
+            finally
+            {
+                System.Console.SetError(console);
+            }
+
+            Assert.Equal(0, StartFixture.LastExit);
+            string refused = log.Substring(log.IndexOf("reply to /game/concentrate/kick"));
+            Assert.Contains(R + "title/Txt_Title: Team (3/5)", refused);
+            Assert.Contains(R + "content/rightInfo/ScrollList/0/Panel/nameAndLv/name: Oswin", refused);
+            Assert.DoesNotContain("Exception", errors.ToString());
+        }
     }
 }
