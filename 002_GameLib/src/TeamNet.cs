@@ -392,7 +392,7 @@ namespace GameLib
                     return;
                 ErlKVMessage msg = obj as ErlKVMessage;
                 ErlArray val = msg.GetValue("msg") as ErlArray;
-                if (val.Value[0].GetValueString()== "ok")
+                if (val != null && val.Value[0].GetValueString()== "ok")
                 {
                     TeamMangement.Instance.RemoveTeamMate(teamId, val.Value[1].GetValueString());
                     callBack?.Invoke();
