@@ -928,12 +928,17 @@ namespace BattleSystem
 				}
 
 				// Controller-status effects are shortened by Toughness. Example: duration 4 with
-				// Toughness 0.25 becomes 3. Toughness at or above 1 makes the duration 0 or
-				// negative, and a duration of 0 means no time limit in UpdateAndRemoveEffectCall.
+				// Toughness 0.25 becomes 3. Toughness at or above 1 leaves no time: since a duration
+				// of 0 means no time limit in UpdateAndRemoveEffectCall, a timed effect shortened to
+				// 0 gets a negative duration and ends on its first tick. A duration of 0 stays as is.
 				if ((effects[i].EffectStatusMask & CONTROLLERSTATUS) != 0
-				    && Data[ERoleProperty.Toughness] != 0)
+				    && Data[ERoleProperty.Toughness] != 0 && effects[i].duration != 0)
 				{
 					effects[i].duration = effects[i].duration * (1 - Data[ERoleProperty.Toughness]);
+					if (effects[i].duration == 0)
+					{
+						effects[i].duration = -BattleDefine.FRAME_DELTA;
+					}
 				}
 				base.AddEffects(effects[i]);
 			}

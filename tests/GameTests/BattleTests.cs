@@ -410,6 +410,29 @@ namespace GameTests
         }
 
         [Fact]
+        public void AStunOnAUnitWithAToughnessOfOneEndsAtOnce()
+        {
+            BattleFixture.Load();
+            ConfigManager.Instance.ImportStrInfo<BattleEffectConfig, BuffEffectConfig>(
+                "id\tProbability\tDuration\tInterval\tIsCover\tEffectStatus\tEffectTypes\tProperties\tPropertyValues\tIsMults\tCasterProperties\tCasterPropertyValues\tIsStackable\tMaxLayers\n" +
+                "9911\t1\t2\t0\tfalse\t[\"Stun\"]\t[]\t[]\t[]\t[]\t[]\t[]\tfalse\t1\n");
+            ErlArray tough = BattleFixture.Fighter(1002, 0, 0, 300, 1000000, 0);
+            tough.Value[37] = new ErlInt(10000);   // Toughness 1 (the server's x10000)
+            var data = new BattleData();
+            data.Init(BattleFixture.Message(5, true,
+                new[] { BattleFixture.Fighter(1001, 11, 0, 300, 5000, 0) }, new[] { tough }));
+            SLGBattle b = BattleFixture.Create(data);
+            BattleRole enemy = b.DefenserChiefs[0][0];
+            Assert.Equal(1, enemy.Data[ERoleProperty.Toughness], 6);
+            b.Start();
+            b.Update();
+            BattleEffectConfig stun = ConfigManager.Instance.GetConfigFromDic<BattleEffectConfig>(9911, null);
+            enemy.AddEffects(Effect.CreateEffect<Effect>(stun.GetObject(), null));
+            BattleFixture.RunTo(b, b.Frame + 90);   // 3 s, past the stun's own 2 s
+            Assert.False(enemy.StatusCheckMore((uint)ERoleStatus.Stun));
+        }
+
+        [Fact]
         public void ABuffChangingASkillsEffectChangesOnlyItsOwnCopy()
         {
             BattleFixture.Load();
