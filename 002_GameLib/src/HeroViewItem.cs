@@ -120,10 +120,12 @@ namespace GameLib
         public void InitHeroView(RoleData data, CallBack callBack)
         {
             m_roleData = data;
-            // The tile may have been used before as a piece tile, so the gray state, mask, second
+            // The tile may have been used before as a piece tile, so the gray state, icon click
+            // (the piece's info panel; the icon now opens the hero, as the tile does), mask, second
             // button, piece block and star visibility are all reset here.
             m_ItemPref.SetItemGray(false);
             m_ItemPref.SetData(m_roleData.Stage, m_roleData.baseConfig.IconBig);
+            m_ItemPref.SetClick(obj => { if (callBack != null) callBack(); });
             mGrayMaks.gameObject.SetActive(false);
             m_btn2.gameObject.SetActive(false);
             InitStar(data.Star);

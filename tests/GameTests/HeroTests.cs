@@ -110,6 +110,17 @@ namespace GameTests
         }
 
         [Fact]
+        public void ASummonedHerosIconOpensTheHeroNotItsPiecesInfo()
+        {
+            // Tile 2 showed Ma Chao's pieces, then shows Ma Chao himself.
+            string log = Play("HeroView/ListPanelForHero/ScrollList/Panel/2/Btn", "GetAwardWindow?", "HeroView?",
+                "HeroView/ListPanelForHero/ScrollList/Panel/2/Btn/RoleItemNew/RoleItemBase", "HeroWindow?", "key:Escape");
+
+            Assert.DoesNotContain("window open: ItemInfoWindow", log);
+            Shows(log, "window open: HeroWindow", "Info/NameInfo/name: <color=#ffffffff>Ma Chao</color>");
+        }
+
+        [Fact]
         public void TooFewPiecesOnlyPreviewTheHero()
         {
             string log = Play("HeroView/ListPanelForHero/ScrollList/Panel/3/Btn", "CommonHeroPreView?");
