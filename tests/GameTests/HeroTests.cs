@@ -64,6 +64,20 @@ namespace GameTests
         }
 
         [Fact]
+        public void AHeroRaisedToStarTwoIsDismantledForTheGoldOfEachOfItsStars()
+        {
+            Play(ZhaoYun, Info + "RightPageTagPref/2/UnSelect", Info + "HeroWindow_RiseStar/OpenCondition/ActionBtn",
+                Info + "HeroWindow_RiseStar/OpenCondition/OneKeyActionBtn", "HeroWindow?", Info + "HeroWindow_RiseStar/UpStar/UpStarBtn",
+                "HeroUpStarSuccessWindow?", "HeroUpStarSuccessWindow/", "HeroWindow?", "key:Escape");
+
+            GameLib.RoleData zhaoYun = GameLib.BagManager.Inst.GetRoleDataByUid("5001");
+            Assert.Equal(2, zhaoYun.Star);
+            // Star 1's 1000 gold and star 2's 2000 (RiseStarConfig 2110, 2120); stage 1's 500 and
+            // its three cells' 100 each (RiseStageConfig 211), the lit cell 251's 100.
+            Assert.Equal(3900, zhaoYun.Resolve().Find(n => n.sid == 90005).NeedCount);
+        }
+
+        [Fact]
         public void AStarCellNeedsTheHerosPieces()
         {
             string log = Play("HeroView/ListPanelForHero/ScrollList/Panel/0/Btn", Info + "RightPageTagPref/2/UnSelect", "HeroWindow?",
