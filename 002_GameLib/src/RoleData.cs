@@ -3326,7 +3326,8 @@ namespace GameLib
             int nStar = Star;
             for (int i = 1; i <= nStar; i++)
             {
-                RiseStarConfig cConfig = GetRiseStarConfig();
+                // Each star's own row; its rows (one per lit-cell count) share the star's Money.
+                RiseStarConfig cConfig = GetRiseStarConfig(i, 0);
                 totalNeedMoney += cConfig.Money;
             }
 

@@ -64,7 +64,7 @@ namespace GameTests
         }
 
         [Fact]
-        public void AHeroRaisedToStarTwoIsDismantledForTheGoldOfEachOfItsStars()
+        public void AHeroRaisedToStarTwoIsDismantledOrRebornForTheGoldOfEachOfItsStars()
         {
             Play(ZhaoYun, Info + "RightPageTagPref/2/UnSelect", Info + "HeroWindow_RiseStar/OpenCondition/ActionBtn",
                 Info + "HeroWindow_RiseStar/OpenCondition/OneKeyActionBtn", "HeroWindow?", Info + "HeroWindow_RiseStar/UpStar/UpStarBtn",
@@ -75,6 +75,8 @@ namespace GameTests
             // Star 1's 1000 gold and star 2's 2000 (RiseStarConfig 2110, 2120); stage 1's 500 and
             // its three cells' 100 each (RiseStageConfig 211), the lit cell 251's 100.
             Assert.Equal(3900, zhaoYun.Resolve().Find(n => n.sid == 90005).NeedCount);
+            // Rebirth keeps stage 1 (his first): the stars' 3000 and the lit cell's 100.
+            Assert.Equal(3100, zhaoYun.Rebirth().Find(n => n.sid == 90005).NeedCount);
         }
 
         [Fact]
