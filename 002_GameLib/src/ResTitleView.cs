@@ -67,10 +67,11 @@ namespace GameLib
         /// <param name="itemId"></param>
         public void AddShowItem(long itemId)
         {
-            // Only entries present before OnStart get a slot. showResSizeList and
-            // showResBackPosList hold six rows, so a seventh entry would fail with an index error
-            // in InitAllResItem.
+            // Only entries present before OnStart get a slot; the added entry gets its own row in
+            // showResSizeList and showResBackPosList, as InitAllResItem reads them by its index.
             showResList.Add(itemId);
+            showResSizeList.Add(new Vector2(51, 51));
+            showResBackPosList.Add(new float[] { 2f, -1.5f });
         }
 
         public override void OnAwake()

@@ -175,6 +175,26 @@ namespace GameTests
         }
     
         [Fact]
+        public void AnItemAddedToTheResourceBarBeforeItStartsGetsItsOwnSlot()
+        {
+            Play("TS_MainPage?");
+            GameLib.ResTitleView view = null;
+            HonorFore.Asset.ResourceTool.CreatObj("CommRes/Common/ResTitleView", obj =>
+            {
+                view = obj.GetComponent<GameLib.ResTitleView>();
+                view.AddShowItem(501);
+            });
+            UnityEngine.EngineLoop.Frame();
+            GameLib.PlayerModel.Inst.AddCoinResource(GameLib.ResType.Res_Wood, 500);
+
+            // The seventh slot shows the Wood Crates in the bag (3), and the bar, started, follows
+            // the resources: 500 more wood rolls its count up to 3500.
+            Assert.Equal("<color=#ffffffff>3</color>", view.transform.Find("Res7/text_num").GetComponent<UnityEngine.UI.Text>().text);
+            UnityEngine.UI.Text wood = view.transform.Find("Res4/text_num").GetComponent<UnityEngine.UI.Text>();
+            Assert.True(StartFixture.RunUntil(() => wood.text == "<color=#ffffffff>3500</color>"), wood.text);
+        }
+
+        [Fact]
         public void CollectTheResourcesOfAResourceBuilding()
         {
             string look = "TS_MainPage?";
