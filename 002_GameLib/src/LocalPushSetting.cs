@@ -271,10 +271,10 @@ namespace GameLib
 				_entry.type = type;
 				_entry.tips = tips;
 				_entry.time = time;
-				// Reusing an id replaces the entry and its SDK schedule; a disabled type clears
-				// it.
+				// Reusing an id replaces the entry and its SDK schedule; a disabled type, or a time
+				// in the quiet hours, clears it.
 				_entry.isEnable = IsPushEnabled(type);
-				if(_entry.isEnable)
+				if(_entry.isEnable && IsEnableByTime(time))
 				{
 					SDKHandler.inst.SendPushNotif(tips, time - _nowTime, uniqueId);
 				}
@@ -286,7 +286,7 @@ namespace GameLib
 			else
 			{
 				entryDic.Add(uniqueId, new LocalPushEntry(type, tips, time, IsPushEnabled(type)));
-				if(entryDic[uniqueId].isEnable)
+				if(entryDic[uniqueId].isEnable && IsEnableByTime(time))
 				{
 					SDKHandler.inst.SendPushNotif(tips, time - _nowTime, uniqueId);
 				}
