@@ -377,9 +377,9 @@ namespace GameLib
                     if (tileData != null)
                     {
                         MapInfoType type = MapModel.Instance.GetSameMapInfoType(tileData.Type);
-                        // Compares the grouped type with curInfoType, so a monsterBoss request
-                        // finds nothing here.
-                        if (type == curInfoType && tileData.Lv == lv)
+                        // Compares the grouped types, so a monsterBoss request matches the
+                        // monster group that GetNowTypeInfoList lists for it.
+                        if (type == MapModel.Instance.GetSameMapInfoType(curInfoType) && tileData.Lv == lv)
                         {
                             switch (type)
                             {
