@@ -1115,6 +1115,8 @@ namespace GameLib
                     // differ from the source, must not be locked, and must not be the dragon slot.
                     if (formationData.CanEdite() & _isIndex && m_targetPositionData != null && m_nowPositionData != m_targetPositionData && !m_targetPositionData.State.Equals(-1) && m_targetPositionData.Index != FormationData.formationHeroMaxCount)
                     {
+                        // The slots are kept for the reply: another drop before it changes the fields.
+                        int _nowIndex = m_nowPositionData.Index, _targetIndex = m_targetPositionData.Index;
                         switch(mFormationType)
                         {
                             case ShowFormationType.SlgFormation:
@@ -1130,8 +1132,8 @@ namespace GameLib
                                                 GameAudioManager.Inst.PlayAudioByID(111);
                                                 FormationManager.Instance.ExchangeCardInSameFormation(
                                                     _formationIndex,
-                                                    m_nowPositionData.Index,
-                                                    m_targetPositionData.Index);
+                                                    _nowIndex,
+                                                    _targetIndex);
                                                 m_nowPositionData = null;
                                                 m_targetPositionData = null;
                                                 parentView.RefreshView((int)formationData.id);
@@ -1147,8 +1149,8 @@ namespace GameLib
                                     GameAudioManager.Inst.PlayAudioByID(111);
                                                 FormationManager.Instance.ExchangeCardInSameFormation(
                                                     _formationIndex,
-                                                    m_nowPositionData.Index,
-                                                    m_targetPositionData.Index);
+                                                    _nowIndex,
+                                                    _targetIndex);
                                                 m_nowPositionData = null;
                                                 m_targetPositionData = null;
                                                 parentView.RefreshView((int)formationData.id);
