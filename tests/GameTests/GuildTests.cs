@@ -658,53 +658,35 @@ namespace GameTests
             Assert.Equal(1, log.Split("window open: SociatyCityAwardWindow").Length - 1);
         }
         [Fact]
-        public void ATeamKickTheServerRefusesKeepsTheMember()
+        public void AKickTheServerRefusesKeepsTheMember()
         {
-            // "stubborn" is refused the kick (an error code, not a list); script errors go to the standard error.
+            // "stubborn" is refused its kicks, of a rally team and of a cave team (an error code,
+            // not a list); script errors go to the standard error.
             const string R = "TeamRoomWindow/root/";
             System.IO.TextWriter console = System.Console.Error;
             System.IO.StringWriter errors = new System.IO.StringWriter();
             System.Console.SetError(errors);
-            string log;
+            string log, cave;
             try
             {
                 log = StartFixture.Play("stubborn", "TS_MainPage/MainView_HideNode/TS_MainButtomView/DownMoveNode/Mask/mapViewBtn", "MapViewPage/MainView_HideNode/UpMoveNode/nearBtn",
                     "NearMapWindow/SrollLsit/1/Info/Btn_Goto", "FunctionCircle/BtnS/3/2", "TeamCreatWindow/root/content/leftInfo/CreatBtn", "SelectFormationWindow/Window#/Btn_Go",
                     "PopWindow/root/Op/Btn_Sure", R + "content/leftInfo/InvitationBtn", "TeamRoomWindow?", R + "content/rightInfo/ScrollList/0/RemoveBtn", "PopWindow/root/Op/Btn_Sure", "TeamRoomWindow?");
+                Assert.Equal(0, StartFixture.LastExit);
+                cave = StartFixture.Play("stubborn", "Background@zhucheng_scene_Combined(Clone)/devel/10202", "BuildingFunctionCircle/BtnS/2/Btn(Clone)",
+                    "ChallengeMagicDragonHoleView/root/mChallengeRoot/left/Background", "PopWindow/root/Op/Btn_Sure", "ChallengeMagicDragonHoleView/root/mChallengeRoot/right/CreateBtn",
+                    "FormationWindow/SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", "TeamRoomWindow?", R + "content/rightInfo/ScrollList/1/RemoveBtn", "PopWindow/root/Op/Btn_Sure", "TeamRoomWindow?");
+                Assert.Equal(0, StartFixture.LastExit);
             }
             finally
             {
                 System.Console.SetError(console);
             }
 
-            Assert.Equal(0, StartFixture.LastExit);
             string refused = log.Substring(log.IndexOf("reply to /game/concentrate/kick"));
             Assert.Contains(R + "title/Txt_Title: Team (3/5)", refused);
             Assert.Contains(R + "content/rightInfo/ScrollList/0/Panel/nameAndLv/name: Oswin", refused);
-            Assert.DoesNotContain("Exception", errors.ToString());
-        }
-            [Fact]
-        public void ACaveTeamKickTheServerRefusesKeepsTheMember()
-        {
-            // "stubborn" is refused the kick (an error code, not a list); script errors go to the standard error.
-            const string R = "TeamRoomWindow/root/";
-            System.IO.TextWriter console = System.Console.Error;
-            System.IO.StringWriter errors = new System.IO.StringWriter();
-            System.Console.SetError(errors);
-            string log;
-            try
-            {
-                log = StartFixture.Play("stubborn", "Background@zhucheng_scene_Combined(Clone)/devel/10202", "BuildingFunctionCircle/BtnS/2/Btn(Clone)",
-                    "ChallengeMagicDragonHoleView/root/mChallengeRoot/left/Background", "PopWindow/root/Op/Btn_Sure", "ChallengeMagicDragonHoleView/root/mChallengeRoot/right/CreateBtn",
-                    "FormationWindow/SelectFormationWindow/Window#/Btn_Go", "PopWindow/root/Op/Btn_Sure", "TeamRoomWindow?", R + "content/rightInfo/ScrollList/1/RemoveBtn", "PopWindow/root/Op/Btn_Sure", "TeamRoomWindow?");
-            }
-            finally
-            {
-                System.Console.SetError(console);
-            }
-
-            Assert.Equal(0, StartFixture.LastExit);
-            string refused = log.Substring(log.IndexOf("reply to /game/cave_port/kick"));
+            refused = cave.Substring(cave.IndexOf("reply to /game/cave_port/kick"));
             Assert.Contains(R + "title/Txt_Title: Team (2/3)", refused);
             Assert.Contains(R + "content/rightInfo/ScrollList/1/Panel/nameAndLv/name: Brenna", refused);
             Assert.DoesNotContain("Exception", errors.ToString());
